@@ -1,0 +1,30 @@
+using System;
+using System.Runtime.InteropServices;
+using ВидеоКлиент.utils.Dialogs;
+
+namespace ВидеоКлиент
+{
+    [ComVisible(false)]
+    public interface IДиалогManager : vi.IMessageBoxManager
+    {
+        /// <summary>
+        /// Side-panel dialog; the bool result reports whether it was shown.
+        /// </summary>
+        bool показатьДиалогСбоку(IДиалог диалог, EventHandler продолжение);
+        void закрытьДиалогСбоку();
+
+        /// <summary>
+        /// Modal dialog, shown and closed independently of the side-panel dialog.
+        /// </summary>
+        bool показатьДиалог(ДиалогBase диалог, EventHandler продолжение);
+		void закрытьДиалог();
+
+        int PanelWidth { get; }
+
+		/// <summary>
+		/// Window handle of the hosting form.
+		/// </summary>
+		IntPtr Handle { get; }
+        
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using vi;
+
+namespace ВидеоКлиент.Imp
+{
+    // для изоляции кода инициализации звука
+    [SuppressMessage("Microsoft.Design", "CA1063:ImplementIDisposableCorrectly")]
+    public class SoundManager : ISoundManager
+    {
+        public IАудиоустройство АктивныйАудиоКанал { get; set; }
+
+        readonly ISoundWrapper звук;
+
+        readonly ILogSystem logSystem;
+
+        public IАудиоустройство ЗвукВВиде { get; set; }
+
+        readonly IntPtr handle;
+
+        public SoundManager(IntPtr handle, 
+            ILogSystem logSystem,
+            Func<ISoundWrapper> initSoundFunc)
+        {
+            this.handle = handle;
+
+            this.logSystem = logSystem;
+            // A failing sound init is logged and leaves звук null, so the client runs without
+            // sound; ClearBuffer checks for null.
+            try
+            {
+                if (initSoundFunc != null)
+                    звук = initSoundFunc();
+            }
+            catch(Exception exc)
+            {
+                logSystem.log_добавитьСобытие(new Событие(
+                    Сообщение.ОшибкаПриРаботеСоЗвуком + " : " + exc.Message,
+                    ТипСобытияEnum.ОшибкаПриРаботе));
+            }
+        }
+
+        public void установитьГромкость(int громкость)
+        {
+        }
+
+        public void звук_ClearBuffer(bool logErrors)
+        {
+            if (звук != null)
+                try
+                {
+                    звук.ClearBuffer();
+                }
+                catch (Exception exc)
+                {
+                    // Errors are swallowed either way; logErrors only decides whether they go to
+                    // the log.
+                    if(logErrors)
+                        logSystem.log_добавитьСобытие(new Событие(
+                            Сообщение.ОшибкаПриРаботеСоЗвуком + " : " + exc.Message,
+                            ТипСобытияEnum.ОшибкаПриРаботе));
+                }
+        }
+    }
+
+    /// <summary>
+    /// Sound manager with no device: setters drop values and getters return null.
+    /// </summary>
+    public class SoundManagerStub : ISoundManager
+    {
+        public IАудиоустройство АктивныйАудиоКанал
+        {
+            get { return null; }
+            set { }
+        }
+
+        public IАудиоустройство ЗвукВВиде
+        {
+            get { return null; }
+            set { }
+        }
+
+        public void установитьГромкость(int громкость)
+        {
+        }
+
+        public void звук_ClearBuffer(bool logErrors)
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using vi;
+using System.ComponentModel;
+using ВидеоКлиент.Логика;
+
+namespace ВидеоКлиент.Imp
+{
+ /// <summary>
+ /// Shared holder of the client's services, filled in and read by others through public fields.
+ /// </summary>
+ public class СистемныеОбъекты
+ {
+
+  #region Переменные
+
+  public vi.ILogSystem logSystem;
+
+  public IДиалогManager диалогManager;
+  public TProject рабочийПроект;
+  public ВидеоКлиент.Логика.IМенеджерВидов менеджерВидов;
+  public ISynchronizeInvoke synchronizeInvoke;
+
+  #endregion /// Переменные
+ }
+}

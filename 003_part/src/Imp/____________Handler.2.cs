@@ -1,0 +1,6 @@
+using System;
+
+namespace ВидеоКлиент.Imp
+{
+    public delegate void СменаПозицииHandler(DateTime time);
+}

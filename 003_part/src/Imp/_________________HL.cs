@@ -1,0 +1,58 @@
+using ВидеоКлиент.Imp;
+using commonUtils;
+
+namespace ВидеоКлиент.Imp
+{
+    /// <summary>
+    /// PRO25 mode that changes only the rate editor.
+    /// </summary>
+    public class РежимЗаписиВидеоHL : РежимЗаписиВидеоPRO25
+    {
+        /// <summary>
+        /// Declared with new rather than override, so code holding a РежимЗаписиВидеоPRO25
+        /// reference reaches the PRO25 property instead. Both forward to the same stored value.
+        /// </summary>
+        [System.ComponentModel.Editor(typeof(ВидеоКлиент.utils.Editors.СкоростьЗаписиEditorHL), typeof(System.Drawing.Design.UITypeEditor))]
+        public new int Всегда
+        {
+            get
+            {
+                return base.Всегда;
+            }
+            set
+            {
+                base.Всегда = value;
+            }
+        }
+
+        [System.ComponentModel.Editor(typeof(ВидеоКлиент.utils.Editors.СкоростьЗаписиEditorHL), typeof(System.Drawing.Design.UITypeEditor))]
+        public new int Движение
+        {
+            get
+            {
+                return base.Движение;
+            }
+            set
+            {
+                base.Движение = value;
+            }
+        }
+
+        [System.ComponentModel.Editor(typeof(ВидеоКлиент.utils.Editors.СкоростьЗаписиEditorHL), typeof(System.Drawing.Design.UITypeEditor))]
+        public new int Тревога
+        {
+            get
+            {
+                return base.Тревога;
+            }
+            set
+            {
+                base.Тревога = value;
+            }
+        }
+
+        public РежимЗаписиВидеоHL(КамераСоЗвуком видеовход, ВидеоКлиент.Imp.IВременнаяЗона временнаяЗона)
+            : base(видеовход, временнаяЗона)
+        { }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Collections.ObjectModel;
+using CommonLib;
+using vi;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика.Интерфейсы;
+
+namespace ВидеоКлиент.Логика
+{
+	/// <summary>
+	/// Module configuration as pairs of a name and an enabled flag.
+	/// </summary>
+	public interface IModulesConfigurator
+	{
+		ReadOnlyCollection<Tuple<string, bool>> ReadConfiguration();
+
+		void SaveConfiguration(ReadOnlyCollection<Tuple<string, bool>> config);
+	}
+}

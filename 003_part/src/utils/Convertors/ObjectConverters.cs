@@ -1,0 +1,44 @@
+using System;
+using System.ComponentModel;
+
+namespace ВидеоКлиент.utils.Convertors
+{
+ /// <summary>
+ /// порядок вывода данных в карточке пропертей
+ /// </summary>
+ [Serializable, AttributeUsageAttribute(AttributeTargets.Property)]
+ public class ПорядокAttribute : System.Attribute
+ {
+  private int порядок;
+  public int Порядок
+  {
+   get { return порядок; }
+  }
+
+  public ПорядокAttribute(int порядок)
+   : base()
+  {
+   this.порядок = порядок;
+  }
+ }
+
+ /// <summary>
+ /// Определяет отображение в диалоге Properties текста,
+ /// отображая "Живое название" вместо имени свойства.
+ /// </summary>
+ [Serializable, AttributeUsageAttribute(AttributeTargets.Property)]
+ public class DisplayNameAttribute : Attribute
+ { //custom attribute
+  public DisplayNameAttribute(string Text)
+  {
+   _sText = Text;
+  }
+
+  private string _sText;
+
+  public override string ToString()
+  {
+   return _sText;
+  }
+ }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using ВидеоКлиент.utils.Editors.События;
+using System.Collections;
+using ВидеоКлиент.главная;
+
+namespace ВидеоКлиент.utils.Dialogs
+{
+ public class СписокГорячихКлавишService : IСписокГорячихКлавиш
+ {
+  #region IСписокГорячихКлавиш Members
+
+  public IDictionary СписокГорячихКлавиш
+  {
+   get {
+    // Reads the list live from the main form on each access.
+    return главнаяФорма.ГлавнаяФорма.СписокГорячихКлавиш;
+   }
+  }
+  #endregion
+ }
+}

@@ -1,0 +1,36 @@
+using ВидеоКлиент.Imp;
+using System;
+using System.Collections;
+using System.Windows.Forms;
+using ВидеоКлиент.utils.Dialogs;
+
+namespace ВидеоКлиент.utils.Editors
+{
+    public class ДетекторТревогиEditor : ДетекторEditor
+    {
+    	private ArrayList _детекторы = new ArrayList();
+    	
+		protected override void предварительныеДействияСОбъектом(object obj)
+        {
+            if (obj is Array)
+            {
+                foreach (var двадетектора in ((Array)obj))
+                    _детекторы.Add(((IДваДетектора)двадетектора).Тревога);
+            }
+            else if (obj is IДваДетектора)
+            {
+                _детекторы.Add(((IДваДетектора)obj).Тревога);
+            }
+            
+            base.предварительныеДействияСОбъектом(obj);
+        }
+
+        protected override ICollection детекторы
+        {
+            get
+            {
+                return _детекторы;
+            }
+        }
+    }
+}

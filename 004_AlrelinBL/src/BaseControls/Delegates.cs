@@ -1,0 +1,9 @@
+using Domination;
+
+namespace Alrelin.BL.BaseControls
+{
+    /// <summary>
+    /// Callback that receives a HOST instance.
+    /// </summary>
+    public delegate void HostDelegate(HOST host);
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace Alrelin.Common.Video.DirectX
+{
+    /// <summary>
+    /// The device object represents the display device.  It also acts as the primary
+    /// interface for creating DirectX objects.
+    /// </summary>
+    public class Device : IDisposable
+    {
+        private DirectDrawInterfaces.IDirectDraw7 directDraw;
+
+        [Flags]
+        public enum DirectDrawEnumerateFlags : uint
+        {
+            ATTACHEDSECONDARYDEVICES = 0x00000001,
+            DETACHEDSECONDARYDEVICES = 0x00000002,
+            NONDISPLAYDEVICES = 0x00000004,
+        }
+        public delegate bool DDENUMCALLBACKEX(ref System.Guid guid, string driverDescription, string driverName,
+                                              IntPtr context, IntPtr hMonitor);
+
+        [DllImport("ddraw.dll", EntryPoint = "DirectDrawEnumerateEx")]
+        public static extern uint DirectDrawEnumerateEx(DDENUMCALLBACKEX lpCallback, IntPtr lpContext,
+                                                        DirectDrawEnumerateFlags dwFlags);
+
+        public static readonly int YV12 = MakeFourCC('Y', 'V', '1', '2');
+
+        internal DirectDrawInterfaces.IDirectDraw7 internalDevice { get { return directDraw; } }
+
+        /// <summary>
+        /// Releases the COM reference once. Repeat calls do nothing because the field is nulled.
+        /// </summary>
+        public void Dispose()
+        {
+            // Free managed objects.
+            if (directDraw != null)
+            {
+                Marshal.ReleaseComObject(directDraw);
+                directDraw = null;
+            }
+        }
+
+        /// <summary>
+        /// Packs four ASCII chars little-endian, first char in the low byte. For example,
+        /// 'Y','V','1','2' gives 0x32315659.
+        /// </summary>
+        internal static int MakeFourCC(char ch0, char ch1, char ch2, char ch3)
+        {
+            byte[] codes = Encoding.ASCII.GetBytes(new[] { ch0, ch1, ch2, ch3 });
+            return codes[0] <<  0 | codes[1] << 8 |
+                   codes[2] << 16 | codes[3] << 24;
+        }
+
+        /// <summary>
+        /// Inverse of MakeFourCC on little-endian machines, where BitConverter yields the low byte
+        /// first.
+        /// </summary>
+        internal static string getFourCC(int fourCCCode)
+        {
+            return Encoding.ASCII.GetString(BitConverter.GetBytes(fourCCCode));
+        }
+    }
+}

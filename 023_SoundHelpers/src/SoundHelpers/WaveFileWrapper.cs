@@ -1,0 +1,70 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Runtime.ConstrainedExecution;
+
+namespace SoundHelpers {
+  public class WaveFileWrapper {
+    private unsafe CWaveFile* imp;
+
+
+    public unsafe WaveFileWrapper() {
+      // The native object lives in unmanaged memory; the buffer is freed here only if construction
+      // throws, otherwise this wrapper holds it.
+      CWaveFile* newImp = (CWaveFile*)Marshal.AllocHGlobal(sizeof(CWaveFile));
+      bool constructed = false;
+      try {
+        *newImp = new CWaveFile();
+        constructed = true;
+      }
+      finally {
+        if (!constructed) {
+          Marshal.FreeHGlobal((IntPtr)newImp);
+        }
+      }
+      imp = newImp;
+    }
+
+    public unsafe void Open(string strFileName, tWAVEFORMATEX* pwfx, uint dwFlags) {
+      // The native call takes an ANSI path, so the name is copied to task memory and freed after
+      // the call.
+      IntPtr tempIntPtr = Marshal.StringToCoTaskMemAnsi(strFileName);
+      sbyte* strFileName_ = (sbyte*)tempIntPtr.ToPointer();
+      int __ret = imp->Open(strFileName_, pwfx, dwFlags);
+      Marshal.FreeCoTaskMem(tempIntPtr);
+      // Only negative HRESULTs throw; zero and positive codes count as success.
+      if (__ret < 0) {
+        Marshal.ThrowExceptionForHR(__ret);
+      }
+    }
+
+    public unsafe void OpenFromMemory(byte* pbData, uint ulDataSize, tWAVEFORMATEX* pwfx, uint dwFlags) {
+      int __ret = imp->OpenFromMemory(pbData, ulDataSize, pwfx, dwFlags);
+      if (__ret < 0) {
+        Marshal.ThrowExceptionForHR(__ret);
+      }
+    }
+
+    public unsafe void Close() {
+      int __ret = imp->Close();
+      if (__ret < 0) {
+        Marshal.ThrowExceptionForHR(__ret);
+      }
+    }
+
+    public unsafe uint GetSize() {
+      uint __ret = imp->GetSize();
+      return __ret;
+    }
+
+    public unsafe void ResetFile() {
+      int __ret = imp->ResetFile();
+    }
+
+    public unsafe tWAVEFORMATEX* GetFormat() {
+      tWAVEFORMATEX* __ret = imp->GetFormat();
+      return __ret;
+    }
+
+  }
+}

@@ -1,0 +1,4 @@
+namespace Clients
+{
+    public delegate void FileCreatedCallback(System.IntPtr fileName, StorageWriter.WriterType writer);
+}

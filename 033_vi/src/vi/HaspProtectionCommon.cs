@@ -1,0 +1,271 @@
+using System;
+using System.ComponentModel;
+using commonUtils;
+
+namespace vi
+{
+    /// <summary>
+    /// Record interval. End presumably equals Start plus Duration; implementations must keep these
+    /// consistent.
+    /// </summary>
+    public interface IRecordPiece
+	{
+        int Start {get;}
+        int Duration { get;}
+        uint Priority { get;}
+        int End { get; }
+	}
+    /// <summary>
+    /// Paint draws only the pieces inside the range from start to end, scaled to size.
+    /// </summary>
+    public interface IRecordsMap
+    {
+        void Add(RecordPiece record);
+        IRecordPiece Last { get; }
+        IRecordPiece First { get; }
+        void Clear();
+        void Paint(System.Drawing.Graphics graphics, System.Drawing.Size size, int start, int end);
+        void Remove(int start, int duration);
+    }
+
+    /// <summary>
+    /// Flags enum; All is 3 and means both UDP and TCP are allowed.
+    /// </summary>
+    [Flags]
+    public enum RTSPTransportType
+    {
+        UDP = 0x01,
+        TCP = 0x02,
+        All = UDP | TCP,
+    }
+
+    /// <summary>
+    /// Values are stored in configuration as numbers, so they must not be renumbered. Description
+    /// holds the display text; a member without one shows its own name.
+    /// </summary>
+    public enum IPCamModelType
+    {
+        [Description("Jpeg")]
+        Неизвестная_Jpeg = 0,
+        [Description("MJpeg")]
+        Неизвестная_MJpeg = 1,
+        [Description("207")]
+        AXIS_207 = 2,
+        [Description("223M")]
+        AXIS_223M = 3,
+        [Description("Eye 702")]
+        IQ_eye_702 = 4,
+        [Description("211M")]
+        AXIS_211M = 5,
+        Garnelio_Vision = 6,
+        [Description("Old PTZ models")]
+        AXIS_PTZ = 7,
+        [Description("206")]
+        AXIS_206 = 8,
+        [Description("207MW")]
+        AXIS_207MW = 9,
+        [Description("892")]
+        HikVision_892 = 10,
+        /// <summary>
+        /// Deprecated models keep their values so that saved configurations still load.
+        /// </summary>
+        Samsung_Depricated = 11,
+        [Description("RTSP_H264")]
+        Неизвестная_RTSP_H264 = 12,
+        [Description("M1011")]
+        AXIS_M1011 = 13,
+        DYNACOLOR = 14,
+        [Description("Mpx")]
+        HikVision_Mpx = 15,
+        [Description("N1310x/N35110")]
+        Beward_N13100 = 16,
+        [Description("Old models")]
+        AXIS = 17,
+        MicroDigital = 18,
+        BrickCom = 19,
+        [Description("WV_SP30X")]
+        Panasonic_WV_SP30X = 20,
+        [Description("BD Серия")]
+        Beward_BD_Серия = 21,
+        [Description("M2/M3/M5/S2")]
+        Evidence_Apix_Box = 22,
+        [Description("IPC11")]
+        RVi_IPC11 = 23,
+        [Description("PixelPro")]
+        GANZ_ZN_C = 24,
+        [Description("ACTi")]
+        ACTi_TCM = 25,
+        Hunt = 26,
+        [Description("C")]
+        J2000_C = 27,
+        Sunell = 28,
+        [Description("Sunell PTZ")]
+        Sunell_PTZ_Depricated = 29,
+        [Description("IPC 21/31/33/51")]
+        RVi_IPC_21_31 = 30,
+        [Description("PTZ")]
+        RVi_PTZ_Depricated = 31,
+        [Description("B/D/P")]
+        J2000_B_D_P = 32,
+        [Description("SD")]
+        J2000_SD = 33,
+        Etrovision = 34,
+        [Description("M1/DOME E2")]
+        Evidence_Dome_M2 = 35,
+        Sony = 36,
+        zenroRix = 37,
+        ITX = 38,
+        LTV_IP = 39,
+        [Description("NEVIO_HD")]
+        EverFocus_NEVIO_HD = 40,
+        [Description("HD_Series")]
+        EverFocus_HD_Series = 41,
+        Surveon = 42,
+        [Description("3S Vision")]
+        _3S_Vision = 43,
+        [Description("IPC-22/23/32/41/42/52")]
+        Dahua = 44,
+        Samsung = 45,
+        Onvif = 46,
+    }
+
+    /// <summary>
+    /// The numbering has gaps, for example 33 to 35 are unused. Values are exchanged as numbers, so
+    /// new media types need explicit values.
+    /// </summary>
+    public enum IPCamMediaType
+    {
+        Jpeg = 0,
+        MJpeg = 1,
+        AXIS_DET = 2,
+        IQeye = 3,
+        Garnelio_Vision = 4,
+        AXIS_AUDIO = 5,
+        AXIS_DET_AUDIO = 6,
+        HIK_VISION_DET_AUDIO = 7,
+        SAMSUNG_MJPEG = 8,
+        SAMSUNG_MJPEG_DET = 9,
+        RTSP_H264 = 10,
+        RTSP_H264_AXIS_DET = 11,
+        RTSP_H264_Dynacolor_DET = 12,
+        Dynacolor_mgpeg_DET = 13,
+        RTSP_HIK_VISION_MPX_DET = 14,
+        BewardN_H264_DET_AUDIO = 15,
+        MicroDigital_H264_DET_AUDIO = 16,
+        BrickCom_DET_AUDIO = 17,
+        Panas_WV_DET_AUDIO = 18,
+        ACTi_TCM_DET_AUDIO = 19,
+        HUNT_DET_AUDIO = 20,
+        Sunell_DET_AUDIO = 21,
+        Etrovision_DET_AUDIO = 22,
+        Sony_DET_AUDIO = 23,
+        NEVIOHD_DET_AUDIO = 24,
+        SURVEON_DET_AUDIO = 25,
+        RTSP_UDP_NOTIFICATION = 26,
+        RTSP_TCP_NOTIFICATION = 27,
+        Dahua_DET_AUDIO = 28,
+        SAMSUNG_RTSP_DET_AUDIO = 29,
+        AVTECH_DET_AUDIO = 30,
+        NOVUS_DET_AUDIO = 31,
+        SMARTTEC_OPTi_DET_AUDIO = 32,
+        BEVARD_N_MJPEG_DET = 36,
+        SAMSUNG_RTSP_ANALITICS = 37,
+        Etrovision_MJPEG_DET = 40,
+        TVT = 44,
+        Genetec_ANALITICS = 46,
+        SAMSUNG_MJPEG_ANALITICS = 48,
+        HUNT_DET_AUDIO_GPIO = 49,
+        ONVIF = 50,
+        ZENRORIX_REGISTRATOR = 52,
+        D_Link_MJPEG_DET = 53,
+        DAHUA_MJPEG_DET = 54,
+        ADAM = 55,
+        BEWARD_Analytics = 65,
+        TopView2_Analytics = 67,
+        OnvifPullPoint = 80,
+        OnvifRelaysOnly = 83,
+        TVTIntercom = 84,
+    }
+
+    /// <summary>
+    /// Unknow means the protocol has not been determined.
+    /// </summary>
+    public enum IPCamProtocolType
+    {
+        Unknow      =0,
+        Garnelio     =1,
+        HikVision   =2,
+        HTTP        =3,
+        RTSP        =4,
+    }
+    public enum IPCameraStreamType
+    {
+        MJPEG,
+        H264
+    }
+
+    /// <summary>
+    /// Порядок sets the display order, not the numeric value. Several events share an order, for
+    /// example CrossLine, CrossLineAB and PeopleCounter all use 2. Value 5 is unused and HikFever
+    /// jumps to 35.
+    /// </summary>
+    public enum AnalyticsEventType
+    {
+        [Description("Неизвестное событие"), Порядок(99)]
+        Unknown = 0,
+        [Description("Пересечение линии"), Порядок(2)]
+        CrossLine = 1,
+        [Description("Вход в зону"), Порядок(5)]
+        EnterArea = 2,
+        [Description("Выход из зоны"), Порядок(6)]
+        ExitArea = 3,
+        [Description("Вторжение/нахождение в зоне"), Порядок(4)]
+        Intrusion = 4,
+
+        [Description("Объект оставлен или забран"), Порядок(7)]
+        ObjectLeftOrTake = 6,
+        [Description("Объект оставлен"), Порядок(8)]
+        ObjectLeft = 7,
+        [Description("Объект забран"), Порядок(9)]
+        ObjectTakenaway = 8,
+        [Description("Появление лица"), Порядок(0)]
+        Face = 9,
+
+        [Description("Вход или выход"), Порядок(3)]
+        EnterOrExit = 10,
+        [Description("Изменение громкости звука"), Порядок(10)]
+        AudioException = 11,
+        [Description("Изменение сцены"), Порядок(11)]
+        SceneChange = 12,
+        [Description("Расфокусировка"), Порядок(12)]
+        Defocus = 13,
+
+        [Description("Праздношатание"), Порядок(13)]
+        Loiter = 14,
+        [Description("Пересечение линии A -> B"), Порядок(2)]
+        CrossLineAB = 15,
+        [Description("Пересечение линии B -> A"), Порядок(2)]
+        CrossLineBA = 16,
+        [Description("Подсчёт посетителей"), Порядок(2)]
+        PeopleCounter = 17,
+
+        [Description("Обнаружение огня"), Порядок(10)]
+        FireDetected = 18,
+        [Description("Обнаружение дыма"), Порядок(10)]
+        SmokeDetected = 19,
+
+        [Description("Низкая скорость"), Порядок(11)]
+        LowSpeed = 20,
+        [Description("Высокая скорость"), Порядок(11)]
+        HighSpeed = 21,
+        [Description("Неправильное направление"), Порядок(11)]
+        WrongDirection = 22,
+        [Description("Вход посетителя"), Порядок(2)]
+        VisitorEntered = 23,
+        [Description("Выход посетителя"), Порядок(2)]
+        VisitorExited = 24,
+
+        [Description("Измерение температуры"), Порядок(20)]
+        HikFever = 35,
+    }
+}
