@@ -79,7 +79,7 @@ namespace ВидеоКлиент.Imp
 
         public IНайденныйСервер создатьНайденныйСервер(vi.ServerDescription desc)
         {
-            LocalServer cервер = new LocalServer(desc);
+            НайденныйСервер cервер = new НайденныйСервер(desc);
             if (СозданиеНеподключённого != null)
                 СозданиеНеподключённого((НеподключённыйСервер)cервер);
             return cервер;
