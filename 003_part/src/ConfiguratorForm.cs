@@ -2,13 +2,9 @@ using System;
 using System.Windows.Forms;
 using commonUtils;
 using vi;
-using vi.Logiks;
 using ВидеоКлиент.Imp;
-using ВидеоКлиент.Layout;
-using ВидеоКлиент.Logiks.InteractionState;
 using ВидеоКлиент.UI.TreeOfViews;
 using ВидеоКлиент.Логика;
-using ContextSensetive;
 
 namespace ВидеоКлиент
 {

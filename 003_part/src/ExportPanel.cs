@@ -9,9 +9,7 @@ using CommonControls.Dialogs;
 using CommonControls.Interfaces;
 using Decoders;
 using vi;
-using vi.Exceptions;
 using ВидеоКлиент.Imp;
-using ВидеоКлиент.Layout;
 
 namespace ВидеоКлиент
 {

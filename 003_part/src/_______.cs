@@ -4,8 +4,6 @@ using System.IO;
 
 using Gdi = System.Drawing.Imaging;
 
-using Media_Processing.Controls.MediaPlayer;
-using AviRecorder;
 
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Hardware;
@@ -15,10 +13,7 @@ using BalloonCS;
 
 using packetParser;
 using vi;
-using vi.utils;
 
-using главнаяФорма;
-using ВидеоКлиент.Controls;
 using ВидеоКлиент.utils.Convertors;
 
 namespace ВидеоКлиент

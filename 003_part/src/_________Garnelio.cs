@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using СтандартнаяАссоциация;
 using System.ComponentModel;
 
 namespace ВидеоКлиент

@@ -5,7 +5,6 @@ using Domination.VideoOutput;
 using vi;
 using System.Xml;
 using System.ServiceModel;
-using ВидеоКлиент.Imp.Storage.Отчёт;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.Imp;
 using System.Collections.ObjectModel;

@@ -3,11 +3,8 @@ using System.Windows.Forms;
 using vi;
 using ВидеоКлиент.utils.Dialogs;
 using System.IO;
-using Controls.Button;
 using CommonControls.Dialogs;
 using System.ServiceModel;
-using ВидеоКлиент.Imp.Storage.Отчёт;
-using ВидеоКлиент.Imp.Tasks;
 using ВидеоКлиент.Imp;
 
 namespace ВидеоКлиент

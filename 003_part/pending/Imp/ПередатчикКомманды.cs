@@ -70,6 +70,14 @@ namespace ВидеоКлиент.Imp
             get { return этоКорень ? null : передатчик; }
         }
 
+        /// <summary>
+        /// The server whose settings these are.
+        /// </summary>
+        public virtual IСервер Сервер
+        {
+            get { return этоКорень ? null : передатчик.Сервер; }
+        }
+
         public virtual NetAddress Host
         {
             get { return передатчик.Host; }
@@ -223,6 +231,14 @@ namespace ВидеоКлиент.Imp
         public virtual vi.ТипИсточникаEnum Категория
         {
             get { return vi.ТипИсточникаEnum.Unkn; }
+        }
+
+        /// <summary>
+        /// The address of this source on its server.
+        /// </summary>
+        public virtual vi.МаркерИсточника Маркер
+        {
+            get { return new vi.МаркерИсточника(Host, порядковыйНомер, Категория); }
         }
 
         /// <summary>

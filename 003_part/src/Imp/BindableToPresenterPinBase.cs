@@ -2,7 +2,6 @@ using System;
 using commonUtils;
 using vi;
 using vi.VideoPanel.Titles;
-using ВидеоКлиент.Imp.Titles;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Editors;

@@ -10,7 +10,6 @@ using Connections;
 using commonUtils;
 using System.Xml.Serialization;
 using Domination.Net;
-using Interfaces;
 using macros;
 using System.Linq;
 

@@ -1,8 +1,5 @@
 using ВидеоКлиент.utils;
-using commonUtils.Controls.Tree;
 using MyMenu;
-using Интерфейсы.ActiveX;
-using Интерфейсы.Plugin;
 using vi;
 
 

@@ -1,5 +1,4 @@
 using ВидеоКлиент.utils;
-using commonUtils.Controls.Tree;
 using System;
 using System.Threading.Tasks;
 using vi;

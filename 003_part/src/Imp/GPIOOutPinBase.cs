@@ -1,4 +1,3 @@
-using commonUtils.Controls.Tree;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Editors;
@@ -7,8 +6,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
-using Интерфейсы.ActiveX;
-using Интерфейсы.Plugin;
 using vi;
 
 

@@ -1,4 +1,3 @@
-using Interfaces;
 using System;
 
 namespace ВидеоКлиент.Imp

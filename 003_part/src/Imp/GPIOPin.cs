@@ -1,18 +1,13 @@
 using System;
 using System.Collections;
-using ВидеоКлиент.Dispatcher;
 using ВидеоКлиент.Imp.События;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Editors;
-using ВидеоКлиент.utils.Hints;
-using commonUtils.Controls.Tree;
 using MyMenu;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
-using Интерфейсы.ActiveX;
-using Интерфейсы.Plugin;
 using vi;
 using ВидеоКлиент.Imp.Hardware;
 

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using ВидеоКлиент.Imp.Cells;
 using ВидеоКлиент.Imp.Hardware;
 using ВидеоКлиент.Imp.События;
 using ВидеоКлиент.utils;

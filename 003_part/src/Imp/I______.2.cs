@@ -1,5 +1,4 @@
 using System;
-using ВидеоКлиент.utils.Log;
 
 namespace ВидеоКлиент.Imp
 {

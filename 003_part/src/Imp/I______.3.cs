@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;
-using ВидеоКлиент.Imp.Connections;
 using vi;
 using ВидеоКлиент.Imp.Hardware;
 

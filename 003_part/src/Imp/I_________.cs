@@ -1,8 +1,6 @@
 using System;
-using ВидеоКлиент.Imp.PTZ;
 using Domination.Net;
 using Domination.VideoOutput;
-using ВидеоКлиент.Imp.Connections;
 using ВидеоКлиент.utils;
 using vi;
 

@@ -1,4 +1,3 @@
-using ВидеоКлиент.Imp.Connections;
 using Clients;
 using vi;
 

@@ -1,6 +1,5 @@
 using System.ServiceModel;
 using Domination.Net;
-using ВидеоКлиент.Imp.Connections;
 using vi;
 
 namespace ВидеоКлиент.Imp

@@ -1,5 +1,4 @@
 using Decoders;
-using ВидеоКлиент.Imp.Connections;
 using ВидеоКлиент.Imp.Hardware;
 
 namespace ВидеоКлиент.Imp

@@ -3,7 +3,6 @@ namespace ВидеоКлиент.Imp
     using packetParser;
     using System;
     using System.Threading.Tasks;
-    using ВидеоКлиент.Clients;
 
     /// <summary>
     /// Relays ONVIF packets through a server connection. It subscribes to the server's answer event

@@ -1,6 +1,5 @@
 namespace ВидеоКлиент.Imp
 {
-    using ВидеоКлиент.Clients;
     using ВидеоКлиент.Imp.Onvif;
     using packetParser;
     using System;

@@ -4,7 +4,6 @@ namespace ВидеоКлиент.Imp
     using System.Collections.Generic;
     using System.Linq;
     using vi;
-    using ВидеоКлиент.Clients;
 
     /// <summary>
     /// Servers reached through this server's tunnels, keyed by INN. Access is guarded by SyncRoot.

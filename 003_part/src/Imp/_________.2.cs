@@ -6,7 +6,6 @@ using System.Text;
 using Microsoft.Win32;
 using System.Windows.Forms;
 using System.Runtime.Serialization.Json;
-using ВидеоКлиент.Forms;
 using vi;
 
 namespace ВидеоКлиент.Imp

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Domination.VideoOutput;
-using commonUtils.ООП;
 
 
 namespace ВидеоКлиент.Imp

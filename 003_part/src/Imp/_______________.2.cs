@@ -1,9 +1,6 @@
 using System;
 using vi;
 using Domination.Net;
-using ВидеоКлиент.Forms;
-using ВидеоКлиент.Imp.Decoders;
-using ВидеоКлиент.Connections;
 
 namespace ВидеоКлиент.Imp
 {

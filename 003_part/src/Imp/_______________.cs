@@ -2,7 +2,6 @@ using System;
 
 using System.Drawing.Imaging;
 using System.ComponentModel;
-using ВидеоКлиент.Forms;
 using ВидеоКлиент.utils;
 using commonUtils;
 using vi;

@@ -1,5 +1,4 @@
 using System;
-using CommonControls.PropertyGridUtils;
 using ВидеоКлиент.Imp.ОбъектыНастройки;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using commonUtils;
-using ВидеоКлиент.Decoders;
 using ВидеоКлиент.utils.Convertors;
 using packetParser;
 

@@ -1,5 +1,3 @@
-using Interfaces;
-using ВидеоКлиент.utils.Control;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using System.ComponentModel;
@@ -7,8 +5,6 @@ using ВидеоКлиент.Imp.ОбъектыНастройки;
 using NLog;
 using ВидеоКлиент.utils.Editors;
 using System.Drawing.Design;
-using ВидеоКлиент.Dialogs.ОбъектыНастроек;
-using ВидеоКлиент.ImageProcessing;
 
 namespace ВидеоКлиент.Imp
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
-using CommonControls.PropertyGridUtils;
 using ВидеоКлиент.Imp.ОбъектыНастройки;
 using ВидеоКлиент.utils;
 using commonUtils;

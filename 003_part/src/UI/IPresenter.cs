@@ -3,14 +3,11 @@ using vi;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Макросы;
 using ВидеоКлиент.Imp.События;
-using ВидеоКлиент.Imp.ExternalSystems.Services;
 using ВидеоКлиент.Security;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Dialogs;
-using ВидеоКлиент.utils.Enums;
 using ВидеоКлиент.Логика;
-using ТонкаяНастройкаДетекторов.Detectors.DetectorBehavior;
 
 namespace ВидеоКлиент.UI
 {

@@ -5,7 +5,6 @@ using ВидеоКлиент.utils;
 using Domination.Utils;
 using Domination.Net;
 using ВидеоКлиент.Imp;
-using Domination.Protocol;
 
 namespace ВидеоКлиент.Логика
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using vi;
 using System.Windows.Forms;
-using ВидеоКлиент.Controls;
 using Cells;
 using System.Drawing;
 using ВидеоКлиент.utils;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using CommonLib;
 using vi;
 using ВидеоКлиент.Imp;
-using ВидеоКлиент.Логика.Интерфейсы;
 
 namespace ВидеоКлиент.Логика
 {

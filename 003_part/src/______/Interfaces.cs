@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Domination.VideoOutput;
 using ВидеоКлиент.Imp;
-using Interfaces;
 
 namespace ВидеоКлиент.Логика
 {

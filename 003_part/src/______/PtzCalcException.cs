@@ -1,4 +1,3 @@
-using MinSquareImport;
 using System;
 
 namespace ВидеоКлиент.Логика

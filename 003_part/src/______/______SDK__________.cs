@@ -10,7 +10,6 @@ using vi;
 using Cells;
 using macros;
 using Domination.Net;
-using Interfaces;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Editors;
 

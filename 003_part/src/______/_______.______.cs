@@ -1,7 +1,5 @@
 using CommonControls;
 using CommonControls.Dialogs;
-using CommonControls.Dialogs.transport;
-using CommonControls.SideMenu;
 using System;
 using System.Threading;
 using System.Windows.Forms;

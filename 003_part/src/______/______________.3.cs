@@ -1,5 +1,4 @@
 using vi;
-using ВидеоКлиент.Cells;
 using packetParser;
 
 namespace ВидеоКлиент.Логика

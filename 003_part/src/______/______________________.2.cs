@@ -1,16 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using MyMenu.Dialogs;
 using MyMenu;
 using ВидеоКлиент.utils.Convertors;
 using commonUtils;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils;
-using ButtonZ;
 using System.Drawing.Design;
 using ВидеоКлиент.utils.Editors;
-using MyMenu.MenuItems;
 using ListViewEx;
 using vi;
 

@@ -1,13 +1,7 @@
-using ButtonZ;
 using CommonControls;
-using CommonControls.DesignModes.ControlsDesign;
 using commonUtils;
-using commonUtils.Net;
 using ListViewEx;
 using MyMenu;
-using MyMenu.MenuItems;
-using MyMenu.MenuItems.EnumItems;
-using MyMenu.Predicates;
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
 using ВидеоКлиент.Imp;

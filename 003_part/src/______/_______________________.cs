@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Clients;
 using packetParser;
 using macros;
-using Domination.Ssp;
 
 namespace ВидеоКлиент.Логика
 {

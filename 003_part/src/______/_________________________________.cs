@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Interfaces.Knd;
 using vi;
 using Domination.Net;
 using ВидеоКлиент.Imp;

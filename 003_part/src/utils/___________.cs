@@ -1,5 +1,4 @@
 using System;
-using Ralnevel;
 using vi;
 
 namespace ВидеоКлиент.utils

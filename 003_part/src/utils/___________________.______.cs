@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using ВидеоКлиент.Imp.Визуальный;
 
 namespace ВидеоКлиент.utils
 {

@@ -1,4 +1,3 @@
-using CommonLib;
 
 namespace ВидеоКлиент.utils
 {

@@ -5,7 +5,6 @@ using vi;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using Domination.Net;
-using СерверБезопасности.Frontend;
 using HWControllers;
 
 namespace ВидеоКлиент.Imp.Hardware

@@ -2,23 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
-using ВидеоКлиент.Imp.Clients;
-using ВидеоКлиент.UI.Views;
 using Domination.Net;
-using InkScape;
 using HWControllers;
-using Client.Lib;
 using vi;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
-using ВидеоКлиент.Interfaces.Изменения;
-using ВидеоКлиент.Imp.Архив.Интерфейс;
-using ВидеоКлиент.Imp.Архив.Общее;
-using HWControllersPlayers;
-using Belvefen.Shared.Клиент.Проекция;
-using Belvefen.Shared.Клиент.Проекция.Интерфейсы;
-using ContactControllers;
-using ВидеоКлиент.AbstractFactory.Интерфейсы;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

@@ -5,7 +5,6 @@ using System.Security;
 using System.Security.Permissions;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
-using CustomWindow;
 using HWControllers;
 
 namespace ВидеоКлиент.Imp.Hardware

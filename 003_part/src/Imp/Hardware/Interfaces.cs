@@ -2,11 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing.Design;
 using System.Windows.Forms;
-using ВидеоКлиент.Dialogs;
-using ВидеоКлиент.Imp.Containers;
-using ВидеоКлиент.Imp.HWControllers;
-using ВидеоКлиент.Properties;
-using ВидеоКлиент.vi;
 using ВидеоКлиент.Imp;
 
 namespace ВидеоКлиент.Imp.Hardware

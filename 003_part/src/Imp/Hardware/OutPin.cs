@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Imp.Message;
-using interface30;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 

@@ -7,16 +7,7 @@ using ВидеоКлиент.Imp.События;
 using ВидеоКлиент.utils;
 using Domination.Net;
 using ВидеоКлиент.utils.Convertors;
-using ВидеоКлиент.Интерфейсы.изменения.Конкретные;
-using ВидеоКлиент.UI.Views;
 using HWControllers;
-using SimpleTypes;
-using ВидеоКлиент.Imp.Архив;
-using ВидеоКлиент.Imp.Архив.Интерфейс;
-using ВидеоКлиент.Imp.Архив.Общее;
-using ВидеоКлиент.потипам;
-using ВидеоКлиент.потипам.Настройки;
-using ВидеоКлиент.Интерфейсы.Астрахань;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

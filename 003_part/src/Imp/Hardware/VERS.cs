@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using HWControllers;
 using vi;
-using ВидеоКлиент.Phisical;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Timers;
-using СерверБезопасности.Frontend;
 using vi;
 using HWControllers;
-using ВидеоКлиент.Phisical;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using Domination.Net;

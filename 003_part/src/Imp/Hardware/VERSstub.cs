@@ -1,6 +1,5 @@
 using Domination.Net;
 using HWControllers;
-using ВидеоКлиент.Phisical;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

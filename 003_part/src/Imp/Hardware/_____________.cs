@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using ВидеоКлиент.Utils.Guard.ObjectSecurity;
 using vi;
 using ВидеоКлиент.utils;
 

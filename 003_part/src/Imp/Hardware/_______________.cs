@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using HWControllers;
-using ВидеоКлиент.Phisical;
 using vi;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils;

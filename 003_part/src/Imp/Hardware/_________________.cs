@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using vi;
 using ВидеоКлиент.utils;
-using ВидеоКлиент.Utils.Guard.ObjectSecurity;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

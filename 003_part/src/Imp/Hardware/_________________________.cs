@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using ВидеоКлиент.Forms.Hardware.Controllers;
 using vi;
 using ВидеоКлиент.utils;
 using MyMenu;

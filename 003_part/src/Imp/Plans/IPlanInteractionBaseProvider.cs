@@ -1,20 +1,13 @@
 using System;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using BalloonLib;
 using vi;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент;
-using BitmapCreaterLib;
-using MyUiCtrls;
 using System.Threading.Tasks;
-using Domination.Logging;
-using MyCltCtrls.Docker;
 using ВидеоКлиент.Imp.Макросы;
 using ВидеоКлиент.Security;
-using ВидеоКлиент.Security.Прочее;
-using CommonLib;
 
 namespace ВидеоКлиент.Imp.Plans
 {

@@ -15,14 +15,10 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
 
     using NLog;
 
-    using sdk_commands.XMInteraction;
-    using sdk_commands.XMInteraction.ClassDescriptions;
 
-    using ВидеоКлиент.Exceptions;
     using ВидеоКлиент.utils;
     using ВидеоКлиент.utils.Dialogs;
     using vi;
-    using vi.Data;
 
     public class XMRegistratorsManager
     {

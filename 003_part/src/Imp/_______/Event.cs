@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using packetParser;
 using vi;
-using ВидеоКлиент.IO;
 using ВидеоКлиент.Imp.Hardware;
 using ВидеоКлиент.Логика;
 using ListViewEx;

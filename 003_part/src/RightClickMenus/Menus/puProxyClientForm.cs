@@ -1,7 +1,6 @@
 using ВидеоКлиент.utils;
 using System;
 using CommonControls;
-using СтандартнаяАссоциация;
 
 namespace ВидеоКлиент.RightClickMenus.Menus
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using ВидеоКлиент.Extensions;
 using ВидеоКлиент.Логика.ПодключениеВинта;
 using packetParser;
 

@@ -5,8 +5,6 @@ using System.ComponentModel;
 using vi;
 using ВидеоКлиент.Imp;
 using packetParser;
-using ВидеоКлиент.Абстракции;
-using ВидеоКлиент.Отображения.ИнтеллектуальнаяОбработка;
 
 namespace ВидеоКлиент.Логика.Интеграция
 {

@@ -7,9 +7,7 @@ using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Microsoft.Runtime.CompilerServices;
 using packetParser;
-using ВидеоКлиент.Extensions;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.UI;
 

@@ -8,7 +8,6 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
 
     using vi;
 
-    using Clients = ВидеоКлиент.Clients;
 
     public abstract class МеханизмУдаления : ДействиеСЗаписямиBase
     {

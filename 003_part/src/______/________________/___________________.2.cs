@@ -3,7 +3,6 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
     using System;
     using System.Windows.Forms;
 
-    using ВидеоКлиент.Clients;
 
     using Domination.Net;
 

@@ -3,7 +3,6 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
     using System;
     using System.IO;
     using System.Windows.Forms;
-    using ВидеоКлиент.Clients;
     using ВидеоКлиент.Imp;
 
     using Domination.Net;

@@ -2,7 +2,6 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
 {
     using System;
 
-    using ВидеоКлиент.Clients;
 
     using Domination.Net;
 

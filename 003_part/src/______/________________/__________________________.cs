@@ -2,12 +2,9 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
 {
     using System;
     using System.Windows.Forms;
-    using ВидеоКлиент.Clients;
     using ВидеоКлиент.Imp;
     using ВидеоКлиент.Imp.Hardware;
-    using ВидеоКлиент.Imp.Hardware.Камеры;
     using ВидеоКлиент.utils.Convertors;
-    using ВидеоКлиент.утилиты;
     using Domination.Net;
     using vi;
     using vi.Storage;

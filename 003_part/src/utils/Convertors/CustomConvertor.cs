@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Windows;
 
-using ВидеоКлиент.Конфигуратор;
 using Utils;
 using vi;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Globalization;
 using ВидеоКлиент.Imp;
-using ВидеоКлиент.Imp.CamPartDescriptionProvider;
 using vi;
 
 namespace ВидеоКлиент.utils.Convertors

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
-using ВидеоКлиент.Forms.Wizards;
 using vi;
 namespace ВидеоКлиент.utils.Convertors
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Reflection;
-using Interfaces;
 using commonUtils;
 
 namespace ВидеоКлиент.utils.Convertors

@@ -1,5 +1,4 @@
 using System;
-using CommonLib;
 
 namespace ВидеоКлиент.utils.Convertors
 {

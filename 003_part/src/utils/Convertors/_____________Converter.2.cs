@@ -1,16 +1,11 @@
 using System.ComponentModel;
-using Interfaces;
-using Interfaces.StreamServerApi;
 using MyPropertyDescriptor=ВидеоКлиент.utils.Convertors.MyPropertyDescriptor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ВидеоКлиент.UI;
-using ВидеоКлиент.Generated;
 using ВидеоКлиент.Imp;
-using ВидеоКлиент.Protocol;
 using commonUtils;
-using commonUtils.JSON;
 
 namespace ВидеоКлиент.utils.Convertors
 {

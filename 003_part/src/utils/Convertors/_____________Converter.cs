@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using Interfaces;
-using Interfaces.StreamServerApi;
 using MyPropertyDescriptor=ВидеоКлиент.utils.Convertors.MyPropertyDescriptor;
 using ВидеоКлиент.UI;
 

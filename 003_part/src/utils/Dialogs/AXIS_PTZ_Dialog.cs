@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Net;
 
-using RENVORIA.Backup;
 using vi;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ВидеоКлиент.Imp;
-using ВидеоКлиент.Properties;
 using packetParser;
 
 namespace ВидеоКлиент.utils.Dialogs

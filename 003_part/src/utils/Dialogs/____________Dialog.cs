@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using CommonControls.Dialogs;
-using ВидеоКлиент.Threads;
 using commonUtils;
 using vi;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using commonUtils;
 using Domination.Net;
 using vi;
-using ВидеоКлиент.DTO;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.Логика.ПодключениеВинта;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ВидеоКлиент.utils.Editors.События;
 using System.Collections;
-using ВидеоКлиент.главная;
 
 namespace ВидеоКлиент.utils.Dialogs
 {

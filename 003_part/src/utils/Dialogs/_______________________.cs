@@ -4,7 +4,6 @@ using CommonControls.Dialogs;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика.ПодключениеВинта;
 using Domination.Net;
-using ВидеоКлиент.Threads;
 using vi;
 
 namespace ВидеоКлиент.utils.Dialogs

@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
-using СтандартныеДиалогиКлиент;
 using ВидеоКлиент.Imp;
 using CommonControls.Dialogs;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using System;
-using Domination.VideoOutput.Imp;
 using Domination.VideoOutput;
 using System.Drawing.Design;
 using System.Windows.Forms.Design;

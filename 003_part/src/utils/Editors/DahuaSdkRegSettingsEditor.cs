@@ -7,7 +7,6 @@ using CommonControls.Dialogs;
 using vi;
 using System.ComponentModel;
 using ВидеоКлиент.Imp.DahuaRegistrator.SDK;
-using ВидеоКлиент.Imp.DahuaRegistrator.AlarmDetector;
 using ВидеоКлиент.utils.Convertors;
 using Cells;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Domination.VideoOutput;
-using ВидеоКлиент.PropertyGriParsers;
 using ВидеоКлиент.utils.Dialogs;
 
 namespace ВидеоКлиент.utils.Editors

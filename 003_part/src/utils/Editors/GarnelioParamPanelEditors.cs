@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Domination.VideoOutput;
-using ВидеоКлиент.PropertyGriParsers;
 using ВидеоКлиент.utils.Dialogs;
 using System.Windows.Forms;
 using System.Drawing.Design;

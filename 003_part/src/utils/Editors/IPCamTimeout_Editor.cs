@@ -1,5 +1,4 @@
 using Domination.VideoOutput;
-using ВидеоКлиент.PropertyGriParsers;
 using ВидеоКлиент.utils.Dialogs;
 using System.Windows.Forms;
 using System.Drawing.Design;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using CommonControls.Dialogs;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Onvif;
-using ВидеоКлиент.PropertyGriParsers;
 using ВидеоКлиент.utils.Dialogs;
 using vi;
 

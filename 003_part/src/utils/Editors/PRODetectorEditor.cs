@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
 using Domination.VideoOutput;
-using ВидеоКлиент.PropertyGriParsers;
 using ВидеоКлиент.utils.Dialogs;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using ВидеоКлиент.Imp;
 using vi;
-using CommonControls.PropertyGrids;
 
 
 namespace ВидеоКлиент.utils.Editors
