@@ -75,7 +75,15 @@ namespace ВидеоКлиент.Imp
         /// </summary>
         public virtual IСервер Сервер
         {
-            get { return этоКорень ? null : передатчик.Сервер; }
+            get
+            {
+                if (этоКорень)
+                    return null;
+                var соединение = передатчик as Соединение;
+                if (соединение != null)
+                    return соединение.Сервер;
+                return передатчик as IСервер ?? передатчик.Сервер;
+            }
         }
 
         public virtual NetAddress Host
