@@ -1,6 +1,6 @@
 using System;
 
-namespace ВидеоКлиент.utils
+namespace commonUtils
 {
 	/// <summary>
 	/// Closed interval in whole seconds: both ends are included.

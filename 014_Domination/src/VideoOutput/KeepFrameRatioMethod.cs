@@ -3,12 +3,12 @@ using System.ComponentModel;
 namespace Domination.VideoOutput
 {
     /// <summary>
-    /// Description attributes carry the display text. Stretch is the zero default.
+    /// Description attributes carry the display text. FitToControl is the zero default.
     /// </summary>
     public enum KeepFrameRatioMethod
     {
-        [Description("Растягивать")] Stretch,
-        [Description("Обрезать")] CutOff,
-        [Description("Дополнять")] Padding
+        [Description("Растягивать")] FitToControl,
+        [Description("Обрезать")] Cut,
+        [Description("Дополнять")] Insert
     }
 }

@@ -1,12 +1,13 @@
 namespace Domination.VideoOutput
 {
     /// <summary>
-    /// Values follow member order, so SystemRGB is the zero default.
+    /// Values follow member order, so SystemMemory is the zero default.
     /// </summary>
     public enum SurfacesAllocation
     {
-        SystemRGB,
-        VideoRGB,
-        VideoYV12,
+        SystemMemory,
+        VideoMemory,
+        SystemLikeAGP,
+        Subtitled,
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Domination.VideoOutput;
-using GlobalSystemSettings;
 using vi.VideoPanel.Titles;
 
 namespace Cells {

@@ -5,8 +5,8 @@ namespace Clients
 
     using Domination.Net;
 
-    using jalravio;
-    using jalravio.Storage;
+    using vi;
+    using vi.Storage;
 
     public class Ext3DriveStorageReader : StorageReader
     {

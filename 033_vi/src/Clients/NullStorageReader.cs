@@ -38,7 +38,7 @@ namespace Clients
 
         public void GetDaysList(StorageItemRecordCollection daysList)
         {
-            using (jalravio.WriteLock _ = jalravio.WriteLock.Lock(daysList.Lock))
+            using (vi.WriteLock _ = vi.WriteLock.Lock(daysList.Lock))
                 daysList.Clear();
         }
 

@@ -4,7 +4,6 @@ namespace Clients
 	using System.Net.Sockets;
 	using System.Text;
 
-	using CodecControl;
 	using commonUtils;
 	using vi;
 

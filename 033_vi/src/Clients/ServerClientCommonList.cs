@@ -7,7 +7,6 @@ using Connections;
 using vi.Storage;
 using packetParser;
 using Buffers;
-using vi.Server;
 using System.Windows.Forms;
 using Utils;
 

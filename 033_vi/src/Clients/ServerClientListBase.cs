@@ -53,7 +53,7 @@ namespace Clients
 		/// Unsubscribes, removes and disposes under the write lock, so iterations under a read lock
 		/// never see a half-removed client.
 		/// </summary>
-		void ServerClientOnDisconnected(Connections.ServerClientBase client)
+		void ServerClientOnDisconnected(ServerClientBase client)
 		{
 			using (WriteLock lk = WriteLock.Lock(syncRoot))
 			{

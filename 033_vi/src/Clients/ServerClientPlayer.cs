@@ -9,10 +9,8 @@ using vi.Storage;
 using System.Linq;
 using packetParser;
 using Buffers;
-using vi.Server;
 using System.Windows.Forms;
 using Utils;
-using Version;
 
 namespace Clients
 {

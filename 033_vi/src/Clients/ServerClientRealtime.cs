@@ -7,7 +7,6 @@ using packetParser;
 using Buffers;
 using Utils;
 using commonUtils;
-using vi.Server.Config;
 using System.IO;
 
 namespace Clients

@@ -7,13 +7,12 @@ using Domination.Net;
 using commonUtils;
 using HWControllers;
 using Decoders;
-using MessageSystem;
 using packetParser;
 using Codecs;
 using Connections;
 using Buffers;
 using vi;
-using vi.Buffers;
+using Buffers;
 
 namespace Clients
 {

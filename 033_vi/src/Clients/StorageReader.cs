@@ -12,8 +12,8 @@ namespace Clients
 
     using packetParser;
 
-    using jalravio;
-    using jalravio.Storage;
+    using vi;
+    using vi.Storage;
 
     using Buffers;
 

@@ -10,8 +10,8 @@ namespace Clients
 
     using NLog;
 
-    using jalravio;
-    using jalravio.Storage;
+    using vi;
+    using vi.Storage;
 
     using Buffers;
 

@@ -8,7 +8,6 @@ namespace Clients
     using Connections;
     using Decoders;
     using HWControllers;
-    using Interfaces;
     using Domination.Net;
     using System.Collections;
     using Utils;

@@ -9,11 +9,9 @@ using Domination.Net;
 using Connections;
 using vi;
 using Clients;
-using Clients.subscribeLogic;
 using Decoders;
 using System.Management;
 using System.Diagnostics;
-using OperLog;
 using packetParser;
 
 namespace Clients

@@ -4,7 +4,7 @@ using System.Threading;
 using Domination.Net;
 
 using vi;
-using vi.Buffers;
+using Buffers;
 
 namespace Clients
 {

@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using Bitrates;
 using Domination.Drawing;
 using Domination.Net;
 using macros;
 using vi;
 using HWControllers;
-using OSD;
 using packetParser;
-using Buffers = Buffers;
+using Buffers;
 
 namespace Clients
 {
@@ -305,7 +303,7 @@ namespace Clients
         /// Announces this host on the given port with its identifier.
         /// </summary>
         void HereIam(int port, string inn);
-        IPAddress IP { get; }
+        System.Net.IPAddress IP { get; }
     }
 
     public interface IICMP : IDisposable

@@ -9,7 +9,6 @@ using System.Diagnostics;
 using NLog;
 using commonUtils;
 
-using Def;
 using packetParser;
 using Buffers;
 using DirectDrawUtils;

@@ -9,7 +9,7 @@ using Domination.Net;
 using packetParser;
 using Domination.Utils;
 using vi;
-using vi.Buffers;
+using Buffers;
 using NLog;
 using commonUtils;
 namespace Connections

@@ -3,9 +3,9 @@ using System.Linq;
 using System.Threading;
 
 using Utils;
-using packetParser.Buffers;
+using Buffers;
 using packetParser;
-using packetParser.Codecs;
+using Codecs;
 using Codecs;
 using Decoders;
 using vi;

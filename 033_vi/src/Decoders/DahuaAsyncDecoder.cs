@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Connections;
-using Interfaces;
 using packetParser;
 using vi;
 using Codecs;

@@ -1,6 +1,5 @@
 using System;
 using Connections;
-using Interfaces;
 using packetParser;
 using vi;
 using Codecs;

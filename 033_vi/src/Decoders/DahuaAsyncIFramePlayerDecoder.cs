@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using commonUtils;
 using Connections;
-using Interfaces;
 using vi;
 using Codecs;
 using Buffers;

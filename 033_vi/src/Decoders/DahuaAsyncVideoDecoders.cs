@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Connections;
-using Interfaces;
 using packetParser;
 using vi;
 using Codecs;

@@ -6,7 +6,7 @@ using packetParser;
 using vi;
 using commonUtils;
 using System.Runtime.InteropServices;
-using Decoders.Codecs;
+using Codecs;
 using NLog;
 using System.ComponentModel.Design;
 using System.Windows.Forms;

@@ -584,7 +584,7 @@ namespace Decoders
 			{
 				switch(decoderWithPort.DecoderType)
 				{
-					case DecoderType.Hik:
+					case DecoderType.HikVision:
 						освободилсяПортHik(decoderWithPort.Port);
 						break;
 					case DecoderType.Dahua:

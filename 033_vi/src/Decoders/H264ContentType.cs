@@ -1,8 +1,5 @@
 using packetParser;
 using vi;
-using EvveDex;
-using Microsoft.DirectX;
-using Microsoft.DirectX.DirectDraw;
 
 namespace Decoders
 {

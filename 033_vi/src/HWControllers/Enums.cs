@@ -23,8 +23,4 @@ namespace HWControllers
     hwVers = 1,
     hwAdam = 2
   }
-
-  public delegate void OnHWCallback(THWController chip);
-  public delegate void stateChangeCallback();
-  public delegate void OnContactsCallback(byte? state, DateTime time);
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using packetParser.Buffers;
+using Buffers;
 using System.Collections;
 using System.Threading;
 using System.Runtime.InteropServices;

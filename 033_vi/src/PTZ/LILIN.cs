@@ -1,5 +1,4 @@
 using System;
-using CodecControl;
 using ptz;
 
 namespace PTZ

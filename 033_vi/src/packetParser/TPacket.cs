@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
-using packetParser.Buffers;
+using Buffers;
 using commonUtils;
 using System.Net;
 

@@ -2,7 +2,7 @@ using System.Net.Sockets;
 using System.Net.Mail;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using vi.Clients;
+using Clients;
 using vi;
 using packetParser;
 

@@ -18,7 +18,7 @@ namespace vi
     /// <summary>
     /// Paint draws only the pieces inside the range from start to end, scaled to size.
     /// </summary>
-    public interface IRecordsMap
+    public interface IRecordsMap : System.Collections.Generic.IEnumerable<IRecordPiece>
     {
         void Add(RecordPiece record);
         IRecordPiece Last { get; }

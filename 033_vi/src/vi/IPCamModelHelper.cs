@@ -1,4 +1,3 @@
-using Domination.Devices.Camera.CamControl;
 
 namespace vi
 {

@@ -22,8 +22,8 @@ namespace vi{
     public interface ICamSubscribeManager
     {
         void Clear();
-        void AddControl(vi.Clients.TVideoClient videoClient);
-        void RemoveControl(vi.Clients.TVideoClient videoClient);
+        void AddControl(Clients.TVideoClient videoClient);
+        void RemoveControl(Clients.TVideoClient videoClient);
         void Subscribe(Clients.TVideoClient videoClient);
     }
 

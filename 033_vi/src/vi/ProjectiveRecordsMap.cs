@@ -27,6 +27,8 @@ namespace vi
         private Маркер[] маркеры = new Маркер[1440];
         private IComparer comparerПоЗначимости = new МаркерСМаркеромComparer();
 
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+
         public IEnumerator<IRecordPiece> GetEnumerator()
         {
             throw new System.NotSupportedException();

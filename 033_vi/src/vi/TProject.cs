@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Collections;
 using Domination.Net;
-using Domination.Interfaces;
+using vi.Settings;
 
 namespace vi
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using vi.RecordsMap;
 
 namespace vi
 {
@@ -13,6 +12,8 @@ namespace vi
 		private List<ProjectiveRecordsMap.Маркер> маркеры2 = new List<ProjectiveRecordsMap.Маркер>();
 
 		#region Implementation of IEnumerable
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
 		public IEnumerator<IRecordPiece> GetEnumerator()
 		{

@@ -1,5 +1,5 @@
 using System;
-using vi.Clients;
+using Clients;
 
 namespace vi
 {

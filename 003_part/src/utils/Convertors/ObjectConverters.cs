@@ -1,12 +1,12 @@
 using System;
 using System.ComponentModel;
 
-namespace ВидеоКлиент.utils.Convertors
+namespace commonUtils
 {
  /// <summary>
  /// порядок вывода данных в карточке пропертей
  /// </summary>
- [Serializable, AttributeUsageAttribute(AttributeTargets.Property)]
+ [Serializable, AttributeUsageAttribute(AttributeTargets.Property | AttributeTargets.Field)]
  public class ПорядокAttribute : System.Attribute
  {
   private int порядок;
@@ -21,7 +21,10 @@ namespace ВидеоКлиент.utils.Convertors
    this.порядок = порядок;
   }
  }
+}
 
+namespace ВидеоКлиент.utils.Convertors
+{
  /// <summary>
  /// Определяет отображение в диалоге Properties текста,
  /// отображая "Живое название" вместо имени свойства.

@@ -1,9 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using PythonWrapper;
-using Drawing;
-using Module;
-using VideoOutputService.DrawingProcessing;
 using vi;
 using Control = System.Windows.Forms.Control;
 

@@ -5,7 +5,6 @@ using ptz;
 using vi.VideoPanel;
 using vi.VideoPanel.Titles;
 using Domination.Drawing;
-using Domination.Util;
 
 namespace Domination.VideoOutput
 {

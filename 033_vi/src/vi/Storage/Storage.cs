@@ -70,5 +70,5 @@ namespace vi.Storage
 	
 	
 	// Callback, в управляемый код
-	public delegate void FileCreatedCallback(IntPtr fileName, vi.Clients.StorageWriter.WriterType writer);
+	public delegate void FileCreatedCallback(IntPtr fileName, Clients.StorageWriter.WriterType writer);
 }
