@@ -86,24 +86,29 @@ namespace Alrelin.SQLSetup
 
                 InstallLog.AddLog(string.Format("полный путь до zip файла: {0}", zipPath));
 
-                // InstallSQL throws if this handler is not attached, so the subscription must
-                // happen before the call.
-                Installer.NeedUnzip += Installer_NeedUnzip;
-                if (!Installer.InstallSQL(zipPath))
+                var conf = ConfigManager.Instance.Current;
+                // The bundled server (sql.zip) is installed as a Windows service only on Windows;
+                // elsewhere the database is the server already running at the configured port.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
                 {
-                    InstallLog.AddLog("Не удалось запустить сервер БД");
-                    Log.CloseInstant();
-                    throw new Exception("Не удалось запустить сервер БД. Перезагрузите компьютер и попробуйте еще раз.");
-                }
+                    // InstallSQL throws if this handler is not attached, so the subscription must
+                    // happen before the call.
+                    Installer.NeedUnzip += Installer_NeedUnzip;
+                    if (!Installer.InstallSQL(zipPath))
+                    {
+                        InstallLog.AddLog("Не удалось запустить сервер БД");
+                        Log.CloseInstant();
+                        throw new Exception("Не удалось запустить сервер БД. Перезагрузите компьютер и попробуйте еще раз.");
+                    }
                 
-                var manager = new SqlDirManager();
-                // The port is read back from the server ini after installation, so the
-                // configuration follows whatever the installed server actually uses.
-                var dbPort = manager.GetSQLServerPortFromIni();
+                    var manager = new SqlDirManager();
+                    // The port is read back from the server ini after installation, so the
+                    // configuration follows whatever the installed server actually uses.
+                    var dbPort = manager.GetSQLServerPortFromIni();
 
-                var conf = ConfigManager.Instance.Current;                       
 
-                conf.DbPort = dbPort;
+                    conf.DbPort = dbPort;
+                }
                 InstallLog.AddLog(string.Format("sql port = {0}", conf.DbPort));
  
                 var success = DBCreator.CreateDB(onlyMedia);

@@ -7,6 +7,7 @@ using Mirivio.Extentions.Configuration.Implimentation;
 using Alrelin.Extentions.Loging;
 using Alrelin.SQLSetup.Services;
 using Alrelin.SQLSetup.Colors;
+using Alrelin.AppFramework.Utils;
 
 namespace Alrelin.SQLSetup.Sql
 {
@@ -341,14 +342,15 @@ namespace Alrelin.SQLSetup.Sql
             commands.Add(String.Format("INSERT INTO version_number value({0})", prevVersion));
             InstallLog.AddLog("Создание пользователей, раздача прав");
             // The client, main and SDK accounts are deleted and recreated from scratch on every
-            // run. Direct edits to mysql.user and mysql.db only take effect after the FLUSH
+            // run. mysql.user is a view on MariaDB, so accounts go through DROP USER / CREATE USER
+            // and SET PASSWORD; direct edits to mysql.db only take effect after the FLUSH
             // PRIVILEGES below.
             commands.Add("use mysql");
-            commands.Add(String.Format("DELETE FROM user WHERE user='{0}'", Escape(dbConfig.UserClientName)));
+            commands.Add(String.Format("DROP USER IF EXISTS '{0}'@'localhost', '{0}'@'%'", Escape(dbConfig.UserClientName)));
             commands.Add(String.Format("DELETE FROM db WHERE user = '{0}'", Escape(dbConfig.UserClientName)));
-            commands.Add(String.Format("DELETE FROM user WHERE user='{0}'", Escape(dbConfig.UserName)));
+            commands.Add(String.Format("DROP USER IF EXISTS '{0}'@'localhost', '{0}'@'%'", Escape(dbConfig.UserName)));
             commands.Add(String.Format("DELETE FROM db WHERE user = '{0}'", Escape(dbConfig.UserName)));
-            commands.Add(String.Format("DELETE FROM user WHERE user='{0}'", Escape(dbConfig.SdkClientName)));
+            commands.Add(String.Format("DROP USER IF EXISTS '{0}'@'localhost', '{0}'@'%'", Escape(dbConfig.SdkClientName)));
             commands.Add(String.Format("DELETE FROM db WHERE user = '{0}'", Escape(dbConfig.SdkClientName)));
 
             // Clears every db-level grant on this database, including grants to accounts other
@@ -372,10 +374,10 @@ namespace Alrelin.SQLSetup.Sql
             // Each account is created twice, once for localhost and once for '%'. MySQL matches
             // the more specific host first, so a local connection would not use a '%' row alone if
             // an anonymous localhost entry exists.
-            commands.Add(string.Format("INSERT INTO user (Host,User,Password,ssl_type,ssl_cipher, x509_issuer, x509_subject) VALUES ('localhost','{0}',password('{1}'),'','','',''), ('%','{0}',password('{1}'),'','','','')", Escape(dbConfig.UserName), Escape(password)));
-            commands.Add(string.Format("INSERT INTO user (Host,User,Password,ssl_type,ssl_cipher, x509_issuer, x509_subject) VALUES ('localhost','{0}',password('{1}'),'','','',''), ('%','{0}',password('{1}'),'','','','')", Escape(dbConfig.UserClientName), Escape(dbConfig.UserClientPassword)));
-            commands.Add(string.Format("INSERT INTO user (Host,User,Password,ssl_type,ssl_cipher, x509_issuer, x509_subject) VALUES ('localhost','{0}',password('{1}'),'','','',''), ('%','{0}',password('{1}'),'','','','')", Escape(dbConfig.SdkClientName), Escape(dbConfig.SdkClientDefaultPassword)));
-            commands.Add(string.Format("update user set password = password('{0}') where user = 'root'", Escape(root)));
+            commands.Add(string.Format("CREATE USER '{0}'@'localhost' IDENTIFIED BY '{1}', '{0}'@'%' IDENTIFIED BY '{1}'", Escape(dbConfig.UserName), Escape(password)));
+            commands.Add(string.Format("CREATE USER '{0}'@'localhost' IDENTIFIED BY '{1}', '{0}'@'%' IDENTIFIED BY '{1}'", Escape(dbConfig.UserClientName), Escape(dbConfig.UserClientPassword)));
+            commands.Add(string.Format("CREATE USER '{0}'@'localhost' IDENTIFIED BY '{1}', '{0}'@'%' IDENTIFIED BY '{1}'", Escape(dbConfig.SdkClientName), Escape(dbConfig.SdkClientDefaultPassword)));
+            commands.Add(string.Format("SET PASSWORD FOR 'root'@'localhost' = PASSWORD('{0}')", Escape(root)));
             // The client account gets SELECT only. The main and SDK accounts also get insert,
             // update and delete on this database.
             commands.Add(string.Format("INSERT INTO db (Host,Db,User,Select_priv,Insert_priv,Update_priv,Delete_priv) VALUES ('localhost','{0}','{1}','Y','N','N','N'), ('%','{0}','{1}','Y','N','N','N')", Escape(dbConfig.DatabaseName), Escape(dbConfig.UserClientName)));

@@ -40,7 +40,7 @@ namespace Alrelin.SQLSetup.Sql
 
             InstallLog.AddLog("Перемещение изображений из файловой системы в БД начато");
 
-            ProgressBar progressBarForm = new ProgressBar();
+            Controls.ProgressBar progressBarForm = new Controls.ProgressBar();
             progressBarForm.Show();
             System.Windows.Forms.ProgressBar progressBar = progressBarForm.progressBar1;
 		 

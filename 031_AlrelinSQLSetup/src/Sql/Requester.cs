@@ -7,6 +7,7 @@ using Mirivio.Extentions.Configuration;
 using Mirivio.Extentions.Configuration.Implimentation;
 using Alrelin.SQLSetup.Services;
 using Alrelin.SQLSetup.Controls;
+using Alrelin.AppFramework.Utils;
 
 namespace Alrelin.SQLSetup.Sql
 {
@@ -304,10 +305,10 @@ namespace Alrelin.SQLSetup.Sql
                                     InstallLog.AddLog("Подключение успешно");
                                     break;
                                 }
-                                catch (MySqlException e)
+                                catch (MySqlException e5)
                                 {
                                     InstallLog.AddLog("Пятое подключение, ошибка");
-                                    InstallLog.AddLog(e.Message);
+                                    InstallLog.AddLog(e5.Message);
                                 }
                             }
                         }
