@@ -2,23 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
-using ВидеоКлиент.Imp.Clients;
-using ВидеоКлиент.UI.Views;
 using Domination.Net;
-using InkScape;
 using HWControllers;
-using Client.Lib;
 using vi;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
-using ВидеоКлиент.Interfaces.Изменения;
-using ВидеоКлиент.Imp.Архив.Интерфейс;
-using ВидеоКлиент.Imp.Архив.Общее;
-using HWControllersPlayers;
-using Belvefen.Shared.Клиент.Проекция;
-using Belvefen.Shared.Клиент.Проекция.Интерфейсы;
-using ContactControllers;
-using ВидеоКлиент.AbstractFactory.Интерфейсы;
 
 namespace ВидеоКлиент.Imp.Hardware
 {
@@ -253,7 +241,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		private Decorators decorators;
 
-		public ВидеоКлиент.utils.УправлениеОтображением управлениеОтображением
+		public ВидеоКлиент.Imp.УправлениеОтображением управлениеОтображением
 		{
 			get
 			{
@@ -709,7 +697,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		private ВидеоКлиент.utils.Decorators decorators;
 
-		private ВидеоКлиент.utils.УправлениеОтображением _управлениеОтображением;
+		private ВидеоКлиент.Imp.УправлениеОтображением _управлениеОтображением;
 
 
 		public IОбъектВДереве ОбъектВПлеере
@@ -797,7 +785,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		#region ОбъектВДереве
 
-		public ВидеоКлиент.utils.УправлениеОтображением управлениеОтображением
+		public ВидеоКлиент.Imp.УправлениеОтображением управлениеОтображением
 		{
 			get
 			{
