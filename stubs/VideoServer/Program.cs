@@ -1,0 +1,60 @@
+// Stand-in of the video server that the client suite connects to (the server itself is not in the repo). It speaks
+// the protocol as the client's code (033 Clients, Connections, packetParser, vi/LoginLogic.cs; 003 Imp/Connect.cs)
+// sends and reads it, and nothing more: on TCP port P (default 7000) the control and live connections (session key,
+// plain or digest login of one user, get/set/unset/subscribe/unsubscribe, the settings tree of two cameras, one
+// audio input and the I/O contacts, live JPEG frames of a generated picture with a moving frame counter, G.711
+// sound, events when a setting changes, the server version), on P+1 archive playback (day list, player filter,
+// recorded frames of one recorded hour), on UDP 7002 the answer to the LAN discovery. It listens on 127.0.0.1.
+//
+//   mono bin/VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002]
+//                            [--protocol 1]        (protocol 1: digest login; 0: the older plain login)
+using System;
+using System.Net;
+using System.Threading;
+
+namespace VideoServer
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            var адрес = IPAddress.Loopback;
+            int порт = 7000, портUdp = 7002, протокол = 1;
+            string пользователь = "admin", пароль = null;
+            try
+            {
+                for (int i = 0; i + 1 < args.Length; i += 2)
+                {
+                    string v = args[i + 1];
+                    switch (args[i])
+                    {
+                        case "--address": адрес = IPAddress.Parse(v); break;
+                        case "--port": порт = int.Parse(v); break;
+                        case "--udp": портUdp = int.Parse(v); break;
+                        case "--user": пользователь = v; break;
+                        case "--password": пароль = v; break;
+                        case "--protocol": протокол = int.Parse(v); break;
+                        default: throw new ArgumentException(args[i]);
+                    }
+                }
+                if (пароль == null || args.Length % 2 != 0 || (протокол != 0 && протокол != 1))
+                    throw new ArgumentException("--password");
+            }
+            catch (Exception)
+            {
+                Console.Error.WriteLine("usage: VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002 (0: none)] [--protocol 1|0]");
+                return 2;
+            }
+
+            var сервер = new Сервер(адрес, порт, портUdp, пользователь, пароль, протокол);
+            сервер.Запустить();
+            Console.WriteLine("VideoServer: {0}:{1} (archive {2}, discovery udp {3}), user \"{4}\", protocol {5}, archive {6:yyyy-MM-dd HH:mm}-{7:HH:mm}",
+                адрес, сервер.Порт, сервер.Порт + 1, портUdp, пользователь, протокол, сервер.Архив.Начало, сервер.Архив.Конец);
+            var стоп = new ManualResetEvent(false);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; стоп.Set(); };
+            стоп.WaitOne();
+            сервер.Остановить();
+            return 0;
+        }
+    }
+}

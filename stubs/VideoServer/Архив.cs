@@ -1,0 +1,138 @@
+// Stand-in of the video server (see Program.cs): its archive — one recorded hour (the hour before the server
+// started) of both cameras, 5 frames a second, and the player's commands on the archive port: the list of days
+// with records, the records of one day, the filter (which cameras), rewind and play (direction 3 forward, -3 back,
+// ±2 four times faster, ±1 one frame, 0 stop). At the end of the record the position 0 tells the player to stop.
+using System;
+using System.Collections.Generic;
+using packetParser;
+
+namespace VideoServer
+{
+    class Воспроизведение
+    {
+        public readonly object SyncRoot = new object();
+        public uint Камеры;
+        public long ПозицияМс;
+        public sbyte Направление;
+        public DateTime Следующий;
+        public uint Номер;
+    }
+
+    class Архив
+    {
+        public const int КадровВСекунду = 5;
+        const int ДлинаЗаписиДней = 17, ДлинаЗаписиДня = 21;
+        const byte ЖурналЗаписан = 8;
+
+        public DateTime Начало { get; }
+        public DateTime Конец => Начало.AddHours(1);
+        int НачалоИндекс => Utils.TimeConverter.time2timeIndex(Начало);
+
+        public Архив(DateTime запуск)
+        {
+            Начало = new DateTime(запуск.Year, запуск.Month, запуск.Day, запуск.Hour, 0, 0).AddHours(-1);
+        }
+
+        uint МаскаКамер => (1u << Сервер.ЧислоКамер) - 1;
+
+        /// <summary>A record as the client reads it for 32 cameras (StorageItemRecord.FromBytes32Cams): index,
+        /// [last index,] record, alarm, audio masks, misc mask.</summary>
+        byte[] Запись(int индекс, int? последний, int длина)
+        {
+            var данные = new byte[длина];
+            BitConverter.GetBytes(индекс).CopyTo(данные, 0);
+            int p = 0;
+            if (последний.HasValue)
+            {
+                BitConverter.GetBytes(последний.Value).CopyTo(данные, 4);
+                p = 4;
+            }
+            BitConverter.GetBytes(МаскаКамер).CopyTo(данные, p + 4);
+            BitConverter.GetBytes(1u).CopyTo(данные, p + 12);
+            данные[p + 16] = ЖурналЗаписан;
+            return данные;
+        }
+
+        public void Команда(Сеанс сеанс, byte команда, byte[] данные)
+        {
+            var плеер = сеанс.Плеер;
+            switch (команда)
+            {
+                case commandConsts.COMMAND_PLAYER_DAYSLIST:
+                    сеанс.Послать(Протокол.Пакет(EPacketType.ptDaysList2,
+                        Запись(Utils.TimeConverter.date2dayIndex(Начало), null, ДлинаЗаписиДней)));
+                    break;
+                case commandConsts.COMMAND_PLAYER_DAYLIST:
+                    if (данные.Length < 5)
+                        return;
+                    bool естьЗаписи = BitConverter.ToInt32(данные, 1) == Utils.TimeConverter.date2dayIndex(Начало);
+                    сеанс.Послать(Протокол.Пакет(EPacketType.ptDayList2,
+                        естьЗаписи ? Запись(НачалоИндекс, НачалоИндекс + 3600, ДлинаЗаписиДня) : new byte[4]));
+                    break;
+                case commandConsts.COMMAND_PLAYER_FILTER:
+                    if (данные.Length >= 5)
+                        lock (плеер.SyncRoot)
+                            плеер.Камеры = BitConverter.ToUInt32(данные, 1) & МаскаКамер;
+                    break;
+                case commandConsts.COMMAND_PLAYER_REWIND:
+                    if (данные.Length < 5)
+                        return;
+                    lock (плеер.SyncRoot)
+                    {
+                        плеер.ПозицияМс = BitConverter.ToInt32(данные, 1) * 1000L;
+                        if (плеер.Направление == 0 && ВЗаписи(плеер.ПозицияМс))
+                            ПослатьКадры(сеанс, плеер);
+                    }
+                    break;
+                case commandConsts.COMMAND_PLAYER_PLAY:
+                    if (данные.Length < 2)
+                        return;
+                    lock (плеер.SyncRoot)
+                    {
+                        плеер.Направление = (sbyte)данные[1];
+                        плеер.Следующий = DateTime.MinValue;
+                    }
+                    break;
+            }
+        }
+
+        bool ВЗаписи(long позицияМс)
+        {
+            return позицияМс >= НачалоИндекс * 1000L && позицияМс < (НачалоИндекс + 3600) * 1000L;
+        }
+
+        public void Шаг(Сеанс сеанс, DateTime сейчас)
+        {
+            var плеер = сеанс.Плеер;
+            lock (плеер.SyncRoot)
+            {
+                int d = плеер.Направление;
+                if (d == 0 || сейчас < плеер.Следующий)
+                    return;
+                if (!ВЗаписи(плеер.ПозицияМс))
+                {
+                    плеер.Направление = 0;
+                    сеанс.Послать(Протокол.Пакет(EPacketType.ptPlayerPos, new byte[4]));
+                    return;
+                }
+                ПослатьКадры(сеанс, плеер);
+                int шаг = 1000 / КадровВСекунду * (Math.Abs(d) == 2 ? 4 : 1);
+                плеер.ПозицияМс += Math.Sign(d) * шаг;
+                плеер.Следующий = сейчас.AddMilliseconds(1000 / КадровВСекунду);
+                if (Math.Abs(d) == 1)
+                    плеер.Направление = 0;
+            }
+        }
+
+        void ПослатьКадры(Сеанс сеанс, Воспроизведение плеер)
+        {
+            int секунда = (int)(плеер.ПозицияМс / 1000);
+            int мс = (int)(плеер.ПозицияМс % 1000);
+            var время = Utils.TimeConverter.timeIndex2time(секунда).AddMilliseconds(мс);
+            uint номер = (uint)((плеер.ПозицияМс - НачалоИндекс * 1000L) * КадровВСекунду / 1000);
+            for (int камера = 0; камера < Сервер.ЧислоКамер; камера++)
+                if ((плеер.Камеры & (1u << камера)) != 0)
+                    сеанс.Послать(Протокол.Кадр(EPacketType.ptMSJpeg, камера, номер, секунда, мс, Картинка.Кадр(камера, номер, время, true)));
+        }
+    }
+}

@@ -1,0 +1,244 @@
+// Stand-in of the video server (see Program.cs): the listeners (TCP port for the live connections, port+1 for
+// archive playback, UDP for LAN discovery), the clock, the settings, and the thread that sends the live frames,
+// sound and recorded frames to the sessions that asked for them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using packetParser;
+
+namespace VideoServer
+{
+    public class Сервер
+    {
+        public const int ЧислоКамер = 2;
+        public const string Версия = "1.8.0.0";
+
+        public IPAddress Адрес { get; }
+        public int Порт { get; private set; }
+        public int ПортUdp { get; }
+        public int ВерсияПротокола { get; }
+        internal string Пользователь { get; }
+        internal string Пароль { get; }
+        internal Настройки Настройки { get; }
+        internal Архив Архив { get; }
+
+        readonly List<Сеанс> сеансы = new List<Сеанс>();
+        TcpListener живые, архивные;
+        Socket udp;
+        Thread поток;
+        volatile bool работает;
+        long смещениеЧасовМс;
+        readonly DateTime запуск = DateTime.Now;
+
+        public Сервер(IPAddress адрес, int порт, int портUdp, string пользователь, string пароль, int версияПротокола)
+        {
+            Адрес = адрес;
+            Порт = порт;
+            ПортUdp = портUdp;
+            Пользователь = пользователь;
+            Пароль = пароль;
+            ВерсияПротокола = версияПротокола;
+            Настройки = new Настройки(Версия, "000000000001", "Видеосервер", адрес.ToString(), порт, пользователь);
+            Архив = new Архив(DateTime.Now);
+        }
+
+        /// <summary>The server's clock: local time, moved by "set time=…".</summary>
+        public DateTime Сейчас => DateTime.Now.AddMilliseconds(Interlocked.Read(ref смещениеЧасовМс));
+
+        internal int ВремяСейчас => Utils.TimeConverter.time2timeIndex(Сейчас);
+
+        internal void УстановитьВремя(int индексВремени)
+        {
+            var нужно = Utils.TimeConverter.timeIndex2time(индексВремени);
+            Interlocked.Exchange(ref смещениеЧасовМс, (long)(нужно - DateTime.Now).TotalMilliseconds);
+        }
+
+        /// <summary>Port 0: the first free pair of neighbouring ports.</summary>
+        public void Запустить()
+        {
+            int запрошен = Порт;
+            while (true)
+            {
+                живые = new TcpListener(Адрес, Порт);
+                живые.Start();
+                Порт = ((IPEndPoint)живые.LocalEndpoint).Port;
+                try
+                {
+                    архивные = new TcpListener(Адрес, Порт + 1);
+                    архивные.Start();
+                    break;
+                }
+                catch (SocketException)
+                {
+                    живые.Stop();
+                    if (запрошен != 0)
+                        throw;
+                    Порт = 0;
+                }
+            }
+            Настройки.Задать("server.port", Порт.ToString());
+            работает = true;
+            ЗапуститьПоток("приём " + Порт, () => Принимать(живые, false));
+            ЗапуститьПоток("приём " + (Порт + 1), () => Принимать(архивные, true));
+            if (ПортUdp > 0)
+            {
+                udp = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                udp.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
+                udp.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
+                // a broadcast reaches only a socket bound to any address
+                udp.Bind(new IPEndPoint(IPAddress.Any, ПортUdp));
+                ЗапуститьПоток("udp " + ПортUdp, ОтвечатьНаПоиск);
+            }
+            поток = ЗапуститьПоток("отправка", Отправлять);
+        }
+
+        public void Остановить()
+        {
+            работает = false;
+            живые?.Stop();
+            архивные?.Stop();
+            udp?.Close();
+            foreach (var сеанс in Сеансы())
+                сеанс.Закрыть();
+            поток?.Join(2000);
+        }
+
+        static Thread ЗапуститьПоток(string имя, ThreadStart работа)
+        {
+            var t = new Thread(работа) { IsBackground = true, Name = "VideoServer " + имя };
+            t.Start();
+            return t;
+        }
+
+        void Принимать(TcpListener слушатель, bool архив)
+        {
+            while (работает)
+            {
+                TcpClient клиент;
+                try
+                {
+                    клиент = слушатель.AcceptTcpClient();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                var сеанс = new Сеанс(this, клиент, архив);
+                lock (сеансы)
+                    сеансы.Add(сеанс);
+                ЗапуститьПоток("сеанс " + клиент.Client.RemoteEndPoint, сеанс.Работать);
+            }
+        }
+
+        internal void Убрать(Сеанс сеанс)
+        {
+            lock (сеансы)
+                сеансы.Remove(сеанс);
+        }
+
+        internal Сеанс[] Сеансы()
+        {
+            lock (сеансы)
+                return сеансы.ToArray();
+        }
+
+        /// <summary>A changed setting: its new value to every session that reads settings, and an entry for the
+        /// server's journal (ptLog: address, command, user, "name=value").</summary>
+        internal void СообщитьОбИзменении(string имя, string значение, string кто, byte команда, IPAddress откуда)
+        {
+            var событие = Протокол.Текст(EPacketType.ptEvent, значение == null ? "signal removed=" + имя : "value " + имя + "=" + значение);
+            var логин = Протокол.Кодировка.GetBytes(кто);
+            var текст = Протокол.Кодировка.GetBytes(значение == null ? имя : имя + "=" + значение);
+            var запись = new byte[6 + логин.Length + текст.Length];
+            откуда.GetAddressBytes().CopyTo(запись, 0);
+            запись[4] = команда;
+            запись[5] = (byte)логин.Length;
+            логин.CopyTo(запись, 6);
+            текст.CopyTo(запись, 6 + логин.Length);
+            var журнал = Протокол.Кадр(EPacketType.ptLog, 0, 0, ВремяСейчас, 0, запись);
+            foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
+            {
+                сеанс.Послать(событие);
+                сеанс.Послать(журнал);
+            }
+        }
+
+        void Отправлять()
+        {
+            while (работает)
+            {
+                var сейчас = DateTime.Now;
+                foreach (var сеанс in Сеансы())
+                {
+                    try
+                    {
+                        сеанс.ОтправитьПоложенное(сейчас);
+                    }
+                    catch (Exception x)
+                    {
+                        Console.Error.WriteLine("VideoServer: " + x.Message);
+                        сеанс.Закрыть();
+                    }
+                }
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>The live frame number: one step a 100 ms since the server started.</summary>
+        internal uint НомерЖивогоКадра(DateTime сейчас) => (uint)((сейчас - запуск).TotalMilliseconds / 100);
+
+        internal byte[] ЖивойКадр(int камера, DateTime сейчас)
+        {
+            uint номер = НомерЖивогоКадра(сейчас);
+            var время = Сейчас;
+            return Протокол.Кадр(EPacketType.ptMSJpeg, камера, номер, Utils.TimeConverter.time2timeIndex(время), время.Millisecond,
+                Картинка.Кадр(камера, номер, время, false));
+        }
+
+        /// <summary>LAN discovery: to "servers" (a command packet, sent to the broadcast address) the answer
+        /// host="…" inn="…" port=… title="…", sent to the broadcast address as well, where the asking client listens.</summary>
+        void ОтвечатьНаПоиск()
+        {
+            var буфер = new byte[2048];
+            while (работает)
+            {
+                EndPoint откуда = new IPEndPoint(IPAddress.Any, 0);
+                int n;
+                try
+                {
+                    n = udp.ReceiveFrom(буфер, ref откуда);
+                }
+                catch (Exception)
+                {
+                    if (!работает)
+                        return;
+                    continue;
+                }
+                if (n <= Протокол.РазмерЗаголовка || BitConverter.ToInt32(буфер, 8) != (int)EPacketType.ptCommand)
+                    continue;
+                bool магия = true;
+                for (int i = 0; i < 7; i++)
+                    магия &= буфер[i] == Протокол.Магия[i];
+                var данные = new byte[Math.Min(n - Протокол.РазмерЗаголовка, BitConverter.ToInt32(буфер, 12))];
+                if (!магия || данные.Length < 1)
+                    continue;
+                Array.Copy(буфер, Протокол.РазмерЗаголовка, данные, 0, данные.Length);
+                if (!Протокол.ТекстКоманды(данные).StartsWith("servers"))
+                    continue;
+                var ответ = Протокол.Текст(EPacketType.ptReply, string.Format("host=\"{0}\" inn={1} port={2} title={3}",
+                    Адрес, Настройки["server.inn"], Порт, Настройки["server.caption.text"]));
+                try
+                {
+                    udp.SendTo(ответ, new IPEndPoint(IPAddress.Broadcast, ((IPEndPoint)откуда).Port));
+                }
+                catch (SocketException x)
+                {
+                    Console.Error.WriteLine("VideoServer: discovery answer: " + x.Message);
+                }
+            }
+        }
+    }
+}
