@@ -12,7 +12,8 @@ namespace VideoServer
         readonly object syncRoot = new object();
         readonly SortedDictionary<string, string> значения = new SortedDictionary<string, string>(StringComparer.Ordinal);
 
-        /// <summary>Two cameras, one audio input, the I/O contacts and one user.</summary>
+        /// <summary>Two cameras, one audio input, the I/O contacts and one user. Text goes on the wire in Windows-1251;
+        /// the client reads Cyrillic names from the "title1251" settings.</summary>
         public Настройки(string версия, string инн, string название, string адрес, int порт, string пользователь)
         {
             Задать("server.video.version", "\"" + версия + "\"");
@@ -36,7 +37,8 @@ namespace VideoServer
                 Задать(камера + "enabled", "1");
                 Задать(камера + "device", "0");
                 Задать(камера + "source", i.ToString());
-                Задать(камера + "caption.text", "\"Камера " + (i + 1) + "\"");
+                Задать(камера + "caption.text", "\"Camera " + (i + 1) + "\"");
+                Задать(камера + "title1251", "\"Камера " + (i + 1) + "\"");
                 Задать(камера + "brightness", "128");
                 Задать(камера + "contrast", "128");
                 Задать(камера + "saturation", "128");
@@ -49,7 +51,8 @@ namespace VideoServer
             Задать("audio.inputs", "1");
             Задать("audio.input.[0].enabled", "1");
             Задать("audio.input.[0].device", "0");
-            Задать("audio.input.[0].caption.text", "\"Микрофон 1\"");
+            Задать("audio.input.[0].caption.text", "\"Microphone 1\"");
+            Задать("audio.input.[0].title1251", "\"Микрофон 1\"");
             Задать("audio.input.[0].volume", "100");
             foreach (var права in new[] { "read", "write", "play" })
                 Задать("audio.input.[0].access." + права, "10");
@@ -59,9 +62,9 @@ namespace VideoServer
             Задать("hw.contacts.access.read", "10");
             for (int i = 0; i < 2; i++)
             {
-                Задать("hw.contacts.[" + i + "].caption", "\"Вход " + (i + 1) + "\"");
-                Задать("hw.contacts.[" + i + "].msg_on", "\"Вход " + (i + 1) + " замкнут\"");
-                Задать("hw.contacts.[" + i + "].msg_off", "\"Вход " + (i + 1) + " разомкнут\"");
+                Задать("hw.contacts.[" + i + "].caption", "\"Input " + (i + 1) + "\"");
+                Задать("hw.contacts.[" + i + "].msg_on", "\"Input " + (i + 1) + " closed\"");
+                Задать("hw.contacts.[" + i + "].msg_off", "\"Input " + (i + 1) + " open\"");
             }
 
             Задать("recorder.storage.enabled", "1");
