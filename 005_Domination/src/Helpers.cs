@@ -14,7 +14,7 @@ namespace Domination
         public int strideCRCB;
     }
 
-    public class CodecDll : IDisposable
+    public partial class CodecDll : IDisposable
     {
         unsafe private HINSTANCE__* dll_avcodec;
         unsafe private HINSTANCE__* dll_avutil;
@@ -50,6 +50,11 @@ namespace Domination
                 Module1.FreeLibrary(dll_avformat);
                 dll_avformat = null;
                 
+            }
+            if (dll_swscale != null)
+            {
+                Module1.FreeLibrary(dll_swscale);
+                dll_swscale = null;
             }
         }
  
