@@ -1,0 +1,16 @@
+#!/usr/bin/env bash
+# Builds the native stand-ins in stubs/native/ (one shared library each) into stubs/native/bin/. The video-client
+# library's build copies them beside VideoClient.dll (005_Domination/005_Domination.props), and they are also
+# installed into /usr/local/lib, where the loader finds them from anywhere (the test runner runs shadow copies of
+# the assemblies from a temporary folder). 003_part/VideoClient.dll.config maps the DllImports' names onto them.
+set -euo pipefail
+cd "$(dirname "$0")/../../stubs/native"
+mkdir -p bin
+cc() { gcc -shared -fPIC -O2 -Wall -Wl,-soname,"$1" -o "bin/$1" "${@:2}"; }
+cc libjpeglib-stub.so jpeglib/jpeglib.c -ljpeg -lm
+cc libJ-stub.so J/J.c jpeglib/jpeglib.c -ljpeg -lm
+cc libminsquare-stub.so MinSquareDLL/minsquare.c -lm
+if [ -w /usr/local/lib ]; then
+  install -m 755 bin/*-stub.so /usr/local/lib/
+  ldconfig
+fi

@@ -1,0 +1,89 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using Codecs;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// jpeglib.dll's stand-in (stubs/native/jpeglib) through the project's own declarations (033 Codecs.TJpeg):
+    /// a JPEG made by System.Drawing is decoded to YV12 and turned back into 32-bit pixels. TJpeg is not in the
+    /// build yet, so its declarations are repeated here; the dllmap that turns "jpeglib.dll" into the stand-in
+    /// serves VideoClient.dll only, so these name the stand-in's file.
+    /// </summary>
+    public class CodecJpegTests
+    {
+        const string Lib = "libjpeglib-stub.so";
+        [DllImport(Lib)] static extern int j_create(ref decompress_struct my_info);
+        [DllImport(Lib)] static extern int j_free(ref decompress_struct my_info);
+        [DllImport(Lib)] static extern int j_header(ref decompress_struct my_info);
+        [DllImport(Lib)] static extern int j_output(ref decompress_struct my_info);
+        [DllImport(Lib)]
+        static extern int j_yuv_output(IntPtr input_buf, IntPtr output_buf, int use_width, int use_height, int real_height, int inpitch,
+            int outpitch, int scalefactor);
+
+        static byte[] RedBlueJpeg()
+        {
+            using (var bmp = new Bitmap(32, 16))
+            using (var g = Graphics.FromImage(bmp))
+            using (var stream = new MemoryStream())
+            {
+                g.FillRectangle(Brushes.Red, 0, 0, 16, 16);
+                g.FillRectangle(Brushes.Blue, 16, 0, 16, 16);
+                bmp.Save(stream, ImageFormat.Jpeg);
+                return stream.ToArray();
+            }
+        }
+
+        [Fact]
+        public unsafe void JpegRoundTripsThroughYV12()
+        {
+            var jpeg = RedBlueJpeg();
+            var info = new decompress_struct();
+            Assert.Equal(0, j_create(ref info));
+            try
+            {
+                var yuv = new byte[32 * 16 * 3 / 2];
+                fixed (byte* input = jpeg)
+                fixed (byte* output = yuv)
+                {
+                    info.input_buf = input;
+                    info.datasize = jpeg.Length;
+                    Assert.True(j_header(ref info) >= 0);
+                    Assert.Equal(32, info.image_width);
+                    Assert.Equal(16, info.image_height);
+                    Assert.Equal(J_COLOR_SPACE.JCS_YUVH2V2, info.jpeg_color_space);
+                    info.output_buf = output;
+                    info.out_color_space = J_COLOR_SPACE.JCS_YUVH2V2;
+                    info.output_gamma = 1.0;
+                    Assert.True(j_output(ref info) >= 0);
+                }
+                using (var back = new Bitmap(32, 16, PixelFormat.Format32bppArgb))
+                {
+                    var bits = back.LockBits(new Rectangle(0, 0, 32, 16), ImageLockMode.WriteOnly, back.PixelFormat);
+                    fixed (byte* data = yuv)
+                        j_yuv_output((IntPtr)data, bits.Scan0, 32, 16, 16, 32, bits.Stride, 1);
+                    back.UnlockBits(bits);
+                    var red = back.GetPixel(4, 8);
+                    var blue = back.GetPixel(28, 8);
+                    Assert.True(red.R > 220 && red.G < 40 && red.B < 40, red.ToString());
+                    Assert.True(blue.B > 220 && blue.R < 40 && blue.G < 40, blue.ToString());
+                }
+
+                fixed (byte* garbage = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 })
+                {
+                    info.input_buf = garbage;
+                    info.datasize = 8;
+                    Assert.True(j_header(ref info) < 0);
+                }
+            }
+            finally
+            {
+                j_free(ref info);
+            }
+        }
+    }
+}
