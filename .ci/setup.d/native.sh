@@ -10,6 +10,9 @@ cc() { gcc -shared -fPIC -O2 -Wall -Wl,-soname,"$1" -o "bin/$1" "${@:2}"; }
 cc libjpeglib-stub.so jpeglib/jpeglib.c -ljpeg -lm
 cc libJ-stub.so J/J.c jpeglib/jpeglib.c -ljpeg -lm
 cc libminsquare-stub.so MinSquareDLL/minsquare.c -lm
+cc libgsmlib-stub.so gsmlib/gsmlib.c -ldl
+cc libhikplaym4-stub.so HikPlayM4/hikplay.c playm4/playm4.c -lavcodec -lavutil -lpthread
+cc libdhplay-stub.so dhplay/dhplay.c playm4/playm4.c -lavcodec -lavutil -lpthread
 if [ -w /usr/local/lib ]; then
   install -m 755 bin/*-stub.so /usr/local/lib/
   ldconfig
