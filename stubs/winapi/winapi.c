@@ -1,0 +1,151 @@
+/* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device
+ * names, shell32 IsUserAnAdmin) for programs run under Mono: exports only the functions the code
+ * calls. The services and drives it knows come from winapi.ini (beside this library, or the file
+ * named by WINAPI_INI): "service NAME STATE" (stopped/running) and "drive LETTER TARGET" lines.
+ * A started service or a removed drive letter holds for the life of the process.
+ * Errors are set as Windows codes in errno, where Mono's SetLastError reads them. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+#include <unistd.h>
+
+typedef uint16_t WCHAR;
+#define MAXN 64
+#define ERROR_FILE_NOT_FOUND 2
+#define ERROR_INSUFFICIENT_BUFFER 122
+#define ERROR_ALREADY_EXISTS 183
+#define ERROR_SERVICE_ALREADY_RUNNING 1056
+#define ERROR_SERVICE_DOES_NOT_EXIST 1060
+#define SERVICE_STOPPED 1
+#define SERVICE_RUNNING 4
+
+struct service { char name[128]; uint32_t state; };
+struct drive { char letter; char target[256]; int present; };
+typedef struct { uint32_t type, state, accepted, exit, specific, checkpoint, hint; } SERVICE_STATUS;
+
+static struct service services[MAXN];
+static struct drive drives[26];
+static int nservices, loaded;
+static uint32_t last_error;
+static char manager;  /* the one service-manager handle */
+
+static int fail(uint32_t code) { last_error = code; errno = (int)code; return 0; }
+
+static void narrow(const WCHAR *w, char *out, size_t max) {
+	size_t i = 0;
+	for (; w && w[i] && i + 1 < max; i++) out[i] = w[i] < 128 ? (char)w[i] : '?';
+	out[i] = 0;
+}
+
+static void load(void) {
+	char path[1024], kind[16], a[128], b[256], line[512];
+	const char *env = getenv("WINAPI_INI");
+	Dl_info info;
+	FILE *f;
+	if (loaded) return;
+	loaded = 1;
+	if (env) snprintf(path, sizeof path, "%s", env);
+	else if (dladdr((void *)load, &info) && info.dli_fname) {
+		snprintf(path, sizeof path, "%s", info.dli_fname);
+		char *slash = strrchr(path, '/');
+		strcpy(slash ? slash + 1 : path, "winapi.ini");
+	} else return;
+	if (!(f = fopen(path, "r"))) return;
+	while (fgets(line, sizeof line, f)) {
+		if (line[0] == '#' || sscanf(line, "%15s %127s %255s", kind, a, b) != 3) continue;
+		if (!strcmp(kind, "service") && nservices < MAXN) {
+			snprintf(services[nservices].name, sizeof services[0].name, "%s", a);
+			services[nservices++].state = strcasecmp(b, "running") ? SERVICE_STOPPED : SERVICE_RUNNING;
+		} else if (!strcmp(kind, "drive")) {
+			int i = (a[0] | 0x20) - 'a';
+			if (i >= 0 && i < 26) { drives[i].letter = (char)('A' + i); snprintf(drives[i].target, sizeof drives[i].target, "%s", b); drives[i].present = 1; }
+		}
+	}
+	fclose(f);
+}
+
+/* advapi32 */
+void *OpenSCManagerW(const WCHAR *machine, const WCHAR *database, uint32_t access) { load(); return &manager; }
+
+void *OpenServiceW(void *scm, const WCHAR *name, uint32_t access) {
+	char n[128];
+	narrow(name, n, sizeof n);
+	for (int i = 0; i < nservices; i++)
+		if (!strcasecmp(services[i].name, n)) return &services[i];
+	fail(ERROR_SERVICE_DOES_NOT_EXIST);
+	return NULL;
+}
+
+int StartServiceW(void *h, uint32_t argc, const WCHAR **argv) {
+	struct service *s = h;
+	if (s->state == SERVICE_RUNNING) return fail(ERROR_SERVICE_ALREADY_RUNNING);
+	s->state = SERVICE_RUNNING;
+	return 1;
+}
+
+int QueryServiceStatus(void *h, SERVICE_STATUS *st) {
+	struct service *s = h;
+	memset(st, 0, sizeof *st);
+	st->type = 0x10;
+	st->state = s->state;
+	return 1;
+}
+
+int CloseServiceHandle(void *h) { return 1; }
+
+/* kernel32 */
+uint32_t GetLastError(void) { return last_error; }
+
+uint32_t GetLogicalDrives(void) {
+	uint32_t mask = 0;
+	load();
+	for (int i = 0; i < 26; i++) if (drives[i].present) mask |= 1u << i;
+	return mask;
+}
+
+static int drive_index(const WCHAR *name) {
+	int i = name ? (name[0] | 0x20) - 'a' : -1;
+	return (i >= 0 && i < 26 && name[1] == ':' && name[2] == 0) ? i : -1;
+}
+
+uint32_t QueryDosDeviceW(const WCHAR *name, WCHAR *target, uint32_t max) {
+	int i;
+	size_t n;
+	load();
+	i = drive_index(name);
+	if (i < 0 || !drives[i].present) return fail(ERROR_FILE_NOT_FOUND);
+	n = strlen(drives[i].target);
+	if (n + 2 > max) return fail(ERROR_INSUFFICIENT_BUFFER);
+	for (size_t k = 0; k < n; k++) target[k] = (WCHAR)(unsigned char)drives[i].target[k];
+	target[n] = target[n + 1] = 0;
+	return (uint32_t)(n + 2);
+}
+
+#define DDD_REMOVE_DEFINITION 2
+#define DDD_EXACT_MATCH_ON_REMOVE 4
+int DefineDosDeviceW(uint32_t flags, const WCHAR *name, const WCHAR *target) {
+	char t[256];
+	int i;
+	load();
+	i = drive_index(name);
+	narrow(target, t, sizeof t);
+	if (i < 0) return fail(ERROR_FILE_NOT_FOUND);
+	if (flags & DDD_REMOVE_DEFINITION) {
+		if (!drives[i].present || ((flags & DDD_EXACT_MATCH_ON_REMOVE) && strcmp(drives[i].target, t)))
+			return fail(ERROR_FILE_NOT_FOUND);
+		drives[i].present = 0;
+		return 1;
+	}
+	if (drives[i].present) return fail(ERROR_ALREADY_EXISTS);
+	snprintf(drives[i].target, sizeof drives[i].target, "%s", t);
+	drives[i].present = 1;
+	return 1;
+}
+
+/* shell32 */
+int IsUserAnAdmin(void) { return geteuid() == 0; }
