@@ -5,6 +5,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
@@ -61,6 +63,39 @@ namespace Tests
             Assert.Equal(0, Run("unmount.exe", "E:"));
             Assert.Equal(1, Run("unmount.exe", "Q:"));
             Assert.Equal(1, Run("unmount.exe", ""));
+        }
+
+        [Fact]
+        public void UninstallUndoesTheRegistrationAndWithoutRegisterOnlyTheLockPassword()
+        {
+            const string key = @"Software\Torlarex\Domination\Locks\password";
+            ВидеоКлиент.installers.ПарольБлокировок.ПарольБлокировокInstaller.Install("secret");
+            Assert.Equal("ActiveX", uninstall(true));
+            Assert.NotNull(Registry.LocalMachine.OpenSubKey(key));
+            Assert.Equal("ActiveX", uninstall(false));
+            Assert.Null(Registry.LocalMachine.OpenSubKey(key));
+        }
+
+        /// <summary>
+        /// Runs the uninstall; the ActiveX unregistration has no COM host here and reports its
+        /// error in a message box, which is closed. Gives "ActiveX" if that box came.
+        /// </summary>
+        static string uninstall(bool registerOnly)
+        {
+            Exception error = null;
+            var thread = new Thread(() => { try { new ВидеоКлиент.installers.InstallUnistallProcess().uninstall(registerOnly); } catch (Exception e) { error = e; } });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            string result = null;
+            if (WaitFor(() => Application.OpenForms.Count > 0, 10000))
+            {
+                var box = Application.OpenForms[0];
+                result = box.Text.Contains("ActiveX") ? "ActiveX" : box.Text;
+                box.Invoke(new Action(box.Close));
+            }
+            Assert.True(thread.Join(10000), "uninstall did not end");
+            Assert.Null(error);
+            return result;
         }
     }
 }
