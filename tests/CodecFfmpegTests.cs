@@ -14,7 +14,9 @@ namespace Tests
     {
         const string H264 = "RgAAAAAAAAFnQsAK2hHoQAAAAwBAAAAMo8SJqAAAAAFozgFvIAAAAWWIhDoRigADntHAAE0mOAAJXknJFCgAD2/JF111111114AQAAAAAAAAAUGaIpwIP9n8/Z/P4A==";
         const string H265 = "5gAAAAAAAAFAAQwB//8BYAAAAwCQAAADAAADAB66AkAAAAABQgEBAWAAAAMAkAAAAwAAAwAeoCCDFlukpMLmgIAAAAMAgAAADIQAAAABRAHAcYESAAABKAGsGeDskUP/CUX///LQ/yH0/wkBcv/d+g27pw8kx+b+4POCO0Lim1JUp+5zJmDtpaqW1jvzLs1Eq1wjcxGndc9HXYqndTH4d6/fPZpjYguEWc0NG3ooX4uLy2cEh/r4FLhtgSH/roP9aOJb27RsI92dv/kRzzg88oa6UhxNgEC6pqfwNI1qx1HNw7q61207YbfAEgAAAAAAAAECAdAJeIC3+ciq8bb74A==";
-        const int AV_CODEC_ID_H264 = 27, AV_CODEC_ID_HEVC = 173;
+        /// <summary>A 32x16 JPEG with 4:2:2 chroma (made with libjpeg): red and blue above, green and white below.</summary>
+        const string Jpeg422 = "/9j/4AAQSkZJRgABAQAAAQABAAD/2wBDAAIBAQEBAQIBAQECAgICAgQDAgICAgUEBAMEBgUGBgYFBgYGBwkIBgcJBwYGCAsICQoKCgoKBggLDAsKDAkKCgr/2wBDAQICAgICAgUDAwUKBwYHCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgr/wAARCAAQACADASEAAhEBAxEB/8QAFgABAQEAAAAAAAAAAAAAAAAAAAgJ/8QAFBABAAAAAAAAAAAAAAAAAAAAAP/EABYBAQEBAAAAAAAAAAAAAAAAAAkKCP/EABQRAQAAAAAAAAAAAAAAAAAAAAD/2gAMAwEAAhEDEQA/AIvGUz+JDFVCa9vIIsxTtpAqBrH/2Q==";
+        const int AV_CODEC_ID_MJPEG = 7, AV_CODEC_ID_H264 = 27, AV_CODEC_ID_HEVC = 173;
 
         static readonly Lazy<Domination.CodecDll> Dll = new Lazy<Domination.CodecDll>(() =>
         {
@@ -68,6 +70,24 @@ namespace Tests
                 frame = Decode(decoder, packets[1]);
                 Assert.InRange(Y(frame, 36, 20), 190, 210);
                 Assert.InRange(Y(frame, 60, 20), 40, 60);
+            }
+        }
+
+        /// <summary>Chroma that is not 4:2:0 is converted, so the callers' 2x2 chroma reading holds.</summary>
+        [Fact]
+        public unsafe void MjpegWith422ChromaComesOutAs420()
+        {
+            using (var decoder = new Domination.VideoDecoder(Dll.Value, AV_CODEC_ID_MJPEG))
+            {
+                var frame = Decode(decoder, Convert.FromBase64String(Jpeg422));
+                Assert.Equal(32, frame.width);
+                Assert.Equal(16, frame.height);
+                int top = 1 * frame.strideCRCB, bottom = 6 * frame.strideCRCB;
+                Assert.InRange(frame.U[top + 2], 70, 100);
+                Assert.InRange(frame.V[top + 2], 235, 255);
+                Assert.InRange(frame.U[top + 13], 235, 255);
+                Assert.InRange(frame.V[bottom + 2], 10, 35);
+                Assert.InRange(frame.U[bottom + 13], 118, 138);
             }
         }
 
