@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 
-using Alrelin.Extentions.Settings;
 using Alrelin.BL.Global;
 using Alrelin.BL.BD.Users;
 using Alrelin.AppFramework.Core.Lock;

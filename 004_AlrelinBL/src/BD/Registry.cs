@@ -1,13 +1,12 @@
 using System;
 using System.Text;
-using Modules.Wrappers.Domination;
 using Microsoft.Win32;
 using System.Security;
 using System.IO;
 using System.Windows.Forms;
 using Alrelin.AppFramework.WinApi;
 using Alrelin.BL.Install.SQL;
-using Alrelin.AppFramework.WinApi.Services;
+using Alrelin.BL.WinApi;
 using Alrelin.Extentions.Loging;
 
 namespace Alrelin.BL.BD

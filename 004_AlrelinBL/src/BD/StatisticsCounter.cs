@@ -1,6 +1,4 @@
 using System;
-using CarRecognizer.Modules.BL;
-using Modules.Wrappers.Domination;
 
 
 namespace Alrelin.BL.BD

@@ -7,6 +7,7 @@ using Alrelin.BL.BD.Groups;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using System.ComponentModel;
+using DisplayNameAttribute = Alrelin.BL.BaseControls.ListViews.Editors.DisplayNameAttribute;
 
 namespace Alrelin.BL.BD.AutoOwners
 {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using DisplayNameAttribute = Alrelin.BL.BaseControls.ListViews.Editors.DisplayNameAttribute;
 using System.Drawing.Design;
 using Alrelin.BL.BaseControls.ListViews.Editors;
 using Alrelin.BL.BaseControls.ListViews.Editors.Convertors;

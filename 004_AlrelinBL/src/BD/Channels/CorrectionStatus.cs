@@ -1,4 +1,3 @@
-using Alrelin.BL.BaseControls.WFControls;
 
 namespace Alrelin.BL.BD.Channels
 {

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Text;
 using Alrelin.BL.BaseControls.ListViews.Editors.GroupEditors;
 using System.ComponentModel;
-using Alrelin.BL.BD.Events;
 using Alrelin.BL.BaseControls.ListViews.Editors.Convertors;
 using System.Drawing;
 using System.Drawing.Design;
-using Alrelin.BL.BD.Events.Actions;
 using Alrelin.BL.BaseControls.ListViews.Editors;
 
 namespace Alrelin.BL.BD.Groups

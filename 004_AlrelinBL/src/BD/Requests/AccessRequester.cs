@@ -3,7 +3,6 @@ using System.Linq;
 using Devart.Data.MySql;
 using Alrelin.AppFramework;
 using Alrelin.BL.BD.Users;
-using Alrelin.BL.BD.Events;
 using Alrelin.Extentions.Loging;
 
 namespace Alrelin.BL.BD.Requests

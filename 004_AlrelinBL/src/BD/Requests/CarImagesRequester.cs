@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Alrelin.BL.BD.Events;
 using Alrelin.Extentions.Loging;
 using Devart.Data.MySql;
 

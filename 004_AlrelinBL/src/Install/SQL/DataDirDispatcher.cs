@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Alrelin.BL.BD.Registry;
+using static Alrelin.BL.BD.Registry;
 using Alrelin.Extentions.Loging;
 using Alrelin.AppFramework;
 

@@ -1,4 +1,3 @@
-using Alrelin.Plugins.AppKicker;
 using System;
 
 namespace Alrelin.BL.Net.SDK

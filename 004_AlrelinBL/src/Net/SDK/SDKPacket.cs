@@ -1,7 +1,6 @@
 using System;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.Core;
-using Alrelin.Plugins.AppKicker;
 using System.IO;
 using Alrelin.AppFramework.Net;
 using Alrelin.BL.BD;

@@ -4,8 +4,6 @@ using System.Net;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.Core;
 using Alrelin.AppFramework.Net;
-using Alrelin.BL.Plates.Formats;
-using Alrelin.Plugins.AppKicker;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 

@@ -2,7 +2,7 @@ using System;
 using System.Net.Sockets;
 using Alrelin.AppFramework.Net;
 using Alrelin.BL.BD;
-using Alrelin.BL.BD.Registry;
+using static Alrelin.BL.BD.Registry;
 using Mirivio.Extentions.Configuration.Implimentation;
 using Mirivio.Extentions.Configuration;
 
