@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using Alrelin.BL.BD.Requests;
+using Devart.Data.MySql;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 004's DB requests against the MariaDB that .ci/setup.d/mariadb.sh starts on 127.0.0.1:3306
+    /// (root, empty password), in a database of their own.
+    /// </summary>
+    public class AlrelinBLTests : DBRequester
+    {
+        private const string Db = "alrelin_bl_test";
+
+        private static void UseDatabase()
+        {
+            SetOptionsRoot("127.0.0.1", 3306, "");
+            ExecuteNonQueryCommand(new List<string>
+            {
+                "DROP DATABASE IF EXISTS " + Db,
+                "CREATE DATABASE " + Db,
+                "CREATE TABLE " + Db + ".version_number (number int unsigned not null)",
+                "INSERT INTO " + Db + ".version_number VALUES (3), (7)",
+                "CREATE TABLE " + Db + ".plates (carno varchar(64) not null)",
+                "INSERT INTO " + Db + ".plates VALUES ('a123bc|77'), ('a124bc|77'), ('a123bc|99'), ('x999xx|77'), ('a12''bc|77')",
+            });
+            SetOptions("127.0.0.1", 3306, "root", "", Db);
+        }
+
+        private static List<string> Plates(string where)
+        {
+            var result = new List<string>();
+            MySqlCommand cmd = GetSqlCommand();
+            try
+            {
+                cmd.CommandText = "SELECT carno FROM plates WHERE " + where + "";
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read())
+                        result.Add(r.GetString(0));
+            }
+            finally
+            {
+                cmd.Connection.Close();
+            }
+            result.Sort(string.CompareOrdinal);
+            return result;
+        }
+
+        [Fact]
+        public void DatabaseCheckReadsTheSchemaVersionAndRefusesAnotherOne()
+        {
+            UseDatabase();
+            Assert.Equal(7u, Version());
+            Assert.Equal(DatabaseStatus.OK, CheckDatabase(7));
+            Assert.Equal(DatabaseStatus.WrongVersion, CheckDatabase(8));
+
+            using (var helper = GetDBRequesterConnectionStringHelper())
+            {
+                SetOptions("127.0.0.1", 1, "root", "", Db);
+                Assert.Equal(DatabaseStatus.NoLink, CheckDatabase(7));
+                Assert.Equal(0u, Version());
+            }
+            // the helper put the working settings back
+            Assert.Equal(DatabaseStatus.OK, CheckDatabase(7));
+        }
+
+        [Fact]
+        public void SimilarNumbersDifferByOneSignAndKeepQuotesInsideTheLiteral()
+        {
+            UseDatabase();
+            // Cyrillic letters are matched through their Latin look-alikes; the exact plate is excluded
+            string similar = CreateRequestSimilarNumbers("А123ВС|77", true, "carno");
+            Assert.Equal(new List<string> { "a12'bc|77", "a123bc|99", "a124bc|77" }, Plates(similar));
+
+            // a quote in the typed number stays a character of the LIKE pattern
+            string quoted = CreateRequestSimilarNumbers("а12'вс|77", false, "carno");
+            Assert.Contains("LIKE '_12''bc|77'", quoted);
+            Assert.Contains("a12'bc|77", Plates(quoted));
+        }
+
+        [Fact]
+        public void CodedStringsHideQuotesAndComeBackWhole()
+        {
+            string text = "Канал №1 \"въезд\" 'A'";
+            string coded = CodeString(text);
+            Assert.DoesNotContain("'", coded);
+            Assert.DoesNotContain("\"", coded);
+            Assert.DoesNotContain("№", coded);
+            Assert.Equal(text, DecodeString(coded));
+        }
+    }
+}
