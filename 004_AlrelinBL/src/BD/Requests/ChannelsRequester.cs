@@ -18,6 +18,16 @@ namespace Alrelin.BL.BD.Requests
         private static string[] _cacheChannelName;
         private static ChannelDescription[] _cacheChannels;
 
+        /// <summary>Column of driveway_events that holds the channel.</summary>
+        public const string FIELD_NAME_CHANNEL_INDEX_IN_TABLE_DRIVEWAYS_EVENTS = "channel_index";
+
+        /// <summary>Drops the cached channel names (DBCache.FlushChannelNames).</summary>
+        internal static void FlushCache()
+        {
+            _cacheChannelName = null;
+            _cacheChannels = null;
+        }
+
         private static string EscapeString(string value)
         {
             if (value == null)

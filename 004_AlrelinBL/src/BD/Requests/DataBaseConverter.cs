@@ -11,6 +11,14 @@ namespace Alrelin.BL.BD.Requests
     /// </summary>
     public class DataBaseConverter : DBRequester
     {
+        /// <summary>Travel direction as CarDescription.carDirection holds it.</summary>
+        public enum Direction
+        {
+            Up = CarDescription.DirectionUp,
+            Down = CarDescription.DirectionDown,
+            Unknown = CarDescription.DirectionNone
+        }
+
         public const string DirectionUp = "up";
         public const string DirectionDown = "down";
         public const string DirectionUnknown = "unkn";

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Devart.Data.MySql;
 using Alrelin.Extentions.Loging;
-using Mirivio.Extentions.Configuration.Functional;
 using Mirivio.Extentions.Configuration.Implimentation;
 
 namespace Alrelin.BL.BD.Requests
