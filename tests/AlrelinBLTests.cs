@@ -6,16 +6,19 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 004's DB requests against the MariaDB that .ci/setup.d/mariadb.sh starts on 127.0.0.1:3306
-    /// (root, empty password), in a database of their own.
+    /// 004's DB requests against the MariaDB that .ci/setup.d/mariadb.sh starts on 127.0.0.1:3306,
+    /// in a database of their own.
     /// </summary>
     public class AlrelinBLTests : DBRequester
     {
         private const string Db = "alrelin_bl_test";
+        // the account .ci/setup.d/alr2.sh creates (root's password is changed by the SQLSetup tests)
+        private const string User = "alrelin_bl";
+        private const string Pwd = "alrelin_bl";
 
         private static void UseDatabase()
         {
-            SetOptionsRoot("127.0.0.1", 3306, "");
+            SetOptions("127.0.0.1", 3306, User, Pwd, "");
             ExecuteNonQueryCommand(new List<string>
             {
                 "DROP DATABASE IF EXISTS " + Db,
@@ -25,7 +28,7 @@ namespace Tests
                 "CREATE TABLE " + Db + ".plates (carno varchar(64) not null)",
                 "INSERT INTO " + Db + ".plates VALUES ('a123bc|77'), ('a124bc|77'), ('a123bc|99'), ('x999xx|77'), ('a12''bc|77')",
             });
-            SetOptions("127.0.0.1", 3306, "root", "", Db);
+            SetOptions("127.0.0.1", 3306, User, Pwd, Db);
         }
 
         private static List<string> Plates(string where)
@@ -34,7 +37,7 @@ namespace Tests
             MySqlCommand cmd = GetSqlCommand();
             try
             {
-                cmd.CommandText = "SELECT carno FROM plates WHERE " + where + "";
+                cmd.CommandText = "SELECT carno FROM plates WHERE " + where;
                 using (MySqlDataReader r = cmd.ExecuteReader())
                     while (r.Read())
                         result.Add(r.GetString(0));
@@ -57,7 +60,7 @@ namespace Tests
 
             using (var helper = GetDBRequesterConnectionStringHelper())
             {
-                SetOptions("127.0.0.1", 1, "root", "", Db);
+                SetOptions("127.0.0.1", 1, User, Pwd, Db);
                 Assert.Equal(DatabaseStatus.NoLink, CheckDatabase(7));
                 Assert.Equal(0u, Version());
             }
