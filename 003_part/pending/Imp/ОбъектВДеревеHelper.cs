@@ -1,4 +1,6 @@
-namespace ВидеоКлиент.Imp
+using ВидеоКлиент.Imp;
+
+namespace ВидеоКлиент.utils
 {
     /// <summary>
     /// Puts an object into the object tree under its owner, and takes it out again, through the

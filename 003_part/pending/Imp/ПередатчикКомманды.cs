@@ -22,7 +22,7 @@ namespace ВидеоКлиент.Imp
     /// put in front, so the keys grow up the chain until they reach the root (Соединение), which
     /// reads its copy of the server's dictionary and sends the commands.
     /// </summary>
-    public abstract class ПередатчикКомманды : IParamsStorage, IОбъектСоСтрокойНастройки
+    public abstract class ПередатчикКомманды : IParamsStorage, IОбъектСоСтрокойНастройки, IИсточникСигнала
     {
         /// <summary>
         /// Key of the title in Windows-1251, kept beside the older caption keys.
@@ -89,6 +89,20 @@ namespace ВидеоКлиент.Imp
         public virtual NetAddress Host
         {
             get { return передатчик.Host; }
+        }
+
+        Domination.Net.Host IИсточникСигнала.Host
+        {
+            get { return Host; }
+        }
+
+        /// <summary>
+        /// Sources sort by their markers (type, then number).
+        /// </summary>
+        public virtual int CompareTo(object obj)
+        {
+            var другой = obj as IИсточникСигнала;
+            return другой == null ? 1 : Маркер.CompareTo(другой.Маркер);
         }
 
         #region чтение

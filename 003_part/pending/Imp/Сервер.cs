@@ -632,11 +632,5 @@ namespace ВидеоКлиент.Imp
         {
             return Название + " (" + host + ")";
         }
-
-        public int CompareTo(object obj)
-        {
-            var другой = obj as IИсточникСигнала;
-            return другой == null ? 1 : Маркер.CompareTo(другой.Маркер);
-        }
     }
 }
