@@ -18,6 +18,11 @@ namespace ВидеоКлиент.Imp
   public TProject рабочийПроект;
   public ВидеоКлиент.Логика.IМенеджерВидов менеджерВидов;
   public ISynchronizeInvoke synchronizeInvoke;
+  public ISoundManager SoundManager;
+  public Настройки настройки;
+  public Decoders.DecodersManager DecodersManager;
+  public IPCamDescriptionList IPCamDescriptions;
+  public ИнспекторОбъектов ObjectsInspector;
 
   #endregion /// Переменные
  }
