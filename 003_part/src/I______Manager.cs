@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using ВидеоКлиент.utils.Dialogs;
 
-namespace ВидеоКлиент
+namespace ВидеоКлиент.utils.Dialogs
 {
     [ComVisible(false)]
     public interface IДиалогManager : vi.IMessageBoxManager

@@ -65,7 +65,7 @@ namespace ВидеоКлиент
 
 		bool посылалиСтоп;
 
-		IДиалогManager		диалогManager;
+		CommonControls.Dialogs.IДиалогManager		диалогManager;
 		
 		string экспортируемСПРОСервера = null;
 		int экспортируемПРОкамеру = -1;
@@ -225,7 +225,7 @@ namespace ВидеоКлиент
 			System.Collections.ArrayList камеры, System.Collections.ArrayList звуки,
 			System.Collections.ArrayList ужеПодключённыеКамеры, System.Collections.ArrayList ужеПодключённыеЗвуки,
 			Cells.TVideoPanel videopanel, string путьЭкспортаВида,
-			IДиалогManager диалогManager, Decoders.IDecodersManager decodersManager)
+			CommonControls.Dialogs.IДиалогManager диалогManager, Decoders.IDecodersManager decodersManager)
 		{
 			this.диалогManager = диалогManager;
 			this.decodersManager = decodersManager;

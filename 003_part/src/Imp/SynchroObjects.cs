@@ -14,7 +14,7 @@ namespace ВидеоКлиент.Imp
 
   public vi.ILogSystem logSystem;
 
-  public IДиалогManager диалогManager;
+  public CommonControls.Dialogs.IДиалогManager диалогManager;
   public TProject рабочийПроект;
   public ВидеоКлиент.Логика.IМенеджерВидов менеджерВидов;
   public ISynchronizeInvoke synchronizeInvoke;
