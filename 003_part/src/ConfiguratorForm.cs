@@ -90,7 +90,7 @@ namespace ВидеоКлиент
 
          // The default is a single 1x1 grid view named "View", so the configurator never opens
          // with an empty project.
-         var view=new ВидType(Domination.VideoOutput.GridType._1X1, "View", true, 1, 1, 0);
+         var view=new ВидType(Domination.VideoOutput.GridType.RowsByColumns, "View", true, 1, 1);
          root.AddChild(view);
       }
 

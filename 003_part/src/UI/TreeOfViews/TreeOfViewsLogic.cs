@@ -1,0 +1,208 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using commonUtils;
+using MyMenu;
+using vi;
+
+namespace ВидеоКлиент.UI.TreeOfViews
+{
+	/// <summary>
+	/// The views of the logged-in profile: the tree of views read from the project, its favourites
+	/// on the views toolbar (live views, the separator, archive views, the timer button), the views
+	/// context menu, and the tree window of the toolbar's views-tree button.
+	/// </summary>
+	public static class TreeOfViewsLogic
+	{
+		/// <summary>
+		/// Raised with the tree read from the profile before it is shown, so a caller may change it
+		/// (the configurator puts a view into an empty tree).
+		/// </summary>
+		public static event Action<TreeNode<object>> DeserializeTree;
+
+		private static XMLProject project;
+		private static ViewsTree tree;
+		private static FavoritesViews favorites;
+		private static ViewsTreeMenuLogic menuLogic;
+		private static ScrollableToolBox toolBox;
+		private static ToolBarButton timerButton;
+		private static ToolBarButton separator;
+		private static Action onViewsChanged;
+		private static TreeOfViewsPresenter presenter;
+		private static TreeOfViewsUI treeUI;
+
+		/// <summary>The command the views of the menu, toolbar and tree call.</summary>
+		public static ViewCommands Commands { get; set; }
+
+		public static ILogSystem LogSystem { get; set; }
+
+				/// <summary>
+		/// Builds the views of the profile just loaded.
+		/// </summary>
+		/// <param name="локПолитикаБезопасности">the local security policy is on: the tree cannot be edited</param>
+		public static void OnLogin(XMLProject project,
+		                           ViewsTreeProject viewsTreeProject,
+		                           bool вошлиАнонимно,
+		                           bool локПолитикаБезопасности,
+		                           ContextMenu contextMenu_Виды,
+		                           ScrollableToolBox тулБарВидов,
+		                           Action скорректироватьМенюРедактированиеИУдаление,
+		                           Action кнопкаПереключенияВидовПоТаймеру_Обновить,
+		                           ToolBarButton кнопкаПереключенияВидовПоТаймеру,
+		                           МеханизмПереключенияВидовПоТаймеру механизмПереключенияВидовПоТаймеру,
+		                           ToolBarButton разделительРеальныхИАрхивныхВидов)
+		{
+			TreeOfViewsLogic.project = project;
+			toolBox = тулБарВидов;
+			timerButton = кнопкаПереключенияВидовПоТаймеру;
+			separator = разделительРеальныхИАрхивныхВидов;
+			onViewsChanged = () =>
+			{
+				скорректироватьМенюРедактированиеИУдаление();
+				кнопкаПереключенияВидовПоТаймеру_Обновить();
+			};
+
+			var treeRead = new TreeOfViewsSerializer(project, LogSystem, вошлиАнонимно).Deserialize();
+			DeserializeTree?.Invoke(treeRead);
+			tree = new ViewsTree(BuildTree(treeRead));
+
+			favorites = new FavoritesViews(tree, LogSystem);
+			favorites.Deserialize(project);
+			favorites.AddItem += view => FillToolBox();
+			favorites.RemoveItem += view => FillToolBox();
+			favorites.RefreshItem += (oldView, newView) => FillToolBox();
+			viewsTreeProject.Init(tree, favorites);
+
+			menuLogic = new ViewsTreeMenuLogic(contextMenu_Виды, tree, null, ImageIndex, view => Commands?.Open(view), ColorOf, ImageIndex);
+
+			treeUI = null;
+			presenter = null;
+			локПолитика = локПолитикаБезопасности;
+			relogin = () => OnLogin(project, viewsTreeProject, вошлиАнонимно, локПолитикаБезопасности, contextMenu_Виды,
+				тулБарВидов, скорректироватьМенюРедактированиеИУдаление, кнопкаПереключенияВидовПоТаймеру_Обновить,
+				кнопкаПереключенияВидовПоТаймеру, механизмПереключенияВидовПоТаймеру, разделительРеальныхИАрхивныхВидов);
+
+			FillToolBox();
+			onViewsChanged();
+		}
+
+		private static bool локПолитика;
+		private static Action relogin;
+
+		/// <summary>The views changed in the project: the toolbar and menus follow.</summary>
+		public static void Refresh()
+		{
+			if (tree == null)
+				return;
+			FillToolBox();
+			onViewsChanged?.Invoke();
+		}
+
+		/// <summary>A view dropped on the views toolbar becomes a favourite.</summary>
+		public static void AddFavorite(ВидType view)
+		{
+			if (favorites != null && !favorites.Views.Contains(view))
+				favorites.Add(view);
+		}
+
+		/// <summary>Shows or hides the tree of views at the side of the main form.</summary>
+		public static void ShowTree(CommonControls.Dialogs.IДиалогManager dialogManager, bool show)
+		{
+			if (!show)
+			{
+				dialogManager.закрытьДиалогСбоку();
+				return;
+			}
+			treeUI = new TreeOfViewsUI();
+			treeUI.SetLocalSecurityPolitics(локПолитика);
+			presenter = new TreeOfViewsPresenter(treeUI, null, ImageIndex, Commands, () => null, LogSystem, dialogManager);
+			presenter.Init(new TreeOfViewsSerializer(project, LogSystem, false), null);
+			dialogManager.показатьДиалогСбоку(new ДиалогДерева(treeUI), (d, m) =>
+			{
+				// The tree window edits its own copy; saved to the profile, it is read back here.
+				presenter.Save();
+				relogin?.Invoke();
+			});
+		}
+
+		/// <summary>Favourites on the toolbar: live views, then the separator and the archive ones, then the timer button.</summary>
+		private static void FillToolBox()
+		{
+			var buttons = toolBox.Buttons;
+			buttons.Clear();
+			var views = favorites.Views;
+			foreach (var view in views.Where(v => v.вРеальномВремени))
+				buttons.Add(CreateButton(view));
+			if (views.Any(v => !v.вРеальномВремени))
+			{
+				buttons.Add(separator);
+				foreach (var view in views.Where(v => !v.вРеальномВремени))
+					buttons.Add(CreateButton(view));
+			}
+			var index = Math.Min(Math.Max(favorites.ChangeViewOnTimerButtonIndex, 0), buttons.Count);
+			buttons.Insert(index, timerButton);
+		}
+
+		private static ToolBarButton CreateButton(ВидType view)
+		{
+			var button = new ToolBarButton((string)view.имя) { Tag = view, ImageIndex = ImageIndex(view) };
+			return button;
+		}
+
+		/// <summary>The toolbar button of a view opens it.</summary>
+		public static void OnButtonClick(ToolBarButton button)
+		{
+			if (button.Tag is ВидType view)
+				Commands?.Open(view);
+		}
+
+		private static int ImageIndex(ВидType view) => view.вРеальномВремени ? 0 : 1;
+
+		private static Color ColorOf(ВидType view) => view.вРеальномВремени ? SystemColors.ControlText : Color.DarkBlue;
+
+		/// <summary>Folders (their titles) and views of the tree read from the profile.</summary>
+		private static TreeNode<ViewsTree.TreeObject> BuildTree(TreeNode<object> node)
+		{
+			ViewsTree.TreeObject data;
+			if (node.Data is ВидType view)
+				data = new ViewsTree.ViewObject(view);
+			else
+				data = new ViewsTree.FolderObject(node.Data as string ?? string.Empty);
+			var result = new TreeNode<ViewsTree.TreeObject>(data);
+			foreach (var child in node.Children)
+				result.AddDirect(BuildTree(child));
+			return result;
+		}
+	
+		/// <summary>The tree window as a side dialog of the main form.</summary>
+		private class ДиалогДерева : UserControl, CommonControls.Dialogs.IДиалог
+		{
+			private Action<CommonControls.Dialogs.IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение;
+			private CommonControls.Dialogs.IДиалогManager manager;
+
+			public ДиалогДерева(TreeOfViewsUI ui)
+			{
+				ui.Dock = DockStyle.Fill;
+				Controls.Add(ui);
+			}
+
+			public bool Закрыть()
+			{
+				Parent?.Controls.Remove(this);
+				var p = продолжение;
+				продолжение = null;
+				p?.Invoke(this, manager);
+				return true;
+			}
+
+			public void ShowDialog(Control parent, CommonControls.Dialogs.IДиалогManager dialogManager, Action<CommonControls.Dialogs.IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
+			{
+				this.продолжение = продолжение;
+				manager = dialogManager;
+				parent.Controls.Add(this);
+				BringToFront();
+			}
+		}
+	}
+}

@@ -1,0 +1,1618 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CommonControls.Dialogs;
+using Domination.Cells;
+using Domination.Net;
+using Domination.VideoOutput;
+using packetParser;
+using vi;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.UI;
+using ВидеоКлиент.UI.TreeOfViews;
+using ВидеоКлиент.Логика;
+
+namespace ВидеоКлиент
+{
+	/// <summary>
+	/// The client's main form (its main half; the designer half lays out the controls). It joins the
+	/// server and storage dispatchers, the object inspector, the player panel, the views tree and the
+	/// video panels, and carries the program through login, the project and the commands of its
+	/// menu and toolbar. The configurator, TimeSync and the ActiveX control derive from it.
+	/// </summary>
+	public abstract partial class главнаяФорма : vi.IMessageBoxManager
+	{
+		#region controls of the designer half
+
+		/// <summary>Image indexes of the sound button, on and off.</summary>
+		protected const int иконкаЗвука = 11;
+		protected const int иконкаЗвукаВыкл = 12;
+
+		protected System.Windows.Forms.MainMenu mainMenu;
+		protected System.Windows.Forms.MenuItem menuItem_Проект;
+		protected System.Windows.Forms.MenuItem menuItem_СвойстваПроекта;
+		protected System.Windows.Forms.MenuItem menuItem_ЛокСобытия;
+		protected System.Windows.Forms.MenuItem menuItem_ЛокПолитикаБезопасности;
+		protected System.Windows.Forms.MenuItem menuItem_НастройкаПолитикиБезопасности;
+		protected System.Windows.Forms.MenuItem menuItem_СменаПароляПолитикиБезопасности;
+		protected System.Windows.Forms.MenuItem menuItem_Сохранить;
+		protected System.Windows.Forms.MenuItem menuItem_СохранитьКак;
+		protected System.Windows.Forms.MenuItem menuItem_РазделительВПроекте;
+		protected System.Windows.Forms.MenuItem menuItem_Autologin;
+		protected System.Windows.Forms.MenuItem menuItem_Login;
+		protected System.Windows.Forms.MenuItem menuItem_Выход;
+		protected System.Windows.Forms.MenuItem menuItem_Вид;
+		protected System.Windows.Forms.MenuItem menuItem_ВидНовый;
+		protected System.Windows.Forms.MenuItem menuItem_ВидРедактировать;
+		protected System.Windows.Forms.MenuItem menuItem_ВидУдалить;
+		protected System.Windows.Forms.MenuItem menuItem_ВидКопировать;
+		protected System.Windows.Forms.MenuItem menuItem_РазделительВВиде;
+		protected System.Windows.Forms.MenuItem menuItem_Вид_Очистить;
+		protected System.Windows.Forms.MenuItem menuItem_Помощь;
+		protected System.Windows.Forms.MenuItem menuItem_Справка;
+		protected System.Windows.Forms.MenuItem menuItem_РазделительВПомощи;
+		protected System.Windows.Forms.MenuItem menuItem_About;
+		protected System.Windows.Forms.ImageList imageList_дляТулБараКомманд;
+		protected System.Windows.Forms.ImageList imageList_ДляВидов;
+		protected System.Windows.Forms.ContextMenu contextMenu_ИнспектораОбъектов;
+		protected System.Windows.Forms.Splitter разделительРабочегоПространства;
+		protected System.Windows.Forms.Panel panel_менюИТулбаров;
+		protected System.Windows.Forms.Panel panel_тулбоксов;
+		protected System.Windows.Forms.Panel panel_Видов;
+		protected MyMenu.ScrollableToolBox тулБарВидов;
+		protected System.Windows.Forms.Panel panel_Тулбара;
+		protected System.Windows.Forms.ToolBar тулбар;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_разделитель1;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Map;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_ViewsTree;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Панель;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Log;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Снимок;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Print;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Запись;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_TrueSize;
+		protected System.Windows.Forms.ToolBarButton separator;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Sound;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_separator2;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_PlayBack;
+		protected System.Windows.Forms.ToolBarButton toolBarButton_Play;
+		protected MyMenu.MyMenu myMenu2;
+		protected System.Windows.Forms.ContextMenu contextMenu_Виды;
+		protected System.Windows.Forms.ToolBarButton separator1;
+		protected System.Windows.Forms.ToolBarButton разделительРеальныхИАрхивныхВидов;
+		protected System.Windows.Forms.Panel panel_ИнспектораОбъектовИПанелиПроигрывателя;
+		protected ВидеоКлиент.ИнспекторОбъектов инспекторОбъектов;
+		protected System.Windows.Forms.Splitter splitter;
+		protected System.Windows.Forms.Panel panel_Плеера;
+		protected ВидеоКлиент.ПанельПроигрывателя панельПроигрывателя;
+		protected ВидеоКлиент.utils.Ползунок ползунок;
+		protected System.Windows.Forms.Panel panel_X;
+		protected System.Windows.Forms.CheckBox button_KeepRatio;
+		protected System.Windows.Forms.Button button_X;
+		protected System.Windows.Forms.Panel panel_КнопокВИнспекторе;
+		protected ВидеоКлиент.UI.CommandsToolbar inspectorToolbar;
+		protected System.Windows.Forms.Splitter разделительНижний;
+		protected System.Windows.Forms.Panel panel_ДиалогаИИнспектора;
+		protected ВидеоКлиент.utils.Log log;
+		protected System.Drawing.Size Size;
+
+		#endregion
+
+		#region the form and its state
+
+		/// <summary>
+		/// The one main form of the program; the model's classes write to its log through it.
+		/// </summary>
+		public static главнаяФорма ГлавнаяФорма { get; private set; }
+
+		/// <summary>
+		/// The text of a message of the client (Сообщение, StringConsts); the form's resources may
+		/// hold a localized text under the message as its name, else the message itself is shown.
+		/// </summary>
+		public static string res_GetString(string сообщение)
+		{
+			try
+			{
+				var текст = ресурсыСообщений.GetString(сообщение);
+				if (!string.IsNullOrEmpty(текст))
+					return текст;
+			}
+			catch (System.Resources.MissingManifestResourceException) { }
+			return сообщение;
+		}
+
+		static readonly System.Resources.ResourceManager ресурсыСообщений =
+			new System.Resources.ResourceManager(typeof(главнаяФорма));
+
+		protected readonly IУправляемаяФорма управляемаяФорма;
+		protected readonly bool oneInstance;
+		protected readonly string profile;
+		protected readonly IRestarter restarter;
+
+		/// <summary>Title of the program window; a derived form sets its own.</summary>
+		protected string Title;
+
+		protected Настройки настройки;
+		protected string Имя = string.Empty;
+		protected string Пароль = string.Empty;
+		protected bool вошлиАнонимно;
+		/// <summary>True until a name and password were taken from a login or the profile.</summary>
+		protected bool неЗалогинились = true;
+
+		protected СистемныеОбъекты системныеОбъекты;
+		protected TTCPClientList ClientList;
+		protected Clients.TServerList ServerList;
+		protected Decoders.DecodersManager decodersManager;
+		protected PlayerEventListener players;
+		protected ФабрикаСерверов фабрикаСерверов;
+		protected ДиспетчерСерверов диспетчерСерверов;
+		protected Imp.Хранилища.ДиспетчерХранилищ диспетчерХранилищ;
+		protected PresentersManager presentersManager;
+		protected TreeViewPresenter treeViewPresenter;
+		protected AutoSearchServersLogic autoSearchServersLogic;
+		protected GUILogic guiLogic;
+		protected readonly Таймер секундныйТаймер = new Таймер(1000, true);
+		protected МеханизмПереключенияВидовПоТаймеру механизмПереключенияВидовПоТаймеру;
+		protected ДиспетчерОткрытияВидовПоТревоге диспетчерОткрытияВидовПоТревоге;
+		protected ToolBarButton кнопкаПереключенияВидовПоТаймеру;
+		protected ViewsTreeProject viewsTreeProject;
+		protected Button button_ПодключитьВинт;
+		protected Button button_ПодключитьЛокХранилище;
+
+
+		/// <summary>Builders the ActiveX control hands in for parts that live outside this library.</summary>
+		protected Func<Control> CreateExportPanel;
+		protected Func<object> InitSoundFunc;
+		protected Func<bool, string, int, int, int, object> InitOrionConnectionFunc;
+
+		private XMLProject проект;
+		private ВидType вид;
+		private readonly Dictionary<Keys, Tuple<NetAddress, int>> горячиеКлавиши = new Dictionary<Keys, Tuple<NetAddress, int>>();
+
+		#endregion
+
+		#region constructors
+
+		/// <summary>
+		/// For a host without a window of its own (the ActiveX control): the form stands for its
+		/// window itself.
+		/// </summary>
+		protected главнаяФорма()
+			: this(new NullФорма(), false, null, null)
+		{
+			((NullФорма)управляемаяФорма).Stub = this;
+		}
+
+		protected главнаяФорма(IУправляемаяФорма управляемаяФорма)
+			: this(управляемаяФорма, false, null, null)
+		{
+		}
+
+		/// <param name="oneInstance">only one copy of the program may run</param>
+		/// <param name="profile">the user profile to open without asking, or null</param>
+		/// <param name="restarter">restarts the program after settings that need it, or null</param>
+		protected главнаяФорма(IУправляемаяФорма управляемаяФорма, bool oneInstance, string profile, IRestarter restarter)
+		{
+			ГлавнаяФорма = this;
+			this.управляемаяФорма = управляемаяФорма;
+			this.oneInstance = oneInstance;
+			this.profile = profile;
+			this.restarter = restarter;
+			Title = StringConsts.DominationTitle;
+			InitializeComponent();
+			button_ПодключитьВинт = new Button { Size = new Size(18, 16), Location = new Point(80, 0), Text = "H" };
+			button_ПодключитьЛокХранилище = new Button { Size = new Size(18, 16), Location = new Point(104, 0), Text = "L" };
+			button_ПодключитьЛокХранилище.Click += button_ПодключитьЛокХранилище_Click;
+			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьВинт);
+			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьЛокХранилище);
+			кнопкаПереключенияВидовПоТаймеру = new ToolBarButton { Style = ToolBarButtonStyle.ToggleButton, ToolTipText = "Переключать виды по таймеру" };
+			тулБарВидов.ToolBar.ButtonClick += тулБарВидов_ButtonClick;
+			TreeOfViewsLogic.LogSystem = this;
+			TreeOfViewsLogic.Commands = new ViewCommands(вид => сменаВида(вид.имя), редактироватьВид, новыйВид);
+			управляемаяФорма.Closing += главнаяФорма_Closing;
+		}
+
+		#endregion
+
+		#region start, login, profile
+
+		/// <summary>
+		/// Sets the client going: the inner objects, the login (with the given name, or the
+		/// profile's, or asked), then the controls that need the loaded project.
+		/// </summary>
+		public virtual void start(string login, string password)
+		{
+			initInternal(login, password);
+			наляпатьКонтролы();
+			createToolTips();
+			VideoPanel_Start();
+			отметитьТекущийВидВЗаголовке();
+		}
+
+		/// <summary>Stops the client: servers, storages and threads; the project is saved.</summary>
+		public virtual void stop()
+		{
+			секундныйТаймер.Enabled = false;
+			диспетчерОткрытияВидовПоТревоге?.Dispose();
+			autoSearchServersLogic?.Dispose();
+			if (Project != null && Project.Savable)
+				Project.Save();
+			if (диспетчерСерверов != null)
+				foreach (var сервер in диспетчерСерверов.Подключённые.ToList())
+					диспетчерСерверов.отключить(сервер);
+			диспетчерХранилищ?.ВыключитьВсех();
+			VideoPanelsManager?.Dispose();
+			ServerList?.Dispose();
+			ClientList?.Dispose();
+		}
+
+		/// <summary>Logs in again under another name: the servers are dropped and the new profile opened.</summary>
+		public virtual void relogin()
+		{
+			if (Project != null && Project.Savable)
+				Project.Save();
+			закрытьВид();
+			удалитьВсеСервера();
+			неЗалогинились = true;
+			спроситьИмяИоткрытьПрофиль();
+			действияПриЛогине();
+			отметитьТекущийВидВЗаголовке();
+		}
+
+		protected virtual void initInternal(string login, string password)
+		{
+			настройки = new Настройки(Title);
+			создатьВнутреннийОбъекты();
+
+			if (login != null)
+			{
+				Имя = login;
+				Пароль = password ?? string.Empty;
+				вошлиАнонимно = false;
+				неЗалогинились = false;
+				открытьПрофиль(Имя);
+			}
+			else
+				первоначальныйЛогин();
+
+			действияПриЛогине();
+		}
+
+		/// <summary>
+		/// The first login of the program: the profile named on the command line, or the stored
+		/// name and password when logging in automatically, else asked.
+		/// </summary>
+		protected virtual void первоначальныйЛогин()
+		{
+			if (!string.IsNullOrEmpty(profile))
+			{
+				Имя = profile;
+				Пароль = настройки.ПоследнийЛогин == profile ? настройки.ПоследнийПароль ?? string.Empty : string.Empty;
+				неЗалогинились = false;
+				открытьПрофиль(Имя);
+			}
+			else if (настройки.ПоследнийПароль != null && !string.IsNullOrEmpty(настройки.ПоследнийЛогин))
+			{
+				Имя = настройки.ПоследнийЛогин;
+				Пароль = настройки.ПоследнийПароль;
+				неЗалогинились = false;
+				открытьПрофиль(Имя);
+			}
+			else
+				спроситьИмяИоткрытьПрофиль();
+		}
+
+		/// <summary>
+		/// Asks the name and password (ВходDialog refuses an empty name); cancelling it logs in
+		/// anonymously. Then the user's profile is opened.
+		/// </summary>
+		protected virtual void спроситьИмяИоткрытьПрофиль()
+		{
+			using (var входDialog = new ВходDialog(настройки))
+			{
+				if (входDialog.ShowDialog(управляемаяФорма as IWin32Window) == DialogResult.OK)
+				{
+					Имя = входDialog.Имя;
+					Пароль = входDialog.Пароль;
+					вошлиАнонимно = false;
+					настройки.ПоследнийЛогин = Имя;
+				}
+				else
+				{
+					Имя = string.Empty;
+					Пароль = string.Empty;
+					вошлиАнонимно = true;
+				}
+			}
+			неЗалогинились = false;
+			открытьПрофиль(Имя);
+		}
+
+		/// <summary>
+		/// Loads the user's profile into the project and builds the views tree of it.
+		/// </summary>
+		protected virtual void открытьПрофиль(string userName)
+		{
+			((TProject)Project).Load(вошлиАнонимно ? StringConsts.ЛОКАЛЬНЫЙ_ПОЛЬЗОВАТЕЛЬ : userName);
+
+			TreeOfViewsLogic.OnLogin(Project,
+			                         viewsTreeProject,
+			                         вошлиАнонимно,
+			                         LocalSecurityMenuItemEnabled,
+			                         contextMenu_Виды,
+			                         тулБарВидов,
+			                         скорректироватьМенюРедактированиеИУдаление,
+			                         кнопкаПереключенияВидовПоТаймеру_Обновить,
+			                         кнопкаПереключенияВидовПоТаймеру,
+			                         механизмПереключенияВидовПоТаймеру,
+			                         разделительРеальныхИАрхивныхВидов);
+		}
+
+		/// <summary>
+		/// The project of the client: the views tree over the XML profile with the alarm view.
+		/// </summary>
+		protected virtual XMLProject создатьПроект(string path)
+		{
+			viewsTreeProject = new ViewsTreeProject(null);
+			return new ПроектСТрВидом(path, VersionInfo.Instance, viewsTreeProject);
+		}
+
+		/// <summary>
+		/// After a login: the servers' factory takes the user, the profile's settings are applied,
+		/// the profile's servers are connected and the login is logged.
+		/// </summary>
+		protected virtual void действияПриЛогине()
+		{
+			фабрикаСерверов.сменаПользователя(Имя, Пароль);
+			установитьНастройкиИзПрофиля();
+			ConnectServers();
+			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информационное));
+			открытьПервыйВид();
+			OnAfterLogin();
+		}
+
+		/// <summary>Raised after each login, when the profile's servers are being connected.</summary>
+		public event EventHandler AfterLogin;
+
+		protected void OnAfterLogin()
+		{
+			AfterLogin?.Invoke(this, EventArgs.Empty);
+		}
+
+		/// <summary>Connects the servers and storages the profile names.</summary>
+		protected void ConnectServers()
+		{
+			var hosts = new List<Host>();
+			((TProject)Project).GetServerList(ref hosts);
+			foreach (var host in hosts)
+			{
+				var attributes = ((TProject)Project).GetServerAttributes(host);
+				if (attributes != null && !attributes.Checked)
+				{
+					if (host is NetAddress address && диспетчерСерверов.найти(address, СостоянияСерверов.Все) == null)
+						диспетчерСерверов.создатьНеподключённыйСервер(address);
+					continue;
+				}
+				if (host is NetAddress na)
+					подключитьСервер(na);
+				else if (host is PathString path)
+					диспетчерХранилищ.подключитьХранилище(path);
+			}
+		}
+
+		/// <summary>
+		/// Connects the server at the address, or gives the one already connected or connecting.
+		/// </summary>
+		protected IСерверВДиспетчере подключитьСервер(NetAddress address)
+		{
+			var сервер = диспетчерСерверов.найти(address, СостоянияСерверов.Подключаемый | СостоянияСерверов.Подключённый) as IСерверВДиспетчере;
+			if (сервер != null)
+				return сервер;
+			return диспетчерСерверов.подключить(address);
+		}
+
+		/// <summary>Opens the first view of the profile.</summary>
+		private void открытьПервыйВид()
+		{
+			var виды = рабочийПроект.GetViewList(вошлиАнонимно);
+			if (виды.Count == 0)
+				return;
+			сменаВида(виды[0].имя);
+		}
+
+		#endregion
+
+		#region inner objects and controls
+
+		/// <summary>
+		/// The client's objects: the project, the network lists, decoders, the servers' factory and
+		/// dispatcher, the storages' dispatcher, the presenters of the object inspector, the video
+		/// panels and the logic of views by timer and by alarm.
+		/// </summary>
+		protected virtual void создатьВнутреннийОбъекты()
+		{
+			проект = создатьПроект(Helpers.AppDataPath);
+
+			системныеОбъекты = new СистемныеОбъекты
+			{
+				logSystem = this,
+				диалогManager = this,
+				рабочийПроект = (TProject)проект,
+				менеджерВидов = this,
+				synchronizeInvoke = this,
+				настройки = настройки,
+				ObjectsInspector = инспекторОбъектов,
+			};
+
+			ClientList = new TTCPClientList(this, false);
+			ServerList = new Clients.TServerList(this);
+			var decodersFactory = new Decoders.DecodersFactory(this, new MemoryWatcher(), секундныйТаймер, настройки.MaxSkipIFrames);
+			decodersManager = new Decoders.DecodersManager(decodersFactory, this, () => false);
+			системныеОбъекты.DecodersManager = decodersManager;
+			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
+
+			фабрикаСерверов = new ФабрикаСерверов(Имя, Пароль, decodersManager, системныеОбъекты, ClientList, ServerList,
+				new АдаптивнаяПодпискаНаВидео(секундныйТаймер),
+				ServerBiosTimeObserver.Create(проект, this, this, false),
+				ServerTimeObserver.Create(this, this, () => Имя),
+				false);
+			фабрикаСерверов.СозданиеПодключённого += сервер => действияПриПодключенииСервера(сервер);
+
+			treeViewPresenter = new TreeViewPresenter(this);
+			presentersManager = new PresentersManager(this, () => инспекторОбъектов.ВключенАрхивныйВид, инспекторОбъектов, treeViewPresenter);
+			диспетчерСерверов = new ДиспетчерСерверов(фабрикаСерверов, presentersManager);
+			диспетчерСерверов.ПодключениеСервера += сервер =>
+			{
+				if (сервер is Сервер s)
+					OnСерверПодключён?.Invoke(s);
+			};
+			диспетчерСерверов.ОтключениеСервера += сервер =>
+			{
+				if (сервер is Сервер s)
+					OnСерверОтключён?.Invoke(s);
+			};
+			диспетчерХранилищ = new ДиспетчерХранилищ(presentersManager, системныеОбъекты, хранилище => { });
+
+			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
+				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
+
+			var forcedStretch = настройки.ForcedStretchDevices
+				.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
+				.Select(VideoDeviceInfoPattern.Parse).Where(p => p != null).ToList();
+			VideoPanelsManager = new VideoPanelsManager(false, this, forcedStretch, настройки.UseSafeYUVConvertion);
+
+			механизмПереключенияВидовПоТаймеру = new МеханизмПереключенияВидовПоТаймеру(секундныйТаймер,
+				() => рабочийПроект.GetViewList(вошлиАнонимно),
+				() => рабочийПроект.ИндексКнопкиПереключенияВидов, this, this);
+			диспетчерОткрытияВидовПоТревоге = new ДиспетчерОткрытияВидовПоТревоге(this, управляемаяФорма, секундныйТаймер, new SystemTimeService(), this);
+
+			инспекторОбъектов.LogSystem = this;
+			инспекторОбъектов.InitUILogic(проект, this, treeViewPresenter);
+		}
+
+		/// <summary>The machine's clock for the alarm views.</summary>
+		private class SystemTimeService : ITimeService
+		{
+			public DateTime Now => DateTime.Now;
+		}
+
+		/// <summary>
+		/// Puts the controls together once the project is loaded: the main menu on the window, the
+		/// primary video panel, the sizes of the inspector and the log from the user's settings.
+		/// </summary>
+		protected virtual void наляпатьКонтролы()
+		{
+			SuspendLayout();
+			if (управляемаяФорма is Form форма)
+				форма.Menu = mainMenu;
+			else
+			{
+				// Without a window of its own the menu goes on the form's menu bar.
+				myMenu2.Menu = mainMenu;
+			}
+
+			var установки = ((TProject)Project).GetПользовательскиеУстановки();
+			var panel = VideoPanelsManager.CreatePrimaryPanel(установки.Monitor, установки.ГрафУскорение);
+			if (panel is Control control)
+			{
+				control.Dock = DockStyle.Fill;
+				Controls.Add(control);
+				control.BringToFront();
+			}
+
+			guiLogic = new GUILogic(управляемаяФорма, this, panel_ДиалогаИИнспектора, разделительРабочегоПространства,
+				log, разделительНижний, panel_менюИТулбаров, panel as IVideoPanelControl, ползунок,
+				(TProject)Project, this, button_KeepRatio, log.button_KeepRatio);
+
+			button_ПодключитьВинт.Visible = false;
+			ResumeLayout();
+
+			управляемаяФорма.Resize += (sender, e) => guiLogic.Process();
+			применитьПользовательскиеУстановки(установки);
+		}
+
+		/// <summary>The tooltips of the toolbar buttons.</summary>
+		protected virtual void createToolTips()
+		{
+			toolBarButton_Map.ToolTipText = "Карта";
+			toolBarButton_ViewsTree.ToolTipText = "Дерево видов";
+			toolBarButton_Панель.ToolTipText = "Панель объектов";
+			toolBarButton_Log.ToolTipText = "Журнал событий";
+			toolBarButton_Снимок.ToolTipText = "Снимок";
+			toolBarButton_Print.ToolTipText = "Печать";
+			toolBarButton_Запись.ToolTipText = "Запись";
+			toolBarButton_TrueSize.ToolTipText = "Истинный размер";
+			toolBarButton_Sound.ToolTipText = "Звук";
+			toolBarButton_PlayBack.ToolTipText = "Воспроизведение назад";
+			toolBarButton_Play.ToolTipText = "Воспроизведение";
+		}
+
+		/// <summary>Starts drawing of the video panels.</summary>
+		protected virtual void VideoPanel_Start()
+		{
+			VideoPanelsManager.Start();
+		}
+
+		#endregion
+
+		#region properties the derived forms and the model use
+
+		public XMLProject Project => проект;
+		public TProject рабочийПроект => (TProject)проект;
+		public TProject активныйПроект => (TProject)проект;
+		public ВидType Вид => вид;
+		public VideoPanelsManager VideoPanelsManager { get; private set; }
+		public VideoPanelsManager videoPanel => VideoPanelsManager;
+		public Control VideoPanel => VideoPanelsManager?.PrimaryVideoPanel as Control;
+		public ДиспетчерСерверов ДиспетчерСерверов => диспетчерСерверов;
+		public ДиспетчерХранилищ ДиспетчерХранилищ => диспетчерХранилищ;
+		public IUDPClient UDPClient => autoSearchServersLogic?.UdpClient;
+		public IУправляемаяФорма УправляемаяФорма => управляемаяФорма;
+
+		public event СерверHandler OnСерверПодключён;
+		public event СерверHandler OnСерверОтключён;
+		public event Action<Connections.TClient, Buffers.TBuffer> OnImage;
+
+		/// <summary>Searching the network for servers (the UDP hello) is on.</summary>
+		protected bool АвтопоискСерверов
+		{
+			get => фабрикаСерверов.АвтопоискСерверов;
+			set
+			{
+				фабрикаСерверов.АвтопоискСерверов = value;
+				if (value)
+					autoSearchServersLogic.SendHelloMessage();
+				else
+					autoSearchServersLogic.DeleteFoundedServers();
+			}
+		}
+
+		/// <summary>The local security policy menu can be used.</summary>
+		public bool LocalSecurityMenuItemEnabled
+		{
+			get => menuItem_ЛокПолитикаБезопасности.Enabled;
+			set => menuItem_ЛокПолитикаБезопасности.Enabled = value;
+		}
+
+		/// <summary>Nothing in the project may change while logged in anonymously.</summary>
+		public bool ИзмененияРазрешены => !вошлиАнонимно;
+
+		/// <summary>The services the plug-ins and modules ask for.</summary>
+		public ServiceContainer создатьСервисы()
+		{
+			var services = new ServiceContainer();
+			services.AddService(typeof(ILoginManager), this);
+			services.AddService(typeof(IViewManager), this);
+			services.AddService(typeof(IМенеджерВидов), this);
+			services.AddService(typeof(CommonControls.Dialogs.IДиалогManager), this);
+			services.AddService(typeof(ILogSystem), this);
+			services.AddService(typeof(IXmlStorage), проект);
+			services.AddService(typeof(IServersManager), диспетчерСерверов);
+			services.AddService(typeof(IMainMenu), new MainMenuService(mainMenu));
+			services.AddService(typeof(IPropertiesManager), инспекторОбъектов.PropertiesManager);
+			services.AddService(typeof(IContextMenuCommander), инспекторОбъектов.AdditionalContextMenuCommandManager);
+			services.AddService(typeof(Decoders.IDecodersManager), decodersManager);
+			return services;
+		}
+
+		#endregion
+
+		#region servers and storages
+
+		/// <summary>The server came up: its pictures come to this form.</summary>
+		protected virtual void действияПриПодключенииСервера(Сервер сервер)
+		{
+			сервер.setOnImageListener(this);
+		}
+
+		/// <summary>
+		/// What is done for a server switched off or removed: its cameras leave the current view
+		/// and, when removed, the project forgets it.
+		/// </summary>
+		protected void общиеДействияПриВыключенииУдаленииСерверов(Host host, bool удалён)
+		{
+			if (VideoPanelsManager != null)
+				foreach (var cell in VideoPanelsManager.Cells.Where(c => Equals(c.Host, host)).ToList())
+					cell.Clear();
+			if (удалён && проект != null)
+				рабочийПроект.RemoveServer(host);
+		}
+
+		private void удалитьВсеСервера()
+		{
+			foreach (var сервер in диспетчерСерверов.Подключённые.Concat(диспетчерСерверов.Подключаемые).ToList())
+				диспетчерСерверов.удалитьСервер(сервер);
+			foreach (var сервер in диспетчерСерверов.Неподключённые.ToList())
+				диспетчерСерверов.удалитьНеподключённый(сервер);
+			диспетчерХранилищ.УдалитьВсех();
+		}
+
+		void OnImageListener.OnImage(Connections.TClient sender, Buffers.TBuffer buffer)
+		{
+			OnImage?.Invoke(sender, buffer);
+		}
+
+		#endregion
+
+		#region views
+
+		/// <summary>Opens the project's view of that name.</summary>
+		protected void сменаВида(string имяВида)
+		{
+			var новый = рабочийПроект.GetViewAttributes(имяВида);
+			if (новый == null)
+				return;
+			открытьВид(новый);
+		}
+
+		void IМенеджерВидов.сменаВидаНезакрываяДиалоги(string имяВида) => сменаВида(имяВида);
+
+		void IМенеджерВидов.открытьВиртуальныйВид() => открытьВид(new ВидType(GridType.RowsByColumns, "", true, 1, 1));
+
+		void IМенеджерВидов.открытьВиртуальныйВид(ВидType вид) => открытьВид(вид);
+
+		void IМенеджерВидов.закрытьВиртуальныйВид() => закрытьВид();
+
+		/// <summary>
+		/// Lays the view's panels out and puts each of its cameras into its cell.
+		/// </summary>
+		private void открытьВид(ВидType новый)
+		{
+			закрытьВид();
+			вид = новый;
+			настроитьПлеерДляВида(новый);
+			VideoPanelsManager.UpdateCells(новый.Panels);
+			foreach (CellType cell in новый.Cells)
+				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no));
+			OnИзменёнВид();
+		}
+
+		private void закрытьВид()
+		{
+			if (VideoPanelsManager == null)
+				return;
+			foreach (var cell in VideoPanelsManager.Cells)
+				cell.Clear();
+			вид = null;
+		}
+
+		/// <summary>Puts the server's camera into the cell; an error code when it cannot.</summary>
+		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell)
+		{
+			if (cell == null)
+				return ErrorCodes.InvalidValue;
+			var сервер = host is NetAddress na ? диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) as Сервер : null;
+			if (сервер == null)
+				return ErrorCodes.NotConnected;
+			if (номерКамеры < 0 || номерКамеры >= сервер.Видеоустройства.Count)
+				return ErrorCodes.InvalidSourceNo;
+			var камера = сервер.Видеоустройства[номерКамеры];
+			cell.Host = host;
+			cell.SourceNo = номерКамеры;
+			cell.Caption = камера.ToString();
+			сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
+			OnCamAdded(камера, cell);
+			return ErrorCodes.Success;
+		}
+
+		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)
+			=> ((IViewManager)this).добавитьКамеруВВиртуальныйВид(Host.TryParse(host), source, resultCallback);
+
+		ErrorCodes IViewManager.добавитьКамеруВВиртуальныйВид(Host host, int номерКамеры, OperationResultHandler результат)
+		{
+			var cell = VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
+			var result = поставитьКамеруВЯчейку(host, номерКамеры, cell);
+			результат?.Invoke(result);
+			return result;
+		}
+
+		ErrorCodes IViewManager.добавитьКамеруВВид(Host host, int номерКамеры)
+			=> поставитьКамеруВЯчейку(host, номерКамеры, VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty));
+
+		ErrorCodes IViewManager.добавитьКамеруВВид(Host host, int номерКамеры, IVideoCell ячейка, bool подключатьОтключённую, OperationResultHandler результат)
+		{
+			if (подключатьОтключённую && host is NetAddress na)
+				подключитьСервер(na);
+			var result = поставитьКамеруВЯчейку(host, номерКамеры, ячейка ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty));
+			результат?.Invoke(result);
+			return result;
+		}
+
+		ErrorCodes IМенеджерВидов.добавитьКамеруВВид(string host, int source, TVideoCell cell, bool connectDisconnected, OperationResultHandler resultCallback)
+			=> ((IViewManager)this).добавитьКамеруВВид(Host.TryParse(host), source, cell, connectDisconnected, resultCallback);
+
+		ErrorCodes IViewManager.убратьКамеруИзВида(Host host, int номерКамеры)
+		{
+			var cell = VideoPanelsManager.GetCellBySource(номерКамеры, host);
+			if (cell == null)
+				return ErrorCodes.InvalidSourceNo;
+			cell.Clear();
+			return ErrorCodes.Success;
+		}
+
+		ErrorCodes IМенеджерВидов.убратьКамеруИзВида(string host, int source)
+			=> ((IViewManager)this).убратьКамеруИзВида(Host.TryParse(host), source);
+
+		/// <summary>A camera was put into a cell of the view.</summary>
+		protected virtual void OnCamAdded(IВидеовход камера, IVideoCell cell)
+		{
+		}
+
+		/// <summary>The current view changed.</summary>
+		protected virtual void OnИзменёнВид()
+		{
+			отметитьТекущийВидВЗаголовке();
+			скорректироватьМенюРедактированиеИУдаление();
+		}
+
+		/// <summary>The window's title names the program and the current view.</summary>
+		protected virtual void отметитьТекущийВидВЗаголовке()
+		{
+			управляемаяФорма.Text = вид == null || string.IsNullOrEmpty(вид.имя) ? Title : Title + " - " + вид.имя;
+		}
+
+		/// <summary>Editing and deleting a view is offered only for a view of the project.</summary>
+		protected void скорректироватьМенюРедактированиеИУдаление()
+		{
+			var естьВид = вид != null && !вошлиАнонимно && рабочийПроект.GetViewAttributes(вид.имя) != null;
+			menuItem_ВидРедактировать.Enabled = естьВид;
+			menuItem_ВидУдалить.Enabled = естьВид;
+			menuItem_ВидКопировать.Enabled = естьВид;
+			menuItem_ВидНовый.Enabled = !вошлиАнонимно;
+		}
+
+		/// <summary>Views are being switched by timer.</summary>
+		private bool переключениеПоТаймеру;
+
+		/// <summary>
+		/// The timer button shows whether views are switched by timer; it works only when there is
+		/// more than one view to switch between.
+		/// </summary>
+		protected void кнопкаПереключенияВидовПоТаймеру_Обновить()
+		{
+			кнопкаПереключенияВидовПоТаймеру.Enabled = рабочийПроект.GetViewList(вошлиАнонимно).Count > 1;
+			кнопкаПереключенияВидовПоТаймеру.Pushed = переключениеПоТаймеру;
+		}
+
+		private void переключатьВидыПоТаймеру(bool включить)
+		{
+			if (включить == переключениеПоТаймеру)
+				return;
+			переключениеПоТаймеру = включить;
+			if (включить && вид != null)
+				механизмПереключенияВидовПоТаймеру.start(вид);
+			else
+				механизмПереключенияВидовПоТаймеру.stop();
+			кнопкаПереключенияВидовПоТаймеру_Обновить();
+		}
+
+		#endregion
+
+		#region user settings
+
+		/// <summary>The profile's user settings applied to the form: sizes, visibility, search.</summary>
+		protected void установитьНастройкиИзПрофиля()
+		{
+			применитьПользовательскиеУстановки(рабочийПроект.GetПользовательскиеУстановки());
+		}
+
+		protected virtual void применитьПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
+		{
+			фабрикаСерверов.АвтопоискСерверов = установки.АвтопоискСерверов;
+			логикаИзмененияШириныИнспектора(установки);
+			логикаИзмененияВысотыЛога(установки);
+		}
+
+		protected virtual void логикаИзмененияШириныИнспектора(ПользовательскиеУстановкиType установки)
+		{
+			if (guiLogic != null)
+				guiLogic.логикаИзмененияВидимостиИнспектора(установки.ИнспектораОбъектовВидим, установки);
+		}
+
+		protected virtual void логикаИзмененияВысотыЛога(ПользовательскиеУстановкиType установки)
+		{
+			if (guiLogic != null)
+				guiLogic.логикаИзмененияВидимостиЛога(установки.ОкноСобытийВидимо, установки);
+		}
+
+		/// <summary>
+		/// The profile's settings joined with the local security policy: what the policy forbids
+		/// stays off whatever the profile says.
+		/// </summary>
+		protected void совместныеУстановкиПрофиляИЛокПолитикиБезопасности()
+		{
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			if (!LocalSecurityMenuItemEnabled)
+				установки.АвтопоискСерверов = false;
+			применитьПользовательскиеУстановки(установки);
+		}
+
+		protected virtual СвойстваПроекта создатьДиалогСвойствПроекта(ПользовательскиеУстановкиType установки)
+		{
+			return new СвойстваПроекта(установки, this);
+		}
+
+		/// <summary>Switches to the debugging monitor view of the server (live or archive).</summary>
+		protected virtual void перейтиВВидОтладочногоМонитора(Сервер сервер, bool архив)
+		{
+			var вид = new ВидType(GridType.RowsByColumns, сервер.ToString(), !архив, 1, 1);
+			открытьВид(вид);
+			поставитьКамеруВЯчейку(сервер.Host, 0, VideoPanelsManager.Cells.FirstOrDefault());
+		}
+
+		#endregion
+
+		#region menu commands
+
+		protected virtual void menuItem_СвойстваПроекта_Click(object sender, EventArgs e)
+		{
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			using (var диалог = создатьДиалогСвойствПроекта(установки))
+			{
+				if (диалог.ShowDialog(this) != DialogResult.OK)
+					return;
+			}
+			рабочийПроект.SetПользовательскиеУстановки(установки);
+			совместныеУстановкиПрофиляИЛокПолитикиБезопасности();
+		}
+
+		protected virtual void menuItem_ЛокСобытия_Click(object sender, EventArgs e)
+		{
+			показатьДиалогСбоку(new utils.Dialogs.СписокЛокСобытийДиалог(this), null);
+		}
+
+		/// <summary>The local security policy: its dialog of settings (asks the policy's password first).</summary>
+		protected virtual void menuItem_НастройкаПолитикиБезопасности_Click(object sender, EventArgs e)
+		{
+			логикаЛокПолитики.настроить();
+		}
+
+		protected virtual void menuItem_СменаПароляПолитикиБезопасности_Click(object sender, EventArgs e)
+		{
+			логикаЛокПолитики.изменитьПароль();
+		}
+
+		/// <summary>
+		/// Applies a local security policy: what it leaves off (snapshots, recording and export; the
+		/// profile; logging in under another name) is switched off in the menus and toolbar.
+		/// </summary>
+		public void установитьПолитикуБезопасности(ПолитикаБезопасностиНастраиваемая политика)
+		{
+			toolBarButton_Снимок.Enabled = политика.СнимкиЗаписьЭкспорт;
+			toolBarButton_Запись.Enabled = политика.СнимкиЗаписьЭкспорт;
+			toolBarButton_Print.Enabled = политика.СнимкиЗаписьЭкспорт;
+			menuItem_Сохранить.Enabled = политика.Профиль;
+			menuItem_СохранитьКак.Enabled = политика.Профиль;
+			menuItem_СвойстваПроекта.Enabled = политика.Профиль;
+			menuItem_Login.Enabled = политика.ВходВСистему;
+		}
+
+		protected virtual void Сохранить_Click(object sender, EventArgs e)
+		{
+			try
+			{
+				Project.Save();
+			}
+			catch (Exception ex)
+			{
+				logException(ex, "сохранении проекта");
+			}
+		}
+
+		protected virtual void menuItem_СохранитьКак_Click(object sender, EventArgs e)
+		{
+			var диалог = new utils.Dialogs.ПрофильSaveAsDialog(this);
+			показатьДиалогСбоку(диалог, (d, m) =>
+			{
+				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
+					return;
+				var файл = диалог.СохранятьВПользовательскуюПапку
+					? Path.Combine(Helpers.AppDataPath, диалог.Имя + StringConsts.xml_extension)
+					: диалог.ФайлВыбранныйПользователемДляСохранения;
+				try
+				{
+					Project.SaveAs(файл);
+				}
+				catch (Exception ex)
+				{
+					logException(ex, "сохранении профиля " + файл);
+				}
+			});
+		}
+
+		protected virtual void menuItem_Login_Click(object sender, EventArgs e)
+		{
+			relogin();
+		}
+
+		protected virtual void menuItem_Выход_Click(object sender, EventArgs e)
+		{
+			управляемаяФорма.Close();
+		}
+
+		protected virtual void menuItem_НовыйВид_Click(object sender, EventArgs e)
+		{
+			новыйВид(null);
+		}
+
+		protected virtual void menuItem_ВидРедактировать_Click(object sender, EventArgs e)
+		{
+			if (вид != null)
+				редактироватьВид(вид);
+		}
+
+		protected virtual void menuItem_ВидУдалить_Click(object sender, EventArgs e)
+		{
+			if (вид == null)
+				return;
+			if (Question(string.Format("Удалить вид \"{0}\"?", вид.имя), Title, MessageBoxButtons.YesNo) != DialogResult.Yes)
+				return;
+			var имя = (string)вид.имя;
+			закрытьВид();
+			рабочийПроект.RemoveView(имя, рабочийПроект.ИндексКнопкиПереключенияВидов);
+			TreeOfViewsLogic.Refresh();
+			открытьПервыйВид();
+			скорректироватьМенюРедактированиеИУдаление();
+		}
+
+		protected virtual void menuItem_ВидКопировать_Click(object sender, EventArgs e)
+		{
+			if (вид == null)
+				return;
+			var имена = рабочийПроект.GetViewList(вошлиАнонимно).Select(v => (string)v.имя).ToList();
+			var имя = (string)вид.имя + " - копия";
+			for (int i = 2; имена.Contains(имя); i++)
+				имя = (string)вид.имя + " - копия " + i;
+			var копия = new ВидType(вид.Panels[0].Type, имя, вид.вРеальномВремени, вид.Panels[0].Rows, вид.Panels[0].Columns);
+			рабочийПроект.CloneView(вид, копия);
+			TreeOfViewsLogic.Refresh();
+			сменаВида(имя);
+		}
+
+		/// <summary>Clears the cells of the current view: its cameras leave it.</summary>
+		protected virtual void menuItem_Вид_Очистить_Click(object sender, EventArgs e)
+		{
+			if (вид == null)
+				return;
+			foreach (var cell in VideoPanelsManager.Cells)
+				cell.Clear();
+			foreach (CellType cell in вид.Cells.ToList())
+				рабочийПроект.RemoveCell(вид.имя, cell.cell_no);
+		}
+
+		protected virtual void menuItem_Помощь_Click(object sender, EventArgs e)
+		{
+			var справка = Path.Combine(Application.StartupPath, "Help.chm");
+			if (!File.Exists(справка))
+			{
+				MessageBox(string.Format("Файл справки {0} не найден.", справка), Title);
+				return;
+			}
+			Help.ShowHelp(this, справка);
+		}
+
+		protected virtual void menuItem_About_Click(object sender, EventArgs e)
+		{
+			using (var about = new_About())
+				about.ShowDialog(this);
+		}
+
+		protected virtual About new_About()
+		{
+			var about = new About();
+			about.label_Версия.Text = VersionInfo.Instance.ToString();
+			return about;
+		}
+
+		/// <summary>The close button of the inspector panel hides it.</summary>
+		protected virtual void menuItem_Панель_Click(object sender, EventArgs e)
+		{
+			установитьВидимостьИнспектора(!panel_ДиалогаИИнспектора.Visible);
+		}
+
+		/// <summary>Creates a view with the view editor; the new view is opened.</summary>
+		private void новыйВид(Action<ВидType> создан)
+		{
+			var новый = new ВидType(GridType.RowsByColumns, "Вид " + (рабочийПроект.GetViewList(вошлиАнонимно).Count + 1), true, 2, 2);
+			var редактор = new utils.Dialogs.РедакторВидаДиалог(новый, this);
+			показатьДиалогСбоку(редактор, (d, m) =>
+			{
+				if (редактор.dialogResult != DialogResult.OK)
+					return;
+				рабочийПроект.SetView(редактор.Вид);
+				TreeOfViewsLogic.Refresh();
+				создан?.Invoke(редактор.Вид);
+				сменаВида(редактор.Вид.имя);
+			});
+		}
+
+		private void редактироватьВид(ВидType старый)
+		{
+			var редактор = new utils.Dialogs.РедакторВидаДиалог(старый.Сlone(), this);
+			показатьДиалогСбоку(редактор, (d, m) =>
+			{
+				if (редактор.dialogResult != DialogResult.OK)
+					return;
+				рабочийПроект.ReplaceView(старый, редактор.Вид);
+				TreeOfViewsLogic.Refresh();
+				сменаВида(редактор.Вид.имя);
+			});
+		}
+
+		#endregion
+
+		#region toolbar
+
+		/// <summary>The views toolbar: a favourite view opens, the timer button switches views by timer.</summary>
+		private void тулБарВидов_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
+		{
+			if (e.Button == кнопкаПереключенияВидовПоТаймеру)
+				переключатьВидыПоТаймеру(!переключениеПоТаймеру);
+			else
+				TreeOfViewsLogic.OnButtonClick(e.Button);
+		}
+
+		protected virtual void toolBar_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
+		{
+			var button = e.Button;
+			if (button == toolBarButton_Map)
+				показатьКарту();
+			else if (button == toolBarButton_ViewsTree)
+				TreeOfViewsLogic.ShowTree(this, !button.Pushed);
+			else if (button == toolBarButton_Панель)
+				установитьВидимостьИнспектора(!panel_ДиалогаИИнспектора.Visible);
+			else if (button == toolBarButton_Log)
+				log.Visible = !log.Visible;
+			else if (button == toolBarButton_Снимок)
+				снимок();
+			else if (button == toolBarButton_Print)
+				печать();
+			else if (button == toolBarButton_Запись)
+				запись(button.Pushed);
+			else if (button == toolBarButton_TrueSize)
+				истинныйРазмер(button.Pushed);
+			else if (button == toolBarButton_Sound)
+				звук();
+			else if (button == toolBarButton_PlayBack)
+				players.playBack(this, EventArgs.Empty);
+			else if (button == toolBarButton_Play)
+				players.play(this, EventArgs.Empty);
+		}
+
+		/// <summary>The floor plans window.</summary>
+		private void показатьКарту()
+		{
+			new global::Plans.MainWindow().Show();
+		}
+
+		/// <summary>A snapshot of the selected cell into the snapshots folder of the profile.</summary>
+		private void снимок()
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (cell == null || cell.IsEmpty)
+				return;
+			var путь = рабочийПроект.GetПользовательскиеУстановки().ПутьДляСнимков;
+			if (string.IsNullOrEmpty(путь))
+			{
+				MessageBox(res_GetString(Сообщение.ПутьДляСнимковНеЗадан), Title);
+				return;
+			}
+			new МеханизмСозданияСнимка(cell, путь, this, диспетчерСерверов, вид?.вРеальномВремени ?? true,
+				ползунок.Дата, ползунок.Время).сделатьСнимок();
+		}
+
+		private void печать()
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (cell == null || cell.IsEmpty)
+				return;
+			var заголовок = new ВыводНаПринтер.Заголовок { Время = DateTime.Now, Камера = cell.Caption, Сервер = cell.Host?.ToString() };
+			var вывод = new ВыводНаПринтер(cell, заголовок, VideoPanel, this);
+			cell.PrintImage(вывод.печать, 3000);
+		}
+
+		private void запись(bool включить)
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (cell == null || cell.IsEmpty)
+				return;
+			cell.Recorded = включить;
+		}
+
+		private void истинныйРазмер(bool включить)
+		{
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			установки.DrawTrueImageSize = включить;
+			рабочийПроект.SetПользовательскиеУстановки(установки);
+			VideoPanelsManager.SetSettings(установки);
+		}
+
+		private void звук()
+		{
+			var включён = toolBarButton_Sound.ImageIndex == иконкаЗвука;
+			toolBarButton_Sound.ImageIndex = включён ? иконкаЗвукаВыкл : иконкаЗвука;
+			системныеОбъекты.SoundManager?.установитьГромкость(включён ? 0 : рабочийПроект.GetПользовательскиеУстановки().Громкость);
+		}
+
+		#endregion
+
+		#region layout handlers
+
+		protected void установитьВидимостьИнспектора(bool visible)
+		{
+			panel_ДиалогаИИнспектора.Visible = visible;
+			разделительРабочегоПространства.Visible = visible;
+			toolBarButton_Панель.Pushed = visible;
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			guiLogic?.логикаИзмененияВидимостиИнспектора(visible, установки);
+			рабочийПроект.SetПользовательскиеУстановки(установки);
+		}
+
+		private void разделительРабочегоПространства_SplitterMoved(object sender, SplitterEventArgs e)
+		{
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			guiLogic?.разделительРабочегоПространства_SplitterMoved(установки);
+			рабочийПроект.SetПользовательскиеУстановки(установки);
+		}
+
+		private void разделительНижний_SplitterMoved(object sender, SplitterEventArgs e)
+		{
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			guiLogic?.разделительНижний_SplitterMoved(установки);
+			рабочийПроект.SetПользовательскиеУстановки(установки);
+		}
+
+		private void log_VisibleChanged(object sender, EventArgs e)
+		{
+			разделительНижний.Visible = log.Visible;
+			toolBarButton_Log.Pushed = log.Visible;
+			if (проект == null)
+				return;
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			guiLogic?.логикаИзмененияВидимостиЛога(log.Visible, установки);
+			рабочийПроект.SetПользовательскиеУстановки(установки);
+		}
+
+		private void инспекторОбъектов_СменаАктивногоЭлементаВПанелиСвойств(object sender, SelectedGridItemChangedEventArgs e)
+		{
+			menuItem_Сохранить.Enabled = Project?.Savable ?? false;
+		}
+
+		private void инспекторОбъектов_СменаАктивногоЭлементаВДеревеОбъектов(object sender, CollectionChangeEventArgs e)
+		{
+			if (e.Element is IОбъектСМаркером объект && VideoPanelsManager != null)
+			{
+				var маркер = объект.Маркер;
+				var cell = VideoPanelsManager.GetCellBySource(маркер.Номер, маркер.Host);
+				if (cell != null)
+					VideoPanelsManager.SelectedCell = cell;
+			}
+		}
+
+		private void инспекторОбъектов_СменаОтношенияРазмераПанелиСвойств(object sender, EventArgs e)
+		{
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			if (вид == null || вид.вРеальномВремени)
+				установки.ОтношениеРазмеровДереваОбъектовИПанелиСвойствReal = инспекторОбъектов.ОтношениеРазмераПанелиСвойств;
+			else
+				установки.ОтношениеРазмеровДереваОбъектовИПанелиСвойствArch = инспекторОбъектов.ОтношениеРазмераПанелиСвойств;
+			рабочийПроект.SetПользовательскиеУстановки(установки);
+		}
+
+		/// <summary>A camera dragged from the inspector onto a video panel goes into the cell under the mouse.</summary>
+		protected void VideoPanel_DragEnter(object sender, DragEventArgs e)
+		{
+			e.Effect = e.Data.GetDataPresent(typeof(TreeNode)) ? DragDropEffects.Copy : DragDropEffects.None;
+		}
+
+		private void инспекторОбъектов_DragDrop(object sender, DragEventArgs e)
+		{
+			// A dragged view or camera dropped back on the inspector is not moved.
+			e.Effect = DragDropEffects.None;
+		}
+
+		/// <summary>A view dragged onto the views toolbar becomes a favourite.</summary>
+		private void тулБарВидов_DragEnter(object sender, DragEventArgs e)
+		{
+			e.Effect = e.Data.GetDataPresent(typeof(ВидType)) ? DragDropEffects.Copy : DragDropEffects.None;
+		}
+
+		private void тулБарВидов_DragDrop(object sender, DragEventArgs e)
+		{
+			if (e.Data.GetData(typeof(ВидType)) is ВидType видДляИзбранного)
+				TreeOfViewsLogic.AddFavorite(видДляИзбранного);
+		}
+
+		/// <summary>Closing the window stops the client; the project is saved.</summary>
+		protected virtual void главнаяФорма_Closing(object sender, CancelEventArgs e)
+		{
+			if (e.Cancel)
+				return;
+			stop();
+		}
+
+		#endregion
+
+		#region alarms (IУправление, IТревожныйВидService)
+
+		private readonly HashSet<IОбъектСОповещением> оповещатели = new HashSet<IОбъектСОповещением>();
+
+		void IУправление.подписатьсяНаИзменениеФильтров(IОбъектВДереве obj)
+		{
+			if (obj is INotifyPropertyChanged notify)
+				notify.PropertyChanged += (sender, e) =>
+				{
+					if (вид != null && obj is IОбъектСМаркером объект)
+						рабочийПроект.RemoveFilter(вид.имя, объект.Маркер);
+				};
+		}
+
+		void IУправление.вызватьДиалогНовогоУстройства(Imp.Hardware.IODevices ioDevices)
+		{
+			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), null);
+		}
+
+		/// <summary>The notifier's alarms reach the form (once per notifier).</summary>
+		void IУправление.настроитьСигналTревоги(IОбъектСОповещением оповещатель)
+		{
+			if (оповещатели.Contains(оповещатель))
+				return;
+			((IУправление)this).настроитьСигналTревогиБезусловно(оповещатель);
+		}
+
+		/// <summary>The notifier's alarms reach the form, set up anew even when they did before.</summary>
+		void IУправление.настроитьСигналTревогиБезусловно(IОбъектСОповещением оповещатель)
+		{
+			оповещатель.Тревога -= оповещатель_Тревога;
+			оповещатель.ТревогаДляActiveX -= оповещатель_ТревогаДляActiveX;
+			оповещатель.Тревога += оповещатель_Тревога;
+			оповещатель.ТревогаДляActiveX += оповещатель_ТревогаДляActiveX;
+			оповещатели.Add(оповещатель);
+		}
+
+		/// <summary>An alarm: its event is logged and its alarm sound played.</summary>
+		private void оповещатель_Тревога(IОбъектСОповещением оповещатель, ТревогаEventArgs args)
+		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new ТревогаHandler(оповещатель_Тревога), оповещатель, args);
+				return;
+			}
+			if (args.Событие != null)
+				log_добавитьСобытие(args.Событие);
+			var сигнал = оповещатель.СигналTревоги;
+			if (string.IsNullOrEmpty(сигнал) || !File.Exists(сигнал))
+				return;
+			try
+			{
+				new System.Media.SoundPlayer(сигнал).Play();
+			}
+			catch (Exception ex)
+			{
+				logException(ex, res_GetString(Сообщение.ОшибкаПриРаботеСоЗвуком));
+			}
+		}
+
+		/// <summary>An alarm for the ActiveX host; the control overrides it.</summary>
+		protected virtual void оповещатель_ТревогаДляActiveX(IОбъектСОповещением оповещатель, ТревогаEventArgs args)
+		{
+		}
+
+		void Imp.События.IТревожныйВидService.Выводить(int номерЯчейки, МаркерИсточника номерКамеры)
+		{
+			поставитьКамеруВЯчейку(номерКамеры.Host, номерКамеры.Номер, VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки));
+		}
+
+		/// <summary>Clears the alarm view's cell; an expanded cell is left unless unconditionally.</summary>
+		bool Imp.События.IТревожныйВидService.ОчиститьЯчейку(int номерЯчейки, bool безусловно)
+		{
+			var cell = VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки);
+			if (cell == null || (!безусловно && cell.Expanded))
+				return false;
+			cell.Clear();
+			return true;
+		}
+
+		#endregion
+
+		#region ILogSystem, ILoginManager, ICursorManager, IHotKeysManager
+
+		public void log_добавитьСобытие(Событие событие)
+		{
+			if (log.InvokeRequired)
+			{
+				log.BeginInvoke(new Action<Событие>(log_добавитьСобытие), событие);
+				return;
+			}
+			log.добавитьСобытие(событие);
+		}
+
+		public void logException(Exception e, string actionDescription)
+		{
+			log_добавитьСобытие(new Событие("Ошибка при " + actionDescription + ": " + e.Message, ТипСобытияEnum.Ошибка));
+		}
+
+		string ILoginManager.Name => Имя;
+		string ILoginManager.Password => Пароль;
+
+		public void setWaitCursor()
+		{
+			Cursor = Cursors.WaitCursor;
+			VideoPanelsManager?.SetCursor(Cursors.WaitCursor);
+		}
+
+		public void setNormalCursor()
+		{
+			Cursor = Cursors.Default;
+			VideoPanelsManager?.SetCursor(Cursors.Default);
+		}
+
+		public Keys GetHotKey(NetAddress host, int id) => рабочийПроект.getHotKey(host, id);
+
+		public void SetHotKey(NetAddress host, int id, Keys oldKey, Keys newKey)
+		{
+			if (oldKey != Keys.None)
+				горячиеКлавиши.Remove(oldKey);
+			рабочийПроект.setHotKey(host, id, newKey);
+			if (newKey != Keys.None)
+				горячиеКлавиши[newKey] = Tuple.Create(host, id);
+		}
+
+		public void RemoveHotKey(NetAddress host, int id, Keys key)
+		{
+			горячиеКлавиши.Remove(key);
+			рабочийПроект.removeHotKey(host, id);
+		}
+
+		public ICollection<Keys> СписокГорячихКлавиш => горячиеКлавиши.Keys;
+
+		#endregion
+
+		#region dialogs and message boxes (IДиалогManager, IMessageBoxManager)
+
+		private IДиалог диалогСбоку;
+		private IДиалог диалог;
+
+		/// <summary>
+		/// Shows the dialog at the side in place of the inspector; false while another side dialog
+		/// is open and does not close.
+		/// </summary>
+		public bool показатьДиалогСбоку(IДиалог новыйДиалог, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
+		{
+			if (диалогСбоку != null && !диалогСбоку.Закрыть())
+				return false;
+			диалогСбоку = новыйДиалог;
+			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = false;
+			if (!panel_ДиалогаИИнспектора.Visible)
+				установитьВидимостьИнспектора(true);
+			новыйДиалог.Dock = DockStyle.Fill;
+			новыйДиалог.ShowDialog(panel_ДиалогаИИнспектора, this, (d, m) =>
+			{
+				if (диалогСбоку == d)
+					диалогСбоку = null;
+				panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
+				продолжение?.Invoke(d, m);
+			});
+			return true;
+		}
+
+		public void закрытьДиалогСбоку()
+		{
+			диалогСбоку?.Закрыть();
+		}
+
+		/// <summary>Shows the dialog over the middle of the form.</summary>
+		public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase новыйДиалог, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
+		{
+			if (диалог != null && !диалог.Закрыть())
+				return false;
+			диалог = новыйДиалог;
+			новыйДиалог.Location = new Point(Math.Max(0, (Width - новыйДиалог.Width) / 2), Math.Max(0, (Height - новыйДиалог.Height) / 2));
+			новыйДиалог.ShowDialog(this, this, (d, m) =>
+			{
+				if (диалог == d)
+					диалог = null;
+				продолжение?.Invoke(d, m);
+			});
+			новыйДиалог.BringToFront();
+			return true;
+		}
+
+		public void закрытьДиалог()
+		{
+			диалог?.Закрыть();
+		}
+
+		public int PanelWidth => panel_ДиалогаИИнспектора.Width;
+
+		public Icon Icon => управляемаяФорма.Icon;
+
+		public void MessageBox(string message, string caption)
+		{
+			System.Windows.Forms.MessageBox.Show(this, message, caption);
+		}
+
+		public DialogResult Question(string message, string caption, MessageBoxButtons buttons)
+		{
+			return System.Windows.Forms.MessageBox.Show(this, message, caption, buttons);
+		}
+
+		public DialogResult Question(string message, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+		{
+			return System.Windows.Forms.MessageBox.Show(this, message, caption, buttons, icon);
+		}
+
+		/// <summary>Asks after the current message is handled; the answer goes to the callback.</summary>
+		public void QuestionAsync(string message, string caption, MessageBoxButtons buttons, Action<DialogResult> callback)
+		{
+			BeginInvoke(new Action(() =>
+			{
+				var answer = Question(message, caption, buttons);
+				callback?.Invoke(answer);
+			}));
+		}
+
+		#endregion
+
+		#region player and cells (the ActiveX control's calls)
+
+		public delegate void настроитьПлеерHandler(Логика.ЛогикаПлеера логикаПлеера);
+
+		/// <summary>An archive view opened: its player logic is set up.</summary>
+		public event настроитьПлеерHandler НастройкаПлеера;
+
+		/// <summary>The archive view closed: its player logic is torn down.</summary>
+		public event настроитьПлеерHandler РасстройкаПлеера;
+
+		private Логика.ЛогикаПлеера логикаПлеера;
+
+		/// <summary>The player follows the newest record.</summary>
+		public bool ВключенМеханизмПереходаКПоследнейЗаписи
+		{
+			get => логикаПлеера?.ВключенМеханизмПереходаКПоследнейЗаписи ?? false;
+			set
+			{
+				if (логикаПлеера != null)
+					логикаПлеера.ВключенМеханизмПереходаКПоследнейЗаписи = value;
+			}
+		}
+
+		/// <summary>The player's panel and slider are shown for an archive view only.</summary>
+		private void настроитьПлеерДляВида(ВидType новый)
+		{
+			var архив = новый != null && !новый.вРеальномВремени;
+			if (архив && логикаПлеера == null)
+			{
+				логикаПлеера = new Логика.ЛогикаПлеера(players, панельПроигрывателя, ползунок, null, this);
+				НастройкаПлеера?.Invoke(логикаПлеера);
+			}
+			else if (!архив && логикаПлеера != null)
+			{
+				РасстройкаПлеера?.Invoke(логикаПлеера);
+				логикаПлеера = null;
+			}
+			ползунок.Visible = архив;
+			panel_Плеера.Visible = архив;
+			splitter.Visible = архив;
+			инспекторОбъектов.ВключенАрхивныйВид = архив;
+		}
+
+		/// <summary>The profile logs in by itself at start.</summary>
+		public bool AutoLogin
+		{
+			get => рабочийПроект.GetПользовательскиеУстановки().AutoLogin;
+			set
+			{
+				var установки = рабочийПроект.GetПользовательскиеУстановки();
+				установки.AutoLogin = value;
+				рабочийПроект.SetПользовательскиеУстановки(установки);
+			}
+		}
+
+		public void поставитьZoom(IVideoCell cell) => VideoPanelsManager.ExpandedCell = cell;
+
+		public void убратьZoom() => VideoPanelsManager.ExpandedCell = null;
+
+		/// <summary>The cell is emptied and the view of the project forgets its camera.</summary>
+		public void выключитьЯчейкуИОтвязатьОтКамеры(IVideoCell cell)
+		{
+			cell.Clear();
+			if (вид != null && !вид.Виртуальный)
+				рабочийПроект.RemoveCell(вид.имя, cell.CellNo);
+		}
+
+		/// <summary>A cell of the alarm view is forgotten by the project.</summary>
+		public void стеретьИзПроектаИДиспетчераТрВида(IVideoCell cell)
+		{
+			if (проект is ПроектСТрВидом && вид != null && вид.имя == ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД)
+				рабочийПроект.RemoveCell(вид.имя, cell.CellNo);
+		}
+
+		#endregion
+
+		#region members the model and the ActiveX control call
+
+		/// <summary>Zooms the selected cell in (a test of the panel's zoom).</summary>
+		public void test_VideoPanel_Zoom()
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (cell != null)
+				cell.Zoomed = !cell.Zoomed;
+		}
+
+		/// <summary>The export command of the player panel.</summary>
+		public void menuItem_Экспорт_Click(object sender, EventArgs e)
+		{
+			var панель = CreateExportPanel?.Invoke();
+			if (панель is IДиалог экспорт)
+				показатьДиалогСбоку(экспорт, null);
+		}
+
+		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>
+		public void setOEMmode(string title)
+		{
+			if (string.IsNullOrEmpty(title))
+				return;
+			StringConsts.DominationTitle = title;
+			Title = title;
+			отметитьТекущийВидВЗаголовке();
+		}
+
+		/// <summary>Settings of another program name (the host's) are used instead of the client's own.</summary>
+		public void impersonateSettings(string programName)
+		{
+			настройки = new Настройки(programName);
+			системныеОбъекты.настройки = настройки;
+		}
+
+		public bool ИнспекторВидим
+		{
+			get => panel_ДиалогаИИнспектора.Visible;
+			set => установитьВидимостьИнспектора(value);
+		}
+
+		public bool ПанельСвойствВидима
+		{
+			get => инспекторОбъектов.ПанельСвойствВидима;
+			set => инспекторОбъектов.ПанельСвойствВидима = value;
+		}
+
+		public bool КнопкаЗакрытьПанельСвойствВидима
+		{
+			get => button_X.Visible;
+			set => button_X.Visible = value;
+		}
+
+		public void установитьВидимостьИнспектора(bool visible, bool сохранить) => установитьВидимостьИнспектора(visible);
+		public void установитьВидимостьПанелиСвойств(bool visible) => ПанельСвойствВидима = visible;
+		public void установитьВидимостьКнопкиЗакрытьПанелиСвойств(bool visible) => КнопкаЗакрытьПанельСвойствВидима = visible;
+
+		#endregion
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using System.ComponentModel.Design;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Domination.Plugins;
+using vi;
+using ВидеоКлиент;
+using ВидеоКлиент.Логика;
+
+namespace Domination
+{
+	/// <summary>
+	/// The client program: the managed window with the client form in it, the modules and the
+	/// plug-ins of the Plugins folder beside the program.
+	/// </summary>
+	static class Program
+	{
+		/// <summary>
+		/// The client's protected packet constants, as the ActiveX control hands them on before start.
+		/// </summary>
+		static readonly byte[] serializationBuf = { 192, 10, 16, 3, 1, 8, 6, 8, 11, 13, 10, 11, 0, 0, 0, 0 };
+
+		[STAThread]
+		static void Main(string[] args)
+		{
+			Thread.CurrentThread.Name = "GUI Thread";
+			Application.EnableVisualStyles();
+
+			var управляемаяФорма = new УправляемаяФорма();
+			var клиентскаяФорма = new КлиентскаяФорма(управляемаяФорма, false, args.Length > 0 ? args[0] : null, null);
+			клиентскаяФорма.Dock = DockStyle.Fill;
+			управляемаяФорма.Controls.Add(клиентскаяФорма);
+			управляемаяФорма.CreateControl();
+
+			packetParser.ProtectedConsts.Deserialize(serializationBuf);
+
+			клиентскаяФорма.start(null, null);
+			управляемаяФорма.Проект = клиентскаяФорма.рабочийПроект;
+
+			var modules = new ModulesManager(new Tuple<string, Func<IServiceProvider, IDisposable>, bool>[0]);
+			var services = клиентскаяФорма.создатьСервисы();
+			services.AddService(typeof(IModulesConfigurator), modules);
+			modules.Init(services);
+
+			Action<string, Exception> onError = (where, ex) =>
+				клиентскаяФорма.log_добавитьСобытие(new Событие("Ошибка при " + where + ": " + ex.Message, ТипСобытияEnum.Ошибка));
+			var plugins = new PluginsManager(services, onError, Assembly.GetExecutingAssembly().GetName().Version);
+			plugins.ReadDirectory(Application.StartupPath);
+			plugins.InitPlugins(message => клиентскаяФорма.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Информационное)));
+
+			Application.Run(управляемаяФорма);
+
+			plugins.Dispose();
+			modules.Dispose();
+			клиентскаяФорма.Dispose();
+		}
+	}
+}
