@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using ВидеоКлиент.utils.Dialogs;
 
-namespace ВидеоКлиент.utils.Dialogs
+namespace ВидеоКлиент
 {
     [ComVisible(false)]
     public interface IДиалогManager : vi.IMessageBoxManager

@@ -783,7 +783,8 @@ namespace ВидеоКлиент.Imp
             set
             {
                 PTZBaudrateWithoutRestartRequest = value;
-                системныеОбъекты.диалогManager.QuestionAsync(string.Format(главнаяФорма.res_GetString(Сообщение.НеобходимПерезапуск), this), ToLongNameString());
+                системныеОбъекты.диалогManager.QuestionAsync(string.Format(главнаяФорма.res_GetString(Сообщение.НеобходимПерезапуск), this), ToLongNameString(),
+                    System.Windows.Forms.MessageBoxButtons.YesNo, ответ => { if (ответ == System.Windows.Forms.DialogResult.Yes) Reboot(); });
             }
         }
 

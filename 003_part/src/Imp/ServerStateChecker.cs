@@ -20,13 +20,13 @@ namespace ВидеоКлиент.Imp
     {
         private readonly Сервер server;
         private readonly ILogSystem logSystem;
-        private readonly IДиалогManager диалогManager;
+        private readonly CommonControls.Dialogs.IДиалогManager диалогManager;
         private readonly DelayedAction checkAction;
         private readonly DelayedAction<BitArray> reportDisconnect;
         private BitArray reportedLowSpeedMask = new BitArray(4);
         private BitArray reportedDisconnectedMask = new BitArray(4);
 
-        public ServerStateChecker(Сервер server, ILogSystem logSystem, IДиалогManager диалогManager)
+        public ServerStateChecker(Сервер server, ILogSystem logSystem, CommonControls.Dialogs.IДиалогManager диалогManager)
         {
             this.server = server;
             this.logSystem = logSystem;
@@ -126,7 +126,7 @@ namespace ВидеоКлиент.Imp
                     reportedLowSpeedMask = lowSpeed;
 
                     string message = GetNames(lowSpeed) + " подключен к оборудованию, скорость работы которого менее 1 Гбит/сек. Это может привести к нестабильному получению данных с камер.";
-                    диалогManager.QuestionAsync(message, server.ToLongNameString());
+                    диалогManager.QuestionAsync(message, server.ToLongNameString(), System.Windows.Forms.MessageBoxButtons.OK, result => { });
                 }
             }
         }
@@ -138,7 +138,7 @@ namespace ВидеоКлиент.Imp
                 return;
             reportedDisconnectedMask = disconnectMask;
             string message = GetNames(disconnectMask) + " не подключен.";
-            диалогManager.QuestionAsync(message, server.ToLongNameString());
+            диалогManager.QuestionAsync(message, server.ToLongNameString(), System.Windows.Forms.MessageBoxButtons.OK, result => { });
         }
 
 

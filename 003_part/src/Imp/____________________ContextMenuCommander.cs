@@ -64,7 +64,7 @@ namespace ВидеоКлиент.Imp
                 найденныйСервер, getUDPClient(), системныеОбъекты.logSystem);
 
             // The side dialog is closed through its manager when it finishes.
-            Action<IДиалог, IДиалогManager> закрытьДиалог = (s, m) => m.закрытьДиалогСбоку();
+            Action<IДиалог, CommonControls.Dialogs.IДиалогManager> закрытьДиалог = (s, m) => m.закрытьДиалогСбоку();
             системныеОбъекты.диалогManager.показатьДиалогСбоку(конфигурированиеНайденногоСервера, закрытьДиалог);
         }
     }

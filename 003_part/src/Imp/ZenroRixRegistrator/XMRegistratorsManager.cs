@@ -148,7 +148,7 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
         public void ПодключитьРегистратор(
             int firstChannelNumber, IPCamDescription desc, string ip, string login, string pass)
         {
-            IДиалогManager диалогManager = _системныеОбъекты.диалогManager;
+            var диалогManager = _системныеОбъекты.диалогManager;
             var channels = new List<string>();
             foreach (IВидеовход video in _видеоустройства)
             {
