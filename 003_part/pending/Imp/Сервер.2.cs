@@ -788,6 +788,30 @@ namespace ВидеоКлиент.Imp
             }
         }
 
+        /// <summary>
+        /// The rate ADAM modules work at on the COM port (the factory check sets the same).
+        /// </summary>
+        public const int BaudrateАдам = 9600;
+
+        public void проверитьBaudrate(МаркерИсточника маркер, string причина)
+        {
+            проверитьBaudrate(BaudrateАдам, маркер, причина);
+        }
+
+        /// <summary>
+        /// A device on the COM port needs the given rate: if the port runs at another, the user is
+        /// asked whether to change it (which restarts the server).
+        /// </summary>
+        public void проверитьBaudrate(int нужнаяСкорость, МаркерИсточника маркер, string причина)
+        {
+            int скорость = PTZBaudrate;
+            if (скорость == нужнаяСкорость)
+                return;
+            string текст = string.Format("{0} ({1}) нужна скорость COM-порта {2} бод, а сейчас {3}. Изменить?", причина, маркер, нужнаяСкорость, скорость);
+            системныеОбъекты.диалогManager.QuestionAsync(текст, ToLongNameString(), System.Windows.Forms.MessageBoxButtons.YesNo,
+                ответ => { if (ответ == System.Windows.Forms.DialogResult.Yes) PTZBaudrate = нужнаяСкорость; });
+        }
+
         public int PTZBaudrateWithoutRestartRequest
         {
             get { return получитьНастройкуInt("ptz.baudrate"); }

@@ -85,6 +85,7 @@ namespace ВидеоКлиент.Imp.Hardware
         public uint МаскаКонтактов
         {
             get { return контакты.МаскаКонтактов; }
+            set { контакты.МаскаКонтактов = value; }
         }
 
         /// <summary>
