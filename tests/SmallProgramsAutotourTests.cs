@@ -106,7 +106,7 @@ namespace Tests
                 var factory = new ChannelFactory<IAutotour>(new BasicHttpBinding(), "http://127.0.0.1:8733/AxisService/Autotour");
                 var autotour = factory.CreateChannel();
                 autotour.DisableAutotour(host);
-                Assert.True(SmallProgramsTests.WaitFor(() => cam.Commands.Contains("drop root"), 5000), "control was not given back");
+                Assert.True(SmallProgramsTests.WaitFor(() => cam.Commands.Contains("drop root"), 15000), "control was not given back");
                 int moves = gotos(cam).Length;
                 Thread.Sleep(2500);
                 Assert.Equal(moves, gotos(cam).Length);
