@@ -7,7 +7,7 @@ namespace Domination.VideoOutput
     /// </summary>
     public enum ImageTransformationType
     {
-        [Description("Нет")] None,
+        [Description("Нет")] NoTransformation,
         [Description("Поворот 90")] Rotation90,
         [Description("Поворот 180")] Rotation180,
         [Description("Поворот 270")] Rotation270

@@ -525,7 +525,7 @@ namespace Buffers
 
         public string GetStatistic()
         {
-            return Utils.SizeConverter.convert ( used ) ?? "";
+            return global::Utils.SizeConverter.convert ( used ) ?? "";
         }
 
 

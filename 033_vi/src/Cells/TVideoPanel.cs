@@ -310,7 +310,7 @@ namespace Cells
             get { return synchronizeInvoke.InvokeRequired; }
         }
 
-        internal void beginInvokeFromDrawThread(Delegate d, object[] args)
+        internal void beginInvokeFromDrawThread(Delegate d, params object[] args)
         {
             synchronizeInvoke.BeginInvoke(d, args);
         }

@@ -119,7 +119,7 @@ namespace Cells {
                     cell.directDrawDevice,
                     context.MaxCaptionSurfaceRect.Width,
                     context.MaxCaptionSurfaceRect.Height,
-                    ref useYUV);
+                    ref useYUV, false);
                 setColorKey(CaptionSurface, context.TextColorKey);
                 RedrawIconsSurface = true;
             }
@@ -138,7 +138,7 @@ namespace Cells {
                     cell.directDrawDevice,
                     context.MaxCaptionSurfaceRect.Width,
                     context.MaxCaptionSurfaceRect.Height,
-                    ref useYUV);
+                    ref useYUV, false);
                 setColorKey(CaptionSurface, context.TextColorKey);
                 RedrawCaptionSurface = true;
             }
@@ -155,7 +155,7 @@ namespace Cells {
                     cell.directDrawDevice,
                     context.MaxTimeCaptionSurfaceRect.Width,
                     context.MaxTimeCaptionSurfaceRect.Height,
-                    ref useYUV);
+                    ref useYUV, false);
                 setColorKey(TimeCaptionSurface, context.TextColorKey);
                 RedrawTimeSurface = true;
             }
@@ -171,7 +171,7 @@ namespace Cells {
                     cell.directDrawDevice,
                     context.MaxDateCaptionSurfaceRect.Width,
                     context.MaxDateCaptionSurfaceRect.Height,
-                    ref useYUV);
+                    ref useYUV, false);
                 setColorKey(DateCaptionSurface, context.TextColorKey);
                 RedrawDateSurface = true;
             }

@@ -5,9 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DirectDrawInterfaces;
 using vi;
-using 
-
-Domination.DrawingWrapper;
 using Domination.Drawing;
 using Domination.VideoOutput;
 
@@ -69,7 +66,7 @@ namespace Cells
             // True from Windows XP (5.1) onward, e.g. 6.1 gives true and 5.0 gives false.
             bool useSafeDrawRectangle = os.Version.Major > 5 || (os.Version.Major == 5 && os.Version.Minor >= 1);
             bool useSystemMemory = isNVR;
-            var videoPanelParameters = new VideoPanel.VideoPanelHardwareSettings
+            var videoPanelParameters = new vi.VideoPanel.VideoPanelHardwareSettings
                                            {
                                                SurfacesAllocation = surfacesAllocation,
                                                MaxTextureSize = MaxTextureSize,

@@ -8,7 +8,6 @@ using vi;
 using 
 
 DirectDrawInterfaces;
-using Domination.DrawingWrapper;
 using Domination.Drawing;
 using Domination.VideoOutput;
 using Domination.Net;

@@ -102,7 +102,7 @@ namespace Clients
 
 			switch (buffer.PacketType)
 			{
-				case EPacketType.ptText:
+				case EPacketType.ptCommand:
 				{
 					// A text packet whose first byte is 7 is a login. Other commands are processed
 					// only after a login has set Security.

@@ -323,7 +323,7 @@ namespace Clients
 			TPacket packet = null;
 			using (TimedLock lck = TimedLock.Lock(Storage_SyncRoot))
 			{
-				packet = storage.Reader.GetNewFrame(out bof);
+				packet = storage.Reader.GetNewFrame(ref bof);
 			}
 			if (bof == 1)
 				FlowFlag = false;

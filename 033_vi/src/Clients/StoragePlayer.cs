@@ -589,7 +589,7 @@ namespace Clients
 			uint sec = Buffer.ImageHeader.time;
 			// speed is read from OutBuffer and is scaled in 40 ms steps. For example, time 100
 			// with speed 5 gives 200 ms and a lastFrameTime of 100200.
-			uint ms = this.OutBuffer.ImageHeader.speed * 40;
+			uint ms = (uint)(this.OutBuffer.ImageHeader.speed * 40);
 			Interlocked.Exchange(ref lastFrameTime, sec * 1000L + ms);
 			this.ПозицияПлеера = sec;
 			this.calcNowValue(sec, ms);

@@ -40,7 +40,7 @@ namespace Clients
         protected NamedReaderWriterLock syncRoot;
         private readonly ILogSystem logSystem;
 
-        protected IStorageFolder storageFolder;
+        protected internal IStorageFolder storageFolder;
 
         #region vars & const
 
@@ -312,7 +312,7 @@ namespace Clients
                     var last = (uint)*(DWORD*)(pStart + 12);
                     var index = (uint)*(DWORD*)(pStart + 16);
                     var tickCount = (uint)*(DWORD*)(pStart + 20);
-                    var type = (BYTE)*(pStart + 24);
+                    var type = (BYTE)(*(pStart + 24));
 
                     // A source of 0 in a record is reported as 300, the same value GetDaysList
                     // gives every day record.
@@ -421,7 +421,7 @@ namespace Clients
             {
                 try
                 {
-                    return new StorageSegmentFilesInfo(new StorageIndexFileName(file));
+                    return new StorageSegmentFilesInfo(new StorageIndexFileName(file), null, null);
                 }
                 catch (Exception e)
                 {

@@ -403,7 +403,7 @@ namespace Clients
             using (var lock1 = TimedLock.Lock(ControllerList.SyncRoot))
             {
                 if (Connected)
-                    foreach (var ctrl in ControllerList)
+                    foreach (THWController ctrl in ControllerList)
                         SendCommand(12, String.Format("{0}", 401 + ctrl.Addr));  // отписаться от контроллера
 
                 ControllerList.Clear();
@@ -418,7 +418,7 @@ namespace Clients
             using (var lock1 = TimedLock.Lock(ControllerList.SyncRoot))
             {
                 if (Connected)
-                    foreach (var ctrl in ControllerList)
+                    foreach (THWController ctrl in ControllerList)
                         SendCommand(11, String.Format("{0}", 401 + ctrl.Addr));  // подписаться на контроллер
             }
         }

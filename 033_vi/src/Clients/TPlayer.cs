@@ -707,8 +707,7 @@ namespace Clients
                 case packetParser.EPacketType.ptVA:
                 {
                 	this.ПозицияПлеера = buf.ImageHeader.time;
-                    if (this.VideoAnalytics != null)
-                        this.VideoAnalytics(this, new VideoAnalyticsEvent(buf.buffer, buf.DataSize));
+                    TControlClient.OnVideoAnalitics(buf, this, this.VideoAnalytics);
             		FACKPacketCounter++;
                     break;
                 }
@@ -717,7 +716,7 @@ namespace Clients
                         if (frameDownCounter > 0) frameDownCounter--;                        
                         
                         uint t = OutBuffer.ImageHeader.time; 
-                        uint ms = OutBuffer.ImageHeader.speed * 40;
+                        uint ms = (uint)(OutBuffer.ImageHeader.speed * 40);
                         System.Threading.Interlocked.Exchange(ref lastFrameTime, t * 1000L + ms);
                         this.ПозицияПлеера = t;
                         calcNowValue(t, ms);

@@ -89,9 +89,9 @@ namespace Clients
 			{
 				// An unconnected or non-IP socket reports IPAddress.Any with port 0 rather than
 				// null.
-				if (!Connected) return new IPEndPoint(IPAddress.Any, 0);
+				if (!Connected) return new IPEndPoint(System.Net.IPAddress.Any, 0);
 				var localEndoint = socket.LocalEndPoint as IPEndPoint;
-				return localEndoint ?? new IPEndPoint(IPAddress.Any, 0);
+				return localEndoint ?? new IPEndPoint(System.Net.IPAddress.Any, 0);
 			}
 		}
 

@@ -340,13 +340,19 @@ namespace Clients
     public delegate void ReadConfigurationDelegate(string property, string value);
 
     /// <summary>
-    /// None plays normally; IFrames and AllFrames choose which frames go out during export.
+    /// None plays normally; IFrames and AllFrames choose which frames go out during export. The
+    /// later members are the other names the callers give the same modes.
     /// </summary>
     public enum ExportModeEnum
     {
         None,
         IFrames,
-        AllFrames
+        AllFrames,
+        NotExporting = None,
+        No = None,
+        обычный = None,
+        Some_iFramesAndDeltasBeatween = None,
+        экспортРежим = AllFrames,
     }    
     
     /// <summary>
@@ -359,6 +365,11 @@ namespace Clients
         /// </summary>
         event Action<StorageIndexFileName,Domination.Net.PathString> AddFile;
         event Action<StorageIndexFileName, Domination.Net.PathString> RemoveFile;
+
+        /// <summary>
+        /// The folder of the storage.
+        /// </summary>
+        Domination.Net.PathString Folder { get; }
 
         /// <summary>
         /// Текущие сегменты хранилища

@@ -52,7 +52,11 @@ namespace Codecs
         JCS_RGB,		/* red/green/blue as specified by the RGB_RED, RGB_GREEN, RGB_BLUE, and RGB_PIXELSIZE macros */
         JCS_YUVH2V2,	/* Y/Cb/Cr (also known as YUV), subsampling: H2V2 */
         JCS_YUVH2V1,	/* Y/Cb/Cr (also known as YUV), subsampling: H2V1 */
-        JCS_IYUV
+        JCS_IYUV,
+        /* the names the decoders give the same layouts */
+        JCS_RGB32 = JCS_RGB,
+        JCS_YCbCr = JCS_YUVH2V2,
+        JCS_YCCK = JCS_IYUV
     }
 	#endregion
 

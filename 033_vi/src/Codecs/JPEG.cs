@@ -39,6 +39,14 @@ namespace Codecs
 		public static extern int j_copy(IntPtr outbuf, IntPtr inbuf, int bytes_in_row, int rows, int pitch_out,
 			int pitch_in, int scalefator);
 
+		/// <summary>
+		/// Copies bytes as one row.
+		/// </summary>
+		public unsafe static int j_copy(void* outbuf, void* inbuf, int bytes)
+		{
+			return j_copy(outbuf, inbuf, bytes, 1, 0, 0, 1);
+		}
+
 		[DllImport("jpeglib.dll")]
 		internal unsafe static extern int j_yuv_output(IntPtr input_buf, IntPtr output_buf, int use_width,
 			int use_height, int real_height, int inpitch, int outpitch, int scalefactor);

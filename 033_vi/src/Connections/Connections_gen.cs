@@ -507,7 +507,7 @@ namespace Connections
                 packet = new TPacket(Command, null, 0, Key, EPacketType.ptCommand);
             return packet;
         }
-        public void SendStringPacket(EPacketType pt, string Str, byte Command)
+        public void SendStringPacket(EPacketType pt, string Str, byte Command = 0)
         {
             TPacket packet = MakeStringPacket(pt, Str, Command, FKey);
 

@@ -60,7 +60,7 @@ namespace Decoders
 
         protected override void ResetBuffer()
         {
-            DahuaLib.PlayM4_ResetBuffer(this.Port, (uint)DahuaLib.BUF_TYPE.BUF_AUDIO_RENDER);
+            DahuaLib.PlayM4_ResetBuffer(this.Port, (uint)BUF_TYPE.BUF_AUDIO_RENDER);
         }
 
         public override string ToString()

@@ -133,7 +133,7 @@ namespace Decoders
 
 				// The bitmap array is pinned only while native code writes into it; the handle is
 				// freed when the using block ends.
-				using ( GCHandle gch = GCHandle.Alloc( bmpBuf.data, GCHandleType.Pinned ).WhenOutOfScope( h => h.Free() ) )
+				using ( var gch = GCHandle.Alloc( bmpBuf.data, GCHandleType.Pinned ).WhenOutOfScope( h => h.Free() ) )
 				{
 					IntPtr bufferPointer = Marshal.UnsafeAddrOfPinnedArrayElement( bmpBuf.data, 0);
 					TJpeg.j_copy_h2v2_and_swap_CrCb(bufferPointer, pBuf, pFrameInfo.nWidth, pFrameInfo.nHeight, bmpBuf.Pitch, pFrameInfo.nWidth);

@@ -81,7 +81,7 @@ namespace Decoders
 					return;
 				}
 
-				using (GCHandle gch = GCHandle.Alloc(bmpBuf.data, GCHandleType.Pinned).WhenOutOfScope(h => h.Free()))
+				using (var gch = GCHandle.Alloc(bmpBuf.data, GCHandleType.Pinned).WhenOutOfScope(h => h.Free()))
 				{
 					IntPtr bufferPointer = Marshal.UnsafeAddrOfPinnedArrayElement(bmpBuf.data, 0);
 					TJpeg.j_copy_h2v2_and_swap_CrCb(bufferPointer, pBuf, pFrameInfo.nWidth, pFrameInfo.nHeight, bmpBuf.Pitch, pFrameInfo.nWidth);

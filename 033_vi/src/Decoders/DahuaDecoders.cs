@@ -158,7 +158,7 @@ namespace Decoders
         public static extern int PlayM4_GetBufferValue(uint nPort, int nBufType);
 
         [DllImport("dhplay.dll", EntryPoint = "PLAY_ResetBuffer")]
-        public static extern int PlayM4_ResetBuffer(uint nPort, int nBufType);
+        public static extern int PlayM4_ResetBuffer(uint nPort, uint nBufType);
 
         [DllImport("dhplay.dll", EntryPoint = "PLAY_SetDecCBStream")]
         public static extern bool PlayM4_SetDecCBStream(uint nPort, STREAM_TYPE nStream);
@@ -680,8 +680,8 @@ namespace Decoders
                                                 _waitingClient.OutBuffer.ImageHeader.source,
                                                 PacketTypeHelper.IsVideo(
                                                     _waitingClient.OutBuffer.PacketType)
-                                                    ? ТипИсточникаEnum.Видео
-                                                    : ТипИсточникаEnum.Аудио);
+                                                    ? ТипИсточникаEnum.video
+                                                    : ТипИсточникаEnum.audio);
 
                         logSystem.log_добавитьСобытие(new Событие(ex.Message, ТипСобытияEnum.ОшибкаВСистеме, loc1));
                         logSystem.logException(ex, "Постановка отложенного кадра в очередь на декодирование");

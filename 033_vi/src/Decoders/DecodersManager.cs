@@ -209,7 +209,7 @@ namespace Decoders
         МаркерИсточника marker = new МаркерИсточника(
             client.Host,
             источникИзБуфера,
-            packetParser.PacketTypeHelper.IsVideo(client.OutBuffer.PacketType) ? ТипИсточникаEnum.HardwareVideoCamera : ТипИсточникаEnum.SoftwareAudioCamera);
+            packetParser.PacketTypeHelper.IsVideo(client.OutBuffer.PacketType) ? ТипИсточникаEnum.video : ТипИсточникаEnum.audio);
         logSystem.log_добавитьСобытие(
             new Событие(
               e.Message,

@@ -50,7 +50,7 @@ namespace Decoders
 	/// <summary>
 	/// Watches decoders whose native player stopped handing out frames.
 	/// </summary>
-	public interface IStopedDecodersController
+	public interface IStopedDecodersController : IDisposable
 	{
 		void Add(MPEG4AsyncDecoderBase decoder);
 		void Remove(MPEG4AsyncDecoderBase decoder);

@@ -423,7 +423,7 @@ namespace Decoders
 					catch (ProPlay4LibException e)
 					{	// на случай если AddClient запишет в буфер более чем возможно
 
-						МаркерИсточника маркерИсточника = new МаркерИсточника(_waitingClient.Host, _waitingClient.OutBuffer.ImageHeader.source, PacketTypeHelper.IsVideo(_waitingClient.OutBuffer.PacketType) ? ТипИсточникаEnum.ИсточникВидеоДанных : ТипИсточникаEnum.ИсточникСиновныхФаулДанных);
+						МаркерИсточника маркерИсточника = new МаркерИсточника(_waitingClient.Host, _waitingClient.OutBuffer.ImageHeader.source, PacketTypeHelper.IsVideo(_waitingClient.OutBuffer.PacketType) ? ТипИсточникаEnum.video : ТипИсточникаEnum.audio);
 						logSystem.log_добавитьСобытие(new Событие(e.Message, ТипСобытияEnum.ОшибкаВСистеме, маркерИсточника, null));
 						logSystem.logException(e, "Постановка отложенного кадра в очередь на декодирование");
 						// The packet is restored so that the Clear below releases it through

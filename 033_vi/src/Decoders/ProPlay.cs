@@ -101,7 +101,7 @@ namespace Decoders
         /// <param name="nPort"></param>
         /// <returns></returns>
         [DllImport("HikPlayM4.dll", EntryPoint = "Hik_PlayM4_ResetBuffer")]
-        public static extern int PlayM4_ResetBuffer(uint nPort, int nBufType);
+        public static extern int PlayM4_ResetBuffer(uint nPort, uint nBufType);
 
 
 

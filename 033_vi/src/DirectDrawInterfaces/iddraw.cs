@@ -86,7 +86,7 @@ namespace DirectDrawInterfaces
 		UInt32 GetPalette();
 		UInt32 GetPixelFormat(out DDPIXELFORMAT pixelFormat);
 		UInt32 GetSurfaceDesc(out DDSURFACEDESC2 surfaceDesc);
-		UInt32 Initialize(DirectDraw directDraw, ref DDSURFACEDESC2 surfaceDesc);
+		UInt32 Initialize(IDirectDraw7 directDraw, ref DDSURFACEDESC2 surfaceDesc);
 		UInt32 IsLost();
 		/// <summary>
 		/// Every successful Lock has to be matched by an Unlock. While the surface is locked,

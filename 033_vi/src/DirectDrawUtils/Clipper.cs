@@ -43,7 +43,8 @@ namespace DirectDrawUtils
 		{
 			if (clipper != null)
 			{
-				Marshal.ReleaseComObject(clipper);
+				if (Marshal.IsComObject(clipper))
+					Marshal.ReleaseComObject(clipper);
 				clipper = null;
 			}
 		}

@@ -207,7 +207,8 @@ namespace DirectDrawUtils
         {
             if (directDraw != null)
             {
-                Marshal.ReleaseComObject(directDraw);
+                if (Marshal.IsComObject(directDraw))
+                    Marshal.ReleaseComObject(directDraw);
                 directDraw = null;
             }
         }

@@ -524,7 +524,10 @@ namespace DirectDrawUtils
 
 		public void Dispose()
 		{
-			Marshal.ReleaseComObject( surface );
+			if (Marshal.IsComObject(surface))
+				Marshal.ReleaseComObject( surface );
+			else
+				(surface as IDisposable)?.Dispose();
 		}
 
         /// <summary>

@@ -47,12 +47,12 @@ namespace packetParser
     /// </summary>
     public static class PacketTypeHelper
     {
-        public static bool IsVideoPRO(EPacketType t)
+        public static bool IsVideoPRO(this EPacketType t)
         {
             return t == EPacketType.ptPROIFrame || t == EPacketType.ptPRODeltaFrame;
         }
 
-        public static bool IsPRO(EPacketType t)
+        public static bool IsPRO(this EPacketType t)
         {
             return IsVideoPRO(t) || t == EPacketType.ptPROAudioFrame;
         }
@@ -60,7 +60,7 @@ namespace packetParser
         /// <summary>
         /// H.264 of IP cameras: main and sub stream, and the packets of many deltas.
         /// </summary>
-        public static bool IsVideoGarnelio(EPacketType t)
+        public static bool IsVideoGarnelio(this EPacketType t)
         {
             switch (t)
             {
@@ -75,54 +75,54 @@ namespace packetParser
             return false;
         }
 
-        public static bool IsH265(EPacketType t)
+        public static bool IsH265(this EPacketType t)
         {
             return t >= EPacketType.ptH265IFrame && t <= EPacketType.ptH265OneSubDeltaPacket;
         }
 
-        public static bool IsDahuaI(EPacketType t)
+        public static bool IsDahuaI(this EPacketType t)
         {
             return t == EPacketType.ptDahuaIFrame || t == EPacketType.ptDahuaInvertedIFrame || t == EPacketType.ptDahuaIFrameNew;
         }
 
-        public static bool IsDahuaDelta(EPacketType t)
+        public static bool IsDahuaDelta(this EPacketType t)
         {
             return t == EPacketType.ptDahuaDeltaFrame || t == EPacketType.ptDahuaDeltaFrameNew;
         }
 
-        public static bool IsDahuaNew(EPacketType t)
+        public static bool IsDahuaNew(this EPacketType t)
         {
             return t == EPacketType.ptDahuaIFrameNew || t == EPacketType.ptDahuaDeltaFrameNew;
         }
 
-        public static bool IsVideoDahua(EPacketType t)
+        public static bool IsVideoDahua(this EPacketType t)
         {
             return IsDahuaI(t) || IsDahuaDelta(t);
         }
 
-        public static bool IsDahua(EPacketType t)
+        public static bool IsDahua(this EPacketType t)
         {
             return IsVideoDahua(t) || t == EPacketType.ptDahuaAudioFrame;
         }
 
-        public static bool IsVideo(EPacketType t)
+        public static bool IsVideo(this EPacketType t)
         {
             return t == EPacketType.ptJpeg || t == EPacketType.ptMSJpeg
                 || IsVideoPRO(t) || IsVideoGarnelio(t) || IsH265(t) || IsVideoDahua(t);
         }
 
-        public static bool IsIPCamSound(EPacketType t)
+        public static bool IsIPCamSound(this EPacketType t)
         {
             return t == EPacketType.ptAxisAudio;
         }
 
-        public static bool IsSound(EPacketType t)
+        public static bool IsSound(this EPacketType t)
         {
             return t == EPacketType.ptGSM || t == EPacketType.ptPROAudioFrame
                 || t == EPacketType.ptDahuaAudioFrame || IsIPCamSound(t);
         }
 
-        public static bool IsIFrame(EPacketType t)
+        public static bool IsIFrame(this EPacketType t)
         {
             switch (t)
             {
@@ -136,13 +136,13 @@ namespace packetParser
             return IsDahuaI(t);
         }
 
-        public static bool IsOneDelta(EPacketType t)
+        public static bool IsOneDelta(this EPacketType t)
         {
             return t == EPacketType.ptAVOneDeltaPacket || t == EPacketType.ptAVOneSubDeltaPacket
                 || t == EPacketType.ptH265OneDeltaPacket || t == EPacketType.ptH265OneSubDeltaPacket;
         }
 
-        public static bool IsDelta(EPacketType t)
+        public static bool IsDelta(this EPacketType t)
         {
             switch (t)
             {
@@ -156,7 +156,7 @@ namespace packetParser
             return IsOneDelta(t) || IsDahuaDelta(t);
         }
 
-        public static bool IsSubstream(EPacketType t)
+        public static bool IsSubstream(this EPacketType t)
         {
             switch (t)
             {

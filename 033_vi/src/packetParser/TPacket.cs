@@ -78,6 +78,21 @@ namespace packetParser{
             }
             xorData(buffer,Key);
         }
+        /// <summary>
+        /// A packet of the given type without a command byte: header, then the data (zeros when
+        /// Data is null), XORed with the exchange key.
+        /// </summary>
+        public unsafe TPacket(byte* Data, int DataSize, uint Key, EPacketType pt) {
+            bufCapacity = dataSize = DataSize + packetConsts.PHEADERSIZE;
+            buffer = new byte[bufCapacity];
+            packetConsts.magic.CopyTo(buffer, 0);
+            BitConverter.GetBytes((int)pt).CopyTo(buffer, 8);
+            BitConverter.GetBytes(DataSize).CopyTo(buffer, 12);
+            if (Data != null)
+                for (int i = 0; i < DataSize; i++)
+                    buffer[packetConsts.PHEADERSIZE + i] = Data[i];
+            xorData(buffer, Key);
+        }
         public unsafe TPacket(byte Command, byte* Data, int DataSize, uint Key, EPacketType pt) {
             bufCapacity = dataSize = DataSize + packetConsts.PHEADERSIZE + 1;
             buffer = new byte[bufCapacity];

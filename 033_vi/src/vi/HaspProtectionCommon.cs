@@ -127,6 +127,16 @@ namespace vi
         Dahua = 44,
         Samsung = 45,
         Onvif = 46,
+        XMReg = 47,
+        XMReg_multicast = 48,
+        XMReg_Channel = 49,
+        XMReg_Channel_multicast = 50,
+        Dahua_Reg = 51,
+        Dahua_Channel = 52,
+        DominationDahua_Encoder = 53,
+        DominationDahua_Channel = 54,
+        Beward_BD_873_M = 55,
+        Beward_BD09_ = 56,
     }
 
     /// <summary>
@@ -135,6 +145,7 @@ namespace vi
     /// </summary>
     public enum IPCamMediaType
     {
+        NONE = -1,
         Jpeg = 0,
         MJpeg = 1,
         AXIS_DET = 2,
@@ -267,5 +278,21 @@ namespace vi
 
         [Description("Измерение температуры"), Порядок(20)]
         HikFever = 35,
+
+        /// <summary>
+        /// An event whose kind is told by its description text (see VideoAnalyticsEventFactory).
+        /// </summary>
+        [Порядок(99)]
+        Custom = 25,
+    }
+
+    /// <summary>
+    /// Priorities of a record piece (RecordPiece.Priority): plain recording is 0.
+    /// </summary>
+    public static class RecordingPriority
+    {
+        public const uint Signal = 1;
+        public const uint Alarm = 2;
+        public const uint Analitics = 3;
     }
 }

@@ -51,7 +51,7 @@ namespace vi
                 //если пусто, то создаем свежий объект
                 try
                 {
-                    p = new TPacket(null, datasize, 0, EPacketType.ptMSJpeg);
+                    p = new TPacket((byte*)null, datasize, 0, EPacketType.ptMSJpeg);
                 }
                 catch
                 {
@@ -62,7 +62,7 @@ namespace vi
             {
                 fixed (byte* pp = p.buffer)
                 {
-                    *(int*) ((pp + 8)) = (int) EPacketType.ptZippedJpeg;
+                    *(int*) ((pp + 8)) = (int) EPacketType.ptMSJpeg;
                     *(int*) (pp + 12) = datasize;
                 }
             }

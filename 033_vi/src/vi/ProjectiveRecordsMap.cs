@@ -148,7 +148,7 @@ namespace vi
                 i * ДЛИНА_КУСОЧКА_ЗАПИСИ_В_ПОЛЗУНКЕ, record.Priority == RecordingPriority.Signal,
                 record.Priority == RecordingPriority.Alarm, record.Priority == RecordingPriority.Analitics);
             Маркер рядом_с_есть = null;
-            if (Utils.InRange(i, this.маркеры))
+            if (commonUtils.Utils.InRange(i, this.маркеры))
             {
                 рядом_с_есть = маркеры[i];
             }
@@ -174,7 +174,7 @@ namespace vi
             for (int last = start + duration, t = start; t < last; t += ДЛИНА_КУСОЧКА_ЗАПИСИ_В_ПОЛЗУНКЕ)
             {
                 int i = t / ДЛИНА_КУСОЧКА_ЗАПИСИ_В_ПОЛЗУНКЕ;
-                if (Utils.InRange(i, маркеры))
+                if (commonUtils.Utils.InRange(i, маркеры))
                 {
                     маркеры[i] = null;
                 }

@@ -12,7 +12,7 @@ namespace vi
     /// </summary>
     public class RecordsMap : IRecordsMap
     {
-        private static readonly Func<uint?, uint?, uint?> MaxFunc = Utils.Lift<uint>(Math.Max);
+        private static readonly Func<uint?, uint?, uint?> MaxFunc = commonUtils.Utils.Lift<uint>(Math.Max);
         // ReSharper disable once PossibleNullReferenceException
         public IRecordPiece First { get { var node = list.First; if (node == null) return null; return node.Value; } }
         public IRecordPiece Last { get { var node = list.Last; if (node == null) return null; return node.Value; } }

@@ -34,6 +34,8 @@ namespace vi
 
             private StorageIndex index;
 
+            public PathString Folder { get { return path; } }
+
             public event Action<StorageIndexFileName, PathString> AddFile;
             public event Action<StorageIndexFileName, PathString> RemoveFile;
 

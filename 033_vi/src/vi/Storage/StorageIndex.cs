@@ -150,14 +150,14 @@ namespace vi.Storage
         {
             StorageIndex index = null;
             var walker = new StorageFolderWalkthroughLogic(logSystem, new DateChecker(DateTime.MinValue), fileSystem, cancellationToken);
-            bool processedAsSingleFolder = walker.ProcessStorageFolder(path, ref index);
-            LogStatic("processedAsSingleFolder " + path + " " + processedAsSingleFolder);
+            walker.ProcessStorageFolder(path, ref index);
+            LogStatic("processedAsStorageFolder " + path);
             // A version 0 folder whose walk produced no year/month/day children is read again as
             // one flat folder.
             if(version == 0 && index != null && !index.Root.HasChildren)
             {
                 LogStatic("processedAsSingleFolder version == 0 && index != null && !index.Root.HasChildren " + path);
-                processedAsSingleFolder = walker.ProcessSingleFolder(path, ref index);
+                walker.ProcessSingleFolder(path, ref index);
             }
             return index;
         }
