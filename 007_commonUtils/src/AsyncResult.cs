@@ -17,6 +17,7 @@ namespace commonUtils
         private int completedState = statePending;
         private ManualResetEvent asyncWaitHandle;
         private Exception exception;
+        private readonly object sync = new object();
 
         public AsyncResultNoResult(AsyncCallback asyncCallback, object state)
         {
@@ -24,14 +25,34 @@ namespace commonUtils
             this.asyncState = state;
         }
 
+        /// <summary>
+        /// The first completion counts; a later one (a caller that completes again after a
+        /// failure) is ignored.
+        /// </summary>
         public void SetAsCompleted(Exception exception, bool completedSynchronously)
         {
-            this.exception = exception;
-            int prevState = Interlocked.Exchange(ref completedState,
-                completedSynchronously ? stateCompletedSynchronously : stateCompletedAsynchronously);
-            if (prevState != statePending)
-                throw new InvalidOperationException("You can set a result only once");
+            if (complete(() => this.exception = exception, completedSynchronously))
+                signal();
+        }
 
+        /// <summary>
+        /// Stores the outcome and marks the operation done, unless it was done already.
+        /// </summary>
+        protected bool complete(Action store, bool completedSynchronously)
+        {
+            lock (sync)
+            {
+                if (completedState != statePending)
+                    return false;
+                store();
+                Thread.VolatileWrite(ref completedState,
+                    completedSynchronously ? stateCompletedSynchronously : stateCompletedAsynchronously);
+            }
+            return true;
+        }
+
+        protected void signal()
+        {
             if (asyncWaitHandle != null)
                 asyncWaitHandle.Set();
 
@@ -95,8 +116,8 @@ namespace commonUtils
 
         public void SetAsCompleted(TResult result, bool completedSynchronously)
         {
-            this.result = result;
-            base.SetAsCompleted(null, completedSynchronously);
+            if (complete(() => this.result = result, completedSynchronously))
+                signal();
         }
 
         public new TResult EndInvoke()
