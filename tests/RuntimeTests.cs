@@ -170,5 +170,44 @@ namespace Tests
                 .decode(new MemoryStream(new byte[] { 0x00, 0x00 }), output);
             Assert.Equal(8, output.Length);
         }
+
+        [Fact]
+        public void ProjectFileKeepsServersViewsCellsAndUserSettings()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "rt-project-" + Guid.NewGuid() + ".xml");
+            try
+            {
+                var host = Domination.Net.Host.TryParse("127.0.0.1:7000");
+                var project = new XMLProject(file, new Version(1, 0), new XMLProject.Defaults { Timegap = 80 });
+                project.Load("оператор");
+                project.SetServer(new ServerAttributes(host, true, Domination.Net.PathString.Empty, false));
+                project.SetView(new ВидType(Domination.VideoOutput.GridType.Grid_15, "Двор", true, 1, 1));
+                project.SetCell("Двор", new CellType(2, host, 3, 40, true));
+                project.Settings.LastActiveView = "Двор";
+                project.Save();
+
+                var loaded = new XMLProject(file, new Version(1, 0), new XMLProject.Defaults { Timegap = 80 });
+                loaded.Load("оператор");
+                var servers = new List<Domination.Net.Host>();
+                Assert.Equal(1, loaded.GetServerList(ref servers));
+                Assert.Equal(host, servers[0]);
+                var view = loaded.GetViewList(false).Single();
+                Assert.Equal("Двор", (string)view.имя);
+                Assert.Equal(Domination.VideoOutput.GridType.Grid_15, view.Panels[0].Type);
+                CellType cell;
+                Assert.True(loaded.GetCellAttributes("Двор", 2, out cell));
+                Assert.Equal(3, cell.source);
+                Assert.Equal(40, cell.timegap);
+                Assert.False(loaded.GetCellAttributes("Двор", 1, out cell));
+                Assert.Equal("Двор", loaded.Settings.LastActiveView);
+
+                loaded.RemoveServer(host);
+                Assert.Equal(0, loaded.GetServerList(ref servers));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
