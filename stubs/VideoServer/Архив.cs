@@ -21,7 +21,6 @@ namespace VideoServer
     class Архив
     {
         public const int КадровВСекунду = 5;
-        const int ДлинаЗаписиДней = 17, ДлинаЗаписиДня = 21;
         const byte ЖурналЗаписан = 8;
 
         public DateTime Начало { get; }
@@ -33,24 +32,13 @@ namespace VideoServer
             Начало = new DateTime(запуск.Year, запуск.Month, запуск.Day, запуск.Hour, 0, 0).AddHours(-1);
         }
 
-        uint МаскаКамер => (1u << Сервер.ЧислоКамер) - 1;
+        const uint МаскаКамер = (1u << Сервер.ЧислоКамер) - 1;
 
-        /// <summary>A record as the client reads it for 32 cameras (StorageItemRecord.FromBytes32Cams): index,
-        /// [last index,] record, alarm, audio masks, misc mask.</summary>
-        byte[] Запись(int индекс, int? последний, int длина)
+        /// <summary>The record of the recorded hour as the client reads it for 32 cameras (StorageItemRecord.FromBytes32Cams):
+        /// index (a day index in the list of days, a time index in the records of a day), cameras, audio input 0, journal.</summary>
+        static byte[] Запись(int индекс, int длительность, int длина)
         {
-            var данные = new byte[длина];
-            BitConverter.GetBytes(индекс).CopyTo(данные, 0);
-            int p = 0;
-            if (последний.HasValue)
-            {
-                BitConverter.GetBytes(последний.Value).CopyTo(данные, 4);
-                p = 4;
-            }
-            BitConverter.GetBytes(МаскаКамер).CopyTo(данные, p + 4);
-            BitConverter.GetBytes(1u).CopyTo(данные, p + 12);
-            данные[p + 16] = ЖурналЗаписан;
-            return данные;
+            return new StorageItemRecord(индекс, длительность, 0, 0, МаскаКамер, ЖурналЗаписан, 1).ToBytes32Cams(длина);
         }
 
         public void Команда(Сеанс сеанс, byte команда, byte[] данные)
@@ -60,14 +48,14 @@ namespace VideoServer
             {
                 case commandConsts.COMMAND_PLAYER_DAYSLIST:
                     сеанс.Послать(Протокол.Пакет(EPacketType.ptDaysList2,
-                        Запись(Utils.TimeConverter.date2dayIndex(Начало), null, ДлинаЗаписиДней)));
+                        Запись(Utils.TimeConverter.date2dayIndex(Начало), 0, ProtectedConsts.Cams32DaysListRecordSize)));
                     break;
                 case commandConsts.COMMAND_PLAYER_DAYLIST:
                     if (данные.Length < 5)
                         return;
                     bool естьЗаписи = BitConverter.ToInt32(данные, 1) == Utils.TimeConverter.date2dayIndex(Начало);
                     сеанс.Послать(Протокол.Пакет(EPacketType.ptDayList2,
-                        естьЗаписи ? Запись(НачалоИндекс, НачалоИндекс + 3600, ДлинаЗаписиДня) : new byte[4]));
+                        естьЗаписи ? Запись(НачалоИндекс, 3600, ProtectedConsts.Cams32DaySegmentRecordSize) : new byte[4]));
                     break;
                 case commandConsts.COMMAND_PLAYER_FILTER:
                     if (данные.Length >= 5)

@@ -59,6 +59,7 @@ namespace VideoServer
         /// <summary>Port 0: the first free pair of neighbouring ports.</summary>
         public void Запустить()
         {
+            Протокол.Загрузить();
             int запрошен = Порт;
             while (true)
             {
@@ -217,15 +218,10 @@ namespace VideoServer
                         return;
                     continue;
                 }
-                if (n <= Протокол.РазмерЗаголовка || BitConverter.ToInt32(буфер, 8) != (int)EPacketType.ptCommand)
+                EPacketType тип;
+                byte[] данные;
+                if (!Протокол.Разобрать(буфер, n, out тип, out данные) || тип != EPacketType.ptCommand)
                     continue;
-                bool магия = true;
-                for (int i = 0; i < 7; i++)
-                    магия &= буфер[i] == Протокол.Магия[i];
-                var данные = new byte[Math.Min(n - Протокол.РазмерЗаголовка, BitConverter.ToInt32(буфер, 12))];
-                if (!магия || данные.Length < 1)
-                    continue;
-                Array.Copy(буфер, Протокол.РазмерЗаголовка, данные, 0, данные.Length);
                 if (!Протокол.ТекстКоманды(данные).StartsWith("servers"))
                     continue;
                 var ответ = Протокол.Текст(EPacketType.ptReply, string.Format("host=\"{0}\" inn={1} port={2} title={3}",
