@@ -1,5 +1,5 @@
 using System;
-using System.Net;
+using System.Linq;
 using System.Threading;
 using Clients;
 using Connections;
@@ -81,6 +81,46 @@ namespace Tests
                 к.Соединение.AddVideoClient(1, 100, -1, false, false, false, false, false, false, false, false);
                 Assert.True(кадр.Wait(10000), "no decoded frame of camera 2");
                 Assert.Equal(352, ширина);
+            }
+        }
+
+        [Fact]
+        public void ПлеерПолучаетДниСЗаписямиЧасЗаписиИКадрИзАрхива()
+        {
+            using (var к = new Клиент(Пароль, 1))
+            {
+                var готов = new ManualResetEventSlim();
+                var день = new ManualResetEventSlim();
+                var кадр = new ManualResetEventSlim();
+                к.Соединение.Ready += c => готов.Set();
+                к.Декодеры.ImageDecoded += (decoder, client, buffer) =>
+                {
+                    if (!(client is TVideoClient) && buffer.BmpBuf.Width == 352)
+                        кадр.Set();
+                };
+                к.Подключить();
+                Assert.True(готов.Wait(10000), "no settings after login");
+                к.Соединение.PlayerAccepted += (sender, e) =>
+                {
+                    var p = к.Соединение.Player;
+                    p.OnDaysListReadCallback += x => p.GetDayList(p.DaysList.First().Index);
+                    p.OnDayListReadCallback += x => день.Set();
+                    p.GetDaysList();
+                };
+                к.Соединение.PlayerAdd(false);
+                к.Соединение.ReconnectClients();
+                Assert.True(день.Wait(10000), "no records of the day");
+
+                var плеер = к.Соединение.Player;
+                var запись = плеер.DayList.Single();
+                Assert.Equal(3600, запись.Duration);
+                Assert.Equal(3u, запись.RecordMask);
+                плеер.SelectCamera(1, true, false, false, false);
+                плеер.SetFilter();
+                плеер.Rewind(запись.Index + 60);
+                плеер.Play(3, false);
+                Assert.True(кадр.Wait(10000), "no decoded recorded frame");
+                Assert.InRange(плеер.ПозицияПлеера, (uint)запись.Index + 60, (uint)запись.LastIndex);
             }
         }
 
