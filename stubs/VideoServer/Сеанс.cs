@@ -53,6 +53,7 @@ namespace VideoServer
             this.клиент = клиент;
             Архивный = архивный;
             клиент.NoDelay = true;
+            клиент.SendTimeout = 5000;
             поток = клиент.GetStream();
             адресКлиента = ((IPEndPoint)клиент.Client.RemoteEndPoint).Address;
             var k = new byte[4];
@@ -94,12 +95,20 @@ namespace VideoServer
             клиент.Close();
         }
 
+        /// <summary>A client that does not read for 5 s, or has gone, is dropped.</summary>
         public void Послать(byte[] пакет)
         {
             if (закрыт)
                 return;
-            lock (отправка)
-                поток.Write(пакет, 0, пакет.Length);
+            try
+            {
+                lock (отправка)
+                    поток.Write(пакет, 0, пакет.Length);
+            }
+            catch (Exception)
+            {
+                Закрыть();
+            }
         }
 
         void Ответ(string текст)
