@@ -104,7 +104,7 @@ namespace MyMenu
 			this.button_ScrollBackward = new System.Windows.Forms.Button();
 			this.panel_тулбара = new System.Windows.Forms.Panel();
 			this.button_All = new System.Windows.Forms.Button();
-			this.toolBar = new MyMenu.SafeToolBar();
+			this.toolBar = new global::MyMenu.SafeToolBar();
 			this.toolTip = new System.Windows.Forms.ToolTip(this.components);
 			this.panel_ToolBarScrool.SuspendLayout();
 			this.panel_тулбара.SuspendLayout();
@@ -342,7 +342,7 @@ namespace MyMenu
 			// Cleared so a single press starts at most one drag.
 			mouseDownPoint = null;
 
-			if (!Utils.InRange(i, toolBar.Buttons))
+			if (!commonUtils.Utils.InRange(i, toolBar.Buttons))
 				return;
 			if (toolBar.Buttons[i].Style == ToolBarButtonStyle.Separator)
 				return;
@@ -408,7 +408,7 @@ namespace MyMenu
 			int newIndex = найтиКнопкуПоКоординате(toolBar.PointToClient(new Point(e.X, e.Y)).X, toolBar.Buttons.Count);
 
 			//запрет на перемещение новой кнопки на место сепаратора
-			if (Utils.InRange(newIndex, toolBar.Buttons) && toolBar.Buttons[newIndex].Style == ToolBarButtonStyle.Separator)
+			if (commonUtils.Utils.InRange(newIndex, toolBar.Buttons) && toolBar.Buttons[newIndex].Style == ToolBarButtonStyle.Separator)
 			{
 				e.Effect = DragDropEffects.None;
 				return;
@@ -437,7 +437,7 @@ namespace MyMenu
 			int j;
 			for (j = старыйИндекс; j != новыйИндекс; )
 			{
-				if (Utils.InRange(j, toolBar.Buttons) && toolBar.Buttons[j].Style == ToolBarButtonStyle.Separator)
+				if (commonUtils.Utils.InRange(j, toolBar.Buttons) && toolBar.Buttons[j].Style == ToolBarButtonStyle.Separator)
 				{
 					return true;
 				}

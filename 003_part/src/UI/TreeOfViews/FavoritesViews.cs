@@ -60,7 +60,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
             ВидType newView = newViewObject.View;
 
             int oldViewIndex = views.IndexOf(oldView);
-            if (Utils.InRange(oldViewIndex, views))
+            if (commonUtils.Utils.InRange(oldViewIndex, views))
                 views[oldViewIndex] = newView;
 
             if (RefreshItem != null)
@@ -119,7 +119,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
         private void LogHandler(string attributeName, Exception ex)
         {
             string message = @"Ошибка чтения/записи аттрибута """ + attributeName + @""" в блоке дерева видов: " + ex;
-            logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Ошибка));
+            logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме));
         }
 
         public void SetViewList(List<ВидType> viewsList, int changeViewOnTimerButtonIndex)

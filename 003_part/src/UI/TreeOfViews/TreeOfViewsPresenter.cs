@@ -117,7 +117,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 
     private void UIOnNewFolder(TreeNode parentUINode)
     {
-      var parentNode = ObjectsTree.Root;
+      TreeNode<ViewsTree.TreeObject> parentNode = ObjectsTree.Root;
       if (parentUINode != null)
       {
         // Every UI node's Tag holds its model node, as set when the UI node is created; a
@@ -161,7 +161,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
       if (bad_s != null)
       {
         bad_s.UI.EnsureVisible();
-        logSystem.log_добавитьСобытие(new vi.Событие("Нельзя удалять Тревожный вид", vi.ТипСобытияEnum.Предупреждение, null, null));
+        logSystem.log_добавитьСобытие(new vi.Событие("Нельзя удалять Тревожный вид", vi.ТипСобытияEnum.ПредупреждениеВСистеме, null, null));
         return;
       }
 

@@ -194,7 +194,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
         {
             var message =
                 "Ошибка чтения/записи аттрибута \"" + attributeName + "\" в блоке дерева видов: " + ex;
-            logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Ошибка));
+            logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме));
         }
 
         private void ErrorHandler(string attributeName, Exception ex)

@@ -94,7 +94,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
         {
             foreach (var cell in view.Cells)
             {
-                view.Filters.Value.Add(Tuple.Create(new МаркерИсточника(cell.host, cell.source, ТипИсточникаEnum.архив), 1));
+                view.Filters.Value.Add(Tuple.Create(new МаркерИсточника(cell.host, cell.source, ТипИсточникаEnum.video), 1));
             }
         }
 
