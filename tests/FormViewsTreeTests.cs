@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using commonUtils;
+using Domination.VideoOutput;
+using vi;
+using ВидеоКлиент.UI.TreeOfViews;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The views tree of the main form: folders and views kept in the profile, favourites on the views toolbar.</summary>
+	public class FormViewsTreeTests : IDisposable
+	{
+		class Журнал : ILogSystem
+		{
+			public void log_добавитьСобытие(Событие событие) { }
+			public void logException(Exception e, string actionDescription) { }
+		}
+
+		readonly string файл = Path.Combine(Path.GetTempPath(), "form-views-" + Guid.NewGuid().ToString("N") + ".xml");
+
+		public void Dispose()
+		{
+			File.Delete(файл);
+		}
+
+		static ВидType Вид(string имя, bool вРеальномВремени) => new ВидType(GridType.RowsByColumns, имя, вРеальномВремени, 2, 2);
+
+		[Fact]
+		public void ДеревоСПапкамиСохраняетсяВПрофильИЧитаетсяСнова()
+		{
+			var проект = new XMLProject(файл, new Version(1, 0));
+			проект.Load("user");
+			var дерево = new TreeNode<object>("root");
+			var папка = дерево.AddChild("Этаж 1");
+			папка.AddChild(Вид("Вход", true));
+			дерево.AddChild(Вид("Архив входа", false));
+			new TreeOfViewsSerializer(проект, new Журнал(), false).Serialize(дерево);
+			проект.Save();
+
+			var снова = new XMLProject(файл, new Version(1, 0));
+			снова.Load("user");
+			var прочитано = new TreeOfViewsSerializer(снова, new Журнал(), false).Deserialize();
+			var прочитаннаяПапка = прочитано.Children.Single(n => n.Data as string == "Этаж 1");
+			Assert.Equal("Вход", (string)((ВидType)прочитаннаяПапка.Children.Single().Data).имя);
+			Assert.Contains(прочитано.Children, n => n.Data is ВидType v && v.имя == "Архив входа" && !v.вРеальномВремени);
+
+			// Anonymous users get the archive views only; the folder stays.
+			var анонимно = new TreeOfViewsSerializer(снова, new Журнал(), true).Deserialize();
+			Assert.Empty(анонимно.Children.Single(n => n.Data as string == "Этаж 1").Children);
+			Assert.Single(анонимно.Children.Where(n => n.Data is ВидType));
+		}
+
+		[Fact]
+		public void ИзбранноеБезСохранённогоСпискаВсеВиды_ССохранённым_ТолькоОно()
+		{
+			var проект = new XMLProject(файл, new Version(1, 0));
+			var первый = Вид("Первый", true);
+			var второй = Вид("Второй", true);
+			var дерево = new ViewsTree(new TreeNode<ViewsTree.TreeObject>(new ViewsTree.FolderObject("root"),
+				new TreeNode<ViewsTree.TreeObject>(new ViewsTree.ViewObject(первый)),
+				new TreeNode<ViewsTree.TreeObject>(new ViewsTree.ViewObject(второй))));
+
+			var избранное = new FavoritesViews(дерево, new Журнал());
+			избранное.Deserialize(проект);
+			Assert.Equal(new[] { "Первый", "Второй" }, избранное.Views.Select(v => (string)v.имя));
+
+			избранное.Remove(первый);
+			избранное.Serialize(проект);
+			var снова = new FavoritesViews(дерево, new Журнал());
+			снова.Deserialize(проект);
+			Assert.Equal(new[] { "Второй" }, снова.Views.Select(v => (string)v.имя));
+		}
+	}
+}
