@@ -150,6 +150,8 @@ namespace ВидеоКлиент
 		protected Clients.TServerList ServerList;
 		protected Decoders.DecodersManager decodersManager;
 		protected PlayerEventListener players;
+		private utils.КнопкаВоспр кнопкаВоспр;
+		private utils.КнопкаВоспрНазад кнопкаВоспрНазад;
 		protected ФабрикаСерверов фабрикаСерверов;
 		protected ДиспетчерСерверов диспетчерСерверов;
 		protected Imp.Хранилища.ДиспетчерХранилищ диспетчерХранилищ;
@@ -456,6 +458,23 @@ namespace ВидеоКлиент
 			decodersManager = new Decoders.DecodersManager(decodersFactory, this, () => false);
 			системныеОбъекты.DecodersManager = decodersManager;
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
+			панельПроигрывателя.Play += players.play;
+			панельПроигрывателя.PlayBack += players.playBack;
+			панельПроигрывателя.Stop += players.stop;
+			панельПроигрывателя.СекНазад += players.СекНазад;
+			панельПроигрывателя.СекВперёд += players.СекВперёд;
+			панельПроигрывателя.КадрНазад += players.КадрНазад;
+			панельПроигрывателя.КадрВперёд += players.КадрВперёд;
+			панельПроигрывателя.ИзмененаСкорость += players.измененаСкорость;
+			панельПроигрывателя.ИзмененоЧислоСекунд += players.измененоЧислоСекунд;
+			панельПроигрывателя.menuItem_Экспорт_Click = menuItem_Экспорт_Click;
+			панельПроигрывателя.toolBarButton_Sound_Click = (sender, e) => звук();
+			панельПроигрывателя.toolBarButton_Sound_Enabled = () => toolBarButton_Sound.Enabled;
+			панельПроигрывателя.toolBarButton_Sound_ImageIndex = () => toolBarButton_Sound.ImageIndex;
+			панельПроигрывателя.СбросМеханизмаПереходаКПоследнейЗаписи = () => ВключенМеханизмПереходаКПоследнейЗаписи = false;
+			ползунок.ПеремещениеБегунка += players.перемотка;
+			кнопкаВоспр = new utils.КнопкаВоспр(панельПроигрывателя, toolBarButton_Play);
+			кнопкаВоспрНазад = new utils.КнопкаВоспрНазад(панельПроигрывателя, toolBarButton_PlayBack);
 
 			фабрикаСерверов = new ФабрикаСерверов(Имя, Пароль, decodersManager, системныеОбъекты, ClientList, ServerList,
 				new АдаптивнаяПодпискаНаВидео(секундныйТаймер),
@@ -825,6 +844,7 @@ namespace ВидеоКлиент
 		protected virtual void применитьПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
 		{
 			фабрикаСерверов.АвтопоискСерверов = установки.АвтопоискСерверов;
+			log.Порог = установки.LogEventsThreshold;
 			логикаИзмененияШириныИнспектора(установки);
 			логикаИзмененияВысотыЛога(установки);
 		}
@@ -853,9 +873,9 @@ namespace ВидеоКлиент
 			применитьПользовательскиеУстановки(установки);
 		}
 
-		protected virtual СвойстваПроекта создатьДиалогСвойствПроекта(ПользовательскиеУстановкиType установки)
+		protected virtual utils.Dialogs.СвойстваПроекта создатьДиалогСвойствПроекта(ПользовательскиеУстановкиType установки)
 		{
-			return new СвойстваПроекта(установки, this);
+			return new utils.Dialogs.СвойстваПроекта(установки, вошлиАнонимно, this);
 		}
 
 		/// <summary>Switches to the debugging monitor view of the server (live or archive).</summary>
@@ -1025,9 +1045,7 @@ namespace ВидеоКлиент
 
 		protected virtual About new_About()
 		{
-			var about = new About();
-			about.label_Версия.Text = VersionInfo.Instance.ToString();
-			return about;
+			return new About();
 		}
 
 		/// <summary>The close button of the inspector panel hides it.</summary>
@@ -1100,9 +1118,9 @@ namespace ВидеоКлиент
 			else if (button == toolBarButton_Sound)
 				звук();
 			else if (button == toolBarButton_PlayBack)
-				players.playBack(this, EventArgs.Empty);
+				кнопкаВоспрНазад.OnClick();
 			else if (button == toolBarButton_Play)
-				players.play(this, EventArgs.Empty);
+				кнопкаВоспр.OnClick();
 		}
 
 		/// <summary>The floor plans window.</summary>
@@ -1589,6 +1607,12 @@ namespace ВидеоКлиент
 		{
 			настройки = new Настройки(programName);
 			системныеОбъекты.настройки = настройки;
+		}
+
+		/// <summary>Shows or hides the events window.</summary>
+		public void LogShow(bool show)
+		{
+			log.Visible = show;
 		}
 
 		public bool ИнспекторВидим

@@ -1,0 +1,129 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using vi;
+
+namespace ВидеоКлиент.utils
+{
+	/// <summary>
+	/// The client's events window at the bottom of the main form: the newest events on top (time,
+	/// kind, source, text). An error or alarm shows the window unless it is to stay hidden. In the
+	/// simple mode only the time and the text are shown.
+	/// </summary>
+	public class Log : UserControl
+	{
+		/// <summary>What the window knows of an event as it is added.</summary>
+		public class КонтекстДобавленияСобытия
+		{
+			public КонтекстДобавленияСобытия(bool показано)
+			{
+				Показано = показано;
+			}
+
+			/// <summary>The event went into the list (it was not filtered out).</summary>
+			public bool Показано { get; }
+		}
+
+		public delegate void ClientLogHandler(Событие событие, КонтекстДобавленияСобытия контекст);
+
+		/// <summary>An event of the client was added.</summary>
+		public event ClientLogHandler OnClientLog;
+
+		/// <summary>The most events the list keeps; the oldest go first.</summary>
+		public const int МаксимумСобытий = 1000;
+
+		private readonly ListView список;
+		private readonly ColumnHeader колонкаТипа;
+		private readonly ColumnHeader колонкаИсточника;
+		private bool simpleMode;
+
+		/// <summary>The log's own keep-ratio button (its height follows the form's).</summary>
+		public readonly CheckBox button_KeepRatio;
+
+		public Log()
+		{
+			список = new ListView
+			{
+				Dock = DockStyle.Fill,
+				View = View.Details,
+				FullRowSelect = true,
+				HeaderStyle = ColumnHeaderStyle.Nonclickable,
+			};
+			список.Columns.Add("Время", 130);
+			колонкаТипа = список.Columns.Add("Тип", 110);
+			колонкаИсточника = список.Columns.Add("Источник", 140);
+			список.Columns.Add("Событие", 600);
+			button_KeepRatio = new CheckBox
+			{
+				Appearance = Appearance.Button,
+				Dock = DockStyle.Right,
+				Width = 40,
+				Text = "1:1",
+				Font = new Font("Courier New", 8F),
+			};
+			Controls.Add(список);
+			Controls.Add(button_KeepRatio);
+		}
+
+		/// <summary>The window stays hidden even when an error or alarm comes.</summary>
+		public bool ОставатьсяНевидимым { get; set; }
+
+		/// <summary>Only the time and the text of the events are shown.</summary>
+		public bool SimpleMode
+		{
+			get => simpleMode;
+			set
+			{
+				simpleMode = value;
+				колонкаТипа.Width = value ? 0 : 110;
+				колонкаИсточника.Width = value ? 0 : 140;
+			}
+		}
+
+		/// <summary>Events below this kind are not listed.</summary>
+		public ТипСобытияEnum Порог { get; set; } = ТипСобытияEnum.СобытиеВСистеме;
+
+		/// <summary>Adds the client's event (on the window's thread).</summary>
+		public void добавитьСобытие(Событие событие)
+		{
+			if (InvokeRequired && IsHandleCreated)
+			{
+				BeginInvoke(new Action<Событие>(добавитьСобытие), событие);
+				return;
+			}
+			var показать = событие.ТипСобытия >= Порог || событие.ТипСобытия == ТипСобытияEnum.НетСобытия;
+			if (показать)
+			{
+				var источник = событие.МаркерИсточника == null ? string.Empty : событие.МаркерИсточника.Host + " " + событие.МаркерИсточника.Номер;
+				var item = new ListViewItem(new[] { событие.Дата.ToString("dd.MM.yyyy HH:mm:ss"), событие.ТипСобытия.ToString(), источник, событие.Описание });
+				if (важное(событие.ТипСобытия))
+					item.ForeColor = Color.Red;
+				список.Items.Insert(0, item);
+				while (список.Items.Count > МаксимумСобытий)
+					список.Items.RemoveAt(список.Items.Count - 1);
+				if (важное(событие.ТипСобытия) && !ОставатьсяНевидимым)
+					Visible = true;
+			}
+			OnClientLog?.Invoke(событие, new КонтекстДобавленияСобытия(показать));
+		}
+
+		public void Очистить()
+		{
+			список.Items.Clear();
+		}
+
+		private static bool важное(ТипСобытияEnum тип)
+		{
+			switch (тип)
+			{
+				case ТипСобытияEnum.ОшибкаВСистеме:
+				case ТипСобытияEnum.ФатальнаяОшибка:
+				case ТипСобытияEnum.ТревогаВСистеме:
+				case ТипСобытияEnum.ТревогаНаКамере:
+					return true;
+				default:
+					return false;
+			}
+		}
+	}
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Windows.Forms;
+using CommonControls.Interfaces;
+
+namespace ВидеоКлиент.utils
+{
+	/// <summary>
+	/// The player's day picker: a date box with a drop-down month. Choosing a day (or setting
+	/// Дата) reports it; установитьДату only shows it. Until a day is chosen Дата is MinValue.
+	/// </summary>
+	public class Календарь : UserControl, CommonControls.Interfaces.IКалендарь
+	{
+		private readonly DateTimePicker picker;
+		private DateTime дата = DateTime.MinValue;
+		private bool молча;
+
+		public event CommonControls.Interfaces.ВыборДняHandler ВыборДня;
+		public event EventHandler КалендарикРаскрыт;
+
+		public Календарь()
+		{
+			picker = new DateTimePicker { Dock = DockStyle.Fill, Format = DateTimePickerFormat.Short };
+			picker.ValueChanged += (sender, e) =>
+			{
+				if (молча)
+					return;
+				дата = picker.Value.Date;
+				ВыборДня?.Invoke(дата);
+			};
+			picker.DropDown += (sender, e) => КалендарикРаскрыт?.Invoke(this, EventArgs.Empty);
+			Controls.Add(picker);
+			Height = picker.Height;
+		}
+
+		/// <summary>The chosen day; setting it reports the choice.</summary>
+		public DateTime Дата
+		{
+			get => дата;
+			set
+			{
+				установитьДату(value);
+				if (value != DateTime.MinValue)
+					ВыборДня?.Invoke(дата);
+			}
+		}
+
+		/// <summary>The days that have records.</summary>
+		public DateTime[] ПравильныеДни { get; set; } = new DateTime[0];
+
+		/// <summary>No day chosen, no days with records.</summary>
+		public void Init()
+		{
+			установитьДату(DateTime.MinValue);
+			ПравильныеДни = new DateTime[0];
+		}
+
+		/// <summary>Shows the day without reporting it.</summary>
+		public void установитьДату(DateTime date)
+		{
+			дата = date == DateTime.MinValue ? date : date.Date;
+			молча = true;
+			try
+			{
+				picker.Value = дата == DateTime.MinValue ? DateTime.Today : дата;
+			}
+			finally
+			{
+				молча = false;
+			}
+		}
+	}
+}
