@@ -10,6 +10,7 @@ using CommonControls.Interfaces;
 using Decoders;
 using vi;
 using ВидеоКлиент.Imp;
+using ВидеоКлиент;
 
 namespace ВидеоКлиент
 {

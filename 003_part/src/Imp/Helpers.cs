@@ -15,6 +15,7 @@ using Domination.VideoOutput;
 using commonUtils;
 using vi;
 using Newtonsoft.Json;
+using Cells;
 
 namespace ВидеоКлиент.Imp
 {

@@ -3,6 +3,7 @@ using Domination.Net;
 using Domination.VideoOutput;
 using ВидеоКлиент.utils;
 using vi;
+using Connections;
 
 namespace ВидеоКлиент.Imp
 {

@@ -1,5 +1,6 @@
 using Decoders;
 using ВидеоКлиент.Imp.Hardware;
+using Connections;
 
 namespace ВидеоКлиент.Imp
 {

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using vi;
+using Domination.Net;
 
 namespace ВидеоКлиент.Imp
 {

@@ -1,3 +1,4 @@
+using Clients;
 namespace ВидеоКлиент.Imp
 {
     using packetParser;

@@ -7,6 +7,7 @@ using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using System.Collections;
 using ВидеоКлиент.Imp.ОбъектыНастройки;
+using Connections;
 
 namespace ВидеоКлиент.Imp
 {

@@ -1,6 +1,7 @@
 using System;
 using vi;
 using Domination.Net;
+using Connections;
 
 namespace ВидеоКлиент.Imp
 {

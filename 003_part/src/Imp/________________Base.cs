@@ -4,6 +4,7 @@ using System.Drawing;
 using commonUtils;
 using ВидеоКлиент.utils.Convertors;
 using packetParser;
+using Decoders;
 
 namespace ВидеоКлиент.Imp
 {

@@ -1,5 +1,6 @@
 using System;
 using ВидеоКлиент.Imp;
+using Domination;
 
 namespace ВидеоКлиент.Views
 {

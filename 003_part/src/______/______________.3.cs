@@ -1,5 +1,6 @@
 using vi;
 using packetParser;
+using Cells;
 
 namespace ВидеоКлиент.Логика
 {

@@ -1,5 +1,6 @@
 using HWControllers;
 using Domination.Net;
+using vi;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

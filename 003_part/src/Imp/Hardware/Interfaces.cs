@@ -3,6 +3,7 @@ using System.Collections;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using ВидеоКлиент.Imp;
+using HWControllers;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

@@ -1,5 +1,6 @@
 using Domination.Net;
 using HWControllers;
+using vi;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

@@ -1,6 +1,7 @@
 using ВидеоКлиент.utils;
 using System;
 using CommonControls;
+using ВидеоКлиент.Imp;
 
 namespace ВидеоКлиент.RightClickMenus.Menus
 {

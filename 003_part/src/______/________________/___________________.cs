@@ -1,3 +1,4 @@
+using Clients;
 namespace ВидеоКлиент.Логика.ПодключениеВинта
 {
     using System;
