@@ -6,6 +6,7 @@ using commonUtils;
 using CommonControls.Dialogs;
 using vi;
 using ВидеоКлиент.Imp;
+using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
 
 namespace ВидеоКлиент.Логика
 {
