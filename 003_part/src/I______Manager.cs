@@ -5,7 +5,7 @@ using ВидеоКлиент.utils.Dialogs;
 namespace ВидеоКлиент
 {
     [ComVisible(false)]
-    public interface IДиалогManager : vi.IMessageBoxManager
+    public interface IДиалогManager : CommonControls.Dialogs.IДиалогManager
     {
         /// <summary>
         /// Side-panel dialog; the bool result reports whether it was shown.
