@@ -46,6 +46,14 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void LogicRunsWithoutSettings()
+        {
+            var logic = new AutotourLogic(null);
+            logic.Run();
+            logic.Dispose();
+        }
+
         static Camera camera(int port, bool random, params int[] holdTimes)
         {
             var c = new Camera(port, "root", "pass") { RandomEnabled = random };

@@ -108,9 +108,13 @@ namespace AxisService
         }
 
 
+        /// <summary>
+        /// Without settings (the settings file could not be read) no camera is toured until one is
+        /// enabled over WCF.
+        /// </summary>
         public AutotourLogic(AutotourSettings settings)
         {
-            this.settings = settings;
+            this.settings = settings ?? new AutotourSettings();
         }
 
         /// <summary>
