@@ -102,19 +102,24 @@ namespace Tests
         {
             int port = SmallProgramsTests.FreePort();
             string host = "127.0.0.1:" + port;
-            var cam = camera(port, false, 1, 1);
+            var cam = camera(port, false, 2, 2);
             var home = Path.Combine(Path.GetTempPath(), "autotour" + port);
             Directory.CreateDirectory(Path.Combine(home, "Torlarex", "Domination"));
             File.WriteAllLines(Path.Combine(home, "Torlarex", "Domination", "Autotour.ini"), new[] { "# cameras", host + "=root@pass" });
-            var program = SmallProgramsTests.Start("AxisService.exe", "", home);
+            // the program as built, with its WCF endpoint on a free port (other runs on this machine may hold 8733)
+            string wcf = "http://127.0.0.1:" + SmallProgramsTests.FreePort() + "/AxisService/Autotour", exe = Path.Combine(home, "AxisService.exe");
+            File.Copy(Path.Combine(SmallProgramsTests.Bin, "AxisService.exe"), exe);
+            File.WriteAllText(exe + ".config", File.ReadAllText(Path.Combine(SmallProgramsTests.Bin, "AxisService.exe.config"))
+                .Replace("http://127.0.0.1:8733/AxisService/Autotour", wcf));
+            var program = SmallProgramsTests.Start(exe, "", home);
             try
             {
                 Assert.True(SmallProgramsTests.WaitFor(() => gotos(cam).Length > 0, 15000), "the tour did not move the camera");
 
-                var factory = new ChannelFactory<IAutotour>(new BasicHttpBinding(), "http://127.0.0.1:8733/AxisService/Autotour");
+                var factory = new ChannelFactory<IAutotour>(new BasicHttpBinding(), wcf);
                 var autotour = factory.CreateChannel();
                 autotour.DisableAutotour(host);
-                Assert.True(SmallProgramsTests.WaitFor(() => cam.Commands.Contains("drop root"), 5000), "control was not given back");
+                Assert.True(SmallProgramsTests.WaitFor(() => cam.Commands.Contains("drop root"), 5000), "control was not given back: " + string.Join(", ", cam.Commands));
                 int moves = gotos(cam).Length;
                 Thread.Sleep(2500);
                 Assert.Equal(moves, gotos(cam).Length);

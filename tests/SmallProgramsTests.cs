@@ -18,6 +18,7 @@ namespace Tests
         internal static Process Start(string exe, string args, string configHome = null)
         {
             var info = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, exe) + "\" " + args) { UseShellExecute = false, WorkingDirectory = Bin };
+            info.EnvironmentVariables["MONO_PATH"] = Bin;
             if (configHome != null)
                 info.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome;
             return Process.Start(info);

@@ -6,3 +6,8 @@ cd "$(dirname "$0")/../.."
 mkdir -p bin
 gcc -shared -fPIC -O2 -Wall -o bin/libwinapi.so stubs/winapi/winapi.c -ldl
 cp stubs/winapi/winapi.ini bin/winapi.ini
+# also where the loader finds it from anywhere (the test runner loads shadow copies of the assemblies)
+if [ -w /usr/local/lib ]; then
+  install -m 755 bin/libwinapi.so /usr/local/lib/
+  ldconfig
+fi
