@@ -23,6 +23,6 @@ for i in $(seq 1 60); do
   sleep 0.5
 done
 if [ "${fresh:-0}" = 1 ]; then
-  mariadb --socket="$sock" -uroot -e "ALTER USER 'root'@'localhost' IDENTIFIED VIA unix_socket OR mysql_native_password USING PASSWORD('');"
+  mariadb --socket="$sock" -uroot -e "ALTER USER 'root'@'localhost' IDENTIFIED VIA mysql_native_password USING PASSWORD('');"
 fi
 echo "MariaDB on 127.0.0.1:$port (data $dir/data)"

@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Alrelin.AppFramework.Utils;
+using Alrelin.SQLSetup.Controls;
+using Alrelin.SQLSetup.Sql;
+using Devart.Data.MySql;
+using Mirivio.Extentions.Configuration.Implimentation;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// SQLSetup's database job against the MariaDB of .ci/setup.d/mariadb.sh (127.0.0.1:3306).
+    /// </summary>
+    [Collection("MariaDB")]
+    public class AlrelinSQLSetupTests
+    {
+        static Config Conf { get { return ConfigManager.Instance.Current; } }
+
+        static string Cs(string pwd, string db = null)
+        {
+            return string.Format("Host=localhost;Port={0};Uid=root;Pwd={1};Pooling=false;", Conf.DbPort, pwd) + (db == null ? "" : "Database=" + db + ";");
+        }
+
+        /// <summary>Puts root's password back to a given one, whichever known one it has now.</summary>
+        static void SetRoot(string pwd)
+        {
+            foreach (var p in new[] { "", Conf.NewRootPassword, Conf.RootPasswordOld, "unknown-to-setup" })
+            {
+                var cn = new MySqlConnection(Cs(p));
+                try { cn.Open(); }
+                catch (MySqlException) { continue; }
+                var cmd = new MySqlCommand("SET PASSWORD FOR 'root'@'localhost' = PASSWORD(:p)", cn);
+                cmd.Parameters.AddWithValue("p", pwd);
+                cmd.ExecuteNonQuery();
+                cn.Close();
+                return;
+            }
+            throw new Exception("root password unknown");
+        }
+
+        static object Scalar(string sql)
+        {
+            var cn = new MySqlConnection(Cs(Conf.NewRootPassword, Conf.DatabaseName));
+            cn.Open();
+            try { return new MySqlCommand(sql, cn).ExecuteScalar(); }
+            finally { cn.Close(); }
+        }
+
+        [Fact]
+        public void CreatesAndUpgradesDatabaseAndRefusesWrongRootPassword()
+        {
+            // root has a password setup does not know: the typed wrong one is refused, then Cancel stops it
+            SetRoot("unknown-to-setup");
+            int shown = 0;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<RootPasswordForm>().FirstOrDefault(f => f.Visible);
+                if (form == null) return;
+                shown++;
+                if (shown == 1)
+                {
+                    form.Controls.OfType<TextBox>().First().Text = "wrong";
+                    form.DialogResult = DialogResult.OK;
+                }
+                else
+                    form.DialogResult = DialogResult.Cancel;
+            };
+            timer.Start();
+            var refused = Assert.ThrowsAny<Exception>(() => DBCreator.CreateDB(true));
+            timer.Stop();
+            Assert.Equal(2, shown);
+            Assert.Contains("root", refused.Message);
+
+            // a fresh server: root without password; the database is created at the config's version
+            SetRoot("");
+            Assert.True(DBCreator.CreateDB(true));
+            Assert.Equal(Conf.DBVersionNumber, Convert.ToUInt32(Scalar("SELECT max(number) FROM version_number")));
+            Assert.Equal(Crypher.Instance.CodeString(Conf.AdminDefaultPassword),
+                Scalar("SELECT password FROM users WHERE name = 'root'"));
+            // the main account was created with the demo password and can use the database
+            var user = new MySqlConnection(string.Format("Host=localhost;Port={0};Uid={1};Pwd={2};Database={3};",
+                Conf.DbPort, Conf.UserName, Conf.RootPasswordOld, Conf.DatabaseName));
+            user.Open();
+            Assert.Equal(4L, Convert.ToInt64(new MySqlCommand("SELECT count(*) FROM access WHERE user_id = 1", user).ExecuteScalar()));
+            user.Close();
+
+            // a version 22 database is upgraded by one step
+            var cn = new MySqlConnection(Cs(Conf.NewRootPassword, Conf.DatabaseName));
+            cn.Open();
+            new MySqlCommand("ALTER TABLE car_rec_param DROP second_flow", cn).ExecuteNonQuery();
+            new MySqlCommand("UPDATE version_number SET number = 22", cn).ExecuteNonQuery();
+            cn.Close();
+            Assert.True(DBCreator.CreateDB(true));
+            Assert.Equal(23u, Convert.ToUInt32(Scalar("SELECT max(number) FROM version_number")));
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT second_flow FROM car_rec_param WHERE id = 1")));
+        }
+    }
+}
