@@ -10,6 +10,10 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>The database tests change root's password and show SQLSetup's windows: they run alone.</summary>
+    [CollectionDefinition("MariaDB", DisableParallelization = true)]
+    public class MariaDBCollection { }
+
     /// <summary>
     /// SQLSetup's database job against the MariaDB of .ci/setup.d/mariadb.sh (127.0.0.1:3306).
     /// </summary>

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 
 using System.Resources;
+using CommonControls.DateAndTime;
 
 namespace Alrelin.AppFramework.BaseControls
 {

@@ -56,7 +56,7 @@ namespace Alrelin.AppFramework.Core
                     }
                 }
             }
-            catch (Exeptions.NetSocketException)
+            catch (Net.NetSocketException)
             {
                 _onWaiting = false;
             }
