@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Controls;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Onvif;

@@ -11,7 +11,6 @@ using ВидеоКлиент.Imp.Onvif;
 using System.Net;
 using Domination.PTZ;
 using ВидеоКлиент.Imp;
-using Microsoft.Runtime.CompilerServices;
 
 namespace Onvif.Imp
     {
@@ -430,7 +429,7 @@ namespace Onvif.Imp
             {
             if (_onvifDeviceManager.Capabilities.Imaging != null && _onvifImagingSettingsManager != null && _onvifImagingSettingsManager.ImagingSettings != null)
                 return OnvifImagingSettingsManager.SaveCameraSettingsAsync();
-            return TaskEx.FromResult(0);
+            return Task.FromResult(0);
             }
 
         /// <summary>

@@ -149,8 +149,8 @@ namespace Onvif.Imp
                 {
                     var token = desc.token;
                     var idleState = desc.Properties.IdleState == Services.RelayIdleState.closed
-                        ? InpVideo.IdleState.Closed
-                        : InpVideo.IdleState.Open;
+                        ? InpVideo.IdleState.Замкнут
+                        : InpVideo.IdleState.Разомкнут;
                     var isMonostable = ConvertMode(desc.Properties.Mode);
                     // A delay the parser cannot read becomes 1 second, so every relay config gets
                     // a number.
@@ -242,9 +242,9 @@ namespace Onvif.Imp
             switch (mode)
             {
                 case Services.RelayMode.Monostable:
-                    return InpVideo.IsRelayMonostable.Monostable;
+                    return InpVideo.IsRelayMonostable.Да;
                 default:
-                    return InpVideo.IsRelayMonostable.Bistable;
+                    return InpVideo.IsRelayMonostable.Нет;
             }
         }
 
@@ -256,9 +256,9 @@ namespace Onvif.Imp
             switch (state)
             {
                 case Services.DigitalIdleState.closed:
-                    return InpVideo.IdleState.Closed;
+                    return InpVideo.IdleState.Замкнут;
                 default:
-                    return InpVideo.IdleState.Open;
+                    return InpVideo.IdleState.Разомкнут;
             }
         }
 
@@ -321,7 +321,7 @@ namespace Onvif.Imp
             var inputs = inputsCfg.Select(item => new Services.DigitalInput
             {
                 token = item.Token,
-                IdleState = item.IdleState == InpVideo.IdleState.Closed
+                IdleState = item.IdleState == InpVideo.IdleState.Замкнут
                     ? Services.DigitalIdleState.closed
                     : Services.DigitalIdleState.open,
                 IdleStateSpecified = true
@@ -341,10 +341,10 @@ namespace Onvif.Imp
                     token = relayCfg.Token,
                     Properties = new Services.RelayOutputSettings
                     {
-                        IdleState = relayCfg.IdleState == InpVideo.IdleState.Closed
+                        IdleState = relayCfg.IdleState == InpVideo.IdleState.Замкнут
                             ? Services.RelayIdleState.closed
                             : Services.RelayIdleState.open,
-                        Mode = relayCfg.Mode == InpVideo.IsRelayMonostable.Monostable
+                        Mode = relayCfg.Mode == InpVideo.IsRelayMonostable.Да
                             ? Services.RelayMode.Monostable
                             : Services.RelayMode.Bistable,
                         DelayTime = string.Format("PT{0}S", relayCfg.DelaySeconds)
@@ -398,7 +398,7 @@ namespace Onvif.Imp
                 uri,
                 account,
                 xAddr,
-                () => TaskEx.FromResult(DateTime.Now),
+                () => Task.FromResult(DateTime.Now),
                 postRequest,
                 device => device.GetSystemDateAndTimeAsync(null));
             var request = new Services.GetSystemDateAndTimeRequest();
@@ -428,7 +428,7 @@ namespace Onvif.Imp
                         uri,
                         account,
                         xAddr,
-                        () => TaskEx.FromResult(DateTime.Now),
+                        () => Task.FromResult(DateTime.Now),
                         postRequest);
                     response = await deviceProxy.GetSystemDateAndTimeAsync(request).ConfigureAwait(false);
                 }
@@ -553,7 +553,7 @@ namespace Onvif.Imp
             }
             // The result is false when nothing was sent, that is, when interfaces were never read
             // or the list is empty.
-            return TaskEx.FromResult(false);
+            return Task.FromResult(false);
         }
 
         public Services.NetworkProtocol[] NetworkProtocols { get; private set; }

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Microsoft.Runtime.CompilerServices;
 using Onvif.OnvifInterfaces;
 using Onvif.Services;
 using ВидеоКлиент.Imp.Onvif;
@@ -229,7 +228,7 @@ namespace Onvif.Imp
             // failures are already swallowed per task, so this catch only guards the wait itself.
             try
             {
-                await TaskEx.WhenAll(tasks);
+                await Task.WhenAll(tasks);
             }
             catch (Exception ex)
             {

@@ -195,6 +195,11 @@ namespace Onvif.Imp
             return ptzProxy.GotoHomePositionAsync(request);
         }
 
+        public Task SetHomePositionAsync()
+        {
+            return ptzProxy.SetHomePositionAsync(new Onvif.Services.SetHomePositionRequest(_profileToken));
+        }
+
         public async Task RemovePresetAsync(string presetToken)
         {
             var request = new Onvif.Services.RemovePresetRequest
@@ -270,7 +275,7 @@ namespace Onvif.Imp
                         else if (cmd.Speed>0)
                         {
                             await ContinuousMoveAsync((int) cmd.Direction,
-                                cmd.Speed*(_ptzVelocitySettings.PTZPanTiltVelocity/100), 0);
+                                cmd.Speed*(_ptzVelocitySettings.PTZPanTiltVelocity/100.0), 0);
                         }
                         break;
                     case PTZCommands.Zoom:
@@ -282,7 +287,7 @@ namespace Onvif.Imp
                         }
                         else
                         {
-                        await ContinuousMoveAsync((int)cmd.Direction, 0, cmd.Speed * (_ptzVelocitySettings.PTZZoomVelocity / 100));
+                        await ContinuousMoveAsync((int)cmd.Direction, 0, (float)(cmd.Speed * (_ptzVelocitySettings.PTZZoomVelocity / 100.0)));
                         }
                         break;
                     default:
