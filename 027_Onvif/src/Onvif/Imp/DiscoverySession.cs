@@ -7,7 +7,6 @@ using Onvif.Services;
 using vi.Annotations;
 using ВидеоКлиент.Imp.Onvif;
 using ВидеоКлиент.utils;
-using ВидеоКлиент.utils.GIS;
 
 namespace Onvif.Imp
 {
