@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using MahApps.Metro;
 using MahApps.Metro.Controls.Dialogs;
-using Microsoft.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Plans.Model.Serialization.Converters;
 using Plans.Model.Types.Common;

@@ -1,0 +1,10 @@
+namespace Plans.Model.Types.PlanElement
+{
+    public enum ElementType
+    {
+        Camera,
+        PinInput,
+        PinOutput,
+        PlanTransition,
+    }
+}
