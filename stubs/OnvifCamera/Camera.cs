@@ -32,6 +32,7 @@ namespace OnvifCamera
         static readonly XNamespace Wsu = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd";
 
         private readonly TcpListener _listener;
+        private readonly UdpClient _discovery;
         private readonly object _sync = new object();
 
         public string UserName = "admin";
@@ -69,12 +70,18 @@ namespace OnvifCamera
 
         public int Port { get; }
 
+        /// <summary>UDP port answering WS-Discovery probes (3702 on a real network).</summary>
+        public int DiscoveryPort { get; }
+
         public Camera(int port = 0)
         {
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
             Task.Run(AcceptLoop);
+            _discovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            DiscoveryPort = ((IPEndPoint)_discovery.Client.LocalEndPoint).Port;
+            Task.Run(DiscoveryLoop);
         }
 
         public DateTime Now => DateTime.UtcNow + ClockOffset;
@@ -82,6 +89,44 @@ namespace OnvifCamera
         public void Dispose()
         {
             _listener.Stop();
+            _discovery.Close();
+        }
+
+        /// <summary>
+        /// Answers a Probe for network video transmitters with a ProbeMatch naming this camera's
+        /// device service.
+        /// </summary>
+        private async Task DiscoveryLoop()
+        {
+            XNamespace a = "http://schemas.xmlsoap.org/ws/2004/08/addressing";
+            XNamespace d = "http://schemas.xmlsoap.org/ws/2005/04/discovery";
+            while (true)
+            {
+                UdpReceiveResult received;
+                try { received = await _discovery.ReceiveAsync().ConfigureAwait(false); }
+                catch (Exception) { return; }
+                try
+                {
+                    var probe = XDocument.Parse(Encoding.UTF8.GetString(received.Buffer));
+                    var types = (string)probe.Root.Element(S + "Body").Element(d + "Probe")?.Element(d + "Types") ?? "";
+                    if (!types.Contains("NetworkVideoTransmitter")) continue;
+                    var messageId = (string)probe.Root.Element(S + "Header").Element(a + "MessageID");
+                    var reply = new XElement(S + "Envelope", new XAttribute(XNamespace.Xmlns + "s", S), new XAttribute(XNamespace.Xmlns + "a", a), new XAttribute(XNamespace.Xmlns + "d", d),
+                        new XElement(S + "Header", new XElement(a + "Action", "http://schemas.xmlsoap.org/ws/2005/04/discovery/ProbeMatches"),
+                            new XElement(a + "MessageID", "uuid:" + Guid.NewGuid()), new XElement(a + "RelatesTo", messageId)),
+                        new XElement(S + "Body", new XElement(d + "ProbeMatches", new XElement(d + "ProbeMatch",
+                            new XElement(a + "EndpointReference", new XElement(a + "Address", "urn:uuid:" + Guid.NewGuid())),
+                            new XElement(d + "Types", "dn:NetworkVideoTransmitter"),
+                            new XElement(d + "Scopes", "onvif://www.onvif.org/type/video_encoder onvif://www.onvif.org/name/StandIn onvif://www.onvif.org/hardware/PTZ-1"),
+                            new XElement(d + "XAddrs", "http://127.0.0.1:" + Port + "/onvif/device_service"),
+                            new XElement(d + "MetadataVersion", 1)))));
+                    var bytes = Encoding.UTF8.GetBytes(reply.ToString(SaveOptions.DisableFormatting));
+                    await _discovery.SendAsync(bytes, bytes.Length, received.RemoteEndPoint).ConfigureAwait(false);
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         private async Task AcceptLoop()

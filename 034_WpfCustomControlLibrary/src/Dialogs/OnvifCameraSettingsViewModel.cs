@@ -179,12 +179,12 @@ namespace WpfCustomControlLibrary.Dialogs
                 catch (OnvifCameraNotSupportedException)
                 {
                     var message = $"Ошибка конфигурации входных контактов камеры '{camera}': камера не поддерживает конфигурацию входных контактов.";
-                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.АварийноеСобытие, camera.Маркер));
+                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.ТревогаВСистеме, camera.Маркер));
                 }
                 catch (Exception ex)
                 {
                     var message = $"Ошибка конфигурации входных контактов камеры '{camera}': {ex.Message}";
-                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.АварийноеСобытие, camera.Маркер));
+                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.ТревогаВСистеме, camera.Маркер));
                 }
 
                 // Relays are sent even when the input call failed, since each failure is only
@@ -196,12 +196,12 @@ namespace WpfCustomControlLibrary.Dialogs
                 catch (OnvifCameraNotSupportedException)
                 {
                     var message = $"Ошибка конфигурации выходных контактов камеры '{camera}': камера не поддерживает конфигурацию выходных контактов.";
-                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.АварийноеСобытие, camera.Маркер));
+                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.ТревогаВСистеме, camera.Маркер));
                 }
                 catch (Exception ex)
                 {
                     var message = $"Ошибка конфигурации выходных контактов камеры '{camera}': {ex.Message}";
-                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.АварийноеСобытие, camera.Маркер));
+                    LogSystem.log_добавитьСобытие(new vi.Событие(message, ТипСобытияEnum.ТревогаВСистеме, camera.Маркер));
                 }
 
                 // Runs after both device calls whatever their outcome.
@@ -262,14 +262,14 @@ namespace WpfCustomControlLibrary.Dialogs
         public bool IsReturningToIdleStateSupported { get { return SupportedModes.Length != 0; } }
 
         public OutPinViewModel(int index, string name, RelayConfig config)
-            : base(index, name, config, new[] { IdleState.Вкл, IdleState.Закрыт })
+            : base(index, name, config, new[] { IdleState.Разомкнут, IdleState.Замкнут })
         {
             Mode = config.Mode;
             DelayTime = config.DelaySeconds;
             // Guarantees the return-to-idle-after-count mode is present, putting it first when the
             // device list lacks it; an empty device list therefore still yields one mode.
-            SupportedModes = !config.SupportedOptions.Modes.Contains(IsRelayMonostable.ВозвращСостПокояПослеОкончанияЗаданногоЖелаемогоКоличестваВыдачВыхода)
-                ? Enumerable.Repeat(IsRelayMonostable.ВозвращСостПокояПослеОкончанияЗаданногоЖелаемогоКоличестваВыдачВыхода, 1).Concat(config.SupportedOptions.Modes).ToArray()
+            SupportedModes = !config.SupportedOptions.Modes.Contains(IsRelayMonostable.Да)
+                ? Enumerable.Repeat(IsRelayMonostable.Да, 1).Concat(config.SupportedOptions.Modes).ToArray()
                 : config.SupportedOptions.Modes;
         }
     }

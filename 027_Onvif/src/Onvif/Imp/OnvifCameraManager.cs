@@ -370,7 +370,7 @@ namespace Onvif.Imp
                                 _timeOfFocusNotSupportedMessage = DateTime.Now;
                                 _logSystem.log_добавитьСобытие(new vi.Событие(
                                     "Управление фокусом onvif невозможно. Проверьте программные Onvif настройки камеры.",
-                                    vi.ТипСобытияEnum.Ошибка,
+                                    vi.ТипСобытияEnum.ОшибкаВСистеме,
                                     null, null));
                                 }
                             }
@@ -381,13 +381,10 @@ namespace Onvif.Imp
                             try { await OnvifPTZManager.ExecuteAsync(cmd).ConfigureAwait(false); }
                             catch (Exception ex)
                                 {
-                                // A failed AbsoluteMove is dropped without an event, while any
-                                // other failed PTZ command is written to the event log with the
-                                // exception message.
-                                if (cmd.Command == PTZCommands.AbsoluteMove)
-                                    return;
+                                // A failed PTZ command is written to the event log with the
+                                // exception message (this command set has no absolute move).
                                 _logSystem.log_добавитьСобытие(new vi.Событие(
-                                    "Невозможно осуществить управления PTZ, проверьте программные настройки камеры Onvif. Внутренняя ошибка: " + ex.Message, vi.ТипСобытияEnum.Ошибка,
+                                    "Невозможно осуществить управления PTZ, проверьте программные настройки камеры Onvif. Внутренняя ошибка: " + ex.Message, vi.ТипСобытияEnum.ОшибкаВСистеме,
                                     null, null));
                                 }
                             }
@@ -396,7 +393,7 @@ namespace Onvif.Imp
                             var errMes = "Невозможно выполнить управление PTZ. Проверьте программные настройки камеры Onvif.";
                             _logSystem.log_добавитьСобытие(new vi.Событие(
                                 errMes,
-                                vi.ТипСобытияEnum.Ошибка,
+                                vi.ТипСобытияEnum.ОшибкаВСистеме,
                                 null, null));
                             return;
                             }

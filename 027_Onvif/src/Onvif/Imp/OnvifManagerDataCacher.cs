@@ -162,7 +162,7 @@ namespace Onvif.Imp
             }
             catch (Exception e)
             {
-                _logSystem.log_добавитьСобытие(new Событие("Настройки onvif камеры " + OnvifManager.Uri.Host + " не сохранены на сервере. Ошибка получения токена профиля.", ТипСобытияEnum.ошибка));
+                _logSystem.log_добавитьСобытие(new Событие("Настройки onvif камеры " + OnvifManager.Uri.Host + " не сохранены на сервере. Ошибка получения токена профиля.", ТипСобытияEnum.ОшибкаВСистеме));
                 return;
             }
 
@@ -173,7 +173,7 @@ namespace Onvif.Imp
             }
             catch (Exception e)
             {
-                _logSystem.log_добавитьСобытие(new Событие("Настройки onvif камеры " + OnvifManager.Uri.Host + " не сохранены на сервере. Ошибка получения токена видео источника.", ТипСобытияEnum.ошибка));
+                _logSystem.log_добавитьСобытие(new Событие("Настройки onvif камеры " + OnvifManager.Uri.Host + " не сохранены на сервере. Ошибка получения токена видео источника.", ТипСобытияEnum.ОшибкаВСистеме));
                 return;
             }
 

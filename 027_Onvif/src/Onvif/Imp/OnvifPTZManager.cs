@@ -265,7 +265,7 @@ namespace Onvif.Imp
                 switch (cmd.Command)
                 {
                     
-                    case PTZCommands.Move:
+                    case PTZCommands.Pantilt:
                         // Speed zero stops only pan/tilt and leaves a running zoom going; negative
                         // speeds are ignored for moves.
                         if (cmd.Speed == 0)
