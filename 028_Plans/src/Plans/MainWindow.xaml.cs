@@ -174,15 +174,15 @@ namespace Plans
             // lookups in the XAML can find them. For duplicate keys, a dictionary later in this
             // list wins. So MahApps colours and accents override same-named keys from the Plans
             // dictionaries above.
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Colors/Colors.xaml", UriKind.RelativeOrAbsolute) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Icons/Icons.xaml", UriKind.RelativeOrAbsolute) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Icons/MahApps Icons/Icons.xaml", UriKind.RelativeOrAbsolute) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Styles/Styles.xaml", UriKind.RelativeOrAbsolute ) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Styles/ButtonStyles.xaml", UriKind.RelativeOrAbsolute) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Controls/MoveResizeRotate/Resources/ResizeRotateChrome.xaml", UriKind.RelativeOrAbsolute ) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Controls/MoveResizeRotate/Resources/SizeChrome.xaml", UriKind.RelativeOrAbsolute) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Controls/MoveResizeRotate/Resources/DesignerItem.xaml", UriKind.RelativeOrAbsolute) });
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/Plans;component/" + "Resources/Controls/MoveResizeRotate/Resources/SelectChrome.xaml", UriKind.RelativeOrAbsolute) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Colors/Colors.xaml", UriKind.RelativeOrAbsolute) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Icons/Icons.xaml", UriKind.RelativeOrAbsolute) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Icons/MahApps Icons/Icons.xaml", UriKind.RelativeOrAbsolute) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Styles/Styles.xaml", UriKind.RelativeOrAbsolute ) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Styles/ButtonStyles.xaml", UriKind.RelativeOrAbsolute) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Controls/MoveResizeRotate/Resources/ResizeRotateChrome.xaml", UriKind.RelativeOrAbsolute ) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Controls/MoveResizeRotate/Resources/SizeChrome.xaml", UriKind.RelativeOrAbsolute) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Controls/MoveResizeRotate/Resources/DesignerItem.xaml", UriKind.RelativeOrAbsolute) });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/VideoClient;component/028/Plans/" + "Resources/Controls/MoveResizeRotate/Resources/SelectChrome.xaml", UriKind.RelativeOrAbsolute) });
             Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/MahApps.Metro;component/Styles/Controls.xaml", UriKind.RelativeOrAbsolute) });
             Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/MahApps.Metro;component/Styles/Fonts.xaml", UriKind.RelativeOrAbsolute) });
             Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/MahApps.Metro;component/Styles/Colors.xaml", UriKind.RelativeOrAbsolute) });
