@@ -44,6 +44,21 @@ namespace Tests
         }
     }
 
+    internal class EventLog : vi.ILogSystem
+    {
+        public readonly System.Collections.Generic.List<string> Events = new System.Collections.Generic.List<string>();
+
+        public void log_добавитьСобытие(vi.Событие событие)
+        {
+            lock (Events) Events.Add(событие.ToString());
+        }
+
+        public void logException(Exception e, string actionDescription)
+        {
+            lock (Events) Events.Add(actionDescription + ": " + e.Message);
+        }
+    }
+
     public class OnvifTests : IDisposable
     {
         private readonly OnvifCamera.Camera camera = new OnvifCamera.Camera();
@@ -156,6 +171,31 @@ namespace Tests
             Assert.Equal(detector.Mask, camera.MotionMask);
             Assert.Equal(80, camera.MotionSensitivity);
             Assert.Equal(22 * 15, detector.BitArrayMask.Count(cell => cell));
+        }
+
+        [Fact]
+        public async Task ImagingSettingsAreSavedAndFocusMoves()
+        {
+            var interaction = Interaction();
+            var (device, media) = await Connect(interaction);
+            var log = new EventLog();
+            var imaging = new OnvifImagingSettingsManager(interaction, UriUtils.GetAbsoluteUri(device.Capabilities.Imaging.XAddr), media.VideoSourceToken, log);
+            await imaging.FillImagingSettingsAsync();
+            await imaging.FillImagingOptionsAsync();
+            await imaging.FillMoveOptionsAsync();
+            Assert.True(imaging.CanEditImagingSettings);
+            Assert.True(imaging.ReadyToMoveFocus);
+
+            imaging.ImagingSettings.Brightness = 80;
+            await imaging.SaveCameraSettingsAsync();
+            Assert.Equal(80, camera.Brightness);
+            Assert.Equal(50, camera.Contrast);
+
+            await imaging.ExecuteAsync(new Domination.PTZ.PTZCommand(Domination.PTZ.PTZCommands.Focus, "focus", 2, 5));
+            Assert.Equal(-1, camera.FocusSpeed);
+            await imaging.ExecuteAsync(new Domination.PTZ.PTZCommand(Domination.PTZ.PTZCommands.Focus, "focus", 2, 0));
+            Assert.Equal(0, camera.FocusSpeed);
+            Assert.Empty(log.Events);
         }
 
         [Fact]
