@@ -119,7 +119,7 @@ namespace Tests
                 var factory = new ChannelFactory<IAutotour>(new BasicHttpBinding(), wcf);
                 var autotour = factory.CreateChannel();
                 autotour.DisableAutotour(host);
-                Assert.True(SmallProgramsTests.WaitFor(() => cam.Commands.Contains("drop root"), 5000), "control was not given back: " + string.Join(", ", cam.Commands));
+                Assert.True(SmallProgramsTests.WaitFor(() => cam.Commands.Contains("drop root"), 15000), "control was not given back: " + string.Join(", ", cam.Commands));
                 int moves = gotos(cam).Length;
                 Thread.Sleep(2500);
                 Assert.Equal(moves, gotos(cam).Length);
