@@ -87,26 +87,13 @@ namespace Tests
         }
 
         [Fact]
-        public void NonceLoginSendsTheMd5DigestOfLoginNoncePassword()
+        public void ProtocolZeroLoginSendsThePasswordAndThePlayerFlag()
         {
             var sent = new List<Tuple<byte, string>>();
             Action<byte, string> send = (command, text) => sent.Add(Tuple.Create(command, text));
             var type = Runtime.GetType("vi.LoginLogic", true);
-            var logic = Activator.CreateInstance(type, 1, "admin", "secret", send);
-
-            invokeInternal("vi.LoginLogic", "Login", logic, false);
-            invokeInternal("vi.LoginLogic", "OnNonceLogin", logic, new StringTokenizer("5f3a9c"));
-
-            string digest;
-            using (var md5 = MD5.Create())
-                digest = string.Concat(md5.ComputeHash(Encoding.ASCII.GetBytes("admin:5f3a9c:secret")).Select(b => b.ToString("x2")));
-            Assert.Equal(Tuple.Create((byte)7, "\"admin\""), sent[0]);
-            Assert.Equal(Tuple.Create((byte)36, "\"admin\"=\"" + digest + "\""), sent[1]);
-
-            // protocol 0 sends the password itself
-            sent.Clear();
             invokeInternal("vi.LoginLogic", "Login", Activator.CreateInstance(type, 0, "admin", "secret", send), true);
-            Assert.Equal(Tuple.Create((byte)7, "\"admin\"=\"secret\" 1"), sent[0]);
+            Assert.Equal(Tuple.Create((byte)7, "\"admin\"=\"secret\" 1"), sent.Single());
         }
 
         [Fact]
@@ -207,6 +194,88 @@ namespace Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        private class NullLog : ILogSystem
+        {
+            public void log_добавитьСобытие(Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        /// <summary>
+        /// A server socket that reads the client's commands (XORed with the session key) and
+        /// answers with plain events.
+        /// </summary>
+        private static string readCommand(System.Net.Sockets.Socket socket, byte keyByte)
+        {
+            var header = new byte[16];
+            receive(socket, header);
+            for (int i = 0; i < header.Length; i++)
+                header[i] ^= keyByte;
+            Assert.Equal(EPacketType.ptCommand, (EPacketType)BitConverter.ToInt32(header, 8));
+            var data = new byte[BitConverter.ToInt32(header, 12)];
+            receive(socket, data);
+            for (int i = 0; i < data.Length; i++)
+                data[i] ^= keyByte;
+            return data[0] + " " + Encoding.ASCII.GetString(data, 1, data.Length - 2);
+        }
+
+        private static void receive(System.Net.Sockets.Socket socket, byte[] data)
+        {
+            int read = 0;
+            while (read < data.Length)
+            {
+                int n = socket.Receive(data, read, data.Length - read, System.Net.Sockets.SocketFlags.None);
+                Assert.True(n > 0, "the client closed the connection");
+                read += n;
+            }
+        }
+
+        private static void sendEvent(System.Net.Sockets.Socket socket, string text)
+        {
+            var packet = new TPacket(Encoding.ASCII.GetBytes(text + "\0"), 0, EPacketType.ptEvent);
+            socket.Send(packet.buffer, packet.dataSize, System.Net.Sockets.SocketFlags.None);
+        }
+
+        [Fact]
+        public void ServerConnectionLogsInWithTheNonceDigestThenAsksForSettings()
+        {
+            packetConsts.Deserialize(Block);
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            var log = new NullLog();
+            var connections = new Connections.TTCPClientList(log, false);
+            var servers = new Clients.TServerList(log);
+            try
+            {
+                var server = new Clients.TServer(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, port), null,
+                    connections, log, new MemoryWatcher(), null, "admin", "secret", false);
+                servers.AddServer(server);
+                using (var socket = listener.AcceptSocket())
+                {
+                    socket.ReceiveTimeout = 5000;
+                    // session key 5, protocol version 1 in the fourth byte
+                    socket.Send(new byte[] { 5, 0, 0, 1 });
+                    byte keyByte = Block[5];
+                    Assert.Equal("7 \"admin\"", readCommand(socket, keyByte));
+                    sendEvent(socket, "signal nonce=5f3a9c");
+                    string digest;
+                    using (var md5 = MD5.Create())
+                        digest = string.Concat(md5.ComputeHash(Encoding.ASCII.GetBytes("admin:5f3a9c:secret")).Select(b => b.ToString("x2")));
+                    Assert.Equal("36 \"admin\"=\"" + digest + "\"", readCommand(socket, keyByte));
+                    Assert.False(server.LoggedIn);
+                    sendEvent(socket, "signal login=100");
+                    Assert.Equal("0 all", readCommand(socket, keyByte));
+                    Assert.True(server.LoggedIn);
+                }
+            }
+            finally
+            {
+                servers.Abort();
+                connections.Abort();
+                listener.Stop();
             }
         }
     }
