@@ -278,5 +278,46 @@ namespace Tests
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void CameraCatalogueGivesModelsAfterTheBuiltInOnesAndTranslatesOldNumbers()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rt-ipcams-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "ipcams.desc"),
+                    "<ipcams ver=\"5\"><types><cam Номер=\"0\" Название=\"h264\" MediaType=\"RTSP_H264\" PortRTSP=\"554\" URL=\"/live\"/></types>" +
+                    "<models><brand Название=\"Acme\"><cam Номер=\"3\" Название=\"A1\" Autonym=\"h264\" Звук=\"1\"/>" +
+                    "<cam Название=\"no number\"/></brand></models>" +
+                    "<OldModels><Translation OldIndex=\"12\" Brand=\"Acme\" Model=\"A1\"/></OldModels></ipcams>");
+                var errors = new List<string>();
+                var list = new IPCamDescriptionList(dir, new CollectingLog(errors)).ToList();
+
+                var a1 = list.Single();
+                Assert.Equal(3 + IPCamDescriptionList.IPCamIndexOffset, a1.Index);
+                Assert.Equal("Acme", a1.Brand);
+                Assert.Equal(IPCamMediaType.RTSP_H264, a1.MediaType);
+                Assert.Equal("/live", a1.URL);
+                Assert.Equal(554, a1.PortRTSP);
+                Assert.Single(errors);
+                Assert.Equal(a1.Index, new IPCamDescriptionList(dir, new CollectingLog(errors)).Translate(12));
+
+                File.WriteAllText(Path.Combine(dir, "ipcams.desc"), "<ipcams ver=\"4\"><models/></ipcams>");
+                Assert.Empty(new IPCamDescriptionList(dir, new CollectingLog(errors)));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private class CollectingLog : ILogSystem
+        {
+            private readonly List<string> messages;
+            public CollectingLog(List<string> messages) { this.messages = messages; }
+            public void log_добавитьСобытие(Событие событие) { messages.Add(событие.Описание); }
+            public void logException(Exception e, string actionDescription) { messages.Add(actionDescription); }
+        }
     }
 }

@@ -107,13 +107,15 @@ namespace vi
 			int ver;
 		    try
 		    {
-                var reader = new XmlTextReader(path);
-                reader.XmlResolver = null;
-                // Only the root element's attribute is read, so the version is checked before the
-                // whole file is deserialized.
-                reader.ReadToFollowing("ipcams");
-                file_ver = reader.GetAttribute("ver");
-                
+                using (var reader = new XmlTextReader(path))
+                {
+                    reader.XmlResolver = null;
+                    // Only the root element's attribute is read, so the version is checked before
+                    // the whole file is deserialized.
+                    reader.ReadToFollowing("ipcams");
+                    file_ver = reader.GetAttribute("ver");
+                }
+
             }
             catch(Exception ex)
 		    {
