@@ -50,6 +50,7 @@ namespace Tests
                 серверы.RemoveServer(Соединение);
                 серверы.Abort();
                 клиенты.Abort();
+                Декодеры.Dispose();
                 Сервер.Остановить();
             }
         }
