@@ -26,7 +26,7 @@ namespace VideoServer
         readonly object состояние = new object();
         readonly uint ключ;
         readonly IPAddress адресКлиента;
-        readonly Random случай = new Random();
+        static readonly Random случай = new Random();
 
         public bool Архивный { get; }
         public bool Вошёл { get; private set; }
@@ -57,7 +57,8 @@ namespace VideoServer
             поток = клиент.GetStream();
             адресКлиента = ((IPEndPoint)клиент.Client.RemoteEndPoint).Address;
             var k = new byte[4];
-            случай.NextBytes(k);
+            lock (случай)
+                случай.NextBytes(k);
             k[0] |= 1;
             k[3] = (byte)сервер.ВерсияПротокола;
             ключ = BitConverter.ToUInt32(k, 0);
@@ -173,7 +174,8 @@ namespace VideoServer
                     Ответ("signal password");
                     return;
                 }
-                nonce = string.Concat(Enumerable.Range(0, 16).Select(i => случай.Next(16).ToString("x")));
+                lock (случай)
+                    nonce = string.Concat(Enumerable.Range(0, 16).Select(i => случай.Next(16).ToString("x")));
                 Ответ("signal nonce=" + nonce);
                 return;
             }
