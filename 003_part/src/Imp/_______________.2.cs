@@ -1,9 +1,6 @@
 using System;
 using vi;
 using Domination.Net;
-using ВидеоКлиент.Forms;
-using ВидеоКлиент.Imp.Decoders;
-using ВидеоКлиент.Connections;
 
 namespace ВидеоКлиент.Imp
 {
@@ -79,7 +76,7 @@ namespace ВидеоКлиент.Imp
 
         public IНайденныйСервер создатьНайденныйСервер(vi.ServerDescription desc)
         {
-            LocalServer cервер = new LocalServer(desc);
+            НайденныйСервер cервер = new НайденныйСервер(desc);
             if (СозданиеНеподключённого != null)
                 СозданиеНеподключённого((НеподключённыйСервер)cервер);
             return cервер;
