@@ -5,10 +5,18 @@ using Xunit;
 
 namespace Tests
 {
+    [CollectionDefinition("AlrelinBL", DisableParallelization = true)]
+    public class AlrelinBLCollection
+    {
+    }
+
     /// <summary>
     /// 004's DB requests against the MariaDB that .ci/setup.d/mariadb.sh starts on 127.0.0.1:3306,
     /// in a database of their own.
+    /// Run on their own, after the parallel tests: their database connections take local ports that
+    /// the tests which pick a free port for a stand-in server may have chosen.
     /// </summary>
+    [Collection("AlrelinBL")]
     public class AlrelinBLTests : DBRequester
     {
         private const string Db = "alrelin_bl_test";

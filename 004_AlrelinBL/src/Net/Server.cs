@@ -311,7 +311,7 @@ namespace Alrelin.BL.Net
 
 				//звук
 				if (grdsc.PathToBleep != null && (!Alrelin.BL.Global.Global.serverInTrey))
-					Alrelin.AppFramework.WinApi.Beeper.PlaySound(grdsc.PathToBleep);
+					Alrelin.BL.WinApi.Beeper.PlaySound(grdsc.PathToBleep);
 			}
 			catch (Exception ex)
 			{

@@ -3,21 +3,10 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-// std info
-using Alrelin.AppFramework.Global;
-using Alrelin.AppFramework.Agents;
-using Alrelin.AppFramework.Logging;
-using Alrelin.AppFramework.ComponentModel;
-using Alrelin.AppFramework.Configuration;
-using Alrelin.AppFramework.Loging;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.BaseControls;
-using Alrelin.BL.ClientPanel;
-using Alrelin.BL.ServerVideoCapture;
-using Alrelin.BL.BD.CachedRecords.Edit;
 using Alrelin.BL;
-using Alrelin.BL.DomiClient;
 using Alrelin.BL.BD.Channels;
 
 
@@ -240,13 +229,13 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
         // characters; a short region moves focus there instead.
         if (textBoxCarNo.Text == "неопознан" || textBoxCarNo.TextLength < 5)
         {
-          AppFramework.WinApi.Beeper.Beep();
+          BL.WinApi.Beeper.Beep();
         }
         else if (textBoxCarNoRegion.TextLength < 2)
         {
           textBoxCarNoRegion.Focus();
           textBoxCarNoRegion.SelectAll();
-          AppFramework.WinApi.Beeper.Beep();
+          BL.WinApi.Beeper.Beep();
         }
         else
         {
@@ -257,7 +246,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
       else if (!TextBoxCarChecker.CheckSymbol(System.Char.ToUpper(e.KeyChar)))
       {
         // Characters are checked in upper case; rejected ones are swallowed with a beep.
-        AppFramework.WinApi.Beeper.Beep();
+        BL.WinApi.Beeper.Beep();
         e.Handled = true;
       }
     }
@@ -289,12 +278,12 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
         {
           textBoxCarNo.Focus();
           textBoxCarNo.SelectAll();
-          AppFramework.WinApi.Beeper.Beep();
+          BL.WinApi.Beeper.Beep();
           return;
         }
         else if (textBoxCarNoRegion.TextLength < 2)
         {
-          AppFramework.WinApi.Beeper.Beep();
+          BL.WinApi.Beeper.Beep();
         }
         else
         {
