@@ -10,6 +10,7 @@ using Alrelin.BL;
 using Alrelin.BL.BD;
 using Alrelin.BL.Net;
 using Devart.Data.MySql;
+using Alrelin.AppFramework;
 using Microsoft.Win32;
 using Alrelin.Extentions.Loging;
 using Alrelin.BL.BD.Channels;

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Data;
 
 using Devart.Data.MySql;
+using Alrelin.AppFramework;
 
 using Alrelin.Extentions.Loging;
 using Alrelin.BL.BD.Channels;
