@@ -11,7 +11,6 @@ using ВидеоКлиент.Imp.Onvif;
 using System.Net;
 using Domination.PTZ;
 using ВидеоКлиент.Imp;
-using Microsoft.Runtime.CompilerServices;
 
 namespace Onvif.Imp
     {
@@ -371,7 +370,7 @@ namespace Onvif.Imp
                                 _timeOfFocusNotSupportedMessage = DateTime.Now;
                                 _logSystem.log_добавитьСобытие(new vi.Событие(
                                     "Управление фокусом onvif невозможно. Проверьте программные Onvif настройки камеры.",
-                                    vi.ТипСобытияEnum.Ошибка,
+                                    vi.ТипСобытияEnum.ОшибкаВСистеме,
                                     null, null));
                                 }
                             }
@@ -382,13 +381,10 @@ namespace Onvif.Imp
                             try { await OnvifPTZManager.ExecuteAsync(cmd).ConfigureAwait(false); }
                             catch (Exception ex)
                                 {
-                                // A failed AbsoluteMove is dropped without an event, while any
-                                // other failed PTZ command is written to the event log with the
-                                // exception message.
-                                if (cmd.Command == PTZCommands.AbsoluteMove)
-                                    return;
+                                // A failed PTZ command is written to the event log with the
+                                // exception message (this command set has no absolute move).
                                 _logSystem.log_добавитьСобытие(new vi.Событие(
-                                    "Невозможно осуществить управления PTZ, проверьте программные настройки камеры Onvif. Внутренняя ошибка: " + ex.Message, vi.ТипСобытияEnum.Ошибка,
+                                    "Невозможно осуществить управления PTZ, проверьте программные настройки камеры Onvif. Внутренняя ошибка: " + ex.Message, vi.ТипСобытияEnum.ОшибкаВСистеме,
                                     null, null));
                                 }
                             }
@@ -397,7 +393,7 @@ namespace Onvif.Imp
                             var errMes = "Невозможно выполнить управление PTZ. Проверьте программные настройки камеры Onvif.";
                             _logSystem.log_добавитьСобытие(new vi.Событие(
                                 errMes,
-                                vi.ТипСобытияEnum.Ошибка,
+                                vi.ТипСобытияEnum.ОшибкаВСистеме,
                                 null, null));
                             return;
                             }
@@ -430,7 +426,7 @@ namespace Onvif.Imp
             {
             if (_onvifDeviceManager.Capabilities.Imaging != null && _onvifImagingSettingsManager != null && _onvifImagingSettingsManager.ImagingSettings != null)
                 return OnvifImagingSettingsManager.SaveCameraSettingsAsync();
-            return TaskEx.FromResult(0);
+            return Task.FromResult(0);
             }
 
         /// <summary>
