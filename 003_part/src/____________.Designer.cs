@@ -1,3 +1,5 @@
+using ВидеоКлиент.Логика;
+
 namespace ВидеоКлиент
 {
 	public abstract partial class главнаяФорма : System.Windows.Forms.UserControl, vi.ILogSystem, ILoginManager, ВидеоКлиент.Imp.OnImageListener, ВидеоКлиент.Imp.IУправление, ВидеоКлиент.Imp.События.IТревожныйВидService, CommonControls.Dialogs.IДиалогManager, CommonControls.Dialogs.IMessageBoxManager, IViewManager, IHotKeysManager, ICursorManager
