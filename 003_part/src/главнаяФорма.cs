@@ -252,8 +252,8 @@ namespace ВидеоКлиент
 					диспетчерСерверов.отключить(сервер);
 			диспетчерХранилищ?.ВыключитьВсех();
 			VideoPanelsManager?.Dispose();
-			ServerList?.Dispose();
-			ClientList?.Dispose();
+			ServerList?.Abort();
+			ClientList?.Abort();
 		}
 
 		/// <summary>Logs in again under another name: the servers are dropped and the new profile opened.</summary>

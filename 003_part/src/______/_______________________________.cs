@@ -146,7 +146,7 @@ namespace ВидеоКлиент.Логика
         {
             // A zero hold time, or an empty request that did not come from a camera, is ignored.
             // Because && binds tighter than ||, an empty request from a camera is still handled.
-            if (ИгнорироватьОбращения || аргументыУдержанияВида.удержание.TotalSeconds == 0 || аргументыУдержанияВида.IsEmpty && (sender == null || sender.Тип != ТипИсточникаEnum.Камера))
+            if (ИгнорироватьОбращения || аргументыУдержанияВида.удержание.TotalSeconds == 0 || аргументыУдержанияВида.IsEmpty && (sender == null || sender.Тип != ТипИсточникаEnum.video))
             {
                 return;
             }
@@ -228,7 +228,7 @@ namespace ВидеоКлиент.Логика
             if (удержаниеВида.имяВида == string.Empty)
             {
                 // показываем вид с камерой если есть
-                if (sender != null && sender.Тип == ТипИсточникаEnum.Камера)
+                if (sender != null && sender.Тип == ТипИсточникаEnum.video)
                 {
                     менеджерВидов.добавитьКамеруВВиртуальныйВид(sender.Host, sender.Номер, null);
                     заблокироватьДругиеМеханизмы();

@@ -16,6 +16,9 @@ namespace ВидеоКлиент.utils.Dialogs
 	/// </summary>
 	public class СвойстваПроекта : Form
 	{
+		/// <summary>The aspect ratios the video panel may keep (offered by the keep-ratio buttons).</summary>
+		public static readonly Size[] VideoPanelRatios = { new Size(4, 3), new Size(5, 4), new Size(16, 9), new Size(16, 10) };
+
 		protected System.ComponentModel.IContainer components;
 		protected TabControl tabControl;
 		protected TabPage tabPage_Общие;
