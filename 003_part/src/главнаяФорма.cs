@@ -28,7 +28,7 @@ namespace ВидеоКлиент
 	/// video panels, and carries the program through login, the project and the commands of its
 	/// menu and toolbar. The configurator, TimeSync and the ActiveX control derive from it.
 	/// </summary>
-	public abstract partial class главнаяФорма : vi.IMessageBoxManager
+	public abstract partial class главнаяФорма : vi.IMessageBoxManager, IДиалогManager
 	{
 		#region controls of the designer half
 
@@ -904,9 +904,13 @@ namespace ВидеоКлиент
 			совместныеУстановкиПрофиляИЛокПолитикиБезопасности();
 		}
 
+		/// <summary>The local events: what the client does on the events of the servers' objects.</summary>
 		protected virtual void menuItem_ЛокСобытия_Click(object sender, EventArgs e)
 		{
-			показатьДиалогСбоку(new utils.Dialogs.СписокЛокСобытийДиалог(this), null);
+			var инспектор = new ObjectInspectorService(инспекторОбъектов,
+				маркер => Helpers.найтиОбъектПоМаркеру(диспетчерСерверов, диспетчерХранилищ, маркер));
+			показатьДиалогСбоку(new utils.Dialogs.События.СписокЛокСобытийДиалог(диспетчерСерверов, проект, this, инспектор,
+				new EmailSystem(this), this), (EventHandler)null);
 		}
 
 		/// <summary>The local security policy: its dialog of settings (asks the policy's password first).</summary>
@@ -950,7 +954,7 @@ namespace ВидеоКлиент
 		protected virtual void menuItem_СохранитьКак_Click(object sender, EventArgs e)
 		{
 			var диалог = new utils.Dialogs.ПрофильSaveAsDialog(this);
-			показатьДиалогСбоку(диалог, (d, m) =>
+			показатьДиалогСбоку(диалог, (sender2, e2) =>
 			{
 				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
 					return;
@@ -1061,7 +1065,7 @@ namespace ВидеоКлиент
 		{
 			var новый = new ВидType(GridType.RowsByColumns, "Вид " + (рабочийПроект.GetViewList(вошлиАнонимно).Count + 1), true, 2, 2);
 			var редактор = new utils.Dialogs.РедакторВидаДиалог(новый, this);
-			показатьДиалогСбоку(редактор, (d, m) =>
+			показатьДиалогСбоку(редактор, (sender, e) =>
 			{
 				if (редактор.dialogResult != DialogResult.OK)
 					return;
@@ -1075,7 +1079,7 @@ namespace ВидеоКлиент
 		private void редактироватьВид(ВидType старый)
 		{
 			var редактор = new utils.Dialogs.РедакторВидаДиалог(старый.Сlone(), this);
-			показатьДиалогСбоку(редактор, (d, m) =>
+			показатьДиалогСбоку(редактор, (sender, e) =>
 			{
 				if (редактор.dialogResult != DialogResult.OK)
 					return;
@@ -1295,7 +1299,7 @@ namespace ВидеоКлиент
 
 		void IУправление.вызватьДиалогНовогоУстройства(Imp.Hardware.IODevices ioDevices)
 		{
-			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), null);
+			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), (EventHandler)null);
 		}
 
 		/// <summary>The notifier's alarms reach the form (once per notifier).</summary>
@@ -1416,8 +1420,9 @@ namespace ВидеоКлиент
 
 		#region dialogs and message boxes (IДиалогManager, IMessageBoxManager)
 
-		private IДиалог диалогСбоку;
-		private IДиалог диалог;
+		/// <summary>Closes the dialog shown at the side (or over the form); null when none is shown.</summary>
+		private Func<bool> закрытьСбоку;
+		private Func<bool> закрытьПосередине;
 
 		/// <summary>
 		/// Shows the dialog at the side in place of the inspector; false while another side dialog
@@ -1425,48 +1430,93 @@ namespace ВидеоКлиент
 		/// </summary>
 		public bool показатьДиалогСбоку(IДиалог новыйДиалог, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
 		{
-			if (диалогСбоку != null && !диалогСбоку.Закрыть())
+			if (!освободитьМестоСбоку())
 				return false;
-			диалогСбоку = новыйДиалог;
-			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = false;
-			if (!panel_ДиалогаИИнспектора.Visible)
-				установитьВидимостьИнспектора(true);
+			закрытьСбоку = новыйДиалог.Закрыть;
 			новыйДиалог.Dock = DockStyle.Fill;
 			новыйДиалог.ShowDialog(panel_ДиалогаИИнспектора, this, (d, m) =>
 			{
-				if (диалогСбоку == d)
-					диалогСбоку = null;
-				panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
+				вернутьИнспектор();
 				продолжение?.Invoke(d, m);
 			});
 			return true;
 		}
 
+		/// <summary>The same for a dialog of the older kind (its continuation an event handler).</summary>
+		public bool показатьДиалогСбоку(utils.Dialogs.IДиалог новыйДиалог, EventHandler продолжение)
+		{
+			if (!освободитьМестоСбоку())
+				return false;
+			закрытьСбоку = новыйДиалог.Закрыть;
+			новыйДиалог.Dock = DockStyle.Fill;
+			новыйДиалог.ShowDialog(panel_ДиалогаИИнспектора, (sender, e) =>
+			{
+				вернутьИнспектор();
+				продолжение?.Invoke(sender, e);
+			});
+			return true;
+		}
+
+		private bool освободитьМестоСбоку()
+		{
+			if (закрытьСбоку != null && !закрытьСбоку())
+				return false;
+			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = false;
+			if (!panel_ДиалогаИИнспектора.Visible)
+				установитьВидимостьИнспектора(true);
+			return true;
+		}
+
+		private void вернутьИнспектор()
+		{
+			закрытьСбоку = null;
+			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
+		}
+
 		public void закрытьДиалогСбоку()
 		{
-			диалогСбоку?.Закрыть();
+			закрытьСбоку?.Invoke();
 		}
 
 		/// <summary>Shows the dialog over the middle of the form.</summary>
 		public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase новыйДиалог, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
 		{
-			if (диалог != null && !диалог.Закрыть())
+			if (закрытьПосередине != null && !закрытьПосередине())
 				return false;
-			диалог = новыйДиалог;
-			новыйДиалог.Location = new Point(Math.Max(0, (Width - новыйДиалог.Width) / 2), Math.Max(0, (Height - новыйДиалог.Height) / 2));
+			закрытьПосередине = новыйДиалог.Закрыть;
+			поСередине(новыйДиалог);
 			новыйДиалог.ShowDialog(this, this, (d, m) =>
 			{
-				if (диалог == d)
-					диалог = null;
+				закрытьПосередине = null;
 				продолжение?.Invoke(d, m);
 			});
 			новыйДиалог.BringToFront();
 			return true;
 		}
 
+		public bool показатьДиалог(utils.Dialogs.ДиалогBase новыйДиалог, EventHandler продолжение)
+		{
+			if (закрытьПосередине != null && !закрытьПосередине())
+				return false;
+			закрытьПосередине = новыйДиалог.Закрыть;
+			поСередине(новыйДиалог);
+			новыйДиалог.ShowDialog(this, (sender, e) =>
+			{
+				закрытьПосередине = null;
+				продолжение?.Invoke(sender, e);
+			});
+			новыйДиалог.BringToFront();
+			return true;
+		}
+
+		private void поСередине(Control диалог)
+		{
+			диалог.Location = new Point(Math.Max(0, (Width - диалог.Width) / 2), Math.Max(0, (Height - диалог.Height) / 2));
+		}
+
 		public void закрытьДиалог()
 		{
-			диалог?.Закрыть();
+			закрытьПосередине?.Invoke();
 		}
 
 		public int PanelWidth => panel_ДиалогаИИнспектора.Width;
@@ -1591,7 +1641,7 @@ namespace ВидеоКлиент
 		{
 			var панель = CreateExportPanel?.Invoke();
 			if (панель is IДиалог экспорт)
-				показатьДиалогСбоку(экспорт, null);
+				показатьДиалогСбоку(экспорт, (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
 		}
 
 		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using commonUtils;
 using MyMenu;
 using vi;
+using ВидеоКлиент.Логика;
 
 namespace ВидеоКлиент.UI.TreeOfViews
 {

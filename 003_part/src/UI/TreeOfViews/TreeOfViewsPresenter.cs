@@ -14,7 +14,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
   public class TreeOfViewsPresenter
   {
     private readonly vi.ILogSystem logSystem;
-    private readonly IДиалогManager dlgManager;
+    private readonly CommonControls.Dialogs.IДиалогManager dlgManager;
     private vi.ISerializer<TreeNode<object>> serializer;
 
     public ViewsTree ObjectsTree { get; private set; }
@@ -25,7 +25,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 
     public TreeOfViewsPresenter(TreeOfViewsUI ui, ImageList imageList,
       Func<vi.ВидType, int> getImageIndex, ViewCommands viewCommands,
-      Func<vi.ВидType> getCurretView, vi.ILogSystem logSystem, IДиалогManager dlgManager)
+      Func<vi.ВидType> getCurretView, vi.ILogSystem logSystem, CommonControls.Dialogs.IДиалогManager dlgManager)
     {
       this.ui = ui;
       this.getImageIndex = getImageIndex;
