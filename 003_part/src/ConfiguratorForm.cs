@@ -134,6 +134,28 @@ namespace ВидеоКлиент
          }
       }
 
+      /// <summary>
+      /// The configurator looks for servers on the network, so new servers can be configured.
+      /// </summary>
+      private void SetupConfiguratorObjects()
+      {
+         АвтопоискСерверов = true;
+      }
+
+      /// <summary>
+      /// A one-view project: views are not created, copied or deleted, nor switched by timer; the
+      /// inspector with its properties panel is always shown.
+      /// </summary>
+      private void SetupConfiguratorUI()
+      {
+         menuItem_ВидНовый.Visible = false;
+         menuItem_ВидКопировать.Visible = false;
+         menuItem_ВидУдалить.Visible = false;
+         кнопкаПереключенияВидовПоТаймеру.Visible = false;
+         ИнспекторВидим = true;
+         ПанельСвойствВидима = true;
+      }
+
       protected override void отметитьТекущийВидВЗаголовке()
       {
          // The title never shows the current view name, only the project title with the

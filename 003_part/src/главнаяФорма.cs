@@ -271,8 +271,7 @@ namespace ВидеоКлиент
 
 		protected virtual void initInternal(string login, string password)
 		{
-			настройки = new Настройки(Title);
-			создатьВнутреннийОбъекты();
+			SetupObjects();
 
 			if (login != null)
 			{
@@ -286,6 +285,13 @@ namespace ВидеоКлиент
 				первоначальныйЛогин();
 
 			действияПриЛогине();
+		}
+
+		/// <summary>The settings of the program and the client's inner objects.</summary>
+		protected void SetupObjects()
+		{
+			настройки = new Настройки(Title);
+			создатьВнутреннийОбъекты();
 		}
 
 		/// <summary>
@@ -421,13 +427,15 @@ namespace ВидеоКлиент
 			return диспетчерСерверов.подключить(address);
 		}
 
-		/// <summary>Opens the first view of the profile.</summary>
+		/// <summary>Opens the view the user had last, else the first view of the profile.</summary>
 		private void открытьПервыйВид()
 		{
 			var виды = рабочийПроект.GetViewList(вошлиАнонимно);
 			if (виды.Count == 0)
 				return;
-			сменаВида(виды[0].имя);
+			var последний = рабочийПроект.Settings?.LastActiveView;
+			var первый = виды.FirstOrDefault(v => (string)v.имя == последний) ?? виды[0];
+			сменаВида(первый.имя);
 		}
 
 		#endregion
@@ -707,6 +715,8 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
+			if (!новый.Виртуальный && рабочийПроект.Settings != null)
+				рабочийПроект.Settings.LastActiveView = новый.имя;
 			настроитьПлеерДляВида(новый);
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
