@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -269,6 +270,7 @@ namespace Tests
                     sendEvent(socket, "signal login=100");
                     Assert.Equal("0 all", readCommand(socket, keyByte));
                     Assert.True(server.LoggedIn);
+                    server.Enabled = false;
                 }
             }
             finally
@@ -309,6 +311,65 @@ namespace Tests
             finally
             {
                 Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void LiveJpegFrameOfACameraIsDecoded()
+        {
+            packetConsts.Deserialize(Block);
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            var log = new NullLog();
+            var connections = new Connections.TTCPClientList(log, false);
+            var servers = new Clients.TServerList(log);
+            var decoders = new DecodersManager(new DecodersFactory(log, new MemoryWatcher(), new Таймер()), log, () => false);
+            var decoded = new System.Collections.Concurrent.ConcurrentQueue<Size>();
+            decoders.ImageDecoded += (decoder, client, buffer) => decoded.Enqueue(new Size(buffer.BmpBuf.Width, buffer.BmpBuf.Height));
+            try
+            {
+                var server = new Clients.TServer(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, port), decoders,
+                    connections, log, new MemoryWatcher(), null, "admin", "secret", false);
+                servers.AddServer(server);
+                using (var socket = listener.AcceptSocket())
+                {
+                    socket.ReceiveTimeout = 5000;
+                    socket.Send(new byte[] { 5, 0, 0, 0 });
+                    readCommand(socket, Block[5]);
+                    sendEvent(socket, "signal login=100");
+                    server.AddVideoClient(0, 40, 40, true, false, false, false, false, false, false, false);
+
+                    byte[] jpeg;
+                    using (var bitmap = new Bitmap(64, 48))
+                    using (var stream = new MemoryStream())
+                    {
+                        using (var graphics = Graphics.FromImage(bitmap))
+                            graphics.Clear(Color.Red);
+                        bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        jpeg = stream.ToArray();
+                    }
+                    // image header: detector mask, source 0, detector, speed, camera info, time
+                    var frame = new byte[packetConsts.PIMAGEHEADERSIZE + jpeg.Length];
+                    BitConverter.GetBytes(1000u).CopyTo(frame, 8);
+                    jpeg.CopyTo(frame, packetConsts.PIMAGEHEADERSIZE);
+                    var packet = new TPacket(frame, 0, EPacketType.ptJpeg);
+                    for (int i = 0; i < 30 && decoded.IsEmpty; i++)
+                    {
+                        socket.Send(packet.buffer, packet.dataSize, System.Net.Sockets.SocketFlags.None);
+                        System.Threading.Thread.Sleep(100);
+                    }
+                    server.Enabled = false;
+                }
+                Size size;
+                Assert.True(decoded.TryDequeue(out size), "no frame was decoded");
+                Assert.Equal(new Size(64, 48), size);
+            }
+            finally
+            {
+                servers.Abort();
+                connections.Abort();
+                listener.Stop();
             }
         }
 

@@ -42,9 +42,14 @@ namespace commonUtils
 
         public bool Join(int millisecondsTimeout)
         {
+            return Join(TimeSpan.FromMilliseconds(millisecondsTimeout));
+        }
+
+        public bool Join(TimeSpan timeout)
+        {
             if (IsCurrent || thread.ThreadState == ThreadState.Unstarted)
                 return true;
-            return thread.Join(millisecondsTimeout);
+            return thread.Join(timeout);
         }
 
         private void run()

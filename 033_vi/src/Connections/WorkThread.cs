@@ -83,7 +83,7 @@ namespace Connections
 			Enabled = false;
 			// Waits at most the default lock timeout, so the thread may still be running when
 			// Abort returns.
-			ReadThread.Join(vi.TimedLock.DefaultTimeout);
+			ReadThread.Join(TimeSpan.FromSeconds(vi.TimedLock.DefaultTimeout));
 		}
 
 		private void CheckConnections() {
