@@ -9,8 +9,16 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>The stand-in and the client load the wire constants (packetConsts, process-wide) that other tests
+    /// load with their own values: these tests run alone.</summary>
+    [CollectionDefinition("VideoServer", DisableParallelization = true)]
+    public class VideoServerCollection
+    {
+    }
+
     /// <summary>The client's own connection classes (TServer, its video client, the decoders) against the video
     /// server stand-in, started in this process on a free loopback port.</summary>
+    [Collection("VideoServer")]
     public class VideoServerTests
     {
         const string Пароль = "secret";
