@@ -166,6 +166,7 @@ namespace ВидеоКлиент
 		protected ДиспетчерОткрытияВидовПоТревоге диспетчерОткрытияВидовПоТревоге;
 		protected ToolBarButton кнопкаПереключенияВидовПоТаймеру;
 		protected ViewsTreeProject viewsTreeProject;
+		protected Security.ЛогикаВызоваДиалогаНастроек логикаЛокПолитики;
 		protected Button button_ПодключитьВинт;
 		protected Button button_ПодключитьЛокХранилище;
 
@@ -354,7 +355,7 @@ namespace ВидеоКлиент
 			TreeOfViewsLogic.OnLogin(Project,
 			                         viewsTreeProject,
 			                         вошлиАнонимно,
-			                         LocalSecurityMenuItemEnabled,
+			                         !вошлиАнонимно && логикаЛокПолитики.Политика.Профиль,
 			                         contextMenu_Виды,
 			                         тулБарВидов,
 			                         скорректироватьМенюРедактированиеИУдаление,
@@ -450,6 +451,9 @@ namespace ВидеоКлиент
 		protected virtual void создатьВнутреннийОбъекты()
 		{
 			проект = создатьПроект(Helpers.AppDataPath);
+
+			логикаЛокПолитики = new Security.ЛогикаВызоваДиалогаНастроек(проект, this);
+			логикаЛокПолитики.СменаПолитикиБезопасности += логика => установитьПолитикуБезопасности(логика.Политика);
 
 			системныеОбъекты = new СистемныеОбъекты
 			{
@@ -879,10 +883,8 @@ namespace ВидеоКлиент
 		/// </summary>
 		protected void совместныеУстановкиПрофиляИЛокПолитикиБезопасности()
 		{
-			var установки = рабочийПроект.GetПользовательскиеУстановки();
-			if (!LocalSecurityMenuItemEnabled)
-				установки.АвтопоискСерверов = false;
-			применитьПользовательскиеУстановки(установки);
+			применитьПользовательскиеУстановки(рабочийПроект.GetПользовательскиеУстановки());
+			установитьПолитикуБезопасности(логикаЛокПолитики.Политика);
 		}
 
 		protected virtual utils.Dialogs.СвойстваПроекта создатьДиалогСвойствПроекта(ПользовательскиеУстановкиType установки)
@@ -938,7 +940,7 @@ namespace ВидеоКлиент
 		/// Applies a local security policy: what it leaves off (snapshots, recording and export; the
 		/// profile; logging in under another name) is switched off in the menus and toolbar.
 		/// </summary>
-		public void установитьПолитикуБезопасности(ПолитикаБезопасностиНастраиваемая политика)
+		public void установитьПолитикуБезопасности(Security.ПолитикаБезопасностиНастраиваемая политика)
 		{
 			toolBarButton_Снимок.Enabled = политика.СнимкиЗаписьЭкспорт;
 			toolBarButton_Запись.Enabled = политика.СнимкиЗаписьЭкспорт;

@@ -41,11 +41,11 @@ namespace ВидеоКлиент.UI.TreeOfViews
 				/// <summary>
 		/// Builds the views of the profile just loaded.
 		/// </summary>
-		/// <param name="локПолитикаБезопасности">the local security policy is on: the tree cannot be edited</param>
+		/// <param name="изменениеРазрешено">the tree may be edited (the local security policy lets the profile change)</param>
 		public static void OnLogin(XMLProject project,
 		                           ViewsTreeProject viewsTreeProject,
 		                           bool вошлиАнонимно,
-		                           bool локПолитикаБезопасности,
+		                           bool изменениеРазрешено,
 		                           ContextMenu contextMenu_Виды,
 		                           ScrollableToolBox тулБарВидов,
 		                           Action скорректироватьМенюРедактированиеИУдаление,
@@ -79,8 +79,8 @@ namespace ВидеоКлиент.UI.TreeOfViews
 
 			treeUI = null;
 			presenter = null;
-			локПолитика = локПолитикаБезопасности;
-			relogin = () => OnLogin(project, viewsTreeProject, вошлиАнонимно, локПолитикаБезопасности, contextMenu_Виды,
+			изменение = изменениеРазрешено;
+			relogin = () => OnLogin(project, viewsTreeProject, вошлиАнонимно, изменениеРазрешено, contextMenu_Виды,
 				тулБарВидов, скорректироватьМенюРедактированиеИУдаление, кнопкаПереключенияВидовПоТаймеру_Обновить,
 				кнопкаПереключенияВидовПоТаймеру, механизмПереключенияВидовПоТаймеру, разделительРеальныхИАрхивныхВидов);
 
@@ -88,7 +88,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			onViewsChanged();
 		}
 
-		private static bool локПолитика;
+		private static bool изменение;
 		private static Action relogin;
 
 		/// <summary>The views changed in the project: the toolbar and menus follow.</summary>
@@ -116,7 +116,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 				return;
 			}
 			treeUI = new TreeOfViewsUI();
-			treeUI.SetLocalSecurityPolitics(локПолитика);
+			treeUI.SetLocalSecurityPolitics(изменение);
 			presenter = new TreeOfViewsPresenter(treeUI, null, ImageIndex, Commands, () => null, LogSystem, dialogManager);
 			presenter.Init(new TreeOfViewsSerializer(project, LogSystem, false), null);
 			dialogManager.показатьДиалогСбоку(new ДиалогДерева(treeUI), (d, m) =>
