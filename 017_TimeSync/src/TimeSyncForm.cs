@@ -74,7 +74,7 @@ namespace TimeSync
             Project.BeforeSave += Проект_BeforeSave;
             // Applies the setting of the already loaded project now instead of waiting for the
             // next load.
-            Проект_AfterLoad(Project, EventArgs.Empty);
+            Проект_AfterLoad(Project);
         }
 
         private void InitializeComponent()
@@ -386,7 +386,7 @@ namespace TimeSync
             if (неЗалогинились)
             {
                 //чтобы не перезаписать существующий логин на пустой
-                Project.извлечьЛогин(ref Имя, ref Пароль);
+                project.извлечьЛогин(ref Имя, ref Пароль);
                 // Cleared so that later calls leave the stored name and password unchanged.
                 неЗалогинились = false;
             }
@@ -398,17 +398,17 @@ namespace TimeSync
             return project;
         }
 
-        void Проект_AfterLoad(object sender, EventArgs e)
+        void Проект_AfterLoad(IXmlStorage sender)
         {
             // The login prompt is armed exactly when LogOutOnMinimaze is set, and the menu check
             // mirrors it.
-            спрашиватьЛогин = Project.LogOutOnMinimaze;
+            спрашиватьЛогин = project.LogOutOnMinimaze;
             menuItem_Autologin.Checked = спрашиватьЛогин;
         }
 
-        void Проект_BeforeSave(object sender, EventArgs e)
+        void Проект_BeforeSave(IXmlStorage sender)
         {
-            Project.запомнитьЛогин(Имя, Пароль);
+            project.запомнитьЛогин(Имя, Пароль);
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ namespace TimeSync
         void OnMinimaze()
         {
             // With LogOutOnMinimaze set, the next open from the tray asks for the password again.
-            спрашиватьЛогин = Project.LogOutOnMinimaze;
+            спрашиватьЛогин = project.LogOutOnMinimaze;
             управляемаяФорма.Hide();
             обновитьМенюИконки();
         }
@@ -515,7 +515,7 @@ namespace TimeSync
         private void menuItem_Autologin_Click(object sender, EventArgs e)
         {
             menuItem_Autologin.Checked = !menuItem_Autologin.Checked;
-            Project.LogOutOnMinimaze = menuItem_Autologin.Checked;
+            project.LogOutOnMinimaze = menuItem_Autologin.Checked;
         }
 
         private void button_ПодводкаВремени_Click(object sender, EventArgs e)

@@ -31,6 +31,9 @@ namespace Clients
     /// </summary>
     public abstract class StorageReader : IStorageReader
     {
+        /// <summary>The host text names a storage (a folder) rather than a network address.</summary>
+        public static bool isStorage(string host) => Domination.Net.Host.TryParse(host) is Domination.Net.FileSystemSource;
+
         protected IStorageInterop Imp { get; private set; }
 
         private const int DayRecordSize = 21;
