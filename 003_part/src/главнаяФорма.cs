@@ -383,7 +383,7 @@ namespace ВидеоКлиент
 			фабрикаСерверов.сменаПользователя(Имя, Пароль);
 			установитьНастройкиИзПрофиля();
 			ConnectServers();
-			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информационное));
+			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информация));
 			открытьПервыйВид();
 			OnAfterLogin();
 		}
@@ -1391,7 +1391,7 @@ namespace ВидеоКлиент
 
 		public void logException(Exception e, string actionDescription)
 		{
-			log_добавитьСобытие(new Событие("Ошибка при " + actionDescription + ": " + e.Message, ТипСобытияEnum.Ошибка));
+			log_добавитьСобытие(new Событие("Ошибка при " + actionDescription + ": " + e.Message, ТипСобытияEnum.ОшибкаВСистеме));
 		}
 
 		string ILoginManager.Name => Имя;

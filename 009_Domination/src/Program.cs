@@ -44,10 +44,10 @@ namespace Domination
 			modules.Init(services);
 
 			Action<string, Exception> onError = (where, ex) =>
-				клиентскаяФорма.log_добавитьСобытие(new Событие("Ошибка при " + where + ": " + ex.Message, ТипСобытияEnum.Ошибка));
+				клиентскаяФорма.log_добавитьСобытие(new Событие("Ошибка при " + where + ": " + ex.Message, ТипСобытияEnum.ОшибкаВСистеме));
 			var plugins = new PluginsManager(services, onError, Assembly.GetExecutingAssembly().GetName().Version);
 			plugins.ReadDirectory(Application.StartupPath);
-			plugins.InitPlugins(message => клиентскаяФорма.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Информационное)));
+			plugins.InitPlugins(message => клиентскаяФорма.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Информация)));
 
 			Application.Run(управляемаяФорма);
 

@@ -349,7 +349,7 @@ namespace TimeSync
             }
             catch { }
 
-            log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), Имя), ТипСобытияEnum.Информационное));
+            log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), Имя), ТипСобытияEnum.Информация));
 
             OnAfterLogin();
         }
