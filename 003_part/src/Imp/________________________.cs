@@ -1,6 +1,6 @@
 using System;
 using vi;
-using ВидеоКлиент.utils.Decorators;
+using static ВидеоКлиент.utils.Decorators;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using System.ComponentModel;

@@ -7,7 +7,7 @@ using System.Drawing.Design;
 using System.ComponentModel;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
-using ВидеоКлиент.Imp.Helpers;
+using static ВидеоКлиент.Imp.Helpers;
 
 namespace ВидеоКлиент.utils.Editors
 {
