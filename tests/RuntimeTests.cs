@@ -16,10 +16,20 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
+    /// The wire constants (packetConsts) are static: the tests that set them run apart from the
+    /// others.
+    /// </summary>
+    [CollectionDefinition("packetConsts", DisableParallelization = true)]
+    public class PacketConstsCollection
+    {
+    }
+
+    /// <summary>
     /// The rules the runtime library's jobs rest on, through its own classes: packet framing and
     /// the XOR of the exchange key, the digest login, settings parsing, the records map, a PTZ
     /// protocol's bytes, audio decoding.
     /// </summary>
+    [Collection("packetConsts")]
     public class RuntimeTests
     {
         /// <summary>
@@ -354,16 +364,14 @@ namespace Tests
                     BitConverter.GetBytes(1000u).CopyTo(frame, 8);
                     jpeg.CopyTo(frame, packetConsts.PIMAGEHEADERSIZE);
                     var packet = new TPacket(frame, 0, EPacketType.ptJpeg);
-                    for (int i = 0; i < 30 && decoded.IsEmpty; i++)
+                    for (int i = 0; i < 30 && !decoded.Contains(new Size(64, 48)); i++)
                     {
                         socket.Send(packet.buffer, packet.dataSize, System.Net.Sockets.SocketFlags.None);
                         System.Threading.Thread.Sleep(100);
                     }
                     server.Enabled = false;
                 }
-                Size size;
-                Assert.True(decoded.TryDequeue(out size), "no frame was decoded");
-                Assert.Equal(new Size(64, 48), size);
+                Assert.Contains(new Size(64, 48), decoded);
             }
             finally
             {

@@ -552,6 +552,9 @@ namespace Connections
                 {
                     if (sex.SocketErrorCode == SocketError.WouldBlock)
                         return 0;
+                    // any other error (the peer is gone): the packet can't go, the client is
+                    // dropped like on the other errors, instead of retrying it for ever
+                    return -1;
                 }
                 catch (Exception)
                 {
@@ -567,7 +570,8 @@ namespace Connections
             {
                 if (!SendList.IsEmpty)
                     if (SendPacket == null || SendPacketPos == 0)
-                        SendSmallPackets();
+                        if (SendSmallPackets() < 0)
+                            return -1;
                 if (SendPacket != null)
                 {
                     try
