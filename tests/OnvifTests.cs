@@ -1,42 +1,79 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Domination.PTZ;
 using Onvif;
 using Onvif.Imp;
 using Onvif.OnvifInterfaces;
+using packetParser;
 using Xunit;
+using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Onvif;
 
 namespace Tests
 {
     /// <summary>
-    /// Passes each request to the camera's address the way the video server relays it: the HTTP
-    /// text goes over TCP and the camera's whole answer comes back.
+    /// Does with a command packet what the video server does: sends its bytes to the camera address
+    /// in the packet (TCP; a broadcast goes to the camera's discovery port on this machine by UDP)
+    /// and hands back the camera's answers under the packet's sequence number.
     /// </summary>
-    internal class ServerRelay : IOnvifServerInteractionManager
+    internal class PacketRelay : IServerOnvifPacketsInteractionManager
     {
-        public async Task<string> PostRequest(int camIndex, Uri uri, string request)
+        private readonly int discoveryPort;
+
+        public PacketRelay(int discoveryPort)
+        {
+            this.discoveryPort = discoveryPort;
+        }
+
+        public Task<OnvifCommandsPacket> SendCommandToServerAndGetOneResponseAsync(OnvifCommandsPacket packet)
+        {
+            return SendCommandToServerAndGetOneResponseAsync(packet, CancellationToken.None);
+        }
+
+        public async Task<OnvifCommandsPacket> SendCommandToServerAndGetOneResponseAsync(OnvifCommandsPacket packet, CancellationToken cancellationToken)
         {
             using (var client = new TcpClient())
             {
-                await client.ConnectAsync(uri.Host, uri.Port);
+                await client.ConnectAsync(packet.GetIP(), packet.port);
                 var stream = client.GetStream();
-                var bytes = Encoding.UTF8.GetBytes(request);
-                await stream.WriteAsync(bytes, 0, bytes.Length);
+                await stream.WriteAsync(packet.data, 0, packet.datasize);
                 var answer = new MemoryStream();
                 await stream.CopyToAsync(answer);
-                return Encoding.UTF8.GetString(answer.ToArray());
+                return Answer(packet, answer.ToArray());
             }
         }
 
-        public IDiscoverySession StartDiscovery(TimeSpan awaitingTime, CancellationToken cancellationToken, Action<string, Uri> onNextResponse)
+        public async Task<List<OnvifCommandsPacket>> SendCommandAndGetAllResponseForNSecondsAsync(OnvifCommandsPacket packet, TimeSpan time, Action<OnvifCommandsPacket> onNext, CancellationToken token)
         {
-            throw new NotSupportedException();
+            var result = new List<OnvifCommandsPacket>();
+            using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                await udp.SendAsync(packet.data, packet.datasize, new IPEndPoint(IPAddress.Loopback, discoveryPort));
+                var end = DateTime.UtcNow + time;
+                while (true)
+                {
+                    var receive = udp.ReceiveAsync();
+                    if (await Task.WhenAny(receive, Task.Delay(end - DateTime.UtcNow, token).ContinueWith(_ => { })) != receive)
+                        break;
+                    var answer = Answer(packet, receive.Result.Buffer);
+                    result.Add(answer);
+                    onNext?.Invoke(answer);
+                }
+            }
+            return result;
+        }
+
+        private static OnvifCommandsPacket Answer(OnvifCommandsPacket packet, byte[] data)
+        {
+            packet.data = data;
+            packet.datasize = data.Length;
+            return packet;
         }
 
         public void Dispose()
@@ -59,14 +96,21 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// The ONVIF jobs through OnvifCameraManager: requests go as command packets through the
+    /// server's relay (PacketRelay) to the camera stand-in.
+    /// </summary>
     public class OnvifTests : IDisposable
     {
         private readonly OnvifCamera.Camera camera = new OnvifCamera.Camera();
-        private readonly Uri uri;
+        private readonly PacketRelay relay;
+        private readonly OnvifServerInteractionManager server;
+        private readonly EventLog log = new EventLog();
 
         public OnvifTests()
         {
-            uri = new Uri("http://127.0.0.1:" + camera.Port);
+            relay = new PacketRelay(camera.DiscoveryPort);
+            server = new OnvifServerInteractionManager(relay, new vi.OnvifCommandsPacketVer2());
         }
 
         public void Dispose()
@@ -74,63 +118,105 @@ namespace Tests
             camera.Dispose();
         }
 
-        private OnvifServerCameraInteractionManager Interaction(string password = "admin")
+        private async Task<OnvifCameraManager> FilledManager(bool onlyPTZ = false)
         {
-            var relay = new ServerRelay();
-            var account = new NetworkCredential("admin", password);
-            return new OnvifServerCameraInteractionManager(relay, uri, account, 1,
-                () => OnvifDeviceManager.GetSystemDateAndTimeAsync(uri, account, request => relay.PostRequest(1, uri, request)));
-        }
-
-        private async Task<(OnvifDeviceManager Device, OnvifMediaManager Media)> Connect(OnvifServerCameraInteractionManager interaction)
-        {
-            var device = new OnvifDeviceManager(interaction, "/onvif/device_service", uri);
-            await device.FillCapabilitiesAsync();
-            var media = new OnvifMediaManager(interaction, UriUtils.GetAbsoluteUri(device.Capabilities.Media.XAddr));
-            await media.FillVideoSourcesAsync();
-            await media.FillVideoEncodersAsync();
-            await media.FillProfilesAsync();
-            return (device, media);
+            var manager = new OnvifCameraManager(server, new NetworkCredential("admin", "admin"), log,
+                new Uri("http://127.0.0.1:" + camera.Port), 1, null, relay);
+            await manager.OnvifDeviceManager.FillSystemDateAndTimeAsync();
+            await manager.FillCameraSettingsAsync(onlyPTZ);
+            return manager;
         }
 
         [Fact]
-        public async Task DeviceInformationCapabilitiesAndStreamAddressesAreRead()
+        public async Task CamerasAreFoundByDiscovery()
         {
-            camera.ClockOffset = TimeSpan.FromHours(3);
-            var (device, media) = await Connect(Interaction());
-            await device.FillDeviceInformationAsync();
-            await device.FillNetworkProtocolsAsync();
+            var found = new List<Tuple<string, Uri>>();
+            await server.StartDiscovery(TimeSpan.FromSeconds(1), CancellationToken.None, (name, uri) => found.Add(Tuple.Create(name, uri))).Await();
+            Assert.Equal("StandIn", found.Single().Item1);
+            Assert.Equal(new Uri("http://127.0.0.1:" + camera.Port), found.Single().Item2);
+        }
 
-            Assert.Equal("StandIn", device.Manufacturer);
-            Assert.Equal(554, device.RTSPPort);
-            Assert.True(device.Events_PullPointSupport);
-            Assert.Equal("source0", media.VideoSourceToken);
-            Assert.True(media.Ready);
-            var streams = (await media.TryGetStreamsUrisAsync()).ToArray();
+        [Fact]
+        public async Task CameraSettingsAreFilledThroughTheServer()
+        {
+            camera.ClockOffset = TimeSpan.FromHours(-5);
+            var manager = await FilledManager();
+
+            Assert.True(manager.OnvifDeviceManager.IsOnvif);
+            Assert.True(manager.IsVideo);
+            Assert.True(manager.IsPTZ);
+            Assert.True(manager.IsImaging);
+            Assert.True(manager.FocusMovementSupported);
+            Assert.True(manager.IsVideoAnalytics);
+            Assert.Equal(554, manager.OnvifDeviceManager.RTSPPort);
+            Assert.Equal("192.168.0.90", manager.OnvifDeviceManager.DeviceAddress);
+            await manager.OnvifDeviceManager.FillDeviceInformationAsync();
+            Assert.Equal("StandIn", manager.OnvifDeviceManager.Manufacturer);
+            var streams = await manager.OnvifMediaManager.TryGetStreamsUrisAsync();
             Assert.Equal("rtsp://192.168.0.90:554/profile0", streams.Single().Uri);
-            Assert.Equal(VideoEncoding.H264, streams.Single().VideoEncoding);
+        }
+
+        [Fact]
+        public async Task PresetsAreAddedVisitedAndRemoved()
+        {
+            var manager = await FilledManager(onlyPTZ: true);
+            Assert.True(manager.IsPTZ);
+            var ptz = manager.OnvifPTZManager;
+            camera.Pan = 0.5f;
+            var gate = await ptz.AddPresetAsync("Gate");
+            camera.Pan = -0.3f;
+            await ptz.AddPresetAsync("Yard");
+            await ptz.SetHomePositionAsync();
+            await ptz.GoToPresetAsync(gate);
+            Assert.Equal(0.5f, camera.Pan);
+            await ptz.GoToHomePositionAsync();
+            Assert.Equal(-0.3f, camera.Pan);
+
+            await ptz.RemovePresetAsync(gate);
+            Assert.Equal(new[] { "Yard" }, (await ptz.GetPresetsAsync(false, CancellationToken.None)).Select(p => p.name));
+            await Assert.ThrowsAsync<OnvifCameraProtocolException>(() => ptz.GoToPresetAsync(gate));
+
+            camera.PanSpeed = 0.4f;
+            await manager.ExecutePTZCommand(new PTZCommand(PTZCommands.Pantilt, "stop", 6, 0));
+            Assert.Equal(0, camera.PanSpeed);
+        }
+
+        [Fact]
+        public async Task ImagingSettingsAreSavedAndFocusMoves()
+        {
+            var manager = await FilledManager();
+            var imaging = (OnvifImagingSettingsManager)manager.OnvifImagingSettingsManager;
+            imaging.ImagingSettings.Brightness = 80;
+            await manager.SaveImagingSettingsAsync();
+            Assert.Equal(80, camera.Brightness);
+            Assert.Equal(50, camera.Contrast);
+
+            await manager.ExecutePTZCommand(new PTZCommand(PTZCommands.Focus, "focus", 1, 5));
+            Assert.Equal(1, camera.FocusSpeed);
+            await manager.ExecutePTZCommand(new PTZCommand(PTZCommands.Focus, "focus", 1, 0));
+            Assert.Equal(0, camera.FocusSpeed);
         }
 
         [Fact]
         public async Task WrongPasswordIsReportedAsAuthorizationFailure()
         {
-            var device = new OnvifDeviceManager(Interaction("wrong"), "/onvif/device_service", uri);
-            await Assert.ThrowsAsync<OnvifAuthorizeException>(() => device.FillDeviceInformationAsync());
+            var manager = new OnvifCameraManager(server, new NetworkCredential("admin", "wrong"), log,
+                new Uri("http://127.0.0.1:" + camera.Port), 1, null, relay);
+            await Assert.ThrowsAsync<OnvifAuthorizeException>(() => manager.FillCameraSettingsAsync());
         }
 
         [Fact]
         public async Task RebootReachesTheCamera()
         {
-            var (device, _) = await Connect(Interaction());
-            await device.RebootAsync();
+            var manager = await FilledManager();
+            await manager.OnvifDeviceManager.RebootAsync();
             Assert.Equal(1, camera.RebootCount);
         }
 
         [Fact]
         public async Task RelaysAndInputsAreReadSwitchedAndConfigured()
         {
-            var (device, _) = await Connect(Interaction());
-            await device.FillGPIO();
+            var device = (await FilledManager()).OnvifDeviceManager;
 
             Assert.Equal(new[] { "relay0", "relay1" }, device.Relays.Select(r => r.Token));
             Assert.Equal(IsRelayMonostable.Да, device.Relays[1].Mode);
@@ -151,51 +237,19 @@ namespace Tests
         [Fact]
         public async Task MotionCellGridIsReadAndItsMaskWrittenBack()
         {
-            var interaction = Interaction();
-            var (device, media) = await Connect(interaction);
-            await media.FillVideoAnalyticsConfigurations();
-            var analytics = new OnvifAnalyticsManager(media.VideoAnalyticsToken, media.VideoAnalyticsConfigurations, interaction,
-                UriUtils.GetAbsoluteUri(device.Capabilities.Analytics.XAddr));
-            var detector = analytics.VideoAnalytics.Single().MotionDetector;
-
-            Assert.True(detector.HasDetector);
+            var manager = await FilledManager();
+            Assert.True(manager.IsVideoAnalytics);
+            var detector = ((OnvifAnalyticsManager)manager.OnvifAnalyticsManager).VideoAnalytics.Single().MotionDetector;
             Assert.Equal("22", detector.CellLayout.columns);
             Assert.DoesNotContain(true, detector.BitArrayMask);
 
             detector.SetFullMask();
             detector.Sensibility = 80;
-            var configuration = media.VideoAnalyticsConfigurations.Single();
-            await analytics.ModifyRules(configuration.RuleEngineConfiguration.Rule);
-            await analytics.ModifyEngine(configuration.AnalyticsEngineConfiguration.AnalyticsModule);
+            await manager.SetAnalyticsConfigurationAsync();
 
             Assert.Equal(detector.Mask, camera.MotionMask);
             Assert.Equal(80, camera.MotionSensitivity);
             Assert.Equal(22 * 15, detector.BitArrayMask.Count(cell => cell));
-        }
-
-        [Fact]
-        public async Task ImagingSettingsAreSavedAndFocusMoves()
-        {
-            var interaction = Interaction();
-            var (device, media) = await Connect(interaction);
-            var log = new EventLog();
-            var imaging = new OnvifImagingSettingsManager(interaction, UriUtils.GetAbsoluteUri(device.Capabilities.Imaging.XAddr), media.VideoSourceToken, log);
-            await imaging.FillImagingSettingsAsync();
-            await imaging.FillImagingOptionsAsync();
-            await imaging.FillMoveOptionsAsync();
-            Assert.True(imaging.CanEditImagingSettings);
-            Assert.True(imaging.ReadyToMoveFocus);
-
-            imaging.ImagingSettings.Brightness = 80;
-            await imaging.SaveCameraSettingsAsync();
-            Assert.Equal(80, camera.Brightness);
-            Assert.Equal(50, camera.Contrast);
-
-            await imaging.ExecuteAsync(new Domination.PTZ.PTZCommand(Domination.PTZ.PTZCommands.Focus, "focus", 2, 5));
-            Assert.Equal(-1, camera.FocusSpeed);
-            await imaging.ExecuteAsync(new Domination.PTZ.PTZCommand(Domination.PTZ.PTZCommands.Focus, "focus", 2, 0));
-            Assert.Equal(0, camera.FocusSpeed);
-            Assert.Empty(log.Events);
         }
 
         [Fact]

@@ -454,7 +454,7 @@ namespace Onvif.Imp
         public async Task SetVideoEncoderConfigurationAsync()
             {
             foreach (var videoEncoder in _onvifMediaManager.VideoEncoders)
-                await OnvifMediaManager.SetVideoEncoderConfigurationAsync(videoEncoder.VideoEncoderConfiguration).ConfigureAwait(false);
+                await _onvifMediaManager.SetVideoEncoderConfigurationAsync(videoEncoder.VideoEncoderConfiguration).ConfigureAwait(false);
 
             try
                 {
