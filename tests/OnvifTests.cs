@@ -96,10 +96,17 @@ namespace Tests
         }
     }
 
+    /// <summary>Runs the ONVIF tests alone, so their camera traffic does not slow other tests' waits.</summary>
+    [CollectionDefinition("Onvif", DisableParallelization = true)]
+    public class OnvifCollection
+    {
+    }
+
     /// <summary>
     /// The ONVIF jobs through OnvifCameraManager: requests go as command packets through the
     /// server's relay (PacketRelay) to the camera stand-in.
     /// </summary>
+    [Collection("Onvif")]
     public class OnvifTests : IDisposable
     {
         private readonly OnvifCamera.Camera camera = new OnvifCamera.Camera();
