@@ -1,5 +1,9 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Alrelin.AppFramework.Utils;
 using Alrelin.SQLSetup.Controls;
@@ -52,9 +56,87 @@ namespace Tests
             finally { cn.Close(); }
         }
 
+        /// <summary>A new run of SQLSetup: its Requester singleton is not made yet.</summary>
+        static void NewRun()
+        {
+            typeof(Requester).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>A new run on a fresh server (root without password, no database) that creates the database.</summary>
+        static void FreshDatabase()
+        {
+            SetRoot("");
+            var cn = new MySqlConnection(Cs(""));
+            cn.Open();
+            new MySqlCommand("DROP DATABASE IF EXISTS " + Conf.DatabaseName, cn).ExecuteNonQuery();
+            cn.Close();
+            NewRun();
+            Assert.True(DBCreator.CreateDB(true));
+        }
+
+        static void Execute(string sql)
+        {
+            var cn = new MySqlConnection(Cs(Conf.NewRootPassword, Conf.DatabaseName));
+            cn.Open();
+            try { new MySqlCommand(sql, cn).ExecuteNonQuery(); }
+            finally { cn.Close(); }
+        }
+
+        /// <summary>Answers the windows SQLSetup shows (its message boxes) with their default button.</summary>
+        static Timer CloseMessageBoxes()
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var f in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.GetType().Name.Contains("MessageBox")).ToList())
+                    f.Close();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void ChangesTheAdministratorsPassword()
+        {
+            FreshDatabase();
+            Requester.Instance(true).ChangeRootPsw("new'psw", Conf.AdminName);
+            Assert.Equal(Crypher.Instance.CodeString("new'psw"), Scalar("SELECT password FROM users WHERE name = 'root'"));
+            Assert.Equal(Crypher.Instance.CodeString(Conf.GuestDefaultPassword), Scalar("SELECT password FROM users WHERE name = 'guest'"));
+        }
+
+        [Fact]
+        public void ImportsCarImagesFromTheFolderIntoTheDatabase()
+        {
+            FreshDatabase();
+            string root = Path.Combine(Path.GetTempPath(), "alrelin-images-" + Guid.NewGuid().ToString("N"));
+            var lost = new DateTime(2026, 12, 13, 10, 20, 30);
+            Execute("INSERT INTO driveway_events (id, carno_lost, first_time, lost_time, car_direction, channel_index, rec_weight, speed) VALUES (7, 'a123bc|77', '2026-12-13 10:20:00', '2026-12-13 10:20:30', 'up', 1, 90, 0)");
+            Execute("INSERT INTO options (name, value) VALUES ('ImagesRootPath', '" + root + "')");
+            string day = lost.ToShortDateString().Replace('.', '_');
+            foreach (var kind in new[] { "car", "carno" })
+            {
+                string dir = Path.Combine(Path.Combine(Path.Combine(root, "img"), kind), day);
+                Directory.CreateDirectory(dir);
+                using (var bmp = new Bitmap(32, 24))
+                    bmp.Save(Path.Combine(dir, "7.jpg"), ImageFormat.Jpeg);
+            }
+
+            // the same run goes on to the import, as DBCreator starts it after an upgrade from version 19
+            var timer = CloseMessageBoxes();
+            try { new ImprotCarImages(true).Start(true); }
+            finally { timer.Stop(); }
+
+            Assert.Equal(7, Convert.ToInt32(Scalar("SELECT car_id FROM car_images")));
+            Assert.True(Convert.ToInt64(Scalar("SELECT length(car_image) FROM car_images WHERE car_id = 7")) > 0);
+            Assert.True(Convert.ToInt64(Scalar("SELECT length(number_image) FROM car_images WHERE car_id = 7")) > 0);
+            Assert.False(Directory.Exists(Path.Combine(Path.Combine(root, "img"), "car")));
+            Directory.Delete(root, true);
+        }
+
         [Fact]
         public void CreatesAndUpgradesDatabaseAndRefusesWrongRootPassword()
         {
+            NewRun();
             // root has a password setup does not know: the typed wrong one is refused, then Cancel stops it
             SetRoot("unknown-to-setup");
             int shown = 0;
@@ -79,8 +161,7 @@ namespace Tests
             Assert.Contains("root", refused.Message);
 
             // a fresh server: root without password; the database is created at the config's version
-            SetRoot("");
-            Assert.True(DBCreator.CreateDB(true));
+            FreshDatabase();
             Assert.Equal(Conf.DBVersionNumber, Convert.ToUInt32(Scalar("SELECT max(number) FROM version_number")));
             Assert.Equal(Crypher.Instance.CodeString(Conf.AdminDefaultPassword),
                 Scalar("SELECT password FROM users WHERE name = 'root'"));

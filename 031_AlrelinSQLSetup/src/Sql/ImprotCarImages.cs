@@ -25,6 +25,8 @@ namespace Alrelin.SQLSetup.Sql
 		public ImprotCarImages(bool demoMode)
 		{
             requester = Requester.Instance(demoMode);
+            // after DBCreator's commands the connection is on the mysql database, where no options are
+            requester.SetDatabase();
             string imgPath = requester.GetImagePath();
             _rootPath = string.Format("{0}\\img", imgPath);
             _carImgPath = string.Format("{0}\\car", _rootPath);
@@ -150,7 +152,8 @@ namespace Alrelin.SQLSetup.Sql
         {
             try
             {
-                return new Bitmap(path);
+                // the image library takes the path as it is: no MONO_IOMAP there
+                return new Bitmap(path.Replace('\\', Path.DirectorySeparatorChar));
             } catch (Exception ex)
             {
                 InstallLog.AddLog("GetCarImg");

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests drive SQLSetup's own database jobs (Requester, ImprotCarImages).
+[assembly: InternalsVisibleTo("Tests")]

@@ -1,0 +1,73 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Alrelin.AppFramework.Net;
+using Xunit;
+
+namespace Tests
+{
+    public class AlrelinAppFrameworkTests
+    {
+        class TextPacket : NetPacketDisposable
+        {
+            public const uint TypeText = 3;
+            public string Text;
+            public TextPacket(string text) : base(TypeText) { Text = text; }
+            public TextPacket(BinaryReader br) : base(br) { }
+            protected override uint GetMaxTypeVal() { return TypeText; }
+            protected override void WriteData(BinaryWriter bw, int options) { bw.Write(Text); }
+            protected override void ReadData(BinaryReader br) { Text = br.ReadString(); }
+        }
+
+        class TestSocket : NetSocket
+        {
+            public uint LastType = uint.MaxValue;
+            public TestSocket(Socket s) : base(s, "test", true) { }
+            protected override NetPacketDisposable ProcessRead(BinaryReader reader, uint type)
+            {
+                LastType = type;
+                return type == TextPacket.TypeText ? new TextPacket(reader) : null;
+            }
+        }
+
+        [Fact]
+        public void PacketsAreFramedByTheirLengthAndPingIsAnsweredOnTheWay()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+            var a = new TestSocket(client);
+            var b = new TestSocket(listener.AcceptSocket());
+            listener.Stop();
+            try
+            {
+                string received = null;
+                long size = 0;
+                b.PacketParsed += (s, p) => { received = ((TextPacket)p).Text; size = p.BytesCount; };
+
+                var ping = new NetPacketDisposable(NetPacketBase.TypeCheckAnswer);
+                a.WritePacket(ping);
+                ping.Release();
+                string text = new string('ж', 3000);
+                var packet = new TextPacket(text);
+                a.WritePacket(packet);
+                packet.Release();
+
+                // the ping is answered and skipped; the text packet, far bigger than the first buffer, comes whole
+                b.ReadPacket(TextPacket.TypeText, 2);
+                Assert.Equal(text, received);
+                Assert.Equal(packet.BytesCount, size);
+                Assert.Equal(12 + 2 + 6000, size);
+
+                a.ReadPacket(NetSocket.ALL_PACKETS_NEED_READ, 2);
+                Assert.Equal(NetPacketBase.TypeCheckAck, a.LastType);
+            }
+            finally
+            {
+                a.Close();
+                b.Close();
+            }
+        }
+    }
+}
