@@ -79,7 +79,7 @@ namespace Alrelin.AppFramework.Installation
             }
         }
 
-        public static void CopyOldProfileToCommonAppDataDir(string oldDir, ApplicationType appType, string[] additionalMasks)
+        public static void CopyOldProfileToCommonAppDataDir(string oldDir, ApplicationType appType, string[] additionalMasks = null)
         {
             string newPath = GetCommonDataPath(appType);
             CopyOldProfileToCommonAppDataDir(oldDir, newPath, MaskLog);
@@ -101,6 +101,14 @@ namespace Alrelin.AppFramework.Installation
                 {
                     CopyOldProfileToCommonAppDataDir(oldDir, newPath, s);
                 }
+        }
+
+        /// <summary>
+        /// Перенос старых настроек этого приложения
+        /// </summary>
+        public static void CopyOldProfileToCommonAppDataDir(string oldDir)
+        {
+            CopyOldProfileToCommonAppDataDir(oldDir, App.ApplicationType);
         }
 
         /// <summary> 
