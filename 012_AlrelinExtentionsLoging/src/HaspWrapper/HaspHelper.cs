@@ -72,8 +72,6 @@ namespace Alrelin.Extentions.HaspWrapper
         public void SetConfigurations()
         {
             _channels = 0;
-            if (!FindKey())
-                return;
         }
 
         public int GetChannelsNumber()
