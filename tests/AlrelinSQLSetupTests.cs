@@ -105,6 +105,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ClientAccountReadsButIsRefusedWrites()
+        {
+            FreshDatabase();
+            var cn = new MySqlConnection(string.Format("Host=localhost;Port={0};Uid={1};Pwd={2};Database={3};Pooling=false;",
+                Conf.DbPort, Conf.UserClientName, Conf.UserClientPassword, Conf.DatabaseName));
+            cn.Open();
+            try
+            {
+                Assert.Equal(2L, Convert.ToInt64(new MySqlCommand("SELECT count(*) FROM users", cn).ExecuteScalar()));
+                var refused = Assert.Throws<MySqlException>(() => new MySqlCommand("DELETE FROM users", cn).ExecuteNonQuery());
+                Assert.Contains("denied", refused.Message);
+            }
+            finally { cn.Close(); }
+        }
+
+        [Fact]
         public void ImportsCarImagesFromTheFolderIntoTheDatabase()
         {
             FreshDatabase();
