@@ -44,11 +44,6 @@ namespace Alrelin.SQLSetup.Controls
             _name.Text = name;
         }
 
-        public string UserName
-        {
-            get { return _name.Text; }
-        }
-
         public string Password
         {
             get { return _password.Text; }
