@@ -52,8 +52,14 @@ namespace Tests
         {
             var cn = new MySqlConnection(Cs(Conf.NewRootPassword, Conf.DatabaseName));
             cn.Open();
-            try { return new MySqlCommand(sql, cn).ExecuteScalar(); }
+            try { return First(new MySqlCommand(sql, cn)); }
             finally { cn.Close(); }
+        }
+
+        static object First(MySqlCommand cmd)
+        {
+            using (var r = cmd.ExecuteReader())
+                return r.Read() ? r.GetValue(0) : null;
         }
 
         /// <summary>A new run of SQLSetup: its Requester singleton is not made yet.</summary>
@@ -113,7 +119,7 @@ namespace Tests
             cn.Open();
             try
             {
-                Assert.Equal(2L, Convert.ToInt64(new MySqlCommand("SELECT count(*) FROM users", cn).ExecuteScalar()));
+                Assert.Equal(2L, Convert.ToInt64(First(new MySqlCommand("SELECT count(*) FROM users", cn))));
                 var refused = Assert.Throws<MySqlException>(() => new MySqlCommand("DELETE FROM users", cn).ExecuteNonQuery());
                 Assert.Contains("denied", refused.Message);
             }
@@ -185,7 +191,7 @@ namespace Tests
             var user = new MySqlConnection(string.Format("Host=localhost;Port={0};Uid={1};Pwd={2};Database={3};",
                 Conf.DbPort, Conf.UserName, Conf.RootPasswordOld, Conf.DatabaseName));
             user.Open();
-            Assert.Equal(4L, Convert.ToInt64(new MySqlCommand("SELECT count(*) FROM access WHERE user_id = 1", user).ExecuteScalar()));
+            Assert.Equal(4L, Convert.ToInt64(First(new MySqlCommand("SELECT count(*) FROM access WHERE user_id = 1", user))));
             user.Close();
 
             // a version 22 database is upgraded by one step

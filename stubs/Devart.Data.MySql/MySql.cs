@@ -243,19 +243,6 @@ namespace Devart.Data.MySql
             }
         }
 
-        public object ExecuteScalar()
-        {
-            Prepare();
-            try
-            {
-                return _inner.ExecuteScalar();
-            }
-            catch (Exception ex)
-            {
-                throw MySqlException.From(ex);
-            }
-        }
-
         public MySqlDataReader ExecuteReader()
         {
             Prepare();
@@ -288,10 +275,6 @@ namespace Devart.Data.MySql
             _inner = inner;
         }
 
-        public int FieldCount { get { return _inner.FieldCount; } }
-
-        public bool HasRows { get { return _inner.HasRows; } }
-
         public bool Read()
         {
             try
@@ -307,10 +290,6 @@ namespace Devart.Data.MySql
         public bool IsDBNull(int i) { return _inner.IsDBNull(i); }
 
         public object GetValue(int i) { return _inner.GetValue(i); }
-
-        public object this[int i] { get { return _inner.GetValue(i); } }
-
-        public object this[string name] { get { return _inner[name]; } }
 
         public string GetString(int i)
         {
@@ -329,16 +308,7 @@ namespace Devart.Data.MySql
 
         public long GetInt64(int i) { return Convert.ToInt64(_inner.GetValue(i)); }
 
-        public bool GetBoolean(int i) { return Convert.ToBoolean(_inner.GetValue(i)); }
-
-        public double GetDouble(int i) { return Convert.ToDouble(_inner.GetValue(i)); }
-
         public DateTime GetDateTime(int i) { return Convert.ToDateTime(_inner.GetValue(i)); }
-
-        public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
-        {
-            return _inner.GetBytes(i, fieldOffset, buffer, bufferOffset, length);
-        }
 
         public void Close() { _inner.Close(); }
 
