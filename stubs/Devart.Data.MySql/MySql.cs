@@ -21,15 +21,10 @@ namespace Devart.Data.MySql
     {
         public MySqlException(string message, Exception inner) : base(message, inner) { }
 
-        /// <summary>Server error number (0 when the server was not reached).</summary>
-        public int Code { get; internal set; }
-
         internal static Exception From(Exception ex)
         {
             var my = ex as Impl.MySqlException;
-            if (my != null)
-                return new MySqlException(my.Message, my) { Code = my.Number };
-            return ex;
+            return my != null ? new MySqlException(my.Message, my) : ex;
         }
     }
 
@@ -65,8 +60,6 @@ namespace Devart.Data.MySql
                 Apply();
             }
         }
-
-        public ConnectionState State { get { return Inner.State; } }
 
         // Devart lets "@var" user variables through; MySqlConnector needs AllowUserVariables for that.
         private void Apply()
