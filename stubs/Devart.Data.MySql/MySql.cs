@@ -21,15 +21,10 @@ namespace Devart.Data.MySql
     {
         public MySqlException(string message, Exception inner) : base(message, inner) { }
 
-        /// <summary>Server error number (0 when the server was not reached).</summary>
-        public int Code { get; internal set; }
-
         internal static Exception From(Exception ex)
         {
             var my = ex as Impl.MySqlException;
-            if (my != null)
-                return new MySqlException(my.Message, my) { Code = my.Number };
-            return ex;
+            return my != null ? new MySqlException(my.Message, my) : ex;
         }
     }
 
@@ -65,8 +60,6 @@ namespace Devart.Data.MySql
                 Apply();
             }
         }
-
-        public ConnectionState State { get { return Inner.State; } }
 
         // Devart lets "@var" user variables through; MySqlConnector needs AllowUserVariables for that.
         private void Apply()
@@ -243,19 +236,6 @@ namespace Devart.Data.MySql
             }
         }
 
-        public object ExecuteScalar()
-        {
-            Prepare();
-            try
-            {
-                return _inner.ExecuteScalar();
-            }
-            catch (Exception ex)
-            {
-                throw MySqlException.From(ex);
-            }
-        }
-
         public MySqlDataReader ExecuteReader()
         {
             Prepare();
@@ -288,10 +268,6 @@ namespace Devart.Data.MySql
             _inner = inner;
         }
 
-        public int FieldCount { get { return _inner.FieldCount; } }
-
-        public bool HasRows { get { return _inner.HasRows; } }
-
         public bool Read()
         {
             try
@@ -307,10 +283,6 @@ namespace Devart.Data.MySql
         public bool IsDBNull(int i) { return _inner.IsDBNull(i); }
 
         public object GetValue(int i) { return _inner.GetValue(i); }
-
-        public object this[int i] { get { return _inner.GetValue(i); } }
-
-        public object this[string name] { get { return _inner[name]; } }
 
         public string GetString(int i)
         {
@@ -329,16 +301,7 @@ namespace Devart.Data.MySql
 
         public long GetInt64(int i) { return Convert.ToInt64(_inner.GetValue(i)); }
 
-        public bool GetBoolean(int i) { return Convert.ToBoolean(_inner.GetValue(i)); }
-
-        public double GetDouble(int i) { return Convert.ToDouble(_inner.GetValue(i)); }
-
         public DateTime GetDateTime(int i) { return Convert.ToDateTime(_inner.GetValue(i)); }
-
-        public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
-        {
-            return _inner.GetBytes(i, fieldOffset, buffer, bufferOffset, length);
-        }
 
         public void Close() { _inner.Close(); }
 
