@@ -14,10 +14,15 @@ namespace ВидеоКлиент.Imp
 
   public vi.ILogSystem logSystem;
 
-  public IДиалогManager диалогManager;
+  public CommonControls.Dialogs.IДиалогManager диалогManager;
   public TProject рабочийПроект;
   public ВидеоКлиент.Логика.IМенеджерВидов менеджерВидов;
   public ISynchronizeInvoke synchronizeInvoke;
+  public ISoundManager SoundManager;
+  public Настройки настройки;
+  public Decoders.DecodersManager DecodersManager;
+  public IPCamDescriptionList IPCamDescriptions;
+  public ИнспекторОбъектов ObjectsInspector;
 
   #endregion /// Переменные
  }
