@@ -5,6 +5,7 @@ using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.WinApi;
+using Alrelin.BL.WinApi;
 using System.Collections;
 using Alrelin.BL.BD.Channels;
 using Mirivio.Extentions.Configuration.Implimentation;

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace Alrelin.BL.WinApi
@@ -15,10 +16,21 @@ namespace Alrelin.BL.WinApi
       Beep(600, 100);
     }
 
-    /// <summary>Plays a group's sound file (wav) without waiting for it to end.</summary>
-    public static void PlaySound(string path)
+    /// <summary>
+    /// Plays a sound file (wav) without waiting for it to end; false when the file cannot be
+    /// played (missing, not a wav).
+    /// </summary>
+    public static bool PlaySound(string path)
     {
-      new System.Media.SoundPlayer(path).Play();
+      try
+      {
+        new System.Media.SoundPlayer(path).Play();
+        return true;
+      }
+      catch (Exception)
+      {
+        return false;
+      }
     }
   }
 }

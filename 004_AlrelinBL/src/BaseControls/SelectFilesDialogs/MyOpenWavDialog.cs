@@ -4,6 +4,7 @@ using System.IO;
 using Alrelin.AppFramework.BaseControls.DialogForms;
 using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
 using Alrelin.AppFramework.WinApi;
+using Alrelin.BL.WinApi;
 
 namespace Alrelin.BL.BaseControls.SelectFilesDialogs
 {

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
 using Alrelin.AppFramework.WinApi;
+using Alrelin.BL.WinApi;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 
