@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using Alrelin.AppFramework.BaseControls.DialogForms;
 using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
 using Alrelin.AppFramework.WinApi;
 using Alrelin.BL.WinApi;

@@ -1,4 +1,3 @@
-using Alrelin.AppFramework.BaseControls.DialogForms;
 
 namespace Alrelin.BL.BaseControls.SelectFilesDialogs
 {
