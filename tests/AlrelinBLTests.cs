@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Drawing;
+using Alrelin.BL.BD.Colors;
 using Alrelin.BL.BD.Requests;
 using Devart.Data.MySql;
 using Xunit;
@@ -35,6 +37,10 @@ namespace Tests
                 "INSERT INTO " + Db + ".version_number VALUES (3), (7)",
                 "CREATE TABLE " + Db + ".plates (carno varchar(64) not null)",
                 "INSERT INTO " + Db + ".plates VALUES ('a123bc|77'), ('a124bc|77'), ('a123bc|99'), ('x999xx|77'), ('a12''bc|77')",
+                // the list colours as SQLSetup creates them (ids 0-6)
+                "CREATE TABLE " + Db + ".color (id int not null primary key, color int not null)",
+                "INSERT INTO " + Db + ".color VALUES (0, " + Color.White.ToArgb() + "), (1, " + Color.PaleGreen.ToArgb() + "), (2, " + Color.Azure.ToArgb()
+                    + "), (3, " + Color.PaleTurquoise.ToArgb() + "), (4, " + Color.Bisque.ToArgb() + "), (5, " + Color.MistyRose.ToArgb() + "), (6, " + Color.PaleGoldenrod.ToArgb() + ")",
             });
             SetOptions("127.0.0.1", 3306, User, Pwd, Db);
         }
@@ -88,6 +94,35 @@ namespace Tests
             string quoted = CreateRequestSimilarNumbers("а12'вс|77", false, "carno");
             Assert.Contains("LIKE '_12''bc|77'", quoted);
             Assert.Contains("a12'bc|77", Plates(quoted));
+        }
+
+        [Fact]
+        public void ListColoursAreReadAndAChangedOneIsKept()
+        {
+            UseDatabase();
+            Assert.Equal(Color.PaleGreen.ToArgb(), ColorsRequester.GetColor(ColorEnum.RegCarColor).ToArgb());
+            ColorsRequester.SetColor(ColorEnum.UnknownCarColor, Color.Red);
+            Assert.Equal(Color.Red.ToArgb(), ColorsRequester.GetColor(ColorEnum.UnknownCarColor).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), StoredColor(5));
+            Assert.Equal(Color.White.ToArgb(), StoredColor(0));
+        }
+
+        private static int StoredColor(int id)
+        {
+            MySqlCommand cmd = GetSqlCommand();
+            try
+            {
+                cmd.CommandText = "SELECT color FROM color WHERE id = " + id;
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                {
+                    Assert.True(r.Read());
+                    return r.GetInt32(0);
+                }
+            }
+            finally
+            {
+                cmd.Connection.Close();
+            }
         }
 
         [Fact]
