@@ -381,6 +381,17 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void WithoutADongleTheLicenceRunsTheDemoWithOnlyThePseudoServer()
+        {
+            HaspProtection.Tick((e, what) => { });
+            Assert.True(HaspProtection.DemoMode);
+            Assert.False(HaspProtection.NVRBuffersFeaturesEnabled);
+            Assert.Equal(new[] { false, true },
+                HaspProtection.CheckFeaturesAccessible(HaspProtection.NVRFeatures.NVRFeature, HaspProtection.NVRFeatures.ПсевдосерверFeature));
+            Assert.Throws<Exception>(() => HaspProtection.CheckFeatureIsAccessible(HaspProtection.NVRFeatures.NVRBuffersAndStoragesFeature));
+        }
+
         private class CollectingLog : ILogSystem
         {
             private readonly List<string> messages;
