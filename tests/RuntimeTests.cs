@@ -392,6 +392,43 @@ namespace Tests
             Assert.Throws<Exception>(() => HaspProtection.CheckFeatureIsAccessible(HaspProtection.NVRFeatures.NVRBuffersAndStoragesFeature));
         }
 
+        [Fact]
+        public void DayListRecordsAreReadByTheSizesTheProtectedConstantsGive()
+        {
+            byte[] saved = ProtectedConsts.Serialize();
+            try
+            {
+                // record sizes of the 16-camera day list, versions 1 to 3 (test values)
+                ProtectedConsts.Deserialize(new byte[] { 0, 0, 0, 0, 0, 0, 0, 8, 11, 13, 0, 0 });
+                var data = new byte[13];
+                BitConverter.GetBytes(1000).CopyTo(data, 0);
+                BitConverter.GetBytes((ushort)0x0003).CopyTo(data, 4);
+                BitConverter.GetBytes((ushort)0x0001).CopyTo(data, 6);
+                BitConverter.GetBytes((ushort)0x00FF).CopyTo(data, 8);
+                data[10] = 0x01;
+                BitConverter.GetBytes((ushort)0x0002).CopyTo(data, 11);
+
+                var full = StorageItemRecord.FromBytes16Cams(data, 0, ProtectedConsts.DayListRecordSizeV3);
+                Assert.Equal(new StorageItemRecord(1000, 300, 3, 1, 0xFF, 1, 2), full);
+                Assert.Equal(1300, full.LastIndex);
+
+                // a version 1 record has no record mask: all 16 cameras are taken as recording
+                var old = StorageItemRecord.FromBytes16Cams(data, 0, ProtectedConsts.DayListRecordSizeV1);
+                Assert.Equal(new StorageItemRecord(1000, 300, 3, 1, 0xFFFF, 3, 0), old);
+
+                // 32 cameras: a segment record carries its end, a days record does not
+                var segment = new StorageItemRecord(3600, 300, 5, 0, 7, 1, 2);
+                Assert.Equal(segment, StorageItemRecord.FromBytes32Cams(
+                    segment.ToBytes32Cams(ProtectedConsts.Cams32DaySegmentRecordSize), 0, ProtectedConsts.Cams32DaySegmentRecordSize));
+                Assert.Equal(0, StorageItemRecord.FromBytes32Cams(
+                    segment.ToBytes32Cams(ProtectedConsts.Cams32DaysListRecordSize), 0, ProtectedConsts.Cams32DaysListRecordSize).Duration);
+            }
+            finally
+            {
+                ProtectedConsts.Deserialize(saved);
+            }
+        }
+
         private class CollectingLog : ILogSystem
         {
             private readonly List<string> messages;
