@@ -336,7 +336,12 @@ namespace Tests
             var servers = new Clients.TServerList(log);
             var decoders = new DecodersManager(new DecodersFactory(log, new MemoryWatcher(), new Таймер()), log, () => false);
             var decoded = new System.Collections.Concurrent.ConcurrentQueue<Size>();
-            decoders.ImageDecoded += (decoder, client, buffer) => decoded.Enqueue(new Size(buffer.BmpBuf.Width, buffer.BmpBuf.Height));
+            // the handler takes the picture as a cell does, and lets the decoder go on
+            decoders.ImageDecoded += (decoder, client, buffer) =>
+            {
+                decoded.Enqueue(new Size(buffer.BmpBuf.Width, buffer.BmpBuf.Height));
+                buffer.setReaded("test");
+            };
             try
             {
                 var server = new Clients.TServer(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, port), decoders,
