@@ -77,13 +77,14 @@ namespace Onvif
         }
 
         /// <summary>
-        /// The HTTP POST of an envelope to a service path of the camera at uri.
+        /// The HTTP POST of an envelope to a service path of the camera at uri. HTTP/1.0, so the
+        /// camera answers with a plain body (not chunked) and closes: the relay returns it whole.
         /// </summary>
         public static string HttpPost(Uri uri, string path, string action, string envelope)
         {
             if (string.IsNullOrEmpty(path) || path[0] != '/')
                 path = "/" + path;
-            return "POST " + path + " HTTP/1.1\r\n" +
+            return "POST " + path + " HTTP/1.0\r\n" +
                    "Host: " + uri.Host + ":" + uri.Port + "\r\n" +
                    "Content-Type: application/soap+xml; charset=utf-8; action=\"" + action + "\"\r\n" +
                    "Content-Length: " + Encoding.UTF8.GetByteCount(envelope) + "\r\n" +
