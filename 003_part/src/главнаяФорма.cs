@@ -8,7 +8,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CommonControls.Dialogs;
-using Domination.Cells;
+using Cells;
+using Clients;
+using Connections;
 using Domination.Net;
 using Domination.VideoOutput;
 using packetParser;
@@ -26,7 +28,7 @@ namespace ВидеоКлиент
 	/// video panels, and carries the program through login, the project and the commands of its
 	/// menu and toolbar. The configurator, TimeSync and the ActiveX control derive from it.
 	/// </summary>
-	public abstract partial class главнаяФорма : vi.IMessageBoxManager
+	public abstract partial class главнаяФорма : vi.IMessageBoxManager, IДиалогManager
 	{
 		#region controls of the designer half
 
@@ -150,9 +152,11 @@ namespace ВидеоКлиент
 		protected Clients.TServerList ServerList;
 		protected Decoders.DecodersManager decodersManager;
 		protected PlayerEventListener players;
+		private utils.КнопкаВоспр кнопкаВоспр;
+		private utils.КнопкаВоспрНазад кнопкаВоспрНазад;
 		protected ФабрикаСерверов фабрикаСерверов;
 		protected ДиспетчерСерверов диспетчерСерверов;
-		protected Imp.Хранилища.ДиспетчерХранилищ диспетчерХранилищ;
+		protected ДиспетчерХранилищ диспетчерХранилищ;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -248,8 +252,8 @@ namespace ВидеоКлиент
 					диспетчерСерверов.отключить(сервер);
 			диспетчерХранилищ?.ВыключитьВсех();
 			VideoPanelsManager?.Dispose();
-			ServerList?.Dispose();
-			ClientList?.Dispose();
+			ServerList?.Abort();
+			ClientList?.Abort();
 		}
 
 		/// <summary>Logs in again under another name: the servers are dropped and the new profile opened.</summary>
@@ -267,8 +271,7 @@ namespace ВидеоКлиент
 
 		protected virtual void initInternal(string login, string password)
 		{
-			настройки = new Настройки(Title);
-			создатьВнутреннийОбъекты();
+			SetupObjects();
 
 			if (login != null)
 			{
@@ -282,6 +285,13 @@ namespace ВидеоКлиент
 				первоначальныйЛогин();
 
 			действияПриЛогине();
+		}
+
+		/// <summary>The settings of the program and the client's inner objects.</summary>
+		protected void SetupObjects()
+		{
+			настройки = new Настройки(Title);
+			создатьВнутреннийОбъекты();
 		}
 
 		/// <summary>
@@ -417,13 +427,15 @@ namespace ВидеоКлиент
 			return диспетчерСерверов.подключить(address);
 		}
 
-		/// <summary>Opens the first view of the profile.</summary>
+		/// <summary>Opens the view the user had last, else the first view of the profile.</summary>
 		private void открытьПервыйВид()
 		{
 			var виды = рабочийПроект.GetViewList(вошлиАнонимно);
 			if (виды.Count == 0)
 				return;
-			сменаВида(виды[0].имя);
+			var последний = рабочийПроект.Settings?.LastActiveView;
+			var первый = виды.FirstOrDefault(v => (string)v.имя == последний) ?? виды[0];
+			сменаВида(первый.имя);
 		}
 
 		#endregion
@@ -456,6 +468,23 @@ namespace ВидеоКлиент
 			decodersManager = new Decoders.DecodersManager(decodersFactory, this, () => false);
 			системныеОбъекты.DecodersManager = decodersManager;
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
+			панельПроигрывателя.Play += players.play;
+			панельПроигрывателя.PlayBack += players.playBack;
+			панельПроигрывателя.Stop += players.stop;
+			панельПроигрывателя.СекНазад += players.СекНазад;
+			панельПроигрывателя.СекВперёд += players.СекВперёд;
+			панельПроигрывателя.КадрНазад += players.КадрНазад;
+			панельПроигрывателя.КадрВперёд += players.КадрВперёд;
+			панельПроигрывателя.ИзмененаСкорость += players.измененаСкорость;
+			панельПроигрывателя.ИзмененоЧислоСекунд += players.измененоЧислоСекунд;
+			панельПроигрывателя.menuItem_Экспорт_Click = menuItem_Экспорт_Click;
+			панельПроигрывателя.toolBarButton_Sound_Click = (sender, e) => звук();
+			панельПроигрывателя.toolBarButton_Sound_Enabled = () => toolBarButton_Sound.Enabled;
+			панельПроигрывателя.toolBarButton_Sound_ImageIndex = () => toolBarButton_Sound.ImageIndex;
+			панельПроигрывателя.СбросМеханизмаПереходаКПоследнейЗаписи = () => ВключенМеханизмПереходаКПоследнейЗаписи = false;
+			ползунок.ПеремещениеБегунка += players.перемотка;
+			кнопкаВоспр = new utils.КнопкаВоспр(панельПроигрывателя, toolBarButton_Play);
+			кнопкаВоспрНазад = new utils.КнопкаВоспрНазад(панельПроигрывателя, toolBarButton_PlayBack);
 
 			фабрикаСерверов = new ФабрикаСерверов(Имя, Пароль, decodersManager, системныеОбъекты, ClientList, ServerList,
 				new АдаптивнаяПодпискаНаВидео(секундныйТаймер),
@@ -686,6 +715,8 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
+			if (!новый.Виртуальный && рабочийПроект.Settings != null)
+				рабочийПроект.Settings.LastActiveView = новый.имя;
 			настроитьПлеерДляВида(новый);
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
@@ -825,6 +856,7 @@ namespace ВидеоКлиент
 		protected virtual void применитьПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
 		{
 			фабрикаСерверов.АвтопоискСерверов = установки.АвтопоискСерверов;
+			log.Порог = установки.LogEventsThreshold;
 			логикаИзмененияШириныИнспектора(установки);
 			логикаИзмененияВысотыЛога(установки);
 		}
@@ -853,9 +885,9 @@ namespace ВидеоКлиент
 			применитьПользовательскиеУстановки(установки);
 		}
 
-		protected virtual СвойстваПроекта создатьДиалогСвойствПроекта(ПользовательскиеУстановкиType установки)
+		protected virtual utils.Dialogs.СвойстваПроекта создатьДиалогСвойствПроекта(ПользовательскиеУстановкиType установки)
 		{
-			return new СвойстваПроекта(установки, this);
+			return new utils.Dialogs.СвойстваПроекта(установки, вошлиАнонимно, this);
 		}
 
 		/// <summary>Switches to the debugging monitor view of the server (live or archive).</summary>
@@ -882,9 +914,13 @@ namespace ВидеоКлиент
 			совместныеУстановкиПрофиляИЛокПолитикиБезопасности();
 		}
 
+		/// <summary>The local events: what the client does on the events of the servers' objects.</summary>
 		protected virtual void menuItem_ЛокСобытия_Click(object sender, EventArgs e)
 		{
-			показатьДиалогСбоку(new utils.Dialogs.СписокЛокСобытийДиалог(this), null);
+			var инспектор = new ObjectInspectorService(инспекторОбъектов,
+				маркер => Helpers.найтиОбъектПоМаркеру(диспетчерСерверов, диспетчерХранилищ, маркер));
+			показатьДиалогСбоку(new utils.Dialogs.События.СписокЛокСобытийДиалог(диспетчерСерверов, проект, this, инспектор,
+				new EmailSystem(this), this), (EventHandler)null);
 		}
 
 		/// <summary>The local security policy: its dialog of settings (asks the policy's password first).</summary>
@@ -928,7 +964,7 @@ namespace ВидеоКлиент
 		protected virtual void menuItem_СохранитьКак_Click(object sender, EventArgs e)
 		{
 			var диалог = new utils.Dialogs.ПрофильSaveAsDialog(this);
-			показатьДиалогСбоку(диалог, (d, m) =>
+			показатьДиалогСбоку(диалог, (sender2, e2) =>
 			{
 				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
 					return;
@@ -1025,9 +1061,7 @@ namespace ВидеоКлиент
 
 		protected virtual About new_About()
 		{
-			var about = new About();
-			about.label_Версия.Text = VersionInfo.Instance.ToString();
-			return about;
+			return new About();
 		}
 
 		/// <summary>The close button of the inspector panel hides it.</summary>
@@ -1041,7 +1075,7 @@ namespace ВидеоКлиент
 		{
 			var новый = new ВидType(GridType.RowsByColumns, "Вид " + (рабочийПроект.GetViewList(вошлиАнонимно).Count + 1), true, 2, 2);
 			var редактор = new utils.Dialogs.РедакторВидаДиалог(новый, this);
-			показатьДиалогСбоку(редактор, (d, m) =>
+			показатьДиалогСбоку(редактор, (sender, e) =>
 			{
 				if (редактор.dialogResult != DialogResult.OK)
 					return;
@@ -1055,7 +1089,7 @@ namespace ВидеоКлиент
 		private void редактироватьВид(ВидType старый)
 		{
 			var редактор = new utils.Dialogs.РедакторВидаДиалог(старый.Сlone(), this);
-			показатьДиалогСбоку(редактор, (d, m) =>
+			показатьДиалогСбоку(редактор, (sender, e) =>
 			{
 				if (редактор.dialogResult != DialogResult.OK)
 					return;
@@ -1100,9 +1134,9 @@ namespace ВидеоКлиент
 			else if (button == toolBarButton_Sound)
 				звук();
 			else if (button == toolBarButton_PlayBack)
-				players.playBack(this, EventArgs.Empty);
+				кнопкаВоспрНазад.OnClick();
 			else if (button == toolBarButton_Play)
-				players.play(this, EventArgs.Empty);
+				кнопкаВоспр.OnClick();
 		}
 
 		/// <summary>The floor plans window.</summary>
@@ -1275,7 +1309,7 @@ namespace ВидеоКлиент
 
 		void IУправление.вызватьДиалогНовогоУстройства(Imp.Hardware.IODevices ioDevices)
 		{
-			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), null);
+			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), (EventHandler)null);
 		}
 
 		/// <summary>The notifier's alarms reach the form (once per notifier).</summary>
@@ -1396,8 +1430,9 @@ namespace ВидеоКлиент
 
 		#region dialogs and message boxes (IДиалогManager, IMessageBoxManager)
 
-		private IДиалог диалогСбоку;
-		private IДиалог диалог;
+		/// <summary>Closes the dialog shown at the side (or over the form); null when none is shown.</summary>
+		private Func<bool> закрытьСбоку;
+		private Func<bool> закрытьПосередине;
 
 		/// <summary>
 		/// Shows the dialog at the side in place of the inspector; false while another side dialog
@@ -1405,48 +1440,93 @@ namespace ВидеоКлиент
 		/// </summary>
 		public bool показатьДиалогСбоку(IДиалог новыйДиалог, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
 		{
-			if (диалогСбоку != null && !диалогСбоку.Закрыть())
+			if (!освободитьМестоСбоку())
 				return false;
-			диалогСбоку = новыйДиалог;
-			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = false;
-			if (!panel_ДиалогаИИнспектора.Visible)
-				установитьВидимостьИнспектора(true);
+			закрытьСбоку = новыйДиалог.Закрыть;
 			новыйДиалог.Dock = DockStyle.Fill;
 			новыйДиалог.ShowDialog(panel_ДиалогаИИнспектора, this, (d, m) =>
 			{
-				if (диалогСбоку == d)
-					диалогСбоку = null;
-				panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
+				вернутьИнспектор();
 				продолжение?.Invoke(d, m);
 			});
 			return true;
 		}
 
+		/// <summary>The same for a dialog of the older kind (its continuation an event handler).</summary>
+		public bool показатьДиалогСбоку(utils.Dialogs.IДиалог новыйДиалог, EventHandler продолжение)
+		{
+			if (!освободитьМестоСбоку())
+				return false;
+			закрытьСбоку = новыйДиалог.Закрыть;
+			новыйДиалог.Dock = DockStyle.Fill;
+			новыйДиалог.ShowDialog(panel_ДиалогаИИнспектора, (sender, e) =>
+			{
+				вернутьИнспектор();
+				продолжение?.Invoke(sender, e);
+			});
+			return true;
+		}
+
+		private bool освободитьМестоСбоку()
+		{
+			if (закрытьСбоку != null && !закрытьСбоку())
+				return false;
+			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = false;
+			if (!panel_ДиалогаИИнспектора.Visible)
+				установитьВидимостьИнспектора(true);
+			return true;
+		}
+
+		private void вернутьИнспектор()
+		{
+			закрытьСбоку = null;
+			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
+		}
+
 		public void закрытьДиалогСбоку()
 		{
-			диалогСбоку?.Закрыть();
+			закрытьСбоку?.Invoke();
 		}
 
 		/// <summary>Shows the dialog over the middle of the form.</summary>
 		public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase новыйДиалог, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
 		{
-			if (диалог != null && !диалог.Закрыть())
+			if (закрытьПосередине != null && !закрытьПосередине())
 				return false;
-			диалог = новыйДиалог;
-			новыйДиалог.Location = new Point(Math.Max(0, (Width - новыйДиалог.Width) / 2), Math.Max(0, (Height - новыйДиалог.Height) / 2));
+			закрытьПосередине = новыйДиалог.Закрыть;
+			поСередине(новыйДиалог);
 			новыйДиалог.ShowDialog(this, this, (d, m) =>
 			{
-				if (диалог == d)
-					диалог = null;
+				закрытьПосередине = null;
 				продолжение?.Invoke(d, m);
 			});
 			новыйДиалог.BringToFront();
 			return true;
 		}
 
+		public bool показатьДиалог(utils.Dialogs.ДиалогBase новыйДиалог, EventHandler продолжение)
+		{
+			if (закрытьПосередине != null && !закрытьПосередине())
+				return false;
+			закрытьПосередине = новыйДиалог.Закрыть;
+			поСередине(новыйДиалог);
+			новыйДиалог.ShowDialog(this, (sender, e) =>
+			{
+				закрытьПосередине = null;
+				продолжение?.Invoke(sender, e);
+			});
+			новыйДиалог.BringToFront();
+			return true;
+		}
+
+		private void поСередине(Control диалог)
+		{
+			диалог.Location = new Point(Math.Max(0, (Width - диалог.Width) / 2), Math.Max(0, (Height - диалог.Height) / 2));
+		}
+
 		public void закрытьДиалог()
 		{
-			диалог?.Закрыть();
+			закрытьПосередине?.Invoke();
 		}
 
 		public int PanelWidth => panel_ДиалогаИИнспектора.Width;
@@ -1571,7 +1651,7 @@ namespace ВидеоКлиент
 		{
 			var панель = CreateExportPanel?.Invoke();
 			if (панель is IДиалог экспорт)
-				показатьДиалогСбоку(экспорт, null);
+				показатьДиалогСбоку(экспорт, (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
 		}
 
 		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>
@@ -1589,6 +1669,12 @@ namespace ВидеоКлиент
 		{
 			настройки = new Настройки(programName);
 			системныеОбъекты.настройки = настройки;
+		}
+
+		/// <summary>Shows or hides the events window.</summary>
+		public void LogShow(bool show)
+		{
+			log.Visible = show;
 		}
 
 		public bool ИнспекторВидим
