@@ -1,5 +1,9 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Alrelin.AppFramework.Utils;
 using Alrelin.SQLSetup.Controls;
@@ -48,13 +52,113 @@ namespace Tests
         {
             var cn = new MySqlConnection(Cs(Conf.NewRootPassword, Conf.DatabaseName));
             cn.Open();
-            try { return new MySqlCommand(sql, cn).ExecuteScalar(); }
+            try { return First(new MySqlCommand(sql, cn)); }
             finally { cn.Close(); }
+        }
+
+        static object First(MySqlCommand cmd)
+        {
+            using (var r = cmd.ExecuteReader())
+                return r.Read() ? r.GetValue(0) : null;
+        }
+
+        /// <summary>A new run of SQLSetup: its Requester singleton is not made yet.</summary>
+        static void NewRun()
+        {
+            typeof(Requester).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>A new run on a fresh server (root without password, no database) that creates the database.</summary>
+        static void FreshDatabase()
+        {
+            SetRoot("");
+            var cn = new MySqlConnection(Cs(""));
+            cn.Open();
+            new MySqlCommand("DROP DATABASE IF EXISTS " + Conf.DatabaseName, cn).ExecuteNonQuery();
+            cn.Close();
+            NewRun();
+            Assert.True(DBCreator.CreateDB(true));
+        }
+
+        static void Execute(string sql)
+        {
+            var cn = new MySqlConnection(Cs(Conf.NewRootPassword, Conf.DatabaseName));
+            cn.Open();
+            try { new MySqlCommand(sql, cn).ExecuteNonQuery(); }
+            finally { cn.Close(); }
+        }
+
+        /// <summary>Answers the windows SQLSetup shows (its message boxes) with their default button.</summary>
+        static Timer CloseMessageBoxes()
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var f in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.GetType().Name.Contains("MessageBox")).ToList())
+                    f.Close();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void ChangesTheAdministratorsPassword()
+        {
+            FreshDatabase();
+            Requester.Instance(true).ChangeRootPsw("new'psw", Conf.AdminName);
+            Assert.Equal(Crypher.Instance.CodeString("new'psw"), Scalar("SELECT password FROM users WHERE name = 'root'"));
+            Assert.Equal(Crypher.Instance.CodeString(Conf.GuestDefaultPassword), Scalar("SELECT password FROM users WHERE name = 'guest'"));
+        }
+
+        [Fact]
+        public void ClientAccountReadsButIsRefusedWrites()
+        {
+            FreshDatabase();
+            var cn = new MySqlConnection(string.Format("Host=localhost;Port={0};Uid={1};Pwd={2};Database={3};Pooling=false;",
+                Conf.DbPort, Conf.UserClientName, Conf.UserClientPassword, Conf.DatabaseName));
+            cn.Open();
+            try
+            {
+                Assert.Equal(2L, Convert.ToInt64(First(new MySqlCommand("SELECT count(*) FROM users", cn))));
+                var refused = Assert.Throws<MySqlException>(() => new MySqlCommand("DELETE FROM users", cn).ExecuteNonQuery());
+                Assert.Contains("denied", refused.Message);
+            }
+            finally { cn.Close(); }
+        }
+
+        [Fact]
+        public void ImportsCarImagesFromTheFolderIntoTheDatabase()
+        {
+            FreshDatabase();
+            string root = Path.Combine(Path.GetTempPath(), "alrelin-images-" + Guid.NewGuid().ToString("N"));
+            var lost = new DateTime(2026, 12, 13, 10, 20, 30);
+            Execute("INSERT INTO driveway_events (id, carno_lost, first_time, lost_time, car_direction, channel_index, rec_weight, speed) VALUES (7, 'a123bc|77', '2026-12-13 10:20:00', '2026-12-13 10:20:30', 'up', 1, 90, 0)");
+            Execute("INSERT INTO options (name, value) VALUES ('ImagesRootPath', '" + root + "')");
+            string day = lost.ToShortDateString().Replace('.', '_');
+            foreach (var kind in new[] { "car", "carno" })
+            {
+                string dir = Path.Combine(Path.Combine(Path.Combine(root, "img"), kind), day);
+                Directory.CreateDirectory(dir);
+                using (var bmp = new Bitmap(32, 24))
+                    bmp.Save(Path.Combine(dir, "7.jpg"), ImageFormat.Jpeg);
+            }
+
+            // the same run goes on to the import, as DBCreator starts it after an upgrade from version 19
+            var timer = CloseMessageBoxes();
+            try { new ImprotCarImages(true).Start(true); }
+            finally { timer.Stop(); }
+
+            Assert.Equal(7, Convert.ToInt32(Scalar("SELECT car_id FROM car_images")));
+            Assert.True(Convert.ToInt64(Scalar("SELECT length(car_image) FROM car_images WHERE car_id = 7")) > 0);
+            Assert.True(Convert.ToInt64(Scalar("SELECT length(number_image) FROM car_images WHERE car_id = 7")) > 0);
+            Assert.False(Directory.Exists(Path.Combine(Path.Combine(root, "img"), "car")));
+            Directory.Delete(root, true);
         }
 
         [Fact]
         public void CreatesAndUpgradesDatabaseAndRefusesWrongRootPassword()
         {
+            NewRun();
             // root has a password setup does not know: the typed wrong one is refused, then Cancel stops it
             SetRoot("unknown-to-setup");
             int shown = 0;
@@ -79,8 +183,7 @@ namespace Tests
             Assert.Contains("root", refused.Message);
 
             // a fresh server: root without password; the database is created at the config's version
-            SetRoot("");
-            Assert.True(DBCreator.CreateDB(true));
+            FreshDatabase();
             Assert.Equal(Conf.DBVersionNumber, Convert.ToUInt32(Scalar("SELECT max(number) FROM version_number")));
             Assert.Equal(Crypher.Instance.CodeString(Conf.AdminDefaultPassword),
                 Scalar("SELECT password FROM users WHERE name = 'root'"));
@@ -88,7 +191,7 @@ namespace Tests
             var user = new MySqlConnection(string.Format("Host=localhost;Port={0};Uid={1};Pwd={2};Database={3};",
                 Conf.DbPort, Conf.UserName, Conf.RootPasswordOld, Conf.DatabaseName));
             user.Open();
-            Assert.Equal(4L, Convert.ToInt64(new MySqlCommand("SELECT count(*) FROM access WHERE user_id = 1", user).ExecuteScalar()));
+            Assert.Equal(4L, Convert.ToInt64(First(new MySqlCommand("SELECT count(*) FROM access WHERE user_id = 1", user))));
             user.Close();
 
             // a version 22 database is upgraded by one step

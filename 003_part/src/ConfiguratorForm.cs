@@ -90,7 +90,7 @@ namespace ВидеоКлиент
 
          // The default is a single 1x1 grid view named "View", so the configurator never opens
          // with an empty project.
-         var view=new ВидType(Domination.VideoOutput.GridType._1X1, "View", true, 1, 1, 0);
+         var view=new ВидType(Domination.VideoOutput.GridType.RowsByColumns, "View", true, 1, 1);
          root.AddChild(view);
       }
 
@@ -132,6 +132,28 @@ namespace ВидеоКлиент
             if (menuItem_Autologin != null)
                menuItem_Autologin.Checked = value;
          }
+      }
+
+      /// <summary>
+      /// The configurator looks for servers on the network, so new servers can be configured.
+      /// </summary>
+      private void SetupConfiguratorObjects()
+      {
+         АвтопоискСерверов = true;
+      }
+
+      /// <summary>
+      /// A one-view project: views are not created, copied or deleted, nor switched by timer; the
+      /// inspector with its properties panel is always shown.
+      /// </summary>
+      private void SetupConfiguratorUI()
+      {
+         menuItem_ВидНовый.Visible = false;
+         menuItem_ВидКопировать.Visible = false;
+         menuItem_ВидУдалить.Visible = false;
+         кнопкаПереключенияВидовПоТаймеру.Visible = false;
+         ИнспекторВидим = true;
+         ПанельСвойствВидима = true;
       }
 
       protected override void отметитьТекущийВидВЗаголовке()

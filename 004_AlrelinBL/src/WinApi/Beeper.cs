@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace Alrelin.BL.WinApi
@@ -13,6 +14,23 @@ namespace Alrelin.BL.WinApi
     {
       // Fixed 600 Hz tone for 100 ms used as the input error signal.
       Beep(600, 100);
+    }
+
+    /// <summary>
+    /// Plays a sound file (wav) without waiting for it to end; false when the file cannot be
+    /// played (missing, not a wav).
+    /// </summary>
+    public static bool PlaySound(string path)
+    {
+      try
+      {
+        new System.Media.SoundPlayer(path).Play();
+        return true;
+      }
+      catch (Exception)
+      {
+        return false;
+      }
     }
   }
 }

@@ -14,7 +14,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
   public class TreeOfViewsPresenter
   {
     private readonly vi.ILogSystem logSystem;
-    private readonly IДиалогManager dlgManager;
+    private readonly CommonControls.Dialogs.IДиалогManager dlgManager;
     private vi.ISerializer<TreeNode<object>> serializer;
 
     public ViewsTree ObjectsTree { get; private set; }
@@ -25,7 +25,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 
     public TreeOfViewsPresenter(TreeOfViewsUI ui, ImageList imageList,
       Func<vi.ВидType, int> getImageIndex, ViewCommands viewCommands,
-      Func<vi.ВидType> getCurretView, vi.ILogSystem logSystem, IДиалогManager dlgManager)
+      Func<vi.ВидType> getCurretView, vi.ILogSystem logSystem, CommonControls.Dialogs.IДиалогManager dlgManager)
     {
       this.ui = ui;
       this.getImageIndex = getImageIndex;
@@ -117,7 +117,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 
     private void UIOnNewFolder(TreeNode parentUINode)
     {
-      var parentNode = ObjectsTree.Root;
+      TreeNode<ViewsTree.TreeObject> parentNode = ObjectsTree.Root;
       if (parentUINode != null)
       {
         // Every UI node's Tag holds its model node, as set when the UI node is created; a
@@ -161,7 +161,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
       if (bad_s != null)
       {
         bad_s.UI.EnsureVisible();
-        logSystem.log_добавитьСобытие(new vi.Событие("Нельзя удалять Тревожный вид", vi.ТипСобытияEnum.Предупреждение, null, null));
+        logSystem.log_добавитьСобытие(new vi.Событие("Нельзя удалять Тревожный вид", vi.ТипСобытияEnum.ПредупреждениеВСистеме, null, null));
         return;
       }
 
