@@ -86,6 +86,7 @@ namespace Tests
             Exception error = null;
             var thread = new Thread(() => { try { new ВидеоКлиент.installers.InstallUnistallProcess().uninstall(registerOnly); } catch (Exception e) { error = e; } });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
             string result = null;
             if (WaitFor(() => Application.OpenForms.Count > 0, 10000))
