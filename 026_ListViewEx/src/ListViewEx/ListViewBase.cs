@@ -92,6 +92,7 @@ public abstract class ListViewBase : ListView, IMessageFilter
 	public const Int32 WS_OVERLAPPED = 0x00000000;
 	public const Int32 WS_POPUP = unchecked((Int32)0x80000000L);
 	public const Int32 WS_CHILD = 0x40000000;
+	protected enum WindowStyles { WS_CAPTION = 0x00C00000 }
 
 	public const Int32 GWL_EXSTYLE=(-20);
 	public const Int32 WS_EX_TOPMOST = 0x00000008;

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Windows.Forms.Design;
 using System.Drawing;
-using MyListView;
 
 namespace ListViewEx
 {
@@ -411,7 +410,152 @@ namespace ListViewEx
                 if (subItem.processUITypeEditor(this, acceptChangesHandler))
                     items.OnItemChanged(subItem.Instance, subItem.PropertyName);
             }
+
+            // Follow-up actions are posted so that the current editor call unwinds completely
+            // before a new row or the next cell is opened. A request for a new row takes
+            // precedence over moving to the next cell.
+            if (_newItemNeeded)
+            {
+                _newItemNeeded = false;
+                OnNewItemHandler innerDelegate = OnNewItem;
+                BeginInvoke(innerDelegate);
+            }
+            else if (_nextItem != null)
+            {
+                // Cleared before posting so the pending move runs only once.
+                ListViewExItem tmpNextItem = _nextItem;
+                _nextItem = null;
+                OnSubItemClickedHandler innerDelegate = new OnSubItemClickedHandler(OnSubItemClicked);
+                BeginInvoke(innerDelegate, tmpNextItem, _nextSubItem);
+            }
         }
+
+        public void OnSubItemClicked(ListViewExItem Item, int SubItem)
+        {
+            OnSubItemClicked(Item, SubItem, false);
+        }
+
+        /// <summary>
+        /// The row being edited, or, between edits, the row edited last.
+        /// </summary>
+        protected int EditingIndex
+        {
+            get
+            {
+                if ((_editItem == null))
+                {
+                    return _lastEditingItem;
+                }
+                return _editItem.Index;
+            }
+        }
+
+        /// <summary>
+        /// The row, column and row index are read before EndEditing, which clears them. Up on the
+        /// first row does nothing. Down on the last row requests a new row instead. Left and Right
+        /// wrap around the columns: with 3 columns, Right from column 2 goes to column 0. The
+        /// chosen cell is opened later by OnSubItemClicked.
+        /// </summary>
+        private void c_DirectionChoose(Direction direction)
+        {
+            var item = (ListViewExItem)_editItem;
+            int subItem = _editSubItem;
+            int inx = item.Index;
+            EndEditing(true);
+
+            switch (direction)
+            {
+                case Direction.Up:
+                    if (inx - 1 == -1)
+                    {
+                        return;
+                    }
+                    item = (ListViewExItem)ListViewItems[inx - 1];
+                    break;
+
+                case Direction.Down:
+                    if (inx + 1 == ListViewItems.Count)
+                    {
+                        _newItemNeeded = true;
+                        return;
+                    }
+                    item = (ListViewExItem)ListViewItems[inx + 1];
+                    break;
+
+                case Direction.Right:
+                    if (subItem + 1 == item.SubItems.Count)
+                    {
+                        subItem = 0;
+                    }
+                    else
+                    {
+                        subItem++;
+                    }
+                    break;
+
+                case Direction.Left:
+                    if (subItem - 1 == -1)
+                    {
+                        subItem = item.SubItems.Count - 1;
+                    }
+                    else
+                    {
+                        subItem--;
+                    }
+                    break;
+
+                // DownRight and LeftUp move like Right and Left, but past the row's last (first)
+                // cell they go on to the next (previous) row.
+                case Direction.DownRight:
+                    if (++subItem < item.SubItems.Count)
+                        break;
+                    subItem = 0;
+                    if (inx + 1 == ListViewItems.Count)
+                    {
+                        _newItemNeeded = true;
+                        return;
+                    }
+                    item = (ListViewExItem)ListViewItems[inx + 1];
+                    break;
+
+                case Direction.LeftUp:
+                    if (--subItem >= 0)
+                        break;
+                    if (inx == 0)
+                        return;
+                    item = (ListViewExItem)ListViewItems[inx - 1];
+                    subItem = item.SubItems.Count - 1;
+                    break;
+
+                // Exact and Decline leave the cell where it is; the editor has put its old value back.
+                case Direction.Exact:
+                case Direction.Decline:
+                case Direction.Stop:
+                    return;
+                default:
+                    throw new Exception("неизвестное направление");
+            }
+            _nextItem = item;
+            _nextSubItem = subItem;
+        }
+
+        public bool IsOnNewItem
+        {
+            get { return _onNewItem; }
+            set { _onNewItem = value; }
+        }
+
+        protected virtual void OnNewItem()
+        {
+        }
+
+        private delegate void OnSubItemClickedHandler(ListViewExItem Item, int SubItem);
+        private delegate void OnNewItemHandler();
+        private int _lastEditingItem;
+        private ListViewExItem _nextItem;
+        private int _nextSubItem;
+        private bool _newItemNeeded;
+        private bool _onNewItem;
 
         bool getAcceptChanges(ListViewExItem.ListViewExSubItem subItem)
         {
@@ -523,6 +667,12 @@ namespace ListViewEx
             _editingControl.Leave += new EventHandler(_editControl_Leave);
             _editingControl.KeyPress += new KeyPressEventHandler(_editControl_KeyPress);
 
+            var lEditingControl = c as ListViewExControl;
+            if (lEditingControl != null)
+            {
+                lEditingControl.DirectionChoose += c_DirectionChoose;
+            }
+
             // remember which item and subitem we're editing
             _editItem = Item;
             _editSubItem = SubItem;
@@ -596,7 +746,15 @@ namespace ListViewEx
 
             _editingControl.Visible = false;
             _editingControl.Parent = null;
+
+            var lEditingControl = _editingControl as ListViewExControl;
+            if (lEditingControl != null)
+            {
+                lEditingControl.DirectionChoose -= c_DirectionChoose;
+            }
+
             _editingControl = null;
+            _lastEditingItem = _editItem.Index;
             _editItem = null;
             _editSubItem = -1;
         }

@@ -4,6 +4,7 @@ namespace MyMenu
     using System.Drawing.Drawing2D;
     using System.Windows.Forms;
     using System.Drawing;
+    using TALVORIA.Windows.Forms.ComponentModel;
 
     /// <summary>
     /// Panel-based progress bar filled with a gradient whose colour depends on the value, plus

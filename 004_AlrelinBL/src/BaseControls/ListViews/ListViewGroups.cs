@@ -2,7 +2,7 @@ using System.Collections;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 using Alrelin.BL.BD.Groups;
 
 namespace Alrelin.BL.BaseControls.ListViews

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.BaseControls;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 
 namespace Alrelin.BL.BaseControls.SelectFilesDialogs
 {

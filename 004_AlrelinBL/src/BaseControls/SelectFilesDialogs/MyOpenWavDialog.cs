@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 using Alrelin.AppFramework.WinApi;
 using Alrelin.BL.WinApi;
 

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 using Alrelin.BL.BaseControls.ListViews;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.AutoOwners;

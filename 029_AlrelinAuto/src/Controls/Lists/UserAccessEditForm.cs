@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.BaseControls;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.BD.Users;

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 
 namespace Alrelin.BL.BaseControls.ListViews.EditorControls
 {

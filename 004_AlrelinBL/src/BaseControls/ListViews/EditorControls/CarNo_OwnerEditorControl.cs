@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 using Alrelin.AppFramework.WinApi;
 using Alrelin.BL.WinApi;
 using Alrelin.BL.BD;

@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Alrelin.AppFramework.BaseControls;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 
 namespace Alrelin.BL.BaseControls.ListViews.EditorControls
 {

@@ -11,7 +11,7 @@ using Domination;
 
 using Alrelin.DominationWrapper;
 using Alrelin.AppFramework.Core.Lock;
-using Alrelin.AppFramework.BaseControls.ListViews.ListViewEx;
+using ListViewEx;
 
 namespace Alrelin.BL.BaseControls.ListViews.EditorControls
 {

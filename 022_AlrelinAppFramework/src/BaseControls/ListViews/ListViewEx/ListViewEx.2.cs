@@ -8,8 +8,10 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Reflection;
 using System.ComponentModel.Design;
+using MyMenu;
+using System.Windows.Forms.Design;
 
-namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
+namespace ListViewEx
 {
 	/// <summary>
 	/// List row bound to one business object held in Tag; each column is a ListViewExSubItem that
@@ -61,6 +63,15 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 		new public ListViewExSubItemCollection SubItems
 		{
 			get { return this.subItems; }
+		}
+
+		/// <summary> Repaints the row. </summary>
+		public void Invalidate()
+		{
+			if (this.ListView != null)
+			{
+				this.ListView.Invalidate(this.Bounds);
+			}
 		}
 
 		/// <summary>
@@ -379,6 +390,68 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 
 			public string ToolTip { get { return this.toolTip; } }
 
+			/// <summary> The text the list draws for the cell. </summary>
+			public string InternalText { get { return this.Text; } }
+
+			/// <summary> Shown greyed in an empty cell: the property's [Watermark] text. </summary>
+			public string WatermarkText
+			{
+				get
+				{
+					WatermarkAttribute watermark = this.propertyDescriptor == null ? null : (WatermarkAttribute)this.propertyDescriptor.Attributes[typeof(WatermarkAttribute)];
+					return watermark == null ? string.Empty : watermark.WatermarkText;
+				}
+			}
+
+			/// <summary> The column of this cell in its row; -1 before it is put in a row. </summary>
+			public int Index { get { return this.Owner == null ? -1 : this.Owner.SubItems.IndexOf(this); } }
+
+			/// <summary> A writable property with a drop-down editor gets a button at the cell's right edge. </summary>
+			public bool ShowDropDownButton
+			{
+				get
+				{
+					return this.Editor != null && this.propertyDescriptor != null && !this.propertyDescriptor.IsReadOnly
+						&& this.Editor.GetEditStyle(this.createContext()) == UITypeEditorEditStyle.DropDown;
+				}
+			}
+
+			/// <summary> Repaints only this cell. </summary>
+			public void Invalidate()
+			{
+				if (this.Owner != null && this.Owner.ListView != null)
+				{
+					this.Owner.ListView.Invalidate(this.Owner.ListView.GetSubItemBounds(this.Owner, this.Index));
+				}
+			}
+
+			/// <summary>
+			/// The drop-down button: the cell's editor runs with its control shown through the
+			/// browser service (right-aligned to the cell) instead of the list's editor service.
+			/// </summary>
+			public bool processUITypeBrowser(IWindowsFormsBrowserService browser)
+			{
+				return this.processUITypeEditor(new BrowserEditorService(browser, this.Owner != null ? this.Owner.ListView : null), subItem => true);
+			}
+
+			private class BrowserEditorService : IServiceProvider, IWindowsFormsEditorService
+			{
+				private readonly IWindowsFormsBrowserService browser;
+				private readonly ListViewEx listView;
+				public BrowserEditorService(IWindowsFormsBrowserService browser, ListViewEx listView)
+				{
+					this.browser = browser;
+					this.listView = listView;
+				}
+				public object GetService(Type serviceType)
+				{
+					return serviceType == typeof(IWindowsFormsEditorService) ? this : (listView != null ? listView.GetService(serviceType) : null);
+				}
+				public void DropDownControl(Control control) { browser.DropDownControl(control); }
+				public void CloseDropDown() { browser.CloseDropDown(); }
+				public DialogResult ShowDialog(Form dialog) { return listView.ShowDialog(dialog); }
+			}
+
 			/// <summary>
 			/// Reloads the cache from the bound object. Every field is cleared first, so a failed
 			/// lookup never leaves old data behind. Order matters: the value is read first because
@@ -440,24 +513,33 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 			/// </summary>
 			public void Update()
 			{
+				if (this.UpdateAndNotRedraw())
+				{
+					this.Refresh();
+				}
+			}
+
+			/// <summary> Update without the repaint, for a caller that repaints the cell itself; true when the text was set. </summary>
+			public bool UpdateAndNotRedraw()
+			{
 				this.получитьConvertorEditorValue();
 				if (this.Instance == null)
 				{
-					return;
+					return false;
 				}
 				if (this.PropertyName == string.Empty)
 				{
 					this.Text = this.Instance.ToString();
-					this.Refresh();
 				}
 				else
 				{
 					if (propertyDescriptor != null && !propertyDescriptor.IsBrowsable)
 					{
-						return;
+						return false;
 					}
 					this.printValue();
 				}
+				return true;
 			}
 			
 			/// <summary>
@@ -507,28 +589,32 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 
 
 			/// <summary>
-			/// Lets the editor draw a preview (for example a colour swatch) into rect. Returns
-			/// false when the editor cannot paint, so the caller draws the text itself.
+			/// Lets the editor draw a preview (for example a colour swatch) at the left of rect. Returns
+			/// the width it took, 0 when the editor cannot paint.
 			/// </summary>
-			public bool PaintValue(Graphics g, Rectangle rect)
+			public int PaintValue(Graphics g, Rectangle rect)
 			{
 				if (Instance == null || this.propertyDescriptor == null || !this.propertyDescriptor.IsBrowsable)
 				{
-					return false;
+					return 0;
 				}
 				UITypeEditor editor = this.Editor;
 				if (editor == null)
 				{
-					return false;
+					return 0;
 				}
 				TypeDescriptorContext context = this.createContext();
 				if (!editor.GetPaintValueSupported(context))
 				{
-					return false;
+					return 0;
 				}
-				PaintValueEventArgs e_ = new PaintValueEventArgs(context, this.PropertyValue, g, rect);
+				// The preview takes a 20 pixel box at the cell's left, as in a property grid; the
+				// text is drawn after it.
+				Rectangle box = new Rectangle(rect.X + 1, rect.Y + 1, 20, rect.Height - 3);
+				PaintValueEventArgs e_ = new PaintValueEventArgs(context, this.PropertyValue, g, box);
 				editor.PaintValue(e_);
-				return true;
+				g.DrawRectangle(SystemPens.WindowText, box);
+				return box.Width + 1;
 			}
 			
 			
@@ -550,7 +636,6 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 				{
 					this.Text = this.PropertyValue != null ? this.PropertyValue.ToString() : string.Empty;
 				}
-				this.Refresh();
 			}
 
 			/// <summary>
@@ -588,6 +673,14 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 			{
 				return propertyName;
 			}
+		}
+		/// <summary> The bound object the change is about. </summary>
+		public object Object { get; internal set; }
+		public ListViewExItemCollectionChangedArgs(ListChangedType listChangedType, object obj, string propertyName)
+			: base(listChangedType, -1)
+		{
+			this.Object = obj;
+			this.propertyName = propertyName;
 		}
 		public ListViewExItemCollectionChangedArgs(
 			  ListChangedType listChangedType,
@@ -682,8 +775,17 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 		/// <returns>Пункт отображаемой коллекции.</returns>
 		internal static ListViewExItem new_ListViewItem(object obj, ListViewEx listView)
 		{
+			return createListViewItemForObject(listView, obj, o => new ListViewExItem(o));
+		}
+		public ListViewExItem createListViewItemForObject(ListViewEx listView, object obj)
+		{
+			return new_ListViewItem(obj, listView);
+		}
+		/// <summary> The row comes from newItem (a tree list makes its own rows); its cells are bound to the columns here. </summary>
+		public static ListViewExItem createListViewItemForObject(ListViewEx listView, object obj, Func<object, ListViewExItem> newItem)
+		{
             PropertyDescriptorCollection properties = getProperties(obj, null, listView);
-			ListViewExItem item = new ListViewExItem(obj);
+			ListViewExItem item = newItem(obj);
 			foreach (ColumnHeaderEx column in listView.Columns)
 			{
 				object instance = obj;
@@ -779,7 +881,7 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 			int index = this.IndexOf(obj);
 			if (index != -1)
 			{
-				OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemChanged, index, index, propertyName));
+				OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemChanged, index, index, propertyName) { Object = obj });
 			} 
 		}
 		#endregion
@@ -810,7 +912,7 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 				ListViewExItem item = new_ListViewItem(value, listView);
 				collection[index] = item;
 				item.Update();
-				OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemChanged, index, index, null));
+				OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemChanged, index, index, null) { Object = value });
 			}
 		}
 
@@ -819,7 +921,7 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 		{
 			// Listeners are notified before removal, so they can still read the object at index;
 			// the composite relies on this to find the row to delete.
-			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemDeleted, index, index, null));
+			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemDeleted, index, index, null) { Object = collection[index].Tag });
 			collection.RemoveAt(index);
 		}
 
@@ -833,7 +935,7 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 			ListViewExItem item = new_ListViewItem(value, listView);
 			collection.Insert(index, item);
 			item.Update();
-			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemAdded, index, index, null));
+			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemAdded, index, index, null) { Object = value });
 		}
 
 		/// <summary>	Удаляет значение из коллекции.	</summary>
@@ -857,10 +959,16 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 				if (equals)
 				{
 					int index = collection.IndexOf(item);
-					OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemDeleted, index, index, null));
+					OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemDeleted, index, index, null) { Object = item.Tag });
 					collection.Remove(item);
 				}
 			}
+		}
+
+		/// <summary> The match Remove, Contains and IndexOf use: CompareTo for IComparable objects, reference equality for others. </summary>
+		internal static bool equals(object tag, object value)
+		{
+			return tag is IComparable ? ((IComparable)tag).CompareTo(value) == 0 : tag == value;
 		}
 
 		/// <summary>	Проверяет содержится ли значение в коллекции.	</summary>
@@ -927,7 +1035,7 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 			collection.Add(item);
 			item.Update();
 			int index = collection.IndexOf(item);
-			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemAdded, index, index, null));
+			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemAdded, index, index, null) { Object = value });
 			return index;
 		}
 
@@ -948,6 +1056,10 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 		/// collection will not see these items. All rows are added before any Update, so each
 		/// Update sees the row already in the list.
 		/// </summary>
+		public void AddRange<T>(ICollection<T> value)
+		{
+			AddRange((ICollection)new List<T>(value));
+		}
 		public void AddRange(ICollection value)
 		{
 			List<ListViewExItem> items = new List<ListViewExItem>();
@@ -1012,445 +1124,6 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 		public bool MoveNext()
 		{
 			return enumerator.MoveNext();
-		}
-	}
-
-	#region ListViewExItemCollectionComposite
-
-	/// <summary> 	Выражает композицию привязанных коллекций к элементам отображаемого списка (ListView).	</summary>
-	public class ListViewExItemCollectionComposite : IListViewExItemCollection
-	{
-		#region fields
-		/// <summary>  ListView, в коллекцию элементов которого входит данная коллекция. </summary>
-		private ListViewEx listView;
-
-		/// <summary>  Коллекция объектов, с которыми работает данный объект.  </summary>
-		/// <remarks>Композиция коллекций!</remarks>
-		private ArrayList collections = new ArrayList();
-
-		private ListView.ListViewItemCollection itemCollection;
-
-		#endregion
-		#region constructors
-
-		public ListViewExItemCollectionComposite(ListViewEx listView, IListViewExItemCollection[] collections, ListView.ListViewItemCollection itemCollection)
-		{
-			this.listView = listView;
-			this.itemCollection = itemCollection;
-			this.AddRange(collections);
-		}
-		#endregion
-		#region Events
-
-		/// <summary>	Генерируется при изменении отображаемой коллекции. 	</summary>
-		public event ListViewExItemCollectionChangedHandler ListChanged;
-		#endregion
-
-
-		#region IListViewExItemCollection Members
-		/// <summary>  ListView, в коллекцию элементов которого входит данная коллекция.   </summary>
-		ListViewEx IListViewExItemCollection.ListView
-		{
-			get
-			{
-				return listView;
-			}
-		}
-
-		#endregion
-
-		#region Methods
-
-		private void OnListChanged(ListViewExItemCollectionChangedArgs args)
-		{
-			if (ListChanged != null)
-			{
-				ListChanged(this, args);
-			}
-		}
-
-		/// <summary>
-		/// Removes the first row bound to each object, comparing by reference, and stops at that
-		/// match so the enumeration is not broken by the removal.
-		/// </summary>
-		private void удалитьЭлементыКоллекции(IListViewExItemCollection collection)
-		{
-			foreach (object obj in collection)
-			{
-				foreach (ListViewExItem item in itemCollection)
-				{
-					if (item.Instance == obj)
-					{
-						this.itemCollection.Remove(item);
-						break;
-					}
-				}
-			}
-		}
-
-		private void отвязаться(IListViewExItemCollection collection)
-		{
-			collection.ListChanged -= new ListViewExItemCollectionChangedHandler(collection_ListChanged);
-			удалитьЭлементыКоллекции(collection);
-		}
-
-		private void добавитьЭлементыКоллекции(IListViewExItemCollection collection)
-		{
-			foreach (object obj in collection)
-			{
-				ListViewExItem item = ListViewExItemCollection.new_ListViewItem(obj, listView);
-				this.itemCollection.Add(item);
-				item.Update();
-			}
-		}
-
-		private void привязаться(IListViewExItemCollection collection)
-		{
-			collection.ListChanged += new ListViewExItemCollectionChangedHandler(collection_ListChanged);
-			добавитьЭлементыКоллекции(collection);
-		}
-
-		/// <summary>
-		/// Passes the change to every member that holds obj. The handler is unhooked around the
-		/// forward so that this composite does not also update the same row again through
-		/// collection_ListChanged.
-		/// </summary>
-		void IListViewExItemCollection.OnItemChanged(object obj, string propertyName)
-		{
-			foreach (IListViewExItemCollection collection in collections)
-			{
-				if (collection.Contains(obj))
-				{
-					collection.ListView.RefreshItem(obj);
-					collection.ListChanged -= new ListViewExItemCollectionChangedHandler(collection_ListChanged);
-					collection.OnItemChanged(obj, propertyName);
-					collection.ListChanged += new ListViewExItemCollectionChangedHandler(collection_ListChanged);
-				}
-			}
-		}
-		#endregion
-
-		#region IList Members
-		public void AddRange(IListViewExItemCollection[] collections)
-		{
-			foreach (IListViewExItemCollection collection in collections)
-			{
-				Add(collection);
-			}
-		}
-		/// <summary>
-		/// Throws InvalidCastException unless value really is an IListViewExItemCollection array.
-		/// </summary>
-		void IListViewExItemCollection.AddRange(ICollection value)
-		{
-			AddRange((IListViewExItemCollection[])value);
-		}
-
-		/// <summary>	true, если присутствует исключительный доступ к коллекции.	 </summary>
-		public bool IsReadOnly
-		{
-			get
-			{
-				return collections.IsReadOnly;
-			}
-		}
-		/// <summary>	Доступ к коллекции по индексу.	 </summary>
-		public IListViewExItemCollection this[int index]
-		{
-			get
-			{
-				return (IListViewExItemCollection)collections[index];
-			}
-			// Order: the old member's rows are removed before the new member is attached and its
-			// rows added.
-			set
-			{
-				отвязаться(this[index]);
-				collections[index] = value;
-				привязаться(value);
-				OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemChanged, index, index, null));
-			}
-		}
-
-		/// <summary>	Доступ к коллекции по индексу.	 </summary>
-		object IList.this[int index]
-		{
-			get
-			{
-				return this[index];
-			}
-			set
-			{
-				this[index] = (IListViewExItemCollection)value;
-			}
-		}
-		/// <summary>	Удаляет значение по индексу.	 </summary>
-		public void RemoveAt(int index)
-		{
-			// Raised before unhooking and removal, matching the order used in
-			// ListViewExItemCollection.
-			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemDeleted, index, index, null));
-			отвязаться(this[index]);
-			collections.RemoveAt(index);
-		}
-
-		/// <summary>	Вставляет значение в коллекцию по индексу.	 </summary>
-		/// <param name="index">индекс, по которому значение будет вставленно в коллекцию</param>
-		/// <param name="value">объект для вставки в коллекцию</param>
-		public void Insert(int index, IListViewExItemCollection value)
-		{
-			// New rows are appended at the end of the list whatever the index is, and an
-			// ItemChanged notice is raised rather than ItemAdded.
-			collections.Insert(index, value);
-			привязаться(value);
-			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.ItemChanged, index, index, null));
-		}
-
-		/// <summary>	Вставляет значение в коллекцию по индексу.	 </summary>
-		/// <param name="index">индекс, по которому значение будет вставленно в коллекцию</param>
-		/// <param name="value">объект для вставки в коллекцию</param>
-		void IList.Insert(int index, object value)
-		{
-			Insert(index, (IListViewExItemCollection)value);
-		}
-
-		/// <summary>	Удаляет значение из коллекции.	 </summary>
-		/// <param name="value">объект для удаления из коллекции</param>
-		/// <exception cref="ArgumentException">если переданное значение не найдено!</exception>
-		public void Remove(IListViewExItemCollection value)
-		{
-			int index = collections.IndexOf(value);
-			if (index < 0)
-			{
-				// Throws when the member collection is not part of this composite.
-				throw new ArgumentException();
-			}
-			this.RemoveAt(index);
-		}
-
-		/// <summary>	Удаляет значение из коллекции.	 </summary>
-		/// <param name="value">объект для удаления из коллекции</param>
-		void IList.Remove(object value)
-		{
-			Remove((IListViewExItemCollection)value);
-		}
-
-		/// <summary>	Проверяет содержится ли значение в коллекции.	 </summary>
-		/// <param name="value">значение для проверки на содержания</param>
-		/// <returns>
-		/// true, если элемент содержится в коллекции, в противном случае - false.
-		/// </returns>
-		public bool Contains(IListViewExItemCollection value)
-		{
-			return collections.Contains(value);
-		}
-
-		/// <summary>	Проверяет содержится ли значение в коллекции.	 </summary>
-		/// <param name="value">значение для проверки на содержания</param>
-		/// <returns>
-		/// true, если элемент содержится в коллекции, в противном случае - false.
-		/// </returns>
-		bool IList.Contains(object value)
-		{
-			return Contains((IListViewExItemCollection)value);
-		}
-
-
-
-		/// <summary>
-		/// Очищает коллекцию.
-		/// </summary>
-		public void Clear()
-		{
-			this.itemCollection.Clear();
-			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.Reset, 0, 0, null));
-		}
-
-		/// <summary>
-		/// Выдает индекс, по которому находится value в коллекции.
-		/// </summary>
-		/// <param name="value">значение для проверки</param>
-		/// <returns>индекс значаения в коллекции</returns>
-		public int IndexOf(IListViewExItemCollection value)
-		{
-			return this.collections.IndexOf(value);
-		}
-		/// <summary>
-		/// Выдает индекс, по которому находится value в коллекции.
-		/// </summary>
-		/// <param name="value">значение для проверки</param>
-		/// <returns>индекс значаения в коллекции</returns>
-		int IList.IndexOf(object value)
-		{
-			return IndexOf((IListViewExItemCollection)value);
-		}
-
-
-
-		/// <summary>
-		/// Добавляет коллекцию в конец композиции.
-		/// </summary>
-		public int Add(IListViewExItemCollection value)
-		{
-			// Rows are added before the member is put in the list; the returned value is the
-			// member's position, not a row index.
-			привязаться(value);
-			return this.collections.Add(value);
-		}
-
-		/// <summary>
-		/// Добавляет коллекцию в конец композиции.
-		/// </summary>
-		int IList.Add(object value)
-		{
-			return Add((IListViewExItemCollection)value);
-		}
-
-		#endregion
-
-		#region ICollection Members
-		/// <summary>
-		/// true, если размер коллекции фиксированный.
-		/// </summary>
-		public bool IsFixedSize
-		{
-			get
-			{
-				return collections.IsFixedSize;
-			}
-		}
-		/// <summary>
-		/// Возвращает, является ли доступ к коллекции синхронизированным (т.е. поточно-защищенным).
-		/// </summary>
-		public bool IsSynchronized
-		{
-			get { return this.collections.IsSynchronized; }
-		}
-		/// <summary>Количество элементов в коллекции.</summary>
-		public int Count
-		{
-			get
-			{
-				return this.collections.Count;
-			}
-		}
-		/// <summary>
-		/// Копирует коллекцию в экземпляр класса Array начиная с элемента по заданному индексу.
-		/// </summary>
-		public void CopyTo(Array array, int index)
-		{
-			this.collections.CopyTo(array, index);
-		}
-		/// <summary>Получает объект, используемый для синхронизации доступа к коллекции.</summary>
-		public object SyncRoot
-		{
-			get { return collections.SyncRoot; }
-		}
-
-		#endregion
-
-		#region IEnumerable Members
-
-		public IEnumerator GetEnumerator()
-		{
-			return this.collections.GetEnumerator();
-		}
-
-		#endregion
-
-		#region event seting
-		/// <summary>
-		/// Turns a member's change into row changes. ItemDeleted and Reset depend on the member
-		/// raising the event before it removes anything, because the deleted object is read back by
-		/// index.
-		/// </summary>
-		private void collection_ListChanged(IListViewExItemCollection collection, ListViewExItemCollectionChangedArgs e)
-		{
-			switch (e.ListChangedType)
-			{
-				// New rows are appended at the end of the list, not at the member's index.
-				case ListChangedType.ItemAdded:
-					ListViewExItem item = ListViewExItemCollection.new_ListViewItem(collection[e.NewIndex], listView);
-					this.itemCollection.Add(item);
-					item.Update();
-					break;
-				case ListChangedType.ItemChanged:
-					object obj = collection[e.NewIndex];
-					foreach (ListViewExItem item2 in itemCollection)
-					{
-						if (item2.Instance == obj)
-						{
-							item2.Update();
-							break;
-						}
-					}
-					break;
-				case ListChangedType.ItemDeleted:
-					object obj0 = collection[e.NewIndex];
-					foreach (ListViewExItem item2 in itemCollection)
-					{
-						if (item2.Instance == obj0)
-						{
-							itemCollection.Remove(item2);
-							break;
-						}
-					}
-					break;
-			    // The member still holds its objects when Reset is raised, so their rows can be
-			    // found and removed.
-			    case ListChangedType.Reset:
-					удалитьЭлементыКоллекции(collection);
-					break;
-			}
-		}
-		#endregion
-	}
-	#endregion
-
-
-	/// <summary>Класс конвертера, добавляет поведение "пробел" к обычному конвертеру перечислений.</summary> 
-	internal class myEnumConverter : EnumConverter
-	{
-		public myEnumConverter(Type enumType) : base(enumType) { }
-		public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
-		{
-			// Values that are not defined in the enum, and null, show as empty text.
-			if (destinationType == typeof(string))
-			{
-				if (value != null)
-				{
-					if (!IsValid(value))
-					{
-						return string.Empty;
-					}
-					else
-					{
-						return value.ToString().Replace('_',' ');
-					}
-				}
-				else
-				{
-					return string.Empty;
-				}
-			}
-			return base.ConvertTo(context, culture, value, destinationType);
-		}
-		/// <summary>
-		/// An empty string becomes the first declared enum value. The context, when given, must
-		/// have a property descriptor; otherwise a NullReferenceException is thrown.
-		/// </summary>
-		public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture,  object value)
-		{
-			if (value is string)
-			{
-				System.Type propertyType = context != null ? context.PropertyDescriptor.PropertyType : EnumType;
-				if ((string)value == string.Empty)
-				{
-					return Enum.GetValues(propertyType).GetValue(0);
-				}
-				return (Enum.Parse(propertyType, ((string)value).Replace(' ', '_')));
-			}
-			return base.ConvertFrom(context, culture, value);
 		}
 	}
 
