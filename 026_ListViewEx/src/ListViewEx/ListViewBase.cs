@@ -231,11 +231,14 @@ public abstract class ListViewBase : ListView, IMessageFilter
 		// comes back.
 		IntPtr ptrColumnOrder=Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Int32)) * Columns.Count);
 		IntPtr result=SendMessage(Handle, LVM_GETCOLUMNORDERARRAY, new IntPtr(Columns.Count), ptrColumnOrder);
-		// A zero result means the call failed or there are no columns; the buffer is freed before
-		// returning null.
+		// A zero result means the call failed or there are no columns (or no Windows list control
+		// answers it, as under Mono): the columns' own DisplayIndex gives the order.
 		if(0==result.ToInt32()) {	//count == 0
 			Marshal.FreeHGlobal(ptrColumnOrder);
-			return null;
+			var order=new Int32[Columns.Count];
+			foreach(ColumnHeader column in base.Columns)
+				order[column.DisplayIndex]=column.Index;
+			return order;
 		}
 		//Marshal a copy from the unmanaged block to the managed object.  
 		Int32[]columnOrderArr=new Int32[Columns.Count];
