@@ -24,5 +24,11 @@ namespace MahApps.Metro.Controls
         {
             return dispatcherObject.Dispatcher.BeginInvoke(action);
         }
+
+        /// <summary>Queues the action on the object's dispatcher thread at the given priority.</summary>
+        public static DispatcherOperation BeginInvoke(this DispatcherObject dispatcherObject, Action action, DispatcherPriority priority)
+        {
+            return dispatcherObject.Dispatcher.BeginInvoke(action, priority);
+        }
     }
 }
