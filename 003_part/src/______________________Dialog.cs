@@ -29,7 +29,7 @@ namespace ВидеоКлиент
 
         private void InitializeComponent()
         {
-            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(ПодключитьЛокХранилищеDialog));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ПодключитьЛокХранилищеDialog));
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.button_Путь = new System.Windows.Forms.Button();
             this.Путь = new System.Windows.Forms.TextBox();
@@ -126,7 +126,7 @@ namespace ВидеоКлиент
             this.parent.ResumeLayout();
         }
 
-        private void выборКаталогаПродолжение(IДиалог sender, IДиалогManager m)
+        private void выборКаталогаПродолжение(CommonControls.Dialogs.IДиалог sender, CommonControls.Dialogs.IДиалогManager m)
         {
             this.Visible = true;
             диалог = null;
@@ -158,7 +158,7 @@ namespace ВидеоКлиент
             }
             catch (Exception exc) 
             {
-                logSystem.log_добавитьСобытие(new Событие(exc.Message, ТипСобытияEnum.Сообщение_ошибки));
+                logSystem.log_добавитьСобытие(new Событие(exc.Message, ТипСобытияEnum.ОшибкаПользователя));
                 return;
             }
 

@@ -33,7 +33,7 @@ namespace ВидеоКлиент.Логика
 		/// <summary>
 		/// The project the client works in; the program sets it after start.
 		/// </summary>
-		public XMLProject Проект { get; set; }
+		public TProject Проект { get; set; }
 
 		/// <summary>
 		/// Where the window reports the faults of its own operations.

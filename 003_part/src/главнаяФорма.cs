@@ -35,6 +35,8 @@ namespace ВидеоКлиент
 		/// <summary>Image indexes of the sound button, on and off.</summary>
 		protected const int иконкаЗвука = 11;
 		protected const int иконкаЗвукаВыкл = 12;
+		/// <summary>Image index (views toolbar) of the button that starts switching views by timer.</summary>
+		protected const int индексИконкиСтартТаймера = 18;
 
 		protected System.Windows.Forms.MainMenu mainMenu;
 		protected System.Windows.Forms.MenuItem menuItem_Проект;
@@ -172,7 +174,9 @@ namespace ВидеоКлиент
 
 
 		/// <summary>Builders the ActiveX control hands in for parts that live outside this library.</summary>
-		protected Func<Control> CreateExportPanel;
+		protected Func<ExportPanel> CreateExportPanel;
+		/// <summary>The export panel beside the player's panel (the host's, or the plain one of the client).</summary>
+		protected ExportPanel панельЭкспорта;
 		protected Func<object> InitSoundFunc;
 		protected Func<bool, string, int, int, int, object> InitOrionConnectionFunc;
 
@@ -216,7 +220,8 @@ namespace ВидеоКлиент
 			button_ПодключитьЛокХранилище.Click += button_ПодключитьЛокХранилище_Click;
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьВинт);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьЛокХранилище);
-			кнопкаПереключенияВидовПоТаймеру = new ToolBarButton { Style = ToolBarButtonStyle.ToggleButton, ToolTipText = "Переключать виды по таймеру" };
+			кнопкаПереключенияВидовПоТаймеру = new ToolBarButton { Style = ToolBarButtonStyle.ToggleButton, ToolTipText = "Переключать виды по таймеру", ImageIndex = индексИконкиСтартТаймера };
+			тулБарВидов.ToolBar.ImageList = imageList_ДляВидов;
 			тулБарВидов.ToolBar.ButtonClick += тулБарВидов_ButtonClick;
 			TreeOfViewsLogic.LogSystem = this;
 			TreeOfViewsLogic.Commands = new ViewCommands(вид => сменаВида(вид.имя), редактироватьВид, новыйВид);
@@ -468,7 +473,7 @@ namespace ВидеоКлиент
 
 			ClientList = new TTCPClientList(this, false);
 			ServerList = new Clients.TServerList(this);
-			var decodersFactory = new Decoders.DecodersFactory(this, new MemoryWatcher(), секундныйТаймер, настройки.MaxSkipIFrames);
+			var decodersFactory = new Decoders.DecodersFactory(this, new MemoryWatcher(), new vi.Таймер(1000, true), настройки.MaxSkipIFrames);
 			decodersManager = new Decoders.DecodersManager(decodersFactory, this, () => false);
 			системныеОбъекты.DecodersManager = decodersManager;
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
@@ -542,13 +547,9 @@ namespace ВидеоКлиент
 		protected virtual void наляпатьКонтролы()
 		{
 			SuspendLayout();
-			if (управляемаяФорма is Form форма)
-				форма.Menu = mainMenu;
-			else
-			{
-				// Without a window of its own the menu goes on the form's menu bar.
-				myMenu2.Menu = mainMenu;
-			}
+			// The main menu is drawn on the form's own menu bar, so it stays with the form in any host.
+			myMenu2.Меню = mainMenu;
+			myMenu2.Хозяин = this;
 
 			var установки = ((TProject)Project).GetПользовательскиеУстановки();
 			var panel = VideoPanelsManager.CreatePrimaryPanel(установки.Monitor, установки.ГрафУскорение);
@@ -564,6 +565,10 @@ namespace ВидеоКлиент
 				(TProject)Project, this, button_KeepRatio, log.button_KeepRatio);
 
 			button_ПодключитьВинт.Visible = false;
+			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
+			панельЭкспорта.Dock = DockStyle.Fill;
+			панельЭкспорта.Visible = false;
+			panel_Плеера.Controls.Add(панельЭкспорта);
 			ResumeLayout();
 
 			управляемаяФорма.Resize += (sender, e) => guiLogic.Process();
@@ -601,7 +606,8 @@ namespace ВидеоКлиент
 		public TProject активныйПроект => (TProject)проект;
 		public ВидType Вид => вид;
 		public VideoPanelsManager VideoPanelsManager { get; private set; }
-		public VideoPanelsManager videoPanel => VideoPanelsManager;
+		/// <summary>The primary video panel.</summary>
+		public IVideoPanel videoPanel => VideoPanelsManager?.PrimaryVideoPanel;
 		public Control VideoPanel => VideoPanelsManager?.PrimaryVideoPanel as Control;
 		public ДиспетчерСерверов ДиспетчерСерверов => диспетчерСерверов;
 		public ДиспетчерХранилищ ДиспетчерХранилищ => диспетчерХранилищ;
@@ -741,12 +747,12 @@ namespace ВидеоКлиент
 		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell)
 		{
 			if (cell == null)
-				return ErrorCodes.InvalidValue;
+				return ErrorCodes.InvalidArgument;
 			var сервер = host is NetAddress na ? диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) as Сервер : null;
 			if (сервер == null)
-				return ErrorCodes.NotConnected;
+				return ErrorCodes.ServerDisconnect;
 			if (номерКамеры < 0 || номерКамеры >= сервер.Видеоустройства.Count)
-				return ErrorCodes.InvalidSourceNo;
+				return ErrorCodes.InvalidSource;
 			var камера = сервер.Видеоустройства[номерКамеры];
 			cell.Host = host;
 			cell.SourceNo = номерКамеры;
@@ -786,7 +792,7 @@ namespace ВидеоКлиент
 		{
 			var cell = VideoPanelsManager.GetCellBySource(номерКамеры, host);
 			if (cell == null)
-				return ErrorCodes.InvalidSourceNo;
+				return ErrorCodes.InvalidSource;
 			cell.Clear();
 			return ErrorCodes.Success;
 		}
@@ -860,7 +866,8 @@ namespace ВидеоКлиент
 		protected virtual void применитьПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
 		{
 			фабрикаСерверов.АвтопоискСерверов = установки.АвтопоискСерверов;
-			log.Порог = установки.LogEventsThreshold;
+			log.ПорогЗначимостиСобытий = установки.LogEventsThreshold;
+			VideoPanelsManager?.SetSettings(установки.GetVideoPanelSettings());
 			логикаИзмененияШириныИнспектора(установки);
 			логикаИзмененияВысотыЛога(установки);
 		}
@@ -975,7 +982,8 @@ namespace ВидеоКлиент
 					: диалог.ФайлВыбранныйПользователемДляСохранения;
 				try
 				{
-					Project.SaveAs(файл);
+					Project.Save();
+					Project.Document.Save(файл);
 				}
 				catch (Exception ex)
 				{
@@ -1072,6 +1080,22 @@ namespace ВидеоКлиент
 			установитьВидимостьИнспектора(!panel_ДиалогаИИнспектора.Visible);
 		}
 
+		/// <summary>Connects a local storage (a folder of records) chosen in the dialog; the project keeps it.</summary>
+		private void button_ПодключитьЛокХранилище_Click(object sender, EventArgs e)
+		{
+			var диалог = new ПодключитьЛокХранилищеDialog(this);
+			показатьДиалогСбоку(диалог, (d, m) =>
+			{
+				if (диалог.dialogResult != DialogResult.OK)
+					return;
+				var путь = PathString.TryParse(диалог.Путь.Text);
+				if (путь == null)
+					return;
+				диспетчерХранилищ.подключитьХранилище(путь);
+				рабочийПроект.SetServer(new ServerAttributes(путь, true, PathString.Empty, false));
+			});
+		}
+
 		/// <summary>Creates a view with the view editor; the new view is opened.</summary>
 		private void новыйВид(Action<ВидType> создан)
 		{
@@ -1160,7 +1184,7 @@ namespace ВидеоКлиент
 				return;
 			}
 			new МеханизмСозданияСнимка(cell, путь, this, диспетчерСерверов, вид?.вРеальномВремени ?? true,
-				ползунок.Дата, ползунок.Время).сделатьСнимок();
+				ползунок.Время.Date, ползунок.Время.TimeOfDay).сделатьСнимок();
 		}
 
 		private void печать()
@@ -1186,7 +1210,7 @@ namespace ВидеоКлиент
 			var установки = рабочийПроект.GetПользовательскиеУстановки();
 			установки.DrawTrueImageSize = включить;
 			рабочийПроект.SetПользовательскиеУстановки(установки);
-			VideoPanelsManager.SetSettings(установки);
+			VideoPanelsManager.SetSettings(установки.GetVideoPanelSettings());
 		}
 
 		private void звук()
@@ -1577,13 +1601,16 @@ namespace ВидеоКлиент
 		/// <summary>The player follows the newest record.</summary>
 		public bool ВключенМеханизмПереходаКПоследнейЗаписи
 		{
-			get => логикаПлеера?.ВключенМеханизмПереходаКПоследнейЗаписи ?? false;
+			get => включенМеханизмПереходаКПоследнейЗаписи;
 			set
 			{
+				включенМеханизмПереходаКПоследнейЗаписи = value;
 				if (логикаПлеера != null)
 					логикаПлеера.ВключенМеханизмПереходаКПоследнейЗаписи = value;
 			}
 		}
+
+		private bool включенМеханизмПереходаКПоследнейЗаписи = true;
 
 		/// <summary>The player's panel and slider are shown for an archive view only.</summary>
 		private void настроитьПлеерДляВида(ВидType новый)
@@ -1591,7 +1618,8 @@ namespace ВидеоКлиент
 			var архив = новый != null && !новый.вРеальномВремени;
 			if (архив && логикаПлеера == null)
 			{
-				логикаПлеера = new Логика.ЛогикаПлеера(players, панельПроигрывателя, ползунок, null, this);
+				логикаПлеера = new Логика.ЛогикаПлеера(players, панельПроигрывателя, ползунок, панельЭкспорта, this);
+				логикаПлеера.ВключенМеханизмПереходаКПоследнейЗаписи = включенМеханизмПереходаКПоследнейЗаписи;
 				НастройкаПлеера?.Invoke(логикаПлеера);
 			}
 			else if (!архив && логикаПлеера != null)
@@ -1648,12 +1676,12 @@ namespace ВидеоКлиент
 				cell.Zoomed = !cell.Zoomed;
 		}
 
-		/// <summary>The export command of the player panel.</summary>
+		/// <summary>The export command of the player panel: the export panel is shown beside it, or hidden.</summary>
 		public void menuItem_Экспорт_Click(object sender, EventArgs e)
 		{
-			var панель = CreateExportPanel?.Invoke();
-			if (панель is IДиалог экспорт)
-				показатьДиалогСбоку(экспорт, (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
+			панельЭкспорта.Visible = !панельЭкспорта.Visible;
+			if (панельЭкспорта.Visible)
+				панельЭкспорта.BringToFront();
 		}
 
 		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>

@@ -521,10 +521,10 @@ namespace TimeSync
         private void button_ПодводкаВремени_Click(object sender, EventArgs e)
         {
             // Each selected server flips on its own, so a mixed selection stays mixed. Nodes
-            // without a Сервер tag are skipped.
-            foreach (TreeNode node in инспекторОбъектов.SelectedObjects)
+            // that are not a Сервер are skipped.
+            foreach (var объект in инспекторОбъектов.SelectedObjects)
             {
-                var сервер = node.Tag as Сервер;
+                var сервер = объект as Сервер;
                 if (сервер != null)
                     сервер.ВключенаСинхронизацияВремени = !сервер.ВключенаСинхронизацияВремени;
             }

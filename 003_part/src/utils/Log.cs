@@ -61,6 +61,14 @@ namespace ВидеоКлиент.utils
 				Text = "1:1",
 				Font = new Font("Courier New", 8F),
 			};
+			список.DoubleClick += (sender, e) =>
+			{
+				if (ViewManager == null || список.SelectedItems.Count == 0)
+					return;
+				var маркер = (список.SelectedItems[0].Tag as Событие)?.МаркерИсточника;
+				if (маркер != null && маркер.Тип == ТипИсточникаEnum.video)
+					ViewManager.добавитьКамеруВВиртуальныйВид(маркер.Host, маркер.Номер, null);
+			};
 			Controls.Add(список);
 			Controls.Add(button_KeepRatio);
 		}
@@ -80,8 +88,17 @@ namespace ВидеоКлиент.utils
 			}
 		}
 
-		/// <summary>Events below this kind are not listed.</summary>
-		public ТипСобытияEnum Порог { get; set; } = ТипСобытияEnum.СобытиеВСистеме;
+		/// <summary>Events below this kind are not listed (unless DebugVisible).</summary>
+		public ТипСобытияEnum ПорогЗначимостиСобытий { get; set; } = ТипСобытияEnum.СобытиеВСистеме;
+
+		/// <summary>Events below the threshold are listed too (greyed).</summary>
+		public bool DebugVisible { get; set; }
+
+		/// <summary>Each event's text ends with a short hash of it, so repeats can be told at a glance.</summary>
+		public bool AppendHash { get; set; }
+
+		/// <summary>Opens a camera of an event (double click) in a virtual view.</summary>
+		public IViewManager ViewManager { get; set; }
 
 		/// <summary>Adds the client's event (on the window's thread).</summary>
 		public void добавитьСобытие(Событие событие)
@@ -91,13 +108,17 @@ namespace ВидеоКлиент.utils
 				BeginInvoke(new Action<Событие>(добавитьСобытие), событие);
 				return;
 			}
-			var показать = событие.ТипСобытия >= Порог || событие.ТипСобытия == ТипСобытияEnum.НетСобытия;
+			var значимое = событие.ТипСобытия >= ПорогЗначимостиСобытий || событие.ТипСобытия == ТипСобытияEnum.НетСобытия;
+			var показать = значимое || DebugVisible;
 			if (показать)
 			{
 				var источник = событие.МаркерИсточника == null ? string.Empty : событие.МаркерИсточника.Host + " " + событие.МаркерИсточника.Номер;
-				var item = new ListViewItem(new[] { событие.Дата.ToString("dd.MM.yyyy HH:mm:ss"), событие.ТипСобытия.ToString(), источник, событие.Описание });
+				var текст = AppendHash ? событие.Описание + " #" + (событие.Описание ?? string.Empty).GetHashCode().ToString("X8") : событие.Описание;
+				var item = new ListViewItem(new[] { событие.Дата.ToString("dd.MM.yyyy HH:mm:ss"), событие.ТипСобытия.ToString(), источник, текст }) { Tag = событие };
 				if (важное(событие.ТипСобытия))
 					item.ForeColor = Color.Red;
+				else if (!значимое)
+					item.ForeColor = SystemColors.GrayText;
 				список.Items.Insert(0, item);
 				while (список.Items.Count > МаксимумСобытий)
 					список.Items.RemoveAt(список.Items.Count - 1);
