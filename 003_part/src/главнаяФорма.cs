@@ -177,8 +177,8 @@ namespace ВидеоКлиент
 		protected Func<ExportPanel> CreateExportPanel;
 		/// <summary>The export panel beside the player's panel (the host's, or the plain one of the client).</summary>
 		protected ExportPanel панельЭкспорта;
-		protected Func<object> InitSoundFunc;
-		protected Func<bool, string, int, int, int, object> InitOrionConnectionFunc;
+		protected Func<ISoundWrapper> InitSoundFunc;
+		protected Func<bool, string, uint, Delegate, Delegate, Логика.Интеграция.IOrionConnectionWrapper> InitOrionConnectionFunc;
 
 		private XMLProject проект;
 		private ВидType вид;
@@ -476,6 +476,7 @@ namespace ВидеоКлиент
 			var decodersFactory = new Decoders.DecodersFactory(this, new MemoryWatcher(), new vi.Таймер(1000, true), настройки.MaxSkipIFrames);
 			decodersManager = new Decoders.DecodersManager(decodersFactory, this, () => false);
 			системныеОбъекты.DecodersManager = decodersManager;
+			системныеОбъекты.SoundManager = new SoundManager(Handle, this, InitSoundFunc);
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
 			панельПроигрывателя.Play += players.play;
 			панельПроигрывателя.PlayBack += players.playBack;
