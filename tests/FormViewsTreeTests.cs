@@ -74,3 +74,78 @@ namespace Tests
 		}
 	}
 }
+
+namespace Tests
+{
+	using System.Windows.Forms;
+	using Domination.Net;
+	using packetParser;
+	using ВидеоКлиент;
+	using ВидеоКлиент.Логика;
+
+	/// <summary>The views toolbar the main form builds at login (TreeOfViewsLogic.OnLogin).</summary>
+	public class FormViewsToolbarTests
+	{
+		sealed class Виды : IViewManager
+		{
+			public ВидType Вид { get; set; }
+			public void сменаВидаНезакрываяДиалоги(string имяВида) { }
+			public void открытьВиртуальныйВид() { }
+			public void открытьВиртуальныйВид(ВидType вид) { }
+			public void закрытьВиртуальныйВид() { }
+			public ErrorCodes добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback) => ErrorCodes.Success;
+			public ErrorCodes добавитьКамеруВВид(string host, int source, Cells.TVideoCell cell, bool connectDisconnected, OperationResultHandler resultCallback) => ErrorCodes.Success;
+			public ErrorCodes убратьКамеруИзВида(string host, int source) => ErrorCodes.Success;
+			public ErrorCodes добавитьКамеруВВиртуальныйВид(Host host, int номерКамеры, OperationResultHandler результат) => ErrorCodes.Success;
+			public ErrorCodes добавитьКамеруВВид(Host host, int номерКамеры) => ErrorCodes.Success;
+			public ErrorCodes добавитьКамеруВВид(Host host, int номерКамеры, IVideoCell ячейка, bool подключатьОтключённую, OperationResultHandler результат) => ErrorCodes.Success;
+			public ErrorCodes убратьКамеруИзВида(Host host, int номерКамеры) => ErrorCodes.Success;
+		}
+
+		class Журнал : ILogSystem
+		{
+			public void log_добавитьСобытие(Событие событие) { }
+			public void logException(Exception e, string actionDescription) { }
+		}
+
+		[Fact]
+		public void ЖивыеВидыДоРазделителяАрхивныеПослеКнопкаВидаОткрываетЕго()
+		{
+			var файл = Path.Combine(Path.GetTempPath(), "form-toolbar-" + Guid.NewGuid().ToString("N") + ".xml");
+			try
+			{
+				var проект = new XMLProject(файл, new Version(1, 0));
+				проект.Load("user");
+				var дерево = new TreeNode<object>("root");
+				дерево.AddChild("Этаж 1").AddChild(new ВидType(GridType.RowsByColumns, "Вход", true, 2, 2));
+				дерево.AddChild(new ВидType(GridType.RowsByColumns, "Архив входа", false, 1, 1));
+				дерево.AddChild(new ВидType(GridType.RowsByColumns, "Двор", true, 1, 1));
+				new TreeOfViewsSerializer(проект, new Журнал(), false).Serialize(дерево);
+
+				ВидType открыт = null;
+				TreeOfViewsLogic.LogSystem = new Журнал();
+				TreeOfViewsLogic.Commands = new ViewCommands(v => открыт = v, v => { }, done => { });
+				var toolBox = new MyMenu.ScrollableToolBox();
+				var таймер = new ToolBarButton();
+				var разделитель = new ToolBarButton { Style = ToolBarButtonStyle.Separator };
+				var проектДерева = new ViewsTreeProject(null);
+				var механизм = new МеханизмПереключенияВидовПоТаймеру(new Таймер(), () => проектДерева.GetViewList(false), () => 0, new Виды(), new Журнал());
+				int обновлений = 0;
+				TreeOfViewsLogic.OnLogin(проект, проектДерева, false, true, new ContextMenu(), toolBox, () => обновлений++, () => обновлений++, таймер, механизм, разделитель);
+
+				var кнопки = toolBox.Buttons.Cast<ToolBarButton>().ToList();
+				Assert.Same(таймер, кнопки[0]);
+				Assert.Equal(new[] { "Двор", "Вход", null, "Архив входа" }, кнопки.Skip(1).Select(b => b == разделитель ? null : b.Text));
+				Assert.Equal(3, проектДерева.GetViewList(false).Count);
+				Assert.True(обновлений >= 2);
+
+				TreeOfViewsLogic.OnButtonClick(кнопки[1]);
+				Assert.Equal("Двор", (string)открыт.имя);
+			}
+			finally
+			{
+				File.Delete(файл);
+			}
+		}
+	}
+}
