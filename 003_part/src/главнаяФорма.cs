@@ -473,7 +473,7 @@ namespace ВидеоКлиент
 
 			ClientList = new TTCPClientList(this, false);
 			ServerList = new Clients.TServerList(this);
-			var decodersFactory = new Decoders.DecodersFactory(this, new MemoryWatcher(), new vi.Таймер(1000, true), настройки.MaxSkipIFrames);
+			var decodersFactory = new Decoders.DecodersFactory(this, new MemoryWatcher(), секундныйТаймер, настройки.MaxSkipIFrames);
 			decodersManager = new Decoders.DecodersManager(decodersFactory, this, () => false);
 			системныеОбъекты.DecodersManager = decodersManager;
 			системныеОбъекты.SoundManager = new SoundManager(Handle, this, InitSoundFunc);
