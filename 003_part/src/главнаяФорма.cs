@@ -617,7 +617,21 @@ namespace ВидеоКлиент
 
 		public event СерверHandler OnСерверПодключён;
 		public event СерверHandler OnСерверОтключён;
-		public event Action<Connections.TClient, Buffers.TBuffer> OnImage;
+		public delegate void OnImageHandler(IStreamClient client, int source, uint time_sec);
+
+		/// <summary>A picture of a camera came from a server (its source and time).</summary>
+		public event OnImageHandler OnImage;
+
+		public delegate void ТревогаДляActiveXHandler(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры);
+
+		/// <summary>A camera's alarm (its zones and kind), for the ActiveX host.</summary>
+		public event ТревогаДляActiveXHandler ТревогаДляActiveX;
+
+		/// <summary>A camera reported an alarm: the host learns of it.</summary>
+		protected void OnТревогаКамеры(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры)
+		{
+			ТревогаДляActiveX?.Invoke(камера, маскаЗон, событиеКамеры);
+		}
 
 		/// <summary>Searching the network for servers (the UDP hello) is on.</summary>
 		protected bool АвтопоискСерверов
@@ -695,7 +709,7 @@ namespace ВидеоКлиент
 
 		void OnImageListener.OnImage(Connections.TClient sender, Buffers.TBuffer buffer)
 		{
-			OnImage?.Invoke(sender, buffer);
+			OnImage?.Invoke(sender, buffer.ImageHeader.source, buffer.ImageHeader.time);
 		}
 
 		#endregion
