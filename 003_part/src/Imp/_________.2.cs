@@ -539,12 +539,12 @@ namespace ВидеоКлиент.Imp
                     catch(System.Security.SecurityException)
                     {
                         var message = "Ошибка чтения настройки \"" + propertyName + "\" из ресстра : " + "Недостаточно прав.";
-                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Важное));
+                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме));
                     }
                     catch (Exception ex)
                     {
                         var message = "Ошибка чтения настройки \"" + propertyName + "\" из ресстра : " + ex.Message;
-                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Важное));
+                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме));
                     }
                     
                     return default(T);
@@ -559,12 +559,12 @@ namespace ВидеоКлиент.Imp
                     catch (System.Security.SecurityException)
                     {
                         var message = "Недостаточно прав для изменения настройки \"" + propertyName + "\" в реестре. Запустите программу от имени администратора.";
-                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Важное));
+                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме));
                     }
                     catch (Exception ex)
                     {
                         var message = "Ошибка записи настройки \"" + propertyName + "\" в ресстр : " + ex.Message;
-                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Важное));
+                        logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме));
                     }
                 }
             }
