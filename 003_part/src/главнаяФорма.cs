@@ -455,7 +455,9 @@ namespace ВидеоКлиент
 		/// </summary>
 		protected virtual void создатьВнутреннийОбъекты()
 		{
-			проект = создатьПроект(Helpers.AppDataPath);
+			// One project file a program in the user's data folder; each user has a section in it.
+			Directory.CreateDirectory(Helpers.AppDataPath);
+			проект = создатьПроект(Path.Combine(Helpers.AppDataPath, Title + StringConsts.xml_extension));
 
 			логикаЛокПолитики = new Security.ЛогикаВызоваДиалогаНастроек(проект, this);
 			логикаЛокПолитики.СменаПолитикиБезопасности += логика => установитьПолитикуБезопасности(логика.Политика);
