@@ -150,6 +150,65 @@ namespace vi
             Doc.Save(fileName);
         }
 
+        private const string UserSettingsName = "UserSettings";
+
+        /// <summary>
+        /// The user's settings (presets, layout) from the user's element of the UserSettings
+        /// section: each simple property kept as an attribute; what is not kept stays at its default.
+        /// </summary>
+        public override ПользовательскиеУстановкиType GetПользовательскиеУстановки()
+        {
+            var установки = new ПользовательскиеУстановкиType();
+            var node = FindNodeByNameAttrValue(FindNodeByName(Doc.DocumentElement, UserSettingsName), "Пользователь", "имя", user) as XmlElement;
+            if (node == null)
+                return установки;
+            foreach (var property in userSettingsProperties())
+            {
+                if (!node.HasAttribute(property.Name))
+                    continue;
+                try
+                {
+                    var converter = System.ComponentModel.TypeDescriptor.GetConverter(property.PropertyType);
+                    property.SetValue(установки, converter.ConvertFromInvariantString(node.GetAttribute(property.Name)), null);
+                }
+                catch (Exception)
+                {
+                    // An unreadable value keeps its default.
+                }
+            }
+            return установки;
+        }
+
+        public override void SetПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
+        {
+            var section = GetNode(UserSettingsName);
+            var node = FindNodeByNameAttrValue(section, "Пользователь", "имя", user) as XmlElement;
+            if (node == null)
+            {
+                node = Doc.CreateElement("Пользователь");
+                node.SetAttribute("имя", user);
+                section.AppendChild(node);
+            }
+            foreach (var property in userSettingsProperties())
+            {
+                var value = property.GetValue(установки, null);
+                if (value == null)
+                    node.RemoveAttribute(property.Name);
+                else
+                    node.SetAttribute(property.Name, System.ComponentModel.TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(value));
+            }
+        }
+
+        /// <summary>The settings' properties that read and write as text (simple values, colours, sizes).</summary>
+        private static IEnumerable<System.Reflection.PropertyInfo> userSettingsProperties()
+        {
+            return typeof(ПользовательскиеУстановкиType).GetProperties()
+                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
+                .Where(p => p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string)
+                            || p.PropertyType == typeof(System.Drawing.Color) || p.PropertyType == typeof(System.Drawing.Size)
+                            || p.PropertyType == typeof(System.Drawing.Point));
+        }
+
         private XmlNode settingsNode(bool create)
         {
             var section = create ? GetNode(SettingsName) : FindNodeByName(Doc.DocumentElement, SettingsName);
