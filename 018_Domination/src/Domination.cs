@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Collections;
 using System.Windows.Forms;
-using ActiveXPanel;
-using ActiveXPlayer;
 
 namespace Domination
 {

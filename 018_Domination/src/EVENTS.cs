@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using vi.Login;
 
 
 namespace Domination

@@ -1,5 +1,4 @@
 using Domination.VideoOutput;
-using Interfaces;
 
 namespace Domination
 {

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using Domination.VideoOutput;
-using Interfaces;
 using vi;
 
 namespace Domination

@@ -440,7 +440,7 @@ namespace Decoders
         }
     }
 
-    public void OnDisconnected(IServer server)
+    public void OnDisconnected(Clients.IServer server)
     {
         CamerasDecoders decoders = server.Decoders;
         if (decoders != null)
