@@ -131,7 +131,7 @@ namespace Alrelin.DominationWrapper
                 ServerState ss = (ServerState)serversEnum.Current;//Domination.ServerState
                 if (ss.Server.ip == host.ip &&
                     ss.Server.port == host.port &&
-                    ss.State == ConnectionState.CONNECTED)
+                    ss.State == ConnectionState.Connected)
                     have = true;
             }
 

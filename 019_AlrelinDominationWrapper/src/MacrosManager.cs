@@ -54,7 +54,7 @@ namespace Alrelin.DominationWrapper
                     {
                         switch (server.State)
                         {
-                            case ConnectionState.CONNECTED:
+                            case ConnectionState.Connected:
                                 // Setting ip to null clears the wait, because the later
                                 // comparisons need both ip and port to match.
                                 _waitingHost.ip = null;
@@ -64,7 +64,7 @@ namespace Alrelin.DominationWrapper
                                 _miscUtils.getUserEvents(server.Server);
                                 if (ServerConnected != null) ServerConnected();
                                 break;
-                            case ConnectionState.CONNECTION:
+                            case ConnectionState.Connecting:
                                 _waitingHost = server.Server;
                                 if (ServerConnecting != null) ServerConnecting();
                                 break;
@@ -87,7 +87,7 @@ namespace Alrelin.DominationWrapper
             _waitingHost = host;
             using (TimedLock.Lock(lockObj))
             {
-                if (_serverManager.addServer2(host).State == ConnectionState.CONNECTED)
+                if (_serverManager.addServer2(host).State == ConnectionState.Connected)
                     _waitingHost.ip = null;
                 else
                     _waitingHost = host;
@@ -101,13 +101,13 @@ namespace Alrelin.DominationWrapper
         /// </summary>
         void ServerStateChanged(ServerState server, ServerAction action)
         {
-            if (action == ServerAction.ADD_SERVER && ServersListChanged != null)
+            if (action == ServerAction.Create && ServersListChanged != null)
                 ServersListChanged();
             using (TimedLock.Lock(lockObj))
             {
                 if (_waitingHost.ip == server.Server.ip && _waitingHost.port == server.Server.port) 
                 {
-                    if (action == ServerAction.CONNECT)
+                    if (action == ServerAction.ConnectionComplete)
                     {
                         _waitingMacrosHost = _waitingHost;
                         _miscUtils.getUserEvents(server.Server);
@@ -115,7 +115,7 @@ namespace Alrelin.DominationWrapper
                             ServerConnected();
                         _waitingHost.ip = null;
                     }
-                    else if (action == ServerAction.DISCONNECT)
+                    else if (action == ServerAction.Disconnect)
                     {
                         if (ServerDisconnected != null) ServerDisconnected();
                         _waitingHost.ip = null;

@@ -58,7 +58,7 @@ namespace Alrelin.DominationWrapper
                     {
                         switch (server.State)
                         {
-                            case ConnectionState.CONNECTED: // Уже подключен.
+                            case ConnectionState.Connected: // Уже подключен.
                                 _waitingServer = false;
                                 IServer serv;
                                 // addServer2 on a connected server is used to get its IServer and
@@ -68,7 +68,7 @@ namespace Alrelin.DominationWrapper
                                 // nobody subscribes; the same applies to ServerConnecting below.
                                 ServerConnected(new CamerasDescription(serv));
                                 break;
-                            case ConnectionState.CONNECTION: // В процессе подключения.
+                            case ConnectionState.Connecting: // В процессе подключения.
                                 _waitingServer = true;
                                 _waitingHost = server.Server;
                                 ServerConnecting();
@@ -92,7 +92,7 @@ namespace Alrelin.DominationWrapper
         /// </summary>
         void ServerStateChanged(ServerState server, ServerAction action)
         {
-            if (action == ServerAction.ADD_SERVER && ServersListChanged != null)
+            if (action == ServerAction.Create && ServersListChanged != null)
                 ServersListChanged();
 
             lock (lockObj)
@@ -102,14 +102,14 @@ namespace Alrelin.DominationWrapper
                 if (_waitingServer && _waitingHost.ip == server.Server.ip &&
                     _waitingHost.port == server.Server.port) // Подключились к серверу,
                 {
-                    if (action == ServerAction.CONNECT)
+                    if (action == ServerAction.ConnectionComplete)
                     {
                         IServer serv = _serverManager.addServer2(server.Server);
                         if (ServerConnected != null)
                             ServerConnected(new CamerasDescription(serv));
                         _waitingServer = false;
                     }
-                    else if (action == ServerAction.DISCONNECT)
+                    else if (action == ServerAction.Disconnect)
                     {
                         if (ServerDisconnected != null)
                             ServerDisconnected();
@@ -129,7 +129,7 @@ namespace Alrelin.DominationWrapper
             {
                 // If the server is not connected yet, it becomes the awaited host, and its cameras
                 // are reported on CONNECT.
-                if (_serverManager.addServer2(host).State == ConnectionState.CONNECTED)
+                if (_serverManager.addServer2(host).State == ConnectionState.Connected)
                     _waitingServer = false;
                 else
                 {

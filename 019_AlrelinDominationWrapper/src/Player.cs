@@ -345,7 +345,7 @@ namespace Alrelin.DominationWrapper
                 }
 
                 // Only stop transitions are handled; other modes are ignored.
-                if (playMode == Domination.PlayMode.pmStop)
+                if (playMode == Domination.PlayMode.Stop)
                 {
                     // The same stop reported twice means the jump to the next day did not advance,
                     // so playback is ended here and not restarted in a loop.

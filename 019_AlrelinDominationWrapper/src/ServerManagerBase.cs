@@ -135,10 +135,10 @@ namespace Alrelin.DominationWrapper
                 {
                     OnHostConnected(server.Server);
                 }
-                else if ((server.State == ConnectionState.csDisconnected) ||
-                         (action == ServerAction.saAddingCanceled) || 
-                         (action == ServerAction.saCommandNegativeAnswer) ||
-                         (action == ServerAction.saConnectingCanceled))
+                else if ((server.State == ConnectionState.Disconnected) ||
+                         (action == ServerAction.Remove) || 
+                         (action == ServerAction.ConnectionLost) ||
+                         (action == ServerAction.Disconnect))
                 {
                     OnHostDisonnected(server.Server);
                 }
@@ -412,12 +412,12 @@ namespace Alrelin.DominationWrapper
         /// </summary>
         protected bool IsServerReady(HOST host)
         {
-            return ConnectionState.csReady == GetServerConnectionState(host, _serversManager.Servers);
+            return ConnectionState.Connected == GetServerConnectionState(host, _serversManager.Servers);
         }
 
         private bool IsServerConnecting(HOST host)
         {
-            return ConnectionState.csConnecting == GetServerConnectionState(host, _serversManager.Servers);
+            return ConnectionState.Connecting == GetServerConnectionState(host, _serversManager.Servers);
         }
 
         private bool IsNeedAddThisServer(HOST host)
@@ -444,7 +444,7 @@ namespace Alrelin.DominationWrapper
         /// </summary>
         private static ConnectionState GetServerConnectionState(HOST host, IEnumerator servers) 
         {
-            ConnectionState state = ConnectionState.csDisconnected;
+            ConnectionState state = ConnectionState.Disconnected;
             while (servers.MoveNext())
             {
                 ServerState serverState = (ServerState)servers.Current;

@@ -12,11 +12,11 @@ namespace Alrelin.DominationWrapper
         public const long TicksPerSecInImageInfo = 10000000;
         public const int MinFps = 1;
         public const int MaxFps = 25;
-        private const ServerAction SERVER_ACTION_CONNECTED_REALTIME = ServerAction.CONNECT;
+        private const ServerAction SERVER_ACTION_CONNECTED_REALTIME = ServerAction.ConnectionComplete;
         /// <summary>
-        /// Archive subscribers treat DRAG_START as their connected event instead of CONNECT.
+        /// Archive subscribers treat PlayerConnected as their connected event instead of ConnectionComplete.
         /// </summary>
-        private const ServerAction SERVER_ACTION_CONNECTED_ARCHIVE = ServerAction.DRAG_START;
+        private const ServerAction SERVER_ACTION_CONNECTED_ARCHIVE = ServerAction.PlayerConnected;
         private const int WrongSpeed = -1;
 
         private IDominationControl idomControl;

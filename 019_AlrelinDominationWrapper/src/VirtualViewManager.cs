@@ -14,7 +14,7 @@ namespace Alrelin.DominationWrapper
         const int INT_VIEW_COLUMNS = 2;
         const int INT_VIEW_ROWS = 2;
         const int INT_MAX_LOAD = 80;
-        private const ServerAction SERVER_ACTION_CONNECTED = ServerAction.saConnected;
+        private const ServerAction SERVER_ACTION_CONNECTED = ServerAction.ConnectionComplete;
         
         private IViewManager3 _viewManager;
         private IView _view;
@@ -28,7 +28,7 @@ namespace Alrelin.DominationWrapper
             : base(control, SERVER_ACTION_CONNECTED)
         {
             VideoPanelType panelConfiguration;
-            panelConfiguration.Class = PanelClass.class1x1;
+            panelConfiguration.Class = PanelClass._table;
             panelConfiguration.Columns = INT_VIEW_COLUMNS;
             panelConfiguration.Rows = INT_VIEW_ROWS;
 
@@ -208,7 +208,7 @@ namespace Alrelin.DominationWrapper
         {
             RefuseAll();
             VideoPanelType panelConfiguration;
-            panelConfiguration.Class = PanelClass.class1x1;
+            panelConfiguration.Class = PanelClass._table;
             panelConfiguration.Columns = cols;
             panelConfiguration.Rows = rows;
 

@@ -192,7 +192,7 @@ namespace Alrelin.BL.BD.Users
     }
 
     //===========================================================
-    public class CorrectionSettingsWrapper : Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.IToolTipGetter
+    public class CorrectionSettingsWrapper : global::ListViewEx.IToolTipGetter
     {
         const uint border = 1024;
 
