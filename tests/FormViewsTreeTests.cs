@@ -141,6 +141,14 @@ namespace Tests
 
 				TreeOfViewsLogic.OnButtonClick(кнопки[1]);
 				Assert.Equal("Двор", (string)открыт.имя);
+
+				// A view added to the tree is in the profile after it is saved.
+				проектДерева.SetView(new ВидType(GridType.RowsByColumns, "Стоянка", true, 1, 1));
+				проект.Save();
+				var снова = new XMLProject(файл, new Version(1, 0));
+				снова.Load("user");
+				Assert.Contains(new TreeOfViewsSerializer(снова, new Журнал(), false).Deserialize().AsEnumerable(),
+					n => n.Data is ВидType v && v.имя == "Стоянка");
 			}
 			finally
 			{

@@ -399,19 +399,31 @@ namespace vi
             return view;
         }
 
+        // With an inner project (the views tree of the client) the views and their cells are the
+        // inner project's; without one they are kept in Виды.
+
         public override ReadOnlyCollection<ВидType> GetViewList(bool вошлиАнонимно)
         {
+            if (imp != null)
+                return base.GetViewList(вошлиАнонимно);
             return views().Select(readView).ToList().AsReadOnly();
         }
 
         public override ВидType GetViewAttributes(string name)
         {
+            if (imp != null)
+                return base.GetViewAttributes(name);
             var node = viewNode(name);
             return node == null ? null : readView(node);
         }
 
         public override void SetView(ВидType вид)
         {
+            if (imp != null)
+            {
+                base.SetView(вид);
+                return;
+            }
             string name = (string)вид.имя;
             var node = viewNode(name);
             if (node == null)
@@ -437,6 +449,11 @@ namespace vi
 
         public override void RemoveView(string name, int индексКнопкиПереключенияВидов)
         {
+            if (imp != null)
+            {
+                base.RemoveView(name, индексКнопкиПереключенияВидов);
+                return;
+            }
             var node = viewNode(name);
             if (node != null)
                 node.ParentNode.RemoveChild(node);
@@ -444,6 +461,11 @@ namespace vi
 
         public override void ReplaceView(ВидType старыйВид, ВидType новыйВид)
         {
+            if (imp != null)
+            {
+                base.ReplaceView(старыйВид, новыйВид);
+                return;
+            }
             var node = viewNode((string)старыйВид.имя);
             SetView(новыйВид);
             var newNode = viewNode((string)новыйВид.имя);
@@ -457,6 +479,11 @@ namespace vi
 
         public override void CloneView(ВидType старыйВид, ВидType новыйВид)
         {
+            if (imp != null)
+            {
+                base.CloneView(старыйВид, новыйВид);
+                return;
+            }
             var node = viewNode((string)старыйВид.имя);
             SetView(новыйВид);
             var newNode = viewNode((string)новыйВид.имя);
@@ -474,6 +501,11 @@ namespace vi
         public override bool GetCellAttributes(string view_name, int cell_no, out CellType Cell)
         {
             Cell = null;
+            if (imp != null)
+            {
+                Cell = imp.GetViewAttributes(view_name)?.Cells.FirstOrDefault(c => c.cell_no == cell_no);
+                return Cell != null;
+            }
             var view = viewNode(view_name);
             var node = view == null ? null : cellNode(view, cell_no);
             if (node == null)
@@ -487,6 +519,15 @@ namespace vi
 
         public override void SetCell(string view_name, CellType Cell)
         {
+            if (imp != null)
+            {
+                var вид = imp.GetViewAttributes(view_name);
+                if (вид == null)
+                    return;
+                вид.Cells.RemoveAll(c => c.cell_no == Cell.cell_no);
+                вид.Cells.Add(Cell);
+                return;
+            }
             var view = viewNode(view_name);
             if (view == null)
                 return;
@@ -506,6 +547,11 @@ namespace vi
 
         public override void RemoveCell(string view_name, int cell_no)
         {
+            if (imp != null)
+            {
+                imp.GetViewAttributes(view_name)?.Cells.RemoveAll(c => c.cell_no == cell_no);
+                return;
+            }
             var view = viewNode(view_name);
             var node = view == null ? null : cellNode(view, cell_no);
             if (node != null)

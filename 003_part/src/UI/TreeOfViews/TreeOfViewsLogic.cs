@@ -54,7 +54,11 @@ namespace ВидеоКлиент.UI.TreeOfViews
 		                           МеханизмПереключенияВидовПоТаймеру механизмПереключенияВидовПоТаймеру,
 		                           ToolBarButton разделительРеальныхИАрхивныхВидов)
 		{
+			if (TreeOfViewsLogic.project != null)
+				TreeOfViewsLogic.project.BeforeSave -= Сохранить;
 			TreeOfViewsLogic.project = project;
+			project.BeforeSave += Сохранить;
+			анонимно = вошлиАнонимно;
 			toolBox = тулБарВидов;
 			timerButton = кнопкаПереключенияВидовПоТаймеру;
 			separator = разделительРеальныхИАрхивныхВидов;
@@ -89,7 +93,28 @@ namespace ВидеоКлиент.UI.TreeOfViews
 		}
 
 		private static bool изменение;
+		private static bool анонимно;
 		private static Action relogin;
+
+		/// <summary>The tree and the favourites go into the profile when it is saved.</summary>
+		private static void Сохранить(IXmlStorage storage)
+		{
+			// An anonymous login reads the archive views only; saving that would drop the others.
+			if (tree == null || project == null || анонимно)
+				return;
+			new TreeOfViewsSerializer(project, LogSystem, false).Serialize(ВДанные(tree.Root));
+			favorites.Serialize(project);
+		}
+
+		/// <summary>Folders as their titles, views as themselves (what the serializer keeps).</summary>
+		private static TreeNode<object> ВДанные(TreeNode<ViewsTree.TreeObject> node)
+		{
+			object data = node.Data is ViewsTree.ViewObject view ? (object)view.View : (node.Data as ViewsTree.FolderObject)?.Title ?? string.Empty;
+			var result = new TreeNode<object>(data);
+			foreach (var child in node.Children)
+				result.AddDirect(ВДанные(child));
+			return result;
+		}
 
 		/// <summary>The views changed in the project: the toolbar and menus follow.</summary>
 		public static void Refresh()
