@@ -28,12 +28,34 @@ namespace ВидеоКлиент.Логика
 			Size = new Size(1024, 768);
 			StartPosition = FormStartPosition.CenterScreen;
 			KeyPreview = true;
+			// The session's end closes the window for good (the client does not go to the tray).
+			Microsoft.Win32.SystemEvents.SessionEnding += (sender, e) => queryEndSession = true;
 		}
 
+		private TProject проект;
+
 		/// <summary>
-		/// The project the client works in; the program sets it after start.
+		/// The project the client works in; the program sets it after start. The window takes its
+		/// place, size and maximized state from the user's settings and gives them back on closing.
 		/// </summary>
-		public TProject Проект { get; set; }
+		public TProject Проект
+		{
+			get => проект;
+			set
+			{
+				проект = value;
+				var установки = проект?.GetПользовательскиеУстановки();
+				if (установки == null)
+					return;
+				if (!установки.РазмерОкна.IsEmpty)
+				{
+					StartPosition = FormStartPosition.Manual;
+					Bounds = new Rectangle(установки.ПоложениеОкна, установки.РазмерОкна);
+				}
+				if (установки.Maximized)
+					WindowState = FormWindowState.Maximized;
+			}
+		}
 
 		/// <summary>
 		/// Where the window reports the faults of its own operations.
@@ -67,10 +89,22 @@ namespace ВидеоКлиент.Логика
 			Bounds = bounds;
 		}
 
-		protected override void OnFormClosing(FormClosingEventArgs e)
+		/// <summary>
+		/// The window's place goes into the user's settings before the client (Closing) saves its
+		/// project.
+		/// </summary>
+		protected override void OnClosing(CancelEventArgs e)
 		{
-			queryEndSession = e.CloseReason == CloseReason.WindowsShutDown;
-			base.OnFormClosing(e);
+			var установки = проект?.GetПользовательскиеУстановки();
+			if (установки != null)
+			{
+				установки.Maximized = WindowState == FormWindowState.Maximized;
+				var обычные = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
+				установки.ПоложениеОкна = обычные.Location;
+				установки.РазмерОкна = обычные.Size;
+				проект.SetПользовательскиеУстановки(установки);
+			}
+			base.OnClosing(e);
 		}
 
 		protected override void OnMove(EventArgs e)
