@@ -3,7 +3,7 @@ using System;
 
 
 namespace DominationFilter {
-    public unsafe class FilterManager : IDisposable {
+    public unsafe partial class FilterManager : IDisposable {
         private ManagerImp*imp;    
         public FilterManager ()
         {

@@ -4,7 +4,7 @@ using System.Security;
 using System.Runtime.ConstrainedExecution;
 
 namespace SoundHelpers {
-  public class WaveFileWrapper {
+  public partial class WaveFileWrapper {
     private unsafe CWaveFile* imp;
 
 

@@ -6,7 +6,7 @@ using System.Security;
 
 
 namespace sound {
-  public class Sound : IDisposable {
+  public partial class Sound : IDisposable {
     private unsafe SoundImp* imp;
     private bool disposed;
 

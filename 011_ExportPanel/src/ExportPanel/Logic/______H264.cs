@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using Buffers;
-using Users;
-using MyClientDB;
 using packetParser;
 using vi;
 

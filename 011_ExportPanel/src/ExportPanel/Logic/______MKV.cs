@@ -20,7 +20,7 @@ namespace ExportPanel.ExportPanel.Logic {
     /// </summary>
     public class ЗаписьMKV {
         Lazy<TDecodedBuffer> decodedBuffer = new Lazy<TDecodedBuffer>(() => new TDecodedBuffer(null, 0));
-        IДиалогManager диалогManager;
+        ВидеоКлиент.IДиалогManager диалогManager;
         readonly bool deleteTempFiles;
         readonly Func<AudioCodecType> getAudioCodecType;
         IWin32Window owner;
@@ -53,7 +53,7 @@ namespace ExportPanel.ExportPanel.Logic {
         /// </summary>
         int? firstGapCorrection = null;
 
-        public ЗаписьMKV(string имяФайла, int forseSoundMs, ILogSystem logSystem, System.Windows.Forms.IWin32Window owner, IДиалогManager диалогManager, bool deleteTempFiles, Func<AudioCodecType> getAudioCodecType) {
+        public ЗаписьMKV(string имяФайла, int forseSoundMs, ILogSystem logSystem, System.Windows.Forms.IWin32Window owner, ВидеоКлиент.IДиалогManager диалогManager, bool deleteTempFiles, Func<AudioCodecType> getAudioCodecType) {
             this.owner = owner;
             this.диалогManager = диалогManager;
             this.deleteTempFiles = deleteTempFiles;

@@ -57,7 +57,7 @@ namespace ExportPanel.ExportPanel.Logic
                 format.cbSize = 0;
                 try {
                     fixed (WAVEFORMATEX* pFormat = &format) {
-                        waveFile.Open(имяФайла, pFormat, OF_CREATE);
+                        waveFile.Open(имяФайла, (tWAVEFORMATEX*)pFormat, OF_CREATE);
                     }
                 } catch(Exception ex) {
                     waveFile = null;                    
