@@ -1,12 +1,11 @@
 using System;
-using Domination.Clients;
-using Domination.Connections;
+using Clients;
+using Connections;
 
-using Domination.Buffers;
+using Buffers;
 using packetParser;
-using Interfaces;
 using vi;
-using Domination.Decoders;
+using Decoders;
 using Domination.Net;
 
 namespace Domination
@@ -15,7 +14,7 @@ namespace Domination
    /// Stands in for a network client so externally supplied frames can go through the normal
    /// decoder pipeline. There is one stub per host and camera.
    /// </summary>
-   public class ClientStub : Domination.Connections.TClient, IVideoClient
+   public class ClientStub : Connections.TClient, IVideoClient
    {
       private int camIndex;
 
@@ -27,7 +26,7 @@ namespace Domination
       bool IVideoClient.ПолучаемКадрыПоЗапросу => false;
 
       CamerasDecoders serverDecoders;
-      Domination.Decoders.CamerasDecoders IVideoClient.ServerDecoders { get { return serverDecoders; } set { serverDecoders = value; } }
+      Decoders.CamerasDecoders IVideoClient.ServerDecoders { get { return serverDecoders; } set { serverDecoders = value; } }
 
       DecodeStatistic decodeStatistic;
 

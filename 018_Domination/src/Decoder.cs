@@ -3,17 +3,16 @@ using System.Collections.Generic;
 using System.Text;
 using packetParser;
 using System.Runtime.InteropServices;
-using Interfaces;
 using NLog;
-using Domination.Clients;
-using Domination.Connections;
+using Clients;
+using Connections;
 
-using Domination.Decoders;
+using Decoders;
 
 using System.Timers;
 using vi;
 using Domination.Net;
-using Domination.Codecs;
+using Codecs;
 
 namespace Domination
 {
@@ -69,7 +68,7 @@ namespace Domination
          // The log event is routed to the audio handler, which releases the buffers and marks the
          // data processed without reporting anything.
          decodersFactory.logEventProcess += звукДекодирован;
-         decodersManager = new Domination.Decoders.DecodersManager(decodersFactory, logSystem, () => false);
+         decodersManager = new Decoders.DecodersManager(decodersFactory, logSystem, () => false);
       }
 
       /// <summary>
@@ -103,7 +102,7 @@ namespace Domination
          секундныйТаймер = null;
       }
 
-      private void кадрДекодирован(Domination.Decoders.IDecoder decoder, Connections.IStreamClient client, Domination.Decoders.DecodeArgs args)
+      private void кадрДекодирован(Decoders.IDecoder decoder, Connections.IStreamClient client, Decoders.DecodeArgs args)
       {
          packetParser.PacketType type = client.OutBuffer_PacketType;
          packetParser.SImageHeader imageHeader = client.OutBuffer_ImageHeaderCopy;
@@ -150,7 +149,7 @@ namespace Domination
          args.SetProcessed();
       }
 
-      private void звукДекодирован(Domination.Decoders.IDecoder decoder, Connections.IStreamClient client, Domination.Decoders.DecodeArgs args)
+      private void звукДекодирован(Decoders.IDecoder decoder, Connections.IStreamClient client, Decoders.DecodeArgs args)
       {
          if(decoder.IsSynchronized)
             client.OutBuffer_Release("Decoder.звукДекодирован(" + client + ")");

@@ -6,16 +6,15 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Domination.Codecs;
-using Domination.Clients;
-using Domination.Buffers;
-using Domination.Decoders;
+using Codecs;
+using Clients;
+using Buffers;
+using Decoders;
 
 namespace Domination
 {
 	[ComSourceInterfaces(typeof(ICameraEvents),
 		typeof(IMiscUtilsEvents),
-		typeof(IImageDispatcherEvents),
 		typeof(IImageDispatcher2Events),
 		typeof(IImageDispatcher3Events))]
 	public class MiscUtils : IMiscUtils2, IMiscUtils, IImageDispatcher, IImageDispatcher3, IImageDispatcher2, IImageDispatcher4, IImageDispatcher5, IImageDispatcher6, ВидеоКлиент.Imp.OnImageListener

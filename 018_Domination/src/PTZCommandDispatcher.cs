@@ -3,8 +3,7 @@ using NLog;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Domination.PTZ;
-using Domination.PTZ.Cameras;
-using Domination.Clients;
+using Clients;
 using Domination.Net;
 
 namespace Domination {

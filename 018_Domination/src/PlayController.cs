@@ -3,7 +3,7 @@ using ВидеоКлиент.utils;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using NLog;
-using Domination.Clients;
+using Clients;
 using Domination.PTZ;
 
 namespace Domination {

@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Domination.Codecs;
-using Domination.Buffers;
+using Codecs;
+using Buffers;
 using packetParser;
 using System.Runtime.InteropServices;
 using System.Reflection;
-using Interfaces;
 using System.Windows.Forms;
 using System.Collections;
 using Domination.View;
-using Domination.Cells;
-using Domination.Connections;
+using Cells;
+using Connections;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Axis;
 using AxisService;
@@ -301,7 +300,7 @@ namespace Domination
       {
          // Assumes the primary video panel is a TVideoPanel. Any other panel type throws
          // InvalidCastException here.
-         return new Stretcher((Domination.Cells.TVideoPanel) dominationControlInternal.videoPanel.PrimaryVideoPanel);
+         return new Stretcher((Cells.TVideoPanel) dominationControlInternal.videoPanel.PrimaryVideoPanel);
       }
 
       /// <summary>

@@ -1,4 +1,3 @@
-using Domination.Sync;
 
 namespace Domination {
     public class ProjectWrapper : IProject2{

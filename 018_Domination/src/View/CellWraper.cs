@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Security.Permissions;
-using ВидеоКлиент.Cells;
+using Cells;
 using ВидеоКлиент.Imp;
 using Domination.VideoOutput;
 
