@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Forms;
 using ExportPanel;
-using ExportPanel.ExportPanel.Views;
 using packetParser;
 using vi;
 using ВидеоКлиент;

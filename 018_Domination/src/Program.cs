@@ -137,6 +137,38 @@ namespace Domination
       vi.NamedObject startEventSync = new vi.NamedObject("DominationControl.startEventSync");
       #endregion
 
+      public delegate void LogShowDelegateType(bool show);
+
+      /// <summary>
+      /// Builds the client form the control wraps and the wrappers it hands out to the host.
+      /// </summary>
+      public DominationControl()
+      {
+         AssemblyResolver.addResolveHadler();
+         dominationControlInternal = new DominationControlInternal();
+         главнаяФорма форма = dominationControlInternal;
+
+         logControl = new LogWrapper(dominationControlInternal);
+         playController = new PlayController(форма);
+         toolBar = new ToolBar();
+         currentViewManager = new CurrentViewManager(dominationControlInternal);
+         dominationControlInternal.LogWrapper = logControl;
+         dominationControlInternal.PlayController = playController;
+         dominationControlInternal.ToolBar = toolBar;
+         dominationControlInternal.CurrentViewManager = currentViewManager;
+
+         objectInspector = new ObjectInspector(dominationControlInternal);
+         var strechTest = new StrechTest { stretcher = new Lazy<Stretcher>(CreateStretcher) };
+         miscUtils = new MiscUtils(форма, strechTest.GetStretcher, ApplyTitles);
+         project = new ProjectWrapper(форма);
+         ptzCommandDispatcher = new PTZCommandDispatcher(форма);
+         localSecurityManager = new LocalSecurityManager(форма);
+         OneSHelper = new Imp.OneSHelper(GetServersDispatcher, форма, playController, address => (Сервер)GetServersDispatcher().подключить(address));
+
+         dominationControlInternal.Dock = DockStyle.Fill;
+         Controls.Add(dominationControlInternal);
+      }
+
 
       /// <summary>
       /// Accepted so the interface is satisfied, but handlers are dropped and never raised.

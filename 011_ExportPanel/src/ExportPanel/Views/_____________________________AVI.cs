@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using Cells;
 using ExportPanel.ExportPanel.Logic;
+using ВидеоКлиент;
 using vi;
 using packetParser;
 using Domination.Net;
