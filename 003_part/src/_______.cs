@@ -1,4 +1,5 @@
 using System;
+using ExportPanel.ExportPanel.Logic;
 using System.Windows.Forms;
 using System.IO;
 

@@ -1,4 +1,5 @@
 using System;
+using ExportPanel.ExportPanel.Logic;
 using System.Collections;
 using System.Windows.Forms;
 using System.Threading;
@@ -40,7 +41,7 @@ namespace ВидеоКлиент
 			{
 				// The error handler is removed first so finishing the file cannot raise an error
 				// back into this panel.
-				записьAVI.errorsHandling-=new utils.ЗаписьAVI.AviWriteErrorHandler(записьAVI_errorsHandling);
+				записьAVI.errorsHandling-=new ЗаписьAVI.AviWriteErrorHandler(записьAVI_errorsHandling);
 				записьAVI.закончить();
 				записьAVI=null;
 			}
@@ -399,8 +400,8 @@ namespace ВидеоКлиент
 				string file=this.textBox_Файл_AVI.Text;
 				if(!Path.HasExtension(file))
 					file=file+".avi";
-				записьAVI=new ЗаписьAVI(главнаяФорма.ГлавнаяФорма.videoPanel);
-				записьAVI.errorsHandling+=new utils.ЗаписьAVI.AviWriteErrorHandler(записьAVI_errorsHandling);
+				записьAVI=new ЗаписьAVI(new VideopanelServiceAdapter(главнаяФорма.ГлавнаяФорма.videoPanel));
+				записьAVI.errorsHandling+=new ЗаписьAVI.AviWriteErrorHandler(записьAVI_errorsHandling);
 				CodecInfo codecInfo=(CodecInfo)this.comboBox_кодек_AVI.SelectedItem;
 				записьAVI.начать(file, codecInfo);
 			}

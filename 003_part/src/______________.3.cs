@@ -1,3 +1,5 @@
+using ExportPanel.ExportPanel.Logic;
+
 namespace ВидеоКлиент
 {
 	public partial class ПанельЭкспорта : System.Windows.Forms.UserControl, ВидеоКлиент.Imp.OnImageListener, IПанельЭкспорта
@@ -50,7 +52,7 @@ namespace ВидеоКлиент
 		private System.Windows.Forms.Button button_Экспортировать;
         private ВидеоКлиент.Логика.ЛогикаПлеера логикаПлеера;
 		
-		private ВидеоКлиент.utils.ЗаписьAVI записьAVI;
+		private ЗаписьAVI записьAVI;
 		public ЗаписьWAV записьWAV;
 		private ЗаписьH264 записьH264;
 
@@ -455,7 +457,7 @@ namespace ВидеоКлиент
 
 			// Each codec in the AVI list is released before the list is cleared, since clearing
 			// alone would drop them unreleased.
-			foreach(ВидеоКлиент.utils.CodecInfo ci in comboBox_кодек_AVI.Items) {
+			foreach(CodecInfo ci in comboBox_кодек_AVI.Items) {
 				ci.ReleaseCodec();
 			}
 			comboBox_кодек_AVI.Items.Clear();
