@@ -94,6 +94,36 @@ namespace Tests
             Assert.Equal(1.0, data / (8000.0 * 2)); // seconds
         }
 
+        class Log : vi.ILogSystem
+        {
+            public readonly System.Collections.Generic.List<vi.Событие> События = new System.Collections.Generic.List<vi.Событие>();
+            public void log_добавитьСобытие(vi.Событие событие) { События.Add(событие); }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        [Fact]
+        public void RawExportKeepsTheStreamPacketsAsTheyCameAndLogsAFileItCannotCreate()
+        {
+            string file = Temp(".raw");
+            var log = new Log();
+            var raw = new ЗаписьRAW(file, log);
+            Assert.True(raw.начать());
+            var packet = new Buffers.TBuffer(5, "test");
+            Buffer.BlockCopy(new byte[] { 0, 0, 0, 1, 0x67 }, 0, packet.buffer, 0, 5);
+            raw.записать(packet);
+            raw.записать(packet);
+            Assert.True(raw.закончить());
+            byte[] b = File.ReadAllBytes(file);
+            File.Delete(file);
+            Assert.Equal(new byte[] { 0, 0, 0, 1, 0x67, 0, 0, 0, 1, 0x67 }, b);
+            Assert.Empty(log.События);
+
+            var bad = new ЗаписьRAW(Path.Combine(Temp(""), "no-such-folder", "x.raw"), log);
+            Assert.False(bad.начать());
+            bad.записать(packet);
+            Assert.Single(log.События);
+        }
+
         static int Find(byte[] b, string id)
         {
             byte[] f = Encoding.ASCII.GetBytes(id);

@@ -95,14 +95,14 @@ namespace ExportPanel.ExportPanel.Logic {
                 fileData = File.Create(имяФайлаRaw);
             } catch (Exception ex) {
                 string msg = "Ошибка создания файла \"" + имяФайлаRaw + "\" : " + ex.Message;
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 return false;
             }
             try {
                 fileTimeStamps = new StreamWriter(имяФайлаTimeStamps);
             } catch (Exception ex) {
                 string msg = "Ошибка создания файла \"" + имяФайлаTimeStamps + "\" : " + ex.Message + ". Информация о скорости потока не будет записана.";
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
             }
             // Header line for the v4 timecode file that mkvmerge reads through --timecodes; if the
             // writer could not be created this line is skipped.
@@ -111,7 +111,7 @@ namespace ExportPanel.ExportPanel.Logic {
                 fileSubtitles = new StreamWriter(имяФайлаSubtitles, false, Encoding.UTF8);
             } catch (Exception ex) {
                 string msg = "Ошибка создания файла \"" + имяФайлаSubtitles + "\" : " + ex.Message + ". Субтитры не будут записаны.";
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
             }
             // Lazy so that a WAV file and an audio decoder exist only when audio packets actually
             // arrive.
@@ -130,7 +130,7 @@ namespace ExportPanel.ExportPanel.Logic {
                     fileTimeStamps.WriteLine(value);
             } catch (Exception ex) {
                 string msg = "Ошибка записи в файл \"" + имяФайлаTimeStamps + "\" : " + ex.Message + ". Информация о скорости потока не будет записана.";
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 fileTimeStamps.Close();
                 File.Delete(имяФайлаTimeStamps);
                 fileTimeStamps = null;
@@ -162,7 +162,7 @@ namespace ExportPanel.ExportPanel.Logic {
                     fileSubtitles.WriteLine(s);
             } catch (Exception ex) {
                 string msg = "Ошибка записи в файл \"" + имяФайлаSubtitles + "\" : " + ex.Message + ". Субтитры не будут записаны.";
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 fileSubtitles.Close();
                 File.Delete(имяФайлаSubtitles);
                 fileSubtitles = null;
@@ -186,7 +186,7 @@ namespace ExportPanel.ExportPanel.Logic {
                     fileData.Close();
                 } catch (Exception ex) {
                     string msg = "Ошибка закрытия файла \"" + имяФайлаRaw + "\" : " + ex.Message;
-                    logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                    logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                     res = false;
                 } finally {
                     fileData = null;
@@ -250,7 +250,7 @@ namespace ExportPanel.ExportPanel.Logic {
                 firstGapCorrection = null;
             } catch ( Exception ex ) {
                 string msg = "Ошибка постобработки файла меток времени" + ex.Message;
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
             }
         }
 
@@ -265,7 +265,7 @@ namespace ExportPanel.ExportPanel.Logic {
                     writer.Close();
                 } catch (Exception ex) {
                     string msg = "Ошибка закрытия файла \"" + fileName + "\" : " + ex.Message;
-                    logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                    logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 } finally {
                     writer = null;
                 }
@@ -297,7 +297,7 @@ namespace ExportPanel.ExportPanel.Logic {
                 bytesWrited += (uint)dataSize;
             } catch (Exception ex) {
                 string msg = "Ошибка записи файла \"" + имяФайла + "\" : " + ex.Message;
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 закончить();
                 return false;
             }
@@ -471,7 +471,7 @@ namespace ExportPanel.ExportPanel.Logic {
                         msg = "Не удалось найти программу \"mkvmerge\" по пути \"" + mkvmerge +
                               "\". Запустите установку с диска, программа \"mkvmerge\" будет установлена автоматически.";
                 }
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 form.Close();
                 удалитьВременныеФайлы();
             }

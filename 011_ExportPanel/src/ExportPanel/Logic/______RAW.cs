@@ -26,7 +26,7 @@ namespace ExportPanel.ExportPanel.Logic {
                 bytesWrited += (uint)buffer.DataSize;
             } catch (Exception ex) {
                 string msg = "Ошибка записи файла \"" + имяФайла + "\" : " + ex.Message;
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 // After a write failure the stream is closed, so later calls do nothing until
                 // начать is called again.
                 закончить();
@@ -46,7 +46,7 @@ namespace ExportPanel.ExportPanel.Logic {
                 fileStream = File.Create(имяФайла);
             } catch (Exception ex) {
                 string msg = "Ошибка создания файла \"" + имяФайла + "\" : " + ex.Message;
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 return false;
             }
 
@@ -59,7 +59,7 @@ namespace ExportPanel.ExportPanel.Logic {
                 fileStream.Close();
             } catch (Exception ex) {
                 string msg = "Ошибка закрытия файла \"" + имяФайла + "\" : " + ex.Message;
-                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Error));
+                logSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.ОшибкаВСистеме));
                 return false;
             } finally {
                 fileStream = null;
