@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Domination.Codecs;
-using Domination.Buffers;
+using Codecs;
+using Buffers;
 using packetParser;
 using System.Runtime.InteropServices;
 using System.Reflection;
-using Interfaces;
 using System.Windows.Forms;
 using System.Collections;
 using Domination.View;
-using Domination.Cells;
-using Domination.Connections;
+using Cells;
+using Connections;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Axis;
 using AxisService;
@@ -137,6 +136,38 @@ namespace Domination
       /// </summary>
       vi.NamedObject startEventSync = new vi.NamedObject("DominationControl.startEventSync");
       #endregion
+
+      public delegate void LogShowDelegateType(bool show);
+
+      /// <summary>
+      /// Builds the client form the control wraps and the wrappers it hands out to the host.
+      /// </summary>
+      public DominationControl()
+      {
+         AssemblyResolver.addResolveHadler();
+         dominationControlInternal = new DominationControlInternal();
+         главнаяФорма форма = dominationControlInternal;
+
+         logControl = new LogWrapper(dominationControlInternal);
+         playController = new PlayController(форма);
+         toolBar = new ToolBar();
+         currentViewManager = new CurrentViewManager(dominationControlInternal);
+         dominationControlInternal.LogWrapper = logControl;
+         dominationControlInternal.PlayController = playController;
+         dominationControlInternal.ToolBar = toolBar;
+         dominationControlInternal.CurrentViewManager = currentViewManager;
+
+         objectInspector = new ObjectInspector(dominationControlInternal);
+         var strechTest = new StrechTest { stretcher = new Lazy<Stretcher>(CreateStretcher) };
+         miscUtils = new MiscUtils(форма, strechTest.GetStretcher, ApplyTitles);
+         project = new ProjectWrapper(форма);
+         ptzCommandDispatcher = new PTZCommandDispatcher(форма);
+         localSecurityManager = new LocalSecurityManager(форма);
+         OneSHelper = new Imp.OneSHelper(GetServersDispatcher, форма, playController, address => (Сервер)GetServersDispatcher().подключить(address));
+
+         dominationControlInternal.Dock = DockStyle.Fill;
+         Controls.Add(dominationControlInternal);
+      }
 
 
       /// <summary>
@@ -301,7 +332,7 @@ namespace Domination
       {
          // Assumes the primary video panel is a TVideoPanel. Any other panel type throws
          // InvalidCastException here.
-         return new Stretcher((Domination.Cells.TVideoPanel) dominationControlInternal.videoPanel.PrimaryVideoPanel);
+         return new Stretcher((Cells.TVideoPanel) dominationControlInternal.videoPanel.PrimaryVideoPanel);
       }
 
       /// <summary>

@@ -92,6 +92,7 @@ public abstract class ListViewBase : ListView, IMessageFilter
 	public const Int32 WS_OVERLAPPED = 0x00000000;
 	public const Int32 WS_POPUP = unchecked((Int32)0x80000000L);
 	public const Int32 WS_CHILD = 0x40000000;
+	protected enum WindowStyles { WS_CAPTION = 0x00C00000 }
 
 	public const Int32 GWL_EXSTYLE=(-20);
 	public const Int32 WS_EX_TOPMOST = 0x00000008;
@@ -230,11 +231,14 @@ public abstract class ListViewBase : ListView, IMessageFilter
 		// comes back.
 		IntPtr ptrColumnOrder=Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Int32)) * Columns.Count);
 		IntPtr result=SendMessage(Handle, LVM_GETCOLUMNORDERARRAY, new IntPtr(Columns.Count), ptrColumnOrder);
-		// A zero result means the call failed or there are no columns; the buffer is freed before
-		// returning null.
+		// A zero result means the call failed or there are no columns (or no Windows list control
+		// answers it, as under Mono): the columns' own DisplayIndex gives the order.
 		if(0==result.ToInt32()) {	//count == 0
 			Marshal.FreeHGlobal(ptrColumnOrder);
-			return null;
+			var order=new Int32[Columns.Count];
+			foreach(ColumnHeader column in base.Columns)
+				order[column.DisplayIndex]=column.Index;
+			return order;
 		}
 		//Marshal a copy from the unmanaged block to the managed object.  
 		Int32[]columnOrderArr=new Int32[Columns.Count];
