@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -67,24 +68,26 @@ namespace Tests
         }
 
         [Fact]
-        public void UninstallUndoesTheRegistrationAndWithoutRegisterOnlyTheLockPassword()
+        public void UninstallerUndoesTheRegistrationAndWithoutRegisterOnlyTheLockPassword()
         {
             const string key = @"Software\Torlarex\Domination\Locks\password";
             ВидеоКлиент.installers.ПарольБлокировок.ПарольБлокировокInstaller.Install("secret");
-            Assert.Equal("ActiveX", uninstall(true));
+            Assert.Equal("ActiveX", uninstaller("registeronly"));
             Assert.NotNull(Registry.LocalMachine.OpenSubKey(key));
-            Assert.Equal("ActiveX", uninstall(false));
+            Assert.Equal("ActiveX", uninstaller());
             Assert.Null(Registry.LocalMachine.OpenSubKey(key));
         }
 
         /// <summary>
-        /// Runs the uninstall; the ActiveX unregistration has no COM host here and reports its
-        /// error in a message box, which is closed. Gives "ActiveX" if that box came.
+        /// Runs the Uninstaller program (its Main, in this process); the ActiveX unregistration has
+        /// no COM host here and reports its error in a message box, which is closed. Gives
+        /// "ActiveX" if that box came.
         /// </summary>
-        static string uninstall(bool registerOnly)
+        static string uninstaller(params string[] args)
         {
+            var main = typeof(Installer.Uninstaller).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
             Exception error = null;
-            var thread = new Thread(() => { try { new ВидеоКлиент.installers.InstallUnistallProcess().uninstall(registerOnly); } catch (Exception e) { error = e; } });
+            var thread = new Thread(() => { try { main.Invoke(null, new object[] { args }); } catch (Exception e) { error = e; } });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
@@ -95,7 +98,7 @@ namespace Tests
                 result = box.Text.Contains("ActiveX") ? "ActiveX" : box.Text;
                 box.Invoke(new Action(box.Close));
             }
-            Assert.True(thread.Join(10000), "uninstall did not end");
+            Assert.True(thread.Join(10000), "the uninstaller did not end");
             Assert.Null(error);
             return result;
         }
