@@ -1,4 +1,3 @@
-using ImageProcessingUtils;
 using vi;
 
 namespace DominationAnalytics

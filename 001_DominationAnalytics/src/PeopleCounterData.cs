@@ -1,5 +1,4 @@
 using commonUtils;
-using ImageProcessingUtils;
 
 namespace DominationAnalytics
 {
