@@ -90,8 +90,8 @@ namespace Tests
             }
             finally
             {
+                // the domain stays until the run ends: Mono may crash unloading a domain that ran WCF
                 host.Stop();
-                AppDomain.Unload(domain);
             }
         }
     }

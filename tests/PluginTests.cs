@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using DominationAnalytics;
+using DominationAnalytics.Utils;
+using NetVideo.Analytics.SDK;
+using vi;
+using Xunit;
+
+namespace Tests
+{
+    public class PluginTests
+    {
+        class Config : IConfiguration
+        {
+            public ObservableCollection<IAnalyticsServerConnectionInfo> AnalyticsServers { get; } = new ObservableCollection<IAnalyticsServerConnectionInfo>();
+            public ObservableCollection<AnalyticsSourceType> ActiveAnalyticsSources { get; } = new ObservableCollection<AnalyticsSourceType>();
+            public ObservableCollection<AnalyticsSourceType> AvailableAnalyticsSources { get; } = new ObservableCollection<AnalyticsSourceType>();
+            public ObservableCollection<DominationSourceType> DominationSources { get; } = new ObservableCollection<DominationSourceType>();
+            public int Updates;
+            public Task UpdateAnalyticSourcesAsync() { Interlocked.Increment(ref Updates); return Task.FromResult(0); }
+            public void Dispose() { }
+        }
+
+        class Observer : IObserver<VideoAnalyticsEvent>
+        {
+            public readonly BlockingCollection<VideoAnalyticsEvent> Events = new BlockingCollection<VideoAnalyticsEvent>();
+            public void OnNext(VideoAnalyticsEvent value) => Events.Add(value);
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
+
+        internal static AnalyticsServer.AnalyticsServer StartStandIn(out int port)
+        {
+            port = ObserverTests.FreePort();
+            return new AnalyticsServer.AnalyticsServer(port, "admin:secret", new[] { "0;Вход;127.0.0.1:7000;3" }, ObserverTests.FreePort());
+        }
+
+        internal static void Post(int port, string lines)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("admin:secret"));
+                client.UploadString("http://127.0.0.1:" + port + "/events", lines);
+            }
+        }
+
+        [Fact]
+        public void ServersManagerHandsOnTheChosenChannelsEventsAsTheCamerasEvents()
+        {
+            using (StartStandIn(out var port))
+            {
+                var config = new Config();
+                var manager = AnalyticsServersManager.InitNew(config, config.UpdateAnalyticSourcesAsync);
+                var observer = new Observer();
+                manager.Subscribe(observer);
+                var info = new AnalyticsServerConnectionInfo("127.0.0.1", port, new ServerUser("admin", "secret"));
+                config.AnalyticsServers.Add(info);
+                try
+                {
+                    var server = Assert.Single(manager.Servers);
+                    for (var i = 0; i < 100 && !server.IsOnline; i++)
+                        Thread.Sleep(50);
+                    Assert.True(server.IsOnline);
+                    Assert.True(config.Updates > 0);
+                    var channel = Assert.Single(server.AnalyticsChannels);
+                    Assert.Equal(3, channel.RealIndex);
+
+                    manager.UpdateServersFilter(new System.Collections.Generic.List<FilterEventSettings>
+                        { new FilterEventSettings { ServerConnectionInfo = info, Channels = { 0 } } });
+                    VideoAnalyticsEvent ev = null;
+                    for (var i = 0; i < 50 && ev == null; i++)
+                    {
+                        Post(port, "0;2026-12-14T10:15:00;CrossLine");
+                        observer.Events.TryTake(out ev, 100);
+                    }
+                    Assert.NotNull(ev);
+                    Assert.Equal(AnalyticsEventType.CrossLine, ev.EventType);
+                    Assert.Equal(3, ev.ChannelID);
+                    Assert.Equal("127.0.0.1:7000", ev.Host.ToString());
+
+                    config.AnalyticsServers.Remove(info);
+                    Assert.Empty(manager.Servers);
+                }
+                finally
+                {
+                    manager.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void ServerThatRefusesTheUserIsOffline()
+        {
+            using (StartStandIn(out var port))
+            {
+                var description = AnalyticsServersManager.GetAnalyticsServerDescriptionAsync(
+                    new AnalyticsServerConnectionInfo("127.0.0.1", port, new ServerUser("admin", "wrong"))).Result;
+                Assert.False(description.IsOnline);
+                Assert.Empty(description.AnalyticsChannels);
+            }
+        }
+    }
+}
