@@ -455,7 +455,9 @@ namespace ВидеоКлиент
 		/// </summary>
 		protected virtual void создатьВнутреннийОбъекты()
 		{
-			проект = создатьПроект(Helpers.AppDataPath);
+			// One project file a program in the user's data folder; each user has a section in it.
+			Directory.CreateDirectory(Helpers.AppDataPath);
+			проект = создатьПроект(Path.Combine(Helpers.AppDataPath, Title + StringConsts.xml_extension));
 
 			логикаЛокПолитики = new Security.ЛогикаВызоваДиалогаНастроек(проект, this);
 			логикаЛокПолитики.СменаПолитикиБезопасности += логика => установитьПолитикуБезопасности(логика.Политика);
@@ -617,7 +619,21 @@ namespace ВидеоКлиент
 
 		public event СерверHandler OnСерверПодключён;
 		public event СерверHandler OnСерверОтключён;
-		public event Action<Connections.TClient, Buffers.TBuffer> OnImage;
+		public delegate void OnImageHandler(IStreamClient client, int source, uint time_sec);
+
+		/// <summary>A picture of a camera came from a server (its source and time).</summary>
+		public event OnImageHandler OnImage;
+
+		public delegate void ТревогаДляActiveXHandler(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры);
+
+		/// <summary>A camera's alarm (its zones and kind), for the ActiveX host.</summary>
+		public event ТревогаДляActiveXHandler ТревогаДляActiveX;
+
+		/// <summary>A camera reported an alarm: the host learns of it.</summary>
+		protected void OnТревогаКамеры(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры)
+		{
+			ТревогаДляActiveX?.Invoke(камера, маскаЗон, событиеКамеры);
+		}
 
 		/// <summary>Searching the network for servers (the UDP hello) is on.</summary>
 		protected bool АвтопоискСерверов
@@ -695,7 +711,7 @@ namespace ВидеоКлиент
 
 		void OnImageListener.OnImage(Connections.TClient sender, Buffers.TBuffer buffer)
 		{
-			OnImage?.Invoke(sender, buffer);
+			OnImage?.Invoke(sender, buffer.ImageHeader.source, buffer.ImageHeader.time);
 		}
 
 		#endregion

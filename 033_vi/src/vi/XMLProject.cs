@@ -150,6 +150,65 @@ namespace vi
             Doc.Save(fileName);
         }
 
+        private const string UserSettingsName = "UserSettings";
+
+        /// <summary>
+        /// The user's settings (presets, layout) from the user's element of the UserSettings
+        /// section: each simple property kept as an attribute; what is not kept stays at its default.
+        /// </summary>
+        public override ПользовательскиеУстановкиType GetПользовательскиеУстановки()
+        {
+            var установки = new ПользовательскиеУстановкиType();
+            var node = FindNodeByNameAttrValue(FindNodeByName(Doc.DocumentElement, UserSettingsName), "Пользователь", "имя", user) as XmlElement;
+            if (node == null)
+                return установки;
+            foreach (var property in userSettingsProperties())
+            {
+                if (!node.HasAttribute(property.Name))
+                    continue;
+                try
+                {
+                    var converter = System.ComponentModel.TypeDescriptor.GetConverter(property.PropertyType);
+                    property.SetValue(установки, converter.ConvertFromInvariantString(node.GetAttribute(property.Name)), null);
+                }
+                catch (Exception)
+                {
+                    // An unreadable value keeps its default.
+                }
+            }
+            return установки;
+        }
+
+        public override void SetПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
+        {
+            var section = GetNode(UserSettingsName);
+            var node = FindNodeByNameAttrValue(section, "Пользователь", "имя", user) as XmlElement;
+            if (node == null)
+            {
+                node = Doc.CreateElement("Пользователь");
+                node.SetAttribute("имя", user);
+                section.AppendChild(node);
+            }
+            foreach (var property in userSettingsProperties())
+            {
+                var value = property.GetValue(установки, null);
+                if (value == null)
+                    node.RemoveAttribute(property.Name);
+                else
+                    node.SetAttribute(property.Name, System.ComponentModel.TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(value));
+            }
+        }
+
+        /// <summary>The settings' properties that read and write as text (simple values, colours, sizes).</summary>
+        private static IEnumerable<System.Reflection.PropertyInfo> userSettingsProperties()
+        {
+            return typeof(ПользовательскиеУстановкиType).GetProperties()
+                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
+                .Where(p => p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string)
+                            || p.PropertyType == typeof(System.Drawing.Color) || p.PropertyType == typeof(System.Drawing.Size)
+                            || p.PropertyType == typeof(System.Drawing.Point));
+        }
+
         private XmlNode settingsNode(bool create)
         {
             var section = create ? GetNode(SettingsName) : FindNodeByName(Doc.DocumentElement, SettingsName);
@@ -340,19 +399,31 @@ namespace vi
             return view;
         }
 
+        // With an inner project (the views tree of the client) the views and their cells are the
+        // inner project's; without one they are kept in Виды.
+
         public override ReadOnlyCollection<ВидType> GetViewList(bool вошлиАнонимно)
         {
+            if (imp != null)
+                return base.GetViewList(вошлиАнонимно);
             return views().Select(readView).ToList().AsReadOnly();
         }
 
         public override ВидType GetViewAttributes(string name)
         {
+            if (imp != null)
+                return base.GetViewAttributes(name);
             var node = viewNode(name);
             return node == null ? null : readView(node);
         }
 
         public override void SetView(ВидType вид)
         {
+            if (imp != null)
+            {
+                base.SetView(вид);
+                return;
+            }
             string name = (string)вид.имя;
             var node = viewNode(name);
             if (node == null)
@@ -378,6 +449,11 @@ namespace vi
 
         public override void RemoveView(string name, int индексКнопкиПереключенияВидов)
         {
+            if (imp != null)
+            {
+                base.RemoveView(name, индексКнопкиПереключенияВидов);
+                return;
+            }
             var node = viewNode(name);
             if (node != null)
                 node.ParentNode.RemoveChild(node);
@@ -385,6 +461,11 @@ namespace vi
 
         public override void ReplaceView(ВидType старыйВид, ВидType новыйВид)
         {
+            if (imp != null)
+            {
+                base.ReplaceView(старыйВид, новыйВид);
+                return;
+            }
             var node = viewNode((string)старыйВид.имя);
             SetView(новыйВид);
             var newNode = viewNode((string)новыйВид.имя);
@@ -398,6 +479,11 @@ namespace vi
 
         public override void CloneView(ВидType старыйВид, ВидType новыйВид)
         {
+            if (imp != null)
+            {
+                base.CloneView(старыйВид, новыйВид);
+                return;
+            }
             var node = viewNode((string)старыйВид.имя);
             SetView(новыйВид);
             var newNode = viewNode((string)новыйВид.имя);
@@ -415,6 +501,11 @@ namespace vi
         public override bool GetCellAttributes(string view_name, int cell_no, out CellType Cell)
         {
             Cell = null;
+            if (imp != null)
+            {
+                Cell = imp.GetViewAttributes(view_name)?.Cells.FirstOrDefault(c => c.cell_no == cell_no);
+                return Cell != null;
+            }
             var view = viewNode(view_name);
             var node = view == null ? null : cellNode(view, cell_no);
             if (node == null)
@@ -428,6 +519,15 @@ namespace vi
 
         public override void SetCell(string view_name, CellType Cell)
         {
+            if (imp != null)
+            {
+                var вид = imp.GetViewAttributes(view_name);
+                if (вид == null)
+                    return;
+                вид.Cells.RemoveAll(c => c.cell_no == Cell.cell_no);
+                вид.Cells.Add(Cell);
+                return;
+            }
             var view = viewNode(view_name);
             if (view == null)
                 return;
@@ -447,6 +547,11 @@ namespace vi
 
         public override void RemoveCell(string view_name, int cell_no)
         {
+            if (imp != null)
+            {
+                imp.GetViewAttributes(view_name)?.Cells.RemoveAll(c => c.cell_no == cell_no);
+                return;
+            }
             var view = viewNode(view_name);
             var node = view == null ? null : cellNode(view, cell_no);
             if (node != null)
