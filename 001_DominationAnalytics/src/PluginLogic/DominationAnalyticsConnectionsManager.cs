@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Threading.Tasks;
 using commonUtils;
 using Connections;
 using Decoders;
@@ -253,13 +254,13 @@ namespace DominationAnalytics.PluginLogic
                 {
                     // Failed connects and disconnects both retry every 5 seconds until the wrapper
                     // is disposed.
-                    TaskEx.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => sender.Open());
+                    Task.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => sender.Open());
                 }
             }
 
             private void ConnectionOnDisconnectCompleted(Clients.TControlClient controlClient)
             {
-                TaskEx.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => controlClient.Open());
+                Task.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => controlClient.Open());
             }
 
             private void DoSubscription(Clients.TControlClient sender)

@@ -40,7 +40,7 @@ namespace DominationAnalytics.Report
 			{
 				// Failures are swallowed here and filtered per task later, so one bad server does
 				// not drop the others' results.
-				await TaskEx.WhenAll(retrieveTasks.Values.SelectMany(x => x.Values));
+				await Task.WhenAll(retrieveTasks.Values.SelectMany(x => x.Values));
 			}
 			catch (Exception)
 			{

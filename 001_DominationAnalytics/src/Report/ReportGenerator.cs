@@ -10,7 +10,6 @@ namespace DominationAnalytics.Report {
 	using NetVideo.Utils;
 	using Events;
 	using Utils;
-	using Microsoft.Runtime.CompilerServices;
 	using vi;
 	using WpfCustomControlLibrary;
 
@@ -42,7 +41,7 @@ namespace DominationAnalytics.Report {
 						progress.Report(compositeProgress.CurrentProgress);
 					}
 				};
-				arrays = await TaskEx.WhenAll(
+				arrays = await Task.WhenAll(
 					analyticsServers.Select(async (server, i) => {
 								var mask = GetMask(nonAnalyticsServerCameras.Where(c => c.Сервер == server));
 								var result = FilterChatter(await ProcessServer(server, mask, part => compositeProgress[i] = part, cancellationToken));

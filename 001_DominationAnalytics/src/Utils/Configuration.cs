@@ -81,7 +81,7 @@ namespace DominationAnalytics.Utils {
 
             // The first refresh runs in the background, so the available and active lists stay
             // empty until the servers answer.
-            TaskEx.Run(async () => {
+            Task.Run(async () => {
                 await UpdateAnalyticSourcesAsync();
             });
         }
@@ -100,7 +100,7 @@ namespace DominationAnalytics.Utils {
                 DominationSources.Add(source);
             }
 
-            TaskEx.Run(async () => {
+            Task.Run(async () => {
                 await UpdateAnalyticSourcesAsync();
             });
         }
@@ -177,11 +177,11 @@ namespace DominationAnalytics.Utils {
         }
 
         private async Task<IEnumerable<AnalyticsSourceType>> RetrieveAnalyticsSources() {
-            return await TaskEx.Run(async () => {
+            return await Task.Run(async () => {
                 try {
                     // Every configured server is queried at once, and one failing query makes the
                     // whole lookup return null.
-                    var descr = await TaskEx.WhenAll(AnalyticsServers.Select(_getServerFunc)).ConfigureAwait(false);
+                    var descr = await Task.WhenAll(AnalyticsServers.Select(_getServerFunc)).ConfigureAwait(false);
                     return
                         descr
                         .Where(s => s.IsOnline)

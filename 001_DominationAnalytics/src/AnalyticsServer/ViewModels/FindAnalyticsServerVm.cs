@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using DominationAnalytics.Utils;
-using Microsoft.Runtime.CompilerServices;
 using NetVideo.Analytics.SDK;
 using vi;
 using WpfCustomControlLibrary;
