@@ -1,6 +1,6 @@
 // Stand-in for GongSolutions.Wpf.DragDrop (not served): a drop target (IDropTarget) set on an element with
 // DragDrop.IsDropTarget and DragDrop.DropHandler is asked by DragOver which effect a drop has and gets the data
-// by Drop; the data is the dragged item itself where WPF carries one, else the IDataObject.
+// by Drop; the data is the drag's IDataObject (drags from other windows), as the library hands those on.
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
@@ -74,11 +74,9 @@ namespace GongSolutions.Wpf.DragDrop
         private static DropInfo Info(object sender, DragEventArgs e)
         {
             var element = (UIElement)sender;
-            var formats = e.Data.GetFormats();
-            var data = formats.Length == 1 ? e.Data.GetData(formats[0]) : e.Data;
             return new DropInfo
             {
-                Data = data,
+                Data = e.Data,
                 DragInfo = new DragInfo { SourceCollection = (e.Data.GetData(typeof(UIElement)) as UIElement)?.GetValue(SourceCollectionProperty) as IEnumerable },
                 TargetCollection = (element as ItemsControl)?.ItemsSource,
                 Effects = DragDropEffects.None
