@@ -10,6 +10,12 @@ namespace Tests
 	/// <summary>The program's window (УправляемаяФорма) keeps its place in the user's settings.</summary>
 	public class FormWindowTests
 	{
+		/// <summary>The window's closing, as the window system starts it.</summary>
+		class Окно : УправляемаяФорма
+		{
+			public void Закрывается() => OnClosing(new System.ComponentModel.CancelEventArgs());
+		}
+
 		[Fact]
 		public void ОкноБерётМестоИзПрофиляИВозвращаетЕгоПриЗакрытии()
 		{
@@ -24,13 +30,12 @@ namespace Tests
 				установки.Maximized = false;
 				проект.SetПользовательскиеУстановки(установки);
 
-				using (var окно = new УправляемаяФорма())
+				using (var окно = new Окно())
 				{
 					окно.Проект = проект;
 					Assert.Equal(new Size(640, 480), окно.Size);
-					окно.Show();
 					окно.Size = new Size(800, 600);
-					окно.Close();
+					окно.Закрывается();
 				}
 				Assert.Equal(new Size(800, 600), проект.GetПользовательскиеУстановки().РазмерОкна);
 			}
