@@ -1,4 +1,4 @@
-namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
+namespace ListViewEx
 {
     /// <summary>
     /// A value in a list-view cell that gives its own tooltip instead of the property's
