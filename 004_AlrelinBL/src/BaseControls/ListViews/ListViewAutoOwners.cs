@@ -13,7 +13,7 @@ namespace Alrelin.BL.BaseControls.ListViews
 	/// A list of AutoOwner rows. It tracks unsaved changes and duplicate car numbers, and sorts by
 	/// a clicked column.
 	/// </summary>
-	public class ListViewAutoOwners : ListViewEx
+	public class ListViewAutoOwners : global::ListViewEx.ListViewEx
 	{
         /// <summary>
         /// Re-raises item collection changes, except the row added inside OnNewItem, which is

@@ -11,7 +11,7 @@ namespace Alrelin.BL.BaseControls.ListViews
 	/// <summary>
 	/// Визуализатор для группы тс. 
 	/// </summary>
-	public class ListViewGroups : ListViewEx
+	public class ListViewGroups : global::ListViewEx.ListViewEx
 	{
         public event ListViewExItemCollectionChangedHandler ListChanged;
         public ListViewGroups()

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Resources;
 using Alrelin.Extentions;
 using Alrelin.Extentions.Loging;
+using Alrelin.AppFramework;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.BD.Groups;
 using Domination;

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
+using Alrelin.AppFramework;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.BaseControls;
