@@ -30,6 +30,22 @@ namespace Alrelin.DominationWrapper
         public event VoidDelegate ServerConnecting;
         public event MacrosDescriptionCameHandler MacrosCame;
 
+        /// <summary>
+        /// Works over the control's server manager and utilities: follows the servers' state and
+        /// receives the servers' macro lists.
+        /// </summary>
+        public MacrosManager(IDominationControl domControl)
+        {
+            _domControl = domControl;
+            _serverManager = (IServersManager2)domControl.ServersManager;
+            _miscUtils = domControl.MiscUtils;
+            _hostList = new ArrayList();
+            lockObj = new NamedObject("синхронизация MacrosManager");
+            _syncMacrosDescr = new NamedObject("синхронизация MacrosManager.MacrosDescription");
+            _serverManager.ServerStateChanged += ServerStateChanged;
+            _miscUtils.UserEventsRecieved += _miscUtils_UserEventsRecieved;
+        }
+
         public ServersDescription GetServersList()
         {
             return new ServersDescription(_serverManager);
