@@ -352,7 +352,7 @@ namespace Alrelin.BL.BD.Requests
         /// <param name="dsc"></param>
         /// <param name="firstTime"></param>
         /// <param name="command"></param>
-        public static void SaveToDatabase(ref CarDescription dsc, System.DateTime firstTime, IDbCommand command)
+        public static void SaveToDatabase(ref CarDescription dsc, System.DateTime firstTime, MySqlCommand command)
         {
             string carDirection = DataBaseConverter.DirectionToDBString(dsc.carDirection);
             string carNo = DBRequester.StrToDataBaseStr(dsc.carNo);
@@ -483,7 +483,7 @@ namespace Alrelin.BL.BD.Requests
         /// SilensTime seconds. A recognised car matches only rows within BufferizationTime seconds
         /// that have a similar number. Both bounds are exclusive.
         /// </summary>
-        private static bool Exist(ref CarDescription dsc, DateTime firstTime, IDbCommand command)
+        private static bool Exist(ref CarDescription dsc, DateTime firstTime, MySqlCommand command)
         {
             string firstTimeMin;
             string firstTimeMax;
@@ -511,7 +511,7 @@ namespace Alrelin.BL.BD.Requests
             command.CommandText = string.Format("select id from driveway_events where first_time > {0} AND first_time < {1} {2} AND channel_index = {3} limit 1",
                 firstTimeMin, firstTimeMax, constraintSearchCarno, channel);
 
-            IDataReader reader = command.ExecuteReader();
+            MySqlDataReader reader = command.ExecuteReader();
             bool exist;
 
             try
@@ -538,7 +538,7 @@ namespace Alrelin.BL.BD.Requests
         /// with carno_lost equal to "|" on the same channel within SilensTime seconds either side
         /// of firstTime. For each one, its images and its pending alert are dropped first.
         /// </summary>
-        private static void CheckUnknownCars(ref CarDescription dsc, DateTime firstTime, IDbCommand command)
+        private static void CheckUnknownCars(ref CarDescription dsc, DateTime firstTime, MySqlCommand command)
         {
             TimeSpan span = new TimeSpan(0, 0, DBCarDispatcher.SilensTime);
 
