@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Drawing;
+using Alrelin.AppFramework;
+using Alrelin.AppFramework.Utils;
 using Alrelin.BL.BD.Colors;
+using Alrelin.BL.BD.Users;
 using Alrelin.BL.BD.Requests;
 using Devart.Data.MySql;
 using Xunit;
@@ -37,6 +40,11 @@ namespace Tests
                 "INSERT INTO " + Db + ".version_number VALUES (3), (7)",
                 "CREATE TABLE " + Db + ".plates (carno varchar(64) not null)",
                 "INSERT INTO " + Db + ".plates VALUES ('a123bc|77'), ('a124bc|77'), ('a123bc|99'), ('x999xx|77'), ('a12''bc|77')",
+                // channels, servers, users and their channel rights as SQLSetup creates them
+                "CREATE TABLE " + Db + ".channels (id_ch int unsigned primary key not null auto_increment, channel_index int not null, channel_name varchar(256) not null, host_ip varchar(256) not null, host_port int not null, cam_index int not null, app_key varchar(256) not null)",
+                "CREATE TABLE " + Db + ".servers (id int unsigned primary key not null auto_increment, ip varchar(256) unique not null, outer_ip varchar(256) unique DEFAULT null, port int not null, app_key varchar(256) not null)",
+                "CREATE TABLE " + Db + ".users (id_user int primary key not null auto_increment, name varchar(256) not null, password varchar(256) not null, flags int unsigned not null)",
+                "CREATE TABLE " + Db + ".access (id_access int primary key not null auto_increment, channel_id int not null, user_id int not null, correction int unsigned not null, remote int unsigned not null, request int unsigned not null, parking int unsigned not null)",
                 // the list colours as SQLSetup creates them (ids 0-6)
                 "CREATE TABLE " + Db + ".color (id int not null primary key, color int not null)",
                 "INSERT INTO " + Db + ".color VALUES (0, " + Color.White.ToArgb() + "), (1, " + Color.PaleGreen.ToArgb() + "), (2, " + Color.Azure.ToArgb()
@@ -123,6 +131,47 @@ namespace Tests
             {
                 cmd.Connection.Close();
             }
+        }
+
+        [Fact]
+        public void ChannelsOfAnApplicationAreStoredAndReadBack()
+        {
+            UseDatabase();
+            ChannelsRequester.SetChannels(new[]
+            {
+                new ChannelDescription("127.0.0.1", 7000, 0, "Въезд \"север\" №1", 2),
+                new ChannelDescription(null, 0, 1, null, ChannelDescription.NoCamera),
+            }, "server-A");
+            ChannelsRequester.SetChannels(new[] { new ChannelDescription("127.0.0.2", 7001, 0, "other", 0) }, "server-B");
+
+            ChannelDescription[] channels = ChannelsRequester.GetChannels("server-A");
+            Assert.Equal(2, channels.Length);
+            Assert.Equal("Въезд \"север\" №1", channels[0].channelName);
+            Assert.Equal("127.0.0.1", channels[0].ip);
+            Assert.Equal(7000, channels[0].port);
+            Assert.Equal(2, channels[0].camIndex);
+            Assert.True(channels[0].Correct);
+            Assert.False(channels[1].Correct);
+            Assert.Equal(new[] { "Въезд \"север\" №1", "" }, ChannelsRequester.ChannelsNamesByAppKey("server-A"));
+            Assert.Equal(channels[0].ch_id, ChannelsRequester.GetChannel("Въезд \"север\" №1").ch_id);
+        }
+
+        [Fact]
+        public void AUserLogsInWithHisPasswordAndIsRefusedWithAnother()
+        {
+            UseDatabase();
+            string coded = Crypher.Instance.CodeString("secret");
+            ExecuteNonQueryCommand(new List<string>
+            {
+                "INSERT INTO users VALUES (7, '" + CodeString("оператор") + "', '" + coded + "', " + UserRights.DefaultFlags + ")",
+                "INSERT INTO access VALUES (NULL, 1, 7, 0, 15, 9, 15)",
+            });
+            int id;
+            Assert.Equal(UserAuthorisationState.OK, UserRequester.GetAuthorisationState(new User("оператор", "secret"), false, out id));
+            Assert.Equal(7, id);
+            Assert.Equal(UserAuthorisationState.OK, UserRequester.GetAuthorisationState(new User("оператор", coded), true, out id));
+            Assert.Equal(UserAuthorisationState.WrongPassword, UserRequester.GetAuthorisationState(new User("оператор", "Secret"), false, out id));
+            Assert.Equal(UserAuthorisationState.UserNotExists, UserRequester.GetAuthorisationState(new User("гость", "secret"), false, out id));
         }
 
         [Fact]
