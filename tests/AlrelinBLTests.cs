@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Drawing;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.Utils;
@@ -172,6 +176,36 @@ namespace Tests
             Assert.Equal(UserAuthorisationState.OK, UserRequester.GetAuthorisationState(new User("оператор", coded), true, out id));
             Assert.Equal(UserAuthorisationState.WrongPassword, UserRequester.GetAuthorisationState(new User("оператор", "Secret"), false, out id));
             Assert.Equal(UserAuthorisationState.UserNotExists, UserRequester.GetAuthorisationState(new User("гость", "secret"), false, out id));
+        }
+
+        [Fact]
+        public void AClientAsksTheServerForItsRealtimePort()
+        {
+            // the server's service port: each accepted connection goes to a RequestProcessor
+            // (as Server's listening thread hands it on), which answers one request
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var asm = typeof(Alrelin.BL.Net.Client).Assembly;
+            var server = new Thread(() =>
+            {
+                Socket accepted = listener.AcceptSocket();
+                object sock = Activator.CreateInstance(asm.GetType("Alrelin.BL.Net.NetServiceEventSocket"), accepted);
+                Activator.CreateInstance(asm.GetType("Alrelin.BL.Net.RequestProcessor"), sock, (ushort)3308);
+            });
+            server.Start();
+            try
+            {
+                var service = new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                IPEndPoint realtime = new Alrelin.BL.Net.Client().GetRealtimeConnPoint(service);
+                Assert.NotNull(realtime);
+                Assert.Equal(3308, realtime.Port);
+                Assert.Equal(IPAddress.Loopback, realtime.Address);
+                Assert.True(server.Join(5000));
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
