@@ -49,6 +49,8 @@ namespace Tests
                 "CREATE TABLE " + Db + ".servers (id int unsigned primary key not null auto_increment, ip varchar(256) unique not null, outer_ip varchar(256) unique DEFAULT null, port int not null, app_key varchar(256) not null)",
                 "CREATE TABLE " + Db + ".users (id_user int primary key not null auto_increment, name varchar(256) not null, password varchar(256) not null, flags int unsigned not null)",
                 "CREATE TABLE " + Db + ".access (id_access int primary key not null auto_increment, channel_id int not null, user_id int not null, correction int unsigned not null, remote int unsigned not null, request int unsigned not null, parking int unsigned not null)",
+                "CREATE TABLE " + Db + ".groups (id_group int unsigned primary key not null auto_increment, name_group varchar(256) not null, info varchar(4096) not null default '', save_image enum ('Y','N') not null default 'Y', access enum ('Y', 'N','I') not null default 'I' ,color bigint not null default -16777216, bleep varchar(1024) not null default '', macros varchar(1024) not null default '')",
+                "INSERT INTO " + Db + ".groups(name_group) VALUES ('default_policy')",
                 // the list colours as SQLSetup creates them (ids 0-6)
                 "CREATE TABLE " + Db + ".color (id int not null primary key, color int not null)",
                 "INSERT INTO " + Db + ".color VALUES (0, " + Color.White.ToArgb() + "), (1, " + Color.PaleGreen.ToArgb() + "), (2, " + Color.Azure.ToArgb()
@@ -206,6 +208,23 @@ namespace Tests
             {
                 listener.Stop();
             }
+        }
+
+        [Fact]
+        public void OwnerGroupsAreReadWithTheirRulesAndTheDefaultPolicyShownByItsTitle()
+        {
+            UseDatabase();
+            ExecuteNonQueryCommand("INSERT INTO groups(name_group, info, save_image, access, color) VALUES ('" + CodeString("Сотрудники 'А'") + "', 'пропуск', 'N', 'Y', " + Color.Red.ToArgb() + ")");
+            var groups = Alrelin.BL.BD.Requests.GroupsRequestor.GetAllDescription();
+            Assert.Equal(2, groups.Length);
+            var staff = groups[1];
+            Assert.Equal("Сотрудники 'А'", staff.Name);
+            Assert.Equal("пропуск", staff.Information);
+            Assert.False(staff.IsImageNeedSave);
+            Assert.Equal(Alrelin.BL.BD.Groups.VisibleAccess.Разрешен, staff.GroupAccess);
+            Assert.Equal(Color.Red.ToArgb(), staff.GroupСolor.ToArgb());
+            Assert.True(groups[0].IsImageNeedSave);
+            Assert.Equal(new[] { "[политика по умолчанию]", "Сотрудники 'А'" }, Alrelin.BL.BD.Requests.GroupsRequestor.GetGroupsNameEx());
         }
 
         [Fact]
