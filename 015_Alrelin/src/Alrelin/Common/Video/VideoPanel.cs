@@ -1,17 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Extentions.Loging;
+using Alrelin.Extentions.Loging;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Alrelin.Common.Base;
 using Alrelin.Common.Core.Exeptions;
-using Alrelin.Common.Extentions;
-using Alrelin.Common.Types;
 using Alrelin.Common.Video.DirectX;
 
-using DominationWrapper;
+using Alrelin.DominationWrapper;
 
 namespace Alrelin.Common.Video
 {

@@ -1,5 +1,6 @@
 using System;
-using Extentions.Loging;
+using Alrelin.Extentions.Loging;
+using Alrelin.DominationWrapper;
 using System.Drawing;
 using System.Linq;
 using System.Threading;
