@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using Alrelin.AppFramework.WinApi;
-using Alrelin.BL.App;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.Auto.Controls;

@@ -1,6 +1,5 @@
 using Alrelin.AppFramework.Core;
 using Alrelin.AppFramework.Core.Lock;
-using Alrelin.AppFramework.Extentions;
 using Alrelin.Auto.Controls;
 using Alrelin.Auto.Core.Exeptions;
 using Alrelin.BL.BD;

@@ -9,7 +9,6 @@ using Alrelin.AppFramework.Core.Lock;
 using Alrelin.AppFramework.BalloonCS;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
-using Alrelin.AppFramework.Infrastructure;
 
 namespace Alrelin.Auto.Controls.Archive
 {

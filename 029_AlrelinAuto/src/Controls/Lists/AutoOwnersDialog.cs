@@ -17,20 +17,20 @@ namespace Alrelin.Auto.Controls.Lists {
     public class AutoOwnersDialog : UserControl
 	{
         private System.Windows.Forms.Panel panelMain;
-        private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx columnHeaderEx1;
-        private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx columnHeaderEx3;
-        private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx columnHeaderEx4;
-        private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx columnHeaderEx5;
+        private ListViewEx.ColumnHeaderEx columnHeaderEx1;
+        private ListViewEx.ColumnHeaderEx columnHeaderEx3;
+        private ListViewEx.ColumnHeaderEx columnHeaderEx4;
+        private ListViewEx.ColumnHeaderEx columnHeaderEx5;
         private System.Windows.Forms.Button buttonAddGroup;
         private System.Windows.Forms.Button buttonDeleteGroup;
         private System.Windows.Forms.Button buttonSave;
         private System.Windows.Forms.ToolTip toolTip1;
         private System.Windows.Forms.Label label1;
-        private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx columnHeaderEx2;
+        private ListViewEx.ColumnHeaderEx columnHeaderEx2;
         private Alrelin.BL.BaseControls.ListViews.ListViewAutoOwners listView;
         private System.Windows.Forms.Button buttonMoveToGroup;
-        private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx columnHeaderEx6;
-        private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx columnHeaderEx7;
+        private ListViewEx.ColumnHeaderEx columnHeaderEx6;
+        private ListViewEx.ColumnHeaderEx columnHeaderEx7;
         private System.Windows.Forms.Button exportButton;
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Button importButton;
@@ -70,13 +70,13 @@ namespace Alrelin.Auto.Controls.Lists {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AutoOwnersDialog));
             this.panelMain = new System.Windows.Forms.Panel();
             this.listView = new Alrelin.BL.BaseControls.ListViews.ListViewAutoOwners();
-            this.columnHeaderEx1 = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx();
-            this.columnHeaderEx2 = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx();
-            this.columnHeaderEx3 = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx();
-            this.columnHeaderEx4 = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx();
-            this.columnHeaderEx5 = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx();
-            this.columnHeaderEx6 = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx();
-            this.columnHeaderEx7 = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx();
+            this.columnHeaderEx1 = new ListViewEx.ColumnHeaderEx();
+            this.columnHeaderEx2 = new ListViewEx.ColumnHeaderEx();
+            this.columnHeaderEx3 = new ListViewEx.ColumnHeaderEx();
+            this.columnHeaderEx4 = new ListViewEx.ColumnHeaderEx();
+            this.columnHeaderEx5 = new ListViewEx.ColumnHeaderEx();
+            this.columnHeaderEx6 = new ListViewEx.ColumnHeaderEx();
+            this.columnHeaderEx7 = new ListViewEx.ColumnHeaderEx();
             this.buttonAddGroup = new System.Windows.Forms.Button();
             this.buttonDeleteGroup = new System.Windows.Forms.Button();
             this.buttonSave = new System.Windows.Forms.Button();
@@ -101,7 +101,7 @@ namespace Alrelin.Auto.Controls.Lists {
             // 
             // listView
             // 
-            this.listView.Columns.AddRange(new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx[] {
+            this.listView.Columns.AddRange(new ListViewEx.ColumnHeaderEx[] {
             this.columnHeaderEx1,
             this.columnHeaderEx2,
             this.columnHeaderEx3,

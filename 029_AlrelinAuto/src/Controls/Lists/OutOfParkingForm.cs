@@ -12,7 +12,6 @@ using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.BD.AutoOwners;
 using Alrelin.Extentions.Loging;
-using Auto;
 
 namespace Alrelin.Auto.Controls.Lists
 {

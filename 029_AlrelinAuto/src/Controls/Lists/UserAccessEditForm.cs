@@ -171,13 +171,13 @@ namespace Alrelin.Auto.Controls.Lists
     private ToolBarButton toolBarButton1;
     private Panel panelUpper;
     private Panel panelCenter;
-    private Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ColumnHeaderEx[] columnChannel;
+    private ListViewEx.ColumnHeaderEx[] columnChannel;
     private CheckBox checkBoxEdit;
     private CheckBox checkBoxCarReg;
     private CheckBox checkBoxUncorAllwd;
     private GroupBox groupBox2;
     private Label label2;
-    private ListViewEx listView;
+    private ListViewEx.ListViewEx listView;
     private System.ComponentModel.IContainer components;
     private CheckBox checkBoxListsEdit;
     private Panel panel1;
@@ -218,7 +218,7 @@ namespace Alrelin.Auto.Controls.Lists
       this.listBoxUsers = new System.Windows.Forms.ListBox();
       this.panelCenter = new System.Windows.Forms.Panel();
       this.groupBox4 = new System.Windows.Forms.GroupBox();
-      this.listView = new Alrelin.AppFramework.BaseControls.ListViews.ListViewEx.ListViewEx();
+      this.listView = new ListViewEx.ListViewEx();
       this.panel1 = new System.Windows.Forms.Panel();
       this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
       this.panelUpper.SuspendLayout();

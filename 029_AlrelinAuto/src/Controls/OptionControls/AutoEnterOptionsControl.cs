@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.BaseControls;
 using Alrelin.BL.BD;
-using Alrelin.BL.BD.Registry;
+using static Alrelin.BL.BD.Registry;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.BD.Users;
 

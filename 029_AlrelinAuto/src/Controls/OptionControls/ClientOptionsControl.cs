@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Alrelin.AppFramework.BaseControls;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Groups;
-using Alrelin.BL.BD.Registry;
+using static Alrelin.BL.BD.Registry;
 using Alrelin.BL.BD.Requests;
 
 namespace Alrelin.Auto.Controls.OptionControls
