@@ -5,7 +5,7 @@ using System.IO;
 using System.Collections;
 using System.Configuration.Install;
 using System.Windows.Forms;
-using Alrelin.BL.BD.Registry;
+using Alrelin.BL.BD;
 using System.ComponentModel;
 using Mirivio.Extentions.Configuration;
 using Mirivio.Extentions.Configuration.Implimentation;

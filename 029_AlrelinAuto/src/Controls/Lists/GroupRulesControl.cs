@@ -390,7 +390,7 @@ namespace Alrelin.Auto.Controls.Lists
 				{
 					Alrelin.Extentions.Loging.Log.AddLog(ex);
 					MessageBox.Show(string.Format(@"Группа {0} не добавлена. Описание ошибки: {1}", changedDescriptions[i].Name, ex.Message),
-						Alrelin.App.Name,
+						Alrelin.AppFramework.App.Name,
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Error);
 				}
