@@ -3,6 +3,7 @@ using Domination.Net;
 using Domination.VideoOutput;
 using ВидеоКлиент.utils;
 using vi;
+using PTZ;
 using Connections;
 
 namespace ВидеоКлиент.Imp
