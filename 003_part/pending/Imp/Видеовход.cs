@@ -321,7 +321,7 @@ namespace ВидеоКлиент.Imp
             if (использоватьПрограмный)
             {
                 if (Программный_PTZ != null)
-                    Программный_PTZ(this, new КоммандаПрограммногоPTZ(direction, speed, 0));
+                    Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.pantilt, direction, speed));
                 return;
             }
             if (ptz != null) отправитьPTZ(ptz.command_pantilt(direction, speed));
@@ -332,7 +332,7 @@ namespace ВидеоКлиент.Imp
             if (использоватьПрограмный)
             {
                 if (Программный_PTZ != null)
-                    Программный_PTZ(this, new КоммандаПрограммногоPTZ(0, speed, direction));
+                    Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.zoom, direction, speed));
                 return;
             }
             if (ptz != null) отправитьPTZ(ptz.command_zoom(direction, speed));
