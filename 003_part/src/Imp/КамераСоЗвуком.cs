@@ -1,0 +1,69 @@
+// PENDING (model2): not compiled yet; waits with Видеовход for the Imp cycle. The live
+// counterpart of КамераСоЗвукомВХранилище: a camera with its own sound input (same number,
+// AudioChannel(N, false)), which never gets a tree entry of its own.
+// STILL MISSING: ЗвукВПлеереВКамере (nested; КамераСоЗвукомВХранилище creates
+// КамераСоЗвуком.ЗвукВПлеереВКамере(звук, камера)) waits for ЗвукВПлеере, which exists nowhere;
+// ФильтрКамеры and СостояниеЗвука (callers read them on the camera).
+using vi;
+
+namespace ВидеоКлиент.Imp
+{
+    public partial class КамераСоЗвуком : Видеовход, IКамераСоЗвуком
+    {
+        private readonly ЗвукВКамере аудиовход;
+
+        public КамераСоЗвуком(Сервер сервер, ПередатчикКомманды передатчик, int порядковыйНомер)
+            : base(сервер, передатчик, порядковыйНомер)
+        {
+            аудиовход = new ЗвукВКамере(сервер, передатчик, this);
+        }
+
+        public Аудиовход Аудиовход
+        {
+            get { return аудиовход; }
+        }
+
+        IАудиоустройство IКамераСоЗвуком.Аудиовход
+        {
+            get { return аудиовход; }
+        }
+
+        public virtual bool ПоддерживаемЗвук
+        {
+            get { return true; }
+        }
+
+        public override bool опознатьНастройку(string настройка, string value)
+        {
+            // the sound's keys are "audio.input.[N].", offered to it as well
+            bool свой = base.опознатьНастройку(настройка, value);
+            return аудиовход.опознатьНастройку(настройка, value) || свой;
+        }
+
+        /// <summary>The sound of the camera: shares the camera's display, has no tree entry.</summary>
+        public class ЗвукВКамере : Аудиовход, IОбъектВДереве
+        {
+            private readonly КамераСоЗвуком камера;
+
+            public ЗвукВКамере(Сервер сервер, ПередатчикКомманды передатчик, КамераСоЗвуком камера)
+                : base(сервер, передатчик, камера.ПорядковыйНомер, new AudioChannel(камера.ПорядковыйНомер, false))
+            {
+                this.камера = камера;
+            }
+
+            УправлениеОтображением IОбъектВДереве.управлениеОтображением
+            {
+                get { return камера.управлениеОтображением; }
+                set { }
+            }
+
+            void IОбъектВДереве.добавитьСебяВДерево()
+            {
+            }
+
+            void IОбъектВДереве.убратьСебяИзДерева()
+            {
+            }
+        }
+    }
+}
