@@ -11,6 +11,7 @@ using Decoders;
 using vi;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент;
+using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
 
 namespace ВидеоКлиент
 {

@@ -52,7 +52,7 @@ namespace ВидеоКлиент.Imp
 
    #region Установки начальных переменных
 
-   ВидеоКлиент.utils.IPCamModelType model = ВидеоКлиент.utils.IPCamModelType.Неизвестная_Jpeg;
+   vi.IPCamModelType model = vi.IPCamModelType.Неизвестная_Jpeg;
    bool много_разных_подымоделей = false;
 
    #endregion /// Установки начальных переменных
@@ -67,16 +67,16 @@ namespace ВидеоКлиент.Imp
     foreach (НастройкиAXIS конфигурация in (System.Collections.ICollection)context.Instance)
     {
      //смотрим - у всех ли камер свойство будет одинаково-разрешённым.
-     ВидеоКлиент.utils.IPCamModelType текущийТипAXISCamera = конфигурация.Камера.Model;
+     vi.IPCamModelType текущийТипAXISCamera = конфигурация.Камера.Model;
      // The 206 is treated as a 207MW, so a mix of the two still counts as one model.
-     if (текущийТипAXISCamera == ВидеоКлиент.utils.IPCamModelType.AXIS_206)
+     if (текущийТипAXISCamera == vi.IPCamModelType.AXIS_206)
      {
-      текущийТипAXISCamera = ВидеоКлиент.utils.IPCamModelType.AXIS_207MW;
+      текущийТипAXISCamera = vi.IPCamModelType.AXIS_207MW;
      }
 
      // Неизвестная_Jpeg marks "no model seen yet"; a camera that itself reports it makes the next
      // camera become the expected model.
-     if (model == ВидеоКлиент.utils.IPCamModelType.Неизвестная_Jpeg)
+     if (model == vi.IPCamModelType.Неизвестная_Jpeg)
      { //первая камера задаёт ожидаемый тип
       model = текущийТипAXISCamera;
       continue;
@@ -99,7 +99,7 @@ namespace ВидеоКлиент.Imp
    #region Для случая, когда камера вообще не была выделена
    else
    {
-    model = IPCamModelType.AXIS_223M;
+    model = vi.IPCamModelType.AXIS_223M;
     много_разных_подымоделей = true;
    }
    #endregion
@@ -115,20 +115,20 @@ namespace ВидеоКлиент.Imp
     switch (model)
     {
      // Garnelio_Vision and AXIS_206 keep the 223 list; a lone 206 reaches this switch unmapped.
-     case ВидеоКлиент.utils.IPCamModelType.Garnelio_Vision:
-     case ВидеоКлиент.utils.IPCamModelType.AXIS_206:
+     case vi.IPCamModelType.Garnelio_Vision:
+     case vi.IPCamModelType.AXIS_206:
       break;
-     case ВидеоКлиент.utils.IPCamModelType.AXIS_211M:
+     case vi.IPCamModelType.AXIS_211M:
       стандартныеЗначенияСписка = AXIS_Разрешение_Converter.stdValuesAXIS211;
       break;
-     case ВидеоКлиент.utils.IPCamModelType.AXIS_207:
+     case vi.IPCamModelType.AXIS_207:
       стандартныеЗначенияСписка = AXIS_Разрешение_Converter.stdValuesAXIS207;
       break;
-     case ВидеоКлиент.utils.IPCamModelType.AXIS_207MW:
+     case vi.IPCamModelType.AXIS_207MW:
       стандартныеЗначенияСписка = AXIS_Разрешение_Converter.stdValuesAXIS207MW_206;
       break;
      // The pan-tilt model is given the 207 list here, not stdValuesAXIS_Поворотная.
-     case ВидеоКлиент.utils.IPCamModelType.AXIS_Поворотная:
+     case vi.IPCamModelType.AXIS_PTZ:
       стандартныеЗначенияСписка = AXIS_Разрешение_Converter.stdValuesAXIS207;
       break;
     }

@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using vi;
 using ВидеоКлиент.Imp.Hardware;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

@@ -9,6 +9,7 @@ using System.Media;
 using System.Windows.Forms;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Editors;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 
 namespace ВидеоКлиент.Imp

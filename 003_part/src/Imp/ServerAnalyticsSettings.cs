@@ -10,6 +10,7 @@ namespace ВидеоКлиент.Imp
     using ВидеоКлиент.utils;
     using ВидеоКлиент.utils.Convertors;
     using ВидеоКлиент.utils.Editors;
+    using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
     /// <summary>
     /// Analytics settings of one server, read and written as keys under the prefix "anal.[N]."

@@ -8,6 +8,7 @@ namespace ВидеоКлиент.Imp
     using vi;
     using ВидеоКлиент.utils;
     using ВидеоКлиент.utils.Convertors;
+    using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
     /// <summary>
     /// SNMP trap settings under the "snmp." prefix.

@@ -8,6 +8,7 @@ using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Editors;
 using vi;
 using commonUtils;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

@@ -8,6 +8,7 @@ using ВидеоКлиент.utils.Convertors;
 using System.Collections;
 using ВидеоКлиент.Imp.ОбъектыНастройки;
 using Connections;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

@@ -10,6 +10,7 @@ using ВидеоКлиент.Imp.ОбъектыНастройки;
 using ВидеоКлиент.utils;
 using System.ComponentModel.Design.Serialization;
 using commonUtils;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using ВидеоКлиент.utils.Convertors;
 using commonUtils;
 using ВидеоКлиент.utils;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

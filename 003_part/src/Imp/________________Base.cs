@@ -5,6 +5,7 @@ using commonUtils;
 using ВидеоКлиент.utils.Convertors;
 using packetParser;
 using Decoders;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

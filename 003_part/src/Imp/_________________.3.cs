@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils;
 using commonUtils;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

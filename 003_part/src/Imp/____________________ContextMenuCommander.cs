@@ -6,6 +6,7 @@ using Clients;
 using Domination;
 using Domination.Net;
 using vi;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.Imp
 {

@@ -5,6 +5,7 @@ using ВидеоКлиент.Imp.ОбъектыНастройки;
 using NLog;
 using ВидеоКлиент.utils.Editors;
 using System.Drawing.Design;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

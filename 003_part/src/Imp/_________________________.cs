@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using ВидеоКлиент.utils.Convertors;
 using vi;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

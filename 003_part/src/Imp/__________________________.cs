@@ -7,6 +7,7 @@ using commonUtils;
 using System;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Editors;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

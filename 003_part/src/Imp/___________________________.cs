@@ -3,6 +3,7 @@ using System.ComponentModel;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Editors;
 using vi;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using ВидеоКлиент.utils.Convertors;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Логика
 {

@@ -10,6 +10,7 @@ using System.Drawing.Design;
 using ВидеоКлиент.utils.Editors;
 using ListViewEx;
 using vi;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Логика
 {

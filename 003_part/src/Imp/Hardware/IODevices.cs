@@ -7,6 +7,7 @@ using HWControllers;
 using vi;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

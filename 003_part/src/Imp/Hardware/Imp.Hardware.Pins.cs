@@ -6,6 +6,7 @@ using System.Security.Permissions;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using HWControllers;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

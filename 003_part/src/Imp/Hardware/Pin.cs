@@ -8,6 +8,7 @@ using ВидеоКлиент.utils;
 using Domination.Net;
 using ВидеоКлиент.utils.Convertors;
 using HWControllers;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp.Hardware
 {

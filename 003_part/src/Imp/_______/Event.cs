@@ -16,6 +16,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using commonUtils;
 using System.Linq;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp.События
 {

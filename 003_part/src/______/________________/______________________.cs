@@ -8,6 +8,7 @@ using ВидеоКлиент.utils.Dialogs;
 using ВидеоКлиент.utils.Dialogs.СменныйНосительНаКлиентеДиалог;
 using vi;
 using commonUtils;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.Логика.ПодключениеВинта
 {

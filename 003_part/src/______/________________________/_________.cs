@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using ВидеоКлиент.utils.Convertors;
 using commonUtils;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Логика.ИпортЭкспортКонфигурации
 {

@@ -15,6 +15,7 @@ using CommonControls.Dialogs;
 using macros;
 using Clients;
 using packetParser;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.Логика.ИпортЭкспортКонфигурации
 {   

@@ -14,6 +14,7 @@ using macros;
 using packetParser;
 using vi;
 using ВидеоКлиент.utils;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.Логика.ИпортЭкспортКонфигурации
 {

@@ -7,6 +7,7 @@ using System.Windows;
 
 using Utils;
 using vi;
+using SizeConverter = Utils.SizeConverter;
 
 namespace ВидеоКлиент.utils.Convertors 
 {

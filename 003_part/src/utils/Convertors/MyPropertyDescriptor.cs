@@ -68,7 +68,7 @@ namespace ВидеоКлиент.utils.Convertors
         {
             get
             {
-                var Browsable = _PropDesc.Attributes[typeof (DisplayNameAttribute)] as DisplayNameAttribute;
+                var Browsable = _PropDesc.Attributes[typeof (System.ComponentModel.DisplayNameAttribute)] as System.ComponentModel.DisplayNameAttribute;
                 return Browsable!=null && !string.IsNullOrEmpty(Browsable.DisplayName);
             }
         }
@@ -118,7 +118,7 @@ namespace ВидеоКлиент.utils.Convertors
         {
             get
             {
-                DisplayNameAttribute da = _PropDesc.Attributes[typeof(DisplayNameAttribute)] as DisplayNameAttribute;
+                var da = _PropDesc.Attributes[typeof(System.ComponentModel.DisplayNameAttribute)] as System.ComponentModel.DisplayNameAttribute;
                 if (da != null)
                     return da.DisplayName;
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using ВидеоКлиент.Imp;
 using System.Net;
 using Domination.Net;
+using IPAddress = System.Net.IPAddress;
 
 namespace ВидеоКлиент.utils.Convertors
 {

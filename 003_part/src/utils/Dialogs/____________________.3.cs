@@ -20,6 +20,7 @@ using ВидеоКлиент.Imp.Макросы;
 using ВидеоКлиент.Imp.ОбъектыНастройки;
 using ВидеоКлиент.utils.Convertors;
 using ВидеоКлиент.utils.Dialogs.Макросы;
+using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
 
 #endregion
 

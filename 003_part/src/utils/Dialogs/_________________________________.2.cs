@@ -7,6 +7,7 @@ using ListViewEx;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Editors;
 using vi;
+using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
 
 namespace ВидеоКлиент.utils.Dialogs
 {

@@ -12,6 +12,7 @@ using CommonControls.Dialogs;
 using System.Collections;
 using ВидеоКлиент.utils.Dialogs;
 using ВидеоКлиент.Imp;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.utils.Editors
 {

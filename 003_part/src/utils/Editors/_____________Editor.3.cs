@@ -6,6 +6,7 @@ using vi;
 using System.ComponentModel;
 using System.Collections;
 using ВидеоКлиент.utils.Dialogs;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.utils.Editors
 {

@@ -8,6 +8,7 @@ namespace ВидеоКлиент.utils.Editors
 	using ВидеоКлиент.utils.Dialogs;
 	using ВидеоКлиент.Imp;
 	using utils;
+	using IДиалог = CommonControls.Dialogs.IДиалог;
 
 	public abstract class НастройкиИзображенияEditorBase : UITypeEditor
 	{

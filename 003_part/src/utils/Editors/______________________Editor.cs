@@ -5,6 +5,7 @@ using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Dialogs;
 using CommonControls.Dialogs;
 using vi;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.utils.Editors
 {

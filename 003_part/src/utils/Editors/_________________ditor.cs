@@ -9,6 +9,7 @@ namespace ВидеоКлиент.utils.Editors
 	using vi;
 	using ВидеоКлиент.utils.Dialogs;
 	using ВидеоКлиент.Imp;
+	using IДиалог = CommonControls.Dialogs.IДиалог;
 
 	#region DialogEditor
 	public class ПараметрыПоворотнойКамерыEditor : UITypeEditor

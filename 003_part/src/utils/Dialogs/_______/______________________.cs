@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using ListViewEx;
 using System.Collections.Generic;
+using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
 
 namespace ВидеоКлиент.utils.Dialogs.События
 {
