@@ -30,6 +30,21 @@ namespace packetParser
         etSignalRestore = 8,
         IPCamGPIO     = 9,
         etAnalitics   = 10,
+
+        // Names the client's events, lists and editors use for the same codes.
+        Alarm = etAlarm, etSequence = etAlarm, ДС_ТИП_ВИПRD7 = etAlarm, Изменение_в_картинке = etAlarm,
+        Motion = etMotion, etDetector = etMotion, Детектор = etMotion, ДС_ТИП_ВИП = etMotion,
+        ДС_ТИП_ТАЙМЕР = etTimer,
+        etUserEvent = etUser, UserStrict = etUser, ДС_ТИП_ПОЛЬЗ = etUser, EventTypeOfMacros = etUser, LOG_EV_Macros = etUser,
+        etVirs = etVers, ДС_ТИП_ШЛЕЙФ = etVers,
+        etIOPin = etContact, ДС_ТИП_ТРЕВОГА = etContact,
+        etEdamPin = etAdam, ДС_ТИП_Pin = etAdam,
+        SignalLost = etSignalLost, etNetworkFail = etSignalLost, ДС_ТИП_ТАМПЕР = etSignalLost,
+        GUARD_ON = etSignalLost, ВКЛ_ВЫКЛ_записи = etSignalLost,
+        SignalRestored = etSignalRestore, etPlayFileEnded = etSignalRestore, ДС_ТИП_ТАМПЕРRD7 = etSignalRestore,
+        GUARD_OFF = etSignalRestore, ЗВУК_ВКЛ_ВЫКЛ = etSignalRestore,
+        etIpCamGPIO = IPCamGPIO, EIPCamGPIO = IPCamGPIO,
+        VideoAnalytics = etAnalitics, etAnalytics = etAnalitics, ALARMON_DETECTOR = etAnalitics, ДС_ТИП_АНАЛИТИКА = etAnalitics,
     }
     /// <summary>
     /// Numeric result codes with 0 meaning success. They are compared by value, so new codes should
@@ -54,7 +69,23 @@ namespace packetParser
         MacrosNotFound    = 14,
         EventNotFound     = 15,
         Timeout           = 16,
-        SecurityError     = 17
+        SecurityError     = 17,
+
+        // Names of the SDK and macro-execution replies for the same codes.
+        PKTEC_NO_ERRORS = Success, IP_ERROR_OK = Success,
+        PKTEC_INVALID_VALUE = InvalidArgument,
+        PKTEC_CAMERA_NOT_AVAILABLE = InvalidSource,
+        PKTEC_CANT_CONTROL = NotEnoughRight,
+        PKTEC_PROCESSING = Pending,
+        PKTEC_MACROSNOTSUPPORTED = InvalidServerVersion,
+        PKTEC_NOT_SUPPORTED = 18,
+        PKTEC_OUT_OF_RANGE = 19,
+        PKTEC_NOT_PTZ = 20,
+        // macro execution by name: the number is the code the reply carries
+        IP_ERROR_44 = 44,
+        IP_ERROR_46 = 46,
+        IP_ERROR_47 = 47,
+        IP_ERROR_48 = 48,
     }
     /// <summary>
     /// Packet type codes used in packet headers. Values are fixed numbers and -1 means no type, so
