@@ -16,7 +16,9 @@ namespace commonUtils
 		public enum ElementTypes
 		{
 			Entity,
-			EndEntity
+			EndEntity,
+			Element = Entity,
+			EndElement = EndEntity,
 		}
 
 		private enum ReadState

@@ -362,6 +362,10 @@ namespace Clients
             }
         }
 
+        /// <summary>Versions DetectStorageVersion tells apart (0: not a segment name of either).</summary>
+        public const uint STORAGE_VERSION_1 = 1;
+        public const uint STORAGE_VERSION_2 = 2;
+
         public static uint DetectStorageVersion(string fileName)
         {
             var v1 = false;

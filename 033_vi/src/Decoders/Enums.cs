@@ -28,7 +28,16 @@ namespace Decoders
         /// Autodetect leaves the codec to be determined from the stream.
         /// </summary>
         [Description("Автоматически")]
-        Autodetect = 7
+        Autodetect = 7,
+        [Description("Выключен")]
+        Disable = -1,
+        [Browsable(false)] PCM_uLaw = G711_uLaw,
+        [Browsable(false)] PCM_aLaw = G711_aLaw,
+        [Browsable(false)] G726_24 = G726_24kbps,
+        [Browsable(false)] G726_32 = G726_32kbps,
+        [Browsable(false)] G726_40 = G726_40kbps,
+        [Browsable(false)] PCM_16bit_BigEndian = MSB_16bit,
+        [Browsable(false)] PCM_16bit_LittleEndian = LSB_16bit,
 	}
 	#endregion
 }

@@ -21,6 +21,8 @@ namespace HWControllers
   {
     hwNone = 0,
     hwVers = 1,
-    hwAdam = 2
+    hwAdam = 2,
+    IOдействие = hwAdam,
+    Детектор = hwVers,
   }
 }

@@ -19,7 +19,15 @@ namespace PTZ
     /// in code.
     /// </summary>
     [Browsable(false)]
-    SrvImp
+    SrvImp,
+    Pelco_P, PelcoD_Intellect, ВидеозаписьV1399, SamsungSPC, Onvif, ipCam,
+    /// <summary>
+    /// No protocol chosen yet (several cameras selected with different protocols).
+    /// </summary>
+    [Browsable(false)]
+    _UNDEFINE = -1,
+    [Browsable(false)]
+    Pelco_D = PelcoD,
   }
 
   public interface IPTZ

@@ -7,6 +7,11 @@ namespace packetParser {
         GetParam,
         SetParam,
         SaveAll,
-        FactoryDefault
+        FactoryDefault,
+        COMMAND_GET_PARAMETER = GetParam,
+        COMMAND_SET_PARAMETER = SetParam,
+        COMMAND_SAVE_SETTINGS = SaveAll,
+        COMMAND_RESTORE_FACTORY_SETTINGS = FactoryDefault,
+        AVCAM_CMD_GARNELIO = SetParam,
     }
 }

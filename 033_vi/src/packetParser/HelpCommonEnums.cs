@@ -149,7 +149,17 @@ namespace packetParser
         AllSettings          = 52,
         DaysList3            = 53,
         DayList3             = 54,
-        CamStat              = 55
+        CamStat              = 55,
+
+        // Names the client uses for the same packets.
+        Unknown = ptNone,
+        control = ptReply,
+        SP_RES = ptReply,
+        pkTIMG = ptJpeg,
+        Sound_MP3 = ptGSM,
+        HW = ptHW,
+        Log = ptLog,
+        SSP_COMMUSEREVENTLIST_PACKET = ptEventList,
     }
     /// <summary>
     /// dataLegth is carried separately from data, so the array length and the count may differ;

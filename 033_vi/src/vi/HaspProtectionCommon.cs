@@ -37,6 +37,8 @@ namespace vi
         UDP = 0x01,
         TCP = 0x02,
         All = UDP | TCP,
+        Tcp = TCP,
+        AUTO = All,
     }
 
     /// <summary>
@@ -208,6 +210,10 @@ namespace vi
         HikVision   =2,
         HTTP        =3,
         RTSP        =4,
+        RTSP_Server =5,
+        Onvif_PullPoint =6,
+        JPEG        =HTTP,
+        H264        =RTSP,
     }
     public enum IPCameraStreamType
     {

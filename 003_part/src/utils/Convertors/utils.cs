@@ -456,7 +456,7 @@ namespace ВидеоКлиент.utils.Convertors.События
 
                     // The temperature wording needs a СобытиеНаКамере. АргументыСобытияДляКамеры
                     // always gets the start/end wording.
-                    if (ce?.AnalyticsEventType == AnalyticsEventType.TemperatureTrigger)
+                    if (ce?.AnalyticsEventType == AnalyticsEventType.HikFever)
                             return !boolValue ? ВысокаяТемпература : ЛюбаяТемпература;
 
                     return !boolValue ? КонецСобытия : НачалоСобытия;
