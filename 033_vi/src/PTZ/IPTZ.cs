@@ -5,7 +5,11 @@ namespace PTZ
 {
   public enum PTZProtocolMenuCommands
   {
-    STOP, ON, OFF, ON_OFF, UP, RIGHT, DOWN, LEFT, SET, RET, SUBMENU2, MENU_ON, ESC, SELECT, CONFIRM
+    STOP, ON, OFF, ON_OFF, UP, RIGHT, DOWN, LEFT, SET, RET, SUBMENU2, MENU_ON, ESC, SELECT, CONFIRM,
+    // the menu dialog's names (MENU_BEGIN/MENU_END: the start and end of a menu session, for protocols that have them)
+    MENU_BEGIN, MENU_END,
+    MENU_UP = UP, MENU_DOWN = DOWN, MENU_LEFT = LEFT, MENU_RIGHT = RIGHT, MENU_ENTER = SET, MENU_ESC = RET,
+    MENU_SUB2 = SUBMENU2, MENU_ON_OFF = ON_OFF, MENU_OFF = ESC, MENU_SELECT = SELECT, MENU_CONFIRM = CONFIRM, Menu = MENU_ON
   }
   /// <summary>
   /// Members are listed in order, so inserting one shifts the numeric value of every member after
