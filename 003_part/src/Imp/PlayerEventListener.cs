@@ -357,7 +357,7 @@ namespace ВидеоКлиент.Imp
                 if (Contains(плеер))
                     return;
                 AddPlayer(плеер);
-                плеер.OnPlayerPosCallback += new OnPosCallback(player_OnPlayerPosCallback);
+                ((IСерверПлеера)плеер).OnPlayerPosCallback += new OnPosCallback(player_OnPlayerPosCallback);
                 // Binds the Invoke of the delegate current at this moment; handlers added to this
                 // hub's event later are not reached, and a null event throws here.
                 плеер.ПолучениеСпискаЗаписейДня += ПолучениеСпискаЗаписейДня.Invoke;
@@ -376,7 +376,7 @@ namespace ВидеоКлиент.Imp
                 if (!Contains(плеер))
                     return;
                 RemovePlayer(плеер);
-                плеер.OnPlayerPosCallback -= new OnPosCallback(player_OnPlayerPosCallback);
+                ((IСерверПлеера)плеер).OnPlayerPosCallback -= new OnPosCallback(player_OnPlayerPosCallback);
                 // Removal matches by delegate, so the hub's events must hold the same handlers as
                 // when Add ran, or the unsubscribe has no effect.
                 плеер.ПолучениеСпискаЗаписейДня -= ПолучениеСпискаЗаписейДня.Invoke;
