@@ -7,6 +7,7 @@ using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using System.Collections;
 using ВидеоКлиент.Imp.ОбъектыНастройки;
+using Clients;
 using Connections;
 using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 

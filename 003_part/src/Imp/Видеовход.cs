@@ -14,6 +14,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Clients;
 using Connections;
 using Domination.Net;
 using Domination.VideoOutput;

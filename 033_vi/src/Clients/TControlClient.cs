@@ -286,6 +286,19 @@ namespace Clients
                 InvokeShowErrorMessage(msg);
         }
 
+        /// <summary>
+        /// Asks for the mask of the built-in motion detector of a camera in a time zone; it comes
+        /// back as a ptDetector packet (DetectorDataReaded). Code 10 sits between the event list
+        /// (8 get, 9 set) and SetDetector (11), as the macro commands pair theirs.
+        /// </summary>
+        public unsafe void GetDetector(byte camno, byte timezone)
+        {
+            byte* buffer = stackalloc byte[2];
+            buffer[0] = camno;
+            buffer[1] = timezone;
+            SendPlayerCommand((byte)10, buffer, 2);
+        }
+
         public unsafe void SetDetector(byte camno, byte timezone, byte[] mask)
         {
             var buffer = new byte[РАЗМЕР_МАСКИ_ДЕТЕКТОРА + 2];

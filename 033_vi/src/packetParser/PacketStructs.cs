@@ -208,6 +208,39 @@ namespace packetParser
         public int macros_id;
         public EEventBehaviour eb;
         public int access;
+
+        /// <summary>
+        /// Writes the event as an "событие" element under parentNode (configuration export, beside
+        /// the macros of TMacros.serialize); deserialize reads it back.
+        /// </summary>
+        public void serialize(System.Xml.XmlNode parentNode, System.Xml.XmlDocument document)
+        {
+            var node = document.CreateElement("событие");
+            parentNode.AppendChild(node);
+            var helper = new commonUtils.XmlSerializeHelper(node, document);
+            helper.serialize("тип", ((int)et).ToString());
+            helper.serialize("адрес", addr.ToString());
+            helper.serialize("аргумент", event_arg.ToString());
+            helper.serialize("макрос", macros_id.ToString());
+            helper.serialize("поведение", ((int)eb).ToString());
+            helper.serialize("доступ", access.ToString());
+        }
+
+        public static SEvent deserialize(System.Xml.XmlNode node)
+        {
+            if (node.Name != "событие")
+                throw new Exception("Неверный элемент в списке событий.");
+            var helper = new commonUtils.XmlDeserializeHelper(node);
+            return new SEvent
+            {
+                et = (EEventType)helper.deserializeInt("тип"),
+                addr = helper.deserializeInt("адрес"),
+                event_arg = helper.deserializeInt("аргумент"),
+                macros_id = helper.deserializeInt("макрос"),
+                eb = (EEventBehaviour)helper.deserializeInt("поведение"),
+                access = helper.deserializeInt("доступ"),
+            };
+        }
     }
 
     /// <summary>

@@ -328,6 +328,24 @@ namespace packetParser
         public byte SlotIndex;
         public byte CurrentTemperature;
         public byte MaxTemperature;
+
+        /// <summary>
+        /// Number (1..hddCount) of the hot-swap bay the disk sits in, as the case pictures number
+        /// them; 0 when it cannot be told (unknown case, or a disk outside the bays). Servers that
+        /// report controller and slot (records of 90 bytes and more) place the disk by them, the
+        /// bays being shared evenly among the mptnum controllers; older records give the SCSI id.
+        /// </summary>
+        public int GetDiskImageIndex(int caseId, int hddCount, int mptnum)
+        {
+            if (caseId < 0 || hddCount <= 0)
+                return 0;
+            int bay;
+            if (Size >= 90)
+                bay = (mptnum > 1 ? ControllerIndex * (hddCount / mptnum) : 0) + SlotIndex + 1;
+            else
+                bay = ID + 1;
+            return bay >= 1 && bay <= hddCount ? bay : 0;
+        }
     }
 
     /// <summary>

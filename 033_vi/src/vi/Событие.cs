@@ -9,6 +9,14 @@ namespace vi
     /// </summary>
     public class Событие
     {
+        /// <summary>
+        /// A plain message (Информация).
+        /// </summary>
+        public Событие(string описание)
+            : this(описание, ТипСобытияEnum.Информация, null, null)
+        {
+        }
+
         public Событие(string описание, ТипСобытияEnum типСобытия)
             : this(описание, типСобытия, null, null)
         {
