@@ -187,6 +187,12 @@ namespace Cells
 
         NamedObject lockForDrawThread = new NamedObject("lockForDrawThread");
 
+        /// <summary>
+        /// Taken for writing while the cell list is replaced (swap, new grid); a reader that walks
+        /// the cells and needs them to stay the same cells meanwhile takes it for reading.
+        /// </summary>
+        public readonly NamedReaderWriterLock CellsLock = new NamedReaderWriterLock("TVideoPanel.CellsLock", false);
+
         string guid = "";
 
         internal const string NoSignalYUV = "Нет сигнала";
@@ -582,7 +588,8 @@ namespace Cells
                 list.Insert(index2, cell1);
                 list.Remove(cell2);
                 list.Insert(index1, cell2);
-                cells = list.AsReadOnly();
+                using (WriteLock.Lock(CellsLock))
+                    cells = list.AsReadOnly();
 
                 int cellNo = cell1.CellNo;
                 cell1.CellNo = cell2.CellNo;
@@ -764,12 +771,15 @@ namespace Cells
 
                 if (cells.Count < cellsCount)
                 {
-                    cells = AddCells(cells, cellsCount - cells.Count);
+                    var added = AddCells(cells, cellsCount - cells.Count);
+                    using (WriteLock.Lock(CellsLock))
+                        cells = added;
                 }
                 else if (cells.Count > cellsCount)
                 {
                     var removedCells = cells.Skip(cellsCount).ToList();
-                    cells = cells.Take(cellsCount).ToList().AsReadOnly();
+                    using (WriteLock.Lock(CellsLock))
+                        cells = cells.Take(cellsCount).ToList().AsReadOnly();
                     RemoveCells(removedCells);
                 }
 

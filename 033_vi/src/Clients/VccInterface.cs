@@ -259,7 +259,7 @@ namespace Clients
     /// <summary>
     /// ВыкачиваемМусор is a third state besides Play and Stop.
     /// </summary>
-    public enum СостояниеПлеераEnum { Play, Stop, ВыкачиваемМусор }
+    public enum СостояниеПлеераEnum { Play, Stop, ВыкачиваемМусор, Остановлен = Stop, Подключён = Play }
 
     public delegate void OnImageCallback(Connections.TClient sender, Buffers.TBuffer Buffer);
     public delegate bool OnNewValueCallback(string name, string value);

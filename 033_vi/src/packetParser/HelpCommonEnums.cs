@@ -10,7 +10,8 @@ namespace packetParser
     {
         ebReset,
         ebDrop,
-        ebQueue
+        ebQueue,
+        doCaptureRecord = ebReset,
     }
     public enum EEventType
     {
