@@ -23,6 +23,15 @@ namespace Domination.Net
         }
 
         /// <summary>
+        /// The address as text (what ToString gives), for the places that key tables or compare
+        /// hosts by their text; null stays null.
+        /// </summary>
+        public static implicit operator string(Host host)
+        {
+            return (object)host == null ? null : host.ToString();
+        }
+
+        /// <summary>
         /// Order matters because PathString accepts almost any text. Network forms are tried first,
         /// then hdd, and path comes last.
         /// </summary>
