@@ -503,7 +503,7 @@ namespace ВидеоКлиент
 					
 					try
 					{
-						отдельноеХранилище=new StorageWriter(textBox_ПутьЭкспортаВида.Text);
+						отдельноеХранилище=new StorageWriter(new Domination.Net.PathString(textBox_ПутьЭкспортаВида.Text), logSystem);
 					}
 					catch(Exception ex)
 					{
@@ -520,7 +520,7 @@ namespace ВидеоКлиент
 						{						
 							// Storages are keyed by host, so two players with the same host throw
 							// and roll back every storage already created.
-							хранилища.Add(((IPlayer)плеер).Host, new StorageWriter(((IОбъектСПутёмЭкспорта)плеер).ПутьЭкспорта));
+							хранилища.Add(((IPlayer)плеер).Host, new StorageWriter(((IОбъектСПутёмЭкспорта)плеер).ПутьЭкспорта, logSystem));
 						}
 						catch(Exception ex)
 						{

@@ -172,7 +172,12 @@ namespace vi
 
         public WriteLock UpgradeToWrite()
         {
-            return new WriteLock(RWlock, RWlock.InternalLock.UpgradeToWriterLock(TimeSpan.FromSeconds(10)));
+            return UpgradeToWrite(TimeSpan.FromSeconds(10));
+        }
+
+        public WriteLock UpgradeToWrite(TimeSpan timeout)
+        {
+            return new WriteLock(RWlock, RWlock.InternalLock.UpgradeToWriterLock(timeout));
         }
 
         public void Dispose()
