@@ -82,7 +82,7 @@ namespace ВидеоКлиент
                      конец = КонецДата.Дата.Add(КонецВремя.Value);
             foreach (IПлеер плеер in playerListener.Players)
             {
-                string host = плеер.Host;
+                string host = ((Clients.IPlayer)плеер).Host;
                 StorageRecInfo info = new StorageRecInfo(плеер.ПутьЭкспорта, плеер.INN);
                 // The storage range is only widened, never narrowed: an earlier start or later end
                 // replaces the stored bound.

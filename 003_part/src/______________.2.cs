@@ -185,7 +185,7 @@ namespace ВидеоКлиент
 			}
 
 			//проверка папки на наличие записей-видео
-			StorageRecInfo strogeRecInfo=StorageRecInfo.загрузить(mainPath);
+			StorageRecInfo strogeRecInfo=StorageRecInfo.загрузить(new Domination.Net.PathString(mainPath));
 			if(strogeRecInfo!=null)
 			{
 				// A storage with no server id holds records of an earlier view export; a storage
@@ -734,7 +734,7 @@ namespace ВидеоКлиент
 
 		private void записатьXMLСИменамиДляОтдельногоХранинилища()
 		{			
-			StorageRecInfo sri=new StorageRecInfo(textBox_ПутьЭкспортаВида.Text, string.Empty);
+			StorageRecInfo sri=new StorageRecInfo(new Domination.Net.PathString(textBox_ПутьЭкспортаВида.Text), string.Empty);
 			DateTime начало=НачалоДата.Дата+НачалоВремя.Value;
 			DateTime конец=КонецДата.Дата+КонецВремя.Value;
 			// The saved range only grows to include the new export; an earlier wider range is

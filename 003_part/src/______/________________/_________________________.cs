@@ -3,6 +3,7 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
     using System;
 
 
+    using Clients;
     using Domination.Net;
 
     using vi;
