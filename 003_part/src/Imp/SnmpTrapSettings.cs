@@ -6,6 +6,7 @@ namespace ВидеоКлиент.Imp
     using System.ComponentModel;
     using System.ComponentModel.Design;
     using vi;
+    using ServerElements = vi.ServerElements;
     using ВидеоКлиент.utils;
     using ВидеоКлиент.utils.Convertors;
 

@@ -23,6 +23,9 @@ namespace ВидеоКлиент.Imp
   public Decoders.DecodersManager DecodersManager;
   public IPCamDescriptionList IPCamDescriptions;
   public ИнспекторОбъектов ObjectsInspector;
+  public ДиспетчерСерверов ServersManager;
+  public ObjectsFactory ObjectsFactory;
+  public ZenroRixRegistrator.XMSDKLibManager XMSDKManager;
 
   #endregion /// Переменные
  }

@@ -296,6 +296,7 @@ namespace ВидеоКлиент.Imp
         {
             построитьОбъекты();
             готов = true;
+            Статистика.сделатьЗапрос();
             Refresh();
             var h0 = подключён;
             if (h0 != null)
@@ -348,6 +349,7 @@ namespace ВидеоКлиент.Imp
             if (!готов)
                 return;
             готов = false;
+            Статистика.Сброс();
             foreach (var ip in видеоустройства.OfType<IPКамера>())
                 ip.GPIO.ResetStates();
             Refresh();
@@ -529,6 +531,8 @@ namespace ВидеоКлиент.Imp
                     serverBiosTimeObserver.Check(this, time);
                 return true;
             }
+            if (опознатьНастройкуГрупп(настройка, value))
+                return true;
             if (настройка.StartsWith(строкаНастройки))
                 return опознатьНастройкуСервера(настройка.Substring(строкаНастройки.Length), настройка, value);
             if (настройка.StartsWith(Видеовход.базоваяCтрокаНастройки))
