@@ -388,7 +388,7 @@ namespace ВидеоКлиент.Imp
                 _управлениеОтображением.фабрикаОтображений.ИзменениеСвойствОбъекта(this, String.Empty);
         }
 
-        public new IСерверПлеера Сервер { get { return сервер; } }
+        public new Сервер Сервер { get { return сервер; } }
         public override vi.ТипИсточникаEnum Категория { get { return vi.ТипИсточникаEnum.Видео; } }
         public int Уровень_доступа { get { return сервер.Уровень_доступа; } }
 
