@@ -20,6 +20,11 @@ namespace ВидеоКлиент.Imp
         private ArchiveEncryptionSettings archiveEncryption;
         private ServerAnalyticsSettings analyticsSettings;
         private TunnelStatistic tunnelStatistic;
+        private DahuaRegistrator.DahuaEncoderManager dahuaEncoderManager;
+        private DahuaRegistrator.DahuaEncoderHybridManager dahuaEncoderHybridManager;
+        private ZenroRixRegistrator.XMRegistratorsManager XMRegistratorsManager;
+        private PassThroughTheServer.PassThroughTheServerInteractionManager passThroughManager;
+        private Onvif.IOnvifServerInteractionManager onvifServerInteractionManager;
 
         [Browsable(false)]
         public СтатистикаСервера Статистика
@@ -54,6 +59,78 @@ namespace ВидеоКлиент.Imp
         {
             get { return tunnelStatistic ?? (tunnelStatistic = new TunnelStatistic(this)); }
         }
+
+        #region регистраторы и устройства за сервером
+
+        /// <summary>
+        /// Changes the number of IP camera slots (a registrator's channels take slots).
+        /// </summary>
+        private void изменитьЧислоIPКамер(int число)
+        {
+            соединение.изменитьНастройку("video.ipcams", число);
+        }
+
+        [Browsable(false)]
+        public DahuaRegistrator.DahuaEncoderManager DahuaEncoderManager
+        {
+            get
+            {
+                return dahuaEncoderManager ?? (dahuaEncoderManager = new DahuaRegistrator.DahuaEncoderManager(
+                    видеоустройства, системныеОбъекты, () => ЧислоIPКамер, () => ОбщееЧислоВидеоВходов, изменитьЧислоIPКамер));
+            }
+        }
+
+        /// <summary>
+        /// Encoders of a hybrid server; the server's "hybrid" setting tells which kind it is.
+        /// </summary>
+        [Browsable(false)]
+        public DahuaRegistrator.DahuaEncoderHybridManager DahuaEncoderHybridManager
+        {
+            get
+            {
+                return dahuaEncoderHybridManager ?? (dahuaEncoderHybridManager = new DahuaRegistrator.DahuaEncoderHybridManager(
+                    видеоустройства, системныеОбъекты, () => ЧислоIPКамер, () => ОбщееЧислоВидеоВходов, изменитьЧислоIPКамер,
+                    () => (получитьНастройку("hybrid", string.Empty) ?? string.Empty).Trim('"')));
+            }
+        }
+
+        [Browsable(false)]
+        public ZenroRixRegistrator.XMRegistratorsManager xmRegistratorsManager
+        {
+            get
+            {
+                return XMRegistratorsManager ?? (XMRegistratorsManager = new ZenroRixRegistrator.XMRegistratorsManager(
+                    видеоустройства, системныеОбъекты, () => ЧислоIPКамер, () => ОбщееЧислоВидеоВходов, изменитьЧислоIPКамер));
+            }
+        }
+
+        /// <summary>
+        /// Raw requests to devices behind the server.
+        /// </summary>
+        [Browsable(false)]
+        public PassThroughTheServer.PassThroughTheServerInteractionManager passThroughTheServerInteractionManager
+        {
+            get
+            {
+                return passThroughManager ?? (passThroughManager = new PassThroughTheServer.PassThroughTheServerInteractionManager(
+                    new ServerBridge((Clients.TControlClient)соединение.Server)));
+            }
+        }
+
+        /// <summary>
+        /// ONVIF requests and discovery of this server's cameras.
+        /// </summary>
+        [Browsable(false)]
+        public Onvif.IOnvifServerInteractionManager OnvifServerInteractionManager
+        {
+            get
+            {
+                return onvifServerInteractionManager ?? (onvifServerInteractionManager =
+                    Onvif.OnvifDependencyResolver.Instance.GetOnvifServerInteractionManager(this));
+            }
+        }
+
+        #endregion
 
         /// <summary>
         /// Offers a setting to the groups above; true when one of them took it.
