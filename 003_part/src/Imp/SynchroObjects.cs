@@ -24,6 +24,7 @@ namespace ВидеоКлиент.Imp
   public IPCamDescriptionList IPCamDescriptions;
   public ИнспекторОбъектов ObjectsInspector;
   public ДиспетчерСерверов ServersManager;
+  public Clients.IStorageFolderManager StorageFolderManager;
   public ObjectsFactory ObjectsFactory;
   public ZenroRixRegistrator.XMSDKLibManager XMSDKManager;
 

@@ -12,6 +12,7 @@ using macros;
 using packetParser;
 using vi;
 using ВидеоКлиент.utils;
+using ВидеоКлиент.utils.Convertors;
 
 namespace ВидеоКлиент.Imp
 {

@@ -80,6 +80,7 @@ namespace ВидеоКлиент.Imp
             плеер = new NullPlayer(() => включитьПросмотрЗаписи(false));
             TunneledServers = new TunneledServers(this);
             StateChecker = new ServerStateChecker(this, системныеОбъекты.logSystem, системныеОбъекты.диалогManager);
+            ОтпалВинтListener = new ОтпалВинтListener(this);
 
             соединение.Ready += соединение_Ready;
             соединение.CantConnect += соединение_CantConnect;

@@ -51,6 +51,46 @@ namespace ВидеоКлиент.utils
 			g.FillEllipse(зелёный, x, y, размер, размер);
 		}
 
+		/// <summary>A red cross over the node's image: the object is off or not connected.</summary>
+		public void DrawX(TreeNode node, Graphics g)
+		{
+			var иконка = imageList != null ? imageList.ImageSize.Width : 16;
+			var x = node.Bounds.Left - иконка - 2;
+			var y = node.Bounds.Top + (node.Bounds.Height - иконка) / 2;
+			using (var pen = new Pen(Color.Red, 2))
+			{
+				g.DrawLine(pen, x + 2, y + 2, x + иконка - 2, y + иконка - 2);
+				g.DrawLine(pen, x + иконка - 2, y + 2, x + 2, y + иконка - 2);
+			}
+		}
+
+		/// <summary>A dot at the top of the node's image: the sound of this object is played.</summary>
+		public void DrawActivity(TreeNode node, Graphics g)
+		{
+			DrawMark(node, g, синий, false);
+		}
+
+		/// <summary>A dot at the top left of the node's image: the server is reached through a
+		/// tunnel, or is a gateway with tunnels.</summary>
+		public void DrawTunnel(TreeNode node, Graphics g)
+		{
+			DrawMark(node, g, красный, true);
+		}
+
+		/// <summary>A dot at the top left of the node's image: the server was found in the network
+		/// and is not in the project yet.</summary>
+		public void DrawFound(TreeNode node, Graphics g)
+		{
+			DrawMark(node, g, зелёный, true);
+		}
+
+		private void DrawMark(TreeNode node, Graphics g, Brush brush, bool слева)
+		{
+			var иконка = imageList != null ? imageList.ImageSize.Width : 16;
+			var x = слева ? node.Bounds.Left - иконка - 2 : node.Bounds.Left - размер - 2;
+			g.FillEllipse(brush, x, node.Bounds.Top, размер, размер);
+		}
+
 		public void Dispose()
 		{
 			зелёный.Dispose();

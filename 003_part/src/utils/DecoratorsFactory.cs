@@ -181,7 +181,7 @@ namespace ВидеоКлиент.utils
 		{
 			get
 			{
-				if (камера.ФильтрКамеры == ФильтрКамерыEnum.Нет)
+				if (камера.ФильтрКамеры == ФильтрКамерыEnum.Ничего)
 					return FilterDecorators.Ничего;
 				// Any active filter includes red. Motion adds blue, and All adds green and blue.
 				FilterDecorators result = FilterDecorators.ФильтрЧастьКрасный;
