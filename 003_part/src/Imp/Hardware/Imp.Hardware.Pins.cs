@@ -21,7 +21,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		
 		protected const string INVERSION = "inversion";
 		
-		protected abstract string строкаНастройки {get;}
+		protected abstract override string строкаНастройки {get;}
 		
 		#endregion инверсия
 		

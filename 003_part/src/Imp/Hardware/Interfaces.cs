@@ -26,7 +26,7 @@ namespace ВидеоКлиент.Imp.Hardware
         int defaultNumPins { get; }
     }
 
-    public interface IШлейф : IРасширенныйИсточникСигнала, IОбъектСОповещением, IОбъектСУровенемТревоги, System.IDisposable
+    public interface IШлейф : IРасширенныйИсточникСигнала, IОбъектСОповещением, IОбъектСУровенемТревоги, IОбъектВДереве, System.IDisposable
     {
         IIODevices IODevices { get; }
         ШлейфЗаглушка создатьЗаглушку();
@@ -34,7 +34,7 @@ namespace ВидеоКлиент.Imp.Hardware
         SVersShlafe Состояние { get; }
     }
 
-    public interface IГруппаШлейфов : System.Collections.ICollection, System.IDisposable, IРасширенныйИсточникСигнала
+    public interface IГруппаШлейфов : System.Collections.ICollection, System.IDisposable, IРасширенныйИсточникСигнала, IОбъектВДереве
     {
         IШлейф this[int index] { get; }
         string Название { get; }
@@ -64,7 +64,7 @@ namespace ВидеоКлиент.Imp.Hardware
     /// A controller is both disposable and enumerable, so callers can walk it with foreach and are
     /// bound to dispose it. создатьЗаглушку gives a КонтролёрЗаглушка for it.
     /// </summary>
-    public interface IКонтроллёр : IИсточникСигнала, IОбъектССостоянием, System.IDisposable, System.Collections.IEnumerable
+    public interface IКонтроллёр : IИсточникСигнала, IОбъектССостоянием, IОбъектВДереве, System.IDisposable, System.Collections.IEnumerable
     {
         IГруппаКонтроллёров ГруппаКонтроллёров { get; }
         КонтролёрЗаглушка создатьЗаглушку();
@@ -95,7 +95,7 @@ namespace ВидеоКлиент.Imp.Hardware
         IPins OutPins { get; }
     }
 
-    public interface IКонтакт : IЛюбойКонтакт, IИсточникСигнала
+    public interface IКонтакт : IЛюбойКонтакт, IИсточникСигнала, IОбъектВДереве
     {
         IIODevices IODevices { get; }
         bool isActiv { get; }

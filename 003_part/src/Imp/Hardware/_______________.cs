@@ -11,7 +11,7 @@ namespace ВидеоКлиент.Imp.Hardware
     /// Group of up to MAX_CONTACTS contacts. Membership comes from the "enabled" bit mask stored in
     /// settings.
     /// </summary>
-    public class ГруппаКонтактов : ПередатчикКомманды, ICollection, IDisposable, IГруппаКонтактов
+    public class ГруппаКонтактов : ПередатчикКомманды, ICollection, IDisposable, IГруппаКонтактов, IОбъектСУровнемДоступа
     {
         public IODevices IODevices
         {

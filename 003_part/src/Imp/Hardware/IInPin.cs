@@ -1,0 +1,9 @@
+namespace ВидеоКлиент.Imp.Hardware
+{
+	/// <summary>
+	/// An input contact of an ADAM module.
+	/// </summary>
+	public interface IInPin : IPin
+	{
+	}
+}
