@@ -31,12 +31,6 @@ namespace ВидеоКлиент.Imp
 
     public interface IGPIOOutPin : IGPIOPin
     {
-        /// <summary>
-        /// Whether the user may switch the relay now.
-        /// </summary>
-        bool CanSwitch { get; }
-
-        void Switch(bool state);
     }
 
     /// <summary>

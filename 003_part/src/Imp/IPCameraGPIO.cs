@@ -180,7 +180,7 @@ namespace ВидеоКлиент.Imp
                 OutputsState = state ? mask : 0,
                 OutputsChangeMask = mask
             };
-            camera.Сервер.послатьКомманду(1, SignalPrefix + команда);
+            ((Сервер)camera.Сервер).послатьКомманду(1, SignalPrefix + команда);
         }
 
         /// <summary>

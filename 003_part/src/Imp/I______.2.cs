@@ -10,7 +10,7 @@ namespace ВидеоКлиент.Imp
         /// <summary>
         /// Raised for each journal event together with the context it was added in.
         /// </summary>
-        event Action<СобытиеЖурнала, КонтекстДобавленияСобытия> LogEvent;
+        event Action<СобытиеЖурнала, utils.Log.КонтекстДобавленияСобытия> LogEvent;
         JournalContextMenuCommander ContextMenuCommander { get; set; }
     }
 }
