@@ -45,6 +45,8 @@ namespace ВидеоКлиент.Imp
         int NumOutPins { get; }
         bool InPinsEnabled { get; }
         bool OutPinsEnabled { get; }
+        void ProcessEvent(Clients.IPCameraGPIOEvent evnt);
+        void ResetStates();
     }
 
     /// <summary>
