@@ -187,7 +187,7 @@ namespace ВидеоКлиент.Imp
         /// Describes a camIO signal (the value after "signal camIO=") of a macro in words, with the
         /// names of the camera and of the contacts it switches.
         /// </summary>
-        public static string TranslateAndDispatch(string value, Сервер сервер, bool isPlayer)
+        public static string TranslateAndDispatch(string value, IСервер сервер, bool isPlayer)
         {
             IPCameraGPIOEvent команда;
             try
