@@ -81,7 +81,7 @@ namespace ВидеоКлиент.Imp.Hardware
 			// tree on first use, otherwise refreshed.
 			Action<ЛюбойКонтактВПлеере> onAddHandler = delegate(ЛюбойКонтактВПлеере sender)
 			{
-				if (sender.Фильтр == ФильтрПростойEnum.Никакие)
+				if (sender.Фильтр == ФильтрПростойEnum.Ничего)
 					return;
 				неопределённые.Value.Add(sender);
 				if (sender.управлениеОтображением == null)
