@@ -5,16 +5,21 @@ namespace ВидеоКлиент.Imp.Hardware
 {
 	/// <summary>
 	/// An ADAM module found in an archive's records. The settings hold none of its pins, so its
-	/// pin groups are empty; its archive view follows the module's recorded state.
+	/// inputs and outputs are the module's full sets, by number; its archive view follows the
+	/// module's recorded state.
 	/// </summary>
 	public class НовыйАдам : НовыйКонтролёр, IАдам
 	{
 		private readonly АдамВПлеере адамВПлеере;
+		private readonly НовыеPins inPins;
+		private readonly НовыеPins outPins;
 
 		public НовыйАдам(IIODevices ioDevices, int адрес)
 			: base(ioDevices, адрес)
 		{
 			адамВПлеере = new АдамВПлеере(this);
+			inPins = new НовыеPins(this, false);
+			outPins = new НовыеPins(this, true);
 		}
 
 		public override ТипИсточникаEnum Категория
@@ -24,12 +29,12 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public IPins InPins
 		{
-			get { return null; }
+			get { return inPins; }
 		}
 
 		public IPins OutPins
 		{
-			get { return null; }
+			get { return outPins; }
 		}
 
 		public override IОбъектВДереве ОбъектВПлеере
@@ -39,7 +44,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public override IEnumerator GetEnumerator()
 		{
-			return new ArrayList().GetEnumerator();
+			return new ArrayList { inPins, outPins }.GetEnumerator();
 		}
 
 		public override КонтролёрЗаглушка создатьЗаглушку()
