@@ -227,7 +227,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		private void комманда_Поставить(object sender, EventArgs e)
 		{
-			КоммандаКонтекстногоМенюШлейфаИГрупп tag = (КоммандаКонтекстногоМенюШлейфаИГрупп)((MyMenu.MenuItemСТэгом)sender).Tag;
+			КоммандаКонтекстногоМенюШлейфаИГрупп tag = (КоммандаКонтекстногоМенюШлейфаИГрупп)sender;
 			// A composition on the tag takes precedence over this group.
 			if (tag.композиция != null)
 				вэрс.дежурствоГруппу(tag.композиция, true);
@@ -237,7 +237,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		private void комманда_Снять(object sender, EventArgs e)
 		{
-			КоммандаКонтекстногоМенюШлейфаИГрупп tag = (КоммандаКонтекстногоМенюШлейфаИГрупп)((MyMenu.MenuItemСТэгом)sender).Tag;
+			КоммандаКонтекстногоМенюШлейфаИГрупп tag = (КоммандаКонтекстногоМенюШлейфаИГрупп)sender;
 			if (tag.композиция != null)
 				вэрс.дежурствоГруппу(tag.композиция, false);
 			else
