@@ -1,0 +1,88 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using packetParser;
+using Xunit;
+using ВидеоКлиент.Imp.Макросы;
+
+namespace Tests
+{
+    /// <summary>
+    /// The macro editor's document (ВидеоКлиент.Imp.Макросы.МакросДокумент): a macro as the server
+    /// sends it (native commands) is shown as editor commands and goes back unchanged; edits and
+    /// moves reach the server's wire format and the editor's view.
+    /// </summary>
+    public class IoTests
+    {
+        private static SMacrosCommand[] Нативные(МакросДокумент макрос)
+        {
+            return макрос.Commands.Cast<SMacrosCommand>().ToArray();
+        }
+
+        [Fact]
+        public void MacroFromTheServerGoesBackUnchangedThroughTheEditor()
+        {
+            var сервер = new[]
+            {
+                new SMacrosCommand(22, "3 16777221"),          // ВЭРС 3: arm loops 0 and 2
+                new SMacrosCommand(23, "5 1 2"),               // ADAM 5: close output 2
+                new SMacrosCommand(20, "1500"),                // pause
+                new SMacrosCommand(1, "signal camIO=2 0 0 4 4"), // close output 2 of IP camera 2
+                new SMacrosCommand(29, "100000 200000"),       // copy records to removable storage
+                new SMacrosCommand(31, "0"),                   // unmount it
+                new SMacrosCommand(9, "halt args"),            // no editor form: kept as it came
+            };
+            var макрос = new МакросДокумент(null, "m", 5) { Commands = new ArrayList(сервер) };
+
+            Assert.Equal(сервер.Length, макрос.Команды.Length);
+            Assert.IsType<КомандаВэрс>(макрос.Команды[0]);
+            Assert.IsType<КомандаIPCamGPIO>(макрос.Команды[3]);
+            var обратно = Нативные(макрос);
+            Assert.Equal(сервер.Select(c => c.command), обратно.Select(c => c.command));
+            Assert.Equal(сервер.Select(c => c.args), обратно.Select(c => c.args));
+        }
+
+        [Fact]
+        public void EditedAlarmPanelCommandDisarmsTheSameLoops()
+        {
+            var макрос = new МакросДокумент(null, "m", 5) { Commands = new ArrayList { new SMacrosCommand(22, "3 16777221") } };
+            var вэрс = (КомандаВэрс)макрос.Команды[0];
+            Assert.True(вэрс.Значение);
+            Assert.Equal(5, вэрс.Аргумент.маскаШлейфов);
+
+            вэрс.Значение = false;
+
+            Assert.Equal("3 5", Нативные(макрос)[0].args);
+
+            var адам = new КомандаАдам(null);
+            адам.Parse("3 1 2");
+            адам.Значение = false;
+            Assert.Equal("3 0 2", адам.GetNativeCommands()[0].args);
+            адам.Parse("3 x");
+            Assert.True(адам.Invalid);
+        }
+
+        [Fact]
+        public void MovingACommandReordersTheMacroAndTellsTheViewWhereItWent()
+        {
+            var макрос = new МакросДокумент(null, "m", 5)
+            {
+                Commands = new ArrayList { new SMacrosCommand(20, "1"), new SMacrosCommand(20, "2"), new SMacrosCommand(20, "3") }
+            };
+            var события = new List<ListChangedEventArgs>();
+            макрос.МакросИзменён += события.Add;
+
+            макрос.Move(0, 2);
+            макрос.Remove(макрос.Команды[0]);
+
+            Assert.Equal(new[] { "3", "1" }, Нативные(макрос).Select(c => c.args));
+            Assert.Equal(ListChangedType.ItemMoved, события[0].ListChangedType);
+            Assert.Equal(0, события[0].OldIndex);
+            Assert.Equal(2, события[0].NewIndex);
+            Assert.Equal(ListChangedType.ItemDeleted, события[1].ListChangedType);
+            Assert.Equal(0, события[1].NewIndex);
+            Assert.True(макрос.NeedSave);
+        }
+    }
+}
