@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using ВидеоКлиент.Imp.PassThroughTheServer;
 
 namespace ВидеоКлиент.Imp.ZenroRixRegistrator

@@ -289,7 +289,7 @@ namespace ВидеоКлиент.utils.Dialogs
 			this.panel_Подложка = new System.Windows.Forms.Panel();
 			this.button_Отмена = new System.Windows.Forms.Button();
 			this.button_OK = new System.Windows.Forms.Button();
-			this.comboBox = new CommonControls.GComboBox();
+			this.comboBox = new GComboBox();
 			this.imageList = new System.Windows.Forms.ImageList(this.components);
 			this.listView = new CommonControls.SafeListView();
 			this.label_Text = new System.Windows.Forms.Label();

@@ -83,10 +83,10 @@ namespace ВидеоКлиент.utils.Dialogs
 			this.календарь_Сменного = new System.Windows.Forms.MonthCalendar();
 			this.groupBox_НачалоСменный = new System.Windows.Forms.GroupBox();
 			this.dateTimePicker_НачалоСменный = new System.Windows.Forms.DateTimePicker();
-			this.timeControl_НачалоСменный = new CommonControls.TimeControl();
+			this.timeControl_НачалоСменный = new TimeControl();
 			this.groupBox_КонецСменный = new System.Windows.Forms.GroupBox();
 			this.dateTimePicker_КонецСменный = new System.Windows.Forms.DateTimePicker();
-			this.timeControl_КонецСменный = new CommonControls.TimeControl();
+			this.timeControl_КонецСменный = new TimeControl();
 			this.button_Mount = new System.Windows.Forms.Button();
 			this.comboBox_винты = new System.Windows.Forms.ComboBox();
 			this.button_Копировать = new System.Windows.Forms.Button();
@@ -112,10 +112,10 @@ namespace ВидеоКлиент.utils.Dialogs
 			this.календарь_Стационарного = new System.Windows.Forms.MonthCalendar();
 			this.groupBox_НачалоСтационарный = new System.Windows.Forms.GroupBox();
 			this.dateTimePicker_НачалоСтационарный = new System.Windows.Forms.DateTimePicker();
-			this.timeControl_НачалоСтационарный = new CommonControls.TimeControl();
+			this.timeControl_НачалоСтационарный = new TimeControl();
 			this.groupBox_КонецСтационарный = new System.Windows.Forms.GroupBox();
 			this.dateTimePicker_КонецСтационарный = new System.Windows.Forms.DateTimePicker();
-			this.timeControl_КонецСтационарный = new CommonControls.TimeControl();
+			this.timeControl_КонецСтационарный = new TimeControl();
 			this.button_X = new System.Windows.Forms.Button();
 			this.label_Text = new System.Windows.Forms.Label();
 			this.toolTip = new System.Windows.Forms.ToolTip(this.components);

@@ -8,6 +8,8 @@ using System.Runtime.InteropServices;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.BaseControls;
 using ListViewEx;
+using GListBoxItem = ВидеоКлиент.utils.GListBoxItem;
+using GComboBox = ВидеоКлиент.utils.GComboBox;
 
 namespace Alrelin.BL.BaseControls.SelectFilesDialogs
 {

@@ -12,10 +12,10 @@ namespace ВидеоКлиент.utils.Dialogs.Макросы
         {
             this.groupBox_Конец = new System.Windows.Forms.GroupBox();
             this.dateTimePicker_Конец = new System.Windows.Forms.DateTimePicker();
-            this.timeControl_End = new ВидеоКлиент.TimeControl();
+            this.timeControl_End = new ВидеоКлиент.utils.TimeControl();
             this.groupBox_Начало = new System.Windows.Forms.GroupBox();
             this.dateTimePicker_Начало = new System.Windows.Forms.DateTimePicker();
-            this.timeControl_Begin = new ВидеоКлиент.TimeControl();
+            this.timeControl_Begin = new ВидеоКлиент.utils.TimeControl();
             this.panel_Подложка = new System.Windows.Forms.Panel();
             this.groupBox_Конец.SuspendLayout();
             this.groupBox_Начало.SuspendLayout();

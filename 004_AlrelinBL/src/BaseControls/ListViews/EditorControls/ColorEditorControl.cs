@@ -2,6 +2,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Alrelin.AppFramework.BaseControls;
 using ListViewEx;
+using GListBoxItem = ВидеоКлиент.utils.GListBoxItem;
+using GComboBox = ВидеоКлиент.utils.GComboBox;
 
 namespace Alrelin.BL.BaseControls.ListViews.EditorControls
 {

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Alrelin.AppFramework.BaseControls
+namespace ВидеоКлиент.utils
 {
 	/// <summary>
 	/// Элемент списка
@@ -38,6 +38,7 @@ namespace Alrelin.AppFramework.BaseControls
 		public Color Color
 		{
 			get {return color;}
+			set {color = value; сolorEnabled = true;}
 		}
 
 		public bool ColorEnabled
