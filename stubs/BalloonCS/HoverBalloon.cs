@@ -30,6 +30,13 @@ namespace BalloonCS
 			set => toolTip.ToolTipTitle = value ?? string.Empty;
 		}
 
+		/// <summary>The icon in the balloon's title.</summary>
+		public TooltipIcon TitleIcon
+		{
+			get => (TooltipIcon)toolTip.ToolTipIcon;
+			set => toolTip.ToolTipIcon = (ToolTipIcon)value;
+		}
+
 		/// <summary>The balloon belongs to the control; absolute: it stays where it was shown.</summary>
 		public void SetToolTip(Control control, bool absolute)
 		{

@@ -291,7 +291,7 @@ namespace ВидеоКлиент.utils.Dialogs
 			this.button_OK = new System.Windows.Forms.Button();
 			this.comboBox = new GComboBox();
 			this.imageList = new System.Windows.Forms.ImageList(this.components);
-			this.listView = new CommonControls.SafeListView();
+			this.listView = new SafeListView();
 			this.label_Text = new System.Windows.Forms.Label();
 			this.panel_Подложка.SuspendLayout();
 			this.SuspendLayout();

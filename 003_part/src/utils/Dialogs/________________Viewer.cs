@@ -205,7 +205,7 @@ namespace ВидеоКлиент.utils.Dialogs
 			this.components = new System.ComponentModel.Container();
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(ВинтыРасширенныйViewer));
 			this.button_Advanced = new System.Windows.Forms.Button();
-			this.винты = new ВидеоКлиент.utils.Dialogs.SafeListView();
+			this.винты = new SafeListView();
 			this.columnHeader_Носитель = new System.Windows.Forms.ColumnHeader();
 			this.columnHeader_Размер = new System.Windows.Forms.ColumnHeader();
 			this.imageList = new System.Windows.Forms.ImageList(this.components);

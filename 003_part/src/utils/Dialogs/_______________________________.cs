@@ -181,7 +181,7 @@ namespace ВидеоКлиент.utils.Dialogs
 		{
 			this.panel_Подложка = new System.Windows.Forms.Panel();
 			this.button_Установить = new System.Windows.Forms.Button();
-			this.listView = new ВидеоКлиент.SafeListView();
+			this.listView = new SafeListView();
 			this.columnHeader = new System.Windows.Forms.ColumnHeader();
 			this.button_X = new System.Windows.Forms.Button();
 			this.label_Text = new System.Windows.Forms.Label();

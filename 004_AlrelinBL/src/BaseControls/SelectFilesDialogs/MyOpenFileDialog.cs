@@ -10,6 +10,7 @@ using Alrelin.AppFramework.BaseControls;
 using ListViewEx;
 using GListBoxItem = ВидеоКлиент.utils.GListBoxItem;
 using GComboBox = ВидеоКлиент.utils.GComboBox;
+using SafeListView = ВидеоКлиент.utils.Dialogs.SafeListView;
 
 namespace Alrelin.BL.BaseControls.SelectFilesDialogs
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Alrelin.BL.BaseControls.SelectFilesDialogs
+namespace ВидеоКлиент.utils.Dialogs
 {
     /// <summary>
     /// The file list of the file dialogs. Like the suite's other Safe* controls, a failure of the
