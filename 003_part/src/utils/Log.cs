@@ -73,6 +73,26 @@ namespace ВидеоКлиент.utils
 			Controls.Add(button_KeepRatio);
 		}
 
+		/// <summary>One icon an event kind (index = the kind's number): red for errors and alarms, blue for the rest.</summary>
+		public static readonly ImageList internalImageList = создатьЗначкиТипов();
+
+		private static ImageList создатьЗначкиТипов()
+		{
+			var list = new ImageList { ColorDepth = ColorDepth.Depth32Bit, ImageSize = new Size(16, 16) };
+			int max = 0;
+			foreach (int v in Enum.GetValues(typeof(ТипСобытияEnum)))
+				max = Math.Max(max, v);
+			for (int i = 0; i <= max; i++)
+			{
+				var bmp = new Bitmap(16, 16);
+				using (var g = Graphics.FromImage(bmp))
+				using (var brush = new SolidBrush(важное((ТипСобытияEnum)i) ? Color.Red : Color.SteelBlue))
+					g.FillEllipse(brush, 2, 2, 12, 12);
+				list.Images.Add(bmp);
+			}
+			return list;
+		}
+
 		/// <summary>The window stays hidden even when an error or alarm comes.</summary>
 		public bool ОставатьсяНевидимым { get; set; }
 

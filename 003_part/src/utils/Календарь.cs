@@ -8,7 +8,7 @@ namespace ВидеоКлиент.utils
 	/// The player's day picker: a date box with a drop-down month. Choosing a day (or setting
 	/// Дата) reports it; установитьДату only shows it. Until a day is chosen Дата is MinValue.
 	/// </summary>
-	public class Календарь : UserControl, CommonControls.Interfaces.IКалендарь
+	public class Календарь : UserControl, CommonControls.Interfaces.IКалендарь, IКалендарь
 	{
 		private readonly DateTimePicker picker;
 		private DateTime дата = DateTime.MinValue;
@@ -16,6 +16,15 @@ namespace ВидеоКлиент.utils
 
 		public event CommonControls.Interfaces.ВыборДняHandler ВыборДня;
 		public event EventHandler КалендарикРаскрыт;
+		/// <summary>The user chose a day (or a range: Дата to Дата2).</summary>
+		public event EventHandler ВыбранДень;
+		private ВидеоКлиент.utils.ВыборДняHandler выборДняUtils;
+
+		event ВидеоКлиент.utils.ВыборДняHandler IКалендарь.ВыборДня
+		{
+			add { выборДняUtils += value; }
+			remove { выборДняUtils -= value; }
+		}
 
 		public Календарь()
 		{
@@ -24,8 +33,16 @@ namespace ВидеоКлиент.utils
 			{
 				if (молча)
 					return;
+				if (ОграничитьВводТолькоЖирнымиДатами && Array.IndexOf(ПравильныеДни, picker.Value.Date) < 0)
+				{
+					// Only days with records may be chosen: the box goes back to the chosen day.
+					установитьДату(дата);
+					return;
+				}
 				дата = picker.Value.Date;
-				ВыборДня?.Invoke(дата);
+				Дата2 = дата;
+				сообщитьВыбор();
+				ВыбранДень?.Invoke(this, EventArgs.Empty);
 			};
 			picker.DropDown += (sender, e) => КалендарикРаскрыт?.Invoke(this, EventArgs.Empty);
 			Controls.Add(picker);
@@ -40,8 +57,20 @@ namespace ВидеоКлиент.utils
 			{
 				установитьДату(value);
 				if (value != DateTime.MinValue)
-					ВыборДня?.Invoke(дата);
+					сообщитьВыбор();
 			}
+		}
+
+		/// <summary>The last day of the chosen range (this picker chooses one day: the same as Дата).</summary>
+		public DateTime Дата2 { get; private set; } = DateTime.MinValue;
+
+		/// <summary>Only the days that have records (ПравильныеДни) may be chosen.</summary>
+		public bool ОграничитьВводТолькоЖирнымиДатами { get; set; }
+
+		private void сообщитьВыбор()
+		{
+			ВыборДня?.Invoke(дата);
+			выборДняUtils?.Invoke(дата);
 		}
 
 		/// <summary>The days that have records.</summary>
@@ -58,6 +87,7 @@ namespace ВидеоКлиент.utils
 		public void установитьДату(DateTime date)
 		{
 			дата = date == DateTime.MinValue ? date : date.Date;
+			Дата2 = дата;
 			молча = true;
 			try
 			{

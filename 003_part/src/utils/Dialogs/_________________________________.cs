@@ -70,7 +70,7 @@ namespace ВидеоКлиент.utils.Dialogs
 
     private void InitializeComponent()
     {
-      System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(КонфигурированиеНайденногоСервера));
+      System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(КонфигурированиеНайденногоСервера));
       this.ip = new System.Windows.Forms.TextBox();
       this.mask = new System.Windows.Forms.TextBox();
       this.label1 = new System.Windows.Forms.Label();
