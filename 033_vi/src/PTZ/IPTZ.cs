@@ -5,14 +5,7 @@ namespace PTZ
 {
   public enum PTZProtocolMenuCommands
   {
-    STOP, ON, OFF, ON_OFF, UP, RIGHT, DOWN, LEFT, SET, RET, SUBMENU2, MENU_ON, ESC, SELECT, CONFIRM,
-    // The names the PTZ menu dialog uses for the same commands: the menu session opens with
-    // MENU_BEGIN (and MENU_ON) and closes with MENU_END (and MENU_OFF, the "ESC" button).
-    MENU_BEGIN = ON, MENU_END = OFF, MENU_OFF = ESC, MENU_ON_OFF = ON_OFF,
-    MENU_UP = UP, MENU_RIGHT = RIGHT, MENU_DOWN = DOWN, MENU_LEFT = LEFT,
-    MENU_ENTER = SET, MENU_ESC = RET, MENU_SUB2 = SUBMENU2, MENU_SELECT = SELECT, MENU_CONFIRM = CONFIRM,
-    /// <summary>Probe only: a protocol that answers it (moves in the menu) has a menu.</summary>
-    Menu = UP
+    STOP, ON, OFF, ON_OFF, UP, RIGHT, DOWN, LEFT, SET, RET, SUBMENU2, MENU_ON, ESC, SELECT, CONFIRM
   }
   /// <summary>
   /// Members are listed in order, so inserting one shifts the numeric value of every member after
