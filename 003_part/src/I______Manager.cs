@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using ВидеоКлиент.utils.Dialogs;
+using CommonControls.Dialogs;
 
 namespace ВидеоКлиент
 {

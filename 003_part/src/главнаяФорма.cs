@@ -990,7 +990,7 @@ namespace ВидеоКлиент
 		protected virtual void menuItem_СохранитьКак_Click(object sender, EventArgs e)
 		{
 			var диалог = new utils.Dialogs.ПрофильSaveAsDialog(this);
-			показатьДиалогСбоку(диалог, (sender2, e2) =>
+			показатьДиалогСбоку(диалог, (object sender2, EventArgs e2) =>
 			{
 				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
 					return;
@@ -1101,7 +1101,7 @@ namespace ВидеоКлиент
 		private void button_ПодключитьЛокХранилище_Click(object sender, EventArgs e)
 		{
 			var диалог = new ПодключитьЛокХранилищеDialog(this);
-			показатьДиалогСбоку(диалог, (d, m) =>
+			показатьДиалогСбоку(диалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) =>
 			{
 				if (диалог.dialogResult != DialogResult.OK)
 					return;
@@ -1496,18 +1496,9 @@ namespace ВидеоКлиент
 		}
 
 		/// <summary>The same for a dialog of the older kind (its continuation an event handler).</summary>
-		public bool показатьДиалогСбоку(utils.Dialogs.IДиалог новыйДиалог, EventHandler продолжение)
+		public bool показатьДиалогСбоку(IДиалог новыйДиалог, EventHandler продолжение)
 		{
-			if (!освободитьМестоСбоку())
-				return false;
-			закрытьСбоку = новыйДиалог.Закрыть;
-			новыйДиалог.Dock = DockStyle.Fill;
-			новыйДиалог.ShowDialog(panel_ДиалогаИИнспектора, (sender, e) =>
-			{
-				вернутьИнспектор();
-				продолжение?.Invoke(sender, e);
-			});
-			return true;
+			return показатьДиалогСбоку(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, EventArgs.Empty));
 		}
 
 		private bool освободитьМестоСбоку()
@@ -1547,19 +1538,9 @@ namespace ВидеоКлиент
 			return true;
 		}
 
-		public bool показатьДиалог(utils.Dialogs.ДиалогBase новыйДиалог, EventHandler продолжение)
+		public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase новыйДиалог, EventHandler продолжение)
 		{
-			if (закрытьПосередине != null && !закрытьПосередине())
-				return false;
-			закрытьПосередине = новыйДиалог.Закрыть;
-			поСередине(новыйДиалог);
-			новыйДиалог.ShowDialog(this, (sender, e) =>
-			{
-				закрытьПосередине = null;
-				продолжение?.Invoke(sender, e);
-			});
-			новыйДиалог.BringToFront();
-			return true;
+			return показатьДиалог(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, EventArgs.Empty));
 		}
 
 		private void поСередине(Control диалог)

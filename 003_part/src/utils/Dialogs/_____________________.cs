@@ -223,7 +223,7 @@ namespace ВидеоКлиент.utils.Dialogs
 
         }
 
-        public override void ShowDialog(Control parent, IДиалогManager dialogManager, Action<IДиалог, IДиалогManager> продолжение)
+        public override void ShowDialog(Control parent, CommonControls.Dialogs.IДиалогManager dialogManager, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение)
         {
             base.ShowDialog(parent, dialogManager, продолжение);
             инспекторОбъектов.НоваяСтратегияПеретаскивания = true;

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Domination.VideoOutput;
 using vi;
+using CommonControls.Dialogs;
 
 namespace ВидеоКлиент.utils.Dialogs
 {

@@ -143,7 +143,7 @@ namespace ВидеоКлиент.utils.Dialogs.События
 			return base.Закрыть();
 		}
 
-		public override void ShowDialog( Control parent, IДиалогManager dialogManager, Action<IДиалог, IДиалогManager> продолжение )
+		public override void ShowDialog( Control parent, CommonControls.Dialogs.IДиалогManager dialogManager, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение )
 		{
 			base.ShowDialog( parent, dialogManager, продолжение );
 			инспекторОбъектов.НоваяСтратегияПеретаскивания = true;
