@@ -79,7 +79,7 @@ namespace ВидеоКлиент.utils.Dialogs
 			this.checkBox_Filter = new System.Windows.Forms.CheckBox();
 			this.раскраска_СуткиСменный = new System.Windows.Forms.Panel();
 			this.trackBarСутки = new System.Windows.Forms.TrackBar();
-			this.раскраска_Сменный = new ВидеоКлиент.utils.Dialogs.Раскраска();
+			this.раскраска_Сменный = new Раскраска();
 			this.календарь_Сменного = new System.Windows.Forms.MonthCalendar();
 			this.groupBox_НачалоСменный = new System.Windows.Forms.GroupBox();
 			this.dateTimePicker_НачалоСменный = new System.Windows.Forms.DateTimePicker();
@@ -108,7 +108,7 @@ namespace ВидеоКлиент.utils.Dialogs
 			this.button_ВыборПапки = new System.Windows.Forms.Button();
 			this.раскраска_СуткиСтационарный = new System.Windows.Forms.Panel();
 			this.trackBarСутки1 = new System.Windows.Forms.TrackBar();
-			this.раскраска_Стационарный = new ВидеоКлиент.utils.Dialogs.Раскраска();
+			this.раскраска_Стационарный = new Раскраска();
 			this.календарь_Стационарного = new System.Windows.Forms.MonthCalendar();
 			this.groupBox_НачалоСтационарный = new System.Windows.Forms.GroupBox();
 			this.dateTimePicker_НачалоСтационарный = new System.Windows.Forms.DateTimePicker();
