@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using ВидеоКлиент.utils;
 
-namespace ВидеоКлиент.Imp
+namespace ВидеоКлиент.utils.Convertors
 {
  /// <summary>
  /// Класс-конвертор для свойства разрешения камер AXIS
@@ -93,7 +93,7 @@ namespace ВидеоКлиент.Imp
    #region Для случая, когда только одна камера была выделена
    else if (context.Instance is НастройкиAXIS)
    {
-    model = ((ВидеоКлиент.Imp.НастройкиAXIS)context.Instance).Камера.Model;
+    model = ((НастройкиAXIS)context.Instance).Камера.Model;
    }
    #endregion
    #region Для случая, когда камера вообще не была выделена
