@@ -1,6 +1,7 @@
 using System;
 using ВидеоКлиент.Imp;
 using Domination;
+using IView = CommonControls.Interfaces.IView;
 
 namespace ВидеоКлиент.Views
 {

@@ -99,6 +99,17 @@ namespace vi
             return null;
         }
 
+        /// <summary>
+        /// The node's attribute of that name, added (empty) when it has none.
+        /// </summary>
+        public static XmlAttribute FindOrMakeAttribute(XmlNode node, string name)
+        {
+            var attribute = node.Attributes[name];
+            if (attribute == null)
+                attribute = node.Attributes.Append(node.OwnerDocument.CreateAttribute(name));
+            return attribute;
+        }
+
         public static XmlNode FindNodeByNameAttrValue(XmlNode parent, string name, string attribute, string value)
         {
             if (parent == null)

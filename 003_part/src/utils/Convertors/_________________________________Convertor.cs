@@ -46,7 +46,7 @@ namespace ВидеоКлиент.utils.Convertors {
             // The plain EnumConverter is replaced with MyMenu.myEnumConverter for the property's
             // enum type.
             if (конвертор.GetType() == typeof(System.ComponentModel.EnumConverter))
-                конвертор = new MyMenu.myEnumConverter(property.PropertyType);
+                конвертор = new global::MyMenu.myEnumConverter(property.PropertyType);
             // Converters that cannot produce a string give null, and the caller then shows empty
             // text.
             if (!конвертор.CanConvertTo(_context, typeof(String))) return null;

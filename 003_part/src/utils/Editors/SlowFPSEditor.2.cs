@@ -11,6 +11,7 @@ namespace ВидеоКлиент.utils.Editors
 		/// off.
 		/// </summary>
 		private static readonly int[] values = new int[] { 0, 560, 1000, 1500, 2000, 2500, 3000, 3500, 4000 };
+		protected int общаяSlowFPS;
 
 		/// <summary>
 		/// Dividing by 40 gives the stored value, e.g. 560 / 40 = 14 and 4000 / 40 = 100; values
@@ -94,6 +95,7 @@ namespace ВидеоКлиент.utils.Editors
 		protected override void setРежимРедактирования(ДваДетектораPRO детектор, bool режим)
 		{
 			детектор.режимРедактированияSlowFPS = режим;
+			общаяSlowFPS = детектор.SlowFPS;
 		}
 	}
 }

@@ -217,7 +217,7 @@ namespace ВидеоКлиент.utils.Editors
 
                 // The converter receives the video input, or an array of them, as its context
                 // instance instead of the recording mode.
-                ListViewEx.TypeDescriptorContext localContext = new ListViewEx.TypeDescriptorContext(видеовход, null, provider);
+                ListViewEx.TypeDescriptorContext localContext = new ListViewEx.TypeDescriptorContext(видеовход, (System.ComponentModel.PropertyDescriptor)null, provider);
                 if (!isH264)
                     return base.EditValue(localContext, provider, value);
 
