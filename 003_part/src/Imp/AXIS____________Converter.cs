@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ВидеоКлиент.utils;
+using ВидеоКлиент.Imp;
 
 namespace ВидеоКлиент.utils.Convertors
 {
@@ -93,7 +94,7 @@ namespace ВидеоКлиент.utils.Convertors
    #region Для случая, когда только одна камера была выделена
    else if (context.Instance is НастройкиAXIS)
    {
-    model = ((НастройкиAXIS)context.Instance).Камера.Model;
+    model = ((ВидеоКлиент.Imp.НастройкиAXIS)context.Instance).Камера.Model;
    }
    #endregion
    #region Для случая, когда камера вообще не была выделена

@@ -22,13 +22,5 @@ namespace ВидеоКлиент.utils.Convertors
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
-
-        public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
-        {
-            var settings = value as SnmpTrapSettings;
-            if (settings != null && !settings.Exist)
-                return PropertyDescriptorCollection.Empty;
-            return base.GetProperties(context, value, attributes);
-        }
     }
 }

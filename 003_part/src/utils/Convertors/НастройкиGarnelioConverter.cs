@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using ВидеоКлиент.Imp;
 
 namespace ВидеоКлиент.utils.Convertors
 {
