@@ -105,7 +105,7 @@ namespace ВидеоКлиент.utils.Editors
                 {
                     cell.ChangeDetectorZones(colsCount, rowsCount);
                     // The visible cell is updated only if the camera is currently shown.
-                    cell.SetDetectorMask(actualMask, withoutArchive: true);
+                    cell.SetDetectorMask(actualMask, true);
                 }
 
                 alarmDetector.Область = actualMask;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using Domination.VideoOutput;
 using ВидеоКлиент.utils.Dialogs;
+using ВидеоКлиент.Imp;
 
 namespace ВидеоКлиент.utils.Editors
 {
