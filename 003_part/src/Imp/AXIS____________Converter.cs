@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ВидеоКлиент.utils;
-using ВидеоКлиент.Imp;
 
-namespace ВидеоКлиент.utils.Convertors
+namespace ВидеоКлиент.Imp
 {
  /// <summary>
  /// Класс-конвертор для свойства разрешения камер AXIS
