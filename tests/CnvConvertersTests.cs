@@ -1,0 +1,44 @@
+using System.ComponentModel;
+using Xunit;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils.Convertors;
+
+namespace Tests
+{
+    /// <summary>
+    /// Rows of the object inspector: what a converter shows is what it reads back, and the
+    /// "not set" text gives the value the owner leaves out.
+    /// </summary>
+    public class CnvConvertersTests
+    {
+        [Fact]
+        public void EmailSettingsRowsReadBackWhatTheyShow()
+        {
+            var rows = TypeDescriptor.GetProperties(new EmailSettings());
+
+            var port = rows["Port"].Converter;
+            Assert.Equal("по умолчанию", port.ConvertToString(null));
+            Assert.Null(port.ConvertFromString(""));
+            Assert.Equal(587, port.ConvertFromString("587"));
+
+            var ssl = rows["EnableSSL"].Converter;
+            Assert.Equal(3, ssl.GetStandardValues().Count);
+            Assert.Equal(false, ssl.ConvertFromString(ssl.ConvertToString(false)));
+            Assert.Null(ssl.ConvertFromString(ssl.ConvertToString(null)));
+
+            var codePage = rows["BodyCodePage"].Converter;
+            Assert.StartsWith("1251 - ", codePage.ConvertToString(1251));
+            Assert.Equal(866, codePage.ConvertFromString(codePage.ConvertToString(866)));
+        }
+
+        [Fact]
+        public void QuotaIsShownInSizesAndNoQuotaIsZero()
+        {
+            var quota = new КвотаConverter();
+            Assert.Equal("нет", quota.ConvertToString(0UL));
+            Assert.Equal(0UL, quota.ConvertFromString("нет"));
+            Assert.Equal(5UL << 30, quota.ConvertFromString(quota.ConvertToString(5UL << 30)));
+            Assert.Equal("256 Мбайт", new КвотаПамятиConverter().ConvertToString(256UL << 20));
+        }
+    }
+}
