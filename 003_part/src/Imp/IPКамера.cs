@@ -136,7 +136,7 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("ptz.ip", (int)value); }
         }
 
-        public bool IsH264
+        public override bool IsH264
         {
             get { return MediaType.IsRTSP_H264(Description); }
         }

@@ -17,6 +17,11 @@ namespace ВидеоКлиент.Imp
             this.renameAction = renameAction;
         }
 
+        public void Выводить(IВидеовход камера)
+        {
+            главнаяФорма.комманда_Видео_Выводить(камера, EventArgs.Empty);
+        }
+
         public void Переименовать(IОбъектВДереве камера)
         {
             renameAction(камера);

@@ -14,6 +14,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Clients;
 using Connections;
 using Domination.Net;
 using Domination.VideoOutput;
@@ -66,6 +67,7 @@ namespace ВидеоКлиент.Imp
             this.сервер = сервер;
             права = new Доступ(this, сервер.Версия);
             decorators = DecoratorsFactory.createDecorators(this);
+            сервер.ИзмененыВременныеЗоны += сервер_ИзмененыВременныеЗоны;
         }
 
         protected override string строкаНастройки
@@ -161,7 +163,7 @@ namespace ВидеоКлиент.Imp
 
         public void УстановитьСкоростьВидеоПотока(VideoStreamSpeed speed)
         {
-            изменитьНастройку("stream", (int)speed);
+            изменитьНастройку("stream", speed.TimeGap);
         }
 
         public bool ПолучатьКадрыПоЗапросу
@@ -389,7 +391,7 @@ namespace ВидеоКлиент.Imp
         }
 
         public new IСерверПлеера Сервер { get { return сервер; } }
-        public override vi.ТипИсточникаEnum Категория { get { return vi.ТипИсточникаEnum.Видео; } }
+        public override vi.ТипИсточникаEnum Категория { get { return vi.ТипИсточникаEnum.video; } }
         public int Уровень_доступа { get { return сервер.Уровень_доступа; } }
 
         [Description("Права доступа")]
@@ -424,6 +426,7 @@ namespace ВидеоКлиент.Imp
             }
             else if (параметр == "nosignal" && value != "0")
             {
+                времяПотериСигнала = DateTime.Now;
                 if (ПотеряСигнала != null) ПотеряСигнала(this);
                 if (НарисоватьРамкуПоПотереСигнала != null) НарисоватьРамкуПоПотереСигнала(this);
             }
@@ -447,10 +450,32 @@ namespace ВидеоКлиент.Imp
             {
                 if (ОбновитьДетекторыВЯчейке != null) ОбновитьДетекторыВЯчейке(this);
             }
+            else if (параметр == "ptz.control.points" && точкиСоответствия != null)
+            {
+                точкиСоответствия.опознатьНастройку(параметр, value);
+            }
+            if (режимыРаботы != null)
+                foreach (var режим in режимыРаботы)
+                    if (режим.опознатьНастройку(параметр, value))
+                        break;
             права.опознатьНастройку(параметр, value);
             OnParameterChanged(настройка, value);
             Refresh();
             return true;
+        }
+
+        public override ОбъектНастройки найтиОбъектНастройки(string настройка, string значение)
+        {
+            if (!настройка.StartsWith(строкаНастройки))
+                return null;
+            string параметр = настройка.Remove(0, строкаНастройки.Length);
+            foreach (var режим in РежимыРаботы)
+            {
+                ОбъектНастройки объект = режим.найтиОбъектНастройки(параметр, значение);
+                if (объект != null)
+                    return объект;
+            }
+            return null;
         }
 
         /// <summary>The server's detector event for this camera (packetParser's event type).</summary>
@@ -461,6 +486,278 @@ namespace ВидеоКлиент.Imp
         }
 
         #endregion
+
+        #region плата, режимы работы
+
+        /// <summary>
+        /// Values of the input's "type" setting (the capture board behind it). The numbers are
+        /// this client's reading of the setting; no first-commit file names them.
+        /// </summary>
+        public const int ПлатаJPEG = 0, ПлатаPRO25 = 1, ПлатаHL = 2, ПлатаD7MJPEG = 3, ПлатаD7H264 = 4,
+            ПлатаDahua25 = 5, ПлатаDahuaNew = 6, ПлатаEvveDex = 7, ПлатаФантом = 8;
+
+        public virtual bool IsH264 { get { return ТипПлаты == ПлатаD7H264 || IsEvveDex || IsDahuaNew; } }
+        public virtual bool IsDahuaNew { get { return ТипПлаты == ПлатаDahuaNew; } }
+        public virtual bool IsEvveDex { get { return ТипПлаты == ПлатаEvveDex; } }
+        public bool IsD7PROasMJPEG { get { return IsD7MJPEG; } }
+        /// <summary>A phantom input: the server lets the user choose its source (board input or IP camera).</summary>
+        public bool IsPhantom { get { return ТипПлаты == ПлатаФантом; } }
+        public virtual bool IsXmRegChannel { get { return false; } }
+        public virtual bool IsDahuaChannel { get { return false; } }
+
+        [Description("Источник сигнала")]
+        [Category("Общие")]
+        [utils.Convertors.DisplayName("Источник")]
+        [TypeConverter(typeof(CamSourceTypeConverter))]
+        public CamSourceType CamSourceType
+        {
+            get { return (CamSourceType)получитьНастройкуInt("source", IsIP ? (int)CamSourceType.IP_камера : (int)CamSourceType.Аналоговый); }
+            set { изменитьНастройку("source", (int)value); }
+        }
+
+        private РежимРаботыВоВременнойЗоне[] режимыРаботы;
+
+        /// <summary>One work mode for each enabled time zone of the server, in the server's order.</summary>
+        [Browsable(false)]
+        public РежимРаботыВоВременнойЗоне[] РежимыРаботы
+        {
+            get { return режимыРаботы ?? (режимыРаботы = построитьРежимыРаботы()); }
+        }
+
+        private РежимРаботыВоВременнойЗоне[] построитьРежимыРаботы()
+        {
+            var режимы = new List<РежимРаботыВоВременнойЗоне>();
+            foreach (IВременнаяЗона зона in сервер.Временные_зоны)
+                if (зона.Включена)
+                    режимы.Add(создатьРежимРаботы(зона));
+            return режимы.ToArray();
+        }
+
+        /// <summary>The work mode of the input's board in a time zone.</summary>
+        protected virtual РежимРаботыВоВременнойЗоне создатьРежимРаботы(IВременнаяЗона зона)
+        {
+            var камера = this as КамераСоЗвуком;
+            if (камера != null)
+            {
+                switch (ТипПлаты)
+                {
+                    case ПлатаPRO25: return new РежимРаботыВоВременнойЗонеPRO25(камера, зона);
+                    case ПлатаHL: return new РежимРаботыВоВременнойЗонеHL(камера, зона);
+                    case ПлатаD7MJPEG: return new РежимРаботыВоВременнойЗонеD7MJPEG(камера, зона);
+                    case ПлатаDahua25: return new РежимРаботыВоВременнойЗонеDahua25(камера, зона);
+                    case ПлатаDahuaNew: return new РежимРаботыВоВременнойЗонеDahuaNew(камера, зона);
+                }
+            }
+            if (ТипПлаты == ПлатаJPEG)
+                return new РежимРаботыВоВременнойЗонеСЗоннымиДетекторами(this, зона);
+            return new РежимРаботыВоВременнойЗоне(this, зона);
+        }
+
+        /// <summary>The time zones changed: the work modes are built again on the next read.</summary>
+        private void сервер_ИзмененыВременныеЗоны(Сервер s)
+        {
+            режимыРаботы = null;
+            Refresh();
+        }
+
+        public bool РежимРедактированияБегунками { get; set; }
+
+        [Description("Яркость")]
+        [Category("Изображение")]
+        [utils.Convertors.DisplayName("Яркость")]
+        public int Яркость
+        {
+            get { return получитьНастройкуInt("brightness", 50); }
+            set { изменитьНастройку("brightness", value); }
+        }
+
+        [Description("Контраст")]
+        [Category("Изображение")]
+        [utils.Convertors.DisplayName("Контраст")]
+        public int Контраст
+        {
+            get { return получитьНастройкуInt("contrast", 50); }
+            set { изменитьНастройку("contrast", value); }
+        }
+
+        [Description("Цветность")]
+        [Category("Изображение")]
+        [utils.Convertors.DisplayName("Цветность")]
+        public int Цветность
+        {
+            get { return получитьНастройкуInt("color", 50); }
+            set { изменитьНастройку("color", value); }
+        }
+
+        [Description("Гребёнчатый фильтр (0..10)")]
+        [Category("Изображение")]
+        [utils.Convertors.DisplayName("Гребёнчатый фильтр")]
+        public int ГребёнчатыйФильтр
+        {
+            get { return получитьНастройкуInt("combfilter"); }
+            set { изменитьНастройку("combfilter", value); }
+        }
+
+        /// <summary>Boards that compress in hardware give the picture as it is: the acquisition mode is not adjustable.</summary>
+        public bool ПолучатьКартинкуНеРегулируется
+        {
+            get { return IsPRO25 || IsHLorD7 || IsH264; }
+        }
+
+        /// <summary>Asks the server for one frame (cameras that send frames on request only).</summary>
+        public void ЗапроситьОтдельныйКадр()
+        {
+            TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
+            if (client != null)
+                client.Subscribe();
+        }
+
+        #endregion
+
+        #region сигнал, тревоги
+
+        private DateTime времяПотериСигнала = DateTime.MinValue;
+        private ТипСобытияEnum уровеньТревоги = ТипСобытияEnum.НетСобытия;
+        private string звукТревоги;
+        private bool подписаныДляOrion;
+
+        public bool СигналПотерян
+        {
+            get { return получитьНастройкуInt("nosignal") != 0; }
+        }
+
+        /// <summary>When the server last told of the signal's loss.</summary>
+        public DateTime ВремяПолученияИнфцииОПотереСигнала
+        {
+            get { return времяПотериСигнала; }
+        }
+
+        /// <summary>The level the camera's alarms are raised at (НетСобытия: off).</summary>
+        public ТипСобытияEnum УровеньТревоги
+        {
+            get { return уровеньТревоги; }
+            set { уровеньТревоги = value; Refresh(); }
+        }
+
+        public string ЗвукТревоги { get { return звукТревоги; } }
+
+        /// <summary>The Orion link takes the camera's alarms: they are raised at the given level with the given sound.</summary>
+        public void ПодпискаНаТревогиДляOrion(ТипСобытияEnum уровень, string звук)
+        {
+            подписаныДляOrion = true;
+            звукТревоги = звук;
+            УровеньТревоги = уровень;
+        }
+
+        public void ОтпискаНаТревогиДляOrion()
+        {
+            подписаныДляOrion = false;
+            звукТревоги = null;
+            УровеньТревоги = ТипСобытияEnum.НетСобытия;
+        }
+
+        public bool ПодписанаДляOrion { get { return подписаныДляOrion; } }
+
+        public IНазванияЗонДетектора НазванияЗонДетектора
+        {
+            get { return названияЗонДетектора ?? (названияЗонДетектора = new НазванияЗонДетектора(this)); }
+        }
+        private НазванияЗонДетектора названияЗонДетектора;
+
+        #endregion
+
+        #region управляемая PTZ-камера
+
+        private ТочкиСоответствия точкиСоответствия;
+        private ПараметрыПоворотнойКамеры параметрыПоворотнойКамеры;
+        private Логика.ДиспетчерПодчинённойКамеры диспетчерПодчинённойКамеры;
+
+        public PTZ.ProtocolType PTZ_Протокол
+        {
+            get { return (PTZ.ProtocolType)получитьНастройкуInt("ptz.protocol"); }
+            set { изменитьНастройку("ptz.protocol", (int)value); }
+        }
+
+        /// <summary>The PTZ camera this camera steers (a marker; Empty: none).</summary>
+        public МаркерИсточника УправляемаяPTZКамера
+        {
+            get
+            {
+                МаркерИсточника маркер;
+                return МаркерИсточника.TryParse(получитьНастройку("ptz.slave.camera", ""), out маркер) ? маркер : МаркерИсточника.Empty;
+            }
+            set { изменитьНастройку("ptz.slave.camera", value == null ? "" : value.ToString()); }
+        }
+
+        public ТочкиСоответствия ТочкиСоответствияСPTZКамерой
+        {
+            get
+            {
+                if (точкиСоответствия == null)
+                {
+                    точкиСоответствия = new ТочкиСоответствия(this);
+                    точкиСоответствия.прочитатьТочки();
+                }
+                return точкиСоответствия;
+            }
+        }
+
+        [Description("Калибровка поворотной камеры")]
+        [Category("PTZ")]
+        [utils.Convertors.DisplayName("Параметры поворотной камеры")]
+        [Editor(typeof(utils.Editors.ПараметрыПоворотнойКамерыEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        public ПараметрыПоворотнойКамеры ПараметрыПоворотнойКамеры
+        {
+            get { return параметрыПоворотнойКамеры ?? (параметрыПоворотнойКамеры = new ПараметрыПоворотнойКамеры(this)); }
+        }
+
+        /// <summary>The steered camera may be used: it is another camera, the user may steer it and it is on.</summary>
+        public bool проверитьДоступностьУправляемойPTZКамеры(Видеовход управляемаяКамера)
+        {
+            if (управляемаяКамера == null || управляемаяКамера == this)
+                return false;
+            if (!управляемаяКамера.МожемУправлять)
+            {
+                сервер.LogSystem.log_добавитьСобытие(new Событие("Внимание! Нет прав на управление камерой \"" + управляемаяКамера + "\".",
+                    ТипСобытияEnum.ПредупреждениеВСистеме, управляемаяКамера.Маркер, null));
+                return false;
+            }
+            return управляемаяКамера.Состояние == ВклВыклType.Вкл;
+        }
+
+        /// <summary>
+        /// The calculator of the steered camera's position from this camera's picture: made again when
+        /// the steered camera's calibration changed; null while the points or the calibration are missing.
+        /// </summary>
+        public Логика.ДиспетчерПодчинённойКамеры получитьДиспетчерПодчинённойКамеры(Видеовход управляемаяКамера)
+        {
+            var калибровка = управляемаяКамера.ПараметрыПоворотнойКамеры.Калибровка;
+            if (диспетчерПодчинённойКамеры != null && диспетчерПодчинённойКамеры.КалибровкаСовпадает(калибровка))
+                return диспетчерПодчинённойКамеры;
+            if (диспетчерПодчинённойКамеры != null)
+            {
+                диспетчерПодчинённойКамеры.Dispose();
+                диспетчерПодчинённойКамеры = null;
+            }
+            try
+            {
+                диспетчерПодчинённойКамеры = new Логика.ДиспетчерПодчинённойКамеры(калибровка, ТочкиСоответствияСPTZКамерой, управляемаяКамера.PTZ_Протокол);
+            }
+            catch (Exception ex)
+            {
+                сервер.LogSystem.log_добавитьСобытие(new Событие(ex.Message, ТипСобытияEnum.ПредупреждениеВСистеме, Маркер, null));
+            }
+            return диспетчерПодчинённойКамеры;
+        }
+
+        #endregion
+
+        [БезопасностьМетода(ВидыПрав.Подключение | ВидыПрав.Проект)]
+        public void комманда_Выводить(object sender, EventArgs e)
+        {
+            if (ContextMenuCommander != null)
+                ContextMenuCommander.Выводить(this);
+        }
 
         public virtual void Dispose()
         {
