@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Editors;
-using utils;
 
 
 

@@ -478,6 +478,13 @@ namespace ВидеоКлиент.Imp
             return null;
         }
 
+        /// <summary>The detectors' settings or editing mode changed: the cell shows them again.</summary>
+        public void OnОбновитьДетекторыВЯчейке()
+        {
+            if (ОбновитьДетекторыВЯчейке != null)
+                ОбновитьДетекторыВЯчейке(this);
+        }
+
         /// <summary>The server's detector event for this camera (packetParser's event type).</summary>
         public void OnДетектор(packetParser.EEventType eventType)
         {

@@ -1,0 +1,15 @@
+namespace ВидеоКлиент.Imp
+{
+    /// <summary>The motion (pre-)detector of a camera in a time zone.</summary>
+    public class ДетекторДвижения : Детектор
+    {
+        public ДетекторДвижения(ДваДетектора дваДетектора) : base(дваДетектора)
+        {
+        }
+
+        protected override string префикс
+        {
+            get { return "preddet"; }
+        }
+    }
+}

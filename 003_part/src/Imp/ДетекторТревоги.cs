@@ -1,0 +1,15 @@
+namespace ВидеоКлиент.Imp
+{
+    /// <summary>The alarm detector of a camera in a time zone.</summary>
+    public class ДетекторТревоги : Детектор
+    {
+        public ДетекторТревоги(ДваДетектора дваДетектора) : base(дваДетектора)
+        {
+        }
+
+        protected override string префикс
+        {
+            get { return "det"; }
+        }
+    }
+}
