@@ -8,7 +8,7 @@ namespace ВидеоКлиент.Imp
     /// СменаНастроекДекомпрессора.
     /// </summary>
     [TypeConverter(typeof(ExpandableObjectConverter))]
-    public class НастройкаИзображенияКамеры
+    public class НастройкаИзображенияКамеры : IОбъектСоСтрокойНастройки
     {
         private readonly IВидеовход камера;
         private sbyte яркость;
@@ -41,6 +41,35 @@ namespace ВидеоКлиент.Imp
         {
             get { return гамма; }
             set { гамма = value; изменено(); }
+        }
+
+        /// <summary>The camera's own (board) brightness: the value a macro sets.</summary>
+        public int Яркость
+        {
+            get { return ((Видеовход)камера).Яркость; }
+            set { ((Видеовход)камера).Яркость = value; }
+        }
+
+        /// <summary>The camera's own (board) contrast: the value a macro sets.</summary>
+        public int Контраст
+        {
+            get { return ((Видеовход)камера).Контраст; }
+            set { ((Видеовход)камера).Контраст = value; }
+        }
+
+        string IОбъектСоСтрокойНастройки.ПолнаяСтрокаНастройки
+        {
+            get { return ((IОбъектСоСтрокойНастройки)камера).ПолнаяСтрокаНастройки; }
+        }
+
+        string IОбъектСоСтрокойНастройки.СтрокаПредставления
+        {
+            get { return камера.ToString(); }
+        }
+
+        IОбъектСоСтрокойНастройки IОбъектСоСтрокойНастройки.Parent
+        {
+            get { return камера as IОбъектСоСтрокойНастройки; }
         }
 
         private void изменено()
