@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace ВидеоКлиент
+namespace ВидеоКлиент.Imp
 {
     [System.ComponentModel.TypeConverter(typeof(ВидеоКлиент.utils.Convertors.НастройкиIPКамерыConverter<НастройкиAXIS>))]
     public class НастройкиAXIS : НастройкиIPКамеры
@@ -28,7 +28,7 @@ namespace ВидеоКлиент
 
         [System.ComponentModel.Browsable(false)]
         [System.ComponentModel.Description("Разрешение изображения, получаемого с камеры."), System.ComponentModel.Category("Изображение"), System.ComponentModel.DisplayName("Разрешение"), commonUtils.Порядок(0)]
-        [System.ComponentModel.TypeConverter(typeof(ВидеоКлиент.utils.Convertors.AXIS_Разрешение_Converter))]
+        [System.ComponentModel.TypeConverter(typeof(ВидеоКлиент.Imp.AXIS_Разрешение_Converter))]
         public string Разрешение
         {
             get { return разрешение; }

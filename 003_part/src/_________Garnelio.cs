@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.ComponentModel;
 
-namespace ВидеоКлиент
+namespace ВидеоКлиент.Imp
 {
     [TypeConverter(typeof(ВидеоКлиент.utils.Convertors.НастройкиGarnelioConverter))]
     public class НастройкиGarnelio : НастройкиIPКамеры

@@ -1,4 +1,4 @@
-namespace ВидеоКлиент
+namespace ВидеоКлиент.Imp
 {
     /// <summary>
     /// Base for per-make stream settings: holds the camera, parses its URL and writes a rebuilt URL

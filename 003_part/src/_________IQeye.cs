@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace ВидеоКлиент
+namespace ВидеоКлиент.Imp
 {
     [System.ComponentModel.TypeConverter(typeof(ВидеоКлиент.utils.Convertors.НастройкиIPКамерыConverter<НастройкиIQeye>))]
     public class НастройкиIQeye : НастройкиIPКамеры

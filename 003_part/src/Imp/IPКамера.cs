@@ -21,7 +21,7 @@ namespace ВидеоКлиент.Imp
     /// An IP camera slot of the server: a Видеовход whose source is a network camera of a model,
     /// reached over a protocol at an address, with its own account, PTZ and GPIO.
     /// </summary>
-    public partial class IPКамера : КамераСоЗвуком, IIPКамера
+    public partial class IPКамера : КамераСоЗвуком, IIPКамера, IIPCamSettings
     {
         private readonly УчётнаяЗаписьНаIPКамере учётнаяЗапись;
         private IPCameraGPIO gpio;
@@ -156,6 +156,313 @@ namespace ВидеоКлиент.Imp
         {
             get { return Enabled_IPPTZ.IsKindOfOnvif() ? (bool?)true : null; }
         }
+
+        #region IIPCamSettings
+
+        public ВерсияСервера Сервер_Версия
+        {
+            get { return сервер.Версия; }
+        }
+
+        /// <summary>The port the camera's detector (event) stream is taken from.</summary>
+        public int PortForDetector
+        {
+            get { return получитьНастройкуInt("port.detector"); }
+            set { изменитьНастройку("port.detector", value); }
+        }
+
+        public bool UseProxy
+        {
+            get { return получитьНастройкуBool("proxy"); }
+            set { изменитьНастройку("proxy", value); }
+        }
+
+        public bool UseTcp
+        {
+            get { return получитьНастройкуBool("rtsp.tcp"); }
+            set { изменитьНастройку("rtsp.tcp", value); }
+        }
+
+        public string OnvifEventsUrl
+        {
+            get { return получитьНастройку("onvif.events", string.Empty); }
+            set { изменитьНастройку("onvif.events", value ?? string.Empty); }
+        }
+
+        public DetectorNotifycation DetectorNotifycation
+        {
+            get { return (DetectorNotifycation)получитьНастройкуInt("detector.notification"); }
+            set { изменитьНастройку("detector.notification", (int)value); }
+        }
+
+        public int NumInPins
+        {
+            get { return получитьНастройкуInt("gpio.numinpins"); }
+            set { изменитьНастройку("gpio.numinpins", value); }
+        }
+
+        public int NumOutPins
+        {
+            get { return получитьНастройкуInt("gpio.numoutpins"); }
+            set { изменитьНастройку("gpio.numoutpins", value); }
+        }
+
+        public void ResetGPIO()
+        {
+            NumInPins = 0;
+            NumOutPins = 0;
+        }
+
+        public void ResetAudioCodecType()
+        {
+            стеретьНастройку("audio.codec");
+        }
+
+        public void ResetAudioSender()
+        {
+            стеретьНастройку("audio.sender");
+        }
+
+        private ВклВыклType детектор(string ключ)
+        {
+            return получитьНастройкуInt(ключ) == 1 ? ВклВыклType.Вкл : ВклВыклType.Выкл;
+        }
+
+        public ВклВыклType ДетекторRTSP
+        {
+            get { return детектор("detector.rtsp"); }
+            set { изменитьНастройку("detector.rtsp", (int)value); }
+        }
+
+        public ВклВыклType ДетекторDynacolor_HTTP
+        {
+            get { return детектор("detector.dynacolor"); }
+            set { изменитьНастройку("detector.dynacolor", (int)value); }
+        }
+
+        public ВклВыклType ДетекторEtrovision_HTTP
+        {
+            get { return детектор("detector.etrovision"); }
+            set { изменитьНастройку("detector.etrovision", (int)value); }
+        }
+
+        public ВклВыклType ДетекторGarnelio
+        {
+            get { return URL_Garnelio.Детектор ? ВклВыклType.Вкл : ВклВыклType.Выкл; }
+            set { URL_Garnelio.Детектор = value == ВклВыклType.Вкл; }
+        }
+
+        /// <summary>The camera's own ONVIF event detector (pull point).</summary>
+        public ВклВыклType OnvifDetector
+        {
+            get { return MediaType.IsOnvifPullPoint() ? ВклВыклType.Вкл : ВклВыклType.Выкл; }
+        }
+
+        private НастройкиAXIS urlAXIS;
+        private НастройкиIQeye urlIQeye;
+        private НастройкиGarnelio urlGarnelio;
+
+        /// <summary>The URL read as an AXIS stream's parameters.</summary>
+        public НастройкиAXIS URL_AXIS
+        {
+            get { return urlAXIS ?? (urlAXIS = new НастройкиAXIS(this)); }
+        }
+
+        public НастройкиIQeye URL_IQeye
+        {
+            get { return urlIQeye ?? (urlIQeye = new НастройкиIQeye(this)); }
+        }
+
+        public НастройкиGarnelio URL_Garnelio
+        {
+            get { return urlGarnelio ?? (urlGarnelio = new НастройкиGarnelio(this)); }
+        }
+
+        /// <summary>Drops the URL readings of the other makes: they are read from the URL again when asked.</summary>
+        public void ResetURLsExcept(НастройкиIPКамеры оставить)
+        {
+            if (!ReferenceEquals(urlAXIS, оставить)) urlAXIS = null;
+            if (!ReferenceEquals(urlIQeye, оставить)) urlIQeye = null;
+            if (!ReferenceEquals(urlGarnelio, оставить)) urlGarnelio = null;
+        }
+
+        /// <summary>Writes the media type and the PTZ channel together (PTZ over the camera's own media type or apart).</summary>
+        public void SetIpPtzInternal(vi.IPCamMediaType mediaType, vi.IPCamMediaType ipPtz)
+        {
+            MediaType = mediaType;
+            изменитьНастройку("ptz.ip", (int)ipPtz);
+        }
+
+        private vi.IPCamMediaType установитьТип(vi.IPCamMediaType тип)
+        {
+            MediaType = тип;
+            return тип;
+        }
+
+        /// <summary>RTSP: the model's own media type carries the detector; without it the plain H.264 stream.</summary>
+        public void updateMediaTypeForRTSP(vi.IPCamModelType model, IPCamProtocolType protocol, bool detectorEnabled, out vi.IPCamMediaType newMediaType)
+        {
+            var описание = описаниеМодели(model);
+            newMediaType = установитьТип(detectorEnabled && описание != null && описание.MediaType.HasValue
+                ? описание.MediaType.Value : vi.IPCamMediaType.RTSP_H264);
+        }
+
+        /// <summary>HTTP: the model's MJPEG media type carries the detector; without it plain MJPEG.</summary>
+        public void updateMediaTypeForHTTP(vi.IPCamModelType model, IPCamProtocolType protocol, bool detectorEnabled, out vi.IPCamMediaType newMediaType)
+        {
+            var описание = описаниеМодели(model);
+            vi.IPCamMediaType? сДетектором = описание == null ? null : описание.MediaTypeMJPEG ?? описание.MediaType;
+            newMediaType = установитьТип(detectorEnabled && сДетектором.HasValue ? сДетектором.Value : vi.IPCamMediaType.MJpeg);
+        }
+
+        public void updateMediaTypeForAXIS_HTTP(vi.IPCamModelType model, IPCamProtocolType protocol, ВклВыклType звук, bool detectorEnabled, out vi.IPCamMediaType newMediaType)
+        {
+            bool соЗвуком = звук == ВклВыклType.Вкл;
+            newMediaType = установитьТип(detectorEnabled
+                ? (соЗвуком ? vi.IPCamMediaType.AXIS_DET_AUDIO : vi.IPCamMediaType.AXIS_DET)
+                : (соЗвуком ? vi.IPCamMediaType.AXIS_AUDIO : vi.IPCamMediaType.MJpeg));
+        }
+
+        public void updateMediaTypeForDynacolorHTTP(vi.IPCamModelType model, bool detectorEnabled, out vi.IPCamMediaType newMediaType)
+        {
+            newMediaType = установитьТип(detectorEnabled ? vi.IPCamMediaType.Dynacolor_mgpeg_DET : vi.IPCamMediaType.MJpeg);
+        }
+
+        public void updateMediaTypeForEtrovisionHTTP(vi.IPCamModelType model, bool detectorEnabled, out vi.IPCamMediaType newMediaType)
+        {
+            newMediaType = установитьТип(detectorEnabled ? vi.IPCamMediaType.Etrovision_MJPEG_DET : vi.IPCamMediaType.MJpeg);
+        }
+
+        public void updateMediaTypeForBewardN_HTTP(vi.IPCamModelType model, bool detectorEnabled, out vi.IPCamMediaType newMediaType)
+        {
+            newMediaType = установитьТип(detectorEnabled ? vi.IPCamMediaType.BEVARD_N_MJPEG_DET : vi.IPCamMediaType.MJpeg);
+        }
+
+        private IPCamDescription описаниеМодели(vi.IPCamModelType model)
+        {
+            var список = сервер.СистемныеОбъекты.IPCamDescriptions;
+            return список != null ? список[model] : null;
+        }
+
+        #endregion
+
+        #region модель, подключение
+
+        public override bool IsXmRegChannel { get { return vi.IPCamModelHelper.IsXMRegChannel(Model); } }
+        public override bool IsDahuaChannel { get { return vi.IPCamModelHelper.IsDahuaChannel(Model); } }
+        public bool IsHik892 { get { return IPCamAliases.AliasesEqual(Model, vi.IPCamModelType.HikVision_892); } }
+        public bool IsTVTIntercom { get { return MediaType == vi.IPCamMediaType.TVTIntercom; } }
+        public bool IsOnvifPTZ { get { return Enabled_IPPTZ.IsOnvifPTZ(); } }
+
+        /// <summary>Two-way sound of an intercom (the client's sound goes back to the camera).</summary>
+        public ВклВыклType IsBidirectionalAudioEnabled
+        {
+            get { return получитьНастройкуInt("audio.backchannel") == 1 ? ВклВыклType.Вкл : ВклВыклType.Выкл; }
+            set { изменитьНастройку("audio.backchannel", (int)value); }
+        }
+
+        public bool ПоддерживаемПрокси
+        {
+            get { return vi.IPCamModelHelper.CanUseProxy(Model, Протокол, Description); }
+        }
+
+        public bool ПоддерживаемАвторизацию
+        {
+            get { return Протокол == IPCamProtocolType.HTTP || Протокол == IPCamProtocolType.RTSP; }
+        }
+
+        /// <summary>The server reports the camera connected ("connected").</summary>
+        public bool Connected
+        {
+            get { return получитьНастройкуBool("connected"); }
+        }
+
+        /// <summary>The server's last attempt to reach the camera failed ("connect.error").</summary>
+        public bool ConnectError
+        {
+            get { return получитьНастройкуInt("connect.error") != 0; }
+        }
+
+        /// <summary>The user may switch the camera on and off (a registrator's channels follow the registrator).</summary>
+        public bool StateChangeAvailable
+        {
+            get { return !IsXmRegChannel && !IsDahuaChannel && МожемНастраивать; }
+        }
+
+        public ResolutionStrategyType ResolutionStrategy
+        {
+            get { return (ResolutionStrategyType)получитьНастройкуInt("resolution.strategy"); }
+            set { изменитьНастройку("resolution.strategy", (int)value); }
+        }
+
+        public ManyDeltaMode ManyDeltaForUI
+        {
+            get { return (ManyDeltaMode)получитьНастройкуInt("manydelta"); }
+            set { изменитьНастройку("manydelta", (int)value); }
+        }
+
+        /// <summary>View the camera's main stream (PTZ by mouse needs the full picture).</summary>
+        public void УстановитьМаксимальноеРазрешениеПросмотра()
+        {
+            var client = сервер.найтиВидеоКлиента(порядковыйНомер);
+            if (client != null)
+                client.ReceiveSubstream(false);
+        }
+
+        /// <summary>The stream that fits the cell: the substream unless the strategy or a large cell asks for the main one.</summary>
+        public void УстановитьРазрешениеПросмотра(System.Drawing.Size размерЯчейки)
+        {
+            var client = сервер.найтиВидеоКлиента(порядковыйНомер);
+            if (client == null) return;
+            bool substream;
+            switch (ResolutionStrategy)
+            {
+                case ResolutionStrategyType.Всегда_высокое: substream = false; break;
+                case ResolutionStrategyType.Всегда_низкое: substream = true; break;
+                default: substream = размерЯчейки.Width < 640 && размерЯчейки.Height < 480; break;
+            }
+            client.ReceiveSubstream(substream);
+        }
+
+        /// <summary>An analytics event of the camera's channel starts a detector event of the camera.</summary>
+        public void CheckAnalitycsEvent(VideoAnalyticsEvent ev)
+        {
+            if (ev != null && ev.IsStart)
+                OnДетектор(packetParser.EEventType.etAnalitics);
+        }
+
+        private НастройкиAMC настройкиAMC;
+
+        /// <summary>The AXIS Media Control (the camera's own PTZ page) settings of the camera.</summary>
+        public НастройкиAMC Настройки_AXIS_Media_Control
+        {
+            get { return настройкиAMC ?? (настройкиAMC = new НастройкиAMC(this)); }
+        }
+
+        /// <summary>The address and the PTZ account the AXIS Media Control logs in with.</summary>
+        [System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
+        public class НастройкиAMC
+        {
+            private readonly IPКамера камера;
+            private readonly УчётнаяЗаписьAXIS_PTZ учётнаяЗапись;
+
+            public НастройкиAMC(IPКамера камера)
+            {
+                this.камера = камера;
+                учётнаяЗапись = new УчётнаяЗаписьAXIS_PTZ(камера);
+            }
+
+            [System.ComponentModel.Browsable(false)]
+            public IPКамера Камера { get { return камера; } }
+
+            public string IP { get { return камера.IP; } }
+
+            public УчётнаяЗаписьAXIS_PTZ УчётнаяЗаписьAXIS_PTZ { get { return учётнаяЗапись; } }
+
+            public override string ToString() { return IP; }
+        }
+
+        #endregion
 
         public override bool опознатьНастройку(string настройка, string value)
         {

@@ -5,6 +5,7 @@
 // КамераСоЗвуком.ЗвукВПлеереВКамере(звук, камера)) waits for ЗвукВПлеере, which exists nowhere;
 // ФильтрКамеры and СостояниеЗвука (callers read them on the camera).
 using vi;
+using ВидеоКлиент.utils;
 
 namespace ВидеоКлиент.Imp
 {
@@ -26,6 +27,13 @@ namespace ВидеоКлиент.Imp
         IАудиоустройство IКамераСоЗвуком.Аудиовход
         {
             get { return аудиовход; }
+        }
+
+        /// <summary>The camera's sound is taken (its sound input is on).</summary>
+        public virtual ВклВыклType СостояниеЗвука
+        {
+            get { return аудиовход.Состояние; }
+            set { аудиовход.Состояние = value; }
         }
 
         public virtual bool ПоддерживаемЗвук
