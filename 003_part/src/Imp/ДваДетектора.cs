@@ -17,12 +17,55 @@ namespace ВидеоКлиент.Imp
         protected Детектор детекторДвижения;
         protected Детектор детекторТревоги;
         private РисованиеСвязка рисование;
+        private byte[] маска = new byte[Clients.TControlClient.РАЗМЕР_МАСКИ_ДЕТЕКТОРА];
+        private bool маскаЗапрошена;
 
         protected ДваДетектора(Видеовход камера, IВременнаяЗона временная_зона)
         {
             this.камера = камера;
             this.временная_зона = временная_зона;
             создатьДетекторы();
+            var сервер = камера.Сервер as Сервер;
+            if (сервер != null)
+                сервер.ПолучилиДанныеДетектора += сервер_ПолучилиДанныеДетектора;
+        }
+
+        /// <summary>
+        /// The server's detector mask of the camera in this zone (a byte a cell); asked of the
+        /// server on first read, kept up to date by its answers.
+        /// </summary>
+        [Browsable(false)]
+        public byte[] Маска
+        {
+            get
+            {
+                if (!маскаЗапрошена)
+                {
+                    маскаЗапрошена = true;
+                    var сервер = камера.Сервер as Сервер;
+                    if (сервер != null)
+                        сервер.соединение.получитьДанныеДекодера(камера.ПорядковыйНомер, временная_зона.ПорядковыйНомер);
+                }
+                return маска;
+            }
+        }
+
+        /// <summary>Sends a new mask of the camera in this zone to the server.</summary>
+        internal void записатьМаску(byte[] новая)
+        {
+            маска = новая;
+            var сервер = камера.Сервер as Сервер;
+            if (сервер != null)
+                сервер.установитьДанныеДекодера(камера.ПорядковыйНомер, временная_зона.ПорядковыйНомер, новая);
+            камера.OnОбновитьДетекторыВЯчейке();
+        }
+
+        private void сервер_ПолучилиДанныеДетектора(byte camno, byte timezone, byte[] mask)
+        {
+            if (camno != камера.ПорядковыйНомер || timezone != временная_зона.ПорядковыйНомер || mask == null)
+                return;
+            маска = mask;
+            камера.OnОбновитьДетекторыВЯчейке();
         }
 
         [Browsable(false)]

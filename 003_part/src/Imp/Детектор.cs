@@ -5,12 +5,12 @@ using System.Linq;
 namespace ВидеоКлиент.Imp
 {
     /// <summary>
-    /// One detector (motion or alarm) of a camera in a time zone: its sensitivity and its field, a
-    /// mask of РАЗМЕР_ЗОНЫ rows (one int a row, a bit a column, as the video cell's
-    /// Get/SetDetectorMask read them). Settings are the camera's "[префикс]level.[зона]" and
-    /// "[префикс]mask.[зона]" (the mask as comma-separated row ints); the prefix is "det" for the
-    /// alarm detector and "preddet" for the motion detector, as the recording mode names them
-    /// (detskip/preddetskip).
+    /// One detector (motion or alarm) of a camera in a time zone: its sensitivity (the camera's
+    /// setting "[префикс]level.[зона]", "det" for the alarm detector and "preddet" for the motion
+    /// one, as the recording mode names them: detskip/preddetskip) and its field. The field is the
+    /// server's detector mask of the camera and zone (ДваДетектора.Маска: a byte a cell, 0x80 the
+    /// alarm detector, 0x40 the motion one); Область gives it as РАЗМЕР_ЗОНЫ row masks (an int a
+    /// row, a bit a column), as the video cell's Get/SetDetectorMask read them.
     /// </summary>
     public abstract class Детектор
     {
@@ -42,8 +42,16 @@ namespace ВидеоКлиент.Imp
 
         public bool ЭтоКлюч(string настройка)
         {
-            return настройка.StartsWith(ключ("level")) || настройка.StartsWith(ключ("mask"));
+            return настройка.StartsWith(ключ("level"));
         }
+
+        /// <summary>The bit of a mask cell this detector owns (0x80 alarm, 0x40 motion).</summary>
+        protected abstract byte бит { get; }
+
+        /// <summary>Columns of the detector field (the cell's DetectorZonesX).</summary>
+        public const int КОЛОНОК = 24;
+
+        private int[] областьРегистратора;
 
         /// <summary>Sensitivity, 0..100 %.</summary>
         public virtual int Чувствительность
@@ -64,22 +72,39 @@ namespace ВидеоКлиент.Imp
             }
         }
 
-        /// <summary>The detector field: РАЗМЕР_ЗОНЫ row masks.</summary>
+        /// <summary>The detector field: РАЗМЕР_ЗОНЫ row masks (a recorder's grid: one entry a cell).</summary>
         [Browsable(false)]
         public int[] Область
         {
             get
             {
-                int[] область = new int[длинаОбласти];
-                string[] строки = дваДетектора.Видеовход.получитьНастройку(ключ("mask"), "").Split(',');
-                for (int i = 0; i < длинаОбласти && i < строки.Length; i++)
-                    int.TryParse(строки[i], out область[i]);
+                if (длинаОбласти != РАЗМЕР_ЗОНЫ)
+                    return (int[])(областьРегистратора ?? (областьРегистратора = new int[длинаОбласти])).Clone();
+                byte[] маска = дваДетектора.Маска;
+                int[] область = new int[РАЗМЕР_ЗОНЫ];
+                for (int i = 0; i < РАЗМЕР_ЗОНЫ; i++)
+                    for (int j = 0; j < КОЛОНОК; j++)
+                        if ((маска[i * КОЛОНОК + j] & бит) != 0)
+                            область[i] |= 1 << (КОЛОНОК - 1 - j);
                 return область;
             }
             set
             {
                 int[] область = value ?? new int[длинаОбласти];
-                дваДетектора.Видеовход.изменитьНастройку(ключ("mask"), string.Join(",", область.Select(x => x.ToString()).ToArray()));
+                if (длинаОбласти != РАЗМЕР_ЗОНЫ)
+                {
+                    областьРегистратора = (int[])область.Clone();
+                    return;
+                }
+                byte[] маска = (byte[])дваДетектора.Маска.Clone();
+                for (int i = 0; i < РАЗМЕР_ЗОНЫ; i++)
+                    for (int j = 0; j < КОЛОНОК; j++)
+                    {
+                        int k = i * КОЛОНОК + j;
+                        bool есть = i < область.Length && (область[i] & (1 << (КОЛОНОК - 1 - j))) != 0;
+                        маска[k] = (byte)(есть ? маска[k] | бит : маска[k] & ~бит);
+                    }
+                дваДетектора.записатьМаску(маска);
             }
         }
 
@@ -90,6 +115,7 @@ namespace ВидеоКлиент.Imp
         public void ChangeMaskSize(int cols, int rows)
         {
             длинаОбласти = cols * rows;
+            областьРегистратора = null;
         }
 
         /// <summary>Fills (every bit of every row) or clears the whole field.</summary>
@@ -98,7 +124,7 @@ namespace ВидеоКлиент.Imp
             int[] область = new int[длинаОбласти];
             if (заполнить)
                 for (int i = 0; i < длинаОбласти; i++)
-                    область[i] = -1;
+                    область[i] = длинаОбласти == РАЗМЕР_ЗОНЫ ? (1 << КОЛОНОК) - 1 : 1;
             Область = область;
         }
 

@@ -7,6 +7,11 @@ namespace ВидеоКлиент.Imp
         {
         }
 
+        protected override byte бит
+        {
+            get { return 0x80; }
+        }
+
         protected override string префикс
         {
             get { return "det"; }
