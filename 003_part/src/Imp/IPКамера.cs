@@ -431,6 +431,22 @@ namespace ВидеоКлиент.Imp
                 OnДетектор(packetParser.EEventType.etAnalitics);
         }
 
+        private ПараметрыGarnelioImp параметрыGarnelio;
+
+        /// <summary>The parameters of a Garnelio camera (the settings panel).</summary>
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Параметры камеры")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.ПараметрыGarnelioEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        public ПараметрыGarnelioImp ПараметрыGarnelio
+        {
+            get { return параметрыGarnelio ?? (параметрыGarnelio = new ПараметрыGarnelioImp(this)); }
+        }
+
+        public delegate void ConnectedStateChangedHandler(IPКамера камера, bool connected, bool connectedError);
+
+        /// <summary>The server's "connected"/"connect.error" of the camera changed.</summary>
+        public event ConnectedStateChangedHandler ConnectedStateChanged;
+
         private НастройкиAMC настройкиAMC;
 
         /// <summary>The AXIS Media Control (the camera's own PTZ page) settings of the camera.</summary>
@@ -470,6 +486,11 @@ namespace ВидеоКлиент.Imp
                 return false;
             if (gpio != null)
                 gpio.опознатьНастройку(настройка, value);
+            string параметр = настройка.Substring(строкаНастройки.Length);
+            if (параметрыGarnelio != null)
+                параметрыGarnelio.опознатьНастройку(параметр, value);
+            if ((параметр == "connected" || параметр == "connect.error") && ConnectedStateChanged != null)
+                ConnectedStateChanged(this, Connected, ConnectError);
             return true;
         }
     }
