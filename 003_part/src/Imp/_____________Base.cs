@@ -64,6 +64,15 @@ namespace ВидеоКлиент.Imp
             return настройка == строкаИмени || настройка == строкаПароля;
         }
 
+        /// <summary>Writes the setting, or erases it when the value is empty.</summary>
+        protected void ИзменитьНастройкуИлиУдалитьЕслиEmpty(string настройка, string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                стеретьНастройку(настройка);
+            else
+                изменитьНастройку(настройка, value);
+        }
+
         public void СтеретьНастройки()
         {
             стеретьНастройку(строкаИмени);

@@ -390,7 +390,7 @@ namespace ВидеоКлиент.Imp
                 _управлениеОтображением.фабрикаОтображений.ИзменениеСвойствОбъекта(this, String.Empty);
         }
 
-        public new IСерверПлеера Сервер { get { return сервер; } }
+        public new Сервер Сервер { get { return сервер; } }
         public override vi.ТипИсточникаEnum Категория { get { return vi.ТипИсточникаEnum.video; } }
         public int Уровень_доступа { get { return сервер.Уровень_доступа; } }
 
@@ -758,6 +758,12 @@ namespace ВидеоКлиент.Imp
         }
 
         #endregion
+
+        /// <summary>The cell that shows this camera (null if none does).</summary>
+        public IVideoCell найтиСоответствующуюЯчейку(Cells.VideoPanelsManager videoPanelsManager)
+        {
+            return Helpers.найтиСоответствующуюЯчейку(this, videoPanelsManager);
+        }
 
         [БезопасностьМетода(ВидыПрав.Подключение | ВидыПрав.Проект)]
         public void комманда_Выводить(object sender, EventArgs e)
