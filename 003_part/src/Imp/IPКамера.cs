@@ -74,17 +74,22 @@ namespace ВидеоКлиент.Imp
             }
         }
 
-        public string IP
+        /// <summary>The camera's address (0.0.0.0 while none is set).</summary>
+        public System.Net.IPAddress IP
         {
-            get { return получитьНастройку("ip", string.Empty); }
-            set { изменитьНастройку("ip", value); }
+            get
+            {
+                System.Net.IPAddress адрес;
+                return System.Net.IPAddress.TryParse(получитьНастройку("ip", string.Empty), out адрес) ? адрес : System.Net.IPAddress.Any;
+            }
+            set { изменитьНастройку("ip", value == null ? string.Empty : value.ToString()); }
         }
 
-        /// <summary>Sets the address as given, with no name resolution (registrator channels).</summary>
-        public string IPDirectly
+        /// <summary>Sets the address as given, with no name resolution (registrator channels, ONVIF search).</summary>
+        public System.Net.IPAddress IPDirectly
         {
             get { return IP; }
-            set { изменитьНастройку("ip", value); }
+            set { изменитьНастройку("ip", value == null ? string.Empty : value.ToString()); }
         }
 
         public int Port
@@ -431,6 +436,24 @@ namespace ВидеоКлиент.Imp
                 OnДетектор(packetParser.EEventType.etAnalitics);
         }
 
+        private OnvifCameraDispatcher onvifCameraDispatcher;
+
+        public OnvifCameraDispatcher OnvifCameraDispatcher
+        {
+            get { return onvifCameraDispatcher ?? (onvifCameraDispatcher = new OnvifCameraDispatcher(this)); }
+        }
+
+        /// <summary>The ONVIF camera settings changed the camera's address or ports (RTSP, HTTP/ONVIF).</summary>
+        public void ChangeActiveCameraSettings(System.Net.IPAddress ip, int? portRTSP, int? portHTTP)
+        {
+            if (ip != null)
+                IPDirectly = ip;
+            if (portRTSP.HasValue)
+                PortRTSP = portRTSP.Value;
+            if (portHTTP.HasValue)
+                PortOnvif = portHTTP.Value;
+        }
+
         private ПараметрыGarnelioImp параметрыGarnelio;
 
         /// <summary>The parameters of a Garnelio camera (the settings panel).</summary>
@@ -471,7 +494,7 @@ namespace ВидеоКлиент.Imp
             [System.ComponentModel.Browsable(false)]
             public IPКамера Камера { get { return камера; } }
 
-            public string IP { get { return камера.IP; } }
+            public string IP { get { return камера.IP.ToString(); } }
 
             public УчётнаяЗаписьAXIS_PTZ УчётнаяЗаписьAXIS_PTZ { get { return учётнаяЗапись; } }
 
