@@ -142,7 +142,7 @@ namespace ВидеоКлиент.Imp.Hardware
                 return;
             }
             // With no pins at all, both flags stay true and the result is "all".
-            _setФильтр(allVisible ? ФильтрСложныйEnum.Всё : ФильтрСложныйEnum.Никакие);
+            _setФильтр(allVisible ? ФильтрСложныйEnum.Всё : ФильтрСложныйEnum.Ничего);
         }
 
         public override void сброситьСостояние()

@@ -24,7 +24,7 @@ namespace ВидеоКлиент.Imp.Hardware
         IШлейф IВэрс.this[int index]
         {
             // A missing loop gives null from the live indexer, so ОбъектВПлеере would throw here.
-            get { return (IШлейф)вэрс[index].ОбъектВПлеере; }
+            get { return (IШлейф)((IОбъектВДереве)вэрс[index]).ОбъектВПлеере; }
         }
 
         public override string ToString()
@@ -109,7 +109,7 @@ namespace ВидеоКлиент.Imp.Hardware
                 Фильтр = ФильтрСложныйEnum.Выбранные;
                 return;
             }
-            _setФильтр(allVisible ? ФильтрСложныйEnum.Всё : ФильтрСложныйEnum.Никакие);
+            _setФильтр(allVisible ? ФильтрСложныйEnum.Всё : ФильтрСложныйEnum.Ничего);
         }
         public override void сброситьСостояние()
         {
@@ -142,7 +142,7 @@ namespace ВидеоКлиент.Imp.Hardware
             {
                 var result = new ГруппаШлейфовВПлеере[вэрс.ГруппаШлейфов.Length];
                 for (int i = 0; i < вэрс.ГруппаШлейфов.Length; i++)
-                    result[i] = (ГруппаШлейфовВПлеере)вэрс.ГруппаШлейфов[i].ОбъектВПлеере;
+                    result[i] = (ГруппаШлейфовВПлеере)((IОбъектВДереве)вэрс.ГруппаШлейфов[i]).ОбъектВПлеере;
                 return result;
             }
         }
