@@ -16,5 +16,7 @@ namespace ВидеоКлиент.Imp
         void GetDayList(int dayIndex);
         void Rewind(int timepos);
         event Action<uint> TimeChanged;
+        event ChangePlayDirectionHandler ChangePlayDirection;
+        bool ReadyToPlay { get; }
     }
 }

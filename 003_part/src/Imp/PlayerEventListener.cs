@@ -148,7 +148,7 @@ namespace ВидеоКлиент.Imp
             stop(this, false);
             Rewind(e.NewValue);
             Play(direction);
-            БудемВоспроизводитьЗвук(-1, EPacketType.Unknown);
+            БудемВоспроизводитьЗвук(-1, EPacketType.ptNone);
             отброситьЗвук = false;
             звук_ClearBuffer(false);
         }
@@ -157,7 +157,7 @@ namespace ВидеоКлиент.Imp
             // 3 means normal forward playback, -3 reverse; magnitudes 1 and 2 are single-frame and
             // one-second steps.
             Play(3);
-            БудемВоспроизводитьЗвук(-1, EPacketType.Unknown);
+            БудемВоспроизводитьЗвук(-1, EPacketType.ptNone);
             отброситьЗвук = false;
             звук_ClearBuffer(false);
         }
@@ -302,7 +302,7 @@ namespace ВидеоКлиент.Imp
             using (ReadLock.Lock(players_SyncRoot))
                 foreach (IPlayer 
                     iPlayer in _players)
-                    if (iPlayer.СостояниеПлеера != СостояниеПлеераEnum.Остановлен)
+                    if (iPlayer.СостояниеПлеера != СостояниеПлеераEnum.Stop)
                     {
                         stop = false;
                         break;
@@ -357,7 +357,7 @@ namespace ВидеоКлиент.Imp
                 if (Contains(плеер))
                     return;
                 AddPlayer(плеер);
-                плеер.OnPlayerPosCallback += new OnPosCallback(player_OnPlayerPosCallback);
+                ((IPlayer)плеер).OnPlayerPosCallback += new OnPosCallback(player_OnPlayerPosCallback);
                 // Binds the Invoke of the delegate current at this moment; handlers added to this
                 // hub's event later are not reached, and a null event throws here.
                 плеер.ПолучениеСпискаЗаписейДня += ПолучениеСпискаЗаписейДня.Invoke;
@@ -376,7 +376,7 @@ namespace ВидеоКлиент.Imp
                 if (!Contains(плеер))
                     return;
                 RemovePlayer(плеер);
-                плеер.OnPlayerPosCallback -= new OnPosCallback(player_OnPlayerPosCallback);
+                ((IPlayer)плеер).OnPlayerPosCallback -= new OnPosCallback(player_OnPlayerPosCallback);
                 // Removal matches by delegate, so the hub's events must hold the same handlers as
                 // when Add ran, or the unsubscribe has no effect.
                 плеер.ПолучениеСпискаЗаписейДня -= ПолучениеСпискаЗаписейДня.Invoke;

@@ -13,6 +13,7 @@ using packetParser;
 using vi;
 using ВидеоКлиент.Imp.Hardware;
 using ВидеоКлиент.utils;
+using ВидеоКлиент.utils.Convertors;
 
 namespace ВидеоКлиент.Imp
 {
@@ -47,6 +48,14 @@ namespace ВидеоКлиент.Imp
         IPlayer IПлеер._Player
         {
             get { return player; }
+        }
+
+        /// <summary>
+        /// The connection's player channel as a stream client (033's TPlayer is one).
+        /// </summary>
+        public TClient TClient
+        {
+            get { return player as TClient; }
         }
 
         #region IPlayer: the connection's player channel
