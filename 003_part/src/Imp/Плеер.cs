@@ -212,7 +212,7 @@ namespace ВидеоКлиент.Imp
 
         #region экспорт и квоты
 
-        [Description("Папка, в которую выгружается архив"), Category("Экспорт"), DisplayName("Путь экспорта")]
+        [Description("Папка, в которую выгружается архив"), Category("Экспорт"), System.ComponentModel.DisplayName("Путь экспорта")]
         public PathString ПутьЭкспорта
         {
             get { return путьЭкспорта; }
