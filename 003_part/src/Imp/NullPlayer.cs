@@ -184,7 +184,7 @@ namespace ВидеоКлиент.Imp
 
         public СостояниеПлеераEnum СостояниеПлеера
         {
-            get { return СостояниеПлеераEnum.Остановлен; }
+            get { return СостояниеПлеераEnum.Stop; }
             set { }
         }
 

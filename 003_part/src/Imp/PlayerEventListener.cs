@@ -103,6 +103,18 @@ namespace ВидеоКлиент.Imp
             }
         }
 
+        /// <summary>
+        /// How many players are driven (the export panel needs at least one).
+        /// </summary>
+        public int Count
+        {
+            get
+            {
+                using (ReadLock.Lock(players_SyncRoot))
+                    return _players.Count;
+            }
+        }
+
         public IПлеер найтиПлеер(Host host)
         {
             using (ReadLock.Lock(players_SyncRoot))

@@ -424,7 +424,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		{
 			if (controller==null) return;
 			int hash = controller.StateHash;
-			IPlayer плеер = ((IСерверПлеера)IODevicesВПлеере.Сервер).Плеер;
+			Clients.IPlayer плеер = ((IСерверПлеера)IODevicesВПлеере.Сервер).Плеер;
 			// A lost controller raises only Lost. Contact states are not touched, because values
 			// read from a lost module would be stale.
 			if (controller.isLost) {
