@@ -87,12 +87,12 @@ namespace ВидеоКлиент.Imp.Hardware
                 if (value != ФильтрСложныйEnum.Выбранные)
                     установитьФильтрПодчинённыхОбъектов((ФильтрПростойEnum)value);
                 IODevicesВПлеере.ВызватьOnСменаФильтра(this);
-                ((IОбъектСоСложнымФильтром)IODevicesВПлеере).SlaveChanged(this);
             }
         }
 
         /// <summary>
-        /// Sets the controller's own filter without touching its pins or loops.
+        /// Sets the controller's own filter without touching its pins or loops; the switch
+        /// recomputes its filter from its controllers and contacts.
         /// </summary>
         protected void _setФильтр(ФильтрСложныйEnum value)
         {
@@ -101,6 +101,7 @@ namespace ВидеоКлиент.Imp.Hardware
             фильтр = value;
             if (СменаФильтра != null)
                 СменаФильтра(this);
+            ((IОбъектСоСложнымФильтром)IODevicesВПлеере).SlaveChanged(this);
             Refresh();
         }
 

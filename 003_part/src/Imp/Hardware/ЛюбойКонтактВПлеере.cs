@@ -47,6 +47,7 @@ namespace ВидеоКлиент.Imp.Hardware
                     СменаФильтра(this);
                 if (ХозяинСФильтром != null)
                     ХозяинСФильтром.SlaveChanged(this);
+                IODevicesВПлеере.ВызватьOnСменаФильтра(this);
                 Refresh();
             }
         }
