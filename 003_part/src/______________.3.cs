@@ -282,7 +282,7 @@ namespace ВидеоКлиент
 		/// the player is recorded once for the date request.
 		/// </summary>
 		private void привязатьсяККамере(ВидеоКлиент.Imp.ВидеоВПлеере камера) {
-			if(ВидеоКлиент.Imp.ВидеоВПлеере.ФильтрКамеры.Выключен != камера.ФильтрКамеры && !ужеПодключённыеКамеры.Contains(камера)) {
+			if(ВидеоКлиент.utils.ФильтрКамерыEnum.Ничего != камера.ФильтрКамеры && !ужеПодключённыеКамеры.Contains(камера)) {
 				ВидеоКлиент.Imp.IПлеер pl=камера.Сервер.Плеер;
 				// Only a player not yet in the listener gets the connect handler and is added; an
 				// already listened player must instead be reconnected below.
@@ -346,7 +346,7 @@ namespace ВидеоКлиент
 		/// record the player once.
 		/// </summary>
 		private void привязатьсяКЗвуку(ВидеоКлиент.Imp.ЗвукВПлеере звук) {
-			if(ВидеоКлиент.Imp.ЗвукВПлеере.ФильтрЗвука.Выключен != звук.ФильтрЗвука && !ужеПодключённыеЗвуки.Contains(звук)) {
+			if(ВидеоКлиент.utils.ФильтрПростойEnum.Ничего != звук.ФильтрЗвука && !ужеПодключённыеЗвуки.Contains(звук)) {
 				ВидеоКлиент.Imp.IПлеер pl = звук.Сервер.Плеер;
 				bool is_new_player=!playerListener.Contains(pl);
 				if(is_new_player) {
@@ -439,13 +439,13 @@ namespace ВидеоКлиент
 			// and are skipped.
 			foreach (ВидеоКлиент.Imp.ВидеоВПлеере camera in списокКамер) {
 				camera.СменаФильтра -= new ВидеоКлиент.Imp.СменаФильтраHandler(камера_СменаФильтра);
-				if(ВидеоКлиент.Imp.ВидеоВПлеере.ФильтрКамеры.Выключен != camera.ФильтрКамеры) {
+				if(ВидеоКлиент.utils.ФильтрКамерыEnum.Ничего != camera.ФильтрКамеры) {
 					отвязатьсяОтКамеры(camera);
 				}
 			}
 			foreach (ВидеоКлиент.Imp.ЗвукВПлеере sound in списокЗвуков) {
 				sound.СменаФильтра -= new ВидеоКлиент.Imp.СменаФильтраHandler(звук_СменаФильтра);
-				if(ВидеоКлиент.Imp.ЗвукВПлеере.ФильтрЗвука.Выключен != sound.ФильтрЗвука) {
+				if(ВидеоКлиент.utils.ФильтрПростойEnum.Ничего != sound.ФильтрЗвука) {
 					отвязатьсяОтЗвука(sound);
 				}
 			}
