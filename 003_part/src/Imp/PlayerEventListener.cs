@@ -103,6 +103,18 @@ namespace ВидеоКлиент.Imp
             }
         }
 
+        /// <summary>
+        /// How many players are driven (the export panel needs at least one).
+        /// </summary>
+        public int Count
+        {
+            get
+            {
+                using (ReadLock.Lock(players_SyncRoot))
+                    return _players.Count;
+            }
+        }
+
         public IПлеер найтиПлеер(Host host)
         {
             using (ReadLock.Lock(players_SyncRoot))
@@ -148,7 +160,7 @@ namespace ВидеоКлиент.Imp
             stop(this, false);
             Rewind(e.NewValue);
             Play(direction);
-            БудемВоспроизводитьЗвук(-1, EPacketType.Unknown);
+            БудемВоспроизводитьЗвук(-1, EPacketType.ptNone);
             отброситьЗвук = false;
             звук_ClearBuffer(false);
         }
@@ -157,7 +169,7 @@ namespace ВидеоКлиент.Imp
             // 3 means normal forward playback, -3 reverse; magnitudes 1 and 2 are single-frame and
             // one-second steps.
             Play(3);
-            БудемВоспроизводитьЗвук(-1, EPacketType.Unknown);
+            БудемВоспроизводитьЗвук(-1, EPacketType.ptNone);
             отброситьЗвук = false;
             звук_ClearBuffer(false);
         }
@@ -302,7 +314,7 @@ namespace ВидеоКлиент.Imp
             using (ReadLock.Lock(players_SyncRoot))
                 foreach (IPlayer 
                     iPlayer in _players)
-                    if (iPlayer.СостояниеПлеера != СостояниеПлеераEnum.Остановлен)
+                    if (iPlayer.СостояниеПлеера != СостояниеПлеераEnum.Stop)
                     {
                         stop = false;
                         break;
@@ -357,7 +369,7 @@ namespace ВидеоКлиент.Imp
                 if (Contains(плеер))
                     return;
                 AddPlayer(плеер);
-                ((IСерверПлеера)плеер).OnPlayerPosCallback += new OnPosCallback(player_OnPlayerPosCallback);
+                ((IPlayer)плеер).OnPlayerPosCallback += new OnPosCallback(player_OnPlayerPosCallback);
                 // Binds the Invoke of the delegate current at this moment; handlers added to this
                 // hub's event later are not reached, and a null event throws here.
                 плеер.ПолучениеСпискаЗаписейДня += ПолучениеСпискаЗаписейДня.Invoke;
@@ -376,7 +388,7 @@ namespace ВидеоКлиент.Imp
                 if (!Contains(плеер))
                     return;
                 RemovePlayer(плеер);
-                ((IСерверПлеера)плеер).OnPlayerPosCallback -= new OnPosCallback(player_OnPlayerPosCallback);
+                ((IPlayer)плеер).OnPlayerPosCallback -= new OnPosCallback(player_OnPlayerPosCallback);
                 // Removal matches by delegate, so the hub's events must hold the same handlers as
                 // when Add ran, or the unsubscribe has no effect.
                 плеер.ПолучениеСпискаЗаписейДня -= ПолучениеСпискаЗаписейДня.Invoke;
