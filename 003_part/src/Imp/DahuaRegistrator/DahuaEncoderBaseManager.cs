@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using ВидеоКлиент.Imp.DahuaRegistrator.SDK;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Dialogs;
+using ВидеоКлиент.utils.Dialogs.ServiceTypes;
 
 using vi;
 

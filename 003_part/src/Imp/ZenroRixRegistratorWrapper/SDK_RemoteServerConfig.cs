@@ -11,9 +11,9 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistratorWrapper
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
         public char[] ServerName;
 
-        private CONFIG_IPAddress ip;
+        public CONFIG_IPAddress ip;
 
-        private int Port;
+        public int Port;
 
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
         private char[] UserName;
