@@ -30,7 +30,7 @@ namespace ВидеоКлиент
 	/// <summary>
 	/// Object inspector: a tree of objects and a property grid for the selected ones.
 	/// </summary>
-	public class ИнспекторОбъектов : UserControl, IMessageFilter, UI.IPresenter
+	public class ИнспекторОбъектов : UserControl, IMessageFilter, UI.IPresenter, IObjectsInspector
 	{
 		private FrequentlyDoingAction refresh;
 		private MultiSelectTreeView деревоОбъектов;
@@ -334,6 +334,27 @@ namespace ВидеоКлиент
 		{
 			отметитьВДеревеAction.DoAction(объект);
 		}
+		/// <summary>Selects in the tree the object that the marker names (its node carries it).</summary>
+		public void ПоказатьЭлементВДереве(МаркерИсточника маркер)
+		{
+			var объект = найтиВУзлах(деревоОбъектов.Nodes, маркер);
+			if (объект != null)
+				отметитьВДереве(объект);
+		}
+
+		private static IОбъектВДереве найтиВУзлах(TreeNodeCollection узлы, МаркерИсточника маркер)
+		{
+			foreach (TreeNode узел in узлы)
+			{
+				if (узел.Tag is IОбъектВДереве объект && Equals((узел.Tag as IОбъектСМаркером)?.Маркер, маркер))
+					return объект;
+				var найден = найтиВУзлах(узел.Nodes, маркер);
+				if (найден != null)
+					return найден;
+			}
+			return null;
+		}
+
 		public void отметитьВДеревеInternal(IОбъектВДереве объект)
 		{
 			// Null clears both the tree selection and the grid.

@@ -91,7 +91,7 @@ namespace ВидеоКлиент
 		protected System.Windows.Forms.ToolBarButton separator1;
 		protected System.Windows.Forms.ToolBarButton разделительРеальныхИАрхивныхВидов;
 		protected System.Windows.Forms.Panel panel_ИнспектораОбъектовИПанелиПроигрывателя;
-		protected ВидеоКлиент.ИнспекторОбъектов инспекторОбъектов;
+		protected internal ВидеоКлиент.ИнспекторОбъектов инспекторОбъектов;
 		protected System.Windows.Forms.Splitter splitter;
 		protected System.Windows.Forms.Panel panel_Плеера;
 		protected ВидеоКлиент.ПанельПроигрывателя панельПроигрывателя;
@@ -1699,6 +1699,53 @@ namespace ВидеоКлиент
 			панельЭкспорта.Visible = !панельЭкспорта.Visible;
 			if (панельЭкспорта.Visible)
 				панельЭкспорта.BringToFront();
+		}
+
+		/// <summary>The play buttons are off while an export runs (the export drives the players).</summary>
+		public void обновитьКнопкиПлеера()
+		{
+			var идётЭкспорт = панельЭкспорта?.ИдётЭкспорт ?? false;
+			toolBarButton_Play.Enabled = !идётЭкспорт;
+			toolBarButton_PlayBack.Enabled = !идётЭкспорт;
+		}
+
+		/// <summary>After an export into storages: the storages read their folders again.</summary>
+		public void отрефрешитьХранилища()
+		{
+			foreach (Хранилище хранилище in диспетчерХранилищ.все())
+				хранилище.Init();
+		}
+
+		/// <summary>A day list came from a player (null: none is playing): the calendar shows it.</summary>
+		public void полученСписокДнейСЗаписями(IPlayer плеер)
+		{
+			логикаПлеера?.полученСписокДнейСЗаписями(плеер);
+		}
+
+		/// <summary>Context menu of a sound: its sound is played through the client's output.</summary>
+		public void комманда_Звук_Выводить(object sender, EventArgs e)
+		{
+			var звук = sender as IАудиоустройство;
+			if (звук != null && системныеОбъекты.SoundManager != null)
+				системныеОбъекты.SoundManager.АктивныйАудиоКанал = звук;
+		}
+
+		/// <summary>Context menu of a sound: the sound is no longer played.</summary>
+		public void комманда_Звук_Убрать(object sender, EventArgs e)
+		{
+			var менеджер = системныеОбъекты.SoundManager;
+			if (менеджер == null || менеджер.АктивныйАудиоКанал != sender)
+				return;
+			менеджер.АктивныйАудиоКанал = null;
+			менеджер.звук_ClearBuffer(false);
+		}
+
+		/// <summary>Context menu of a storage: it is disconnected and the project forgets it.</summary>
+		public void Хранилище_Удалить(Хранилище хранилище)
+		{
+			диспетчерХранилищ.удалить(хранилище);
+			рабочийПроект.RemoveServer(хранилище.Host);
+			(хранилище as IDisposable)?.Dispose();
 		}
 
 		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>

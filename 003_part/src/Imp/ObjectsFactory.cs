@@ -1,0 +1,35 @@
+using System;
+using ВидеоКлиент.Imp.Hardware;
+
+namespace ВидеоКлиент.Imp
+{
+    /// <summary>
+    /// Builds the server's pins and COM-port contacts and tells who listens (the pins' presenter
+    /// logic) of each object it built, so saved bindings and icons reach it before it is shown.
+    /// </summary>
+    public class ObjectsFactory
+    {
+        public event Action<IОбъектВДереве> ObjectCreated;
+
+        public InPin CreateInPin(InPins pins, int порядковыйНомер)
+        {
+            return Создан(new InPin(pins, порядковыйНомер));
+        }
+
+        public OutPin CreateOutPin(OutPins pins, int порядковыйНомер)
+        {
+            return Создан(new OutPin(pins, порядковыйНомер));
+        }
+
+        public Контакт CreateComPortPin(ГруппаКонтактов группа, int порядковыйНомер)
+        {
+            return Создан(new Контакт(группа, порядковыйНомер));
+        }
+
+        private T Создан<T>(T объект) where T : IОбъектВДереве
+        {
+            ObjectCreated?.Invoke(объект);
+            return объект;
+        }
+    }
+}
