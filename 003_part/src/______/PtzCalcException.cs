@@ -1,4 +1,5 @@
 using System;
+using ErrorCodes = ВидеоКлиент.Логика.MinSquareImport.ErrorCodes;
 
 namespace ВидеоКлиент.Логика
 {

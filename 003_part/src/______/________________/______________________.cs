@@ -5,7 +5,7 @@ using Domination.Net;
 using ВидеоКлиент.Imp;
 using CommonControls.Dialogs;
 using ВидеоКлиент.utils.Dialogs;
-using ВидеоКлиент.utils.Dialogs.СменныйНосительНаКлиентеДиалог;
+using static ВидеоКлиент.utils.Dialogs.СменныйНосительНаКлиентеДиалог;
 using vi;
 using commonUtils;
 

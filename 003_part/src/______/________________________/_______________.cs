@@ -30,6 +30,9 @@ namespace ВидеоКлиент.Логика.ИпортЭкспортКонфи
 
         private const string НАРУШЕНА_СТРУКТУРА = "Нарушена структура файла конфигурации.";
 
+        /// <summary>Attribute of the root: true pours every setting in, past the filter.</summary>
+        private const string имяВсёБезФильтрации = "всёБезФильтрации";
+
         public МеханизмИмпорта(Сервер сервер, IДиалогManager диалогManager, ILogSystem системаЛогирования)
         {
             this.сервер = сервер;
