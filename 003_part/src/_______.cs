@@ -82,7 +82,7 @@ namespace ВидеоКлиент
                      конец = КонецДата.Дата.Add(КонецВремя.Value);
             foreach (IПлеер плеер in playerListener.Players)
             {
-                string host = плеер.Host;
+                string host = ((Clients.IPlayer)плеер).Host.ToString();
                 StorageRecInfo info = new StorageRecInfo(плеер.ПутьЭкспорта, плеер.INN);
                 // The storage range is only widened, never narrowed: an earlier start or later end
                 // replaces the stored bound.
@@ -109,7 +109,7 @@ namespace ВидеоКлиент
                 if (_ioDevices != null)
                 {
                     IODevicesВПлеере ioDevices = (IODevicesВПлеере)_ioDevices.ОбъектВПлеере;
-                    if (приходил_HW(ioDevices.Host))
+                    if (приходил_HW(ioDevices.Host.ToString()))
                         записьУстройствВводаВыводаВXML(ioDevices, info);                        
                 }
                 
@@ -117,7 +117,7 @@ namespace ВидеоКлиент
                 // the descriptions of other servers.
                 try
                 {
-                    info.сохранить();
+                    info.сохранить(плеер.ПутьЭкспорта);
                 }
                 catch (Exception ex)
                 {
@@ -183,7 +183,7 @@ namespace ВидеоКлиент
             датаДляПереходаНаДругойДень = датаДляПереходаНаДругойДень.Add(new TimeSpan(1, 0, 0, 0));
             int indexTime = ВремяConverter.time2timeIndex(датаДляПереходаНаДругойДень);
             playerListener.GetDayList(ВремяConverter.date2dayIndex(датаДляПереходаНаДругойДень));
-            playerListener.stop(this, EventArgs.Empty);
+            playerListener.stop(this, false);
             playerListener.перемотка(this, new ScrollEventArgs(ScrollEventType.EndScroll, indexTime));
             playerListener.play(this, EventArgs.Empty);
         }
@@ -233,7 +233,7 @@ namespace ВидеоКлиент
             if (player == null)
                 return;
 
-            string host = sender.Host;
+            string host = sender.Host.ToString();
 
             imageПришёл(host, Buffer.ImageHeader.source, Buffer.PacketType);
 
@@ -302,7 +302,7 @@ namespace ВидеоКлиент
         private bool playerListener_SkipFrameRequest(Connections.IStreamClient client)
         {
             Buffers.TBuffer buffer = ((Connections.TClient)client).OutBuffer;
-            записатьВОтдельноеХранилище(buffer, client.Host);                
+            записатьВОтдельноеХранилище(buffer, client.Host.ToString());                
             
             if (включёнВизуальныйКонтроль)
                 decodersManager.Process((Connections.TClient)client);
@@ -416,8 +416,8 @@ namespace ВидеоКлиент
             // stops the export.
             bool exceptionSource = false;
             if (экспортируемСПРОСервера == null)
-                экспортируемСПРОСервера = sender.Host;
-            else if (экспортируемСПРОСервера != sender.Host)
+                экспортируемСПРОСервера = sender.Host.ToString();
+            else if (экспортируемСПРОСервера != sender.Host.ToString())
                 exceptionSource = true;
 
             if (PacketTypeHelper.IsVideo(packetType))
@@ -688,8 +688,8 @@ namespace ВидеоКлиент
             string res = string.Empty;
             foreach (IПлеер плеер in playerListener.Players)
             {
-                ushort cammask = плеер.filter.cammask;
-                ushort soundmask = плеер.filter.ext_audio_mask;
+                uint cammask = плеер.filter.cammask;
+                uint soundmask = плеер.filter.ext_audio_mask;
                 if (cammask != 0)
                 {
                     // The masks hold 16 bits, one per device index from 0 to 15.
@@ -745,7 +745,7 @@ namespace ВидеоКлиент
                 // codec list has it.
                 comboBox_кодек_AVI.Items.Add(new CodecInfo("[без сжатия]", IntPtr.Zero));
                 comboBox_кодек_AVI.SelectedIndex = 0;
-                foreach (CodecInfo codec in ВидеоКлиент.utils.ЗаписьAVI.Filters)
+                foreach (CodecInfo codec in ЗаписьAVI.GetFilters(true))
                 {
                     comboBox_кодек_AVI.Items.Add(codec);
                     if (codec.name == "Microsoft Video 1")

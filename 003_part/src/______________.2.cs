@@ -1,5 +1,6 @@
 using System;
 using ExportPanel.ExportPanel.Logic;
+using Domination.Net;
 using System.Collections;
 using System.Windows.Forms;
 using System.Threading;
@@ -62,7 +63,7 @@ namespace ВидеоКлиент
 			// failed file creation only clears the writers.
 			if(идётЭкспорт)
 			{
-				playerListener.stop(this, EventArgs.Empty);
+				playerListener.stop(this, false);
 				playerListener.OnPos-=new ScrollEventHandler(playerListener_OnPos);
 
 				foreach(IПлеер плеер in playerListener.Players)
@@ -185,7 +186,7 @@ namespace ВидеоКлиент
 			}
 
 			//проверка папки на наличие записей-видео
-			StorageRecInfo strogeRecInfo=StorageRecInfo.загрузить(mainPath);
+			StorageRecInfo strogeRecInfo=StorageRecInfo.загрузить(new PathString(mainPath));
 			if(strogeRecInfo!=null)
 			{
 				// A storage with no server id holds records of an earlier view export; a storage
@@ -215,7 +216,7 @@ namespace ВидеоКлиент
 		{
 			foreach(IПлеер плеер in playerListener.Players)
 			{
-				if(плеер.ПутьЭкспорта=="")
+				if(плеер.ПутьЭкспорта.IsEmpty)
 				{
 					string тип=плеер is Imp.Плеер ? "сервера" : "хранилища";
 					string log_сообщение="Не задан путь экспорта для "+тип+" \""+плеер.ToString()+"\"";
@@ -235,8 +236,8 @@ namespace ВидеоКлиент
 				{
 					// A player's source folder may match any player's export path, including its
 					// own, so reading and writing the same folder is rejected.
-					string хост1=((IPlayer)плеер1).Host;
-					if(хост1==плеер2.ПутьЭкспорта)
+					string хост1=((IPlayer)плеер1).Host.ToString();
+					if(хост1==плеер2.ПутьЭкспорта.ToString())
 					{
 						string log_сообщение="Вы не можете осуществлять экспорт в ту же папку, из которой происходит воспроизведение : \""+хост1+"\".";
 						logSystem.log_добавитьСобытие(new vi.Событие(log_сообщение, vi.ТипСобытияEnum.Предупреждение, плеер2.Маркер));
@@ -278,7 +279,7 @@ namespace ВидеоКлиент
 				// Only the two low bits of the audio mask are audio channels; bits 0x04 and 0x08
 				// flag device and log records.
 				ushort audiomask=(ushort)(плеер.filter.audiomask&0x3);
-				ushort ext_audiomask=плеер.filter.ext_audio_mask;
+				uint ext_audiomask=плеер.filter.ext_audio_mask;
 				if(audiomask!=0)
 				{
 					bool onSource=Clients.TPlayer.выбранЕдинственныйИсточник(audiomask)>=0;
@@ -403,7 +404,7 @@ namespace ВидеоКлиент
 				записьAVI=new ЗаписьAVI(new VideopanelServiceAdapter(главнаяФорма.ГлавнаяФорма.videoPanel));
 				записьAVI.errorsHandling+=new ЗаписьAVI.AviWriteErrorHandler(записьAVI_errorsHandling);
 				CodecInfo codecInfo=(CodecInfo)this.comboBox_кодек_AVI.SelectedItem;
-				записьAVI.начать(file, codecInfo);
+				записьAVI.начать(file, codecInfo, new System.Drawing.Size(главнаяФорма.ГлавнаяФорма.videoPanel.Width, главнаяФорма.ГлавнаяФорма.videoPanel.Height));
 			}
 			catch(Exception ex)
 			{
@@ -463,7 +464,7 @@ namespace ВидеоКлиент
 			else
 			if(режимЭкспортаВ_AVI)
 			{
-				if(!проверитьИмяФайла(this.textBox_Файл_AVI.Text, this.defaultAVIExtension))
+				if(!проверитьИмяФайла(this.textBox_Файл_AVI.Text, defaultAVIExtension))
 					return;
 				if(!создатьОбъектЗаписьAVI())
 					return;
@@ -473,7 +474,7 @@ namespace ВидеоКлиент
 			{
 				if(!проверитьКоличествоИсточниковДляЭкспортаВWAV())
 					return;
-				if(!проверитьИмяФайла(this.textBox_File_WAV.Text, this.defaultWAVExtension))
+				if(!проверитьИмяФайла(this.textBox_File_WAV.Text, defaultWAVExtension))
 					return;
 				if(!создатьОбъектЗаписьWAV())
 					return;
@@ -481,7 +482,7 @@ namespace ВидеоКлиент
 			else
 			if(режимЭкспортаВ_H264)
 			{
-				if(!проверитьИмяФайла(this.textBox_H264File.Text, this.default264Extension))
+				if(!проверитьИмяФайла(this.textBox_H264File.Text, default264Extension))
 					return;
 				if(!создатьОбъектЗаписьH264())
 					return;
@@ -503,7 +504,7 @@ namespace ВидеоКлиент
 					
 					try
 					{
-						отдельноеХранилище=new StorageWriter(textBox_ПутьЭкспортаВида.Text);
+						отдельноеХранилище=new StorageWriter(new PathString(textBox_ПутьЭкспортаВида.Text), logSystem);
 					}
 					catch(Exception ex)
 					{
@@ -520,7 +521,7 @@ namespace ВидеоКлиент
 						{						
 							// Storages are keyed by host, so two players with the same host throw
 							// and roll back every storage already created.
-							хранилища.Add(((IPlayer)плеер).Host, new StorageWriter(((IОбъектСПутёмЭкспорта)плеер).ПутьЭкспорта));
+							хранилища.Add(((IPlayer)плеер).Host, new StorageWriter(((IОбъектСПутёмЭкспорта)плеер).ПутьЭкспорта, logSystem));
 						}
 						catch(Exception ex)
 						{
@@ -573,16 +574,15 @@ namespace ВидеоКлиент
 			таблицаТрансляцииНомеровЗвуков=new Hashtable();
 			viewExport_logHost=viewExport_hwHost=null;
 			int кколвоЗвуковКоторыеНеПоКамере=0;
-			// The cell list is read under the panel's read lock so it cannot change while it is
-			// enumerated.
-			using(vi.ReadLock rl=vi.ReadLock.Lock(videopanel.CellsLock))
+			// The panel hands out its cells as a read-only snapshot, so they are enumerated
+			// without a lock.
 			{
 				foreach(Cells.TVideoCell bh in videopanel)
 				{
 					if(bh.IsEmpty)continue;
 					// Cells of the view are numbered first, in cell order, so exported camera
 					// numbers follow the layout of the video panel; an empty cell takes no number.
-					таблицаТрансляцииНомеровКамер[bh.Host+bh.SourceNo]=(byte)таблицаТрансляцииНомеровКамер.Count;
+					таблицаТрансляцииНомеровКамер[bh.Host.ToString()+bh.SourceNo]=(byte)таблицаТрансляцииНомеровКамер.Count;
 				}
 			}
 			foreach(Clients.IPlayer плеер in playerListener.Players)
@@ -590,29 +590,29 @@ namespace ВидеоКлиент
 				bool естьHW=(плеер.filter.audiomask&0x04)!=0;
 				bool естьNA=(плеер.filter.audiomask&0x08)!=0;
 				ushort audio_мask=(ushort)(плеер.filter.audiomask&0x3);
-				ushort ext_audio_мask=плеер.filter.ext_audio_mask;
-				ushort воркам=плеер.filter.cammask;
+				uint ext_audio_мask=плеер.filter.ext_audio_mask;
+				uint воркам=плеер.filter.cammask;
 				//порядок обработки звуков и камер важен - прежний эадним числом в видео указывает на номер аудиотрансляции
 				for(int i=0, flag=1; i<16; i++, flag<<=1)
 				{
-					if((воркам&flag)!=0 && !таблицаТрансляцииНомеровКамер.Contains(плеер.Host+i))
-						таблицаТрансляцииНомеровКамер.Add(плеер.Host+i, найтиПервыйСвободныйИндекс(таблицаТрансляцииНомеровКамер, string.Empty));
+					if((воркам&flag)!=0 && !таблицаТрансляцииНомеровКамер.Contains(плеер.Host.ToString()+i))
+						таблицаТрансляцииНомеровКамер.Add(плеер.Host.ToString()+i, найтиПервыйСвободныйИндекс(таблицаТрансляцииНомеровКамер, string.Empty));
 
 					if((ext_audio_мask&flag)!=0)
 					{
 						// Only sounds whose camera got a number are mapped here; the rest are
 						// numbered separately in the loop below.
-						object значение=таблицаТрансляцииНомеровКамер[плеер.Host+i];
+						object значение=таблицаТрансляцииНомеровКамер[плеер.Host.ToString()+i];
 						if(значение!=null)
-							таблицаТрансляцииНомеровЗвуков[плеер.Host+new vi.AudioChannel(i, false)]=значение;
+							таблицаТрансляцииНомеровЗвуков[плеер.Host.ToString()+new vi.AudioChannel(i, false)]=значение;
 					}
 				}
 				for(int i=0, flag=1; i<16; i++, flag<<=1)
 				{
 					// Ext audio channels with no camera number get the first free index, skipping
 					// keys ending in "GSM" so those entries do not block a number.
-					if((ext_audio_мask&flag)!=0 && !таблицаТрансляцииНомеровЗвуков.Contains(плеер.Host+new vi.AudioChannel(i, false)))
-						таблицаТрансляцииНомеровЗвуков[плеер.Host+new vi.AudioChannel(i, false)]=найтиПервыйСвободныйИндекс(таблицаТрансляцииНомеровЗвуков, "GSM");
+					if((ext_audio_мask&flag)!=0 && !таблицаТрансляцииНомеровЗвуков.Contains(плеер.Host.ToString()+new vi.AudioChannel(i, false)))
+						таблицаТрансляцииНомеровЗвуков[плеер.Host.ToString()+new vi.AudioChannel(i, false)]=найтиПервыйСвободныйИндекс(таблицаТрансляцииНомеровЗвуков, "GSM");
 				}
 
 				// The count excludes the sounds above 16 that are not tied to a camera, leaving
@@ -626,8 +626,8 @@ namespace ВидеоКлиент
 				
 				// Sounds not tied to a camera take numbers from 16 upward, after the 16
 				// camera-linked slots, so the first gets 16 and the second 17.
-				if((audio_мask&0x1)!=0)таблицаТрансляцииНомеровЗвуков[плеер.Host+new vi.AudioChannel(0,true)]=(byte)(16+кколвоЗвуковКоторыеНеПоКамере++);
-				if((audio_мask&0x2)!=0)таблицаТрансляцииНомеровЗвуков[плеер.Host+new vi.AudioChannel(1,true)]=(byte)(16+кколвоЗвуковКоторыеНеПоКамере++);
+				if((audio_мask&0x1)!=0)таблицаТрансляцииНомеровЗвуков[плеер.Host.ToString()+new vi.AudioChannel(0,true)]=(byte)(16+кколвоЗвуковКоторыеНеПоКамере++);
+				if((audio_мask&0x2)!=0)таблицаТрансляцииНомеровЗвуков[плеер.Host.ToString()+new vi.AudioChannel(1,true)]=(byte)(16+кколвоЗвуковКоторыеНеПоКамере++);
 				// The counter carries across players, so the limit of two applies to the whole
 				// view, not to each server.
 				if(кколвоЗвуковКоторыеНеПоКамере>2)
@@ -643,7 +643,7 @@ namespace ВидеоКлиент
 				{
 					if(viewExport_hwHost==null)
 					{
-						viewExport_hwHost=плеер.Host;
+						viewExport_hwHost=плеер.Host.ToString();
 					}
 					else
 					{
@@ -656,7 +656,7 @@ namespace ВидеоКлиент
 				{
 					if(viewExport_logHost==null)
 					{
-						viewExport_logHost=плеер.Host;
+						viewExport_logHost=плеер.Host.ToString();
 					}
 					else
 					{
@@ -734,7 +734,7 @@ namespace ВидеоКлиент
 
 		private void записатьXMLСИменамиДляОтдельногоХранинилища()
 		{			
-			StorageRecInfo sri=new StorageRecInfo(textBox_ПутьЭкспортаВида.Text, string.Empty);
+			StorageRecInfo sri=new StorageRecInfo(new PathString(textBox_ПутьЭкспортаВида.Text), string.Empty);
 			DateTime начало=НачалоДата.Дата+НачалоВремя.Value;
 			DateTime конец=КонецДата.Дата+КонецВремя.Value;
 			// The saved range only grows to include the new export; an earlier wider range is
@@ -762,21 +762,21 @@ namespace ВидеоКлиент
 			}
 			foreach(IПлеер плеер in playerListener.Players)
 			{
-				string host=((IPlayer)плеер).Host;
+				string host=((IPlayer)плеер).Host.ToString();
 				if(host==viewExport_hwHost)
 				{
 					IIODevices ioDevices=плеер.Сервер.IODevices;
 					if(ioDevices!=null)
 					{
 						IODevicesВПлеере tmp=(IODevicesВПлеере)ioDevices.ОбъектВПлеере;
-						if(приходил_HW(tmp.Host))
+						if(приходил_HW(tmp.Host.ToString()))
 							записьУстройствВводаВыводаВXML(tmp, sri);
 					}
 				}
 			}
 			try
 			{
-				sri.сохранить();
+				sri.сохранить(new PathString(textBox_ПутьЭкспортаВида.Text));
 			}
 			catch(Exception ex)
 			{				
