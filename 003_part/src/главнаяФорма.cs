@@ -159,6 +159,7 @@ namespace ВидеоКлиент
 		protected ФабрикаСерверов фабрикаСерверов;
 		protected ДиспетчерСерверов диспетчерСерверов;
 		protected ДиспетчерХранилищ диспетчерХранилищ;
+		private PinsPresenterLogic pinsPresenterLogic;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -471,6 +472,8 @@ namespace ВидеоКлиент
 				synchronizeInvoke = this,
 				настройки = настройки,
 				ObjectsInspector = инспекторОбъектов,
+				ObjectsFactory = new ObjectsFactory(),
+				XMSDKManager = new Imp.ZenroRixRegistrator.XMSDKLibManager(),
 			};
 
 			ClientList = new TTCPClientList(this, false);
@@ -527,6 +530,9 @@ namespace ВидеоКлиент
 				.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
 				.Select(VideoDeviceInfoPattern.Parse).Where(p => p != null).ToList();
 			VideoPanelsManager = new VideoPanelsManager(false, this, forcedStretch, настройки.UseSafeYUVConvertion);
+			// The pins' state icons and titles in the cells of the objects the pins are bound to.
+			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, new ImageList(), проект, this);
+			pinsPresenterLogic.Init();
 
 			механизмПереключенияВидовПоТаймеру = new МеханизмПереключенияВидовПоТаймеру(секундныйТаймер,
 				() => рабочийПроект.GetViewList(вошлиАнонимно),
@@ -1332,6 +1338,7 @@ namespace ВидеоКлиент
 			if (e.Cancel)
 				return;
 			stop();
+			pinsPresenterLogic?.Dispose();
 		}
 
 		#endregion

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using commonUtils;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Onvif;
+using ВидеоКлиент.utils;
 using vi;
 
 namespace WpfCustomControlLibrary.Dialogs
