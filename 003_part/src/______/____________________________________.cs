@@ -71,7 +71,7 @@ namespace ВидеоКлиент.Логика
       project.SetCell((string)вид.имя, cell);
       // A view that is not live also gets an archive filter for the camera marker.
       if (!вид.вРеальномВремени)
-        project.SetFilter((string)вид.имя, камера.Маркер, (uint)TFilterType.FIL_ARCHIVE);
+        project.SetFilter((string)вид.имя, камера.Маркер, (int)ВидеоКлиент.utils.ФильтрПростойEnum.Всё);
     }
 
     CellType findCellWithCam(TProject project, ВидType вид, IВидеовход камера)

@@ -103,7 +103,7 @@ namespace ВидеоКлиент.Логика
 
     void SendReply(ErrorCodes errorCode)
     {
-      логикаSDKСоединения.SendReply((byte)Commands.EXEC_MACROS, "args=" + сервер.Host, errorCode);
+      логикаSDKСоединения.SendReply((byte)commandTypes.SDK_COMMAND_RAISEUSEREVENTBYMACROSNAME, "args=" + сервер.Host, errorCode);
     }
 
     private void таймер_Tick(object sender, EventArgs e)

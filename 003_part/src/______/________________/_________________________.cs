@@ -1,6 +1,7 @@
 namespace ВидеоКлиент.Логика.ПодключениеВинта
 {
     using System;
+    using Clients;
 
 
     using Domination.Net;
