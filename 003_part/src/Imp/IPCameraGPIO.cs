@@ -180,14 +180,14 @@ namespace ВидеоКлиент.Imp
                 OutputsState = state ? mask : 0,
                 OutputsChangeMask = mask
             };
-            camera.Сервер.послатьКомманду(1, SignalPrefix + команда);
+            ((Сервер)camera.Сервер).послатьКомманду(1, SignalPrefix + команда);
         }
 
         /// <summary>
         /// Describes a camIO signal (the value after "signal camIO=") of a macro in words, with the
         /// names of the camera and of the contacts it switches.
         /// </summary>
-        public static string TranslateAndDispatch(string value, Сервер сервер, bool isPlayer)
+        public static string TranslateAndDispatch(string value, IСервер сервер, bool isPlayer)
         {
             IPCameraGPIOEvent команда;
             try

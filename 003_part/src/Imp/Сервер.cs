@@ -80,6 +80,7 @@ namespace ВидеоКлиент.Imp
             плеер = new NullPlayer(() => включитьПросмотрЗаписи(false));
             TunneledServers = new TunneledServers(this);
             StateChecker = new ServerStateChecker(this, системныеОбъекты.logSystem, системныеОбъекты.диалогManager);
+            ОтпалВинтListener = new ОтпалВинтListener(this);
 
             соединение.Ready += соединение_Ready;
             соединение.CantConnect += соединение_CantConnect;
@@ -296,6 +297,7 @@ namespace ВидеоКлиент.Imp
         {
             построитьОбъекты();
             готов = true;
+            Статистика.сделатьЗапрос();
             Refresh();
             var h0 = подключён;
             if (h0 != null)
@@ -348,6 +350,7 @@ namespace ВидеоКлиент.Imp
             if (!готов)
                 return;
             готов = false;
+            Статистика.Сброс();
             foreach (var ip in видеоустройства.OfType<IPКамера>())
                 ip.GPIO.ResetStates();
             Refresh();
@@ -529,6 +532,8 @@ namespace ВидеоКлиент.Imp
                     serverBiosTimeObserver.Check(this, time);
                 return true;
             }
+            if (опознатьНастройкуГрупп(настройка, value))
+                return true;
             if (настройка.StartsWith(строкаНастройки))
                 return опознатьНастройкуСервера(настройка.Substring(строкаНастройки.Length), настройка, value);
             if (настройка.StartsWith(Видеовход.базоваяCтрокаНастройки))
