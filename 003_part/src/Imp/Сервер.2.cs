@@ -13,6 +13,7 @@ using packetParser;
 using vi;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp
 {

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Domination.VideoOutput;
 using vi;
 using CommonControls.Dialogs;
+using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
 
 namespace ВидеоКлиент.utils.Dialogs
 {
