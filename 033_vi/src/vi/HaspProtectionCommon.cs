@@ -308,6 +308,9 @@ namespace vi
         Onvif_PullPoint = OnvifPullPoint,
         onvif = ONVIF,
         RTSPStreamOnly = RTSP_H264,
+        // the PTZ input of an ONVIF camera (Enabled_IPPTZ): off / pan-tilt through ONVIF
+        ипцммNone = NONE,
+        ипцммPanTilt = ONVIF_input,
     }
 
     /// <summary>

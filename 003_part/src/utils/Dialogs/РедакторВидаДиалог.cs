@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Domination.VideoOutput;
 using vi;
 using CommonControls.Dialogs;
-using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
+using IMessageBoxManager = vi.IMessageBoxManager;
 
 namespace ВидеоКлиент.utils.Dialogs
 {
