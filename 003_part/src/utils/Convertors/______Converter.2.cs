@@ -216,7 +216,7 @@ namespace ВидеоКлиент.utils.Convertors
       PropertyDescriptorCollection bc = new PropertyDescriptorCollection(null);
 
       Attribute[] attrs = new Attribute[]{
-          new DisplayNameAttribute("IP"),
+          new System.ComponentModel.DisplayNameAttribute("IP"),
           new DescriptionAttribute("IP адрес"),
           new CategoryAttribute("Сеть"),
           new TypeConverterAttribute(typeof(NetAddressHostConverter))};
@@ -224,7 +224,7 @@ namespace ВидеоКлиент.utils.Convertors
       bc.Add(new MyPropertyDescriptor(p));
 
       attrs = new Attribute[]{
-          new DisplayNameAttribute("Порт"),
+          new System.ComponentModel.DisplayNameAttribute("Порт"),
           new DescriptionAttribute("Номер TCP порта"),
           new CategoryAttribute("Сеть"),
           new TypeConverterAttribute(typeof(NetAddressPortConverter))};
