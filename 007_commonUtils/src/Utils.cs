@@ -21,6 +21,19 @@ namespace commonUtils
             return InRange(index, collection);
         }
 
+        /// <summary>
+        /// The same checks for the generic lists (IList&lt;T&gt; is no ICollection).
+        /// </summary>
+        public static bool IsValidIndexOf<T>(int index, IList<T> list)
+        {
+            return list.InRange(index);
+        }
+
+        public static bool InRange<T>(this IList<T> list, int index)
+        {
+            return list != null && index >= 0 && index < list.Count;
+        }
+
         public static void RemoveItems<T>(this ICollection<T> collection, IEnumerable<T> items)
         {
             foreach (T item in items)
