@@ -10,6 +10,9 @@ namespace ВидеоКлиент.utils
 		/// </summary>
 		Авто=0,
 		Всегда_высокое=1,
-		Всегда_низкое=2
+		Всегда_низкое=2,
+		// the analytics' names: main stream / substream
+		NATIVE=Всегда_высокое,
+		SUBSTREAM=Всегда_низкое,
 	}
 }

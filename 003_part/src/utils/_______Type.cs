@@ -6,6 +6,10 @@ namespace ВидеоКлиент.utils
 	public enum ВклВыклType
 	{
 		Выкл,
-		Вкл
+		Вкл,
+		/// <summary>
+		/// Neither: a mixed state of several objects, or nothing to switch.
+		/// </summary>
+		UNKNOW = -1
 	}
 }
