@@ -1,16 +1,10 @@
-// PENDING (model2): not compiled yet; waits with Видеовход (pending/Imp/Видеовход.cs) for the Imp
-// cycle. Core of the IP camera slot over the settings chain ("video.input.[N]." of the slots after
-// the board inputs, see ГруппаКамер.Построить). The setting names of the camera's own keys
-// (model, mediatype, protocol, ip, port.*, url, url2, ptz.*) are not confirmed by any file of the
-// first commit except "username"/"cam_password" (УчётнаяЗаписьНаIPКамере) and "ptz.control.points":
-// check them against the server before this enters the build.
-// STILL MISSING (callers name them on IPКамера): IIPCamSettings (IPCamSettingsLogic's contract:
-// URL_AXIS/URL_IQeye/URL_Garnelio, ResetURLsExcept, updateMediaTypeFor*, Детектор*_HTTP,
-// ДетекторRTSP, PortForDetector, UseTcp, UseProxy, ResetAudio*, ResetGPIO, NumIn/OutPins),
-// OnvifCameraDispatcher/OnvifCameraManager (onvif's), НастройкиAMC, ПараметрыGarnelio,
-// ФильтрКамеры, ResolutionStrategy, ManyDeltaForUI, Connected/ConnectError, the Is* model
-// shortcuts beyond IsH264 (IsDahuaNew, IsHik892, IsTVTIntercom ...): most are IPCamModelHelper
-// calls on Model.
+// The IP camera slot over the settings chain ("video.input.[N]." of the slots after the board
+// inputs). Keys as the server's dictionary (033 vi.ServerDictionary.Video.Input) names them:
+// cammodel, mediatype, ip, port, port2 (the detector's), portOnvif, url, url2, use_proxy,
+// ptz.ipptz, gpio.*, username/cam_password, OnvifPTZPanVelocity/OnvifPTZZoomVelocity. Not in the
+// dictionary (this client's names): cam_protocol, port.rtsp, port.audio, ptz.enabled, rtsp.tcp,
+// onvif.events, detector_*, audio.backchannel, connected, connect.error, resolution.strategy,
+// manydelta, garnelio.[N].
 using System;
 using vi;
 using ВидеоКлиент.utils;
@@ -42,14 +36,14 @@ namespace ВидеоКлиент.Imp
 
         public vi.IPCamModelType Model
         {
-            get { return (vi.IPCamModelType)получитьНастройкуInt("model"); }
+            get { return (vi.IPCamModelType)получитьНастройкуInt("cammodel"); }
             set { SetModelInternal(value); }
         }
 
         /// <summary>Writes the model with no other setting touched (the registrators' channels).</summary>
         public void SetModelInternal(vi.IPCamModelType model)
         {
-            изменитьНастройку("model", (int)model);
+            изменитьНастройку("cammodel", (int)model);
         }
 
         public vi.IPCamMediaType MediaType
@@ -60,8 +54,8 @@ namespace ВидеоКлиент.Imp
 
         public IPCamProtocolType Протокол
         {
-            get { return (IPCamProtocolType)получитьНастройкуInt("protocol"); }
-            set { изменитьНастройку("protocol", (int)value); }
+            get { return (IPCamProtocolType)получитьНастройкуInt("cam_protocol"); }
+            set { изменитьНастройку("cam_protocol", (int)value); }
         }
 
         /// <summary>The description of the model from the server's ipcams list (null if unknown).</summary>
@@ -106,8 +100,8 @@ namespace ВидеоКлиент.Imp
 
         public int PortOnvif
         {
-            get { return получитьНастройкуInt("port.onvif", 80); }
-            set { изменитьНастройку("port.onvif", value); }
+            get { return получитьНастройкуInt("portOnvif", 80); }
+            set { изменитьНастройку("portOnvif", value); }
         }
 
         public int PortForAudio
@@ -128,6 +122,20 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("url2", value); }
         }
 
+        /// <summary>ONVIF pan/tilt speed, percent (PTZVelocitySettings).</summary>
+        public int OnvifPTZPanVelocity
+        {
+            get { return получитьНастройкуInt("OnvifPTZPanVelocity", 50); }
+            set { изменитьНастройку("OnvifPTZPanVelocity", value); }
+        }
+
+        /// <summary>ONVIF zoom speed, percent (PTZVelocitySettings).</summary>
+        public int OnvifPTZZoomVelocity
+        {
+            get { return получитьНастройкуInt("OnvifPTZZoomVelocity", 50); }
+            set { изменитьНастройку("OnvifPTZZoomVelocity", value); }
+        }
+
         public bool PTZ_Enabled
         {
             get { return получитьНастройкуBool("ptz.enabled"); }
@@ -137,8 +145,8 @@ namespace ВидеоКлиент.Imp
         /// <summary>The PTZ channel of the camera (its own media type: Onvif, HTTP ...).</summary>
         public vi.IPCamMediaType Enabled_IPPTZ
         {
-            get { return (vi.IPCamMediaType)получитьНастройкуInt("ptz.ip"); }
-            set { изменитьНастройку("ptz.ip", (int)value); }
+            get { return (vi.IPCamMediaType)получитьНастройкуInt("ptz.ipptz"); }
+            set { изменитьНастройку("ptz.ipptz", (int)value); }
         }
 
         public override bool IsH264
@@ -172,14 +180,14 @@ namespace ВидеоКлиент.Imp
         /// <summary>The port the camera's detector (event) stream is taken from.</summary>
         public int PortForDetector
         {
-            get { return получитьНастройкуInt("port.detector"); }
-            set { изменитьНастройку("port.detector", value); }
+            get { return получитьНастройкуInt("port2"); }
+            set { изменитьНастройку("port2", value); }
         }
 
         public bool UseProxy
         {
-            get { return получитьНастройкуBool("proxy"); }
-            set { изменитьНастройку("proxy", value); }
+            get { return получитьНастройкуBool("use_proxy"); }
+            set { изменитьНастройку("use_proxy", value); }
         }
 
         public bool UseTcp
@@ -196,8 +204,8 @@ namespace ВидеоКлиент.Imp
 
         public DetectorNotifycation DetectorNotifycation
         {
-            get { return (DetectorNotifycation)получитьНастройкуInt("detector.notification"); }
-            set { изменитьНастройку("detector.notification", (int)value); }
+            get { return (DetectorNotifycation)получитьНастройкуInt("detector_notification"); }
+            set { изменитьНастройку("detector_notification", (int)value); }
         }
 
         public int NumInPins
@@ -220,7 +228,7 @@ namespace ВидеоКлиент.Imp
 
         public void ResetAudioCodecType()
         {
-            стеретьНастройку("audio.codec");
+            стеретьНастройку("AudioCodec");
         }
 
         public void ResetAudioSender()
@@ -235,20 +243,20 @@ namespace ВидеоКлиент.Imp
 
         public ВклВыклType ДетекторRTSP
         {
-            get { return детектор("detector.rtsp"); }
-            set { изменитьНастройку("detector.rtsp", (int)value); }
+            get { return детектор("detector_rtsp"); }
+            set { изменитьНастройку("detector_rtsp", (int)value); }
         }
 
         public ВклВыклType ДетекторDynacolor_HTTP
         {
-            get { return детектор("detector.dynacolor"); }
-            set { изменитьНастройку("detector.dynacolor", (int)value); }
+            get { return детектор("detector_dynacolor"); }
+            set { изменитьНастройку("detector_dynacolor", (int)value); }
         }
 
         public ВклВыклType ДетекторEtrovision_HTTP
         {
-            get { return детектор("detector.etrovision"); }
-            set { изменитьНастройку("detector.etrovision", (int)value); }
+            get { return детектор("detector_etrovision"); }
+            set { изменитьНастройку("detector_etrovision", (int)value); }
         }
 
         public ВклВыклType ДетекторGarnelio
@@ -295,7 +303,7 @@ namespace ВидеоКлиент.Imp
         public void SetIpPtzInternal(vi.IPCamMediaType mediaType, vi.IPCamMediaType ipPtz)
         {
             MediaType = mediaType;
-            изменитьНастройку("ptz.ip", (int)ipPtz);
+            изменитьНастройку("ptz.ipptz", (int)ipPtz);
         }
 
         private vi.IPCamMediaType установитьТип(vi.IPCamMediaType тип)

@@ -1,16 +1,9 @@
-// PENDING (model2): not compiled yet. Written over ПередатчикКомманды (settings "video.input.[N].*")
-// like its sibling Аудиовход; it waits, with the rest of pending/, for the names the interface
-// files of Imp need and that exist nowhere yet:
-//   - types: НастройкаИзображенияКамеры, VideoContextMenuCommander, PTZProtocolMenuCommands (033's
-//     PTZ classes use it, nothing declares it), ImageTransformationType, VideoStreamSpeed,
-//     ВидеоВПлеере, Детектор (+ДваДетектора/ДваДетектораPRO), НазванияЗонДетектора,
-//     ОтпалВинтListener, КонтекстДобавленияСобытия, IPКамера (derives from this class);
-//   - the PTZ path: how a protocol's command string (vi.IPTZ returns strings) reaches the server
-//     is not settled (no TServer member sends it); the command_* members below go through
-//     отправитьPTZ, which writes the camera's "ptz.command" setting — check that key against the
-//     server before the file enters the build;
-//   - members that callers name on the class beyond IВидеовход (~100, e.g. НазванияЗонДетектора,
-//     PTZ, Режим_записи, Детекторы): collect them from an all-in build once this file compiles.
+// A camera input of the server over ПередатчикКомманды ("video.input.[N].*", keys as the server's
+// dictionary (033 vi.ServerDictionary.Video.Input) names them where it does: caption.text, enabled,
+// source, brightness, contrast, saturation, deinterlace, nosignal, protocol (PTZ),
+// ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*). This client's own names:
+// type (the board), showspeed, stream, title.position, transform, picture, sound, ptz.slave,
+// ptz.*.interval, ptz.command (the PTZ command transport: no TServer member sends a PTZ string).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -592,8 +585,8 @@ namespace ВидеоКлиент.Imp
         [utils.Convertors.DisplayName("Цветность")]
         public int Цветность
         {
-            get { return получитьНастройкуInt("color", 50); }
-            set { изменитьНастройку("color", value); }
+            get { return получитьНастройкуInt("saturation", 50); }
+            set { изменитьНастройку("saturation", value); }
         }
 
         [Description("Гребёнчатый фильтр (0..10)")]
@@ -601,8 +594,8 @@ namespace ВидеоКлиент.Imp
         [utils.Convertors.DisplayName("Гребёнчатый фильтр")]
         public int ГребёнчатыйФильтр
         {
-            get { return получитьНастройкуInt("combfilter"); }
-            set { изменитьНастройку("combfilter", value); }
+            get { return получитьНастройкуInt("deinterlace"); }
+            set { изменитьНастройку("deinterlace", value); }
         }
 
         /// <summary>Boards that compress in hardware give the picture as it is: the acquisition mode is not adjustable.</summary>
@@ -681,19 +674,32 @@ namespace ВидеоКлиент.Imp
 
         public PTZ.ProtocolType PTZ_Протокол
         {
-            get { return (PTZ.ProtocolType)получитьНастройкуInt("ptz.protocol"); }
-            set { изменитьНастройку("ptz.protocol", (int)value); }
+            get { return (PTZ.ProtocolType)получитьНастройкуInt("protocol"); }
+            set { изменитьНастройку("protocol", (int)value); }
         }
 
-        /// <summary>The PTZ camera this camera steers (a marker; Empty: none).</summary>
+        /// <summary>The PTZ camera this camera steers ("ptz.control.camhost"/"ptz.control.camno"; Empty: none).</summary>
         public МаркерИсточника УправляемаяPTZКамера
         {
             get
             {
-                МаркерИсточника маркер;
-                return МаркерИсточника.TryParse(получитьНастройку("ptz.slave.camera", ""), out маркер) ? маркер : МаркерИсточника.Empty;
+                Domination.Net.Host host;
+                int номер = получитьНастройкуInt("ptz.control.camno", -1);
+                if (номер < 0 || !Domination.Net.Host.TryParse(получитьНастройку("ptz.control.camhost", ""), out host))
+                    return МаркерИсточника.Empty;
+                return new МаркерИсточника(host, номер, ТипИсточникаEnum.video);
             }
-            set { изменитьНастройку("ptz.slave.camera", value == null ? "" : value.ToString()); }
+            set
+            {
+                if (value == null || value.IsEmpty())
+                {
+                    стеретьНастройку("ptz.control.camhost");
+                    стеретьНастройку("ptz.control.camno");
+                    return;
+                }
+                изменитьНастройку("ptz.control.camhost", value.Host.ToString());
+                изменитьНастройку("ptz.control.camno", value.Номер);
+            }
         }
 
         public ТочкиСоответствия ТочкиСоответствияСPTZКамерой

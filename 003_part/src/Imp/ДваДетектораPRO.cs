@@ -7,7 +7,7 @@ namespace ВидеоКлиент.Imp
 {
     /// <summary>
     /// The detectors of a PRO board: besides the sensitivities the detector's grade and its fast
-    /// and slow frame rates ("detgrade.[зона]", "fastfps.[зона]", "slowfps.[зона]").
+    /// and slow frame rates ("detector.[зона].grade", ".fastfps", ".slowfps").
     /// </summary>
     public class ДваДетектораPRO : ДваДетектора
     {
@@ -29,7 +29,7 @@ namespace ВидеоКлиент.Imp
 
         private string ключ(string имя)
         {
-            return имя + ".[" + временная_зона.ПорядковыйНомер + "]";
+            return "detector.[" + временная_зона.ПорядковыйНомер + "]." + имя;
         }
 
         [Description("Порог срабатывания детектора")]
@@ -37,8 +37,8 @@ namespace ВидеоКлиент.Imp
         [Editor(typeof(GradeEditor), typeof(UITypeEditor))]
         public int Grade
         {
-            get { return камера.получитьНастройкуInt(ключ("detgrade")); }
-            set { камера.изменитьНастройку(ключ("detgrade"), Math.Min(Math.Max(value, 0), GradeMax)); }
+            get { return камера.получитьНастройкуInt(ключ("grade")); }
+            set { камера.изменитьНастройку(ключ("grade"), Math.Min(Math.Max(value, 0), GradeMax)); }
         }
 
         [Browsable(false)]
@@ -93,7 +93,7 @@ namespace ВидеоКлиент.Imp
 
         public override bool опознатьНастройку(string настройка, string value)
         {
-            if (настройка.StartsWith(ключ("detgrade")) || настройка.StartsWith(ключ("fastfps")) || настройка.StartsWith(ключ("slowfps")))
+            if (настройка.StartsWith(ключ("grade")) || настройка.StartsWith(ключ("fastfps")) || настройка.StartsWith(ключ("slowfps")))
             {
                 камера.Refresh();
                 return true;

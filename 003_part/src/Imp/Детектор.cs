@@ -6,8 +6,8 @@ namespace ВидеоКлиент.Imp
 {
     /// <summary>
     /// One detector (motion or alarm) of a camera in a time zone: its sensitivity (the camera's
-    /// setting "[префикс]level.[зона]", "det" for the alarm detector and "preddet" for the motion
-    /// one, as the recording mode names them: detskip/preddetskip) and its field. The field is the
+    /// setting "detector.[зона].diff" for the alarm detector, "preddetector.[зона].zdiff.[0]" for
+    /// the motion one, as the server's dictionary names them) and its field. The field is the
     /// server's detector mask of the camera and zone (ДваДетектора.Маска: a byte a cell, 0x80 the
     /// alarm detector, 0x40 the motion one); Область gives it as РАЗМЕР_ЗОНЫ row masks (an int a
     /// row, a bit a column), as the video cell's Get/SetDetectorMask read them.
@@ -32,17 +32,24 @@ namespace ВидеоКлиент.Imp
             get { return дваДетектора; }
         }
 
-        /// <summary>"det" (alarm) or "preddet" (motion).</summary>
+        /// <summary>"detector" (alarm) or "preddetector" (motion).</summary>
         protected abstract string префикс { get; }
 
+        /// <summary>The key of a setting of this detector in its zone: "[префикс].[зона].[имя]".</summary>
         protected string ключ(string имя)
         {
-            return префикс + имя + ".[" + дваДетектора.Временная_зона.ПорядковыйНомер + "]";
+            return префикс + ".[" + дваДетектора.Временная_зона.ПорядковыйНомер + "]." + имя;
+        }
+
+        /// <summary>The sensitivity's key (the motion detector's is its first zone's "zdiff.[0]").</summary>
+        protected virtual string ключЧувствительности
+        {
+            get { return ключ("diff"); }
         }
 
         public bool ЭтоКлюч(string настройка)
         {
-            return настройка.StartsWith(ключ("level"));
+            return настройка.StartsWith(префикс + ".[" + дваДетектора.Временная_зона.ПорядковыйНомер + "].");
         }
 
         /// <summary>The bit of a mask cell this detector owns (0x80 alarm, 0x40 motion).</summary>
@@ -56,8 +63,8 @@ namespace ВидеоКлиент.Imp
         /// <summary>Sensitivity, 0..100 %.</summary>
         public virtual int Чувствительность
         {
-            get { return дваДетектора.Видеовход.получитьНастройкуInt(ключ("level")); }
-            set { дваДетектора.Видеовход.изменитьНастройку(ключ("level"), Math.Min(Math.Max(value, 0), 100)); }
+            get { return дваДетектора.Видеовход.получитьНастройкуInt(ключЧувствительности); }
+            set { дваДетектора.Видеовход.изменитьНастройку(ключЧувствительности, Math.Min(Math.Max(value, 0), 100)); }
         }
 
         /// <summary>While the sensitivity slider is moved the cell shows the detector's field.</summary>

@@ -14,7 +14,12 @@ namespace ВидеоКлиент.Imp
 
         protected override string префикс
         {
-            get { return "preddet"; }
+            get { return "preddetector"; }
+        }
+
+        protected override string ключЧувствительности
+        {
+            get { return ключ("zdiff.[0]"); }
         }
     }
 }

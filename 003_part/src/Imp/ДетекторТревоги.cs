@@ -14,7 +14,7 @@ namespace ВидеоКлиент.Imp
 
         protected override string префикс
         {
-            get { return "det"; }
+            get { return "detector"; }
         }
     }
 }

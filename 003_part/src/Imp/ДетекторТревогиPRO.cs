@@ -4,7 +4,7 @@ namespace ВидеоКлиент.Imp
 {
     /// <summary>
     /// The alarm detector of a PRO board: it also keeps the detector's fast frame rate
-    /// ("detfastfps.[зона]").
+    /// ("detector.[зона].fastfps").
     /// </summary>
     public class ДетекторТревогиPRO : ДетекторТревоги
     {

@@ -1,9 +1,5 @@
-// PENDING (model2): not compiled yet; waits with Видеовход for the Imp cycle. The live
-// counterpart of КамераСоЗвукомВХранилище: a camera with its own sound input (same number,
-// AudioChannel(N, false)), which never gets a tree entry of its own.
-// STILL MISSING: ЗвукВПлеереВКамере (nested; КамераСоЗвукомВХранилище creates
-// КамераСоЗвуком.ЗвукВПлеереВКамере(звук, камера)) waits for ЗвукВПлеере, which exists nowhere;
-// ФильтрКамеры and СостояниеЗвука (callers read them on the camera).
+// A camera with its own sound input (same number, AudioChannel(N, false)), which never gets a tree
+// entry of its own; the live counterpart of КамераСоЗвукомВХранилище.
 using vi;
 using ВидеоКлиент.utils;
 

@@ -14,12 +14,12 @@ namespace ВидеоКлиент.Imp
 
         protected override string QUALITY
         {
-            get { return "preddetquality"; }
+            get { return "motionquality"; }
         }
 
         protected override string RESOLUTION
         {
-            get { return "preddetresolution"; }
+            get { return "motionmode"; }
         }
 
         [Description("Разрешение")]

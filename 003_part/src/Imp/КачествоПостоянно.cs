@@ -19,7 +19,7 @@ namespace ВидеоКлиент.Imp
 
         protected override string RESOLUTION
         {
-            get { return "resolution"; }
+            get { return "mode"; }
         }
 
         [Description("Разрешение")]

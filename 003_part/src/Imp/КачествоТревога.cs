@@ -14,12 +14,12 @@ namespace ВидеоКлиент.Imp
 
         protected override string QUALITY
         {
-            get { return "detquality"; }
+            get { return "alarmquality"; }
         }
 
         protected override string RESOLUTION
         {
-            get { return "detresolution"; }
+            get { return "alarmmode"; }
         }
 
         [Description("Разрешение")]

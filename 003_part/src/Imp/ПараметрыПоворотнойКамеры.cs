@@ -7,12 +7,16 @@ namespace ВидеоКлиент.Imp
 {
     /// <summary>
     /// The calibration of a PTZ camera (the zoom fit of ZoomCalculator), kept in the camera's
-    /// setting "ptz.calibration": max zoom, the two algorithm codes, then the 2x3 coefficients,
-    /// separated by ';' in invariant culture.
+    /// settings as the server's dictionary names them: "ptz.control.maxzoom",
+    /// "ptz.control.interpolation_vert", "ptz.control.interpolation_horiz" and the 2 x N
+    /// coefficients in "ptz.control.calibration1" (';'-separated, invariant culture).
     /// </summary>
     public class ПараметрыПоворотнойКамеры
     {
-        private const string НАСТРОЙКА = "ptz.calibration";
+        private const string КОЭФФИЦИЕНТЫ = "ptz.control.calibration1";
+        private const string MAXZOOM = "ptz.control.maxzoom";
+        private const string ВЕРТИКАЛЬ = "ptz.control.interpolation_vert";
+        private const string ГОРИЗОНТАЛЬ = "ptz.control.interpolation_horiz";
         private readonly Видеовход камера;
 
         public ПараметрыПоворотнойКамеры(Видеовход камера)
@@ -20,24 +24,33 @@ namespace ВидеоКлиент.Imp
             this.камера = камера;
         }
 
+        private static string строка(double x)
+        {
+            return x.ToString("R", CultureInfo.InvariantCulture);
+        }
+
+        private double число(string настройка)
+        {
+            double x;
+            return double.TryParse(камера.получитьНастройку(настройка, ""), NumberStyles.Float, CultureInfo.InvariantCulture, out x) ? x : double.NaN;
+        }
+
         /// <summary>The stored calibration; Empty when none is stored or the record is cut.</summary>
         public ZoomCalculator.Калибровка Калибровка
         {
             get
             {
-                string[] части = камера.получитьНастройку(НАСТРОЙКА, "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                double[] числа = new double[части.Length];
-                for (int i = 0; i < части.Length; i++)
-                    if (!double.TryParse(части[i], NumberStyles.Float, CultureInfo.InvariantCulture, out числа[i]))
-                        return ZoomCalculator.Калибровка.Empty;
-                if (числа.Length < 5 || (числа.Length - 3) % 2 != 0)
+                string[] части = камера.получитьНастройку(КОЭФФИЦИЕНТЫ, "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                double maxZoom = число(MAXZOOM);
+                if (части.Length < 2 || части.Length % 2 != 0 || double.IsNaN(maxZoom))
                     return ZoomCalculator.Калибровка.Empty;
-                int ширина = (числа.Length - 3) / 2;
+                int ширина = части.Length / 2;
                 var коэффициенты = new double[2, ширина];
-                for (int j = 0; j < 2; j++)
-                    for (int i = 0; i < ширина; i++)
-                        коэффициенты[j, i] = числа[3 + j * ширина + i];
-                return new ZoomCalculator.Калибровка(коэффициенты, числа[0], (int)числа[1], (int)числа[2]);
+                for (int i = 0; i < части.Length; i++)
+                    if (!double.TryParse(части[i], NumberStyles.Float, CultureInfo.InvariantCulture, out коэффициенты[i / ширина, i % ширина]))
+                        return ZoomCalculator.Калибровка.Empty;
+                return new ZoomCalculator.Калибровка(коэффициенты, maxZoom,
+                    камера.получитьНастройкуInt(ВЕРТИКАЛЬ), камера.получитьНастройкуInt(ГОРИЗОНТАЛЬ));
             }
         }
 
@@ -48,11 +61,12 @@ namespace ВидеоКлиент.Imp
             try
             {
                 double[,] к = calculator.получитьКоэффициентыПреобразования();
+                камера.изменитьНастройку(КОЭФФИЦИЕНТЫ, string.Join(";", к.Cast<double>().Select(строка)));
+                камера.изменитьНастройку(MAXZOOM, строка(точки.MaxZoom));
                 // ZoomCalculator(Калибровка) hands the "vertical" code to the width resolver, which
                 // the calculator reports as the horizontal one: stored crosswise so it reads back the same.
-                var числа = new double[] { точки.MaxZoom, calculator.КодАлгоритмаИнтерполяцииПоГоризонтали, calculator.КодАлгоритмаИнтерполяцииПоВертикали }
-                    .Concat(к.Cast<double>());
-                камера.изменитьНастройку(НАСТРОЙКА, string.Join(";", числа.Select(ч => ч.ToString("R", CultureInfo.InvariantCulture))));
+                камера.изменитьНастройку(ВЕРТИКАЛЬ, calculator.КодАлгоритмаИнтерполяцииПоГоризонтали);
+                камера.изменитьНастройку(ГОРИЗОНТАЛЬ, calculator.КодАлгоритмаИнтерполяцииПоВертикали);
             }
             finally
             {
