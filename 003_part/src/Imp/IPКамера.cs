@@ -517,6 +517,8 @@ namespace ВидеоКлиент.Imp
                 return false;
             if (gpio != null)
                 gpio.опознатьНастройку(настройка, value);
+            if (!настройка.StartsWith(строкаНастройки))
+                return true;
             string параметр = настройка.Substring(строкаНастройки.Length);
             if (параметрыGarnelio != null)
                 параметрыGarnelio.опознатьНастройку(параметр, value);
