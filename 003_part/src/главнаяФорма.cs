@@ -91,7 +91,7 @@ namespace ВидеоКлиент
 		protected System.Windows.Forms.ToolBarButton separator1;
 		protected System.Windows.Forms.ToolBarButton разделительРеальныхИАрхивныхВидов;
 		protected System.Windows.Forms.Panel panel_ИнспектораОбъектовИПанелиПроигрывателя;
-		protected ВидеоКлиент.ИнспекторОбъектов инспекторОбъектов;
+		protected internal ВидеоКлиент.ИнспекторОбъектов инспекторОбъектов;
 		protected System.Windows.Forms.Splitter splitter;
 		protected System.Windows.Forms.Panel panel_Плеера;
 		protected ВидеоКлиент.ПанельПроигрывателя панельПроигрывателя;
@@ -159,6 +159,7 @@ namespace ВидеоКлиент
 		protected ФабрикаСерверов фабрикаСерверов;
 		protected ДиспетчерСерверов диспетчерСерверов;
 		protected ДиспетчерХранилищ диспетчерХранилищ;
+		private PinsPresenterLogic pinsPresenterLogic;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -471,6 +472,8 @@ namespace ВидеоКлиент
 				synchronizeInvoke = this,
 				настройки = настройки,
 				ObjectsInspector = инспекторОбъектов,
+				ObjectsFactory = new ObjectsFactory(),
+				XMSDKManager = new Imp.ZenroRixRegistrator.XMSDKLibManager(),
 			};
 
 			ClientList = new TTCPClientList(this, false);
@@ -527,6 +530,9 @@ namespace ВидеоКлиент
 				.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
 				.Select(VideoDeviceInfoPattern.Parse).Where(p => p != null).ToList();
 			VideoPanelsManager = new VideoPanelsManager(false, this, forcedStretch, настройки.UseSafeYUVConvertion);
+			// The pins' state icons and titles in the cells of the objects the pins are bound to.
+			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, new ImageList(), проект, this);
+			pinsPresenterLogic.Init();
 
 			механизмПереключенияВидовПоТаймеру = new МеханизмПереключенияВидовПоТаймеру(секундныйТаймер,
 				() => рабочийПроект.GetViewList(вошлиАнонимно),
@@ -990,7 +996,7 @@ namespace ВидеоКлиент
 		protected virtual void menuItem_СохранитьКак_Click(object sender, EventArgs e)
 		{
 			var диалог = new utils.Dialogs.ПрофильSaveAsDialog(this);
-			показатьДиалогСбоку(диалог, (sender2, e2) =>
+			показатьДиалогСбоку(диалог, (object sender2, EventArgs e2) =>
 			{
 				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
 					return;
@@ -1101,7 +1107,7 @@ namespace ВидеоКлиент
 		private void button_ПодключитьЛокХранилище_Click(object sender, EventArgs e)
 		{
 			var диалог = new ПодключитьЛокХранилищеDialog(this);
-			показатьДиалогСбоку(диалог, (d, m) =>
+			показатьДиалогСбоку(диалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) =>
 			{
 				if (диалог.dialogResult != DialogResult.OK)
 					return;
@@ -1332,6 +1338,7 @@ namespace ВидеоКлиент
 			if (e.Cancel)
 				return;
 			stop();
+			pinsPresenterLogic?.Dispose();
 		}
 
 		#endregion
@@ -1496,18 +1503,9 @@ namespace ВидеоКлиент
 		}
 
 		/// <summary>The same for a dialog of the older kind (its continuation an event handler).</summary>
-		public bool показатьДиалогСбоку(utils.Dialogs.IДиалог новыйДиалог, EventHandler продолжение)
+		public bool показатьДиалогСбоку(IДиалог новыйДиалог, EventHandler продолжение)
 		{
-			if (!освободитьМестоСбоку())
-				return false;
-			закрытьСбоку = новыйДиалог.Закрыть;
-			новыйДиалог.Dock = DockStyle.Fill;
-			новыйДиалог.ShowDialog(panel_ДиалогаИИнспектора, (sender, e) =>
-			{
-				вернутьИнспектор();
-				продолжение?.Invoke(sender, e);
-			});
-			return true;
+			return показатьДиалогСбоку(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, EventArgs.Empty));
 		}
 
 		private bool освободитьМестоСбоку()
@@ -1547,19 +1545,9 @@ namespace ВидеоКлиент
 			return true;
 		}
 
-		public bool показатьДиалог(utils.Dialogs.ДиалогBase новыйДиалог, EventHandler продолжение)
+		public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase новыйДиалог, EventHandler продолжение)
 		{
-			if (закрытьПосередине != null && !закрытьПосередине())
-				return false;
-			закрытьПосередине = новыйДиалог.Закрыть;
-			поСередине(новыйДиалог);
-			новыйДиалог.ShowDialog(this, (sender, e) =>
-			{
-				закрытьПосередине = null;
-				продолжение?.Invoke(sender, e);
-			});
-			новыйДиалог.BringToFront();
-			return true;
+			return показатьДиалог(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, EventArgs.Empty));
 		}
 
 		private void поСередине(Control диалог)
@@ -1699,6 +1687,53 @@ namespace ВидеоКлиент
 			панельЭкспорта.Visible = !панельЭкспорта.Visible;
 			if (панельЭкспорта.Visible)
 				панельЭкспорта.BringToFront();
+		}
+
+		/// <summary>The play buttons are off while an export runs (the export drives the players).</summary>
+		public void обновитьКнопкиПлеера()
+		{
+			var идётЭкспорт = панельЭкспорта?.ИдётЭкспорт ?? false;
+			toolBarButton_Play.Enabled = !идётЭкспорт;
+			toolBarButton_PlayBack.Enabled = !идётЭкспорт;
+		}
+
+		/// <summary>After an export into storages: the storages read their folders again.</summary>
+		public void отрефрешитьХранилища()
+		{
+			foreach (Хранилище хранилище in диспетчерХранилищ.все())
+				хранилище.Init();
+		}
+
+		/// <summary>A day list came from a player (null: none is playing): the calendar shows it.</summary>
+		public void полученСписокДнейСЗаписями(IPlayer плеер)
+		{
+			логикаПлеера?.полученСписокДнейСЗаписями(плеер);
+		}
+
+		/// <summary>Context menu of a sound: its sound is played through the client's output.</summary>
+		public void комманда_Звук_Выводить(object sender, EventArgs e)
+		{
+			var звук = sender as IАудиоустройство;
+			if (звук != null && системныеОбъекты.SoundManager != null)
+				системныеОбъекты.SoundManager.АктивныйАудиоКанал = звук;
+		}
+
+		/// <summary>Context menu of a sound: the sound is no longer played.</summary>
+		public void комманда_Звук_Убрать(object sender, EventArgs e)
+		{
+			var менеджер = системныеОбъекты.SoundManager;
+			if (менеджер == null || менеджер.АктивныйАудиоКанал != sender)
+				return;
+			менеджер.АктивныйАудиоКанал = null;
+			менеджер.звук_ClearBuffer(false);
+		}
+
+		/// <summary>Context menu of a storage: it is disconnected and the project forgets it.</summary>
+		public void Хранилище_Удалить(Хранилище хранилище)
+		{
+			диспетчерХранилищ.удалить(хранилище);
+			рабочийПроект.RemoveServer(хранилище.Host);
+			(хранилище as IDisposable)?.Dispose();
 		}
 
 		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>

@@ -31,12 +31,6 @@ namespace ВидеоКлиент.Imp
 
     public interface IGPIOOutPin : IGPIOPin
     {
-        /// <summary>
-        /// Whether the user may switch the relay now.
-        /// </summary>
-        bool CanSwitch { get; }
-
-        void Switch(bool state);
     }
 
     /// <summary>
@@ -51,6 +45,8 @@ namespace ВидеоКлиент.Imp
         int NumOutPins { get; }
         bool InPinsEnabled { get; }
         bool OutPinsEnabled { get; }
+        void ProcessEvent(Clients.IPCameraGPIOEvent evnt);
+        void ResetStates();
     }
 
     /// <summary>

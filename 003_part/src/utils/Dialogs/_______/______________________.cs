@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using ListViewEx;
 using System.Collections.Generic;
+using IMessageBoxManager = CommonControls.Dialogs.IMessageBoxManager;
 
 namespace ВидеоКлиент.utils.Dialogs.События
 {
@@ -143,7 +144,7 @@ namespace ВидеоКлиент.utils.Dialogs.События
 			return base.Закрыть();
 		}
 
-		public override void ShowDialog( Control parent, IДиалогManager dialogManager, Action<IДиалог, IДиалогManager> продолжение )
+		public override void ShowDialog( Control parent, CommonControls.Dialogs.IДиалогManager dialogManager, Action<IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение )
 		{
 			base.ShowDialog( parent, dialogManager, продолжение );
 			инспекторОбъектов.НоваяСтратегияПеретаскивания = true;
