@@ -109,9 +109,10 @@ namespace ВидеоКлиент.Imp
             get { return МожемНастраивать; }
         }
 
+        /// <summary>Someone outside the cell takes the camera's alarms (a detector subscriber or the Orion link).</summary>
         public bool ПодписаныНаТревогиИзвне
         {
-            get { return Детектор != null; }
+            get { return Детектор != null || подписаныДляOrion; }
         }
 
         public bool камераПривязанаКЯчейке()
