@@ -451,6 +451,18 @@ namespace ВидеоКлиент.Imp
             get { return onvifCameraDispatcher ?? (onvifCameraDispatcher = new OnvifCameraDispatcher(this)); }
         }
 
+        /// <summary>An ONVIF PTZ camera's commands go through its ONVIF manager.</summary>
+        public override void послатьКоммандуPTZ(Domination.PTZ.PTZCommand комманда)
+        {
+            var manager = IsOnvifPTZ ? OnvifCameraDispatcher.OnvifCameraManager : null;
+            if (manager == null)
+            {
+                base.послатьКоммандуPTZ(комманда);
+                return;
+            }
+            manager.ExecutePTZCommand(комманда);
+        }
+
         /// <summary>The ONVIF camera settings changed the camera's address or ports (RTSP, HTTP/ONVIF).</summary>
         public void ChangeActiveCameraSettings(System.Net.IPAddress ip, int? portRTSP, int? portHTTP)
         {

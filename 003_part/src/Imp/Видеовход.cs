@@ -3,7 +3,7 @@
 // source, brightness, contrast, saturation, deinterlace, nosignal, protocol (PTZ),
 // ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*). This client's own names:
 // type (the board), showspeed, stream, title.position, transform, picture, sound, ptz.slave,
-// ptz.*.interval, ptz.command (the PTZ command transport: no TServer member sends a PTZ string).
+// ptz.*.interval. PTZ commands go to the server as its COMMAND_PTZ/COMMAND_IPPTZ ("N text").
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -109,10 +109,22 @@ namespace ВидеоКлиент.Imp
             get { return МожемНастраивать; }
         }
 
-        /// <summary>Someone outside the cell takes the camera's alarms (a detector subscriber or the Orion link).</summary>
+        private bool подписаныИзвне;
+
+        /// <summary>
+        /// The camera's alarms are taken outside the cell (the ActiveX host, the Orion link, a
+        /// detector subscriber); setting it asks the server for the camera's detector notices.
+        /// </summary>
         public bool ПодписаныНаТревогиИзвне
         {
-            get { return Детектор != null || подписаныДляOrion; }
+            get { return подписаныИзвне || подписаныДляOrion || Детектор != null; }
+            set
+            {
+                подписаныИзвне = value;
+                TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
+                if (client != null)
+                    client.DetectorNotify = value;
+            }
         }
 
         public bool камераПривязанаКЯчейке()
@@ -158,6 +170,14 @@ namespace ВидеоКлиент.Imp
         public void УстановитьСкоростьВидеоПотока(VideoStreamSpeed speed)
         {
             изменитьНастройку("stream", speed.TimeGap);
+        }
+
+        /// <summary>Drops the viewing-speed requests and the on-demand mode before a fresh subscription.</summary>
+        public void ResetSubscribeParams()
+        {
+            максимальнаяСкорость = 0;
+            минимальнаяСкорость = 0;
+            получатьКадрыПоЗапросу = false;
         }
 
         public bool ПолучатьКадрыПоЗапросу
@@ -306,24 +326,38 @@ namespace ВидеоКлиент.Imp
             get { return ptz != null && ptz.ПоддерживаемУстановкуДомашнейПредпозиции; }
         }
 
-        private void отправитьPTZ(string комманда)
+        /// <summary>
+        /// A PTZ command to the camera: an ONVIF camera's own manager carries it; otherwise it goes
+        /// to the server as its PTZ command (COMMAND_PTZ, an IP camera's COMMAND_IPPTZ): the input's
+        /// number and the protocol's command text.
+        /// </summary>
+        public virtual void послатьКоммандуPTZ(Domination.PTZ.PTZCommand комманда)
         {
-            if (!string.IsNullOrEmpty(комманда))
-                изменитьНастройку("ptz.command", комманда);
+            if (комманда == null || комманда.IsEmpty)
+                return;
+            сервер.послатьКомманду(IsIP ? packetParser.commandConsts.COMMAND_IPPTZ : packetParser.commandConsts.COMMAND_PTZ,
+                порядковыйНомер + " " + комманда);
         }
 
-        public void command_pantilt(int direction, int speed, bool использоватьПрограмный)
+        private void отправитьPTZ(Domination.PTZ.PTZCommands вид, string комманда, int direction = 0, int speed = 0)
         {
+            послатьКоммандуPTZ(new Domination.PTZ.PTZCommand(вид, комманда, direction, speed));
+        }
+
+        public void command_pantilt(int direction, int speed, bool sign = false)
+        {
+            // the third argument: the software PTZ of the cell (IВидеовход names it использоватьПрограмный)
+            bool использоватьПрограмный = sign;
             if (использоватьПрограмный)
             {
                 if (Программный_PTZ != null)
                     Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.pantilt, direction, speed));
                 return;
             }
-            if (ptz != null) отправитьPTZ(ptz.command_pantilt(direction, speed));
+            if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Pantilt, ptz.command_pantilt(direction, speed), direction, speed);
         }
 
-        public void command_zoom(int direction, int speed, bool использоватьПрограмный)
+        public void command_zoom(int direction, int speed, bool использоватьПрограмный = false)
         {
             if (использоватьПрограмный)
             {
@@ -331,17 +365,17 @@ namespace ВидеоКлиент.Imp
                     Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.zoom, direction, speed));
                 return;
             }
-            if (ptz != null) отправитьPTZ(ptz.command_zoom(direction, speed));
+            if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Zoom, ptz.command_zoom(direction, speed), direction, speed);
         }
 
-        public void command_focus(int direction, int speed) { if (ptz != null) отправитьPTZ(ptz.command_focus(direction, speed)); }
-        public void command_autopan(bool on) { if (ptz != null) отправитьPTZ(ptz.command_autopan(on)); }
-        public void command_home() { if (ptz != null) отправитьPTZ(ptz.command_home()); }
-        public void command_preset(int preset_no, bool store) { if (ptz != null) отправитьPTZ(ptz.command_preset(preset_no, store)); }
-        public void command_menu(PTZProtocolMenuCommands menu_cmd) { if (ptz != null) отправитьPTZ(ptz.command_menu(menu_cmd)); }
-        public void command_setHomePosition() { if (ptz != null) отправитьPTZ(ptz.command_setHomePosition()); }
-        public void command_setHomePositionEnabled(bool homePosEnаbled) { if (ptz != null) отправитьPTZ(ptz.command_setHomePositionEnabled(homePosEnаbled)); }
-        public void command_setHomePositionWaitMinutes(int waitMinutes) { if (ptz != null) отправитьPTZ(ptz.command_setHomePositionWaitMinutes(waitMinutes)); }
+        public void command_focus(int direction, int speed) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Focus, ptz.command_focus(direction, speed), direction, speed); }
+        public void command_autopan(bool on) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.AutoPan, ptz.command_autopan(on)); }
+        public void command_home() { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Home, ptz.command_home()); }
+        public void command_preset(int preset_no, bool store = false) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Preset, ptz.command_preset(preset_no, store)); }
+        public void command_menu(PTZProtocolMenuCommands menu_cmd) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Menu, ptz.command_menu(menu_cmd)); }
+        public void command_setHomePosition() { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHome, ptz.command_setHomePosition()); }
+        public void command_setHomePositionEnabled(bool homePosEnаbled) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeEnabled, ptz.command_setHomePositionEnabled(homePosEnаbled)); }
+        public void command_setHomePositionWaitMinutes(int waitMinutes) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeWait, ptz.command_setHomePositionWaitMinutes(waitMinutes)); }
 
         public void get_preset_range(out int max, out int min)
         {
