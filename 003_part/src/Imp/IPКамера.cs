@@ -451,6 +451,14 @@ namespace ВидеоКлиент.Imp
             get { return onvifCameraDispatcher ?? (onvifCameraDispatcher = new OnvifCameraDispatcher(this)); }
         }
 
+        /// <summary>An IP camera with its PTZ channel on ("ptz.ipptz") is steered by its own commands.</summary>
+        protected override PTZ.IPTZ создатьPTZ()
+        {
+            if (Enabled_IPPTZ.IsPTZ_On())
+                return new PTZ_ipCam();
+            return base.создатьPTZ();
+        }
+
         /// <summary>An ONVIF PTZ camera's commands go through its ONVIF manager.</summary>
         public override void послатьКоммандуPTZ(Domination.PTZ.PTZCommand комманда)
         {

@@ -1,7 +1,7 @@
 // A camera input of the server over ПередатчикКомманды ("video.input.[N].*", keys as the server's
 // dictionary (033 vi.ServerDictionary.Video.Input) names them where it does: caption.text, enabled,
 // source, brightness, contrast, saturation, deinterlace, nosignal, protocol (PTZ),
-// ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*). This client's own names:
+// ptz.address, ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*). This client's own names:
 // type (the board), showspeed, stream, title.position, transform, picture, sound, ptz.slave,
 // ptz.*.interval. PTZ commands go to the server as its COMMAND_PTZ/COMMAND_IPPTZ ("N text").
 using System;
@@ -299,13 +299,41 @@ namespace ВидеоКлиент.Imp
 
         #region PTZ
 
+        /// <summary>
+        /// The PTZ protocol of the camera, made from its PTZ protocol ("protocol") and address
+        /// ("ptz.address") when first asked and again after either changes; null: no PTZ.
+        /// </summary>
         public IPTZ PTZ
         {
-            get { return ptz; }
+            get { return ptz ?? (ptz = создатьPTZ()); }
             set { ptz = value; }
         }
 
-        public bool IsPTZ { get { return ptz != null; } }
+        public int PTZ_Адрес
+        {
+            get { return получитьНастройкуInt("ptz.address", 1); }
+            set { изменитьНастройку("ptz.address", value); }
+        }
+
+        protected virtual IPTZ создатьPTZ()
+        {
+            int адрес = PTZ_Адрес;
+            switch (PTZ_Протокол)
+            {
+                case ProtocolType.PelcoD:
+                case ProtocolType.PelcoD_Intellect: return new PelcoD(адрес);
+                case ProtocolType.Panasonic_850: return new Panas850(адрес);
+                case ProtocolType.DTRX: return new DTRX(адрес);
+                case ProtocolType.CNB800: return new CNB800(адрес);
+                case ProtocolType.LILIN: return new LILIN(адрес);
+                case ProtocolType.Fastrax: return new Fastrax(адрес);
+                case ProtocolType.Everfocus: return new Everfocus(адрес);
+                case ProtocolType.ipCam: return new PTZ_ipCam();
+            }
+            return null;
+        }
+
+        public bool IsPTZ { get { return PTZ != null; } }
         public virtual bool? IsContinuesPTZ { get { return null; } }
         public virtual int PanTiltTimeInterval { get { return получитьНастройкуInt("ptz.pantilt.interval", 200); } }
         public virtual int ZoomTimeInterval { get { return получитьНастройкуInt("ptz.zoom.interval", 200); } }
@@ -323,7 +351,7 @@ namespace ВидеоКлиент.Imp
 
         public bool ПоддерживаемУстановкуДомашнейПредпозиции
         {
-            get { return ptz != null && ptz.ПоддерживаемУстановкуДомашнейПредпозиции; }
+            get { return PTZ != null && PTZ.ПоддерживаемУстановкуДомашнейПредпозиции; }
         }
 
         /// <summary>
@@ -354,7 +382,7 @@ namespace ВидеоКлиент.Imp
                     Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.pantilt, direction, speed));
                 return;
             }
-            if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Pantilt, ptz.command_pantilt(direction, speed), direction, speed);
+            if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Pantilt, PTZ.command_pantilt(direction, speed), direction, speed);
         }
 
         public void command_zoom(int direction, int speed, bool использоватьПрограмный = false)
@@ -365,23 +393,23 @@ namespace ВидеоКлиент.Imp
                     Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.zoom, direction, speed));
                 return;
             }
-            if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Zoom, ptz.command_zoom(direction, speed), direction, speed);
+            if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Zoom, PTZ.command_zoom(direction, speed), direction, speed);
         }
 
-        public void command_focus(int direction, int speed) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Focus, ptz.command_focus(direction, speed), direction, speed); }
-        public void command_autopan(bool on) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.AutoPan, ptz.command_autopan(on)); }
-        public void command_home() { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Home, ptz.command_home()); }
-        public void command_preset(int preset_no, bool store = false) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Preset, ptz.command_preset(preset_no, store)); }
-        public void command_menu(PTZProtocolMenuCommands menu_cmd) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.Menu, ptz.command_menu(menu_cmd)); }
-        public void command_setHomePosition() { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHome, ptz.command_setHomePosition()); }
-        public void command_setHomePositionEnabled(bool homePosEnаbled) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeEnabled, ptz.command_setHomePositionEnabled(homePosEnаbled)); }
-        public void command_setHomePositionWaitMinutes(int waitMinutes) { if (ptz != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeWait, ptz.command_setHomePositionWaitMinutes(waitMinutes)); }
+        public void command_focus(int direction, int speed) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Focus, PTZ.command_focus(direction, speed), direction, speed); }
+        public void command_autopan(bool on) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.AutoPan, PTZ.command_autopan(on)); }
+        public void command_home() { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Home, PTZ.command_home()); }
+        public void command_preset(int preset_no, bool store = false) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Preset, PTZ.command_preset(preset_no, store)); }
+        public void command_menu(PTZProtocolMenuCommands menu_cmd) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Menu, PTZ.command_menu(menu_cmd)); }
+        public void command_setHomePosition() { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHome, PTZ.command_setHomePosition()); }
+        public void command_setHomePositionEnabled(bool homePosEnаbled) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeEnabled, PTZ.command_setHomePositionEnabled(homePosEnаbled)); }
+        public void command_setHomePositionWaitMinutes(int waitMinutes) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeWait, PTZ.command_setHomePositionWaitMinutes(waitMinutes)); }
 
         public void get_preset_range(out int max, out int min)
         {
             max = min = 0;
-            if (ptz != null)
-                ptz.get_preset_range(out max, out min);
+            if (PTZ != null)
+                PTZ.get_preset_range(out max, out min);
         }
 
         #endregion
@@ -477,6 +505,10 @@ namespace ВидеоКлиент.Imp
             else if (параметр == "detector" || параметр == "preddetector")
             {
                 if (ОбновитьДетекторыВЯчейке != null) ОбновитьДетекторыВЯчейке(this);
+            }
+            else if (параметр == "protocol" || параметр == "ptz.address" || параметр == "ptz.ipptz")
+            {
+                ptz = null;
             }
             else if (параметр == "ptz.control.points" && точкиСоответствия != null)
             {
