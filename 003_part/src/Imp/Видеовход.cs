@@ -248,7 +248,14 @@ namespace ВидеоКлиент.Imp
 
         #region изображение
 
-        public НастройкаИзображенияКамеры НастройкиИзображения { get; set; }
+        private НастройкаИзображенияКамеры настройкиИзображения;
+
+        /// <summary>The client decoder's picture settings of the camera (neutral until changed).</summary>
+        public НастройкаИзображенияКамеры НастройкиИзображения
+        {
+            get { return настройкиИзображения ?? (настройкиИзображения = new НастройкаИзображенияКамеры(this)); }
+            set { настройкиИзображения = value; }
+        }
 
         public void OnПолучениеГистограммы(Decoders.IDecoder decoder, IStreamClient client)
         {
