@@ -25,14 +25,14 @@ namespace ВидеоКлиент.Imp
     /// </summary>
     public class ХранилищеВПлеере : IПлеер, IОбъектВДереве
     {
-        private readonly IСервер сервер;
+        private readonly IСерверПлеера сервер;
         private readonly StoragePlayer storage;
         private readonly IPlayer player;
         private readonly NamedObject syncRoot = new NamedObject("ХранилищеВПлеере.SyncRoot");
         private readonly Decorators decorators;
         private PathString путьЭкспорта = PathString.Empty;
 
-        public ХранилищеВПлеере(IСервер хранилище, StoragePlayer player)
+        public ХранилищеВПлеере(IСерверПлеера хранилище, StoragePlayer player)
         {
             this.сервер = хранилище;
             this.storage = player;
@@ -116,22 +116,20 @@ namespace ВидеоКлиент.Imp
 
         #region IПлеер
 
-        private bool подписан(Func<int, bool> проверка, int число)
-        {
-            for (int i = 0; i < число; i++)
-                if (проверка(i))
-                    return true;
-            return false;
-        }
-
+        /// <summary>
+        /// A storage knows its cameras by the records only: what is selected is in the reader's
+        /// filter (cameras, analytics; sound channels, without the hardware and log bits).
+        /// </summary>
         public bool НеПодписаныНаВидео()
         {
-            return !подписан(i => player.CameraSelected(i), сервер.ОбщееЧислоВидеоВходов);
+            var f = player.filter;
+            return f.cammask == 0 && f.analitycsMask == 0;
         }
 
         public bool НеПодписаныНаАудио()
         {
-            return !сервер.Аудиоустройства.Cast<IАудиоустройство>().Any(a => player.SoundSelected(a.AudioChannel));
+            var f = player.filter;
+            return (f.audiomask & ~(4 | 8)) == 0 && f.ext_audio_mask == 0;
         }
 
         public bool НиНаЧтоНеПодписаны()
@@ -189,7 +187,7 @@ namespace ВидеоКлиент.Imp
 
         public int ПорядковыйНомер { get { return 0; } }
         public ТипИсточникаEnum Категория { get { return ТипИсточникаEnum.Server; } }
-        public IСервер Сервер { get { return сервер; } }
+        public IСервер Сервер { get { return сервер as IСервер ?? сервер.Сервер; } }
         public void подключиться() { }
         public void отключиться() { выключитьПросмотрЗаписи(); }
         public МаркерИсточника Маркер { get { return new МаркерИсточника(Host, 0, Категория); } }
@@ -272,9 +270,11 @@ namespace ВидеоКлиент.Imp
 
         #region дерево
 
-        public int Отображение { get { return сервер.Отображение; } }
+        private IОбъектВДереве вДереве { get { return (IОбъектВДереве)сервер; } }
+
+        public int Отображение { get { return вДереве.Отображение; } }
         Decorators IОбъектВДереве.Декораторы { get { return decorators; } }
-        public System.Collections.Generic.IEnumerable<КоммандаКонтекстногоМеню> ПолучитьКомандыДляКонтекстногоМеню() { return сервер.ПолучитьКомандыДляКонтекстногоМеню(); }
+        public System.Collections.Generic.IEnumerable<КоммандаКонтекстногоМеню> ПолучитьКомандыДляКонтекстногоМеню() { return вДереве.ПолучитьКомандыДляКонтекстногоМеню(); }
         public УправлениеОтображением управлениеОтображением { get; set; }
 
         public void Refresh()
@@ -284,7 +284,7 @@ namespace ВидеоКлиент.Imp
         }
 
         public IОбъектВДереве ОбъектВПлеере { get { return this; } }
-        public IОбъектВДереве ОбъектВРеале { get { return сервер; } }
+        public IОбъектВДереве ОбъектВРеале { get { return вДереве; } }
 
         public void добавитьСебяВДерево()
         {
