@@ -35,7 +35,7 @@ namespace Tests
             };
             var макрос = new МакросДокумент(null, "m", 5) { Commands = new ArrayList(сервер) };
 
-            Assert.Equal(сервер.Length, макрос.Команды.Length);
+            Assert.Equal(сервер.Length, макрос.Команды.Count);
             Assert.IsType<КомандаВэрс>(макрос.Команды[0]);
             Assert.IsType<КомандаIPCamGPIO>(макрос.Команды[3]);
             var обратно = Нативные(макрос);
@@ -74,7 +74,7 @@ namespace Tests
             макрос.МакросИзменён += события.Add;
 
             макрос.Move(0, 2);
-            макрос.Remove(макрос.Команды[0]);
+            макрос.Remove((КомандаBase)макрос.Команды[0]);
 
             Assert.Equal(new[] { "3", "1" }, Нативные(макрос).Select(c => c.args));
             Assert.Equal(ListChangedType.ItemMoved, события[0].ListChangedType);

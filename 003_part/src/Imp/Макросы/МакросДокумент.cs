@@ -50,9 +50,12 @@ namespace ВидеоКлиент.Imp.Макросы
 
 		public bool NeedSave { get; set; }
 
-		public КомандаBase[] Команды
+		/// <summary>
+		/// The editor's commands (КомандаBase), in order.
+		/// </summary>
+		public ArrayList Команды
 		{
-			get { return команды.ToArray(); }
+			get { return new ArrayList(команды); }
 		}
 
 		/// <summary>
