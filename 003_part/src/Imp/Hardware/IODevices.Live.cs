@@ -34,6 +34,10 @@ namespace ВидеоКлиент.Imp.Hardware
             контроллёры = new ГруппаКонтроллёров(this);
             ioDevicesВПлеере = new IODevicesВПлеере(this, сервер);
             decorators = DecoratorsFactory.createDecorators((IIODevices)this);
+            // The settings have arrived before the server builds its objects: the devices they
+            // hold are made now; later changes come through опознатьНастройку.
+            контакты.найтиКонтакты();
+            контроллёры.найтиКонтроллёры();
         }
 
         protected override string строкаНастройки
