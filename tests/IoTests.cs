@@ -1,9 +1,13 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using packetParser;
 using Xunit;
+using Domination.Net;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Imp.Hardware;
 using ВидеоКлиент.Imp.Макросы;
 
 namespace Tests
@@ -83,6 +87,40 @@ namespace Tests
             Assert.Equal(ListChangedType.ItemDeleted, события[1].ListChangedType);
             Assert.Equal(0, события[1].NewIndex);
             Assert.True(макрос.NeedSave);
+        }
+
+        [Fact]
+        public void StorageIndexKeepsContactsPanelsAndTheirLoops()
+        {
+            string папка = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "io-index-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(папка);
+            try
+            {
+                var путь = new PathString(папка);
+                var info = new StorageRecInfo(путь) { inn = "42", Начало = new DateTime(2020, 1, 2), Конец = new DateTime(2020, 1, 3) };
+                info.Контакты.Add(new КонтактЗаглушка(путь, 2) { Имя = "Дверь" });
+                info.Контролёры.Add(new ВэрсЗаглушка(путь, 7) { Имя = "Панель" });
+                info.Шлейфы.Add(new ШлейфЗаглушка(путь, 7, 13) { Имя = "Окно" });
+                info.Шлейфы.Add(new ШлейфЗаглушка(путь, 9, 1));   // no panel 9 in the index: not kept
+                info.сохранить(путь);
+
+                var прочитано = StorageRecInfo.загрузить(путь);
+
+                var контакт = Assert.IsType<КонтактЗаглушка>(Assert.Single(прочитано.Контакты));
+                Assert.Equal(2, контакт.ПорядковыйНомер);
+                Assert.Equal("Дверь", контакт.ToString());
+                var панель = Assert.IsType<ВэрсЗаглушка>(Assert.Single(прочитано.Контролёры));
+                Assert.Equal(7, панель.ПорядковыйНомер);
+                var шлейф = Assert.IsType<ШлейфЗаглушка>(Assert.Single(прочитано.Шлейфы));
+                Assert.Equal(7, шлейф.Адрес);
+                Assert.Equal(13, шлейф.ПорядковыйНомер);
+                Assert.Equal("Окно", шлейф.ToString());
+                Assert.Equal(vi.ТипИсточникаEnum.Shlafe, шлейф.Маркер.Тип);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(папка, true);
+            }
         }
     }
 }
