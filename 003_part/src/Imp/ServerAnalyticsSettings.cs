@@ -10,6 +10,7 @@ namespace ВидеоКлиент.Imp
     using ВидеоКлиент.utils;
     using ВидеоКлиент.utils.Convertors;
     using ВидеоКлиент.utils.Editors;
+    using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
     /// <summary>
     /// Analytics settings of one server, read and written as keys under the prefix "anal.[N]."
@@ -98,7 +99,7 @@ namespace ВидеоКлиент.Imp
             {
                 // Builds a fresh marker on every read from the server host and the stored source
                 // number; it is never cached.
-                return new МаркерИсточника((Domination.Net.Host)server.Host, получитьНастройкуInt("source"));
+                return new МаркерИсточника((Domination.Net.Host)server.Host, получитьНастройкуInt("source"), ТипИсточникаEnum.Камера);
             }
             set
             {

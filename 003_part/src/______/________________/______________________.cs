@@ -5,9 +5,10 @@ using Domination.Net;
 using ВидеоКлиент.Imp;
 using CommonControls.Dialogs;
 using ВидеоКлиент.utils.Dialogs;
-using ВидеоКлиент.utils.Dialogs.СменныйНосительНаКлиентеДиалог;
+using static ВидеоКлиент.utils.Dialogs.СменныйНосительНаКлиентеДиалог;
 using vi;
 using commonUtils;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.Логика.ПодключениеВинта
 {

@@ -15,6 +15,7 @@ using CommonControls.Dialogs;
 using macros;
 using Clients;
 using packetParser;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.Логика.ИпортЭкспортКонфигурации
 {   
@@ -29,6 +30,9 @@ namespace ВидеоКлиент.Логика.ИпортЭкспортКонфи
         ФильтрНастроек фильтрНастроек;        
 
         private const string НАРУШЕНА_СТРУКТУРА = "Нарушена структура файла конфигурации.";
+
+        /// <summary>Attribute of the root: true pours every setting in, past the filter.</summary>
+        private const string имяВсёБезФильтрации = "всёБезФильтрации";
 
         public МеханизмИмпорта(Сервер сервер, IДиалогManager диалогManager, ILogSystem системаЛогирования)
         {
