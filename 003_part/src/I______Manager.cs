@@ -10,13 +10,13 @@ namespace ВидеоКлиент
         /// <summary>
         /// Side-panel dialog; the bool result reports whether it was shown.
         /// </summary>
-        bool показатьДиалогСбоку(IДиалог диалог, EventHandler продолжение);
+        bool показатьДиалогСбоку(IДиалог диалог, Action<IДиалог, IДиалогManager> продолжение);
         void закрытьДиалогСбоку();
 
         /// <summary>
         /// Modal dialog, shown and closed independently of the side-panel dialog.
         /// </summary>
-        bool показатьДиалог(ДиалогBase диалог, EventHandler продолжение);
+        bool показатьДиалог(ДиалогBase диалог, Action<IДиалог, IДиалогManager> продолжение);
 		void закрытьДиалог();
 
         int PanelWidth { get; }

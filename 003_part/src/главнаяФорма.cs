@@ -952,7 +952,7 @@ namespace ВидеоКлиент
 			var инспектор = new ObjectInspectorService(инспекторОбъектов,
 				маркер => Helpers.найтиОбъектПоМаркеру(диспетчерСерверов, диспетчерХранилищ, маркер));
 			показатьДиалогСбоку(new utils.Dialogs.События.СписокЛокСобытийДиалог(диспетчерСерверов, проект, this, инспектор,
-				new EmailSystem(this), this), (EventHandler)null);
+				new EmailSystem(this), this), (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
 		}
 
 		/// <summary>The local security policy: its dialog of settings (asks the policy's password first).</summary>
@@ -996,7 +996,7 @@ namespace ВидеоКлиент
 		protected virtual void menuItem_СохранитьКак_Click(object sender, EventArgs e)
 		{
 			var диалог = new utils.Dialogs.ПрофильSaveAsDialog(this);
-			показатьДиалогСбоку(диалог, (object sender2, EventArgs e2) =>
+			показатьДиалогСбоку(диалог, (IДиалог sender2, CommonControls.Dialogs.IДиалогManager e2) =>
 			{
 				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
 					return;
@@ -1124,7 +1124,7 @@ namespace ВидеоКлиент
 		{
 			var новый = new ВидType(GridType.RowsByColumns, "Вид " + (рабочийПроект.GetViewList(вошлиАнонимно).Count + 1), true, 2, 2);
 			var редактор = new utils.Dialogs.РедакторВидаДиалог(новый, this);
-			показатьДиалогСбоку(редактор, (sender, e) =>
+			показатьДиалогСбоку(редактор, (IДиалог sender, CommonControls.Dialogs.IДиалогManager e) =>
 			{
 				if (редактор.dialogResult != DialogResult.OK)
 					return;
@@ -1138,7 +1138,7 @@ namespace ВидеоКлиент
 		private void редактироватьВид(ВидType старый)
 		{
 			var редактор = new utils.Dialogs.РедакторВидаДиалог(старый.Сlone(), this);
-			показатьДиалогСбоку(редактор, (sender, e) =>
+			показатьДиалогСбоку(редактор, (IДиалог sender, CommonControls.Dialogs.IДиалогManager e) =>
 			{
 				if (редактор.dialogResult != DialogResult.OK)
 					return;
@@ -1359,7 +1359,7 @@ namespace ВидеоКлиент
 
 		void IУправление.вызватьДиалогНовогоУстройства(Imp.Hardware.IODevices ioDevices)
 		{
-			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), (EventHandler)null);
+			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
 		}
 
 		/// <summary>The notifier's alarms reach the form (once per notifier).</summary>
@@ -1503,9 +1503,10 @@ namespace ВидеоКлиент
 		}
 
 		/// <summary>The same for a dialog of the older kind (its continuation an event handler).</summary>
-		public bool показатьДиалогСбоку(IДиалог новыйДиалог, EventHandler продолжение)
+		/// <summary>The same with a continuation that gets the form as the client's dialog manager.</summary>
+		public bool показатьДиалогСбоку(IДиалог новыйДиалог, Action<IДиалог, IДиалогManager> продолжение)
 		{
-			return показатьДиалогСбоку(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, EventArgs.Empty));
+			return показатьДиалогСбоку(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, this));
 		}
 
 		private bool освободитьМестоСбоку()
@@ -1545,9 +1546,9 @@ namespace ВидеоКлиент
 			return true;
 		}
 
-		public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase новыйДиалог, EventHandler продолжение)
+		public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase новыйДиалог, Action<IДиалог, IДиалогManager> продолжение)
 		{
-			return показатьДиалог(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, EventArgs.Empty));
+			return показатьДиалог(новыйДиалог, (IДиалог d, CommonControls.Dialogs.IДиалогManager m) => продолжение?.Invoke(d, this));
 		}
 
 		private void поСередине(Control диалог)

@@ -14,7 +14,7 @@ namespace ВидеоКлиент.Imp
 
   public vi.ILogSystem logSystem;
 
-  public CommonControls.Dialogs.IДиалогManager диалогManager;
+  public ВидеоКлиент.IДиалогManager диалогManager;
   public TProject рабочийПроект;
   public ВидеоКлиент.Логика.IМенеджерВидов менеджерВидов;
   public ISynchronizeInvoke synchronizeInvoke;

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Domination.VideoOutput;
 using vi;
 using CommonControls.Dialogs;
+using IMessageBoxManager = vi.IMessageBoxManager;
 
 namespace ВидеоКлиент.utils.Dialogs
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Dialogs;
+using CommonControls.Dialogs;
 
 namespace ВидеоКлиент.utils.Editors
 {
@@ -52,7 +53,7 @@ namespace ВидеоКлиент.utils.Editors
 			return value;
 		}
 
-		private void продолжение(object sender, EventArgs e)
+		private void продолжение(IДиалог sender, IДиалогManager m)
 		{
 			ВидеоКлиент.главнаяФорма.ГлавнаяФорма.закрытьДиалог();
 		}
