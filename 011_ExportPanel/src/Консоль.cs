@@ -26,6 +26,9 @@ namespace ВидеоКлиент.Логика
 
         public StreamWriter StandardInput { get { return process.StandardInput; } }
 
+        /// <summary>The encoding the program writes its output in (null: the system's).</summary>
+        public System.Text.Encoding Encoding { get; set; }
+
         public void Start(string fileName, string arguments)
         {
             var psi = new ProcessStartInfo(fileName, arguments)
@@ -35,6 +38,8 @@ namespace ВидеоКлиент.Логика
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                StandardOutputEncoding = Encoding,
+                StandardErrorEncoding = Encoding,
             };
             process = new Process { StartInfo = psi, EnableRaisingEvents = true };
             process.OutputDataReceived += (s, e) => { if (e.Data != null) print(e.Data + Environment.NewLine); };

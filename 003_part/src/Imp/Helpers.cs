@@ -294,12 +294,12 @@ namespace ВидеоКлиент.Imp
                         retVal = IP;
                         if (маркерИсточника.Тип == ТипИсточникаEnum.ВходIP)
                         {
-                            if (Utils.IsValidIndexOf(расширенныйМаркерИсточника.Номер, IP.GPIO.InPins))
+                            if (commonUtils.Utils.IsValidIndexOf(расширенныйМаркерИсточника.Номер, IP.GPIO.InPins))
                                 return IP.GPIO.InPins[расширенныйМаркерИсточника.Номер];
                         }
                         else
                         {
-                            if (Utils.IsValidIndexOf(расширенныйМаркерИсточника.Номер, IP.GPIO.OutPins))
+                            if (commonUtils.Utils.IsValidIndexOf(расширенныйМаркерИсточника.Номер, IP.GPIO.OutPins))
                                 return IP.GPIO.OutPins[расширенныйМаркерИсточника.Номер];
                         }
                     }

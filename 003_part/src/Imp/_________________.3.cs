@@ -105,7 +105,7 @@ namespace ВидеоКлиент.Imp
         /// Lifted addition: the sum is null whenever either operand is null, so a total stays empty
         /// until every part has reported.
         /// </summary>
-        private static readonly Func<int?, int?, int?> AddFunc = Utils.Lift<int>((a, b) => a + b);
+        private static readonly Func<int?, int?, int?> AddFunc = commonUtils.Utils.Lift<int>((a, b) => a + b);
 
         public const String ТрафикВход_PropertyName = "ТрафикВход";
         private int? трафикВход;

@@ -148,6 +148,16 @@ namespace ВидеоКлиент.utils
 			OnClientLog?.Invoke(событие, new КонтекстДобавленияСобытия(показать));
 		}
 
+		/// <summary>The row of the list under the mouse (a double click's row), else the selected one.</summary>
+		public static ListViewItem найтиListViewItem(ListView list)
+		{
+			var p = list.PointToClient(Control.MousePosition);
+			var item = list.GetItemAt(p.X, p.Y);
+			if (item == null && list.SelectedItems.Count > 0)
+				item = list.SelectedItems[0];
+			return item;
+		}
+
 		public void Очистить()
 		{
 			список.Items.Clear();

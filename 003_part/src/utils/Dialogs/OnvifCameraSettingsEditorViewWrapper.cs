@@ -9,6 +9,7 @@ using CommonControls.Dialogs;
 using NLog;
 using vi;
 using ВидеоКлиент.Imp.Onvif;
+using ВидеоКлиент.Properties;
 
 namespace ВидеоКлиент.utils.Dialogs {
     public class OnvifCameraSettingsEditorViewWrapper : ДиалогBase {

@@ -111,7 +111,7 @@ namespace ВидеоКлиент.utils.Dialogs
                 await _onvifServerInteraction.StartDiscovery(TimeSpan.FromSeconds(5), token, (name, uri) =>
                 {
                     OnFindDeviceAsync(name, uri, OnNodeLoaded);
-                });
+                }).Await();
 
                 // This runs both when discovery ends and when it is cancelled early, if
                 // StartDiscovery returns rather than throws on cancellation. It restores the

@@ -141,7 +141,7 @@ namespace ВидеоКлиент.utils.Dialogs
             numericUpDown_Tx_Limit.Maximum = 1000;
             comboBox_NetworkAdapterRestriction.Items.AddRange(
                 ((NetworkAdaptersRestriction[])Enum.GetValues(typeof(NetworkAdaptersRestriction)))
-                .Select(item => item.GetEnumDescription())
+                .Select(item => commonUtils.Utils.GetEnumDescription(item))
                 .ToArray());
         }
 

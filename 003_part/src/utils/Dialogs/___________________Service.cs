@@ -11,8 +11,11 @@ namespace ВидеоКлиент.utils.Dialogs
   public IDictionary СписокГорячихКлавиш
   {
    get {
-    // Reads the list live from the main form on each access.
-    return главнаяФорма.ГлавнаяФорма.СписокГорячихКлавиш;
+    // Reads the list live from the main form on each access: the keys taken, each under itself.
+    var список = new Hashtable();
+    foreach (var клавиша in главнаяФорма.ГлавнаяФорма.СписокГорячихКлавиш)
+     список[клавиша] = клавиша;
+    return список;
    }
   }
   #endregion

@@ -132,7 +132,7 @@ namespace ВидеоКлиент.utils.Dialogs.Макросы {
          switch (e.ListChangedType) {
             case ListChangedType.Reset:
                listView_команды.Items.Clear();
-               listView_команды.Items.AddRange(макрос.Команды);
+               listView_команды.Items.AddRange((System.Collections.ICollection)макрос.Команды);
                break;
             case ListChangedType.ItemAdded:
                listView_команды.Items.Add(макрос.Команды[e.NewIndex]);
@@ -243,7 +243,7 @@ namespace ВидеоКлиент.utils.Dialogs.Макросы {
          listView_команды.SelectedItems.Clear();
          // Every former selected index is now one row away, so the new row is reselected if index
          // ±1 was selected. BinarySearch needs `selected` in ascending order.
-         foreach (var i in listView_команды.ListViewItems) {
+         foreach (ListViewItem i in listView_команды.ListViewItems) {
             if (Array.BinarySearch(selected, вверх ? i.Index + 1 : i.Index - 1) >= 0)
                i.Selected = true;
          }
