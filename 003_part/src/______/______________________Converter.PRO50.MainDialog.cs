@@ -22,7 +22,7 @@ namespace ВидеоКлиент.Логика
             // dereference fails.
             var сервер = ((ОписательСервераДляОТК)context.Instance).Сервер;
             var isPROorHL = сервер.Версия.IsPROorHL;
-            var typeDescriptorContext = new TypeDescriptorContext(сервер, null, context);
+            var typeDescriptorContext = new TypeDescriptorContext(сервер, (System.ComponentModel.PropertyDescriptor)null, context);
             // Each entry is cast to MyPropertyDescriptor in the loop below, so the server's
             // converter must return only that type.
             var serverDescriptors = System.ComponentModel.TypeDescriptor.GetConverter(сервер).GetProperties(typeDescriptorContext, сервер);
