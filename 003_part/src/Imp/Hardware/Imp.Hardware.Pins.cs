@@ -6,6 +6,7 @@ using System.Security.Permissions;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using HWControllers;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp.Hardware
 {
@@ -21,7 +22,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		
 		protected const string INVERSION = "inversion";
 		
-		protected abstract string строкаНастройки {get;}
+		protected abstract override string строкаНастройки {get;}
 		
 		#endregion инверсия
 		
@@ -424,7 +425,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		{
 			if (controller==null) return;
 			int hash = controller.StateHash;
-			IPlayer плеер = ((IСерверПлеера)IODevicesВПлеере.Сервер).Плеер;
+			Clients.IPlayer плеер = ((IСерверПлеера)IODevicesВПлеере.Сервер).Плеер;
 			// A lost controller raises only Lost. Contact states are not touched, because values
 			// read from a lost module would be stale.
 			if (controller.isLost) {

@@ -16,6 +16,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using commonUtils;
 using System.Linq;
+using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
 namespace ВидеоКлиент.Imp.События
 {
@@ -208,7 +209,7 @@ namespace ВидеоКлиент.Imp.События
 
                     if (сервер.IODevices != null)
                     {
-                        IГруппаВэрсов группаВэрсов = сервер.IODevices.Контроллёры;
+                        IГруппаКонтроллёров группаВэрсов = сервер.IODevices.Контроллёры;
                         Вэрс вэрс = группаВэрсов[_event.addr] as Вэрс;
 
                         if (вэрс != null)
@@ -301,7 +302,7 @@ namespace ВидеоКлиент.Imp.События
 
                     if (сервер.IODevices != null)
                     {
-                        IГруппаВэрсов группаЭдамов = сервер.IODevices.Контроллёры;
+                        IГруппаКонтроллёров группаЭдамов = сервер.IODevices.Контроллёры;
                         Адам adam = группаЭдамов[_event.addr] as Адам;
 
                         if (adam != null)
