@@ -1503,7 +1503,7 @@ namespace ВидеоКлиент
 									 var ip1 = hm1.Host as Domination.Net.IPAddress;
 									 var ip2 = hm2.Host as Domination.Net.IPAddress;
 									 if (ip1 != null && ip2 != null)
-										 return Utils.Compare(ip1, ip2);
+										 return commonUtils.Utils.Compare(ip1, ip2);
 									 return String.CompareOrdinal(hm1.Host.ToString(), hm2.Host.ToString());
 								 };
 			Array.Sort(array, comparison);

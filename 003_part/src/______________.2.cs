@@ -749,7 +749,7 @@ namespace ВидеоКлиент
 				object ключ=таблицаТрансляцииНомеровЗвуков[зв.Host+зв.AudioChannel];
 				if(ключ==null)continue;
 				
-				sri.добавитьЗвук((byte)ключ, зв.ToString());
+				sri.добавитьЗвук(new vi.AudioChannel((byte)ключ, false), (byte)ключ, зв.ToString());
 			}
 			foreach(ВидеоВПлеере вп in списокКамер)
 			{

@@ -42,7 +42,7 @@ namespace ВидеоКлиент.Логика
 				if (currCell != null)
 				{ DisableDrawig(); }
 			}
-			else if (settings.FaceAlgorithm != ServerAnalyticsSettings.FaceAlgorithmType.SDK_DISABLED &&
+			else if (settings.FaceAlgorithm != FaceAlgorithm.Выкл &&
 					 currCell == null)
 			{
 				EnableDrawig();
@@ -63,7 +63,7 @@ namespace ВидеоКлиент.Логика
 
 			// The main stream needs native resolution so the frame matches the sizes being
 			// outlined.
-			cam.ResolutionStrategy = (settings.CamStream == ServerAnalyticsSettings.CamStreamType.MAIN) ? ResolutionStrategyType.NATIVE : ResolutionStrategyType.SUBSTREAM;
+			cam.ResolutionStrategy = (settings.CamStream == IPCamStreamIndex.First) ? ResolutionStrategyType.Всегда_высокое : ResolutionStrategyType.Всегда_низкое;
 
 			currCell.DrawUserGlyphs += CellOnDrawUserGlyphs;
 		}

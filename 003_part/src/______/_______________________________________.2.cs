@@ -114,7 +114,7 @@ namespace ВидеоКлиент.Логика {
             foreach (ptz.Command com in commands) {
                 package.AddCommand(com);
             }
-            управляемаяКамера.Сервер.послатьПакетPTZКоманд(управляемаяКамера.ПорядковыйНомер, 5, package.GetBytes());
+            управляемаяКамера.Сервер.послатьПакетPTZКоманд(управляемаяКамера.ПорядковыйНомер, 5, 0, package.GetBytes());
         }
 
         private void освободитьЯчейки() {
