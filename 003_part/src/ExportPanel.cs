@@ -45,7 +45,7 @@ namespace ВидеоКлиент
    /// <summary>
    /// Панель ответственная за право видения контроллера экспорта (Календари, Кнопки и т.д)
    /// </summary>
-   public abstract class ExportPanel : Control, IExportPanel
+   public abstract class ExportPanel : UserControl, IExportPanel
    {
       #region Properties
       /// <summary>

@@ -19,7 +19,7 @@ using ВидеоКлиент.utils.Convertors;
 
 namespace ВидеоКлиент
 {
-    public partial class ПанельЭкспорта : System.Windows.Forms.UserControl, OnImageListener, IПанельЭкспорта
+    public partial class ПанельЭкспорта : ВидеоКлиент.ExportPanel, OnImageListener, IПанельЭкспорта
 	{
         #region XML-информация экспорта для GRABBER.EXE и PLAYER_PRO
 
@@ -155,7 +155,7 @@ namespace ВидеоКлиент
         /// Reapplied while exporting only: decoding stays off when visual control is off or in
         /// view-export mode.
         /// </summary>
-        public void переОтключитьВизуальныйКонтроль()
+        public override void переОтключитьВизуальныйКонтроль()
         {
             if(!идётЭкспорт)
                 return;
@@ -788,6 +788,7 @@ namespace ВидеоКлиент
         {
             if(ib != null)
                 ib.Invoke(textBox_ПутьЭкспортаВида.Text);
+            ПутьЭкспортаВидаИзменёнInvoke(textBox_ПутьЭкспортаВида.Text);
         }
 
         private void ВизуальныйКонтроль_CheckedChanged(object sender, EventArgs e)

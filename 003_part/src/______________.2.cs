@@ -17,7 +17,7 @@ namespace ВидеоКлиент
 	/// <summary>
 	/// Summary description for ПанельЭкспорта.
 	/// </summary>
-	public partial class ПанельЭкспорта :System.Windows.Forms.UserControl, OnImageListener, IПанельЭкспорта
+	public partial class ПанельЭкспорта : ВидеоКлиент.ExportPanel, OnImageListener, IПанельЭкспорта
 	{
 
 		#region функции

@@ -2,7 +2,7 @@ using ExportPanel.ExportPanel.Logic;
 
 namespace ВидеоКлиент
 {
-	public partial class ПанельЭкспорта : System.Windows.Forms.UserControl, ВидеоКлиент.Imp.OnImageListener, IПанельЭкспорта
+	public partial class ПанельЭкспорта : ВидеоКлиент.ExportPanel, ВидеоКлиент.Imp.OnImageListener, IПанельЭкспорта
 	{
 		const string defaultWAVExtension = "wav";
 		const string defaultAVIExtension = "avi";
@@ -40,7 +40,7 @@ namespace ВидеоКлиент
 		}
 
 		vi.ILogSystem logSystem;
-		vi.IMessageBoxManager messageBoxManager;
+		CommonControls.Dialogs.IMessageBoxManager messageBoxManager;
 
 		System.Drawing.Size originalSize = System.Drawing.Size.Empty;
 
@@ -53,7 +53,7 @@ namespace ВидеоКлиент
         private ВидеоКлиент.Логика.ЛогикаПлеера логикаПлеера;
 		
 		private ЗаписьAVI записьAVI;
-		public ЗаписьWAV записьWAV;
+		public override IЗаписьWAV записьWAV { get; set; }
 		private ЗаписьH264 записьH264;
 
 		private System.Collections.ArrayList списокКамер;
@@ -94,20 +94,20 @@ namespace ВидеоКлиент
 			}
 		}
 
-		public System.Drawing.Size OriginalSize {
+		public override System.Drawing.Size OriginalSize {
 			get {
 				return originalSize;
 			}
 		}
 
-		public bool ИдётЭкспорт {
+		public override bool ИдётЭкспорт {
 			get {
 				return идётЭкспорт;
 			}
 		}
 
 		bool включёнВизуальныйКонтроль;
-		public bool Визуальный_Контроль {
+		public override bool Визуальный_Контроль {
 			get {
 				return включёнВизуальныйКонтроль;
 			}
@@ -181,13 +181,19 @@ namespace ВидеоКлиент
 			контролы = new System.Windows.Forms.Control[]{groupBox_Dest, groupBox2, groupBox3, button_Плеер};
 		}
 
-		public vi.ILogSystem LogSystem {
+		public override vi.ILogSystem LogSystem {
+			get {
+				return logSystem;
+			}
 			set {
 				logSystem = value;
 			}
 		}
 
-		public vi.IMessageBoxManager MessageBoxManager {
+		public override CommonControls.Dialogs.IMessageBoxManager MessageBoxManager {
+			get {
+				return messageBoxManager;
+			}
 			set {
 				messageBoxManager = value;
 			}
@@ -431,7 +437,7 @@ namespace ВидеоКлиент
 		#endregion
 
 		#region | Done |
-		public void Done() {
+		public override void Done() {
             hideBaloonH264();
 
 			// Handlers are removed with a new delegate over the same method, which detaches the

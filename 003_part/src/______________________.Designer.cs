@@ -5,7 +5,7 @@ namespace ВидеоКлиент
     using System.Resources;
     using System.Windows.Forms;
 
-    public partial class ПанельЭкспорта : UserControl, ВидеоКлиент.Imp.OnImageListener, IПанельЭкспорта
+    public partial class ПанельЭкспорта : ВидеоКлиент.ExportPanel, ВидеоКлиент.Imp.OnImageListener, IПанельЭкспорта
     {
         private void InitializeComponent()
         {
