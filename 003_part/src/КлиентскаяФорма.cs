@@ -24,6 +24,8 @@ namespace ВидеоКлиент
 
 		protected override void наляпатьКонтролы()
 		{
+			// The client's export panel, unless a host program gives its own.
+			CreateExportPanel = CreateExportPanel ?? (() => new ПанельЭкспорта());
 			base.наляпатьКонтролы();
 			menuItem_Autologin.Checked = настройки.ПоследнийПароль != null;
 			// Checked stores the password of this login for the next start; unchecked forgets it.

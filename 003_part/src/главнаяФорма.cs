@@ -577,6 +577,13 @@ namespace ВидеоКлиент
 			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
 			панельЭкспорта.Dock = DockStyle.Fill;
 			панельЭкспорта.Visible = false;
+			панельЭкспорта.ПутьЭкспортаВидаИзменён += путь =>
+			{
+				if (вид == null || вид.ПутьЭкспорта == путь)
+					return;
+				вид.ПутьЭкспорта = путь;
+				рабочийПроект.SetView(вид);
+			};
 			panel_Плеера.Controls.Add(панельЭкспорта);
 			ResumeLayout();
 
@@ -1686,8 +1693,48 @@ namespace ВидеоКлиент
 		{
 			панельЭкспорта.Visible = !панельЭкспорта.Visible;
 			if (панельЭкспорта.Visible)
+			{
+				if (!панельЭкспорта.ИдётЭкспорт)
+					инициализироватьПанельЭкспорта();
 				панельЭкспорта.BringToFront();
+			}
 		}
+
+		/// <summary>
+		/// The export panel gets the player's objects and the cameras and sounds of the connected
+		/// servers in the player; the period starts at the player's time; the view's export folder
+		/// is kept in the view.
+		/// </summary>
+		private void инициализироватьПанельЭкспорта()
+		{
+			панельЭкспорта.LogSystem = this;
+			панельЭкспорта.MessageBoxManager = this;
+			панельЭкспорта.УбратьZoom = убратьZoom;
+			панельЭкспорта.ОбновитьКнопкиПлеера = обновитьКнопкиПлеера;
+			if (логикаПлеера != null)
+				панельЭкспорта.AddService(логикаПлеера);
+			if (videoPanel is TVideoPanel панель)
+				панельЭкспорта.AddService(панель);
+			панельЭкспорта.AddService<CommonControls.Dialogs.IДиалогManager>(this);
+			панельЭкспорта.AddService<Decoders.IDecodersManager>(decodersManager);
+			var камеры = new System.Collections.ArrayList();
+			var звуки = new System.Collections.ArrayList();
+			foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
+			{
+				foreach (Видеовход камера in сервер.Видеоустройства)
+					if (камера.ОбъектВПлеере is ВидеоВПлеере видео)
+						камеры.Add(видео);
+				foreach (var звук in сервер.Аудиоустройства.OfType<IАудиоустройство>())
+					if (звук.ОбъектВПлеере is ЗвукВПлеере вПлеере)
+						звуки.Add(вПлеере);
+			}
+			var время = логикаПлеера?.ВремяПоследнейПросматриваемойЗаписи ?? DateTime.Now;
+			панельЭкспорта.Init(players, время, камеры, звуки, ужеПодключённыеКамеры, ужеПодключённыеЗвуки, вид?.ПутьЭкспорта ?? string.Empty);
+		}
+
+		/// <summary>The cameras and sounds the export panel has connected in the player.</summary>
+		private readonly System.Collections.ArrayList ужеПодключённыеКамеры = new System.Collections.ArrayList();
+		private readonly System.Collections.ArrayList ужеПодключённыеЗвуки = new System.Collections.ArrayList();
 
 		/// <summary>The play buttons are off while an export runs (the export drives the players).</summary>
 		public void обновитьКнопкиПлеера()
