@@ -1757,6 +1757,19 @@ namespace ВидеоКлиент
 			логикаПлеера?.полученСписокДнейСЗаписями(плеер);
 		}
 
+		/// <summary>
+		/// Context menu of a camera: the camera is shown in the selected cell of the view, or in its
+		/// first empty cell.
+		/// </summary>
+		public void комманда_Видео_Выводить(object sender, EventArgs e)
+		{
+			var камера = sender as IВидеовход;
+			if (камера == null || VideoPanelsManager == null)
+				return;
+			var cell = VideoPanelsManager.SelectedCell ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
+			поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell);
+		}
+
 		/// <summary>Context menu of a sound: its sound is played through the client's output.</summary>
 		public void комманда_Звук_Выводить(object sender, EventArgs e)
 		{
