@@ -276,6 +276,22 @@ namespace ВидеоКлиент
 			отметитьТекущийВидВЗаголовке();
 		}
 
+		/// <summary>Logs in again under the given name and password, without asking.</summary>
+		public virtual void relogin(string login, string password)
+		{
+			if (Project != null && Project.Savable)
+				Project.Save();
+			закрытьВид();
+			удалитьВсеСервера();
+			Имя = login ?? string.Empty;
+			Пароль = password ?? string.Empty;
+			вошлиАнонимно = string.IsNullOrEmpty(login);
+			неЗалогинились = false;
+			открытьПрофиль(Имя);
+			действияПриЛогине();
+			отметитьТекущийВидВЗаголовке();
+		}
+
 		protected virtual void initInternal(string login, string password)
 		{
 			SetupObjects();
@@ -333,7 +349,7 @@ namespace ВидеоКлиент
 		{
 			using (var входDialog = new ВходDialog(настройки))
 			{
-				if (входDialog.ShowDialog(управляемаяФорма as IWin32Window) == DialogResult.OK)
+				if (входDialog.ShowDialog(УправляемаяФорма) == DialogResult.OK)
 				{
 					Имя = входDialog.Имя;
 					Пароль = входDialog.Пароль;
@@ -628,7 +644,20 @@ namespace ВидеоКлиент
 		public ДиспетчерСерверов ДиспетчерСерверов => диспетчерСерверов;
 		public ДиспетчерХранилищ ДиспетчерХранилищ => диспетчерХранилищ;
 		public IUDPClient UDPClient => autoSearchServersLogic?.UdpClient;
-		public IУправляемаяФорма УправляемаяФорма => управляемаяФорма;
+		/// <summary>
+		/// The window the client lives in; the host program of the ActiveX control gives its own
+		/// (the login dialog is owned by it).
+		/// </summary>
+		public Form УправляемаяФорма
+		{
+			get => управляемаяФорма as Form ?? окноХозяина;
+			set => окноХозяина = value;
+		}
+
+		private Form окноХозяина;
+
+		/// <summary>The client's shared objects (decoders, dialogs, settings) for the host program.</summary>
+		public СистемныеОбъекты СистемныеОбъекты => системныеОбъекты;
 
 		public event СерверHandler OnСерверПодключён;
 		public event СерверHandler OnСерверОтключён;
@@ -845,7 +874,8 @@ namespace ВидеоКлиент
 		/// <summary>The window's title names the program and the current view.</summary>
 		protected virtual void отметитьТекущийВидВЗаголовке()
 		{
-			управляемаяФорма.Text = вид == null || string.IsNullOrEmpty(вид.имя) ? Title : Title + " - " + вид.имя;
+			var программа = режимOEM ? string.Empty : Title;
+			управляемаяФорма.Text = вид == null || string.IsNullOrEmpty(вид.имя) ? программа : режимOEM ? (string)вид.имя : программа + " - " + вид.имя;
 		}
 
 		/// <summary>Editing and deleting a view is offered only for a view of the project.</summary>
@@ -1796,15 +1826,14 @@ namespace ВидеоКлиент
 			(хранилище as IDisposable)?.Dispose();
 		}
 
-		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>
-		public void setOEMmode(string title)
+		/// <summary>OEM mode: the window's title names the view only, not the program.</summary>
+		public void setOEMmode()
 		{
-			if (string.IsNullOrEmpty(title))
-				return;
-			StringConsts.DominationTitle = title;
-			Title = title;
+			режимOEM = true;
 			отметитьТекущийВидВЗаголовке();
 		}
+
+		private bool режимOEM;
 
 		/// <summary>Settings of another program name (the host's) are used instead of the client's own.</summary>
 		public void impersonateSettings(string programName)
