@@ -525,7 +525,9 @@ namespace ВидеоКлиент
 			фабрикаСерверов.СозданиеПодключённого += сервер => действияПриПодключенииСервера(сервер);
 
 			treeViewPresenter = new TreeViewPresenter(this);
-			presentersManager = new PresentersManager(this, () => инспекторОбъектов.ВключенАрхивныйВид, инспекторОбъектов, treeViewPresenter);
+			var коммандеры = new ContextMenuCommandersPresenter(this, () => диспетчерСерверов, () => рабочийПроект, системныеОбъекты,
+				инспекторОбъектов.переименоватьВыбранныйОбъект, () => UDPClient);
+			presentersManager = new PresentersManager(this, () => инспекторОбъектов.ВключенАрхивныйВид, коммандеры, инспекторОбъектов, treeViewPresenter);
 			диспетчерСерверов = new ДиспетчерСерверов(фабрикаСерверов, presentersManager);
 			диспетчерСерверов.ПодключениеСервера += сервер =>
 			{
@@ -1479,8 +1481,8 @@ namespace ВидеоКлиент
 			log_добавитьСобытие(new Событие("Ошибка при " + actionDescription + ": " + e.Message, ТипСобытияEnum.ОшибкаВСистеме));
 		}
 
-		string ILoginManager.Name => Имя;
-		string ILoginManager.Password => Пароль;
+		string Логика.ILoginManager.Name => Имя;
+		string Логика.ILoginManager.Password => Пароль;
 
 		public void setWaitCursor()
 		{
