@@ -1286,7 +1286,7 @@ namespace ВидеоКлиент
 
 		#region layout handlers
 
-		protected void установитьВидимостьИнспектора(bool visible)
+		public void установитьВидимостьИнспектора(bool visible)
 		{
 			panel_ДиалогаИИнспектора.Visible = visible;
 			разделительРабочегоПространства.Visible = visible;
