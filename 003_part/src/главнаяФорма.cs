@@ -160,6 +160,7 @@ namespace ВидеоКлиент
 		protected ДиспетчерСерверов диспетчерСерверов;
 		protected ДиспетчерХранилищ диспетчерХранилищ;
 		private PinsPresenterLogic pinsPresenterLogic;
+		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -541,6 +542,11 @@ namespace ВидеоКлиент
 			};
 			диспетчерХранилищ = new ДиспетчерХранилищ(presentersManager, системныеОбъекты, хранилище => { });
 
+			// A live view with 25 fps PRO cameras opens through one MPEG decoder until each camera
+			// has shown a frame or 5 seconds have gone.
+			механизмПлавногоВключения = new МеханизмПлавногоВключения25ксПриОткрытииВида(диспетчерСерверов, decodersManager);
+			секундныйТаймер.Tick += (sender, e) => механизмПлавногоВключения.ОтработалТаймаут(Environment.TickCount);
+
 			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
 
@@ -755,6 +761,8 @@ namespace ВидеоКлиент
 
 		void OnImageListener.OnImage(Connections.TClient sender, Buffers.TBuffer buffer)
 		{
+			if (PacketTypeHelper.IsVideo(buffer.PacketType))
+				механизмПлавногоВключения?.сигналОтКамеры(new МаркерИсточника(sender.Host, buffer.ImageHeader.source, ТипИсточникаEnum.ПРО25камера));
 			OnImage?.Invoke(sender, buffer.ImageHeader.source, buffer.ImageHeader.time);
 		}
 
@@ -786,6 +794,7 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
+			механизмПлавногоВключения?.происходитОткрытиеВида(новый, рабочийПроект);
 			if (!новый.Виртуальный && рабочийПроект.Settings != null)
 				рабочийПроект.Settings.LastActiveView = новый.имя;
 			настроитьПлеерДляВида(новый);
