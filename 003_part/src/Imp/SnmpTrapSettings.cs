@@ -9,6 +9,7 @@ namespace ВидеоКлиент.Imp
     using ServerElements = vi.ServerElements;
     using ВидеоКлиент.utils;
     using ВидеоКлиент.utils.Convertors;
+    using DisplayNameAttribute = System.ComponentModel.DisplayNameAttribute;
 
     /// <summary>
     /// SNMP trap settings under the "snmp." prefix.

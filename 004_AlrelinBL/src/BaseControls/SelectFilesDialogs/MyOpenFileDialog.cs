@@ -8,6 +8,9 @@ using System.Runtime.InteropServices;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.BaseControls;
 using ListViewEx;
+using GListBoxItem = ВидеоКлиент.utils.GListBoxItem;
+using GComboBox = ВидеоКлиент.utils.GComboBox;
+using SafeListView = ВидеоКлиент.utils.Dialogs.SafeListView;
 
 namespace Alrelin.BL.BaseControls.SelectFilesDialogs
 {
