@@ -38,6 +38,14 @@ namespace ВидеоКлиент.Imp
         /// </summary>
         public bool Съёмный { get; private set; }
 
+        /// <summary>
+        /// The disk has a folder to read (Windows showed it or the client mounted it).
+        /// </summary>
+        public bool ДискПодмонтирован
+        {
+            get { return !hdd.GetPath().IsEmpty; }
+        }
+
         protected override bool подготовить()
         {
             if (!hdd.GetPath().IsEmpty)

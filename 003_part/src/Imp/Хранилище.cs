@@ -15,10 +15,15 @@ namespace ВидеоКлиент.Imp
     /// client), viewed like a server in the archive view: its folder is read by 033's storage
     /// reader and played by a StoragePlayer. Init reads the folder's index in the background and
     /// raises СерверПодключён when the archive can be played; включитьПросмотрЗаписи connects the
-    /// player (ПлеерПодключен) and asks for the days with records.
+    /// player (ПлеерПодключен) and asks for the days with records. Its cameras and audio inputs
+    /// are those its description (info.xml, StorageRecInfo) lists.
     /// </summary>
-    public abstract class Хранилище : IСерверПлеера, IОбъектВДереве
+    public abstract class Хранилище : IСервер, IОбъектВДереве
     {
+        private readonly ГруппаКамерВХранилище видеоустройства = new ГруппаКамерВХранилище();
+        private readonly ГруппаЗвуковВХранилище аудиоустройства = new ГруппаЗвуковВХранилище();
+        private Hardware.IODevicesВХранилище ioDevices;
+        private StorageRecInfo devicesInfo;
         private readonly FileSystemSource host;
         protected readonly СистемныеОбъекты системныеОбъекты;
         private readonly Decorators decorators = Decorators.Empty;
@@ -119,6 +124,7 @@ namespace ВидеоКлиент.Imp
             }
             try
             {
+                обновитьИз(StorageRecInfo.загрузить(Папка) ?? new StorageRecInfo(Папка));
                 storageFolder = задача.Result;
                 player = new StoragePlayer(Папка, создатьЧитателя(storageFolder), системныеОбъекты.DecodersManager, LogSystem);
                 player.OnDaysListReadCallback += p => { var h = ПолучениеСпискаДнейСЗаписями; if (h != null) h(p); };
@@ -192,6 +198,183 @@ namespace ВидеоКлиент.Imp
         {
             if (handler != null)
                 handler(this);
+        }
+
+        #endregion
+
+        #region описание хранилища и его объекты
+
+        /// <summary>
+        /// What the storage holds records of: cameras, audio inputs, devices and the time span.
+        /// </summary>
+        public StorageRecInfo DevicesInfo
+        {
+            get { return devicesInfo ?? (devicesInfo = new StorageRecInfo(Папка)); }
+        }
+
+        /// <summary>
+        /// The first moment with records; DateTime.MaxValue while the description knows none.
+        /// </summary>
+        public DateTime ДатаС
+        {
+            get { return DevicesInfo.Начало; }
+        }
+
+        /// <summary>
+        /// The last moment with records; DateTime.MinValue while the description knows none.
+        /// </summary>
+        public DateTime ДатаПо
+        {
+            get { return DevicesInfo.Конец; }
+        }
+
+        /// <summary>
+        /// Takes a (re)built description and makes the storage's objects after it.
+        /// </summary>
+        public void обновитьИз(StorageRecInfo info)
+        {
+            devicesInfo = info;
+            var камеры = new List<IВидеовход>();
+            foreach (ВидеоЗаглушка заглушка in DevicesInfo.Камеры)
+            {
+                var камера = new КамераСоЗвукомВХранилище(this, заглушка.ПорядковыйНомер);
+                if (!string.IsNullOrEmpty(заглушка.Имя))
+                    камера.Название = заглушка.Имя;
+                камеры.Add(камера);
+            }
+            видеоустройства.Заменить(камеры);
+            var звуки = new List<IАудиоустройство>();
+            foreach (АудиоЗаглушка заглушка in DevicesInfo.Звуки)
+                звуки.Add(new ЗвукВХранилище(this, заглушка.ПорядковыйНомер, заглушка.AudioChannel));
+            аудиоустройства.Заменить(звуки);
+            if (DevicesInfo.Контакты.Count > 0 || DevicesInfo.Контролёры.Count > 0)
+            {
+                if (ioDevices == null)
+                    ioDevices = new Hardware.IODevicesВХранилище(this);
+            }
+            else
+                ioDevices = null;
+            Refresh();
+        }
+
+        public IГруппаКамер Видеоустройства
+        {
+            get { return видеоустройства; }
+        }
+
+        public IГруппаЗвуков Аудиоустройства
+        {
+            get { return аудиоустройства; }
+        }
+
+        public ВидеоКлиент.Imp.Hardware.IIODevices IODevices
+        {
+            get { return ioDevices; }
+        }
+
+        public int ОбщееЧислоВидеоВходов
+        {
+            get { return видеоустройства.Count; }
+        }
+
+        public int ОбщееЧислоАудиовходовИсключаяIPКамеры
+        {
+            get { return аудиоустройства.Count; }
+        }
+
+        /// <summary>
+        /// A storage does not tell board inputs from IP cameras.
+        /// </summary>
+        public int ЧислоIPКамер
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
+        /// Cameras, audio inputs, then the I/O devices.
+        /// </summary>
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            var все = new List<object>();
+            все.AddRange(видеоустройства);
+            foreach (var звук in аудиоустройства)
+                все.Add(звук);
+            if (ioDevices != null)
+                все.Add(ioDevices);
+            return все.GetEnumerator();
+        }
+
+        #endregion
+
+        #region IСервер: what a storage does not have
+
+        public СистемныеОбъекты СистемныеОбъекты
+        {
+            get { return системныеОбъекты; }
+        }
+
+        /// <summary>
+        /// A storage has no users, no journal and no security policies of a server.
+        /// </summary>
+        public ПолитикиБезопасности ПолитикиБезопасности
+        {
+            get { return null; }
+        }
+
+        public IEnumerable<IПользователь> Пользователи
+        {
+            get { return Enumerable.Empty<IПользователь>(); }
+        }
+
+        public IЖурнал Журнал
+        {
+            get { return null; }
+        }
+
+        public event OnLogCallback OnLogEventCallback
+        {
+            add { if (player != null) player.OnLogEventCallback += value; }
+            remove { if (player != null) player.OnLogEventCallback -= value; }
+        }
+
+        public int timeOffset
+        {
+            get { return 0; }
+        }
+
+        public bool ИзмененияРазрешены
+        {
+            get { return false; }
+        }
+
+        public void OnИзменениеНастроекБезопасности()
+        {
+        }
+
+        public bool ТолькоПодводкаВремени
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Nothing overwrites a storage.
+        /// </summary>
+        public DateTime ПозицияПерезаписи
+        {
+            get { return DateTime.MinValue; }
+        }
+
+        public System.Net.IPEndPoint LocalEndPoit
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The time of the record played.
+        /// </summary>
+        public DateTime Now
+        {
+            get { return player != null ? ((ITimeService)player).Now : DateTime.Now; }
         }
 
         #endregion
