@@ -1,5 +1,10 @@
-using System.Collections.Generic;
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Linq;
 using vi;
+using ВидеоКлиент.utils.Editors;
 
 namespace ВидеоКлиент.Imp
 {
@@ -36,10 +41,32 @@ namespace ВидеоКлиент.Imp
         private readonly ПолитикаБезопасностиОбъекта политика;
         private readonly IПолитикаБезопасностиОбъекта политикаСервера;
 
+        /// <summary>
+        /// A right was switched (the dialog refreshes its rows: the server's rights limit the
+        /// others').
+        /// </summary>
+        public event EventHandler ПолитикаИзменена;
+
         public ПолитикаБезопасностиОбъектаДляНастройки(IПолитикаБезопасностиОбъекта политика, IПолитикаБезопасностиОбъекта политикаСервера)
         {
             this.политика = (ПолитикаБезопасностиОбъекта)политика;
             this.политикаСервера = политикаСервера ?? this;
+        }
+
+        /// <summary>
+        /// The object's own rights, as they are written to the server.
+        /// </summary>
+        [Browsable(false)]
+        public ПолитикаБезопасностиОбъекта Собственная
+        {
+            get { return политика; }
+        }
+
+        protected void OnПолитикаИзменена()
+        {
+            var h = ПолитикаИзменена;
+            if (h != null)
+                h(this, EventArgs.Empty);
         }
 
         public virtual bool ЗависимостьОтПодключения
@@ -61,28 +88,32 @@ namespace ВидеоКлиент.Imp
             get { return !ЗависимостьОтПодключения || Подключение; }
         }
 
+        [Editor(typeof(ПолитикаБезопасностиОбъекта_ПодключениеEditor), typeof(UITypeEditor))]
         public bool Подключение
         {
             get { return разрешено(политика.Подключение, политикаСервера.Подключение); }
-            set { политика.Подключение = value; }
+            set { политика.Подключение = value; OnПолитикаИзменена(); }
         }
 
+        [Editor(typeof(ПолитикаБезопасностиОбъекта_НастройкаEditor), typeof(UITypeEditor))]
         public bool Настройка
         {
             get { return естьПодключение && разрешено(политика.Настройка, политикаСервера.Настройка); }
-            set { политика.Настройка = value; }
+            set { политика.Настройка = value; OnПолитикаИзменена(); }
         }
 
+        [Editor(typeof(ПолитикаБезопасностиОбъекта_Воспроизведение_АрхиваEditor), typeof(UITypeEditor))]
         public bool Воспроизведение_Архива
         {
             get { return естьПодключение && разрешено(политика.Воспроизведение_Архива, политикаСервера.Воспроизведение_Архива); }
-            set { политика.Воспроизведение_Архива = value; }
+            set { политика.Воспроизведение_Архива = value; OnПолитикаИзменена(); }
         }
 
+        [Editor(typeof(ПолитикаБезопасностиОбъекта_УправлениеEditor), typeof(UITypeEditor))]
         public bool Управление
         {
             get { return естьПодключение && разрешено(политика.Управление, политикаСервера.Управление); }
-            set { политика.Управление = value; }
+            set { политика.Управление = value; OnПолитикаИзменена(); }
         }
 
         public IОбъектСУровнемДоступа Объект
@@ -113,46 +144,103 @@ namespace ВидеоКлиент.Imp
     }
 
     /// <summary>
-    /// The local security policy of one server's objects, by the object's marker. An object the
-    /// policy does not name yet is allowed everything until the policy is edited.
+    /// The security policy of a server's user: what the server denies the user on each object,
+    /// kept with the user's account ("security.user.[N].deny."): per camera "camera.[n].", per
+    /// audio input "sound.[n].", for the server and its other objects "misc."; each with read
+    /// (connect), write (configure), play (archive) and ptz (control), 1 where denied. Built on a
+    /// server it is the policy of the user logged in; a server that has no policies denies nothing.
     /// </summary>
     public class ПолитикиБезопасности
     {
         private readonly Сервер сервер;
-        private readonly Dictionary<МаркерИсточника, ПолитикаБезопасностиОбъекта> политики = new Dictionary<МаркерИсточника, ПолитикаБезопасностиОбъекта>();
+        private readonly ПередатчикКомманды пользователь;
+        private readonly ВерсияСервера версия;
 
         public ПолитикиБезопасности(Сервер сервер)
         {
             this.сервер = сервер;
         }
 
-        private ПолитикаБезопасностиОбъекта своя(IОбъектСУровнемДоступа объект)
+        public ПолитикиБезопасности(IПользователь пользователь, ВерсияСервера версия)
         {
-            var маркер = ((IОбъектСМаркером)объект).Маркер;
-            ПолитикаБезопасностиОбъекта политика;
-            lock (политики)
+            this.пользователь = пользователь as ПередатчикКомманды;
+            this.версия = версия;
+        }
+
+        private ПередатчикКомманды Пользователь
+        {
+            get
             {
-                if (!политики.TryGetValue(маркер, out политика))
-                {
-                    политика = new ПолитикаБезопасностиОбъекта(объект, true, true, true, true);
-                    политики.Add(маркер, политика);
-                }
+                if (пользователь != null || сервер == null)
+                    return пользователь;
+                return сервер.Пользователи.OfType<Пользователь>().FirstOrDefault(u => u.Имя == сервер.Login);
             }
-            return политика;
+        }
+
+        private bool Поддерживается
+        {
+            get
+            {
+                var в = версия ?? (сервер != null ? сервер.Версия : null);
+                return в != null && в.ПоддерживаемПолитикуБезопасности;
+            }
+        }
+
+        private static string ключ(IОбъектСУровнемДоступа объект)
+        {
+            var камера = объект as IВидеовход;
+            if (камера != null)
+                return "deny.camera.[" + камера.ПорядковыйНомер + "].";
+            var звук = объект as IАудиоустройство;
+            if (звук != null)
+                return "deny.sound.[" + звук.ПорядковыйНомер + "].";
+            return "deny.misc.";
         }
 
         public IПолитикаБезопасностиОбъектаДляНастройки политикаСервера
         {
-            get { return new ПолитикаБезопасностиОбъектаДляСервера(своя(сервер)); }
+            get { return new ПолитикаБезопасностиОбъектаДляСервера(политикаНа(сервер)); }
         }
 
         public IПолитикаБезопасностиОбъекта политикаНа(IОбъектСУровнемДоступа объект)
         {
-            if (ReferenceEquals(объект, сервер))
-                return политикаСервера;
-            if (объект is IВидеовход || объект is IАудиоустройство)
-                return new ПолитикаБезопасностиОбъектаДляКамерыИлиЗвука(своя(объект), политикаСервера);
-            return new ПолитикаБезопасностиОбъектаДляНастройки(своя(объект), политикаСервера);
+            var u = Пользователь;
+            if (u == null || !Поддерживается)
+                return new ПолитикаБезопасностиОбъекта(объект, true, true, true, true);
+            string к = ключ(объект);
+            return new ПолитикаБезопасностиОбъекта(объект,
+                !u.получитьНастройкуBool(к + "read"), !u.получитьНастройкуBool(к + "write"),
+                !u.получитьНастройкуBool(к + "play"), !u.получитьНастройкуBool(к + "ptz"));
+        }
+
+        /// <summary>
+        /// Writes the rows of the policies dialog to the user's account (a camera row with its
+        /// sound too).
+        /// </summary>
+        public void установить(IEnumerable разрешения)
+        {
+            if (!Поддерживается || Пользователь == null)
+                return;
+            foreach (var строка in разрешения.OfType<ПолитикаБезопасностиОбъектаДляНастройки>())
+            {
+                записать(строка.Собственная);
+                var составная = строка as IПолитикаБезопасностиСоставногоОбъектаДляНастройки;
+                var подчинённая = составная != null ? составная.ПолитикаБезопасностиПодчинённогоОбъекта as ПолитикаБезопасностиОбъектаДляНастройки : null;
+                if (подчинённая != null)
+                    записать(подчинённая.Собственная);
+            }
+        }
+
+        private void записать(ПолитикаБезопасностиОбъекта политика)
+        {
+            if (политика == null || политика.Объект == null)
+                return;
+            var u = Пользователь;
+            string к = ключ(политика.Объект);
+            u.изменитьНастройку(к + "read", !политика.Подключение);
+            u.изменитьНастройку(к + "write", !политика.Настройка);
+            u.изменитьНастройку(к + "play", !политика.Воспроизведение_Архива);
+            u.изменитьНастройку(к + "ptz", !политика.Управление);
         }
     }
 }

@@ -8,6 +8,7 @@ using ВидеоКлиент;
 using System.Threading.Tasks;
 using ВидеоКлиент.Imp.Макросы;
 using ВидеоКлиент.Security;
+using ПолитикаБезопасности = ВидеоКлиент.Security.ПолитикаБезопасностиНастраиваемая;
 
 namespace ВидеоКлиент.Imp.Plans
 {

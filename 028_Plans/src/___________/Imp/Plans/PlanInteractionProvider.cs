@@ -16,6 +16,7 @@ using ВидеоКлиент.Imp.Plans.Views;
 using ВидеоКлиент.utils;
 using CameraInfo = Plans.Infrastructure.CameraInfo;
 using ВидеоКлиент.Security;
+using ПолитикаБезопасности = ВидеоКлиент.Security.ПолитикаБезопасностиНастраиваемая;
 
 
 namespace ВидеоКлиент.Imp.Plans
