@@ -7,6 +7,7 @@ using Domination;
 using Domination.Net;
 using vi;
 using IДиалог = CommonControls.Dialogs.IДиалог;
+using ILoginManager = ВидеоКлиент.Логика.ILoginManager;
 
 namespace ВидеоКлиент.Imp
 {

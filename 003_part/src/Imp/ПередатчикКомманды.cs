@@ -121,12 +121,12 @@ namespace ВидеоКлиент.Imp
             return получитьНастройку(настройка, null);
         }
 
-        public int получитьНастройкуInt(string настройка, int значениеПоУмолчанию = 0)
+        public int получитьНастройкуInt(string настройка, int defaultValue = 0)
         {
             int result;
             string value = получитьНастройку(настройка, null);
             if (value == null || !int.TryParse(value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
-                return значениеПоУмолчанию;
+                return defaultValue;
             return result;
         }
 

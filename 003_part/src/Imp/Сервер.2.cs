@@ -755,13 +755,13 @@ namespace ВидеоКлиент.Imp
         #region устройства ввода-вывода и камеры
 
         public event Action<Сервер> ContactsChanged;
-        public event Action<IClient, CameraStatistic> CamStatistic;
+        public event Action<CameraStatistic> CamStatistic;
 
         private void Server_CamStatistic(IClient client, CameraStatistic statistic)
         {
             var h = CamStatistic;
             if (h != null)
-                h(client, statistic);
+                h(statistic);
         }
 
         private void Server_IPCamContacts(TControlClient client, IPCameraGPIOEvent evnt)

@@ -628,7 +628,7 @@ namespace ВидеоКлиент.Imp.События
 
         public Keys ГорячаяКлавиша
         {
-            get { return hotKeysManager.GetHotKey(источник.Host, id); }
+            get { return hotKeysManager.GetHotKey(NetAddress, id); }
             // The current key is read first so that the manager can replace the old binding with
             // the new one.
             set { hotKeysManager.SetHotKey(NetAddress, id, ГорячаяКлавиша, value); }
@@ -678,7 +678,7 @@ namespace ВидеоКлиент.Imp.События
         /// </summary>
         public void удалить()
         {
-            hotKeysManager.RemoveHotKey(источник.Host, id, ГорячаяКлавиша);
+            hotKeysManager.RemoveHotKey(NetAddress, id, ГорячаяКлавиша);
         }
 
         #endregion

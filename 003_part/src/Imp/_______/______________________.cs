@@ -65,7 +65,7 @@ namespace ВидеоКлиент.Imp.Макросы
 		{
 			// The number is sent as text, e.g. "3", or "-1" after a failed parse.
 			return new[] {
-				new SMacrosCommand((byte)CommonEventType.SignalCameraAlarm, порядковыйНомер.ToString())
+				new SMacrosCommand((byte)vi.МножествоКомманд.CAMALARM, порядковыйНомер.ToString())
 			};
 		}
 	}
