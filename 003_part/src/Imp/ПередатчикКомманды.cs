@@ -184,6 +184,14 @@ namespace ВидеоКлиент.Imp
             передатчик.изменитьНастройкуInternal(строкаНастройки + настройка, valueToSet, valueToSend);
         }
 
+        /// <summary>
+        /// Writes a setting at another object of the chain (a root setting of the server).
+        /// </summary>
+        protected static void изменитьНастройкуВ(ПередатчикКомманды владелец, string настройка, string valueToSet, string valueToSend)
+        {
+            владелец.изменитьНастройкуInternal(настройка, valueToSet, valueToSend);
+        }
+
         public void изменитьНастройку(string настройка, string value)
         {
             string quoted = value == null ? null : "\"" + value + "\"";

@@ -754,7 +754,14 @@ namespace ВидеоКлиент.Imp
 
         #region устройства ввода-вывода и камеры
 
-        public event Action<Сервер> ContactsChanged;
+        /// <summary>
+        /// The server's contacts (its I/O board) changed: their state and when.
+        /// </summary>
+        public event HWControllers.OnContactsCallback ContactsChanged
+        {
+            add { соединение.ContactsChanged += value; }
+            remove { соединение.ContactsChanged -= value; }
+        }
         public event Action<CameraStatistic> CamStatistic;
 
         private void Server_CamStatistic(IClient client, CameraStatistic statistic)
@@ -769,9 +776,6 @@ namespace ВидеоКлиент.Imp
             var камера = видеоустройства[evnt.CamIndex] as IPКамера;
             if (камера != null)
                 камера.GPIO.ProcessEvent(evnt);
-            var h = ContactsChanged;
-            if (h != null)
-                h(this);
         }
 
         /// <summary>

@@ -199,6 +199,18 @@ namespace ВидеоКлиент.Imp
         public DateTime Now
         {
             get { return соединение.Server.Now; }
+            set { изменитьНастройку(vi.ServerElements.ServerDictionary.Time, Utils.TimeConverter.time2timeIndex(value)); }
+        }
+
+        /// <summary>
+        /// The server's clock ("time") is a root setting, not one under "server.".
+        /// </summary>
+        protected override void изменитьНастройкуInternal(string настройка, string valueToSet, string valueToSend)
+        {
+            if (настройка == vi.ServerElements.ServerDictionary.Time)
+                изменитьНастройкуВ(соединение, настройка, valueToSet, valueToSend);
+            else
+                base.изменитьНастройкуInternal(настройка, valueToSet, valueToSend);
         }
 
         public void послатьКомманду(byte комманда, string строка)
@@ -298,6 +310,7 @@ namespace ВидеоКлиент.Imp
             построитьОбъекты();
             готов = true;
             Статистика.сделатьЗапрос();
+            оповеститьОПодключении();
             Refresh();
             var h0 = подключён;
             if (h0 != null)
@@ -351,6 +364,7 @@ namespace ВидеоКлиент.Imp
                 return;
             готов = false;
             Статистика.Сброс();
+            оповеститьОбОтключении();
             foreach (var ip in видеоустройства.OfType<IPКамера>())
                 ip.GPIO.ResetStates();
             Refresh();
