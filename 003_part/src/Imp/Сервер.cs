@@ -81,6 +81,7 @@ namespace ВидеоКлиент.Imp
             TunneledServers = new TunneledServers(this);
             StateChecker = new ServerStateChecker(this, системныеОбъекты.logSystem, системныеОбъекты.диалогManager);
             ОтпалВинтListener = new ОтпалВинтListener(this);
+            Журнал = new ЖурналБезОповещения(this);
 
             соединение.Ready += соединение_Ready;
             соединение.CantConnect += соединение_CantConnect;
