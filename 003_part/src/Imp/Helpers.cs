@@ -53,7 +53,7 @@ namespace ВидеоКлиент.Imp
         /// </summary>
         /// <param name="value">Значение</param>
         /// <returns>true, если value равно экстремумам</returns>
-        public static bool IsExtremumValue(DateTime value)
+        public static bool IsExtremumValue(this DateTime value)
         {
             // Compares dates only, so any time on the first or last representable day counts as an
             // extremum, not just the exact MinValue or MaxValue.
