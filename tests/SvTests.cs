@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using Domination.Net;
+using vi;
+using Xunit;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Imp.События;
+
+namespace Tests
+{
+    /// <summary>
+    /// Servers, security and local alarm rules of the client model: a user's deny rights kept with
+    /// the account, the local time zones and rules, the alarm view's cells.
+    /// </summary>
+    public class SvTests
+    {
+        /// <summary>The root of a settings chain that keeps what is written (as Соединение does).</summary>
+        private class КореньНастроек : ПередатчикКомманды
+        {
+            public readonly Dictionary<string, string> Настройки = new Dictionary<string, string>();
+
+            public КореньНастроек() : base(null, 0) { }
+
+            protected override string строкаНастройки { get { return string.Empty; } }
+
+            public override string получитьНастройку(string настройка, string значениеПоУмолчанию)
+            {
+                string value;
+                return Настройки.TryGetValue(настройка, out value) ? value : значениеПоУмолчанию;
+            }
+
+            protected override void изменитьНастройкуInternal(string настройка, string valueToSet, string valueToSend)
+            {
+                Настройки[настройка] = valueToSet;
+            }
+        }
+
+        /// <summary>A source of signals that is no camera and no sound (the server, its journal).</summary>
+        private class Источник : IИсточникСигналаСПравами
+        {
+            private readonly МаркерИсточника маркер = new МаркерИсточника(NetAddress.TryParse("127.0.0.1:7000"), 0, ТипИсточникаEnum.Server);
+            public int ПорядковыйНомер { get { return 0; } }
+            public Host Host { get { return маркер.Host; } }
+            public ТипИсточникаEnum Категория { get { return маркер.Тип; } }
+            public IСервер Сервер { get { return null; } }
+            public МаркерИсточника Маркер { get { return маркер; } }
+            public int CompareTo(object obj) { return obj == this ? 0 : 1; }
+            public int Уровень_доступа { get { return 11; } }
+            public IДоступ Права { get { return null; } }
+            public IПолитикаБезопасностиОбъекта ПолитикаБезопасности { get { return null; } }
+            public bool МожемПодключиться { get { return true; } }
+            public bool МожемНастраивать { get { return true; } }
+            public bool МожемВоспроизводить { get { return true; } }
+            public bool МожемУправлять { get { return true; } }
+            public override string ToString() { return "Главный"; }
+        }
+
+        private class Почта : IEmailSystem
+        {
+            public readonly List<string> Письма = new List<string>();
+            public void BufferMessage(string to, string message) { Письма.Add(to + ": " + message); }
+        }
+
+        private class ТревожныйВид : IТревожныйВидService
+        {
+            public readonly List<string> Выведено = new List<string>();
+            public void Выводить(int номерЯчейки, МаркерИсточника номерКамеры) { Выведено.Add(номерЯчейки + ":" + номерКамеры.Номер); }
+            public bool ОчиститьЯчейку(int номерЯчейки, bool безусловно) { return true; }
+        }
+
+        [Fact]
+        public void DeniedArchiveOfAUserIsWrittenToItsAccountAndReadBack()
+        {
+            var корень = new КореньНастроек();
+            var пользователь = new Пользователь(null, корень, 3);
+            var сервер = new Источник();
+            var версия = new ВерсияСервера(1, 8, 0);
+
+            var строка = new ПолитикаБезопасностиОбъектаДляСервера(new ПолитикиБезопасности(пользователь, версия).политикаНа(сервер));
+            строка.Воспроизведение_Архива = false;
+            new ПолитикиБезопасности(пользователь, версия).установить(new object[] { строка });
+
+            Assert.Equal("1", корень.Настройки["security.user.[3].deny.misc.play"]);
+            Assert.Equal("0", корень.Настройки["security.user.[3].deny.misc.read"]);
+            var прочитано = new ПолитикиБезопасности(пользователь, версия).политикаНа(сервер);
+            Assert.False(прочитано.Воспроизведение_Архива);
+            Assert.True(прочитано.Подключение);
+            Assert.True(прочитано.Управление);
+        }
+
+        [Fact]
+        public void AServerWithoutPoliciesDeniesNothingAndKeepsNothing()
+        {
+            var корень = new КореньНастроек();
+            корень.Настройки["security.user.[0].deny.misc.read"] = "1";
+            var пользователь = new Пользователь(null, корень, 0);
+            var старый = new ВерсияСервера(1, 0, 6);
+
+            var политики = new ПолитикиБезопасности(пользователь, старый);
+            var строка = new ПолитикаБезопасностиОбъектаДляСервера(политики.политикаНа(new Источник()));
+            Assert.True(строка.Подключение);
+            строка.Управление = false;
+            политики.установить(new object[] { строка });
+            Assert.False(корень.Настройки.ContainsKey("security.user.[0].deny.misc.ptz"));
+        }
+
+        private static ВременныеЗоныCollection Зоны(params Tuple<int, double, bool>[] зоны)
+        {
+            var все = new IВременнаяЗона[ВременныеЗоныCollection.ЧислоЗон];
+            for (int i = 0; i < все.Length; i++)
+                все[i] = new ЛокальнаяВременнаяЗона(i, TimeSpan.Zero, false);
+            foreach (var з in зоны)
+                все[з.Item1] = new ЛокальнаяВременнаяЗона(з.Item1, TimeSpan.FromHours(з.Item2), з.Item3);
+            return new ВременныеЗоныCollection(все);
+        }
+
+        [Fact]
+        public void LocalZoneRunsFromItsStartUntilTheNextEnabledOneOverMidnight()
+        {
+            var зоны = Зоны(Tuple.Create(0, 8.0, true), Tuple.Create(1, 12.0, false), Tuple.Create(2, 20.0, true));
+            Assert.Equal(0, МенеджерЛокальныхСобытий.ТекущаяЗона(зоны, TimeSpan.FromHours(13)));
+            Assert.Equal(2, МенеджерЛокальныхСобытий.ТекущаяЗона(зоны, TimeSpan.FromHours(21)));
+            Assert.Equal(2, МенеджерЛокальныхСобытий.ТекущаяЗона(зоны, TimeSpan.FromHours(3)));
+            Assert.Equal(-1, МенеджерЛокальныхСобытий.ТекущаяЗона(Зоны(), TimeSpan.FromHours(3)));
+        }
+
+        [Fact]
+        public void MailRuleOfAServerFiresOnlyOnWhatItWatchesInsideItsZones()
+        {
+            var почта = new Почта();
+            var сервер = new Источник();
+            using (var менеджер = new МенеджерЛокальныхСобытий(null, null, null, null, почта))
+            {
+                var правило = new СобытиеТревогиEmail(new АргументыСобытияДляСервера(сервер.Маркер, false, true, false),
+                    ФлагиВременныхЗон.Зона0, new АргументыТревогиEmail("oper@example.org"));
+                var вДругойЗоне = new СобытиеТревогиEmail(new АргументыСобытияДляСервера(сервер.Маркер, false, true, false),
+                    ФлагиВременныхЗон.Зона2, new АргументыТревогиEmail("night@example.org"));
+                менеджер.установить(Зоны(Tuple.Create(0, 0.0, true), Tuple.Create(2, 22.0, true)), new[] { правило, вДругойЗоне }, null);
+                var утро = DateTime.Today.AddHours(9);
+
+                правило.check(сервер, new АргументыСобытияДляСервера(сервер.Маркер, true, false, false), утро);
+                Assert.Empty(почта.Письма);
+
+                правило.check(сервер, new АргументыСобытияДляСервера(сервер.Маркер, false, true, false), утро);
+                вДругойЗоне.check(сервер, new АргументыСобытияДляСервера(сервер.Маркер, false, true, false), утро);
+                Assert.Equal(new[] { "oper@example.org: Сервер Главный: Отключение" }, почта.Письма);
+            }
+        }
+
+        [Fact]
+        public void AlarmViewCellGoesToAHigherPriorityCameraOnly()
+        {
+            var вид = new ТревожныйВид();
+            var host = NetAddress.TryParse("127.0.0.1:7000");
+            using (var диспетчер = new ДиспетчерТрВида(вид))
+            {
+                Func<int, int, АргументыВыводаКамеры> камера = (номер, приоритет) =>
+                    new АргументыВыводаКамеры(new МаркерИсточника(host, номер, ТипИсточникаEnum.video), TimeSpan.FromMinutes(1), приоритет);
+                диспетчер.обработать(null, камера(1, 3));
+                диспетчер.обработать(null, камера(2, 3));
+                диспетчер.обработать(null, камера(1, 3));
+                диспетчер.обработать(null, камера(4, 7));
+
+                Assert.Equal(new[] { "0:1", "0:4" }, вид.Выведено);
+                vi.CellType ячейка;
+                Assert.True(диспетчер.GetCellAttributes(0, out ячейка, null));
+                Assert.Equal(4, ячейка.source);
+                диспетчер.RemoveCell(0, null);
+                Assert.False(диспетчер.GetCellAttributes(0, out ячейка, null));
+            }
+        }
+    }
+}
