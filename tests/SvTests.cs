@@ -170,4 +170,54 @@ namespace Tests
             }
         }
     }
+
+    /// <summary>
+    /// A server of the project (the model's Сервер over its Соединение and 033's TServer) against
+    /// the video server stand-in: it logs in, takes the settings and builds its objects from them.
+    /// </summary>
+    [Collection("VideoServer")]
+    public class SvServerTests
+    {
+        class Журнал : ILogSystem
+        {
+            public void log_добавитьСобытие(Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        [Fact]
+        public void ServerLogsInAndBuildsItsCamerasFromTheSettings()
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var журнал = new Журнал();
+            var память = new MemoryWatcher();
+            var клиенты = new Clients.TTCPClientList(журнал, false);
+            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, память, new Таймер { Interval = 1000 }, 0), журнал, () => false);
+            var серверы = new Clients.TServerList(журнал);
+            var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры };
+            var сервер = new Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
+                декодеры, системные, клиенты, серверы, new ДиспетчерСерверов(null, null), null, null, null, false);
+            try
+            {
+                var готов = new System.Threading.ManualResetEventSlim();
+                сервер.СерверПодключён += s => готов.Set();
+                сервер.подключиться();
+                Assert.True(готов.Wait(10000), "the server did not become ready");
+
+                Assert.True(сервер.Готов);
+                Assert.Equal("Video server", сервер.Название);
+                Assert.Equal(2, сервер.Видеоустройства.Count);
+                Assert.Equal("Камера 2", сервер.Видеоустройства[1].Название);
+                Assert.NotNull(сервер.Журнал);
+            }
+            finally
+            {
+                сервер.отключиться();
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+    }
 }
