@@ -224,6 +224,14 @@ namespace ВидеоКлиент.Imp
             соединение.послатьПакетPTZКоманд(camIndex, delay, priority, data);
         }
 
+        /// <summary>
+        /// A PTZ packet at the highest priority (0), which interrupts the camera's other commands.
+        /// </summary>
+        public void послатьПакетPTZКоманд(int camIndex, int delay, byte[] data)
+        {
+            послатьПакетPTZКоманд(camIndex, delay, 0, data);
+        }
+
         public void setOnImageListener(OnImageListener listener)
         {
             соединение.setOnImageListener(listener);
