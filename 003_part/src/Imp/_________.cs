@@ -18,7 +18,7 @@ namespace ВидеоКлиент.Imp
     /// the ordinal number.
     /// </summary>
     [TypeConverterAttribute(typeof(ВидеоКлиент.utils.Convertors.АудиовходConverter))]
-    public class Аудиовход : ПередатчикКомманды, IАудиоустройство, IИсточникАудиоСигналаВДереве
+    public class Аудиовход : ПередатчикКомманды, IАудиоустройство, IИсточникАудиоСигналаВДереве, IОбъектСГромкостью, IОбъектСРедакторамиБегунками
     {
         private Сервер сервер;
 
