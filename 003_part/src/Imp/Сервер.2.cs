@@ -755,14 +755,21 @@ namespace ВидеоКлиент.Imp
 
         #region устройства ввода-вывода и камеры
 
-        public event Action<Сервер> ContactsChanged;
-        public event Action<IClient, CameraStatistic> CamStatistic;
+        /// <summary>
+        /// The server's contacts (its I/O board) changed: their state and when.
+        /// </summary>
+        public event HWControllers.OnContactsCallback ContactsChanged
+        {
+            add { соединение.ContactsChanged += value; }
+            remove { соединение.ContactsChanged -= value; }
+        }
+        public event Action<CameraStatistic> CamStatistic;
 
         private void Server_CamStatistic(IClient client, CameraStatistic statistic)
         {
             var h = CamStatistic;
             if (h != null)
-                h(client, statistic);
+                h(statistic);
         }
 
         private void Server_IPCamContacts(TControlClient client, IPCameraGPIOEvent evnt)
@@ -770,9 +777,6 @@ namespace ВидеоКлиент.Imp
             var камера = видеоустройства[evnt.CamIndex] as IPКамера;
             if (камера != null)
                 камера.GPIO.ProcessEvent(evnt);
-            var h = ContactsChanged;
-            if (h != null)
-                h(this);
         }
 
         /// <summary>
