@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Domination.Net;
 using vi;
 using Xunit;
@@ -144,6 +145,44 @@ namespace Tests
                 правило.check(сервер, new АргументыСобытияДляСервера(сервер.Маркер, false, true, false), утро);
                 вДругойЗоне.check(сервер, new АргументыСобытияДляСервера(сервер.Маркер, false, true, false), утро);
                 Assert.Equal(new[] { "oper@example.org: Сервер Главный: Отключение" }, почта.Письма);
+            }
+        }
+
+        [Fact]
+        public void RulesAndZonesSurviveTheProject()
+        {
+            var файл = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sv-rules-" + Guid.NewGuid().ToString("N") + ".xml");
+            var сервер = new Источник();
+            try
+            {
+                var проект = new XMLProject(файл, new Version(1, 0));
+                проект.Load("оператор");
+                using (var менеджер = new МенеджерЛокальныхСобытий(null, null, null, null, null))
+                {
+                    var правило = new СобытиеТревогиEmail(new АргументыСобытияДляСервера(сервер.Маркер, false, true, true),
+                        ФлагиВременныхЗон.Зона2, new АргументыТревогиEmail("oper@example.org"));
+                    менеджер.установить(Зоны(Tuple.Create(2, 22.5, true)), new[] { правило }, null);
+                    менеджер.Сохранить(проект);
+                }
+
+                var снова = new XMLProject(файл, new Version(1, 0));
+                снова.Load("оператор");
+                using (var менеджер = new МенеджерЛокальныхСобытий(null, null, null, null, null))
+                {
+                    менеджер.Загрузить(снова);
+                    var правило = Assert.IsType<СобытиеТревогиEmail>(Assert.Single(менеджер.СписокЛокСобытий.Cast<object>()));
+                    Assert.Equal("oper@example.org", правило.Адресаты);
+                    Assert.Equal(ФлагиВременныхЗон.Зона2, правило.МаскаВременныхЗон);
+                    var аргументы = Assert.IsType<АргументыСобытияДляСервера>(правило.АргументыСобытия);
+                    Assert.Equal(0, аргументы.МаркерИсточника.CompareTo(сервер.Маркер));
+                    Assert.True(аргументы.Отключение && аргументы.ПотеряВинта && !аргументы.Подключение);
+                    Assert.True(менеджер.ВременныеЗоны[2].Включена);
+                    Assert.Equal(TimeSpan.FromHours(22.5), менеджер.ВременныеЗоны[2].Начало);
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(файл);
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Threading;
+using System.Xml;
+using commonUtils;
 using vi;
 using ВидеоКлиент.Логика;
 
@@ -155,6 +157,85 @@ namespace ВидеоКлиент.Imp.События
                 }
             }
         }
+
+        #region проект
+
+        public const string УзелПравил = "LocalEvents";
+        public const string УзелТаймеров = "TimerEvents";
+
+        /// <summary>
+        /// Keeps the zones and rules in the project: the zones as the schedule is kept
+        /// (TimeZonesSerializer), each rule and timer as an element named by its type.
+        /// </summary>
+        public void Сохранить(XMLProject проект)
+        {
+            var doc = проект.Document;
+            var правила = проект.GetNode(УзелПравил);
+            правила.RemoveAll();
+            foreach (LocalEvent событие in СписокЛокСобытий)
+            {
+                var узел = doc.CreateElement(XmlConvert.EncodeLocalName(событие.GetType().FullName));
+                событие.Serialize(узел, doc);
+                правила.AppendChild(узел);
+            }
+            var таймеры = проект.GetNode(УзелТаймеров);
+            таймеры.RemoveAll();
+            foreach (TimerEvent таймерСобытие in СписокТаймеров)
+            {
+                var узел = doc.CreateElement(XmlConvert.EncodeLocalName(таймерСобытие.GetType().FullName));
+                таймерСобытие.Serialize(new XmlSerializeHelper(узел, doc));
+                таймеры.AppendChild(узел);
+            }
+            TimeZonesSerializer.Serialize(проект, ВременныеЗоны);
+        }
+
+        /// <summary>
+        /// Reads back what Сохранить kept; an element of a type that is no rule (or can not be
+        /// made) is left out with a journal entry.
+        /// </summary>
+        public void Загрузить(XMLProject проект)
+        {
+            var события = new ArrayList();
+            foreach (XmlNode узел in проект.GetNode(УзелПравил).ChildNodes)
+            {
+                var событие = создать<LocalEvent>(узел);
+                if (событие == null)
+                    continue;
+                событие.Deserialize(узел);
+                события.Add(событие);
+            }
+            var таймеры = new ArrayList();
+            foreach (XmlNode узел in проект.GetNode(УзелТаймеров).ChildNodes)
+            {
+                var таймерСобытие = создать<TimerEvent>(узел);
+                if (таймерСобытие == null)
+                    continue;
+                таймерСобытие.Deserialize(new XmlDeserializeHelper(узел));
+                таймеры.Add(таймерСобытие);
+            }
+            установить(TimeZonesSerializer.Deserialize(проект), события, таймеры);
+        }
+
+        private T создать<T>(XmlNode узел) where T : class
+        {
+            if (узел.NodeType != XmlNodeType.Element)
+                return null;
+            string имяТипа = XmlConvert.DecodeName(узел.Name);
+            try
+            {
+                var тип = typeof(T).Assembly.GetType(имяТипа);
+                if (тип != null && typeof(T).IsAssignableFrom(тип) && тип.GetConstructor(Type.EmptyTypes) != null)
+                    return (T)Activator.CreateInstance(тип);
+            }
+            catch (Exception)
+            {
+            }
+            if (logSystem != null)
+                logSystem.log_добавитьСобытие(new Событие("Локальное событие \"" + имяТипа + "\" не прочитано из проекта.", ТипСобытияEnum.Предупреждение));
+            return null;
+        }
+
+        #endregion
 
         public void Dispose()
         {
