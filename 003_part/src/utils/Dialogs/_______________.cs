@@ -64,7 +64,7 @@ namespace ВидеоКлиент.utils.Dialogs
 		{
 			comboBox_Хранилище.Items.Clear();
 			// Drives are left out, because a drive folder cannot be used as the archive folder.
-			foreach (var xp in диспетчерХранилищ.все()) {
+			foreach (Хранилище xp in диспетчерХранилищ.все()) {
 				if (xp is Винт)
 					continue;
 				comboBox_Хранилище.Items.Add(xp.Host);
