@@ -17,7 +17,7 @@ namespace ВидеоКлиент
 	/// <summary>
 	/// Summary description for ПанельЭкспорта.
 	/// </summary>
-	public partial class ПанельЭкспорта :System.Windows.Forms.UserControl, OnImageListener, IПанельЭкспорта
+	public partial class ПанельЭкспорта : ВидеоКлиент.ExportPanel, OnImageListener, IПанельЭкспорта
 	{
 
 		#region функции
@@ -749,7 +749,7 @@ namespace ВидеоКлиент
 				object ключ=таблицаТрансляцииНомеровЗвуков[зв.Host+зв.AudioChannel];
 				if(ключ==null)continue;
 				
-				sri.добавитьЗвук((byte)ключ, зв.ToString());
+				sri.добавитьЗвук(new vi.AudioChannel((byte)ключ, false), (byte)ключ, зв.ToString());
 			}
 			foreach(ВидеоВПлеере вп in списокКамер)
 			{

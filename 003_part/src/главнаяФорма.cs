@@ -160,6 +160,7 @@ namespace ВидеоКлиент
 		protected ДиспетчерСерверов диспетчерСерверов;
 		protected ДиспетчерХранилищ диспетчерХранилищ;
 		private PinsPresenterLogic pinsPresenterLogic;
+		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -276,6 +277,22 @@ namespace ВидеоКлиент
 			отметитьТекущийВидВЗаголовке();
 		}
 
+		/// <summary>Logs in again under the given name and password, without asking.</summary>
+		public virtual void relogin(string login, string password)
+		{
+			if (Project != null && Project.Savable)
+				Project.Save();
+			закрытьВид();
+			удалитьВсеСервера();
+			Имя = login ?? string.Empty;
+			Пароль = password ?? string.Empty;
+			вошлиАнонимно = string.IsNullOrEmpty(login);
+			неЗалогинились = false;
+			открытьПрофиль(Имя);
+			действияПриЛогине();
+			отметитьТекущийВидВЗаголовке();
+		}
+
 		protected virtual void initInternal(string login, string password)
 		{
 			SetupObjects();
@@ -333,7 +350,7 @@ namespace ВидеоКлиент
 		{
 			using (var входDialog = new ВходDialog(настройки))
 			{
-				if (входDialog.ShowDialog(управляемаяФорма as IWin32Window) == DialogResult.OK)
+				if (входDialog.ShowDialog(УправляемаяФорма) == DialogResult.OK)
 				{
 					Имя = входDialog.Имя;
 					Пароль = входDialog.Пароль;
@@ -509,7 +526,9 @@ namespace ВидеоКлиент
 			фабрикаСерверов.СозданиеПодключённого += сервер => действияПриПодключенииСервера(сервер);
 
 			treeViewPresenter = new TreeViewPresenter(this);
-			presentersManager = new PresentersManager(this, () => инспекторОбъектов.ВключенАрхивныйВид, инспекторОбъектов, treeViewPresenter);
+			var коммандеры = new ContextMenuCommandersPresenter(this, () => диспетчерСерверов, () => рабочийПроект, системныеОбъекты,
+				инспекторОбъектов.переименоватьВыбранныйОбъект, () => UDPClient);
+			presentersManager = new PresentersManager(this, () => инспекторОбъектов.ВключенАрхивныйВид, коммандеры, инспекторОбъектов, treeViewPresenter);
 			диспетчерСерверов = new ДиспетчерСерверов(фабрикаСерверов, presentersManager);
 			диспетчерСерверов.ПодключениеСервера += сервер =>
 			{
@@ -522,6 +541,11 @@ namespace ВидеоКлиент
 					OnСерверОтключён?.Invoke(s);
 			};
 			диспетчерХранилищ = new ДиспетчерХранилищ(presentersManager, системныеОбъекты, хранилище => { });
+
+			// A live view with 25 fps PRO cameras opens through one MPEG decoder until each camera
+			// has shown a frame or 5 seconds have gone.
+			механизмПлавногоВключения = new МеханизмПлавногоВключения25ксПриОткрытииВида(диспетчерСерверов, decodersManager);
+			секундныйТаймер.Tick += (sender, e) => механизмПлавногоВключения.ОтработалТаймаут(Environment.TickCount);
 
 			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
@@ -577,6 +601,13 @@ namespace ВидеоКлиент
 			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
 			панельЭкспорта.Dock = DockStyle.Fill;
 			панельЭкспорта.Visible = false;
+			панельЭкспорта.ПутьЭкспортаВидаИзменён += путь =>
+			{
+				if (вид == null || вид.ПутьЭкспорта == путь)
+					return;
+				вид.ПутьЭкспорта = путь;
+				рабочийПроект.SetView(вид);
+			};
 			panel_Плеера.Controls.Add(панельЭкспорта);
 			ResumeLayout();
 
@@ -621,7 +652,20 @@ namespace ВидеоКлиент
 		public ДиспетчерСерверов ДиспетчерСерверов => диспетчерСерверов;
 		public ДиспетчерХранилищ ДиспетчерХранилищ => диспетчерХранилищ;
 		public IUDPClient UDPClient => autoSearchServersLogic?.UdpClient;
-		public IУправляемаяФорма УправляемаяФорма => управляемаяФорма;
+		/// <summary>
+		/// The window the client lives in; the host program of the ActiveX control gives its own
+		/// (the login dialog is owned by it).
+		/// </summary>
+		public Form УправляемаяФорма
+		{
+			get => управляемаяФорма as Form ?? окноХозяина;
+			set => окноХозяина = value;
+		}
+
+		private Form окноХозяина;
+
+		/// <summary>The client's shared objects (decoders, dialogs, settings) for the host program.</summary>
+		public СистемныеОбъекты СистемныеОбъекты => системныеОбъекты;
 
 		public event СерверHandler OnСерверПодключён;
 		public event СерверHandler OnСерверОтключён;
@@ -717,6 +761,8 @@ namespace ВидеоКлиент
 
 		void OnImageListener.OnImage(Connections.TClient sender, Buffers.TBuffer buffer)
 		{
+			if (PacketTypeHelper.IsVideo(buffer.PacketType))
+				механизмПлавногоВключения?.сигналОтКамеры(new МаркерИсточника(sender.Host, buffer.ImageHeader.source, ТипИсточникаEnum.ПРО25камера));
 			OnImage?.Invoke(sender, buffer.ImageHeader.source, buffer.ImageHeader.time);
 		}
 
@@ -748,6 +794,7 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
+			механизмПлавногоВключения?.происходитОткрытиеВида(новый, рабочийПроект);
 			if (!новый.Виртуальный && рабочийПроект.Settings != null)
 				рабочийПроект.Settings.LastActiveView = новый.имя;
 			настроитьПлеерДляВида(новый);
@@ -838,7 +885,8 @@ namespace ВидеоКлиент
 		/// <summary>The window's title names the program and the current view.</summary>
 		protected virtual void отметитьТекущийВидВЗаголовке()
 		{
-			управляемаяФорма.Text = вид == null || string.IsNullOrEmpty(вид.имя) ? Title : Title + " - " + вид.имя;
+			var программа = режимOEM ? string.Empty : Title;
+			управляемаяФорма.Text = вид == null || string.IsNullOrEmpty(вид.имя) ? программа : режимOEM ? (string)вид.имя : программа + " - " + вид.имя;
 		}
 
 		/// <summary>Editing and deleting a view is offered only for a view of the project.</summary>
@@ -1247,7 +1295,7 @@ namespace ВидеоКлиент
 
 		#region layout handlers
 
-		protected void установитьВидимостьИнспектора(bool visible)
+		public void установитьВидимостьИнспектора(bool visible)
 		{
 			panel_ДиалогаИИнспектора.Visible = visible;
 			разделительРабочегоПространства.Visible = visible;
@@ -1442,8 +1490,8 @@ namespace ВидеоКлиент
 			log_добавитьСобытие(new Событие("Ошибка при " + actionDescription + ": " + e.Message, ТипСобытияEnum.ОшибкаВСистеме));
 		}
 
-		string ILoginManager.Name => Имя;
-		string ILoginManager.Password => Пароль;
+		string Логика.ILoginManager.Name => Имя;
+		string Логика.ILoginManager.Password => Пароль;
 
 		public void setWaitCursor()
 		{
@@ -1687,8 +1735,48 @@ namespace ВидеоКлиент
 		{
 			панельЭкспорта.Visible = !панельЭкспорта.Visible;
 			if (панельЭкспорта.Visible)
+			{
+				if (!панельЭкспорта.ИдётЭкспорт)
+					инициализироватьПанельЭкспорта();
 				панельЭкспорта.BringToFront();
+			}
 		}
+
+		/// <summary>
+		/// The export panel gets the player's objects and the cameras and sounds of the connected
+		/// servers in the player; the period starts at the player's time; the view's export folder
+		/// is kept in the view.
+		/// </summary>
+		private void инициализироватьПанельЭкспорта()
+		{
+			панельЭкспорта.LogSystem = this;
+			панельЭкспорта.MessageBoxManager = this;
+			панельЭкспорта.УбратьZoom = убратьZoom;
+			панельЭкспорта.ОбновитьКнопкиПлеера = обновитьКнопкиПлеера;
+			if (логикаПлеера != null)
+				панельЭкспорта.AddService(логикаПлеера);
+			if (videoPanel is TVideoPanel панель)
+				панельЭкспорта.AddService(панель);
+			панельЭкспорта.AddService<CommonControls.Dialogs.IДиалогManager>(this);
+			панельЭкспорта.AddService<Decoders.IDecodersManager>(decodersManager);
+			var камеры = new System.Collections.ArrayList();
+			var звуки = new System.Collections.ArrayList();
+			foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
+			{
+				foreach (Видеовход камера in сервер.Видеоустройства)
+					if (камера.ОбъектВПлеере is ВидеоВПлеере видео)
+						камеры.Add(видео);
+				foreach (var звук in сервер.Аудиоустройства.OfType<IАудиоустройство>())
+					if (звук.ОбъектВПлеере is ЗвукВПлеере вПлеере)
+						звуки.Add(вПлеере);
+			}
+			var время = логикаПлеера?.ВремяПоследнейПросматриваемойЗаписи ?? DateTime.Now;
+			панельЭкспорта.Init(players, время, камеры, звуки, ужеПодключённыеКамеры, ужеПодключённыеЗвуки, вид?.ПутьЭкспорта ?? string.Empty);
+		}
+
+		/// <summary>The cameras and sounds the export panel has connected in the player.</summary>
+		private readonly System.Collections.ArrayList ужеПодключённыеКамеры = new System.Collections.ArrayList();
+		private readonly System.Collections.ArrayList ужеПодключённыеЗвуки = new System.Collections.ArrayList();
 
 		/// <summary>The play buttons are off while an export runs (the export drives the players).</summary>
 		public void обновитьКнопкиПлеера()
@@ -1709,6 +1797,19 @@ namespace ВидеоКлиент
 		public void полученСписокДнейСЗаписями(IPlayer плеер)
 		{
 			логикаПлеера?.полученСписокДнейСЗаписями(плеер);
+		}
+
+		/// <summary>
+		/// Context menu of a camera: the camera is shown in the selected cell of the view, or in its
+		/// first empty cell.
+		/// </summary>
+		public void комманда_Видео_Выводить(object sender, EventArgs e)
+		{
+			var камера = sender as IВидеовход;
+			if (камера == null || VideoPanelsManager == null)
+				return;
+			var cell = VideoPanelsManager.SelectedCell ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
+			поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell);
 		}
 
 		/// <summary>Context menu of a sound: its sound is played through the client's output.</summary>
@@ -1737,15 +1838,14 @@ namespace ВидеоКлиент
 			(хранилище as IDisposable)?.Dispose();
 		}
 
-		/// <summary>OEM mode: the program shows the OEM's title instead of its own.</summary>
-		public void setOEMmode(string title)
+		/// <summary>OEM mode: the window's title names the view only, not the program.</summary>
+		public void setOEMmode()
 		{
-			if (string.IsNullOrEmpty(title))
-				return;
-			StringConsts.DominationTitle = title;
-			Title = title;
+			режимOEM = true;
 			отметитьТекущийВидВЗаголовке();
 		}
+
+		private bool режимOEM;
 
 		/// <summary>Settings of another program name (the host's) are used instead of the client's own.</summary>
 		public void impersonateSettings(string programName)

@@ -1,16 +1,9 @@
-// PENDING (model2): not compiled yet. Written over ПередатчикКомманды (settings "video.input.[N].*")
-// like its sibling Аудиовход; it waits, with the rest of pending/, for the names the interface
-// files of Imp need and that exist nowhere yet:
-//   - types: НастройкаИзображенияКамеры, VideoContextMenuCommander, PTZProtocolMenuCommands (033's
-//     PTZ classes use it, nothing declares it), ImageTransformationType, VideoStreamSpeed,
-//     ВидеоВПлеере, Детектор (+ДваДетектора/ДваДетектораPRO), НазванияЗонДетектора,
-//     ОтпалВинтListener, КонтекстДобавленияСобытия, IPКамера (derives from this class);
-//   - the PTZ path: how a protocol's command string (vi.IPTZ returns strings) reaches the server
-//     is not settled (no TServer member sends it); the command_* members below go through
-//     отправитьPTZ, which writes the camera's "ptz.command" setting — check that key against the
-//     server before the file enters the build;
-//   - members that callers name on the class beyond IВидеовход (~100, e.g. НазванияЗонДетектора,
-//     PTZ, Режим_записи, Детекторы): collect them from an all-in build once this file compiles.
+// A camera input of the server over ПередатчикКомманды ("video.input.[N].*", keys as the server's
+// dictionary (033 vi.ServerDictionary.Video.Input) names them where it does: caption.text, enabled,
+// source, brightness, contrast, saturation, deinterlace, nosignal, protocol (PTZ),
+// ptz.address, ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*). This client's own names:
+// type (the board), showspeed, stream, title.position, transform, picture, sound, ptz.slave,
+// ptz.*.interval. PTZ commands go to the server as its COMMAND_PTZ/COMMAND_IPPTZ ("N text").
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -116,9 +109,22 @@ namespace ВидеоКлиент.Imp
             get { return МожемНастраивать; }
         }
 
+        private bool подписаныИзвне;
+
+        /// <summary>
+        /// The camera's alarms are taken outside the cell (the ActiveX host, the Orion link, a
+        /// detector subscriber); setting it asks the server for the camera's detector notices.
+        /// </summary>
         public bool ПодписаныНаТревогиИзвне
         {
-            get { return Детектор != null; }
+            get { return подписаныИзвне || подписаныДляOrion || Детектор != null; }
+            set
+            {
+                подписаныИзвне = value;
+                TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
+                if (client != null)
+                    client.DetectorNotify = value;
+            }
         }
 
         public bool камераПривязанаКЯчейке()
@@ -164,6 +170,14 @@ namespace ВидеоКлиент.Imp
         public void УстановитьСкоростьВидеоПотока(VideoStreamSpeed speed)
         {
             изменитьНастройку("stream", speed.TimeGap);
+        }
+
+        /// <summary>Drops the viewing-speed requests and the on-demand mode before a fresh subscription.</summary>
+        public void ResetSubscribeParams()
+        {
+            максимальнаяСкорость = 0;
+            минимальнаяСкорость = 0;
+            получатьКадрыПоЗапросу = false;
         }
 
         public bool ПолучатьКадрыПоЗапросу
@@ -234,7 +248,14 @@ namespace ВидеоКлиент.Imp
 
         #region изображение
 
-        public НастройкаИзображенияКамеры НастройкиИзображения { get; set; }
+        private НастройкаИзображенияКамеры настройкиИзображения;
+
+        /// <summary>The client decoder's picture settings of the camera (neutral until changed).</summary>
+        public НастройкаИзображенияКамеры НастройкиИзображения
+        {
+            get { return настройкиИзображения ?? (настройкиИзображения = new НастройкаИзображенияКамеры(this)); }
+            set { настройкиИзображения = value; }
+        }
 
         public void OnПолучениеГистограммы(Decoders.IDecoder decoder, IStreamClient client)
         {
@@ -285,13 +306,41 @@ namespace ВидеоКлиент.Imp
 
         #region PTZ
 
+        /// <summary>
+        /// The PTZ protocol of the camera, made from its PTZ protocol ("protocol") and address
+        /// ("ptz.address") when first asked and again after either changes; null: no PTZ.
+        /// </summary>
         public IPTZ PTZ
         {
-            get { return ptz; }
+            get { return ptz ?? (ptz = создатьPTZ()); }
             set { ptz = value; }
         }
 
-        public bool IsPTZ { get { return ptz != null; } }
+        public int PTZ_Адрес
+        {
+            get { return получитьНастройкуInt("ptz.address", 1); }
+            set { изменитьНастройку("ptz.address", value); }
+        }
+
+        protected virtual IPTZ создатьPTZ()
+        {
+            int адрес = PTZ_Адрес;
+            switch (PTZ_Протокол)
+            {
+                case ProtocolType.PelcoD:
+                case ProtocolType.PelcoD_Intellect: return new PelcoD(адрес);
+                case ProtocolType.Panasonic_850: return new Panas850(адрес);
+                case ProtocolType.DTRX: return new DTRX(адрес);
+                case ProtocolType.CNB800: return new CNB800(адрес);
+                case ProtocolType.LILIN: return new LILIN(адрес);
+                case ProtocolType.Fastrax: return new Fastrax(адрес);
+                case ProtocolType.Everfocus: return new Everfocus(адрес);
+                case ProtocolType.ipCam: return new PTZ_ipCam();
+            }
+            return null;
+        }
+
+        public bool IsPTZ { get { return PTZ != null; } }
         public virtual bool? IsContinuesPTZ { get { return null; } }
         public virtual int PanTiltTimeInterval { get { return получитьНастройкуInt("ptz.pantilt.interval", 200); } }
         public virtual int ZoomTimeInterval { get { return получитьНастройкуInt("ptz.zoom.interval", 200); } }
@@ -309,27 +358,41 @@ namespace ВидеоКлиент.Imp
 
         public bool ПоддерживаемУстановкуДомашнейПредпозиции
         {
-            get { return ptz != null && ptz.ПоддерживаемУстановкуДомашнейПредпозиции; }
+            get { return PTZ != null && PTZ.ПоддерживаемУстановкуДомашнейПредпозиции; }
         }
 
-        private void отправитьPTZ(string комманда)
+        /// <summary>
+        /// A PTZ command to the camera: an ONVIF camera's own manager carries it; otherwise it goes
+        /// to the server as its PTZ command (COMMAND_PTZ, an IP camera's COMMAND_IPPTZ): the input's
+        /// number and the protocol's command text.
+        /// </summary>
+        public virtual void послатьКоммандуPTZ(Domination.PTZ.PTZCommand комманда)
         {
-            if (!string.IsNullOrEmpty(комманда))
-                изменитьНастройку("ptz.command", комманда);
+            if (комманда == null || комманда.IsEmpty)
+                return;
+            сервер.послатьКомманду(IsIP ? packetParser.commandConsts.COMMAND_IPPTZ : packetParser.commandConsts.COMMAND_PTZ,
+                порядковыйНомер + " " + комманда);
         }
 
-        public void command_pantilt(int direction, int speed, bool использоватьПрограмный)
+        private void отправитьPTZ(Domination.PTZ.PTZCommands вид, string комманда, int direction = 0, int speed = 0)
         {
+            послатьКоммандуPTZ(new Domination.PTZ.PTZCommand(вид, комманда, direction, speed));
+        }
+
+        public void command_pantilt(int direction, int speed, bool sign = false)
+        {
+            // the third argument: the software PTZ of the cell (IВидеовход names it использоватьПрограмный)
+            bool использоватьПрограмный = sign;
             if (использоватьПрограмный)
             {
                 if (Программный_PTZ != null)
                     Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.pantilt, direction, speed));
                 return;
             }
-            if (ptz != null) отправитьPTZ(ptz.command_pantilt(direction, speed));
+            if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Pantilt, PTZ.command_pantilt(direction, speed), direction, speed);
         }
 
-        public void command_zoom(int direction, int speed, bool использоватьПрограмный)
+        public void command_zoom(int direction, int speed, bool использоватьПрограмный = false)
         {
             if (использоватьПрограмный)
             {
@@ -337,23 +400,23 @@ namespace ВидеоКлиент.Imp
                     Программный_PTZ(this, new КоммандаПрограммногоPTZ(КоммандаПрограммногоPTZType.zoom, direction, speed));
                 return;
             }
-            if (ptz != null) отправитьPTZ(ptz.command_zoom(direction, speed));
+            if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Zoom, PTZ.command_zoom(direction, speed), direction, speed);
         }
 
-        public void command_focus(int direction, int speed) { if (ptz != null) отправитьPTZ(ptz.command_focus(direction, speed)); }
-        public void command_autopan(bool on) { if (ptz != null) отправитьPTZ(ptz.command_autopan(on)); }
-        public void command_home() { if (ptz != null) отправитьPTZ(ptz.command_home()); }
-        public void command_preset(int preset_no, bool store) { if (ptz != null) отправитьPTZ(ptz.command_preset(preset_no, store)); }
-        public void command_menu(PTZProtocolMenuCommands menu_cmd) { if (ptz != null) отправитьPTZ(ptz.command_menu(menu_cmd)); }
-        public void command_setHomePosition() { if (ptz != null) отправитьPTZ(ptz.command_setHomePosition()); }
-        public void command_setHomePositionEnabled(bool homePosEnаbled) { if (ptz != null) отправитьPTZ(ptz.command_setHomePositionEnabled(homePosEnаbled)); }
-        public void command_setHomePositionWaitMinutes(int waitMinutes) { if (ptz != null) отправитьPTZ(ptz.command_setHomePositionWaitMinutes(waitMinutes)); }
+        public void command_focus(int direction, int speed) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Focus, PTZ.command_focus(direction, speed), direction, speed); }
+        public void command_autopan(bool on) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.AutoPan, PTZ.command_autopan(on)); }
+        public void command_home() { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Home, PTZ.command_home()); }
+        public void command_preset(int preset_no, bool store = false) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Preset, PTZ.command_preset(preset_no, store)); }
+        public void command_menu(PTZProtocolMenuCommands menu_cmd) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.Menu, PTZ.command_menu(menu_cmd)); }
+        public void command_setHomePosition() { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHome, PTZ.command_setHomePosition()); }
+        public void command_setHomePositionEnabled(bool homePosEnаbled) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeEnabled, PTZ.command_setHomePositionEnabled(homePosEnаbled)); }
+        public void command_setHomePositionWaitMinutes(int waitMinutes) { if (PTZ != null) отправитьPTZ(Domination.PTZ.PTZCommands.SetHomeWait, PTZ.command_setHomePositionWaitMinutes(waitMinutes)); }
 
         public void get_preset_range(out int max, out int min)
         {
             max = min = 0;
-            if (ptz != null)
-                ptz.get_preset_range(out max, out min);
+            if (PTZ != null)
+                PTZ.get_preset_range(out max, out min);
         }
 
         #endregion
@@ -377,10 +440,22 @@ namespace ВидеоКлиент.Imp
 
         public IEnumerable<КоммандаКонтекстногоМеню> ПолучитьКомандыДляКонтекстногоМеню()
         {
+            // As the sound input's menu: on/off and rename need configure rights; adding to the
+            // view needs the server to allow changes, the connect right and the camera on.
             var результат = new List<КоммандаКонтекстногоМеню>();
             if (МожемНастраивать)
+            {
+                результат.Add(new КоммандаКонтекстногоМеню("-", null, 100));
                 результат.Add(new КоммандаКонтекстногоМеню(Состояние == ВклВыклType.Вкл ? "Отключить" : "Включить",
-                    (s, e) => Состояние = Состояние == ВклВыклType.Вкл ? ВклВыклType.Выкл : ВклВыклType.Вкл, 1));
+                    (s, e) => Состояние = Состояние == ВклВыклType.Вкл ? ВклВыклType.Выкл : ВклВыклType.Вкл, 101));
+                результат.Add(new КоммандаКонтекстногоМеню("Переименовать", (s, e) =>
+                {
+                    if (ContextMenuCommander != null)
+                        ContextMenuCommander.Переименовать(this);
+                }, 4));
+            }
+            if (сервер.ИзмененияРазрешены && МожемПодключиться && Состояние == ВклВыклType.Вкл)
+                результат.Add(new КоммандаКонтекстногоМеню("Добавить камеру в вид", комманда_Выводить, 3));
             return результат;
         }
 
@@ -449,6 +524,10 @@ namespace ВидеоКлиент.Imp
             else if (параметр == "detector" || параметр == "preddetector")
             {
                 if (ОбновитьДетекторыВЯчейке != null) ОбновитьДетекторыВЯчейке(this);
+            }
+            else if (параметр == "protocol" || параметр == "ptz.address" || параметр == "ptz.ipptz")
+            {
+                ptz = null;
             }
             else if (параметр == "ptz.control.points" && точкиСоответствия != null)
             {
@@ -592,8 +671,8 @@ namespace ВидеоКлиент.Imp
         [utils.Convertors.DisplayName("Цветность")]
         public int Цветность
         {
-            get { return получитьНастройкуInt("color", 50); }
-            set { изменитьНастройку("color", value); }
+            get { return получитьНастройкуInt("saturation", 50); }
+            set { изменитьНастройку("saturation", value); }
         }
 
         [Description("Гребёнчатый фильтр (0..10)")]
@@ -601,8 +680,8 @@ namespace ВидеоКлиент.Imp
         [utils.Convertors.DisplayName("Гребёнчатый фильтр")]
         public int ГребёнчатыйФильтр
         {
-            get { return получитьНастройкуInt("combfilter"); }
-            set { изменитьНастройку("combfilter", value); }
+            get { return получитьНастройкуInt("deinterlace"); }
+            set { изменитьНастройку("deinterlace", value); }
         }
 
         /// <summary>Boards that compress in hardware give the picture as it is: the acquisition mode is not adjustable.</summary>
@@ -681,19 +760,32 @@ namespace ВидеоКлиент.Imp
 
         public PTZ.ProtocolType PTZ_Протокол
         {
-            get { return (PTZ.ProtocolType)получитьНастройкуInt("ptz.protocol"); }
-            set { изменитьНастройку("ptz.protocol", (int)value); }
+            get { return (PTZ.ProtocolType)получитьНастройкуInt("protocol"); }
+            set { изменитьНастройку("protocol", (int)value); }
         }
 
-        /// <summary>The PTZ camera this camera steers (a marker; Empty: none).</summary>
+        /// <summary>The PTZ camera this camera steers ("ptz.control.camhost"/"ptz.control.camno"; Empty: none).</summary>
         public МаркерИсточника УправляемаяPTZКамера
         {
             get
             {
-                МаркерИсточника маркер;
-                return МаркерИсточника.TryParse(получитьНастройку("ptz.slave.camera", ""), out маркер) ? маркер : МаркерИсточника.Empty;
+                Domination.Net.Host host;
+                int номер = получитьНастройкуInt("ptz.control.camno", -1);
+                if (номер < 0 || !Domination.Net.Host.TryParse(получитьНастройку("ptz.control.camhost", ""), out host))
+                    return МаркерИсточника.Empty;
+                return new МаркерИсточника(host, номер, ТипИсточникаEnum.video);
             }
-            set { изменитьНастройку("ptz.slave.camera", value == null ? "" : value.ToString()); }
+            set
+            {
+                if (value == null || value.IsEmpty())
+                {
+                    стеретьНастройку("ptz.control.camhost");
+                    стеретьНастройку("ptz.control.camno");
+                    return;
+                }
+                изменитьНастройку("ptz.control.camhost", value.Host.ToString());
+                изменитьНастройку("ptz.control.camno", value.Номер);
+            }
         }
 
         public ТочкиСоответствия ТочкиСоответствияСPTZКамерой

@@ -121,12 +121,12 @@ namespace ВидеоКлиент.Imp
             return получитьНастройку(настройка, null);
         }
 
-        public int получитьНастройкуInt(string настройка, int значениеПоУмолчанию = 0)
+        public int получитьНастройкуInt(string настройка, int defaultValue = 0)
         {
             int result;
             string value = получитьНастройку(настройка, null);
             if (value == null || !int.TryParse(value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
-                return значениеПоУмолчанию;
+                return defaultValue;
             return result;
         }
 
@@ -182,6 +182,14 @@ namespace ВидеоКлиент.Imp
         protected virtual void изменитьНастройкуInternal(string настройка, string valueToSet, string valueToSend)
         {
             передатчик.изменитьНастройкуInternal(строкаНастройки + настройка, valueToSet, valueToSend);
+        }
+
+        /// <summary>
+        /// Writes a setting at another object of the chain (a root setting of the server).
+        /// </summary>
+        protected static void изменитьНастройкуВ(ПередатчикКомманды владелец, string настройка, string valueToSet, string valueToSend)
+        {
+            владелец.изменитьНастройкуInternal(настройка, valueToSet, valueToSend);
         }
 
         public void изменитьНастройку(string настройка, string value)

@@ -81,6 +81,7 @@ namespace ВидеоКлиент.Imp
             TunneledServers = new TunneledServers(this);
             StateChecker = new ServerStateChecker(this, системныеОбъекты.logSystem, системныеОбъекты.диалогManager);
             ОтпалВинтListener = new ОтпалВинтListener(this);
+            Журнал = new ЖурналБезОповещения(this);
 
             соединение.Ready += соединение_Ready;
             соединение.CantConnect += соединение_CantConnect;
@@ -199,6 +200,18 @@ namespace ВидеоКлиент.Imp
         public DateTime Now
         {
             get { return соединение.Server.Now; }
+            set { изменитьНастройку(vi.ServerElements.ServerDictionary.Time, Utils.TimeConverter.time2timeIndex(value)); }
+        }
+
+        /// <summary>
+        /// The server's clock ("time") is a root setting, not one under "server.".
+        /// </summary>
+        protected override void изменитьНастройкуInternal(string настройка, string valueToSet, string valueToSend)
+        {
+            if (настройка == vi.ServerElements.ServerDictionary.Time)
+                изменитьНастройкуВ(соединение, настройка, valueToSet, valueToSend);
+            else
+                base.изменитьНастройкуInternal(настройка, valueToSet, valueToSend);
         }
 
         public void послатьКомманду(byte комманда, string строка)
@@ -209,6 +222,14 @@ namespace ВидеоКлиент.Imp
         public void послатьПакетPTZКоманд(int camIndex, int delay, int priority, byte[] data)
         {
             соединение.послатьПакетPTZКоманд(camIndex, delay, priority, data);
+        }
+
+        /// <summary>
+        /// A PTZ packet at the highest priority (0), which interrupts the camera's other commands.
+        /// </summary>
+        public void послатьПакетPTZКоманд(int camIndex, int delay, byte[] data)
+        {
+            послатьПакетPTZКоманд(camIndex, delay, 0, data);
         }
 
         public void setOnImageListener(OnImageListener listener)
@@ -298,6 +319,7 @@ namespace ВидеоКлиент.Imp
             построитьОбъекты();
             готов = true;
             Статистика.сделатьЗапрос();
+            оповеститьОПодключении();
             Refresh();
             var h0 = подключён;
             if (h0 != null)
@@ -351,6 +373,7 @@ namespace ВидеоКлиент.Imp
                 return;
             готов = false;
             Статистика.Сброс();
+            оповеститьОбОтключении();
             foreach (var ip in видеоустройства.OfType<IPКамера>())
                 ip.GPIO.ResetStates();
             Refresh();
