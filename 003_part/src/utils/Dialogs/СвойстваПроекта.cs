@@ -168,6 +168,29 @@ namespace ВидеоКлиент.utils.Dialogs
 			}
 		}
 
+		/// <summary>
+		/// The folder exists, or the user agrees to make it and it is made (e.g. an export folder
+		/// before the export); a folder that cannot be made is reported and gives false.
+		/// </summary>
+		public static bool проверкаКаталога(CommonControls.Dialogs.IMessageBoxManager messageBoxManager, Domination.Net.PathString путь, string название)
+		{
+			var папка = путь.ToString();
+			if (Directory.Exists(папка))
+				return true;
+			if (messageBoxManager.Question(название + " не существует. Создать?", "Внимание!", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+				return false;
+			try
+			{
+				Directory.CreateDirectory(папка);
+				return true;
+			}
+			catch (Exception ex)
+			{
+				messageBoxManager.Question(название + " не может быть создана: " + ex.Message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return false;
+			}
+		}
+
 		/// <summary>Writes the dialog's values into the user settings.</summary>
 		protected virtual void построитьУстановки(ПользовательскиеУстановкиType установки)
 		{
