@@ -5,7 +5,12 @@ namespace ВидеоКлиент.utils.Convertors
     /// </summary>
     public class ЗамыканиеConvertor : СостояниеПинаConvertor
     {
-        protected override string ТекстДа { get { return "Замыкание"; } }
-        protected override string ТекстНет { get { return "Размыкание"; } }
+        public static string convert2string(bool замыкание)
+        {
+            return замыкание ? "Замыкание" : "Размыкание";
+        }
+
+        protected override string ТекстДа { get { return convert2string(true); } }
+        protected override string ТекстНет { get { return convert2string(false); } }
     }
 }

@@ -12,13 +12,15 @@ namespace ВидеоКлиент.utils.Convertors
     {
         const string КАЖДЫЙ_ДЕНЬ = "каждый день";
 
+        public static string convert2string(int дней)
+        {
+            return дней == 0 ? КАЖДЫЙ_ДЕНЬ : "раз в " + дней + " дн.";
+        }
+
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
             if (destinationType == typeof(string) && value is int)
-            {
-                int дней = (int)value;
-                return дней == 0 ? КАЖДЫЙ_ДЕНЬ : "раз в " + дней + " дн.";
-            }
+                return convert2string((int)value);
             return base.ConvertTo(context, culture, value, destinationType);
         }
 

@@ -46,7 +46,7 @@ namespace ВидеоКлиент.utils.Editors
             else
                 служебная.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyMusic);
             диалогManager.показатьДиалогСбоку(служебная, 
-                delegate(IДиалог s, CommonControls.Dialogs.IДиалогManager m)
+                delegate(IДиалог s, IДиалогManager m)
                 {
                     m.закрытьДиалогСбоку();
                 });

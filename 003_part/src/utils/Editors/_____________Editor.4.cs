@@ -4,6 +4,7 @@ using System.Drawing.Design;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Dialogs;
 using CommonControls.Dialogs;
+using IДиалог = CommonControls.Dialogs.IДиалог;
 
 namespace ВидеоКлиент.utils.Editors
 {

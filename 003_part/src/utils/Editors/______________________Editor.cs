@@ -43,7 +43,7 @@ namespace ВидеоКлиент.utils.Editors
 
             МакросыИСобытияДиалог диалог = new МакросыИСобытияДиалог(systemContext.диалогManager, 
                 менеджерГорячихКлавиш, systemContext.ObjectsInspector, systemContext.logSystem, systemContext.ServersManager);
-            systemContext.диалогManager.показатьДиалог(диалог, delegate(IДиалог sender, CommonControls.Dialogs.IДиалогManager m)
+            systemContext.диалогManager.показатьДиалог(диалог, delegate(IДиалог sender, IДиалогManager m)
             {
                 m.закрытьДиалог();
             });
