@@ -161,6 +161,7 @@ namespace ВидеоКлиент
 		protected ДиспетчерХранилищ диспетчерХранилищ;
 		private PinsPresenterLogic pinsPresenterLogic;
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
+		private VideoPanelsLogic videoPanelsLogic;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -554,6 +555,13 @@ namespace ВидеоКлиент
 				.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
 				.Select(VideoDeviceInfoPattern.Parse).Where(p => p != null).ToList();
 			VideoPanelsManager = new VideoPanelsManager(false, this, forcedStretch, настройки.UseSafeYUVConvertion);
+			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
+			// the cell double-clicked.
+			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, null, null, null,
+				VideoPanel_MouseDown, null, VideoPanel_DoubleClick, null,
+				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(), null, null);
+			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
+			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
 			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, new ImageList(), проект, this);
 			pinsPresenterLogic.Init();
@@ -1359,7 +1367,48 @@ namespace ВидеоКлиент
 		/// <summary>A camera dragged from the inspector onto a video panel goes into the cell under the mouse.</summary>
 		protected void VideoPanel_DragEnter(object sender, DragEventArgs e)
 		{
-			e.Effect = e.Data.GetDataPresent(typeof(TreeNode)) ? DragDropEffects.Copy : DragDropEffects.None;
+			e.Effect = перетаскиваемаяКамера(e) != null ? DragDropEffects.Copy : DragDropEffects.None;
+		}
+
+		/// <summary>The camera the inspector drags (its drag data, or the tree node of the older way).</summary>
+		private static IВидеовход перетаскиваемаяКамера(DragEventArgs e)
+		{
+			return (e.Data.GetData(typeof(utils.DragNDropData)) as utils.DragNDropData)?.obj as IВидеовход
+				?? (e.Data.GetData(typeof(TreeNode)) as TreeNode)?.Tag as IВидеовход;
+		}
+
+		/// <summary>The camera goes into the cell under the mouse; a named view keeps it in that cell.</summary>
+		private void VideoPanel_DragDrop(object sender, DragEventArgs e)
+		{
+			var камера = перетаскиваемаяКамера(e);
+			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(e.X, e.Y));
+			if (камера == null || cell == null)
+				return;
+			if (поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
+				return;
+			if (вид != null && !вид.Виртуальный)
+				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));
+		}
+
+		/// <summary>A click selects the cell under the mouse.</summary>
+		private void VideoPanel_MouseDown(object sender, MouseEventArgs e)
+		{
+			var панель = sender as Control;
+			if (панель == null)
+				return;
+			var точка = панель.PointToScreen(e.Location);
+			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
+			if (cell != null)
+				VideoPanelsManager.SelectedCell = cell;
+		}
+
+		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>
+		private void VideoPanel_DoubleClick(object sender, EventArgs e)
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (cell == null)
+				return;
+			VideoPanelsManager.ExpandedCell = VideoPanelsManager.ExpandedCell == cell ? null : cell;
 		}
 
 		private void инспекторОбъектов_DragDrop(object sender, DragEventArgs e)
