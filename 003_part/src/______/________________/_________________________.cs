@@ -4,6 +4,7 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
     using Clients;
 
 
+    using Clients;
     using Domination.Net;
 
     using vi;
