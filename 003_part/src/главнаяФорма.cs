@@ -162,6 +162,8 @@ namespace ВидеоКлиент
 		private PinsPresenterLogic pinsPresenterLogic;
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		private VideoPanelsLogic videoPanelsLogic;
+		private CLIDispatcher cliDispatcher;
+		private JoystickLogic joystickLogic;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -555,6 +557,10 @@ namespace ВидеоКлиент
 				.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
 				.Select(VideoDeviceInfoPattern.Parse).Where(p => p != null).ToList();
 			VideoPanelsManager = new VideoPanelsManager(false, this, forcedStretch, настройки.UseSafeYUVConvertion);
+			// The debug command line's commands (loggers on/off, a note to a camera's viewers).
+			cliDispatcher = new CLIDispatcher(сообщение => log_добавитьСобытие(new Событие(сообщение, ТипСобытияEnum.Информация)),
+				() => системныеОбъекты);
+
 			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
 			// the cell double-clicked.
 			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, null, null, null,
@@ -606,6 +612,8 @@ namespace ВидеоКлиент
 				(TProject)Project, this, button_KeepRatio, log.button_KeepRatio);
 
 			button_ПодключитьВинт.Visible = false;
+			if (настройки.ПоказыватьКомандыОтладки)
+				log.Controls.Add(new utils.CommandLineTextBox { Dock = DockStyle.Bottom, Command = cliDispatcher.OnCommand });
 			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
 			панельЭкспорта.Dock = DockStyle.Fill;
 			панельЭкспорта.Visible = false;
@@ -949,6 +957,21 @@ namespace ВидеоКлиент
 			VideoPanelsManager?.SetSettings(установки.GetVideoPanelSettings());
 			логикаИзмененияШириныИнспектора(установки);
 			логикаИзмененияВысотыЛога(установки);
+			// The user's joystick steers the PTZ camera of the selected cell.
+			joystickLogic?.Dispose();
+			joystickLogic = new JoystickLogic(установки.JoystickSettings, this, камераВыбраннойЯчейки, cliDispatcher);
+		}
+
+		/// <summary>The camera shown in the selected cell, or null.</summary>
+		private IВидеовход камераВыбраннойЯчейки()
+		{
+			var cell = VideoPanelsManager?.SelectedCell;
+			if (cell == null || cell.IsEmpty || !(cell.Host is NetAddress адрес))
+				return null;
+			var сервер = диспетчерСерверов.найти(адрес, СостоянияСерверов.Подключённый) as Сервер;
+			if (сервер == null || cell.SourceNo < 0 || cell.SourceNo >= сервер.Видеоустройства.Count)
+				return null;
+			return сервер.Видеоустройства[cell.SourceNo];
 		}
 
 		protected virtual void логикаИзмененияШириныИнспектора(ПользовательскиеУстановкиType установки)
