@@ -22,6 +22,18 @@ namespace ВидеоКлиент
 		{
 		}
 
+		/// <summary>
+		/// The client's sound output and Orion link, unless a host program gives its own (as the
+		/// ActiveX control does).
+		/// </summary>
+		protected override void создатьВнутреннийОбъекты()
+		{
+			InitSoundFunc = InitSoundFunc ?? (() => new global::ExportPanel.SoundWrapper(Handle, 3200, 16000, 1));
+			InitOrionConnectionFunc = InitOrionConnectionFunc
+				?? ((удалённо, host, selfIP, reply, debug) => new global::ExportPanel.OrionConnectionWrapper(удалённо, host, selfIP, reply, debug));
+			base.создатьВнутреннийОбъекты();
+		}
+
 		protected override void наляпатьКонтролы()
 		{
 			// The client's export panel, unless a host program gives its own.

@@ -164,6 +164,7 @@ namespace ВидеоКлиент
 		private VideoPanelsLogic videoPanelsLogic;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
+		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -409,9 +410,28 @@ namespace ВидеоКлиент
 			фабрикаСерверов.сменаПользователя(Имя, Пароль);
 			установитьНастройкиИзПрофиля();
 			ConnectServers();
+			// The link to the "Орион" security system, when the user's profile asks for it.
+			интеграцияСОрион?.Dispose();
+			интеграцияСОрион = new Логика.Интеграция.ИнтеграцияСОрион(проект, this, собственныйАдрес(), диспетчерСерверов,
+				this, секундныйТаймер, this, управляемаяФорма);
+			интеграцияСОрион.init(УправляемаяФорма, InitOrionConnectionFunc);
 			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информация));
 			открытьПервыйВид();
 			OnAfterLogin();
+		}
+
+		/// <summary>This machine's network address (IPv4), the loopback when it has none.</summary>
+		private static System.Net.IPAddress собственныйАдрес()
+		{
+			try
+			{
+				return System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName())
+					.FirstOrDefault(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) ?? System.Net.IPAddress.Loopback;
+			}
+			catch (System.Net.Sockets.SocketException)
+			{
+				return System.Net.IPAddress.Loopback;
+			}
 		}
 
 		/// <summary>Raised after each login, when the profile's servers are being connected.</summary>
@@ -1459,6 +1479,8 @@ namespace ВидеоКлиент
 				return;
 			stop();
 			pinsPresenterLogic?.Dispose();
+			интеграцияСОрион?.Dispose();
+			joystickLogic?.Dispose();
 		}
 
 		#endregion

@@ -42,6 +42,7 @@ namespace ВидеоКлиент.Imp
 
         public void установитьГромкость(int громкость)
         {
+            звук?.SetVolume(громкость);
         }
 
         public void звук_ClearBuffer(bool logErrors)
