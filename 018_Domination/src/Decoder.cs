@@ -104,7 +104,7 @@ namespace Domination
 
       private void кадрДекодирован(Decoders.IDecoder decoder, Connections.IStreamClient client, Decoders.DecodeArgs args)
       {
-         packetParser.PacketType type = client.OutBuffer_PacketType;
+         packetParser.EPacketType type = client.OutBuffer_PacketType;
          packetParser.SImageHeader imageHeader = client.OutBuffer_ImageHeaderCopy;
          // Synchronized decoders hand back the client's input buffer here. The packet type and
          // header copy are read before the release because they come from that buffer.
@@ -233,7 +233,7 @@ namespace Domination
                TJpeg.j_copy(dest, src, videoDataInfo.dataSize);
             }
          }
-         clientStub.OutBuffer.PacketType = videoDataInfo.dataTypeCode;
+         clientStub.OutBuffer.PacketType = (packetParser.EPacketType)videoDataInfo.dataTypeCode;
 
          decodersManager.Process(clientStub);
       }

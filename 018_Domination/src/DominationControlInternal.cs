@@ -174,7 +174,7 @@ namespace Domination
                 foreach(ВидType view in viewList)
                 {
                     res[i].Name = view.имя;
-                    res[i].VideoPanelConfiguration.Class = view.Panels[0].Type;
+                    res[i].VideoPanelConfiguration.Class = (PanelClass)view.Panels[0].Type;
                     res[i].VideoPanelConfiguration.Rows = view.Panels[0].Rows;
                     res[i].VideoPanelConfiguration.Columns = view.Panels[0].Columns;
                     res[i].RealTime = view.вРеальномВремени;
@@ -265,11 +265,11 @@ namespace Domination
             viewtype.Panels = new VideoOutput.PanelConfiguration[1]
                                   {
                                       new VideoOutput.PanelConfiguration
-                                          {Type = view.VideoPanelConfiguration.Class, Rows = view.VideoPanelConfiguration.Rows, Columns = view.VideoPanelConfiguration.Columns}
+                                          {Type = (VideoOutput.GridType)view.VideoPanelConfiguration.Class, Rows = view.VideoPanelConfiguration.Rows, Columns = view.VideoPanelConfiguration.Columns}
                                   };
             viewtype.вРеальномВремени = view.RealTime;
 
-            ((IViewManager)this).открытьВиртуальныйВид(viewtype);
+            ((ВидеоКлиент.Логика.IМенеджерВидов)this).открытьВиртуальныйВид(viewtype);
         }
 
         internal Cells.VideoPanelsManager videoPanel

@@ -139,12 +139,12 @@ namespace Domination
                         host.port = (ushort)netAddress.Port;
                     }
                     member = событие.МаркерИсточника.Номер;
-                    objectType = событие.МаркерИсточника.Тип;
+                    objectType = (ObjectType)событие.МаркерИсточника.Тип;
                 }
 
                 // The date is sent as DateTime ticks, 100-nanosecond units counted from
                 // 0001-01-01.
-                ClientLogEvent(host, member, objectType, событие.Дата.Ticks, событие.ТипСобытия, событие.Описание);
+                ClientLogEvent(host, member, objectType, событие.Дата.Ticks, (EventType)событие.ТипСобытия, событие.Описание);
             } 
         }
         /// <summary>
@@ -165,7 +165,7 @@ namespace Domination
                     }
                 }
 
-                ServerLogEvent(host, событие.Login, событие.IP.ToString(), событие.Дата.Ticks, событие.ТипСобытия, событие.Описание);
+                ServerLogEvent(host, событие.Login, событие.IP.ToString(), событие.Дата.Ticks, (EventType)событие.ТипСобытия, событие.Описание);
             }
         }
 

@@ -210,7 +210,7 @@ namespace Domination
 
 			if (главнаяФорма.Вид.вРеальномВремени)
 			{
-				сервер.Журнал.УровеньТревоги = receive ? vi.ТипСобытияEnum.Warning : vi.ТипСобытияEnum.All;
+				((ВидеоКлиент.Imp.ЖурналБезОповещения)сервер.Журнал).УровеньТревоги = receive ? vi.ТипСобытияEnum.Warning : vi.ТипСобытияEnum.All;
 				((ВидеоКлиент.Imp.ЖурналБезОповещения)сервер.Журнал).Refresh();
 			}
 			else
@@ -670,7 +670,7 @@ namespace Domination
 			// independently.
 			lock (subscribedCameras)
 			{
-				var key = Tuple.Create(host, source, apiClient);
+				var key = Tuple.Create(host, (int)source, apiClient);
 				// A key can be present with a false value, and that also suppresses delivery;
 				// subscribeImage itself only ever stores true.
 				if ((!subscribedCameras.ContainsKey(key)) || (subscribedCameras[key] == false))
@@ -685,7 +685,7 @@ namespace Domination
 				// the call.
 				info.data = Buffer.buffer;
 				info.dataSize = Buffer.DataSize;
-				info.dataTypeCode = Buffer.PacketType;
+				info.dataTypeCode = (VideoDataType)Buffer.PacketType;
 
 				info.time = toFileTimeUtc(ВидеоКлиент.utils.Convertors.ВремяConverter.timeIndex2time(Buffer.ImageHeader.time));
 

@@ -66,7 +66,7 @@ namespace Domination {
                 return error;
             }
             var ptz = вход.PTZ;
-            if (ptz == null || ptz.Type == ProtocolType.None) {
+            if (ptz == null || ptz.Type == global::PTZ.ProtocolType.None) {
                 return ErrorCodes.Success;
             }
             protocolName = ptz.Type.ToString();
@@ -188,7 +188,7 @@ namespace Domination {
                 return ErrorCodes.InvalidValue;
             }
 
-            вход.command_menu(menu_cmd);
+            вход.command_menu((global::PTZ.PTZProtocolMenuCommands)menu_cmd);
             return ErrorCodes.Success;
         }
 

@@ -14,7 +14,7 @@ namespace ВидеоКлиент.Imp
     /// ЖурналВПлеере.
     /// </summary>
     [TypeConverter(typeof(ВидеоКлиент.utils.Convertors.СложныйОбъектConverter))]
-    public class ЖурналБезОповещения : IЖурнал
+    public class ЖурналБезОповещения : IЖурнал, IОбъектСУровенемТревоги
     {
         private readonly Сервер сервер;
         private readonly ЖурналВПлеере журналВПлеере;
@@ -93,6 +93,10 @@ namespace ВидеоКлиент.Imp
         }
 
         public УправлениеОтображением управлениеОтображением { get; set; }
+
+        /// <summary>The level from which the journal's records count as alarms (the control sets it when a host subscribes).</summary>
+        [Browsable(false)]
+        public ТипСобытияEnum УровеньТревоги { get; set; } = ТипСобытияEnum.All;
 
         public void Refresh()
         {

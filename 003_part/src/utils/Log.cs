@@ -29,6 +29,11 @@ namespace ВидеоКлиент.utils
 		/// <summary>An event of the client was added.</summary>
 		public event ClientLogHandler OnClientLog;
 
+		public delegate void ServerLogHandler(ВидеоКлиент.Imp.СобытиеЖурнала событие, КонтекстДобавленияСобытия контекст);
+
+		/// <summary>A record of a server's journal was added.</summary>
+		public event ServerLogHandler OnServerLog;
+
 		/// <summary>The most events the list keeps; the oldest go first.</summary>
 		public const int МаксимумСобытий = 1000;
 
@@ -145,7 +150,11 @@ namespace ВидеоКлиент.utils
 				if (важное(событие.ТипСобытия) && !ОставатьсяНевидимым)
 					Visible = true;
 			}
-			OnClientLog?.Invoke(событие, new КонтекстДобавленияСобытия(показать));
+			var записьЖурнала = событие as ВидеоКлиент.Imp.СобытиеЖурнала;
+			if (записьЖурнала != null)
+				OnServerLog?.Invoke(записьЖурнала, new КонтекстДобавленияСобытия(показать));
+			else
+				OnClientLog?.Invoke(событие, new КонтекстДобавленияСобытия(показать));
 		}
 
 		/// <summary>The row of the list under the mouse (a double click's row), else the selected one.</summary>

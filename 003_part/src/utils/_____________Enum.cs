@@ -9,6 +9,9 @@ namespace ВидеоКлиент.utils
 		/// 0 none, 1 all.
 		/// </summary>
 		Ничего=0,
-		Всё=1
+		Всё=1,
+		// the names the control (018) uses
+		Отсутствует=Ничего,
+		ПоТипуСобытия=Всё
 	}
 }

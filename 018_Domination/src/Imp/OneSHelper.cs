@@ -98,7 +98,7 @@ namespace Domination.Imp
 
             // The last argument true places the camera for playback. The completion callback
             // ignores the result.
-            return менеджерВидов.добавитьКамеруВВид(host, camIndex, null, true, result => { });
+            return (ErrorCodes)менеджерВидов.добавитьКамеруВВид(host, camIndex, null, true, result => { });
         }
 
         private DateTime startTime;

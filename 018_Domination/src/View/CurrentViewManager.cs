@@ -24,7 +24,7 @@ namespace Domination.View
             {
                 ViewType viewDescription = default(ViewType);
                 viewDescription.Name = главнаяФорма.Вид.имя;
-                viewDescription.VideoPanelConfiguration.Class = главнаяФорма.Вид.Panels[0].Type;
+                viewDescription.VideoPanelConfiguration.Class = (PanelClass)главнаяФорма.Вид.Panels[0].Type;
                 viewDescription.VideoPanelConfiguration.Rows = главнаяФорма.Вид.Panels[0].Rows;
                 viewDescription.VideoPanelConfiguration.Columns = главнаяФорма.Вид.Panels[0].Columns;
                 viewDescription.RealTime = главнаяФорма.Вид.вРеальномВремени;

@@ -56,7 +56,8 @@ namespace Codecs
         /* the names the decoders give the same layouts */
         JCS_RGB32 = JCS_RGB,
         JCS_YCbCr = JCS_YUVH2V2,
-        JCS_YCCK = JCS_IYUV
+        JCS_YCCK = JCS_IYUV,
+        JCS_YCbCr_H2V2 = JCS_YUVH2V2, JCS_YCbCr_H2V1 = JCS_YUVH2V1, JCS_YCbCr_IYUV = JCS_IYUV
     }
 	#endregion
 

@@ -32,6 +32,8 @@ namespace PTZ
     _UNDEFINE = -1,
     [Browsable(false)]
     Pelco_D = PelcoD,
+    [Browsable(false)]
+    None = Выкл,
   }
 
   public interface IPTZ

@@ -36,7 +36,7 @@ namespace packetParser
         Alarm = etAlarm, etSequence = etAlarm, ДС_ТИП_ВИПRD7 = etAlarm, Изменение_в_картинке = etAlarm,
         Motion = etMotion, etDetector = etMotion, Детектор = etMotion, ДС_ТИП_ВИП = etMotion,
         ДС_ТИП_ТАЙМЕР = etTimer,
-        etUserEvent = etUser, UserStrict = etUser, ДС_ТИП_ПОЛЬЗ = etUser, EventTypeOfMacros = etUser, LOG_EV_Macros = etUser,
+        ET_USR = etUser, etUserEvent = etUser, UserStrict = etUser, ДС_ТИП_ПОЛЬЗ = etUser, EventTypeOfMacros = etUser, LOG_EV_Macros = etUser,
         etVirs = etVers, ДС_ТИП_ШЛЕЙФ = etVers,
         etIOPin = etContact, ДС_ТИП_ТРЕВОГА = etContact,
         etEdamPin = etAdam, ДС_ТИП_Pin = etAdam,

@@ -23,6 +23,8 @@ namespace ВидеоКлиент.Imp.Hardware
         private readonly ГруппаКонтактов контакты;
         private readonly ГруппаКонтроллёров контроллёры;
         private readonly IODevicesВПлеере ioDevicesВПлеере;
+
+        public IODevicesВПлеере IODevicesВПлеере { get { return ioDevicesВПлеере; } }
         private readonly Decorators decorators;
         private УправлениеОтображением _управлениеОтображением;
 

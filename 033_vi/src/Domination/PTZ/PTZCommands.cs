@@ -15,6 +15,7 @@ namespace Domination.PTZ
     Menu = 7,
     SetHome = 8,
     SetHomeEnabled = 9,
-    SetHomeWait = 10
+    SetHomeWait = 10,
+    Unsafe = 11
   }
 }
