@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Threading;
 using vi;
 
@@ -61,7 +62,22 @@ namespace ВидеоКлиент.Imp.События
                 }
                 ячейки[номер] = new Запись { камера = камера, приоритет = аргументы.приоритет, до = до };
             }
-            service.Выводить(номер, камера);
+            var окно = service as ISynchronizeInvoke;
+            if (окно != null && окно.InvokeRequired)
+                окно.BeginInvoke(new Action<int, МаркерИсточника>(service.Выводить), new object[] { номер, камера });
+            else
+                service.Выводить(номер, камера);
+        }
+
+        /// <summary>
+        /// The view's cells belong to the window's thread.
+        /// </summary>
+        private bool очистить(int номер)
+        {
+            var окно = service as ISynchronizeInvoke;
+            if (окно != null && окно.InvokeRequired)
+                return (bool)окно.Invoke(new Func<int, bool, bool>(service.ОчиститьЯчейку), new object[] { номер, false });
+            return service.ОчиститьЯчейку(номер, false);
         }
 
         private int найтиЯчейку(МаркерИсточника камера, int приоритет)
@@ -94,7 +110,7 @@ namespace ВидеоКлиент.Imp.События
                     if (ячейки[i] == null || ячейки[i].до > сейчас)
                         continue;
                 }
-                if (service.ОчиститьЯчейку(i, false))
+                if (очистить(i))
                     lock (syncRoot)
                         ячейки[i] = null;
             }
