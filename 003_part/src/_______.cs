@@ -28,18 +28,18 @@ namespace ВидеоКлиент
         /// </summary>
         private void записьУстройствВводаВыводаВXML(IODevicesВПлеере ioDevices, StorageRecInfo info)
         {
-            // Only contacts whose filter is not Disabled go into the storage description; disabled
+            // Only contacts whose filter is not off (Ничего) go into the storage description; disabled
             // ones are skipped entirely.
             foreach (КонтактВПлеере контакт in ioDevices.Контакты)
             {
-                if (контакт.Фильтр != FilterEnum.Disabled)
+                if (контакт.Фильтр != ФильтрПростойEnum.Ничего)
                     info.добавитьКонтакт(контакт);
             }
             // A controller is written first, then its pins or loops, so the description lists
             // children after their owning controller.
             foreach (КонтроллерВПлеере контроллёр in ioDevices.Контроллёры)
             {
-                if (контроллёр.Фильтр != FilterEnum.Disabled)
+                if (контроллёр.Фильтр != ФильтрСложныйEnum.Ничего)
                 {
                     info.добавитьКонтролёр(контроллёр);
                     if (контроллёр is IАдам)
@@ -57,7 +57,7 @@ namespace ВидеоКлиент
                         {
                             foreach (ШлейфВПлеере шлейф in группаШлейфов)
                             {
-                                if (шлейф.Фильтр != FilterEnum.Disabled)
+                                if (шлейф.Фильтр != ФильтрПростойEnum.Ничего)
                                 {
                                     // A loop with no display control is left out rather than
                                     // treated as visible.
@@ -132,7 +132,7 @@ namespace ВидеоКлиент
         private void добавитьPinы(StorageRecInfo info, PinsВПлеере pins)
         {
             foreach (PinВПлеере pin in pins)
-                if (pin.Фильтр != FilterEnum.Disabled)
+                if (pin.Фильтр != ФильтрПростойEnum.Ничего)
                     if (pin.управлениеОтображением != null && pin.управлениеОтображением.фабрикаОтображений.объектОтображаетсяВДереве(pin))
                         info.добавитьPin(pin);
         }
@@ -535,7 +535,7 @@ namespace ВидеоКлиент
         private void камера_СменаФильтра(IОбъектСФильтром sender)
         {
             ВидеоВПлеере камера = (ВидеоВПлеере)sender;
-            if (камера.ФильтрКамеры != FilterEnum.Disabled)
+            if (камера.ФильтрКамеры != ФильтрКамерыEnum.Ничего)
                 привязатьсяККамере(камера);
             else
                 отвязатьсяОтКамеры(камера);
@@ -554,7 +554,7 @@ namespace ВидеоКлиент
         private void звук_СменаФильтра(IОбъектСФильтром sender)
         {
             ЗвукВПлеере звук = (ЗвукВПлеере)sender;
-            if (звук.ФильтрЗвука != FilterEnum.Disabled)
+            if (звук.ФильтрЗвука != ФильтрПростойEnum.Ничего)
                 привязатьсяКЗвуку(звук);
             else
                 отвязатьсяОтЗвука(звук);
