@@ -129,7 +129,7 @@ namespace ВидеоКлиент.Логика
 			string loggerName = tokenizer.GetToken(' ');
 			string action = tokenizer.GetToken(' ');
 
-			if (loggerName == null)
+			if (String.IsNullOrEmpty(loggerName))
 				return "Подсистема не задана";
 			// Logger names match case-sensitively.
 			LoggerContext logger = loggers.FirstOrDefault(_logger => _logger.Name == loggerName);
@@ -137,7 +137,7 @@ namespace ВидеоКлиент.Логика
 				return "Подсистема не найдена";
 
 			// "log name" with no action turns the logger on.
-			if (action == null)
+			if (String.IsNullOrEmpty(action))
 			{
 				logger.Enabled = true;
 				return "Выполнено";

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The client's debug command line (CLIDispatcher) and the PTZ calibration's error messages.</summary>
+	public class LgcTests
+	{
+		static string Выполнить(CLIDispatcher диспетчер, string команда)
+		{
+			var контекст = new CommandLineTextBox.CommandContext(команда);
+			диспетчер.OnCommand(контекст);
+			return контекст.Result;
+		}
+
+		[Fact]
+		public void ПодсистемаПишетВЖурналТолькоПослеВключенияКоманднойСтрокой()
+		{
+			var журнал = new List<string>();
+			var диспетчер = new CLIDispatcher(журнал.Add, () => null);
+			var джойстик = диспетчер.AddLogger("joystick");
+
+			джойстик("до включения");
+			Assert.Equal("log joystick\tВыполнено", Выполнить(диспетчер, "log joystick"));
+			джойстик("после включения");
+			Assert.Equal("log joystick disable\tВыполнено", Выполнить(диспетчер, "log joystick disable"));
+			джойстик("после выключения");
+
+			Assert.Equal(new[] { "после включения" }, журнал);
+			Assert.Equal("log pad on\tПодсистема не найдена", Выполнить(диспетчер, "log pad on"));
+		}
+
+		[Fact]
+		public void ЗаметкаКамереПроверяетНомерИТекстДоПоискаСервера()
+		{
+			var диспетчер = new CLIDispatcher(s => { }, () => null);
+
+			Assert.Equal("camnote srv 300 привет\tНеправильный номер камеры", Выполнить(диспетчер, "camnote srv 300 привет"));
+			Assert.Equal("camnote srv 2\tСообщение не может быть пустым", Выполнить(диспетчер, "camnote srv 2"));
+			Assert.Equal("Неизвестная команда", Выполнить(диспетчер, "reboot"));
+		}
+
+		[Fact]
+		public void ОшибкаРасчётаPTZВставляетсяВОписаниеОперации()
+		{
+			Assert.Equal("Расчёт зума: Недостаточно точек для расчёта.",
+				new PtzCalcException("Расчёт зума: ", MinSquareImport.ErrorCodes.TOO_LITTLE_POINTS).Message);
+			Assert.Equal("Не удалось (Неверный указатель)",
+				new PtzCalcException("Не удалось ({0})", MinSquareImport.ErrorCodes.NULL_POINTER).Message);
+			Assert.Equal("Неизвестная ошибка", new PtzCalcException(MinSquareImport.ErrorCodes.OK_CODE).Message);
+		}
+	}
+}
