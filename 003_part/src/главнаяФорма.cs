@@ -1827,13 +1827,20 @@ namespace ВидеоКлиент
 		/// <summary>The export command of the player panel: the export panel is shown beside it, or hidden.</summary>
 		public void menuItem_Экспорт_Click(object sender, EventArgs e)
 		{
+			if (панельЭкспорта.ИдётЭкспорт)
+			{
+				панельЭкспорта.Visible = true;
+				панельЭкспорта.BringToFront();
+				return;
+			}
 			панельЭкспорта.Visible = !панельЭкспорта.Visible;
 			if (панельЭкспорта.Visible)
 			{
-				if (!панельЭкспорта.ИдётЭкспорт)
-					инициализироватьПанельЭкспорта();
+				инициализироватьПанельЭкспорта();
 				панельЭкспорта.BringToFront();
 			}
+			else
+				панельЭкспорта.Done();
 		}
 
 		/// <summary>
