@@ -161,6 +161,9 @@ namespace packetParser
         HW = ptHW,
         Log = ptLog,
         SSP_COMMUSEREVENTLIST_PACKET = ptEventList,
+        // the export panel's names of the PRO boards' (DVRIP) frames and the one-packet audio+video frame
+        t_DVRIP_Video = ptPROIFrame, t_DVRIP_IFrame = ptPRODeltaFrame, t_DVRIP_Audio = ptPROAudioFrame,
+        t_AudioVideo = ptAVOneDeltaPacket,
     }
     /// <summary>
     /// dataLegth is carried separately from data, so the array length and the count may differ;
