@@ -230,7 +230,7 @@ namespace Tests
             стенд.Запустить();
             var журнал = new Журнал();
             var память = new MemoryWatcher();
-            var клиенты = new Clients.TTCPClientList(журнал, false);
+            var клиенты = new Connections.TTCPClientList(журнал, false);
             var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, память, new Таймер { Interval = 1000 }, 0), журнал, () => false);
             var серверы = new Clients.TServerList(журнал);
             var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры };
