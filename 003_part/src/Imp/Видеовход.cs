@@ -60,6 +60,7 @@ namespace ВидеоКлиент.Imp
             this.сервер = сервер;
             права = new Доступ(this, сервер.Версия);
             decorators = DecoratorsFactory.createDecorators(this);
+            ОбъектВПлеере = new ВидеоВПлеере(this);
             сервер.ИзмененыВременныеЗоны += сервер_ИзмененыВременныеЗоны;
         }
 
