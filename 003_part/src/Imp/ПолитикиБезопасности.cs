@@ -146,7 +146,8 @@ namespace ВидеоКлиент.Imp
     /// <summary>
     /// The security policy of a server's user: what the server denies the user on each object,
     /// kept with the user's account ("security.user.[N].deny."): per camera "camera.[n].", per
-    /// audio input "sound.[n].", for the server and its other objects "misc."; each with read
+    /// audio input "sound.[n].", the journal "journal.", the I/O devices "hw.", the server and its
+    /// other objects "misc."; each with read
     /// (connect), write (configure), play (archive) and ptz (control), 1 where denied. Built on a
     /// server it is the policy of the user logged in; a server that has no policies denies nothing.
     /// </summary>
@@ -194,6 +195,12 @@ namespace ВидеоКлиент.Imp
             var звук = объект as IАудиоустройство;
             if (звук != null)
                 return "deny.sound.[" + звук.ПорядковыйНомер + "].";
+            // The journal and the I/O devices have rows of their own beside the server's; their
+            // keys are not named by any first-commit file (guessed beside "misc").
+            if (объект is IЖурнал)
+                return "deny.journal.";
+            if (объект is Hardware.IIODevices)
+                return "deny.hw.";
             return "deny.misc.";
         }
 
