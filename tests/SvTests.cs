@@ -233,7 +233,7 @@ namespace Tests
             var клиенты = new Connections.TTCPClientList(журнал, false);
             var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, память, new Таймер { Interval = 1000 }, 0), журнал, () => false);
             var серверы = new Clients.TServerList(журнал);
-            var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры };
+            var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ObjectsFactory() };
             var сервер = new Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
                 декодеры, системные, клиенты, серверы, new ДиспетчерСерверов(null, null), null, null, null, false);
             try
