@@ -224,12 +224,13 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>
-        /// Makes the server keep its present configuration as its system (factory) one.
+        /// Makes the server keep its present configuration as its system (factory) one: the
+        /// protocol's save-configuration command; its argument naming the system set is a guess.
         /// </summary>
         [Безопасность_Настройка]
         public void сохранитьКонфигурациюСистемную(object sender, EventArgs e)
         {
-            послатьКомманду(1, "server.savesystem=1");
+            послатьКомманду((byte)vi.МножествоКомманд.SAVECONFIGURATION, "system");
         }
 
         /// <summary>
