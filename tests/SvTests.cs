@@ -223,39 +223,97 @@ namespace Tests
             public void logException(Exception e, string actionDescription) { }
         }
 
+        class Почта : IEmailSystem
+        {
+            public readonly System.Threading.ManualResetEventSlim Пришло = new System.Threading.ManualResetEventSlim();
+            public string Письмо;
+            public void BufferMessage(string to, string message) { Письмо = message; Пришло.Set(); }
+        }
+
+        /// <summary>The stand-in and a project server connected to it, as the main form makes one.</summary>
+        sealed class Стенд : IDisposable
+        {
+            readonly VideoServer.Сервер стенд;
+            readonly Connections.TTCPClientList клиенты;
+            readonly Clients.TServerList серверы;
+            readonly Decoders.DecodersManager декодеры;
+            public readonly Сервер Сервер;
+
+            public Стенд()
+            {
+                стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+                стенд.Запустить();
+                var журнал = new Журнал();
+                клиенты = new Connections.TTCPClientList(журнал, false);
+                декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, new MemoryWatcher(), new Таймер { Interval = 1000 }, 0), журнал, () => false);
+                серверы = new Clients.TServerList(журнал);
+                var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ObjectsFactory() };
+                Сервер = new Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
+                    декодеры, системные, клиенты, серверы, new ДиспетчерСерверов(null, null), null, null, null, false);
+            }
+
+            public void Подключить()
+            {
+                var готов = new System.Threading.ManualResetEventSlim();
+                Сервер.СерверПодключён += s => готов.Set();
+                Сервер.подключиться();
+                Assert.True(готов.Wait(10000), "the server did not become ready");
+            }
+
+            public void Dispose()
+            {
+                Сервер.отключиться();
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+
         [Fact]
         public void ServerLogsInAndBuildsItsCamerasFromTheSettings()
         {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var журнал = new Журнал();
-            var память = new MemoryWatcher();
-            var клиенты = new Connections.TTCPClientList(журнал, false);
-            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, память, new Таймер { Interval = 1000 }, 0), журнал, () => false);
-            var серверы = new Clients.TServerList(журнал);
-            var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ObjectsFactory() };
-            var сервер = new Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
-                декодеры, системные, клиенты, серверы, new ДиспетчерСерверов(null, null), null, null, null, false);
-            try
+            using (var с = new Стенд())
             {
-                var готов = new System.Threading.ManualResetEventSlim();
-                сервер.СерверПодключён += s => готов.Set();
-                сервер.подключиться();
-                Assert.True(готов.Wait(10000), "the server did not become ready");
-
+                с.Подключить();
+                var сервер = с.Сервер;
                 Assert.True(сервер.Готов);
                 Assert.Equal("Video server", сервер.Название);
                 Assert.Equal(2, сервер.Видеоустройства.Count);
                 Assert.Equal("Камера 2", сервер.Видеоустройства[1].Название);
                 Assert.NotNull(сервер.Журнал);
             }
-            finally
+        }
+
+        [Fact]
+        public void ALostDiskRaisesTheServersAlarmAndItsDiskRule()
+        {
+            var почта = new Почта();
+            using (var с = new Стенд())
+            using (var менеджер = new МенеджерЛокальныхСобытий(null, null, null, null, почта))
             {
-                сервер.отключиться();
-                серверы.Abort();
-                клиенты.Abort();
-                декодеры.Dispose();
-                стенд.Остановить();
+                с.Подключить();
+                var сервер = с.Сервер;
+                var правило = new СобытиеТревогиEmail(new АргументыСобытияДляСервера(сервер.Маркер, false, false, true),
+                    ФлагиВременныхЗон.Все, new АргументыТревогиEmail("oper@example.org"));
+                var зоны = new IВременнаяЗона[ВременныеЗоныCollection.ЧислоЗон];
+                for (int i = 0; i < зоны.Length; i++)
+                    зоны[i] = new ЛокальнаяВременнаяЗона(i, TimeSpan.Zero, i == 0);
+                менеджер.установить(new ВременныеЗоныCollection(зоны), new[] { правило }, null);
+                менеджер.выставитьЛокальныеСобытия(сервер);
+                string тревога = null;
+                сервер.Тревога += (оповещатель, args) => тревога = args.Событие.ToString();
+
+                var два = new System.Threading.ManualResetEventSlim();
+                сервер.ParameterChanged += (storage, name, value) => { if (name == "disks" && value == "2") два.Set(); };
+                сервер.изменитьНастройку("disks", 2);
+                Assert.True(два.Wait(10000), "the disk count did not come back");
+                Assert.False(почта.Пришло.IsSet);
+
+                сервер.изменитьНастройку("disks", 1);
+                Assert.True(почта.Пришло.Wait(10000), "the disk rule did not fire");
+                Assert.Contains("Потеря работоспособности диска", почта.Письмо);
+                Assert.Contains("отключился носитель", тревога);
             }
         }
     }
