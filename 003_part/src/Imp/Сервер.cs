@@ -319,6 +319,9 @@ namespace ВидеоКлиент.Imp
             построитьОбъекты();
             готов = true;
             Статистика.сделатьЗапрос();
+            // A new connection announces the links' state anew, once the server has reported it.
+            StateChecker.Reset();
+            StateChecker.DelayedCheckEthernet();
             оповеститьОПодключении();
             Refresh();
             var h0 = подключён;
