@@ -18,7 +18,7 @@ namespace ВидеоКлиент.Imp
     /// player (ПлеерПодключен) and asks for the days with records. Its cameras and audio inputs
     /// are those its description (info.xml, StorageRecInfo) lists.
     /// </summary>
-    public abstract class Хранилище : IСервер, IОбъектВДереве
+    public abstract class Хранилище : IСервер, IОбъектВДереве, IDisposable
     {
         private readonly ГруппаКамерВХранилище видеоустройства = new ГруппаКамерВХранилище();
         private readonly ГруппаЗвуковВХранилище аудиоустройства = new ГруппаЗвуковВХранилище();
@@ -639,9 +639,17 @@ namespace ВидеоКлиент.Imp
             get { return decorators; }
         }
 
+        /// <summary>
+        /// Takes the storage out of the client (the main form's Хранилище_Удалить).
+        /// </summary>
+        public StorageContextMenuCommander ContextMenuCommander { get; set; }
+
         public virtual IEnumerable<КоммандаКонтекстногоМеню> ПолучитьКомандыДляКонтекстногоМеню()
         {
-            return Enumerable.Empty<КоммандаКонтекстногоМеню>();
+            var результат = new List<КоммандаКонтекстногоМеню>();
+            if (ContextMenuCommander != null)
+                результат.Add(new КоммандаКонтекстногоМеню("Отключить хранилище", (sender, e) => ContextMenuCommander.Удалить(this)));
+            return результат;
         }
 
         public УправлениеОтображением управлениеОтображением { get; set; }
@@ -674,6 +682,14 @@ namespace ВидеоКлиент.Imp
         }
 
         #endregion
+
+        /// <summary>
+        /// Closes the storage (as Done).
+        /// </summary>
+        public void Dispose()
+        {
+            Done();
+        }
 
         public override string ToString()
         {
