@@ -74,13 +74,13 @@ namespace ВидеоКлиент.Imp
             get { return true; }
         }
 
-        private bool разрешено(bool своё, bool серверное)
+        /// <summary>
+        /// The server's own policy is its own server policy: it is not asked again (that would
+        /// never end).
+        /// </summary>
+        private bool этоПолитикаСервера
         {
-            if (!своё)
-                return false;
-            if (!ReferenceEquals(политикаСервера, this) && !серверное)
-                return false;
-            return true;
+            get { return ReferenceEquals(политикаСервера, this); }
         }
 
         private bool естьПодключение
@@ -91,28 +91,28 @@ namespace ВидеоКлиент.Imp
         [Editor(typeof(ПолитикаБезопасностиОбъекта_ПодключениеEditor), typeof(UITypeEditor))]
         public bool Подключение
         {
-            get { return разрешено(политика.Подключение, политикаСервера.Подключение); }
+            get { return (политика.Подключение && (этоПолитикаСервера || политикаСервера.Подключение)); }
             set { политика.Подключение = value; OnПолитикаИзменена(); }
         }
 
         [Editor(typeof(ПолитикаБезопасностиОбъекта_НастройкаEditor), typeof(UITypeEditor))]
         public bool Настройка
         {
-            get { return естьПодключение && разрешено(политика.Настройка, политикаСервера.Настройка); }
+            get { return естьПодключение && (политика.Настройка && (этоПолитикаСервера || политикаСервера.Настройка)); }
             set { политика.Настройка = value; OnПолитикаИзменена(); }
         }
 
         [Editor(typeof(ПолитикаБезопасностиОбъекта_Воспроизведение_АрхиваEditor), typeof(UITypeEditor))]
         public bool Воспроизведение_Архива
         {
-            get { return естьПодключение && разрешено(политика.Воспроизведение_Архива, политикаСервера.Воспроизведение_Архива); }
+            get { return естьПодключение && (политика.Воспроизведение_Архива && (этоПолитикаСервера || политикаСервера.Воспроизведение_Архива)); }
             set { политика.Воспроизведение_Архива = value; OnПолитикаИзменена(); }
         }
 
         [Editor(typeof(ПолитикаБезопасностиОбъекта_УправлениеEditor), typeof(UITypeEditor))]
         public bool Управление
         {
-            get { return естьПодключение && разрешено(политика.Управление, политикаСервера.Управление); }
+            get { return естьПодключение && (политика.Управление && (этоПолитикаСервера || политикаСервера.Управление)); }
             set { политика.Управление = value; OnПолитикаИзменена(); }
         }
 
@@ -146,7 +146,8 @@ namespace ВидеоКлиент.Imp
     /// <summary>
     /// The security policy of a server's user: what the server denies the user on each object,
     /// kept with the user's account ("security.user.[N].deny."): per camera "camera.[n].", per
-    /// audio input "sound.[n].", for the server and its other objects "misc."; each with read
+    /// audio input "sound.[n].", the journal "journal.", the I/O devices "hw.", the server and its
+    /// other objects "misc."; each with read
     /// (connect), write (configure), play (archive) and ptz (control), 1 where denied. Built on a
     /// server it is the policy of the user logged in; a server that has no policies denies nothing.
     /// </summary>
@@ -194,6 +195,12 @@ namespace ВидеоКлиент.Imp
             var звук = объект as IАудиоустройство;
             if (звук != null)
                 return "deny.sound.[" + звук.ПорядковыйНомер + "].";
+            // The journal and the I/O devices have rows of their own beside the server's; their
+            // keys are not named by any first-commit file (guessed beside "misc").
+            if (объект is IЖурнал)
+                return "deny.journal.";
+            if (объект is Hardware.IIODevices)
+                return "deny.hw.";
             return "deny.misc.";
         }
 
