@@ -78,7 +78,7 @@ namespace ВидеоКлиент.Imp
             ulong значение;
             if (!int.TryParse(параметрКамеры.Substring(ПРЕФИКС.Length, параметрКамеры.Length - ПРЕФИКС.Length - 1), out номер)
                 || !Enum.IsDefined(typeof(GARNELIO_CAM_PARAMETER), номер)
-                || value == null || !ulong.TryParse(value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out значение))
+                || value == null || !ulong.TryParse(value.Trim().Trim('"'), NumberStyles.Integer, CultureInfo.InvariantCulture, out значение))
                 return false;
             var параметр = (GARNELIO_CAM_PARAMETER)номер;
             lock (syncRoot)
