@@ -1,13 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
 using Cells;
+using vi;
 using Xunit;
 using ВидеоКлиент.Imp;
+using ВидеоКлиент.Imp.Onvif;
+using ВидеоКлиент.utils;
 
 namespace Tests
 {
     /// <summary>
+    /// Cameras in their settings (a camera built with no server: its settings chain ends in a
+    /// dictionary, read back with the quotes dropped as the server connection reads them).
     /// The detector field of a camera as the board's detectors edit it in a video cell: the cell's
     /// masks (TVideoCell.GetDetectorMask) are taken into the two detectors by
     /// ДваДетектораБезЗон.сохранитьРедактирование, kept as the server's detector mask and given back
@@ -23,10 +32,54 @@ namespace Tests
             public bool Текущая { get { return true; } }
         }
 
-        // A camera and a cell with no server or panel behind them: the field's path touches neither.
-        private static Видеовход Камера()
+        /// <summary>The end of a settings chain: the server connection's dictionary.</summary>
+        private class Настройки : ПередатчикКомманды
         {
-            return (Видеовход)FormatterServices.GetUninitializedObject(typeof(Видеовход));
+            public readonly Dictionary<string, string> Словарь = new Dictionary<string, string>();
+
+            public Настройки() : base(null, 0) { }
+
+            protected override string строкаНастройки { get { return string.Empty; } }
+
+            public override string получитьНастройку(string настройка, string значениеПоУмолчанию)
+            {
+                string значение;
+                return Словарь.TryGetValue(настройка, out значение) ? значение.Trim('"') : значениеПоУмолчанию;
+            }
+
+            protected override void изменитьНастройкуInternal(string настройка, string valueToSet, string valueToSend)
+            {
+                Словарь[настройка] = valueToSet;
+            }
+        }
+
+        /// <summary>An interface answered member by member (get_X for a property).</summary>
+        private class Подделка<T> : RealProxy
+        {
+            private readonly Dictionary<string, object> ответы;
+
+            public Подделка(Dictionary<string, object> ответы) : base(typeof(T)) { this.ответы = ответы; }
+
+            public T Объект { get { return (T)GetTransparentProxy(); } }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object результат;
+                ответы.TryGetValue(call.MethodName, out результат);
+                return new ReturnMessage(результат, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        // A camera and a cell with no server or panel behind them: the paths under test touch
+        // neither; the camera's settings go to the given chain end.
+        private static T Камера<T>(Настройки настройки = null, int номер = 0) where T : Видеовход
+        {
+            var камера = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            const BindingFlags поле = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(ПередатчикКомманды).GetField("передатчик", поле).SetValue(камера, настройки);
+            typeof(ПередатчикКомманды).GetField("порядковыйНомер", поле).SetValue(камера, номер);
+            return камера;
         }
 
         private static TVideoCell Ячейка()
@@ -43,7 +96,7 @@ namespace Tests
         [Fact]
         public void FieldDrawnInTheCellIsSavedRowByRowAndTheUndoPutsItBack()
         {
-            var детекторы = new ДваДетектораБезЗон(Камера(), new Зона());
+            var детекторы = new ДваДетектораБезЗон(Камера<Видеовход>(), new Зона());
             var cell = Ячейка();
             cell.AlarmMask[0] = true;            // row 0, column 0
             cell.AlarmMask[5 * 24 + 3] = true;   // row 5, column 3
@@ -77,13 +130,51 @@ namespace Tests
         [Fact]
         public void CellShowingNoMaskGivesNoUndoStepAndChangesNothing()
         {
-            var детекторы = new ДваДетектораБезЗон(Камера(), new Зона());
+            var детекторы = new ДваДетектораБезЗон(Камера<Видеовход>(), new Зона());
             var cell = Ячейка();
             cell.AlarmMask[0] = true;
             cell.ShowMask = false;
 
             Assert.Null(детекторы.сохранитьРедактирование(cell));
             Assert.All(детекторы.Тревога.Область, x => Assert.Equal(0, x));
+        }
+
+        [Fact]
+        public void PROMotionQualityMinusFiveKeepsTheResolutionAndARealCompressionLeavesThatState()
+        {
+            var настройки = new Настройки();
+            var качество = new КачествоДвижениеPRO(Камера<Видеовход>(настройки, 2), new Зона());
+
+            качество.Компрессия = -5;
+            Assert.Equal(-5, качество.Компрессия);
+            Assert.True(качество.РазрешениеНеИзменять);
+            Assert.Equal("-1", настройки.Словарь["video.input.[2].motionmode.[0]"]);
+
+            качество.Компрессия = 7;
+            Assert.Equal(7, качество.Компрессия);
+            Assert.Equal(КачествоДвижениеType.Низкое, качество.Разрешение);
+            Assert.False(качество.РазрешениеНеИзменять);
+            Assert.Equal("7", настройки.Словарь["video.input.[2].motionquality.[0]"]);
+        }
+
+        [Fact]
+        public void OnvifDetectorSwitchesTheIPCameraToPullPointWithTheCameraEventsAddressAndBack()
+        {
+            var настройки = new Настройки();
+            var камера = Камера<IPКамера>(настройки, 5);
+            const string адрес = "http://127.0.0.1/onvif/events";
+            var устройство = new Подделка<IOnvifDeviceManager>(new Dictionary<string, object> { { "get_Events_XAddr", адрес } }).Объект;
+            var менеджер = new Подделка<IOnvifManager>(new Dictionary<string, object> { { "get_OnvifDeviceManager", устройство } }).Объект;
+            var логика = new IPCamSettingsLogic(камера, null, null);
+
+            логика.SetDetectorOnvif(true, менеджер);
+            Assert.Equal(IPCamMediaType.Onvif_PullPoint, камера.MediaType);
+            Assert.Equal(адрес, камера.OnvifEventsUrl);
+            Assert.Equal(камера.PortOnvif, камера.PortForDetector);
+
+            логика.SetDetectorOnvif(false, менеджер);
+            Assert.Equal(IPCamMediaType.RTSPStreamOnly, камера.MediaType);
+            Assert.Equal(string.Empty, камера.OnvifEventsUrl);
         }
     }
 }
