@@ -124,3 +124,56 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>
+    /// The I/O devices of a connected server (the model's Сервер over the video server stand-in):
+    /// the contacts its settings hold are there as soon as the server is ready, with their names
+    /// and alarm messages.
+    /// </summary>
+    [Collection("VideoServer")]
+    public class IoServerTests
+    {
+        class Журнал : vi.ILogSystem
+        {
+            public void log_добавитьСобытие(vi.Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        [Fact]
+        public void ReadyServerHasTheContactsOfItsSettings()
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var журнал = new Журнал();
+            var клиенты = new Connections.TTCPClientList(журнал, false);
+            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, new vi.MemoryWatcher(), new vi.Таймер { Interval = 1000 }, 0), журнал, () => false);
+            var серверы = new Clients.TServerList(журнал);
+            var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ObjectsFactory() };
+            var сервер = new Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
+                декодеры, системные, клиенты, серверы, new ДиспетчерСерверов(null, null), null, null, null, false);
+            try
+            {
+                var готов = new System.Threading.ManualResetEventSlim();
+                сервер.СерверПодключён += s => готов.Set();
+                сервер.подключиться();
+                Assert.True(готов.Wait(10000), "the server did not become ready");
+
+                var контакт = Assert.IsType<Контакт>(Assert.Single(сервер.IODevices.Контакты));
+                Assert.Equal(0, контакт.ПорядковыйНомер);
+                Assert.Equal("Input 1", контакт.Название);
+                Assert.Equal("Input 1 closed", контакт.Сообщение1);
+                Assert.Equal("Input 1 open", контакт.Сообщение2);
+            }
+            finally
+            {
+                сервер.отключиться();
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+    }
+}
