@@ -1,11 +1,22 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using Domination.Net;
+using Domination.VideoOutput;
+using vi;
+using ВидеоКлиент;
+using ВидеоКлиент.utils.Dialogs;
 using System.Windows.Forms.Design;
 using Xunit;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Dialogs.События;
 using ВидеоКлиент.utils.Editors;
+using ВидеоКлиент.utils.Editors.События;
 
 namespace Tests
 {
@@ -66,6 +77,93 @@ namespace Tests
                 if (c is ComboBoxСЛюбойХренью)
                     return ((ComboBoxСЛюбойХренью)c).Хрень;
             throw new InvalidOperationException("no zone box");
+        }
+
+        private static void Raise(Control control, string method, EventArgs args)
+        {
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
+        }
+
+        [Fact]
+        public void Titles_place_editor_returns_the_quadrant_clicked()
+        {
+            var editor = new ПоложениеТитровEditor();
+            var service = new EditorService(control =>
+            {
+                var grid = (ВыборКвадранта)control;
+                Assert.Equal(0, grid.ВыбранныйКвадрант);
+                Raise(grid, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, grid.Width - 5, grid.Height - 5, 0));
+            });
+            Assert.Equal(ПоложениеТитровType.BottomRight, editor.EditValue(null, service, ПоложениеТитровType.TopLeft));
+        }
+
+        private class Context : ITypeDescriptorContext
+        {
+            private readonly object service;
+            public Context(object service) { this.service = service; }
+            public IContainer Container { get { return null; } }
+            public object Instance { get { return null; } }
+            public PropertyDescriptor PropertyDescriptor { get { return null; } }
+            public bool OnComponentChanging() { return true; }
+            public void OnComponentChanged() { }
+            public object GetService(Type serviceType) { return serviceType.IsInstanceOfType(service) ? service : null; }
+        }
+
+        private class HotKeys : IHotKeysManager
+        {
+            public Keys GetHotKey(NetAddress host, int id) { return Keys.None; }
+            public void SetHotKey(NetAddress host, int id, Keys oldKey, Keys newKey) { }
+            public void RemoveHotKey(NetAddress host, int id, Keys key) { }
+            public ICollection<Keys> СписокГорячихКлавиш { get { return new[] { Keys.F5 }; } }
+        }
+
+        [Fact]
+        public void Hot_key_editor_refuses_a_key_bound_to_another_event()
+        {
+            var editor = new КлавишаEditor();
+            var service = new EditorService(control =>
+            {
+                Raise(control, "OnKeyDown", new KeyEventArgs(Keys.F5));
+                Raise(control, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.F6));
+                Raise(control, "OnKeyDown", new KeyEventArgs(Keys.F5));
+            });
+            Assert.Equal(Keys.Control | Keys.F6, editor.EditValue(new Context(new HotKeys()), service, Keys.None));
+        }
+
+        private class Log : ILogSystem
+        {
+            public readonly List<Событие> События = new List<Событие>();
+            public void log_добавитьСобытие(Событие событие) { События.Add(событие); }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        private class Player : ВидеоКлиент.Imp.IОбъектСПутёмЭкспорта
+        {
+            public PathString ПутьЭкспорта { get; set; }
+            public event ВидеоКлиент.Imp.IОбъектСПутёмЭкспортаHandler ПутьЭкспортаИзменён { add { } remove { } }
+        }
+
+        [Fact]
+        public void Export_folder_goes_to_every_selected_player_only_when_it_exists()
+        {
+            var log = new Log();
+            var players = new ArrayList { new Player(), new Player() };
+            var folder = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar);
+            using (var dialog = new ВыборПутиЭкспортаДиалог(players, log))
+            {
+                Button ok = null;
+                foreach (Control c in dialog.Controls)
+                    if (c is Button && c.Text == "OK")
+                        ok = (Button)c;
+                dialog.Путь = Path.Combine(folder, "no such folder " + Guid.NewGuid());
+                Raise(ok, "OnClick", EventArgs.Empty);
+                Assert.Null(((Player)players[0]).ПутьЭкспорта);
+                Assert.Single(log.События);
+                dialog.Путь = folder;
+                Raise(ok, "OnClick", EventArgs.Empty);
+            }
+            foreach (Player player in players)
+                Assert.Equal(folder, player.ПутьЭкспорта.ToString());
         }
 
         [Fact]
