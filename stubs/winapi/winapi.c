@@ -1,5 +1,5 @@
 /* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device
- * names, shell32 IsUserAnAdmin) for programs run under Mono: exports only the functions the code
+ * names and drive types, shell32 IsUserAnAdmin) for programs run under Mono: exports only the functions the code
  * calls. The services and drives it knows come from winapi.ini (beside this library, or the file
  * named by WINAPI_INI): "service NAME STATE" (stopped/running) and "drive LETTER TARGET" lines.
  * A started service or a removed drive letter holds for the life of the process.
@@ -145,6 +145,40 @@ int DefineDosDeviceW(uint32_t flags, const WCHAR *name, const WCHAR *target) {
 	snprintf(drives[i].target, sizeof drives[i].target, "%s", t);
 	drives[i].present = 1;
 	return 1;
+}
+
+/* GetDriveType (the file dialogs' drive icons): a drive letter of winapi.ini is a fixed disk; a
+ * Unix mount point (Mono's logical drives) is typed by its file system in /proc/mounts. */
+#define DRIVE_NO_ROOT_DIR 1
+#define DRIVE_REMOVABLE 2
+#define DRIVE_FIXED 3
+#define DRIVE_REMOTE 4
+#define DRIVE_CDROM 5
+#define DRIVE_RAMDISK 6
+uint32_t GetDriveType(const char *root) {
+	char dir[512], fs[64], line[1024];
+	FILE *f;
+	uint32_t type = DRIVE_NO_ROOT_DIR;
+	load();
+	if (!root || !root[0]) return DRIVE_NO_ROOT_DIR;
+	if (root[1] == ':') {
+		int i = (root[0] | 0x20) - 'a';
+		return i >= 0 && i < 26 && drives[i].present ? DRIVE_FIXED : DRIVE_NO_ROOT_DIR;
+	}
+	if (!(f = fopen("/proc/mounts", "r"))) return access(root, F_OK) ? DRIVE_NO_ROOT_DIR : DRIVE_FIXED;
+	while (fgets(line, sizeof line, f)) {
+		if (sscanf(line, "%*s %511s %63s", dir, fs) != 2) continue;
+		size_t n = strlen(dir);
+		if (strcmp(dir, root) && !(strncmp(dir, root, n) == 0 && root[n] == '/' && root[n + 1] == 0)) continue;
+		if (!strcmp(fs, "iso9660") || !strcmp(fs, "udf")) type = DRIVE_CDROM;
+		else if (!strcmp(fs, "nfs") || !strcmp(fs, "nfs4") || !strcmp(fs, "cifs") || !strcmp(fs, "smb3")) type = DRIVE_REMOTE;
+		else if (!strcmp(fs, "tmpfs") || !strcmp(fs, "ramfs")) type = DRIVE_RAMDISK;
+		else if (!strcmp(fs, "vfat") || !strcmp(fs, "exfat")) type = DRIVE_REMOVABLE;
+		else type = DRIVE_FIXED;
+	}
+	fclose(f);
+	if (type == DRIVE_NO_ROOT_DIR && !access(root, F_OK)) type = DRIVE_FIXED;
+	return type;
 }
 
 /* shell32 */
