@@ -166,6 +166,67 @@ namespace Tests
                 Assert.Equal(folder, player.ПутьЭкспорта.ToString());
         }
 
+        private class Оповещатель : ВидеоКлиент.Imp.IОбъектСОповещением
+        {
+            public string СигналTревоги { get; set; }
+            public event ВидеоКлиент.Imp.ТревогаHandler Тревога { add { } remove { } }
+            public event ВидеоКлиент.Imp.ТревогаHandler ТревогаДляActiveX { add { } remove { } }
+            public event ВидеоКлиент.Imp.IОбъектСОповещениемHandler ОповещениеОТревогахИзменено { add { } remove { } }
+            public event ВидеоКлиент.Imp.IОбъектСОповещениемHandler ЗвукТревогиИзменён { add { } remove { } }
+            public string Сообщение { get { return string.Empty; } }
+            public void очиститьСписокЛокСобытий() { }
+            public void добавитьЛокСобытие(ВидеоКлиент.Imp.События.LocalEvent локСобытие) { }
+            public ТипСобытияEnum УровеньТревоги { get; set; }
+            public int ПорядковыйНомер { get { return 0; } }
+            public Host Host { get { return null; } }
+            public ТипИсточникаEnum Категория { get { return ТипИсточникаEnum.video; } }
+            public ВидеоКлиент.Imp.IСервер Сервер { get { return null; } }
+            public МаркерИсточника Маркер { get { return null; } }
+            public int CompareTo(object obj) { return 0; }
+        }
+
+        private class ВыборЗвука : ВыборСигналаТревогиДиалог
+        {
+            public ВыборЗвука(ArrayList объекты) : base(объекты, new Log()) { }
+            public ListView Список { get { return listView; } }
+            public void Ok() { OnOK(); }
+        }
+
+        [Fact]
+        public void Alarm_sound_dialog_lists_the_folders_wav_files_and_gives_the_one_chosen_to_every_object()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "dlg-sounds-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var wav = Path.Combine(folder, "alarm.wav");
+                File.WriteAllBytes(wav, new byte[44]);
+                File.WriteAllText(Path.Combine(folder, "notes.txt"), "x");
+                var объекты = new ArrayList { new Оповещатель(), new Оповещатель() };
+                using (var form = new Form())
+                using (var dialog = new ВыборЗвука(объекты))
+                {
+                    // Shown as in the side panel: the list selects only with its window made.
+                    form.Controls.Add(dialog);
+                    form.Show();
+                    dialog.InitialDirectory = folder;
+                    var files = new List<string>();
+                    foreach (ListViewItem item in dialog.Список.Items)
+                        files.Add(item.Text);
+                    Assert.Contains("alarm.wav", files);
+                    Assert.DoesNotContain("notes.txt", files);
+                    dialog.FileName = wav;
+                    dialog.Ok();
+                }
+                foreach (Оповещатель объект in объекты)
+                    Assert.Equal(wav, объект.СигналTревоги);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         [Fact]
         public void Time_of_day_outside_a_day_is_refused()
         {
