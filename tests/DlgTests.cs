@@ -187,8 +187,10 @@ namespace Tests
 
         private class ВыборЗвука : ВыборСигналаТревогиДиалог
         {
-            public ВыборЗвука(ArrayList объекты) : base(объекты, new Log()) { }
+            public readonly Log Журнал;
+            public ВыборЗвука(ArrayList объекты, Log журнал) : base(объекты, журнал) { Журнал = журнал; }
             public ListView Список { get { return listView; } }
+            public void Play() { button_Action.PerformClick(); }
             public void Ok() { OnOK(); }
         }
 
@@ -200,11 +202,14 @@ namespace Tests
             try
             {
                 var wav = Path.Combine(folder, "alarm.wav");
-                File.WriteAllBytes(wav, new byte[44]);
+                var header = new byte[44];
+                System.Text.Encoding.ASCII.GetBytes("RIFF").CopyTo(header, 0);
+                System.Text.Encoding.ASCII.GetBytes("WAVEfmt ").CopyTo(header, 8);
+                File.WriteAllBytes(wav, header);
                 File.WriteAllText(Path.Combine(folder, "notes.txt"), "x");
                 var объекты = new ArrayList { new Оповещатель(), new Оповещатель() };
                 using (var form = new Form())
-                using (var dialog = new ВыборЗвука(объекты))
+                using (var dialog = new ВыборЗвука(объекты, new Log()))
                 {
                     // Shown as in the side panel: the list selects only with its window made.
                     form.Controls.Add(dialog);
@@ -216,6 +221,9 @@ namespace Tests
                     Assert.Contains("alarm.wav", files);
                     Assert.DoesNotContain("notes.txt", files);
                     dialog.FileName = wav;
+                    // Listening to it first: the sound plays, nothing goes to the log.
+                    dialog.Play();
+                    Assert.Empty(dialog.Журнал.События);
                     dialog.Ok();
                 }
                 foreach (Оповещатель объект in объекты)

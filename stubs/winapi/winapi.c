@@ -1,6 +1,6 @@
 /* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device
- * names and drive types, shell32 IsUserAnAdmin) for programs run under Mono: exports only the functions the code
- * calls. The services and drives it knows come from winapi.ini (beside this library, or the file
+ * names and drive types, winmm sndPlaySound, shell32 IsUserAnAdmin) for programs run under Mono:
+ * exports only the functions the code calls. The services and drives it knows come from winapi.ini (beside this library, or the file
  * named by WINAPI_INI): "service NAME STATE" (stopped/running) and "drive LETTER TARGET" lines.
  * A started service or a removed drive letter holds for the life of the process.
  * Errors are set as Windows codes in errno, where Mono's SetLastError reads them. */
@@ -179,6 +179,19 @@ uint32_t GetDriveType(const char *root) {
 	fclose(f);
 	if (type == DRIVE_NO_ROOT_DIR && !access(root, F_OK)) type = DRIVE_FIXED;
 	return type;
+}
+
+/* winmm sndPlaySound (alarm sounds, the sound chooser's "play"): no sound device here; a sound is
+ * "played" when the file is a RIFF WAVE file, NULL stops (nothing is playing). */
+int sndPlaySound(const char *name, uint32_t flags) {
+	char head[12];
+	FILE *f;
+	size_t n;
+	if (!name) return 1;
+	if (!(f = fopen(name, "rb"))) return 0;
+	n = fread(head, 1, sizeof head, f);
+	fclose(f);
+	return n == sizeof head && !memcmp(head, "RIFF", 4) && !memcmp(head + 8, "WAVE", 4);
 }
 
 /* shell32 */
