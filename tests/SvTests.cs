@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Domination.Net;
 using vi;
 using Xunit;
@@ -148,6 +149,44 @@ namespace Tests
         }
 
         [Fact]
+        public void RulesAndZonesSurviveTheProject()
+        {
+            var файл = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sv-rules-" + Guid.NewGuid().ToString("N") + ".xml");
+            var сервер = new Источник();
+            try
+            {
+                var проект = new XMLProject(файл, new Version(1, 0));
+                проект.Load("оператор");
+                using (var менеджер = new МенеджерЛокальныхСобытий(null, null, null, null, null))
+                {
+                    var правило = new СобытиеТревогиEmail(new АргументыСобытияДляСервера(сервер.Маркер, false, true, true),
+                        ФлагиВременныхЗон.Зона2, new АргументыТревогиEmail("oper@example.org"));
+                    менеджер.установить(Зоны(Tuple.Create(2, 22.5, true)), new[] { правило }, null);
+                    менеджер.Сохранить(проект);
+                }
+
+                var снова = new XMLProject(файл, new Version(1, 0));
+                снова.Load("оператор");
+                using (var менеджер = new МенеджерЛокальныхСобытий(null, null, null, null, null))
+                {
+                    менеджер.Загрузить(снова);
+                    var правило = Assert.IsType<СобытиеТревогиEmail>(Assert.Single(менеджер.СписокЛокСобытий.Cast<object>()));
+                    Assert.Equal("oper@example.org", правило.Адресаты);
+                    Assert.Equal(ФлагиВременныхЗон.Зона2, правило.МаскаВременныхЗон);
+                    var аргументы = Assert.IsType<АргументыСобытияДляСервера>(правило.АргументыСобытия);
+                    Assert.Equal(0, аргументы.МаркерИсточника.CompareTo(сервер.Маркер));
+                    Assert.True(аргументы.Отключение && аргументы.ПотеряВинта && !аргументы.Подключение);
+                    Assert.True(менеджер.ВременныеЗоны[2].Включена);
+                    Assert.Equal(TimeSpan.FromHours(22.5), менеджер.ВременныеЗоны[2].Начало);
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(файл);
+            }
+        }
+
+        [Fact]
         public void AlarmViewCellGoesToAHigherPriorityCameraOnly()
         {
             var вид = new ТревожныйВид();
@@ -191,7 +230,7 @@ namespace Tests
             стенд.Запустить();
             var журнал = new Журнал();
             var память = new MemoryWatcher();
-            var клиенты = new Clients.TTCPClientList(журнал, false);
+            var клиенты = new Connections.TTCPClientList(журнал, false);
             var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, память, new Таймер { Interval = 1000 }, 0), журнал, () => false);
             var серверы = new Clients.TServerList(журнал);
             var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры };

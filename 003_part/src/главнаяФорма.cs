@@ -161,6 +161,10 @@ namespace ВидеоКлиент
 		protected ДиспетчерХранилищ диспетчерХранилищ;
 		private PinsPresenterLogic pinsPresenterLogic;
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
+		private VideoPanelsLogic videoPanelsLogic;
+		private CLIDispatcher cliDispatcher;
+		private JoystickLogic joystickLogic;
+		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -406,9 +410,28 @@ namespace ВидеоКлиент
 			фабрикаСерверов.сменаПользователя(Имя, Пароль);
 			установитьНастройкиИзПрофиля();
 			ConnectServers();
+			// The link to the "Орион" security system, when the user's profile asks for it.
+			интеграцияСОрион?.Dispose();
+			интеграцияСОрион = new Логика.Интеграция.ИнтеграцияСОрион(проект, this, собственныйАдрес(), диспетчерСерверов,
+				this, секундныйТаймер, this, управляемаяФорма);
+			интеграцияСОрион.init(УправляемаяФорма, InitOrionConnectionFunc);
 			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информация));
 			открытьПервыйВид();
 			OnAfterLogin();
+		}
+
+		/// <summary>This machine's network address (IPv4), the loopback when it has none.</summary>
+		private static System.Net.IPAddress собственныйАдрес()
+		{
+			try
+			{
+				return System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName())
+					.FirstOrDefault(a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) ?? System.Net.IPAddress.Loopback;
+			}
+			catch (System.Net.Sockets.SocketException)
+			{
+				return System.Net.IPAddress.Loopback;
+			}
 		}
 
 		/// <summary>Raised after each login, when the profile's servers are being connected.</summary>
@@ -554,6 +577,17 @@ namespace ВидеоКлиент
 				.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
 				.Select(VideoDeviceInfoPattern.Parse).Where(p => p != null).ToList();
 			VideoPanelsManager = new VideoPanelsManager(false, this, forcedStretch, настройки.UseSafeYUVConvertion);
+			// The debug command line's commands (loggers on/off, a note to a camera's viewers).
+			cliDispatcher = new CLIDispatcher(сообщение => log_добавитьСобытие(new Событие(сообщение, ТипСобытияEnum.Информация)),
+				() => системныеОбъекты);
+
+			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
+			// the cell double-clicked.
+			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, null, null, null,
+				VideoPanel_MouseDown, null, VideoPanel_DoubleClick, null,
+				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(), null, null);
+			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
+			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
 			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, new ImageList(), проект, this);
 			pinsPresenterLogic.Init();
@@ -598,6 +632,8 @@ namespace ВидеоКлиент
 				(TProject)Project, this, button_KeepRatio, log.button_KeepRatio);
 
 			button_ПодключитьВинт.Visible = false;
+			if (настройки.ПоказыватьКомандыОтладки)
+				log.Controls.Add(new utils.CommandLineTextBox { Dock = DockStyle.Bottom, Command = cliDispatcher.OnCommand });
 			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
 			панельЭкспорта.Dock = DockStyle.Fill;
 			панельЭкспорта.Visible = false;
@@ -941,6 +977,21 @@ namespace ВидеоКлиент
 			VideoPanelsManager?.SetSettings(установки.GetVideoPanelSettings());
 			логикаИзмененияШириныИнспектора(установки);
 			логикаИзмененияВысотыЛога(установки);
+			// The user's joystick steers the PTZ camera of the selected cell.
+			joystickLogic?.Dispose();
+			joystickLogic = new JoystickLogic(установки.JoystickSettings, this, камераВыбраннойЯчейки, cliDispatcher);
+		}
+
+		/// <summary>The camera shown in the selected cell, or null.</summary>
+		private IВидеовход камераВыбраннойЯчейки()
+		{
+			var cell = VideoPanelsManager?.SelectedCell;
+			if (cell == null || cell.IsEmpty || !(cell.Host is NetAddress адрес))
+				return null;
+			var сервер = диспетчерСерверов.найти(адрес, СостоянияСерверов.Подключённый) as Сервер;
+			if (сервер == null || cell.SourceNo < 0 || cell.SourceNo >= сервер.Видеоустройства.Count)
+				return null;
+			return сервер.Видеоустройства[cell.SourceNo];
 		}
 
 		protected virtual void логикаИзмененияШириныИнспектора(ПользовательскиеУстановкиType установки)
@@ -1359,7 +1410,48 @@ namespace ВидеоКлиент
 		/// <summary>A camera dragged from the inspector onto a video panel goes into the cell under the mouse.</summary>
 		protected void VideoPanel_DragEnter(object sender, DragEventArgs e)
 		{
-			e.Effect = e.Data.GetDataPresent(typeof(TreeNode)) ? DragDropEffects.Copy : DragDropEffects.None;
+			e.Effect = перетаскиваемаяКамера(e) != null ? DragDropEffects.Copy : DragDropEffects.None;
+		}
+
+		/// <summary>The camera the inspector drags (its drag data, or the tree node of the older way).</summary>
+		private static IВидеовход перетаскиваемаяКамера(DragEventArgs e)
+		{
+			return (e.Data.GetData(typeof(utils.DragNDropData)) as utils.DragNDropData)?.obj as IВидеовход
+				?? (e.Data.GetData(typeof(TreeNode)) as TreeNode)?.Tag as IВидеовход;
+		}
+
+		/// <summary>The camera goes into the cell under the mouse; a named view keeps it in that cell.</summary>
+		private void VideoPanel_DragDrop(object sender, DragEventArgs e)
+		{
+			var камера = перетаскиваемаяКамера(e);
+			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(e.X, e.Y));
+			if (камера == null || cell == null)
+				return;
+			if (поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
+				return;
+			if (вид != null && !вид.Виртуальный)
+				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));
+		}
+
+		/// <summary>A click selects the cell under the mouse.</summary>
+		private void VideoPanel_MouseDown(object sender, MouseEventArgs e)
+		{
+			var панель = sender as Control;
+			if (панель == null)
+				return;
+			var точка = панель.PointToScreen(e.Location);
+			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
+			if (cell != null)
+				VideoPanelsManager.SelectedCell = cell;
+		}
+
+		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>
+		private void VideoPanel_DoubleClick(object sender, EventArgs e)
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (cell == null)
+				return;
+			VideoPanelsManager.ExpandedCell = VideoPanelsManager.ExpandedCell == cell ? null : cell;
 		}
 
 		private void инспекторОбъектов_DragDrop(object sender, DragEventArgs e)
@@ -1387,6 +1479,8 @@ namespace ВидеоКлиент
 				return;
 			stop();
 			pinsPresenterLogic?.Dispose();
+			интеграцияСОрион?.Dispose();
+			joystickLogic?.Dispose();
 		}
 
 		#endregion
@@ -1733,13 +1827,20 @@ namespace ВидеоКлиент
 		/// <summary>The export command of the player panel: the export panel is shown beside it, or hidden.</summary>
 		public void menuItem_Экспорт_Click(object sender, EventArgs e)
 		{
+			if (панельЭкспорта.ИдётЭкспорт)
+			{
+				панельЭкспорта.Visible = true;
+				панельЭкспорта.BringToFront();
+				return;
+			}
 			панельЭкспорта.Visible = !панельЭкспорта.Visible;
 			if (панельЭкспорта.Visible)
 			{
-				if (!панельЭкспорта.ИдётЭкспорт)
-					инициализироватьПанельЭкспорта();
+				инициализироватьПанельЭкспорта();
 				панельЭкспорта.BringToFront();
 			}
+			else
+				панельЭкспорта.Done();
 		}
 
 		/// <summary>

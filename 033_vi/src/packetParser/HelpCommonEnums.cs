@@ -36,7 +36,7 @@ namespace packetParser
         Alarm = etAlarm, etSequence = etAlarm, ДС_ТИП_ВИПRD7 = etAlarm, Изменение_в_картинке = etAlarm,
         Motion = etMotion, etDetector = etMotion, Детектор = etMotion, ДС_ТИП_ВИП = etMotion,
         ДС_ТИП_ТАЙМЕР = etTimer,
-        etUserEvent = etUser, UserStrict = etUser, ДС_ТИП_ПОЛЬЗ = etUser, EventTypeOfMacros = etUser, LOG_EV_Macros = etUser,
+        ET_USR = etUser, etUserEvent = etUser, UserStrict = etUser, ДС_ТИП_ПОЛЬЗ = etUser, EventTypeOfMacros = etUser, LOG_EV_Macros = etUser,
         etVirs = etVers, ДС_ТИП_ШЛЕЙФ = etVers,
         etIOPin = etContact, ДС_ТИП_ТРЕВОГА = etContact,
         etEdamPin = etAdam, ДС_ТИП_Pin = etAdam,
@@ -161,6 +161,9 @@ namespace packetParser
         HW = ptHW,
         Log = ptLog,
         SSP_COMMUSEREVENTLIST_PACKET = ptEventList,
+        // the export panel's names of the PRO boards' (DVRIP) frames and the one-packet audio+video frame
+        t_DVRIP_Video = ptPROIFrame, t_DVRIP_IFrame = ptPRODeltaFrame, t_DVRIP_Audio = ptPROAudioFrame,
+        t_AudioVideo = ptAVOneDeltaPacket,
     }
     /// <summary>
     /// dataLegth is carried separately from data, so the array length and the count may differ;
