@@ -8,7 +8,8 @@ namespace ВидеоКлиент.utils
 	/// Поле в виде выпадающего списка, который вместо списка раскрывает любой элемент управления
 	/// (Хрень). Свёрнутое поле показывает текст (обычно - что выбрано в Хрени).
 	/// Если Хрень не задана, она создаётся при раскрытии через создатьХрень и удаляется при закрытии
-	/// через удалитьХрень.
+	/// через удалитьХрень. Поле, которое само показано выпадающим (редактор свойства отдаёт его в
+	/// окно выпадающего списка), сразу показывает Хрень под текстом.
 	/// </summary>
 	public class ComboBoxСЛюбойХренью : UserControl
 	{
@@ -17,6 +18,7 @@ namespace ВидеоКлиент.utils
 		private Control хрень;
 		private ToolStripDropDown popup;
 		private bool хреньСоздана;
+		private bool развёрнуто;
 
 		/// <summary>Просит создать Хрень перед раскрытием (обработчик задаёт свойство Хрень).</summary>
 		public event EventHandler создатьХрень;
@@ -65,10 +67,59 @@ namespace ВидеоКлиент.utils
 			textBox.BackColor = BackColor;
 		}
 
+		protected override void OnParentChanged(EventArgs e)
+		{
+			base.OnParentChanged(e);
+			// The drop-down window of a property editor is a form of its own: there the field is
+			// the drop-down itself and shows its control at once.
+			if (Parent is Form && !развёрнуто)
+				развернутьНаМесте();
+			else if (Parent == null && развёрнуто)
+				свернутьНаМесте();
+		}
+
+		private void развернутьНаМесте()
+		{
+			if (хрень == null && создатьХрень != null)
+			{
+				создатьХрень(this, EventArgs.Empty);
+				хреньСоздана = хрень != null;
+			}
+			if (хрень == null)
+				return;
+			развёрнуто = true;
+			button.Visible = false;
+			textBox.Dock = DockStyle.Top;
+			хрень.Location = new Point(0, textBox.Height);
+			хрень.Width = Width;
+			хрень.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+			хрень.Resize += хрень_Resize;
+			Controls.Add(хрень);
+			хрень_Resize(хрень, EventArgs.Empty);
+		}
+
+		private void хрень_Resize(object sender, EventArgs e)
+		{
+			Height = textBox.Height + хрень.Height;
+		}
+
+		private void свернутьНаМесте()
+		{
+			развёрнуто = false;
+			if (хрень != null)
+			{
+				хрень.Resize -= хрень_Resize;
+				Controls.Remove(хрень);
+			}
+			textBox.Dock = DockStyle.Fill;
+			button.Visible = true;
+			закрыто();
+		}
+
 		/// <summary>Раскрывает поле: Хрень шириной с поле показывается под ним.</summary>
 		public void Раскрыть()
 		{
-			if (popup != null)
+			if (popup != null || развёрнуто)
 				return;
 			if (хрень == null && создатьХрень != null)
 			{
@@ -96,6 +147,12 @@ namespace ВидеоКлиент.utils
 			if (хрень != null && хрень.Parent == p)
 				хрень.Parent = null;
 			p.Dispose();
+			закрыто();
+		}
+
+		/// <summary>The control was shown and is put away: the value may have changed.</summary>
+		private void закрыто()
+		{
 			if (ValueChanged != null)
 				ValueChanged(this, EventArgs.Empty);
 			if (хреньСоздана)
