@@ -1,5 +1,7 @@
 using System.ComponentModel;
+using System.Linq;
 using Xunit;
+using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils.Convertors;
 
@@ -39,6 +41,24 @@ namespace Tests
             Assert.Equal(0UL, quota.ConvertFromString("нет"));
             Assert.Equal(5UL << 30, quota.ConvertFromString(quota.ConvertToString(5UL << 30)));
             Assert.Equal("256 Мбайт", new КвотаПамятиConverter().ConvertToString(256UL << 20));
+        }
+
+        [Fact]
+        public void GarnelioSettingsShowOnlyTheRowTheirCodecUses()
+        {
+            var settings = new НастройкиGarnelio();
+            var converter = TypeDescriptor.GetConverter(settings);
+            var context = new ListViewEx.TypeDescriptorContext(settings, (PropertyDescriptor)null, null);
+
+            settings.Parse("HALF&15&10");
+            var rows = converter.GetProperties(context, settings, null).Cast<PropertyDescriptor>().Select(p => p.Name).ToList();
+            Assert.Contains(НастройкиGarnelio.Скорость_PropertyName, rows);
+            Assert.DoesNotContain(НастройкиGarnelio.GovLength_PropertyName, rows);
+
+            settings.Parse("HALF&15&H30");
+            rows = converter.GetProperties(context, settings, null).Cast<PropertyDescriptor>().Select(p => p.Name).ToList();
+            Assert.Contains(НастройкиGarnelio.GovLength_PropertyName, rows);
+            Assert.DoesNotContain(НастройкиGarnelio.Скорость_PropertyName, rows);
         }
     }
 }
