@@ -165,6 +165,8 @@ namespace ВидеоКлиент
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
+		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
+		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -409,6 +411,7 @@ namespace ВидеоКлиент
 		{
 			фабрикаСерверов.сменаПользователя(Имя, Пароль);
 			установитьНастройкиИзПрофиля();
+			запуститьЛокальныеСобытия();
 			ConnectServers();
 			// The link to the "Орион" security system, when the user's profile asks for it.
 			интеграцияСОрион?.Dispose();
@@ -418,6 +421,23 @@ namespace ВидеоКлиент
 			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информация));
 			открытьПервыйВид();
 			OnAfterLogin();
+		}
+
+		/// <summary>
+		/// The profile's local events: the alarm view's cells (the project asks its dispatcher for
+		/// them) and the rules, timers and zones the servers' objects fire.
+		/// </summary>
+		private void запуститьЛокальныеСобытия()
+		{
+			менеджерЛокальныхСобытий?.Dispose();
+			диспетчерТрВида?.Dispose();
+			var тревожныйВид = рабочийПроект.GetViewAttributes(ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД);
+			диспетчерТрВида = new Imp.События.ДиспетчерТрВида(this, тревожныйВид?.числоЯчеек ?? 1);
+			if (проект is ПроектСТрВидом проектСТрВидом)
+				проектСТрВидом.ДиспетчерТрВида = диспетчерТрВида;
+			менеджерЛокальныхСобытий = new Imp.События.МенеджерЛокальныхСобытий(диспетчерТрВида, диспетчерОткрытияВидовПоТревоге,
+				this, new SoundSystem(), new EmailSystem(this));
+			менеджерЛокальныхСобытий.Загрузить(проект);
 		}
 
 		/// <summary>This machine's network address (IPv4), the loopback when it has none.</summary>
@@ -771,6 +791,7 @@ namespace ВидеоКлиент
 		protected virtual void действияПриПодключенииСервера(Сервер сервер)
 		{
 			сервер.setOnImageListener(this);
+			менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
 		}
 
 		/// <summary>
@@ -1481,6 +1502,8 @@ namespace ВидеоКлиент
 			pinsPresenterLogic?.Dispose();
 			интеграцияСОрион?.Dispose();
 			joystickLogic?.Dispose();
+			менеджерЛокальныхСобытий?.Dispose();
+			диспетчерТрВида?.Dispose();
 		}
 
 		#endregion
