@@ -167,6 +167,7 @@ namespace ВидеоКлиент
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
 		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
 		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
+		private EmailSystem почта;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -435,8 +436,9 @@ namespace ВидеоКлиент
 			диспетчерТрВида = new Imp.События.ДиспетчерТрВида(this, тревожныйВид?.числоЯчеек ?? 1);
 			if (проект is ПроектСТрВидом проектСТрВидом)
 				проектСТрВидом.ДиспетчерТрВида = диспетчерТрВида;
+			почта = почта ?? new EmailSystem(this);
 			менеджерЛокальныхСобытий = new Imp.События.МенеджерЛокальныхСобытий(диспетчерТрВида, диспетчерОткрытияВидовПоТревоге,
-				this, new SoundSystem(), new EmailSystem(this));
+				this, new SoundSystem(), почта);
 			менеджерЛокальныхСобытий.Загрузить(проект);
 		}
 
@@ -1071,8 +1073,21 @@ namespace ВидеоКлиент
 		{
 			var инспектор = new ObjectInspectorService(инспекторОбъектов,
 				маркер => Helpers.найтиОбъектПоМаркеру(диспетчерСерверов, диспетчерХранилищ, маркер));
-			показатьДиалогСбоку(new utils.Dialogs.События.СписокЛокСобытийДиалог(диспетчерСерверов, проект, this, инспектор,
-				new EmailSystem(this), this), (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
+			var диалог = new utils.Dialogs.События.СписокЛокСобытийДиалог(диспетчерСерверов, проект, this, инспектор,
+				почта, this);
+			// The dialog edits the rules the client runs; saved, they run at once and stay in the profile.
+			диалог.заполнитьСписки(менеджерЛокальныхСобытий.ВременныеЗоны, менеджерЛокальныхСобытий.СписокЛокСобытий,
+				менеджерЛокальныхСобытий.СписокТаймеров, почта.Settings ?? new EmailSettings());
+			диалог.OnSave += (d, зоны, события, таймеры, настройкиПочты) =>
+			{
+				менеджерЛокальныхСобытий.установить(зоны, события, таймеры);
+				менеджерЛокальныхСобытий.Сохранить(проект);
+				if (настройкиПочты != null)
+					почта.Settings = настройкиПочты;
+				foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
+					менеджерЛокальныхСобытий.выставитьЛокальныеСобытия(сервер);
+			};
+			показатьДиалогСбоку(диалог, (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
 		}
 
 		/// <summary>The local security policy: its dialog of settings (asks the policy's password first).</summary>
