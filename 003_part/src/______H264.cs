@@ -74,14 +74,14 @@ namespace ВидеоКлиент
 
 			if ((ulong)((long)bytesWrited + buffer.DataSize) > МаксимальныйРазмерФайла)
 			{
-				if (buffer.PacketType == packetParser.EPacketType.ptPROIFrame)
+				if (buffer.PacketType == packetParser.EPacketType.VideoI)
 				{
 					if (!переходНаНовыйФайл())
 						return;
 				}
 			}
 
-			bool этоIFrame = buffer.PacketType == packetParser.EPacketType.ptPROIFrame || (buffer.PacketType == packetParser.EPacketType.ptPRODeltaFrame && !былIFrame);
+			bool этоIFrame = buffer.PacketType == packetParser.EPacketType.VideoI || (buffer.PacketType == packetParser.EPacketType.VideoP && !былIFrame);
 
 			if (этоIFrame)
 			{
@@ -170,7 +170,7 @@ namespace ВидеоКлиент
 
 		void извлечьРазрешение(Buffers.TBuffer buffer, out int width, out int height)
 		{
-			if (buffer.PacketType != packetParser.EPacketType.ptPROIFrame)
+			if (buffer.PacketType != packetParser.EPacketType.VideoI)
 			{
 				width = 0;
 				height = 0;
