@@ -702,7 +702,8 @@ namespace ВидеоКлиент
 		public XMLProject Project => проект;
 		public TProject рабочийПроект => (TProject)проект;
 		public TProject активныйПроект => (TProject)проект;
-		public ВидType Вид => вид;
+		/// <summary>The open view; the empty live view while none is open (the views' users read it without a check).</summary>
+		public ВидType Вид => вид ?? ВидType.Пустой;
 		public VideoPanelsManager VideoPanelsManager { get; private set; }
 		/// <summary>The primary video panel.</summary>
 		public IVideoPanel videoPanel => VideoPanelsManager?.PrimaryVideoPanel;
@@ -1871,8 +1872,10 @@ namespace ВидеоКлиент
 				панельЭкспорта.BringToFront();
 				return;
 			}
-			панельЭкспорта.Visible = !панельЭкспорта.Visible;
-			if (панельЭкспорта.Visible)
+			// The panel's own flag: Visible reads false while the window is hidden.
+			панельЭкспортаОткрыта = !панельЭкспортаОткрыта;
+			панельЭкспорта.Visible = панельЭкспортаОткрыта;
+			if (панельЭкспортаОткрыта)
 			{
 				инициализироватьПанельЭкспорта();
 				панельЭкспорта.BringToFront();
@@ -1912,6 +1915,8 @@ namespace ВидеоКлиент
 			var время = логикаПлеера?.ВремяПоследнейПросматриваемойЗаписи ?? DateTime.Now;
 			панельЭкспорта.Init(players, время, камеры, звуки, ужеПодключённыеКамеры, ужеПодключённыеЗвуки, вид?.ПутьЭкспорта ?? string.Empty);
 		}
+
+		private bool панельЭкспортаОткрыта;
 
 		/// <summary>The cameras and sounds the export panel has connected in the player.</summary>
 		private readonly System.Collections.ArrayList ужеПодключённыеКамеры = new System.Collections.ArrayList();
