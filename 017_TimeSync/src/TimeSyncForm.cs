@@ -10,6 +10,7 @@ using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Dialogs;
 using ВидеоКлиент.Логика;
+using ILoginManager = ВидеоКлиент.Логика.ILoginManager;
 
 namespace TimeSync
 {

@@ -3,6 +3,7 @@ using vi;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
+using ILoginManager = ВидеоКлиент.Логика.ILoginManager;
 
 namespace TimeSync
 {
