@@ -165,6 +165,9 @@ namespace ВидеоКлиент
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
+		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
+		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
+		private EmailSystem почта;
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -409,6 +412,7 @@ namespace ВидеоКлиент
 		{
 			фабрикаСерверов.сменаПользователя(Имя, Пароль);
 			установитьНастройкиИзПрофиля();
+			запуститьЛокальныеСобытия();
 			ConnectServers();
 			// The link to the "Орион" security system, when the user's profile asks for it.
 			интеграцияСОрион?.Dispose();
@@ -418,6 +422,24 @@ namespace ВидеоКлиент
 			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информация));
 			открытьПервыйВид();
 			OnAfterLogin();
+		}
+
+		/// <summary>
+		/// The profile's local events: the alarm view's cells (the project asks its dispatcher for
+		/// them) and the rules, timers and zones the servers' objects fire.
+		/// </summary>
+		private void запуститьЛокальныеСобытия()
+		{
+			менеджерЛокальныхСобытий?.Dispose();
+			диспетчерТрВида?.Dispose();
+			var тревожныйВид = рабочийПроект.GetViewAttributes(ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД);
+			диспетчерТрВида = new Imp.События.ДиспетчерТрВида(this, тревожныйВид?.числоЯчеек ?? 1);
+			if (проект is ПроектСТрВидом проектСТрВидом)
+				проектСТрВидом.ДиспетчерТрВида = диспетчерТрВида;
+			почта = почта ?? new EmailSystem(this);
+			менеджерЛокальныхСобытий = new Imp.События.МенеджерЛокальныхСобытий(диспетчерТрВида, диспетчерОткрытияВидовПоТревоге,
+				this, new SoundSystem(), почта);
+			менеджерЛокальныхСобытий.Загрузить(проект);
 		}
 
 		/// <summary>This machine's network address (IPv4), the loopback when it has none.</summary>
@@ -680,7 +702,8 @@ namespace ВидеоКлиент
 		public XMLProject Project => проект;
 		public TProject рабочийПроект => (TProject)проект;
 		public TProject активныйПроект => (TProject)проект;
-		public ВидType Вид => вид;
+		/// <summary>The open view; the empty live view while none is open (the views' users read it without a check).</summary>
+		public ВидType Вид => вид ?? ВидType.Пустой;
 		public VideoPanelsManager VideoPanelsManager { get; private set; }
 		/// <summary>The primary video panel.</summary>
 		public IVideoPanel videoPanel => VideoPanelsManager?.PrimaryVideoPanel;
@@ -771,6 +794,7 @@ namespace ВидеоКлиент
 		protected virtual void действияПриПодключенииСервера(Сервер сервер)
 		{
 			сервер.setOnImageListener(this);
+			менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
 		}
 
 		/// <summary>
@@ -1050,8 +1074,21 @@ namespace ВидеоКлиент
 		{
 			var инспектор = new ObjectInspectorService(инспекторОбъектов,
 				маркер => Helpers.найтиОбъектПоМаркеру(диспетчерСерверов, диспетчерХранилищ, маркер));
-			показатьДиалогСбоку(new utils.Dialogs.События.СписокЛокСобытийДиалог(диспетчерСерверов, проект, this, инспектор,
-				new EmailSystem(this), this), (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
+			var диалог = new utils.Dialogs.События.СписокЛокСобытийДиалог(диспетчерСерверов, проект, this, инспектор,
+				почта, this);
+			// The dialog edits the rules the client runs; saved, they run at once and stay in the profile.
+			диалог.заполнитьСписки(менеджерЛокальныхСобытий.ВременныеЗоны, менеджерЛокальныхСобытий.СписокЛокСобытий,
+				менеджерЛокальныхСобытий.СписокТаймеров, почта.Settings ?? new EmailSettings());
+			диалог.OnSave += (d, зоны, события, таймеры, настройкиПочты) =>
+			{
+				менеджерЛокальныхСобытий.установить(зоны, события, таймеры);
+				менеджерЛокальныхСобытий.Сохранить(проект);
+				if (настройкиПочты != null)
+					почта.Settings = настройкиПочты;
+				foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
+					менеджерЛокальныхСобытий.выставитьЛокальныеСобытия(сервер);
+			};
+			показатьДиалогСбоку(диалог, (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
 		}
 
 		/// <summary>The local security policy: its dialog of settings (asks the policy's password first).</summary>
@@ -1481,6 +1518,8 @@ namespace ВидеоКлиент
 			pinsPresenterLogic?.Dispose();
 			интеграцияСОрион?.Dispose();
 			joystickLogic?.Dispose();
+			менеджерЛокальныхСобытий?.Dispose();
+			диспетчерТрВида?.Dispose();
 		}
 
 		#endregion
@@ -1833,8 +1872,10 @@ namespace ВидеоКлиент
 				панельЭкспорта.BringToFront();
 				return;
 			}
-			панельЭкспорта.Visible = !панельЭкспорта.Visible;
-			if (панельЭкспорта.Visible)
+			// The panel's own flag: Visible reads false while the window is hidden.
+			панельЭкспортаОткрыта = !панельЭкспортаОткрыта;
+			панельЭкспорта.Visible = панельЭкспортаОткрыта;
+			if (панельЭкспортаОткрыта)
 			{
 				инициализироватьПанельЭкспорта();
 				панельЭкспорта.BringToFront();
@@ -1874,6 +1915,8 @@ namespace ВидеоКлиент
 			var время = логикаПлеера?.ВремяПоследнейПросматриваемойЗаписи ?? DateTime.Now;
 			панельЭкспорта.Init(players, время, камеры, звуки, ужеПодключённыеКамеры, ужеПодключённыеЗвуки, вид?.ПутьЭкспорта ?? string.Empty);
 		}
+
+		private bool панельЭкспортаОткрыта;
 
 		/// <summary>The cameras and sounds the export panel has connected in the player.</summary>
 		private readonly System.Collections.ArrayList ужеПодключённыеКамеры = new System.Collections.ArrayList();
