@@ -31,6 +31,23 @@ namespace Alrelin.Common.Video.DirectX
         internal DirectDrawInterfaces.IDirectDraw7 internalDevice { get { return directDraw; } }
 
         /// <summary>
+        /// An empty or null guid selects the default display adapter; useEmulation tells that the
+        /// adapter has no video memory, so DirectDraw works in software.
+        /// </summary>
+        public Device(string guid, IntPtr parentWindowHandle, out bool useEmulation)
+        {
+            directDraw = (DirectDrawInterfaces.IDirectDraw7)new DirectDrawInterfaces.DirectDraw7();
+            Guid directDrawGuid = string.IsNullOrEmpty(guid) ? Guid.Empty : new Guid(guid);
+            Marshal.ThrowExceptionForHR((int)directDraw.Initialize(ref directDrawGuid));
+            Marshal.ThrowExceptionForHR((int)directDraw.SetCooperativeLevel(parentWindowHandle, DirectDrawInterfaces.CooperativeLevel.NORMAL));
+
+            DirectDrawInterfaces.DDSCAPS2 caps = new DirectDrawInterfaces.DDSCAPS2();
+            caps.dwCaps = DirectDrawInterfaces.DirectDrawSurfaceCapsFlags.VIDEOMEMORY;
+            uint total, free;
+            useEmulation = directDraw.GetAvailableVidMem(ref caps, out total, out free) != 0 || total == 0;
+        }
+
+        /// <summary>
         /// Releases the COM reference once. Repeat calls do nothing because the field is nulled.
         /// </summary>
         public void Dispose()
