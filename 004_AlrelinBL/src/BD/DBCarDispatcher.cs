@@ -41,6 +41,7 @@ namespace Alrelin.BL.BD
 
         private readonly List<Pending> _buffer = new List<Pending>();
         private readonly object _sync = new object();
+        private readonly Dictionary<string, DateTime> _saved = new Dictionary<string, DateTime>();
         private Thread _thread;
         private volatile bool _stop;
 
@@ -64,6 +65,22 @@ namespace Alrelin.BL.BD
         public void Flush()
         {
             SaveDue(DateTime.MaxValue);
+        }
+
+        /// <summary>
+        /// Whether the recognizer should hand this number in: yes while it waits in the buffer (the
+        /// sightings are merged) or when it was not written during the last BufferizationTime seconds.
+        /// </summary>
+        public bool IsThisCarnoNeededToBufferize(string carNo)
+        {
+            lock (_sync)
+            {
+                foreach (Pending p in _buffer)
+                    if (p.car.carNo == carNo)
+                        return true;
+                DateTime saved;
+                return !_saved.TryGetValue(carNo, out saved) || (DateTime.Now - saved).TotalSeconds >= BufferizationTime;
+            }
         }
 
         /// <summary>A recognised car; the caller keeps its own reference.</summary>
@@ -125,6 +142,7 @@ namespace Alrelin.BL.BD
                     if (_buffer[i].lastSeen <= lastSeenBefore)
                     {
                         due.Insert(0, _buffer[i]);
+                        _saved[_buffer[i].car.carNo] = DateTime.Now;
                         _buffer.RemoveAt(i);
                     }
             }

@@ -16,14 +16,10 @@ using Alrelin.BL.BD;
 using Alrelin.BL.BD.Groups;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.DominationUtils;
-using Alrelin.BL.DominationUtils.Wrappers;
-using Alrelin.Extentions.Configuration;
-using Alrelin.Extentions.Configuration.Implimentation;
 using Alrelin.Extentions.HaspWrapper;
 using Alrelin.Extentions.Loging;
-using Alrelin.GubtTypes;
-using MegaLibBorderRangeCorrector;
 using Mirivio.Extentions.Configuration;
+using Mirivio.Extentions.Configuration.Implimentation;
 
 namespace Alrelin.Auto.Core
 {
@@ -1167,7 +1163,7 @@ namespace Alrelin.Auto.Core
                             car.channelName = this._channelName;
                             car.channelIndex = this._index;
                             car.carNoImage = null;
-                            car.access = Access.NotDefine;
+                            car.access = Access.Неизвестно;
                             car.carInfo = "Неопознаный автомобиль";
                             GroupDescription undefinedGroupDescription = DBCache.DefaultPolicyDscr;
                             car.groupDescription = undefinedGroupDescription;
@@ -1279,6 +1275,55 @@ namespace Alrelin.Auto.Core
             LastCarsHelper.Instance.SetLastDescription(_index, ref dsc);
         }
         #endregion
+
+        /// <summary>
+        /// Recognizes one frame: its luma rows go to the library as the gray picture, with the
+        /// frame's key in its first four bytes (a lost plate's full-frame image brings the key back,
+        /// and the images buffer finds the frame by it), then LibRun collects the results.
+        /// </summary>
+        protected void RecognizeImageInternal(ref Domination.ImageInfo2 imageInfo, bool isNeedSaveToDisc)
+        {
+            if (!_isRun) return;
+            if (_imagesBuffer == null || _s_RecognizeErrorThrown || !_s_started)
+            {
+                LibRun(ref imageInfo, ref _imageBytes, 0);
+                return;
+            }
+            int width = (int)_width, height = (int)_height;
+            for (int y = 0; y < height; y++)
+            {
+                if (imageInfo.colorModel == Domination.ColorModel.RGB)
+                {
+                    for (int x = 0, s = y * imageInfo.pitch; x < width; x++, s += 4)
+                        _imageBytes[y * width + x] = (byte)((imageInfo.data[s] * 29 + imageInfo.data[s + 1] * 150 + imageInfo.data[s + 2] * 77) >> 8);
+                }
+                else
+                {
+                    // the other colour models begin with the full luma plane
+                    Buffer.BlockCopy(imageInfo.data, y * imageInfo.pitch, _imageBytes, y * width, width);
+                }
+            }
+            uint imageIndex = KeyCreator.EnterKey(_imageBytes);
+
+            lock (_s_syncRecognize)
+            {
+                GCHandle picture = GCHandle.Alloc(_imageBytes, GCHandleType.Pinned);
+                try
+                {
+                    Library.CFCHRun((uint)_channelNumber, picture.AddrOfPinnedObject(), _runMode);
+                }
+                catch (Exception e)
+                {
+                    _s_RecognizeErrorThrown = true;
+                    throw new RecognizeException(_channelNumber, "CFCHRun", e);
+                }
+                finally
+                {
+                    picture.Free();
+                }
+                LibRun(ref imageInfo, ref _imageBytes, imageIndex);
+            }
+        }
 
         public void AddImage(ref Domination.ImageInfo2 imageInfo)
         {
