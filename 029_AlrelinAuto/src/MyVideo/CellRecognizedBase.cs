@@ -4,7 +4,7 @@ using Alrelin.BL.BD.Requests;
 using Alrelin.BL.DominationUtils;
 using Alrelin.Auto;
 using Alrelin.Auto.Core;
-using Alrelin.Auto.Core.Library;
+using static Alrelin.Auto.Core.Library;
 using Alrelin.AppFramework;
 using Alrelin.Common.Video;
 using Alrelin.DominationWrapper;

@@ -6,9 +6,7 @@ using Alrelin.Common.Video;
 using Alrelin.Auto.Controls;
 using Alrelin.AppFramework.WinApi;
 using Alrelin.BL.BD.Groups;
-using Alrelin.BL.App;
 using Alrelin.BL.BD.Requests;
-using Alrelin.BL.Net.Emul;
 using Alrelin.BL.Net.SDK;
 
 namespace Alrelin.Auto.MyVideo
