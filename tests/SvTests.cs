@@ -270,6 +270,66 @@ namespace Tests
             }
         }
 
+        /// <summary>The tree of the main form, not shown.</summary>
+        class Дерево : IФабрикаОтображений
+        {
+            public void создатьОтображение(IОбъектВДереве объект) { }
+            public void добавитьОбъектВДерево(IОбъектВДереве parent, IОбъектВДереве объект) { }
+            public void убратьОтображение(IОбъектВДереве объект) { }
+            public void EnsureVisible(IОбъектВДереве объект) { }
+            public void ИзменениеСвойствОбъекта(IОбъектВДереве sender, string свойство) { }
+            public bool ВключенАрхивныйВид { get { return false; } }
+        }
+
+        [Fact]
+        public void DispatcherConnectsAProjectServerAndLetsItGo()
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var журнал = new Журнал();
+            var клиенты = new Connections.TTCPClientList(журнал, false);
+            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, new MemoryWatcher(), new Таймер { Interval = 1000 }, 0), журнал, () => false);
+            var серверы = new Clients.TServerList(журнал);
+            var системные = new СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ObjectsFactory() };
+            var фабрика = new ФабрикаСерверов("admin", "secret", декодеры, системные, клиенты, серверы, null, null, null, false);
+            var диспетчер = new ДиспетчерСерверов(фабрика, new Дерево());
+            var адрес = new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+            var состояния = new List<Tuple<СостоянияСерверов, ДействиеССервером>>();
+            var подключён = new System.Threading.ManualResetEventSlim();
+            диспетчер.ИзменилосьСостояниеСервера += (с, состояние, действие) =>
+            {
+                lock (состояния)
+                    состояния.Add(Tuple.Create(состояние, действие));
+                if (состояние == СостоянияСерверов.Подключённый)
+                    подключён.Set();
+            };
+            try
+            {
+                var сервер = диспетчер.подключить(адрес);
+                Assert.True(подключён.Wait(10000), "the dispatcher did not see the server connect");
+                Assert.Same(сервер, диспетчер.Find(адрес, СостоянияСерверов.Подключённый));
+                Assert.Equal("Video server", ((Сервер)сервер).Название);
+
+                диспетчер.отключить(сервер);
+                Assert.Null(диспетчер.Find(адрес, СостоянияСерверов.Подключённый | СостоянияСерверов.Подключаемый));
+                lock (состояния)
+                    Assert.Equal(new[]
+                        {
+                            Tuple.Create(СостоянияСерверов.Неподключённый, ДействиеССервером.Создание),
+                            Tuple.Create(СостоянияСерверов.Подключаемый, ДействиеССервером.СоединениеНачато),
+                            Tuple.Create(СостоянияСерверов.Подключённый, ДействиеССервером.СоединениеУстановлено),
+                            Tuple.Create(СостоянияСерверов.Неподключённый, ДействиеССервером.Отключение),
+                        }, состояния.Where(x => x.Item2 != ДействиеССервером.ПлеерПодключён).ToArray());
+            }
+            finally
+            {
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+
         [Fact]
         public void ServerLogsInAndBuildsItsCamerasFromTheSettings()
         {
