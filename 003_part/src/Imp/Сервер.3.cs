@@ -183,12 +183,12 @@ namespace ВидеоКлиент.Imp
         #endregion
 
         /// <summary>
-        /// IP camera slots the server keeps whatever the count set (phantom cameras): the lower
-        /// bound of ЧислоIPКамер. The key is a guess.
+        /// Inputs whose source the server lets the user choose (phantom inputs, Видеовход.IsPhantom):
+        /// each keeps an IP slot, so they are the lower bound of ЧислоIPКамер.
         /// </summary>
         public int PhantomIPcams
         {
-            get { return Math.Max(0, соединение.получитьНастройкуInt("video.phantomipcams")); }
+            get { return видеоустройства.OfType<Видеовход>().Count(камера => камера.IsPhantom); }
         }
 
         public byte? СостояниеКонтактов
