@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
@@ -241,6 +242,65 @@ namespace Tests
             var time = new TimeControl();
             Assert.Throws<ArgumentOutOfRangeException>(() => time.Value = TimeSpan.FromHours(25));
             Assert.Equal(TimeSpan.Zero, time.Value);
+        }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>The connected-clients dialog of a project server logged in to the video server stand-in.</summary>
+    [Collection("VideoServer")]
+    public class DlgServerTests
+    {
+        private class Журнал : vi.ILogSystem
+        {
+            public void log_добавитьСобытие(vi.Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        private class Клиенты : ВидеоКлиент.utils.Dialogs.ConnectedClients2Dialog
+        {
+            public Клиенты() : base(true) { }
+            public ListView Список { get { return listView; } }
+        }
+
+        [Fact]
+        public void Connected_clients_dialog_lists_the_servers_clients_with_their_user_and_address()
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var журнал = new Журнал();
+            var клиенты = new Connections.TTCPClientList(журнал, false);
+            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, new vi.MemoryWatcher(), new vi.Таймер { Interval = 1000 }, 0), журнал, () => false);
+            var серверы = new Clients.TServerList(журнал);
+            var системные = new ВидеоКлиент.Imp.СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ВидеоКлиент.Imp.ObjectsFactory() };
+            var сервер = new ВидеоКлиент.Imp.Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
+                декодеры, системные, клиенты, серверы, new ВидеоКлиент.Imp.ДиспетчерСерверов(null, null), null, null, null, false);
+            try
+            {
+                var готов = new System.Threading.ManualResetEventSlim();
+                сервер.СерверПодключён += s => готов.Set();
+                сервер.подключиться();
+                Assert.True(готов.Wait(10000), "the server did not become ready");
+                using (var dialog = new Клиенты())
+                {
+                    dialog.Bind(сервер);
+                    var until = DateTime.Now.AddSeconds(10);
+                    while (dialog.Список.Items.Count == 0 && DateTime.Now < until)
+                        System.Threading.Thread.Sleep(50);
+                    var строка = Assert.Single(dialog.Список.Items.Cast<ListViewItem>().Where(i => i.SubItems[2].Text == "Клиент"));
+                    Assert.Equal("admin", строка.SubItems[0].Text);
+                    Assert.StartsWith("127.0.0.1:", строка.SubItems[1].Text);
+                }
+            }
+            finally
+            {
+                сервер.отключиться();
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
         }
     }
 }

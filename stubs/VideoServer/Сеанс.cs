@@ -1,8 +1,8 @@
 // Stand-in of the video server (see Program.cs): one client connection. It sends the 4-byte session key (its last
 // byte: the protocol version), takes the login (plain "login"="password", or "login" then the LOGIN2 digest
 // MD5(login:nonce:password) for protocol 1), then the text commands (get, set, unset, subscribe, unsubscribe,
-// get image) and the binary ones (the real-time stream filter; on the archive port the player's day lists, filter,
-// rewind and play).
+// get image) and the binary ones (the real-time stream filter, the list of connected clients; on the archive port the
+// player's day lists, filter, rewind and play).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -246,6 +246,11 @@ namespace VideoServer
 
         void КомандаПлеера(byte команда, byte[] данные)
         {
+            if (команда == commandConsts.COMMAND_GET_CLIENTLIST)
+            {
+                Послать(Протокол.Пакет(EPacketType.ptClientList, сервер.СписокКлиентов()));
+                return;
+            }
             if (команда == commandConsts.COMMAND_RT_FILTER && данные.Length >= 5)
             {
                 int каналов = Math.Min(BitConverter.ToUInt16(данные, 3), Math.Min(режимы.Length, данные.Length - 5));
@@ -256,6 +261,28 @@ namespace VideoServer
             }
             if (Архивный)
                 сервер.Архив.Команда(this, команда, данные);
+        }
+
+        /// <summary>
+        /// This client in the server's client list: size, user number (0: the server's user), port,
+        /// IPv4 address; from protocol 1 also the network interface, "is a player", "takes notifications".
+        /// </summary>
+        internal byte[] ОписаниеКлиента()
+        {
+            int размер = сервер.ВерсияПротокола == 0 ? 16 : 19;
+            var описание = new byte[размер];
+            BitConverter.GetBytes(размер).CopyTo(описание, 0);
+            BitConverter.GetBytes(логин == сервер.Пользователь ? 0 : -1).CopyTo(описание, 4);
+            BitConverter.GetBytes(((IPEndPoint)клиент.Client.RemoteEndPoint).Port).CopyTo(описание, 8);
+            var адрес = (адресКлиента.IsIPv4MappedToIPv6 ? адресКлиента.MapToIPv4() : адресКлиента).GetAddressBytes();
+            if (адрес.Length == 4)
+                адрес.CopyTo(описание, 12);
+            if (размер > 16)
+            {
+                описание[17] = (byte)(Архивный ? 1 : 0);
+                описание[18] = (byte)(ЧитаетНастройки ? 1 : 0);
+            }
+            return описание;
         }
 
         /// <summary>What is due now: live frames and sound for the subscribed channels, recorded frames when playing.</summary>

@@ -140,6 +140,12 @@ namespace VideoServer
                 сеансы.Remove(сеанс);
         }
 
+        /// <summary>The clients logged in now, one description after another (the client list packet).</summary>
+        internal byte[] СписокКлиентов()
+        {
+            return Сеансы().Where(s => s.Вошёл).SelectMany(s => s.ОписаниеКлиента()).ToArray();
+        }
+
         internal Сеанс[] Сеансы()
         {
             lock (сеансы)
