@@ -264,8 +264,8 @@ namespace Tests
             public ListView Список { get { return listView; } }
         }
 
-        [Fact]
-        public void Connected_clients_dialog_lists_the_servers_clients_with_their_user_and_address()
+        /// <summary>A project server logged in to a video server stand-in of its own.</summary>
+        private static void НаСервере(Action<ВидеоКлиент.Imp.Сервер> проверка)
         {
             var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
             стенд.Запустить();
@@ -282,6 +282,23 @@ namespace Tests
                 сервер.СерверПодключён += s => готов.Set();
                 сервер.подключиться();
                 Assert.True(готов.Wait(10000), "the server did not become ready");
+                проверка(сервер);
+            }
+            finally
+            {
+                сервер.отключиться();
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+
+        [Fact]
+        public void Connected_clients_dialog_lists_the_servers_clients_with_their_user_and_address()
+        {
+            НаСервере(сервер =>
+            {
                 using (var dialog = new Клиенты())
                 {
                     dialog.Bind(сервер);
@@ -292,15 +309,42 @@ namespace Tests
                     Assert.Equal("admin", строка.SubItems[0].Text);
                     Assert.StartsWith("127.0.0.1:", строка.SubItems[1].Text);
                 }
-            }
-            finally
+            });
+        }
+
+        private static T Найти<T>(Control родитель, Func<T, bool> условие) where T : Control
+        {
+            return родитель.Controls.OfType<T>().First(условие);
+        }
+
+        [Fact]
+        public void Users_dialog_adds_a_user_to_the_server_refuses_a_taken_name_and_removes_the_user()
+        {
+            НаСервере(сервер =>
             {
-                сервер.отключиться();
-                серверы.Abort();
-                клиенты.Abort();
-                декодеры.Dispose();
-                стенд.Остановить();
-            }
+                using (var form = new Form())
+                using (var dialog = new ВидеоКлиент.utils.Dialogs.ПользователиDialog(сервер, new Журнал()))
+                {
+                    // Shown as in the side panel: the list selects only with its window made.
+                    form.Controls.Add(dialog);
+                    form.Show();
+                    var список = Найти<ListView>(dialog, c => true);
+                    Func<string[]> имена = () => список.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Assert.Contains("admin", имена());
+                    Найти<TextBox>(dialog, c => !c.UseSystemPasswordChar).Text = "oper";
+                    Найти<TextBox>(dialog, c => c.UseSystemPasswordChar).Text = "pass";
+                    Найти<NumericUpDown>(dialog, c => true).Value = 5;
+                    var добавить = Найти<Button>(dialog, c => c.Text == "Добавить");
+                    добавить.PerformClick();
+                    добавить.PerformClick();
+                    Assert.Equal(1, имена().Count(n => n == "oper"));
+                    Assert.Equal(5, сервер.Пользователи.Single(u => u.Имя == "oper").Уровень_доступа);
+                    список.Items.Cast<ListViewItem>().Single(i => i.Text == "oper").Selected = true;
+                    Найти<Button>(dialog, c => c.Text == "Удалить").PerformClick();
+                    Assert.DoesNotContain("oper", имена());
+                    Assert.DoesNotContain(сервер.Пользователи, u => u.Имя == "oper");
+                }
+            });
         }
     }
 }
