@@ -168,6 +168,7 @@ namespace ВидеоКлиент
 		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
 		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
 		private EmailSystem почта;
+		private readonly Dictionary<Сервер, AnalyticsEventsDispatcher> аналитикаСерверов = new Dictionary<Сервер, AnalyticsEventsDispatcher>();
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
 		protected AutoSearchServersLogic autoSearchServersLogic;
@@ -583,7 +584,15 @@ namespace ВидеоКлиент
 			диспетчерСерверов.ОтключениеСервера += сервер =>
 			{
 				if (сервер is Сервер s)
+				{
+					lock (аналитикаСерверов)
+						if (аналитикаСерверов.TryGetValue(s, out var аналитика))
+						{
+							аналитика.Dispose();
+							аналитикаСерверов.Remove(s);
+						}
 					OnСерверОтключён?.Invoke(s);
+				}
 			};
 			диспетчерХранилищ = new ДиспетчерХранилищ(presentersManager, системныеОбъекты, хранилище => { });
 
@@ -795,6 +804,10 @@ namespace ВидеоКлиент
 		{
 			сервер.setOnImageListener(this);
 			менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
+			// The server's video analytics events reach its IP cameras.
+			lock (аналитикаСерверов)
+				if (сервер.соединение.Server != null && !аналитикаСерверов.ContainsKey(сервер))
+					аналитикаСерверов[сервер] = new AnalyticsEventsDispatcher(сервер.соединение.Server, сервер.Видеоустройства);
 		}
 
 		/// <summary>
