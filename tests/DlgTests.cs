@@ -322,13 +322,11 @@ namespace Tests
         {
             НаСервере(сервер =>
             {
-                using (var form = new Form())
                 using (var dialog = new ВидеоКлиент.utils.Dialogs.ПользователиDialog(сервер, new Журнал()))
                 {
-                    // Shown as in the side panel: the list selects only with its window made.
-                    form.Controls.Add(dialog);
-                    form.Show();
                     var список = Найти<ListView>(dialog, c => true);
+                    // The list selects only with its window made (as in the side panel).
+                    Assert.NotEqual(IntPtr.Zero, список.Handle);
                     Func<string[]> имена = () => список.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
                     Assert.Contains("admin", имена());
                     Найти<TextBox>(dialog, c => !c.UseSystemPasswordChar).Text = "oper";
