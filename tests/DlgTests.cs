@@ -1,11 +1,23 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.ComponentModel;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using Domination.Net;
+using Domination.VideoOutput;
+using vi;
+using ВидеоКлиент;
+using ВидеоКлиент.utils.Dialogs;
 using System.Windows.Forms.Design;
 using Xunit;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Dialogs.События;
 using ВидеоКлиент.utils.Editors;
+using ВидеоКлиент.utils.Editors.События;
 
 namespace Tests
 {
@@ -68,12 +80,269 @@ namespace Tests
             throw new InvalidOperationException("no zone box");
         }
 
+        private static void Raise(Control control, string method, EventArgs args)
+        {
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
+        }
+
+        [Fact]
+        public void Titles_place_editor_returns_the_quadrant_clicked()
+        {
+            var editor = new ПоложениеТитровEditor();
+            var service = new EditorService(control =>
+            {
+                var grid = (ВыборКвадранта)control;
+                Assert.Equal(0, grid.ВыбранныйКвадрант);
+                Raise(grid, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, grid.Width - 5, grid.Height - 5, 0));
+            });
+            Assert.Equal(ПоложениеТитровType.BottomRight, editor.EditValue(null, service, ПоложениеТитровType.TopLeft));
+        }
+
+        private class Context : ITypeDescriptorContext
+        {
+            private readonly object service;
+            public Context(object service) { this.service = service; }
+            public IContainer Container { get { return null; } }
+            public object Instance { get { return null; } }
+            public PropertyDescriptor PropertyDescriptor { get { return null; } }
+            public bool OnComponentChanging() { return true; }
+            public void OnComponentChanged() { }
+            public object GetService(Type serviceType) { return serviceType.IsInstanceOfType(service) ? service : null; }
+        }
+
+        private class HotKeys : IHotKeysManager
+        {
+            public Keys GetHotKey(NetAddress host, int id) { return Keys.None; }
+            public void SetHotKey(NetAddress host, int id, Keys oldKey, Keys newKey) { }
+            public void RemoveHotKey(NetAddress host, int id, Keys key) { }
+            public ICollection<Keys> СписокГорячихКлавиш { get { return new[] { Keys.F5 }; } }
+        }
+
+        [Fact]
+        public void Hot_key_editor_refuses_a_key_bound_to_another_event()
+        {
+            var editor = new КлавишаEditor();
+            var service = new EditorService(control =>
+            {
+                Raise(control, "OnKeyDown", new KeyEventArgs(Keys.F5));
+                Raise(control, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.F6));
+                Raise(control, "OnKeyDown", new KeyEventArgs(Keys.F5));
+            });
+            Assert.Equal(Keys.Control | Keys.F6, editor.EditValue(new Context(new HotKeys()), service, Keys.None));
+        }
+
+        private class Log : ILogSystem
+        {
+            public readonly List<Событие> События = new List<Событие>();
+            public void log_добавитьСобытие(Событие событие) { События.Add(событие); }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        private class Player : ВидеоКлиент.Imp.IОбъектСПутёмЭкспорта
+        {
+            public PathString ПутьЭкспорта { get; set; }
+            public event ВидеоКлиент.Imp.IОбъектСПутёмЭкспортаHandler ПутьЭкспортаИзменён { add { } remove { } }
+        }
+
+        [Fact]
+        public void Export_folder_goes_to_every_selected_player_only_when_it_exists()
+        {
+            var log = new Log();
+            var players = new ArrayList { new Player(), new Player() };
+            var folder = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar);
+            using (var dialog = new ВыборПутиЭкспортаДиалог(players, log))
+            {
+                Button ok = null;
+                foreach (Control c in dialog.Controls)
+                    if (c is Button && c.Text == "OK")
+                        ok = (Button)c;
+                dialog.Путь = Path.Combine(folder, "no such folder " + Guid.NewGuid());
+                Raise(ok, "OnClick", EventArgs.Empty);
+                Assert.Null(((Player)players[0]).ПутьЭкспорта);
+                Assert.Single(log.События);
+                dialog.Путь = folder;
+                Raise(ok, "OnClick", EventArgs.Empty);
+            }
+            foreach (Player player in players)
+                Assert.Equal(folder, player.ПутьЭкспорта.ToString());
+        }
+
+        private class Оповещатель : ВидеоКлиент.Imp.IОбъектСОповещением
+        {
+            public string СигналTревоги { get; set; }
+            public event ВидеоКлиент.Imp.ТревогаHandler Тревога { add { } remove { } }
+            public event ВидеоКлиент.Imp.ТревогаHandler ТревогаДляActiveX { add { } remove { } }
+            public event ВидеоКлиент.Imp.IОбъектСОповещениемHandler ОповещениеОТревогахИзменено { add { } remove { } }
+            public event ВидеоКлиент.Imp.IОбъектСОповещениемHandler ЗвукТревогиИзменён { add { } remove { } }
+            public string Сообщение { get { return string.Empty; } }
+            public void очиститьСписокЛокСобытий() { }
+            public void добавитьЛокСобытие(ВидеоКлиент.Imp.События.LocalEvent локСобытие) { }
+            public ТипСобытияEnum УровеньТревоги { get; set; }
+            public int ПорядковыйНомер { get { return 0; } }
+            public Host Host { get { return null; } }
+            public ТипИсточникаEnum Категория { get { return ТипИсточникаEnum.video; } }
+            public ВидеоКлиент.Imp.IСервер Сервер { get { return null; } }
+            public МаркерИсточника Маркер { get { return null; } }
+            public int CompareTo(object obj) { return 0; }
+        }
+
+        private class ВыборЗвука : ВыборСигналаТревогиДиалог
+        {
+            public readonly Log Журнал;
+            public ВыборЗвука(ArrayList объекты, Log журнал) : base(объекты, журнал) { Журнал = журнал; }
+            public ListView Список { get { return listView; } }
+            public void Play() { button_Action.PerformClick(); }
+            public void Ok() { OnOK(); }
+        }
+
+        [Fact]
+        public void Alarm_sound_dialog_lists_the_folders_wav_files_and_gives_the_one_chosen_to_every_object()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "dlg-sounds-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var wav = Path.Combine(folder, "alarm.wav");
+                var header = new byte[44];
+                System.Text.Encoding.ASCII.GetBytes("RIFF").CopyTo(header, 0);
+                System.Text.Encoding.ASCII.GetBytes("WAVEfmt ").CopyTo(header, 8);
+                File.WriteAllBytes(wav, header);
+                File.WriteAllText(Path.Combine(folder, "notes.txt"), "x");
+                var объекты = new ArrayList { new Оповещатель(), new Оповещатель() };
+                using (var form = new Form())
+                using (var dialog = new ВыборЗвука(объекты, new Log()))
+                {
+                    // Shown as in the side panel: the list selects only with its window made.
+                    form.Controls.Add(dialog);
+                    form.Show();
+                    dialog.InitialDirectory = folder;
+                    var files = new List<string>();
+                    foreach (ListViewItem item in dialog.Список.Items)
+                        files.Add(item.Text);
+                    Assert.Contains("alarm.wav", files);
+                    Assert.DoesNotContain("notes.txt", files);
+                    dialog.FileName = wav;
+                    // Listening to it first: the sound plays, nothing goes to the log.
+                    dialog.Play();
+                    Assert.Empty(dialog.Журнал.События);
+                    dialog.Ok();
+                }
+                foreach (Оповещатель объект in объекты)
+                    Assert.Equal(wav, объект.СигналTревоги);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         [Fact]
         public void Time_of_day_outside_a_day_is_refused()
         {
             var time = new TimeControl();
             Assert.Throws<ArgumentOutOfRangeException>(() => time.Value = TimeSpan.FromHours(25));
             Assert.Equal(TimeSpan.Zero, time.Value);
+        }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>The connected-clients dialog of a project server logged in to the video server stand-in.</summary>
+    [Collection("VideoServer")]
+    public class DlgServerTests
+    {
+        private class Журнал : vi.ILogSystem
+        {
+            public void log_добавитьСобытие(vi.Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        private class Клиенты : ВидеоКлиент.utils.Dialogs.ConnectedClients2Dialog
+        {
+            public Клиенты() : base(true) { }
+            public ListView Список { get { return listView; } }
+        }
+
+        /// <summary>A project server logged in to a video server stand-in of its own.</summary>
+        private static void НаСервере(Action<ВидеоКлиент.Imp.Сервер> проверка)
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var журнал = new Журнал();
+            var клиенты = new Connections.TTCPClientList(журнал, false);
+            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, new vi.MemoryWatcher(), new vi.Таймер { Interval = 1000 }, 0), журнал, () => false);
+            var серверы = new Clients.TServerList(журнал);
+            var системные = new ВидеоКлиент.Imp.СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ВидеоКлиент.Imp.ObjectsFactory() };
+            var сервер = new ВидеоКлиент.Imp.Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
+                декодеры, системные, клиенты, серверы, new ВидеоКлиент.Imp.ДиспетчерСерверов(null, null), null, null, null, false);
+            try
+            {
+                var готов = new System.Threading.ManualResetEventSlim();
+                сервер.СерверПодключён += s => готов.Set();
+                сервер.подключиться();
+                Assert.True(готов.Wait(10000), "the server did not become ready");
+                проверка(сервер);
+            }
+            finally
+            {
+                сервер.отключиться();
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+
+        [Fact]
+        public void Connected_clients_dialog_lists_the_servers_clients_with_their_user_and_address()
+        {
+            НаСервере(сервер =>
+            {
+                using (var dialog = new Клиенты())
+                {
+                    dialog.Bind(сервер);
+                    var until = DateTime.Now.AddSeconds(10);
+                    while (dialog.Список.Items.Count == 0 && DateTime.Now < until)
+                        System.Threading.Thread.Sleep(50);
+                    var строка = Assert.Single(dialog.Список.Items.Cast<ListViewItem>().Where(i => i.SubItems[2].Text == "Клиент"));
+                    Assert.Equal("admin", строка.SubItems[0].Text);
+                    Assert.StartsWith("127.0.0.1:", строка.SubItems[1].Text);
+                }
+            });
+        }
+
+        private static T Найти<T>(Control родитель, Func<T, bool> условие) where T : Control
+        {
+            return родитель.Controls.OfType<T>().First(условие);
+        }
+
+        [Fact]
+        public void Users_dialog_adds_a_user_to_the_server_refuses_a_taken_name_and_removes_the_user()
+        {
+            НаСервере(сервер =>
+            {
+                using (var dialog = new ВидеоКлиент.utils.Dialogs.ПользователиDialog(сервер, new Журнал()))
+                {
+                    var список = Найти<ListView>(dialog, c => true);
+                    // The list selects only with its window made (as in the side panel).
+                    Assert.NotEqual(IntPtr.Zero, список.Handle);
+                    Func<string[]> имена = () => список.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Assert.Contains("admin", имена());
+                    Найти<TextBox>(dialog, c => !c.UseSystemPasswordChar).Text = "oper";
+                    Найти<TextBox>(dialog, c => c.UseSystemPasswordChar).Text = "pass";
+                    Найти<NumericUpDown>(dialog, c => true).Value = 5;
+                    var добавить = Найти<Button>(dialog, c => c.Text == "Добавить");
+                    добавить.PerformClick();
+                    добавить.PerformClick();
+                    Assert.Equal(1, имена().Count(n => n == "oper"));
+                    Assert.Equal(5, сервер.Пользователи.Single(u => u.Имя == "oper").Уровень_доступа);
+                    список.Items.Cast<ListViewItem>().Single(i => i.Text == "oper").Selected = true;
+                    Найти<Button>(dialog, c => c.Text == "Удалить").PerformClick();
+                    Assert.DoesNotContain("oper", имена());
+                    Assert.DoesNotContain(сервер.Пользователи, u => u.Имя == "oper");
+                }
+            });
         }
     }
 }

@@ -183,12 +183,12 @@ namespace ВидеоКлиент.Imp
         #endregion
 
         /// <summary>
-        /// IP camera slots the server keeps whatever the count set (phantom cameras): the lower
-        /// bound of ЧислоIPКамер. The key is a guess.
+        /// Inputs whose source the server lets the user choose (phantom inputs, Видеовход.IsPhantom):
+        /// each keeps an IP slot, so they are the lower bound of ЧислоIPКамер.
         /// </summary>
         public int PhantomIPcams
         {
-            get { return Math.Max(0, соединение.получитьНастройкуInt("video.phantomipcams")); }
+            get { return видеоустройства.OfType<Видеовход>().Count(камера => камера.IsPhantom); }
         }
 
         public byte? СостояниеКонтактов
@@ -224,12 +224,13 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>
-        /// Makes the server keep its present configuration as its system (factory) one.
+        /// Makes the server keep its present configuration as its system (factory) one: the
+        /// protocol's save-configuration command; its argument naming the system set is a guess.
         /// </summary>
         [Безопасность_Настройка]
         public void сохранитьКонфигурациюСистемную(object sender, EventArgs e)
         {
-            послатьКомманду(1, "server.savesystem=1");
+            послатьКомманду((byte)vi.МножествоКомманд.SAVECONFIGURATION, "system");
         }
 
         /// <summary>
