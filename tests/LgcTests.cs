@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Forms;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils;
 using Xunit;
@@ -50,6 +52,31 @@ namespace Tests
 			Assert.Equal("Не удалось (Неверный указатель)",
 				new PtzCalcException("Не удалось ({0})", MinSquareImport.ErrorCodes.NULL_POINTER).Message);
 			Assert.Equal("Неизвестная ошибка", new PtzCalcException(MinSquareImport.ErrorCodes.OK_CODE).Message);
+		}
+
+		[Fact]
+		public void УзелУжеВДеревеНеДобавляетсяВКореньВторойРаз()
+		{
+			// The root add is queued, so a handed-over server node can arrive twice; Mono's
+			// TreeView would link it twice and loop on the next add.
+			using (var инспектор = new ВидеоКлиент.ИнспекторОбъектов())
+			{
+				var дерево = (TreeView)typeof(ВидеоКлиент.ИнспекторОбъектов)
+					.GetField("деревоОбъектов", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(инспектор);
+				var добавить = typeof(ВидеоКлиент.ИнспекторОбъектов).GetMethod("добавитьВRoot", BindingFlags.NonPublic | BindingFlags.Instance);
+				var сервер = new TreeNode("сервер");
+				var камера = new TreeNode("камера");
+				сервер.Nodes.Add(камера);
+
+				добавить.Invoke(инспектор, new object[] { сервер });
+				добавить.Invoke(инспектор, new object[] { сервер });
+				добавить.Invoke(инспектор, new object[] { камера });
+				добавить.Invoke(инспектор, new object[] { new TreeNode("второй") });
+
+				Assert.Equal(new[] { "сервер", "второй" }, new[] { дерево.Nodes[0].Text, дерево.Nodes[1].Text });
+				Assert.Equal(2, дерево.Nodes.Count);
+				Assert.Same(сервер, камера.Parent);
+			}
 		}
 	}
 }

@@ -1447,6 +1447,11 @@ namespace ВидеоКлиент
 				деревоОбъектов.BeginInvoke(new добавитьВRootInvoke(добавитьВRoot), node);
 				return;
 			}
+			// The add is queued (BeginInvoke), so a server node that was handed over and re-added
+			// can arrive when it is already in the tree. WinForms refuses a node in two places;
+			// Mono's TreeView would link it twice and loop, so an already placed node is left alone.
+			if (node == null || node.TreeView != null || node.Parent != null)
+				return;
 			деревоОбъектов.Nodes.Add(node);
 		}
 

@@ -50,6 +50,17 @@ namespace ВидеоКлиент.Логика
 
         public void создатьОтображение(IОбъектВДереве объект)
         {
+            назначитьКоммандер(объект);
+        }
+
+        /// <summary>
+        /// Also called when an object is added or refreshed: a connected server takes over the node of
+        /// the unconnected entry (забратьОтображение) without a создатьОтображение of its own.
+        /// </summary>
+        private void назначитьКоммандер(IОбъектВДереве объект)
+        {
+            if (объект == null)
+                return;
             создатьКоммандеры();
             if (объект is Сервер с && с.ContextMenuCommander == null)
                 с.ContextMenuCommander = сервер;
@@ -65,6 +76,7 @@ namespace ВидеоКлиент.Логика
 
         public void ИзменениеСвойствОбъекта(IОбъектВДереве sender, string свойство)
         {
+            назначитьКоммандер(sender);
         }
 
         public void убратьОтображение(IОбъектВДереве объект)
@@ -77,6 +89,7 @@ namespace ВидеоКлиент.Логика
 
         public void добавитьОбъектВДерево(IОбъектВДереве parent, IОбъектВДереве объект)
         {
+            назначитьКоммандер(объект);
         }
     }
 }
