@@ -3,6 +3,7 @@ using System.Collections;
 using System.Net;
 using System.Windows.Forms;
 using Domination;
+using Alrelin.AppFramework;
 
 namespace Alrelin.DominationWrapper
 {
@@ -159,7 +160,7 @@ namespace Alrelin.DominationWrapper
 
             ViewType viewDescr;
             VideoPanelType panelType;
-            panelType.Class = PanelClass.fixed_class;
+            panelType.Class = PanelClass._table;
             panelType.Columns = 1;
             panelType.Rows = 1;
             viewDescr.Name = "virtual view";

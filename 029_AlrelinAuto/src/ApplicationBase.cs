@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Alrelin.AppFramework;
 using Alrelin.AppFramework.WinApi;
+using Alrelin.BL.WinApi;
 using Alrelin.Auto.Controls;
 using Alrelin.Auto.Core.Exeptions;
 using Alrelin.Auto.Core.Options;

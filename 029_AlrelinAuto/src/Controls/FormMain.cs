@@ -1,4 +1,5 @@
 using System;
+using Alrelin.AppFramework;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -476,7 +477,7 @@ namespace Alrelin.Auto.Controls
         public override bool MayHideToTray()
         {
             return _onHideOnStart || AuthUserHelper.Instance.UserRights.AllowHide ||
-                ShowAuthDialog(AuthorisationMode.Authorisation);
+                ShowAuthDialog(AuthorisationMode.AllowHide);
         }
 
         private void menuItem14_Click(object sender, EventArgs e)

@@ -99,7 +99,7 @@ namespace Alrelin.Auto.Controls
 
             // On a missing connection the user may open the settings tool and stop here; declining
             // falls through to the switch below, which still shows the error and stops.
-            if (st == DBRequester.DatabaseStatus.NoConnection)
+            if (st == DBRequester.DatabaseStatus.NoLink)
             {
                 if (DialogResult.Yes == MessageBox.Show("Соединение с базой данных не было установлено. Настройте параметры подключения и запустите приложение снова. Вы хотите произвести настройку подключения?",
                            App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Warning))
@@ -112,19 +112,19 @@ namespace Alrelin.Auto.Controls
             string message = null;
             switch (st)
             {
-                case DBRequester.DatabaseStatus.BadVersion:
+                case DBRequester.DatabaseStatus.WrongVersion:
                     message = "Номер версии базы данных не совпадает с номером версии Domination АВТО Сервер. Настройте параметры подключения к базе данных или переустановите базу данных, запустив \"SQL\\SQLSetup.exe\" c установочного диска. Выполнить настройку подключения сейчас?";
                     break;
-                case DBRequester.DatabaseStatus.Damaged:
+                case DBRequester.DatabaseStatus.DamagedDB:
                     message = "База данных была повреждена. Переустановите базу данных, запустив \"SQL\\SQLSetup.exe\" c установочного диска.";
                     break;
-                case DBRequester.DatabaseStatus.NoConnection:
+                case DBRequester.DatabaseStatus.NoLink:
                     if (App.ApplicationType == AppFramework.ApplicationType.Demo)
                         message = "Нет связи с сервером базы данных, работа программы невозможна.\n\nЕсли база данных была установлена в демонстрационной версии, перезагрузите компьютер или переустановите базу данных.\n\nЕсли база данных была установлена в полной версии, убедитесь, что ключ защиты HASP установлен.";
                     else 
                         message = "Нет связи с сервером базы данных, работа сервера распознавания невозможна. Возможно, база данных установлена в демонстрационном режиме.\n\nЕсли база данных была установлена в полной версии, то запустите DominationAuto - Config, задайте порт сервера базы данных и перезагрузите компьютер.\r\n\r\nЕсли ошибка не устранена или база данных была установлена в демонстрационной версии, переустановите базу данных, запустив \"SQL\\SQLSetup.exe\" с установочного диска.";
                     break;
-                case DBRequester.DatabaseStatus.Ok:
+                case DBRequester.DatabaseStatus.OK:
                     message = null;
                     break;
                 default:
@@ -138,7 +138,7 @@ namespace Alrelin.Auto.Controls
                 // Only a version mismatch offers to open the settings tool (which is asked to
                 // start recognition afterwards); every other status just shows the message as an
                 // error, and startup always stops.
-                if (st == DBRequester.DatabaseStatus.BadVersion && MessageBox.Show(
+                if (st == DBRequester.DatabaseStatus.WrongVersion && MessageBox.Show(
                           message, App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                 {
                     StartConfig(true);
@@ -410,13 +410,13 @@ namespace Alrelin.Auto.Controls
             string message = null;
             switch (_imageServer.StartSDKServer())
             {
-                case SDKServerStartErrorCode.NotCorrectIP:
+                case SDKServerStartErrorCode.WrongIp:
                     message = "Не правильно задан IP адрес";
                     break;
-                case SDKServerStartErrorCode.NotCorrectPort:
+                case SDKServerStartErrorCode.WrongPort:
                     message = "Не правильно задан порт";
                     break;
-                case SDKServerStartErrorCode.InnerProblem:
+                case SDKServerStartErrorCode.CannotStart:
                     message = "Возможно, указанный порт занят или IP адрес не доступен.";
                     break;
             }

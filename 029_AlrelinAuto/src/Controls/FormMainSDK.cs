@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Forms;
 
-using Alrelin.BL.Configuration;
 using Alrelin.AppFramework;
 using Alrelin.DominationWrapper;
-using Alrelin.AppException;
 using Mirivio.Extentions.Configuration;
 
 using Alrelin.BL.BD;
@@ -13,8 +11,6 @@ using Alrelin.BL;
 using Alrelin.Auto.Controls.OptionControls;
 using Alrelin.Auto.Controls.Lists;
 using Alrelin.Auto.Core;
-using Alrelin.AppFramework.Control.Instruments;
-using Alrelin.Logs;
 using Alrelin.BL.Net.SDK;
 
 namespace Alrelin.Auto.Controls

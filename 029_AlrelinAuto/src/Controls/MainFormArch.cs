@@ -4,18 +4,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using Alrelin.BL;
 using Alrelin.BL.BaseControls;
-using Alrelin.BL.BaseControls.Archive;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Channels;
-using Alrelin.BL.BD.Map;
-using Alrelin.BL.BD.Objects;
-using Alrelin.BL.BD.Report;
-using Alrelin.BL.Exchange;
 using Alrelin.Common;
-using Alrelin.AppFramework.Sound;
 using Alrelin.DominationWrapper;
-using Alrelin.Extentions.Logging;
-using Alrelin.BL.BD.Extentions;
 using Alrelin.AppFramework.Installation;
 using Alrelin.Auto.Controls.Archive;
 
@@ -60,7 +52,7 @@ namespace Alrelin.Auto.Controls
 
       base.ButtonsVisible = false;
 
-      Text = Alrelin.App.Name;
+      Text = Alrelin.AppFramework.App.Name;
       _onStop = false;
     }
 
@@ -218,7 +210,7 @@ namespace Alrelin.Auto.Controls
       {
         if (System.Windows.Forms.DialogResult.Yes != MessageBox.Show(
         "Есть события, требующие ручного редактирования, все равно завершить работу программы?",
-        Alrelin.App.Name,
+        Alrelin.AppFramework.App.Name,
         MessageBoxButtons.YesNo,
         MessageBoxIcon.Warning))
           return;
@@ -246,7 +238,7 @@ namespace Alrelin.Auto.Controls
               DialogResult res =
                 MessageBox.Show(
                   "Есть события, требующие ручного редактирования. Каналы, на которых есть данные события, обозначены желтой мигающей рамкой, для перехода к редактированию неоходимо произвести на соответствующей ячейке двойной щелчек.\r\n\r\nВы переходите в режим выбора каналов. Оставить события, нуждающиеся в редактировании, в памяти?\r\nНажмите \"Да\", если вы планируете редактировать эти события позднее в текущей сессии.\r\nНажмите \"Нет\", чтобы снять пометку с события \"Нуждающееся в редактировании\"\r\nНажмите \"Отмена\", чтобы остаться в режиме ручного редактирования.",
-                    Alrelin.App.Name,
+                    Alrelin.AppFramework.App.Name,
                     MessageBoxButtons.YesNoCancel,
                     MessageBoxIcon.Warning);
               switch (res)
@@ -264,7 +256,7 @@ namespace Alrelin.Auto.Controls
                       string.Format(
                         "Занести эти события в базу данных как \"Нуждающиеся в редактировании\"? Редактирование будет доступно в программе \"{0}\".",
                         "Domination АВТО Сервер"),
-                      Alrelin.App.Name,
+                      Alrelin.AppFramework.App.Name,
                       MessageBoxButtons.YesNo,
                       MessageBoxIcon.Warning))
                     AlertDispather.Instance.ClearDatabase();
@@ -294,7 +286,7 @@ namespace Alrelin.Auto.Controls
             // Equal times are rejected too, since an empty range has nothing to play.
             if (startvideo >= stopVideo)
             {
-              MessageBox.Show("Начальное время должно быть меньше конечного", Alrelin.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
+              MessageBox.Show("Начальное время должно быть меньше конечного", Alrelin.AppFramework.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
               return;
             }
 
@@ -303,18 +295,18 @@ namespace Alrelin.Auto.Controls
               int playMode;
               if (MessageBox.Show(
                 "Работать в автоматическом режиме?\r\n\r\nДа - программа с максимальной скоростью обрабатывает архив\r\nНет - каждый новый автомобиль корректируется вручную",
-                Alrelin.App.Name,
+                Alrelin.AppFramework.App.Name,
                 MessageBoxButtons.YesNo,
                 MessageBoxIcon.Warning) == DialogResult.Yes)
               {
                 if (MessageBox.Show(
                   "Запоминать проехавшие автомобили для возможности последующего ручного редактирования?",
-                  Alrelin.App.Name,
+                  Alrelin.AppFramework.App.Name,
                   MessageBoxButtons.YesNo,
                   MessageBoxIcon.Warning) == DialogResult.Yes)
-                    AlertDispather.Instance.SetUpAllStatuses(CorrectionStatus.NeedEditing);
+                    AlertDispather.Instance.SetUpAllStatuses(CorrectionStatus.MissingsAlertOnly);
                 else
-                    AlertDispather.Instance.SetUpAllStatuses(CorrectionStatus.None);
+                    AlertDispather.Instance.SetUpAllStatuses(CorrectionStatus.Disallow);
 
                 // Automatic mode takes the buffering time from server options; manual mode keeps
                 // the current value and falls back to 20 only when it is zero.
@@ -328,7 +320,7 @@ namespace Alrelin.Auto.Controls
                   if (Alrelin.BL.BD.DBCarDispatcher.BufferizationTime == 0)
                       Alrelin.BL.BD.DBCarDispatcher.BufferizationTime = 20;
 
-                AlertDispather.Instance.SetUpAllStatuses(CorrectionStatus.Corrected); playMode = 1;
+                AlertDispather.Instance.SetUpAllStatuses(CorrectionStatus.Realtime); playMode = 1;
               }
               AlertDispather.Instance.SilentMode = true;
               AlertDispather.Instance.BeginStatisticsCounting();
@@ -371,7 +363,7 @@ namespace Alrelin.Auto.Controls
                 MessageBox.Show(string.Format(
                   "Распознавание окончено. {0}\r\nЕсть события, требующие ручного редактирования. События обозначены желтой мигающей рамкой, вы можете перейти к их редактированию с помощью двойного щелчка на соответствующей ячейке.",
                   s),
-                  Alrelin.App.Name,
+                  Alrelin.AppFramework.App.Name,
                   MessageBoxButtons.OK,
                   MessageBoxIcon.Information);
               }
@@ -379,7 +371,7 @@ namespace Alrelin.Auto.Controls
               {
                 MessageBox.Show(
                   string.Format("Анализ архива завершен. {0}\r\nСобытий, нуждающихся в ручном редактировании, нет.", s),
-                  Alrelin.App.Name,
+                  Alrelin.AppFramework.App.Name,
                   MessageBoxButtons.OK,
                   MessageBoxIcon.Information);
 
@@ -400,7 +392,7 @@ namespace Alrelin.Auto.Controls
     {
       // Alerts count only when a correction status other than None was chosen at start, and only
       // for the currently chosen channels.
-      return (AlertDispather.Instance.GeneralStatus != CorrectionStatus.None && AlertDispather.Instance.AlertsExists(GetChoosenChannels()));
+      return (AlertDispather.Instance.GeneralStatus != CorrectionStatus.Disallow && AlertDispather.Instance.AlertsExists(GetChoosenChannels()));
     }
     private void _stControl_TimeFocused(DateTime time)
     {
@@ -465,7 +457,7 @@ namespace Alrelin.Auto.Controls
         {
           MessageBox.Show(
             string.Format("Анализ остановлен, т.к. связь с одним или несколькими серверами прервалась.\r\n\r\nПри необходимости дальнейшего анализа, убедитесь, что сервера подключены и заново запустите анализ."),
-            Alrelin.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            Alrelin.AppFramework.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
           // After a lost connection the start of the range moves to the time reached, so
           // restarting analysis continues from there instead of repeating processed video.
           _stControl.StartTime = time;

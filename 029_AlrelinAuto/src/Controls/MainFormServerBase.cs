@@ -4,14 +4,10 @@ using System.Net.Sockets;
 
 using System.Linq;
 
-using AppComponents.ExecutableCode;
-using Alrelin.Auto.Controls.Configuration;
 
 using Alrelin.Auto.Core;
-using Alrelin.Auto.Control;
 
 using Alrelin.AppFramework;
-using Alrelin.AppFramework.Images;
 using Alrelin.DominationWrapper;
 
 using Alrelin.BL.BaseControls;
@@ -20,15 +16,10 @@ using Alrelin.Auto.Controls.OptionControls;
 using Alrelin.BL;
 using Alrelin.Auto.Controls.Lists;
 
-using Alrelin.BL.Net.Protocol;
 
-using Alrelin.AppFramework.Design;
-using Alrelin.Logs;
 using System.Drawing;
 using Alrelin.Common.Core;
 using Alrelin.Auto.Controls;
-using Alrelin.AppFramework.Control.Instruments;
-using Alrelin.BL.Services;
 
 namespace Alrelin.Auto.Controls
 {
@@ -175,7 +166,7 @@ namespace Alrelin.Auto.Controls
             // A user without the exit right must pass the Exit authorisation dialog; if it is
             // cancelled, the program keeps running.
             if (!AuthUserHelper.Instance.UserRights.AllowExit)
-                if (!ShowAuthDialog(AuthorisationMode.Exit))
+                if (!ShowAuthDialog(AuthorisationMode.AllowExit))
                     return;
 
             CloseMainForm(false);
@@ -189,7 +180,7 @@ namespace Alrelin.Auto.Controls
             // Showing the form again needs either the hide right or a passed HideToTray
             // authorisation.
             if (!AuthUserHelper.Instance.UserRights.AllowHide)
-                if (!ShowAuthDialog(AuthorisationMode.HideToTray))
+                if (!ShowAuthDialog(AuthorisationMode.AllowHide))
                     return;
 
             this.Show();
@@ -242,11 +233,11 @@ namespace Alrelin.Auto.Controls
                             _reqFilter = new RequestFilter();
 
                         if (mode == Mode.outOfParking)
-                            _reqFilter.filterType = RequestFilter.FilterType.uncontrolled;
+                            _reqFilter.filterType = RequestFilter.FilterType.RequestedCarsOutParking;
                         else if(mode == Mode.cutParking)
-                            _reqFilter.filterType = RequestFilter.FilterType.controled;
-                        else if(_reqFilter.filterType == RequestFilter.FilterType.controled || _reqFilter.filterType == RequestFilter.FilterType.uncontrolled)
-                            _reqFilter.filterType = RequestFilter.FilterType.plateNumber;
+                            _reqFilter.filterType = RequestFilter.FilterType.Parking;
+                        else if(_reqFilter.filterType == RequestFilter.FilterType.Parking || _reqFilter.filterType == RequestFilter.FilterType.RequestedCarsOutParking)
+                            _reqFilter.filterType = RequestFilter.FilterType.CarByMask;
 
                             
 
@@ -267,7 +258,7 @@ namespace Alrelin.Auto.Controls
                                 if (reqFilter.Correct)
                                 {
                                     _reqFilter = reqFilter;
-                                    if(_reqFilter.filterType == RequestFilter.FilterType.uncontrolled)
+                                    if(_reqFilter.filterType == RequestFilter.FilterType.RequestedCarsOutParking)
                                         using (OutOfParkingForm requestReport = new OutOfParkingForm(reqFilter))
                                             requestReport.ShowDialog(this);
 
@@ -331,7 +322,7 @@ namespace Alrelin.Auto.Controls
             {
                 if (StartSDKServer())
                     MessageBox.Show(this, "SDK сервер успешно запущен.",
-                        Alrelin.App.Name, 
+                        Alrelin.AppFramework.App.Name, 
                         MessageBoxButtons.OK, 
                         MessageBoxIcon.Information);
             }
@@ -339,7 +330,7 @@ namespace Alrelin.Auto.Controls
             {
                 StopSDKServer();
                 MessageBox.Show(this, "SDK сервер остановлен.",
-                        Alrelin.App.Name,
+                        Alrelin.AppFramework.App.Name,
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Information);
             }
@@ -354,7 +345,7 @@ namespace Alrelin.Auto.Controls
                         StopSDKServer();
                         if (StartSDKServer())
                             MessageBox.Show(this, "SDK сервер успешно перезапущен.",
-                                Alrelin.App.Name,
+                                Alrelin.AppFramework.App.Name,
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Information);
                     }

@@ -168,15 +168,15 @@ namespace Alrelin.Auto.Controls
                     // else.
                     switch (info.access)
                     {
-                        case Access.NoAccess:
+                        case Access.ИгнорироватьАвтомобиль:
                             {
                                 pictureBox.Image = _icons[0];
                             }; break;
-                        case Access.AccessForbidden:
+                        case Access.ДоступЗапрещен:
                             {
                                 pictureBox.Image = _icons[1];
                             }; break;
-                        case Access.AccessAccepted:
+                        case Access.ДоступРазрешен:
                             {
                                 pictureBox.Image = _icons[2];
                             }; break;
@@ -390,7 +390,7 @@ namespace Alrelin.Auto.Controls
                     && DateTime.Now > _lastUpdateTimeNormal + SilentTimeSpan )
                 {
                     UpdateInfo(new CarInfo(_unnCarNo, _unnCarMessage, DBCache.DefaultPolicyDscr.GroupСolor,
-                        result.frameTime, Access.Unknown,
+                        result.frameTime, Access.Неизвестно,
                         deleteTime, nowTime));
                     ClearCarNo(deleteTime);
 

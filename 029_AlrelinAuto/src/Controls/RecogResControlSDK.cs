@@ -2,25 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Alrelin.BL.Core;
 using Alrelin.Common.Video;
-using Alrelin.BL.Contracts;
 using Alrelin.BL.BaseControls;
 using Alrelin.Common.Core;
 using System.Data.OleDb;
 using Alrelin.BL;
-using Alrelin.BL.Interfaces;
-using Alrelin.BL.DAO;
 using System.Xml.XPath;
-using Alrelin.Extentions.Log;
 
-using Alrelin.Common.TimeLed;
-using Alrelin.BL.TimeLed;
-using Alrelin.Recog.Core.Forms;
-using Alrelin.Recog.Core;
-using Alrelin.BL.Video;
-using Alrelin.Recog.Core.CameraControls;
-using Alrelin.Extentions.Drawing.Display;
 
 namespace Alrelin.Auto.Controls
 {

@@ -1,10 +1,9 @@
 namespace Alrelin.Auto.Controls
 {
+    using VideoPanelType = Alrelin.Common.Video.VideoPanelType;
     using System;
     using Alrelin.AppFramework;    
     using System.Windows.Forms;
-    using Alrelin.Controls;
-    using Alrelin.BL.Models;
     using Alrelin.Extentions.Loging;
     
     using Alrelin.Common;
@@ -12,17 +11,11 @@ namespace Alrelin.Auto.Controls
     using Alrelin.Common.Controls;
     using Alrelin.Auto.MyVideo;
     using Alrelin.BL.BD;
-    using Alrelin.Common.Recognizer;
     using Alrelin.Common.Video;
-    using Mirivio.Auto.Common;
-    using Mirivio.Auto.Common.RecognizerStatus;
-    using Alrelin.Control;
     using Mirivio.Extentions.Configuration;
     using Mirivio.Extentions.Configuration.Implimentation;
-    using Alrelin.Auto.Base;
     using Alrelin.Auto.Core;
     
-    using Mirivio.Base.Logging;
     using Alrelin.DominationWrapper;
     using System.Windows.Forms.Design;
     using Domination;

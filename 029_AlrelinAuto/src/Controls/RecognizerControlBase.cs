@@ -3,16 +3,17 @@ using System.Drawing;
 using System.Windows.Forms;
 using Alrelin.AppFramework;
 using Alrelin.Auto.Core;
-using Alrelin.Auto.Core.Library;
+using static Alrelin.Auto.Core.Library;
 using Alrelin.Auto.MyVideo;
 using Alrelin.Common;
-using Alrelin.Common.Auto;
 using Alrelin.Common.Video;
 using Alrelin.DominationWrapper;
 using Alrelin.BL.BD.Requests;
 using Mirivio.Extentions.Configuration.Implimentation;
 using Alrelin.Extentions.Loging;
 using Domination;
+
+using VideoPanelType = Alrelin.Common.Video.VideoPanelType;
 
 namespace Alrelin.Auto.Controls {
     public abstract partial class RecognizerControlBase : UserControl, IRecognizerControl {

@@ -1,5 +1,6 @@
 namespace Alrelin.Auto.Controls
 {
+    using VideoPanelType = Alrelin.Common.Video.VideoPanelType;
     using System.Windows.Forms;
     using global::Alrelin.DominationWrapper;
     using Mirivio.Extentions.Configuration;

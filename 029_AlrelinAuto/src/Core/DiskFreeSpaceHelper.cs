@@ -1,7 +1,8 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Alrelin.AppFramework.WinApi;
+using Alrelin.AppFramework;
+using Memory = Alrelin.BL.WinApi.Memory;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.Auto.Controls;
@@ -40,7 +41,7 @@ namespace Alrelin.Auto.Core
 
         switch (Memory.GetDirStatus(imagePath, StoreImagesDispatcher.WarningImageFolderSize, StoreImagesDispatcher.CriticalImageFolderSize))
         {
-          case Memory.DirSpaceStatus.Ok:
+          case Memory.DirSpaceStatus.Normal:
             {
               break;
             }

@@ -152,7 +152,7 @@ namespace Alrelin.Auto.MyVideo
         desc.channelName = cnt.ChannelName;
         desc.time = DateTime.Now;
         desc.timeOnLocalComputer = DateTime.Now;
-        desc.access = BL.BD.Access.OK_Permissive;
+        desc.access = BL.BD.Access.ДоступРазрешен;
         GroupDescription groupDescription = RegCarsRequester.GetDescription(desc.carNo);
         desc.carInfo = groupDescription.Information;
         desc.groupDescription = groupDescription;
@@ -185,7 +185,7 @@ namespace Alrelin.Auto.MyVideo
         desc.channelIndex = _e.ChannelIndex;
         desc.time = DateTime.Now;
         desc.timeOnLocalComputer = DateTime.Now;
-        desc.access = BL.BD.Access.OK_Permissive;
+        desc.access = BL.BD.Access.ДоступРазрешен;
         desc.channelName = _e.ChannelName;
         GroupDescription groupDescription = RegCarsRequester.GetDescription(desc.carNo);
         desc.carInfo = groupDescription.Information;

@@ -232,14 +232,14 @@ namespace Alrelin.Auto.Controls.Archive
                         // so the user is only warned and nothing is raised.
                         if (tk < minDate)
                         {
-                            MessageBox.Show(this, string.Format(STR_MASK_MESSAGE1, minDate, "Domination АВТО Сервер"), Alrelin.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            MessageBox.Show(this, string.Format(STR_MASK_MESSAGE1, minDate, "Domination АВТО Сервер"), Alrelin.AppFramework.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             return;
                         }
                         else
                         {
                             // If only the start is too early, the user may move it to the limit.
                             // Any answer but Yes aborts without raising ExportEvent.
-                            DialogResult result = MessageBox.Show(this, string.Format(STR_MASK_MESSAGE2, minDate, "Domination АВТО Сервер"), Alrelin.App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
+                            DialogResult result = MessageBox.Show(this, string.Format(STR_MASK_MESSAGE2, minDate, "Domination АВТО Сервер"), Alrelin.AppFramework.App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                             if (result != DialogResult.Yes)
                                 return;
                             T0.SetTime(minDate);

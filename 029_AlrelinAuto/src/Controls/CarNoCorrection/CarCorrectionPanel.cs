@@ -7,6 +7,7 @@ using Alrelin.BL.BD;
 using Alrelin.BL.BD.AutoOwners;
 using Alrelin.BL.BD.Requests;
 using System;
+using Alrelin.BL.WinApi;
 using System.Windows.Forms;
 
 namespace Alrelin.Auto.Controls.CarNoCorrection {

@@ -397,7 +397,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
             labelTime.Text = string.Format("{0:D} {0:T}", dsc.time);
 
             //Если программа работает в демоверсии, то показываем в качестве опознанных (зеленым) даже не подтвержденных авто.
-            _controlCorrection.AcceptMode = Alrelin.App.ApplicationType == AppFramework.ApplicationType.Demo && dsc.groupDescription != null && dsc.groupDescription.Registed;
+            _controlCorrection.AcceptMode = Alrelin.AppFramework.App.ApplicationType == AppFramework.ApplicationType.Demo && dsc.groupDescription != null && dsc.groupDescription.Registed;
 
             this.Text = _controlCorrection.AcceptMode ? _demoText : _normalText;
 
@@ -536,7 +536,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
 
                 MessageBox.Show(null,
                     "Запрашиваемое событие c id = " + carTag + " уже было удалено из базы данных.",
-                    Alrelin.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    Alrelin.AppFramework.App.Name, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                 AlertDispather.Instance.RemoveCarFromList(carTag);
             }

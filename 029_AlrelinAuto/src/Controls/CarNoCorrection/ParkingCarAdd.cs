@@ -259,7 +259,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
 
             if (!BL.BD.CarDescription.IsNumberCorrect(carNo))
             {
-                MessageBox.Show("Автомобильный номер указан неверно", Alrelin.App.Name,
+                MessageBox.Show("Автомобильный номер указан неверно", Alrelin.AppFramework.App.Name,
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
@@ -269,7 +269,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
             // false from it means the number is already listed.
             if (_oldCarNo != carNo && !_Callback(carNo.ToLower()))
             {
-                MessageBox.Show("Указанный номер уже находится в списке", Alrelin.App.Name,
+                MessageBox.Show("Указанный номер уже находится в списке", Alrelin.AppFramework.App.Name,
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
@@ -277,7 +277,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
             // The time check runs only when adding, because the edit form disables the time panel.
             if (panel1.Enabled && _control.GetTime() > DateTime.Now)
             {
-                MessageBox.Show("Указанный момент времени еще не наступил", Alrelin.App.Name,
+                MessageBox.Show("Указанный момент времени еще не наступил", Alrelin.AppFramework.App.Name,
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
@@ -290,7 +290,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
             get
             {
                 return new BL.BD.Requests.ParkingRequester.CarInfo(0, 0, GetCarno(), _control.GetTime(),
-                    comboBoxChannels.SelectedIndex, 0, BL.BD.Access.All); 
+                    comboBoxChannels.SelectedIndex, 0, BL.BD.Access.ДоступРазрешен); 
             }
         }
 
@@ -304,7 +304,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
             // The key is upper-cased before the check, so lower-case letters are accepted too.
             if (!BL.BaseControls.TextBoxCarChecker.CheckSymbol(char.ToUpper(e.KeyChar)))
             {
-                AppFramework.WinApi.Beeper.Beep();
+                Alrelin.BL.WinApi.Beeper.Beep();
                 e.Handled = true;
             }
         }
@@ -320,7 +320,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
                     return;
                 }
 
-                AppFramework.WinApi.Beeper.Beep();
+                Alrelin.BL.WinApi.Beeper.Beep();
                 e.Handled = true;
             }
         }
@@ -362,7 +362,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
                         textBoxRegion.Focus();
                         textBoxRegion.SelectAll();
                     }
-                    AppFramework.WinApi.Beeper.Beep();
+                    Alrelin.BL.WinApi.Beeper.Beep();
                 }
             }
             else if (k == Keys.Right)
@@ -388,7 +388,7 @@ namespace Alrelin.Auto.Controls.CarNoCorrection
                         textBoxCarNo.Focus();
                         textBoxCarNo.SelectAll();
                     }
-                    AppFramework.WinApi.Beeper.Beep();
+                    Alrelin.BL.WinApi.Beeper.Beep();
                 }
             }
             else if (k == Keys.Left)

@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using ListViewEx;
 using Alrelin.BL.BaseControls.ListViews;
+using Alrelin.AppFramework;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.AutoOwners;
 using Alrelin.BL.BD.Requests;
@@ -285,7 +286,7 @@ namespace Alrelin.Auto.Controls.Lists {
                 // rows added by hand.
                 _autoOwners[i].Id = listView.OwnerIdCurrentIndex;
 	        }
-            listView.Items.AddRange(_autoOwners);
+            listView.Items.AddRange((ICollection)_autoOwners);
         }
 
 		/// <summary>

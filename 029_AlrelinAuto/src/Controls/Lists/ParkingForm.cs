@@ -387,15 +387,15 @@ namespace Alrelin.Auto.Controls.Lists
 				string mess = null;
 				// A row's status is carried only by its background colour, so these checks depend
 				// on ColorsRequester returning the same colours that were used to paint the row.
-				if (item.BackColor == ColorsRequester.GetColor(ColorEnum.NotExists))
+				if (item.BackColor == ColorsRequester.GetColor(ColorEnum.StandartColor))
 				{
 					mess = "Автомобиль не зарегистрирован";
 				}
-				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.InCorrect))
+				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.UncorrectCarColor))
 				{
 					mess = "Номер не корректен";
 				}
-				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.ByHand))
+				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.UserAddColor))
 				{
 					// A zero driveway event id marks a row added by hand, as written by
 					// menuItemAdd_Click. A nonzero id means the number was corrected.
@@ -410,7 +410,7 @@ namespace Alrelin.Auto.Controls.Lists
 						mess = "Время корректировки номера" + "\n" + item.SubItems[indexCorrectionTime].Text;
 					}
 				}
-				else if(item.BackColor == ColorsRequester.GetColor(ColorEnum.Deleted))
+				else if(item.BackColor == ColorsRequester.GetColor(ColorEnum.DeletedCarColor))
 				{
 					mess = "Событие удалено" + "\n" + "из базы данных";
 				}
@@ -543,11 +543,11 @@ namespace Alrelin.Auto.Controls.Lists
 
 					if (CarOwnersRequester.IsCarNoExists(newCarInfo.carNo))
 					{
-						newItem.BackColor = ColorsRequester.GetColor(ColorEnum.IsExistsEdit);
+						newItem.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor);
 					}
 					else
 					{
-						newItem.BackColor = ColorsRequester.GetColor(ColorEnum.ByHand);
+						newItem.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddColor);
 					}
 
 					this.listView.Items.Add(newItem);
@@ -573,7 +573,7 @@ namespace Alrelin.Auto.Controls.Lists
 					string carNo = item.Text;
 
 					if(MessageBox.Show(string.Format("Удалить автомобиль {0}?", carNo),
-										Alrelin.App.Name, 
+										Alrelin.AppFramework.App.Name, 
 										MessageBoxButtons.YesNo,
 										MessageBoxIcon.Warning) == DialogResult.Yes)
 					{
@@ -586,7 +586,7 @@ namespace Alrelin.Auto.Controls.Lists
 
 				default:
 					if(MessageBox.Show("Удалить выделенные автомобили из списка парковки?",
-										Alrelin.App.Name, 
+										Alrelin.AppFramework.App.Name, 
 										MessageBoxButtons.YesNo,
 										MessageBoxIcon.Warning) == DialogResult.Yes)
 					{
@@ -595,7 +595,7 @@ namespace Alrelin.Auto.Controls.Lists
 						if(listView.SelectedItems.Count>100)
 						{
 							MessageBox.Show(@"Удаление большого числа записей из базы данных может занять несколько минут, в течении которых программа может не отвечать на запросы. Пожалуйста, дождитесь окончания операции.",
-											Alrelin.App.Name, 
+											Alrelin.AppFramework.App.Name, 
 											MessageBoxButtons.OK,
 											MessageBoxIcon.Information);
 						}
@@ -641,7 +641,7 @@ namespace Alrelin.Auto.Controls.Lists
 						if(DialogResult.OK == MessageBox.Show(sender, 
 															   string.Format("Автомобиль уже присутствует в списке с более поздним временем въезда {0}.\r\nУдалить текущую редактируемую запись?", 
                                                                existsItemDateTime),
-																Alrelin.App.Name, 
+																Alrelin.AppFramework.App.Name, 
 															   MessageBoxButtons.OKCancel,
 															   MessageBoxIcon.Warning))
 						{
@@ -662,7 +662,7 @@ namespace Alrelin.Auto.Controls.Lists
 						if(DialogResult.OK == MessageBox.Show(sender,
 															  string.Format("Уже существующая запись с более ранним временем въезда {0} будет удалена.\r\n", 
                                                               existsItemDateTime),
-															  Alrelin.App.Name, 
+															  Alrelin.AppFramework.App.Name, 
 															  MessageBoxButtons.OKCancel,
 															  MessageBoxIcon.Warning))
 						{
@@ -724,11 +724,11 @@ namespace Alrelin.Auto.Controls.Lists
 					{
 						if(CarOwnersRequester.IsCarNoExists(correctCarNo))
 						{
-							item.BackColor = ColorsRequester.GetColor(ColorEnum.IsExistsEdit);
+							item.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor);
 						}
 						else
 						{
-							item.BackColor = ColorsRequester.GetColor(ColorEnum.ByHand);
+							item.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddColor);
 						}
 
 						item.Text = correctCarNo;
@@ -978,13 +978,13 @@ namespace Alrelin.Auto.Controls.Lists
 				{
 					// Registration turns NotExists rows into AutomRegDbNotSave and ByHand rows
 					// into IsExistsEdit. Other colours stay as they are.
-					if (selItem.BackColor == ColorsRequester.GetColor(ColorEnum.NotExists))
+					if (selItem.BackColor == ColorsRequester.GetColor(ColorEnum.StandartColor))
 					{
-						selItem.BackColor = ColorsRequester.GetColor(ColorEnum.AutomRegDbNotSave);
+						selItem.BackColor = ColorsRequester.GetColor(ColorEnum.RegCarColor);
 					}
-					else if (selItem.BackColor == ColorsRequester.GetColor(ColorEnum.ByHand))
+					else if (selItem.BackColor == ColorsRequester.GetColor(ColorEnum.UserAddColor))
 					{
-						selItem.BackColor = ColorsRequester.GetColor(ColorEnum.IsExistsEdit);
+						selItem.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor);
 					}
 					_carnoReg.SetDescription(RegCarsRequester.GetCarDescriptionEx(carNo));
 				}

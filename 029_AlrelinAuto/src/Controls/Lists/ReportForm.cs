@@ -1,4 +1,6 @@
 using System;
+using Alrelin.BL.BD.Colors;
+using Alrelin.AppFramework;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -183,7 +185,7 @@ namespace Alrelin.Auto.Controls.Lists
 				if (carNoIndex == -1)
 				{
 					items[i] = new ListViewItem("неопознан"); // Если автомобиль не распознан, то вместо номера пишем "неопознан"
-					items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.Unknown);
+					items[i].BackColor = ColorsRequester.GetColor(ColorEnum.UnknownCarColor);
 				}
 				else
 				{	
@@ -194,41 +196,41 @@ namespace Alrelin.Auto.Controls.Lists
 					string ct = t.Rows[i][correctiontimeIndex].ToString();
 					if (CarDescription.IsNumberUnknown(cNo))
 					{
-						items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.Unknown);
+						items[i].BackColor = ColorsRequester.GetColor(ColorEnum.UnknownCarColor);
 					}
 					else if(!CarDescription.IsNumberCorrect(cNo))
 					{
-						items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.Incorrect);
+						items[i].BackColor = ColorsRequester.GetColor(ColorEnum.UncorrectCarColor);
 					}
 					else if ((ulong)t.Rows[i][detectionIdIndex] == 0)
 					{
 						if ((bool)t.Rows[i][direcionIndex])
 						{
-							items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.CorrectedEnter);
+							items[i].BackColor = ColorsRequester.GetColor(ColorEnum.UserAddColor);
 						}
 						else
 						{
-							items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.CorrectedExit);
+							items[i].BackColor = ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor);
 						}
 					}
 					else if (((int)t.Rows[i][plateTypeIndex] == 1) || (!String.IsNullOrEmpty(ct)))
 					{
 						if ((bool)t.Rows[i][direcionIndex])
 						{
-							items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.CorrectedEnter);
+							items[i].BackColor = ColorsRequester.GetColor(ColorEnum.UserAddColor);
 						}
 						else
 						{
-							items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.CorrectedExit);
+							items[i].BackColor = ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor);
 						}
 					}
 					else  if ((bool)t.Rows[i][direcionIndex])
 					{
-						items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.Enter);
+						items[i].BackColor = ColorsRequester.GetColor(ColorEnum.StandartColor);
 					}
 					else
 					{
-						items[i].BackColor = ColorsRequester.GetColor(Colors.ColorEnum.Exit);
+						items[i].BackColor = ColorsRequester.GetColor(ColorEnum.RegCarColor);
 					}
 					
 				}
@@ -659,22 +661,22 @@ namespace Alrelin.Auto.Controls.Lists
 				string message = null;
 				// The message is chosen by comparing the row colour with the configured colours.
 				// If two states share a colour, the first matching branch wins.
-				if (item.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.Exit))
+				if (item.BackColor == ColorsRequester.GetColor(ColorEnum.RegCarColor))
 				{
 					message = "Автомобиль не зарегистрирован";
 				}
 
-				else if (item.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.Incorrect))
+				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.UncorrectCarColor))
 				{
 					message = "Номер не корректен";
 				}
 
-				else if (item.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.Unknown))
+				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.UnknownCarColor))
 				{
 					message = "Автомобиль не опознан";
 				}
 
-				else if (item.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.CorrectedExit))
+				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor))
 				{
 					string ct = item.SubItems[indexCorrectionTime].Text;
 					if (!String.IsNullOrEmpty(ct))
@@ -695,7 +697,7 @@ namespace Alrelin.Auto.Controls.Lists
 						message = "Номер был подтвержден оператором";
 					}
 				}
-				else if (item.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.Deleted))
+				else if (item.BackColor == ColorsRequester.GetColor(ColorEnum.DeletedCarColor))
 				{
 					message = "Событие удалено\nиз базы данных";
 				}
@@ -821,11 +823,11 @@ namespace Alrelin.Auto.Controls.Lists
 					// Цвет зависит от того, зарегистрирован ли новый номер
 						if (CarOwnersRequester.IsCarNoExists(newCarNo))
 						{
-							i.BackColor = ColorsRequester.GetColor(Colors.ColorEnum.CorrectedEnter);
+							i.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddColor);
 						}
 						else
 						{
-							i.BackColor = ColorsRequester.GetColor(Colors.ColorEnum.CorrectedExit);
+							i.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor);
 						}
 					}
 				
@@ -967,8 +969,8 @@ namespace Alrelin.Auto.Controls.Lists
 			carNo = item.SubItems[0].Text;
 
 			// Определяем, нужно ли после регистрации оставить цвет корректировки
-			bool leaveClor = (item.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.CorrectedEnter)) 
-				|| (item.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.CorrectedExit));
+			bool leaveClor = (item.BackColor == ColorsRequester.GetColor(ColorEnum.UserAddColor)) 
+				|| (item.BackColor == ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor));
 
 			// Получаем карточку владельца
 			AutoOwner owner = RegCarsRequester.GetCarDescriptionEx(carNo);
@@ -995,8 +997,8 @@ namespace Alrelin.Auto.Controls.Lists
 			{
 				if (DialogResult.OK == f.ShowDialog())
 				{
-					item.BackColor = (leaveClor ? ColorsRequester.GetColor(Colors.ColorEnum.CorrectedEnter) 
-						: ColorsRequester.GetColor(Colors.ColorEnum.Enter));
+					item.BackColor = (leaveClor ? ColorsRequester.GetColor(ColorEnum.UserAddColor) 
+						: ColorsRequester.GetColor(ColorEnum.StandartColor));
 
 					// Выставляем регистрационные данные 
 					_carnoReg.SetDescription(RegCarsRequester.GetCarDescriptionEx(carNo));
@@ -1008,14 +1010,14 @@ namespace Alrelin.Auto.Controls.Lists
 			{
 				if ((i != item) && (i.SubItems[0].Text == carNo))
 				{
-					if (i.BackColor == ColorsRequester.GetColor(Colors.ColorEnum.CorrectedExit))
+					if (i.BackColor == ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor))
 					{
-						i.BackColor = ColorsRequester.GetColor(Colors.ColorEnum.CorrectedEnter);
+						i.BackColor = ColorsRequester.GetColor(ColorEnum.UserAddColor);
 					}
 
 					else
 					{
-						i.BackColor = ColorsRequester.GetColor(Colors.ColorEnum.Enter);
+						i.BackColor = ColorsRequester.GetColor(ColorEnum.StandartColor);
 					}
 				}
 			}

@@ -21,6 +21,7 @@ namespace Alrelin.Auto.Controls
         private readonly TextBox _carImage = new TextBox();
         private readonly TextBox _carNoImage = new TextBox();
         private readonly Button _send = new Button();
+        private readonly Label _channelLabel = new Label();
 
         public SDKChannelInterfaceControl(int channelIndex, bool mayConnectToDB)
         {
@@ -29,7 +30,8 @@ namespace Alrelin.Auto.Controls
             Size = new System.Drawing.Size(260, 190);
 
             int y = 8;
-            AddRow("Канал", new Label { Text = ChannelName }, ref y);
+            _channelLabel.Text = ChannelName;
+            AddRow("Канал", _channelLabel, ref y);
             AddRow("Номер", _carNo, ref y);
             _direction.DropDownStyle = ComboBoxStyle.DropDownList;
             _direction.Items.AddRange(new object[] { "неизвестно", "вверх", "вниз" });
@@ -76,6 +78,24 @@ namespace Alrelin.Auto.Controls
                     default: return 0;
                 }
             }
+        }
+
+        /// <summary>The cell showing this channel got the focus: the plate is typed next.</summary>
+        public void SetFocus()
+        {
+            _carNo.Focus();
+        }
+
+        public void ClearFocus()
+        {
+            HighliteLabel(false);
+        }
+
+        /// <summary>Marks the channel's name while its cell is chosen in configuration mode.</summary>
+        public void HighliteLabel(bool highlite)
+        {
+            _channelLabel.BackColor = highlite ? System.Drawing.SystemColors.Highlight : System.Drawing.SystemColors.Control;
+            _channelLabel.ForeColor = highlite ? System.Drawing.SystemColors.HighlightText : System.Drawing.SystemColors.ControlText;
         }
 
         private void OnGenerateMessage()
