@@ -1,3 +1,4 @@
+using IДиалогManager = CommonControls.Dialogs.IДиалогManager;
 using CommonControls.Interfaces;
 using commonUtils;
 using DominationAnalytics.View;

@@ -235,6 +235,17 @@ namespace DominationAnalytics.Report
 		private class DummyDecodersManager : IDecodersManager
 		{
 			public bool IgnoreClients { get; set; }
+			public bool UseTestDecoder { get; set; }
+			public bool SleepMode { get; set; }
+			public bool TestIgnoreClients { get; set; }
+			public bool IgnoreClientsAX { get; set; }
+			public bool UseOneMPEGDecoder { get; set; }
+			public bool UseMultuplieMPEGDecoder { set { } }
+			public int СкоростьПросмотраВПлеере { set { } }
+			public bool CheckStreamSpeed { get; set; }
+			// nothing is decoded: no decoder is chosen
+			public IDecoder ChoiseDecoder(IVideoClient videoClient, IPlayer player, EPacketType packetType, int индексИсточника) => null;
+			public void Dispose() { }
 
 			public event Action<IDecoder, IStreamClient, TDecodedBuffer> ImageDecoded
 			{

@@ -1,3 +1,4 @@
+using IDropTarget = GongSolutions.Wpf.DragDrop.IDropTarget;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
