@@ -524,6 +524,10 @@ namespace ВидеоКлиент.Imp
             }
             else if (параметр == "detector" || параметр == "preddetector")
             {
+                // the server's detector signal (TControlClient: "signal detector=N=zones" comes as
+                // this setting): a non-zero zone mask is the camera's alarm or motion
+                if (value != "0")
+                    OnДетектор(параметр == "detector" ? packetParser.EEventType.etAlarm : packetParser.EEventType.etMotion);
                 if (ОбновитьДетекторыВЯчейке != null) ОбновитьДетекторыВЯчейке(this);
             }
             else if (параметр == "protocol" || параметр == "ptz.address" || параметр == "ptz.ipptz")
