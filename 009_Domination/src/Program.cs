@@ -21,6 +21,15 @@ namespace Domination
 		/// </summary>
 		static readonly byte[] serializationBuf = { 192, 10, 16, 3, 1, 8, 6, 8, 11, 13, 10, 11, 0, 0, 0, 0 };
 
+		/// <summary>
+		/// The packet framing constants (magic, header sizes, largest packet) that packetConsts needs
+		/// before the first connection, the same block as TimeSync's Main hands over; without them
+		/// the client cannot frame the server's packets and never logs in.
+		/// </summary>
+		static readonly byte[] magicDataStream = {
+			0x56, 0x49, 0x50, 0x41, 0x4b, 0x53, 0x52, 0x55, 0x10, 0x00, 0x00, 0x00, 0x0c, 0x00, 0x00, 0x00,
+			0x00, 0x00, 0x08, 0x00, 0x00, 0x00, 0x10, 0x00, 0xc0, 0x00, 0x00, 0x00, 0x80, 0x00, 0x00, 0x00 };
+
 		[STAThread]
 		static void Main(string[] args)
 		{
@@ -34,6 +43,7 @@ namespace Domination
 			управляемаяФорма.CreateControl();
 
 			packetParser.ProtectedConsts.Deserialize(serializationBuf);
+			packetParser.packetConsts.Deserialize(magicDataStream);
 
 			клиентскаяФорма.start(null, null);
 			управляемаяФорма.Проект = клиентскаяФорма.рабочийПроект;
