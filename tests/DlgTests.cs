@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
@@ -241,6 +242,107 @@ namespace Tests
             var time = new TimeControl();
             Assert.Throws<ArgumentOutOfRangeException>(() => time.Value = TimeSpan.FromHours(25));
             Assert.Equal(TimeSpan.Zero, time.Value);
+        }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>The connected-clients dialog of a project server logged in to the video server stand-in.</summary>
+    [Collection("VideoServer")]
+    public class DlgServerTests
+    {
+        private class Журнал : vi.ILogSystem
+        {
+            public void log_добавитьСобытие(vi.Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        private class Клиенты : ВидеоКлиент.utils.Dialogs.ConnectedClients2Dialog
+        {
+            public Клиенты() : base(true) { }
+            public ListView Список { get { return listView; } }
+        }
+
+        /// <summary>A project server logged in to a video server stand-in of its own.</summary>
+        private static void НаСервере(Action<ВидеоКлиент.Imp.Сервер> проверка)
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var журнал = new Журнал();
+            var клиенты = new Connections.TTCPClientList(журнал, false);
+            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, new vi.MemoryWatcher(), new vi.Таймер { Interval = 1000 }, 0), журнал, () => false);
+            var серверы = new Clients.TServerList(журнал);
+            var системные = new ВидеоКлиент.Imp.СистемныеОбъекты { logSystem = журнал, DecodersManager = декодеры, ObjectsFactory = new ВидеоКлиент.Imp.ObjectsFactory() };
+            var сервер = new ВидеоКлиент.Imp.Сервер(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), "admin", "secret",
+                декодеры, системные, клиенты, серверы, new ВидеоКлиент.Imp.ДиспетчерСерверов(null, null), null, null, null, false);
+            try
+            {
+                var готов = new System.Threading.ManualResetEventSlim();
+                сервер.СерверПодключён += s => готов.Set();
+                сервер.подключиться();
+                Assert.True(готов.Wait(10000), "the server did not become ready");
+                проверка(сервер);
+            }
+            finally
+            {
+                сервер.отключиться();
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+
+        [Fact]
+        public void Connected_clients_dialog_lists_the_servers_clients_with_their_user_and_address()
+        {
+            НаСервере(сервер =>
+            {
+                using (var dialog = new Клиенты())
+                {
+                    dialog.Bind(сервер);
+                    var until = DateTime.Now.AddSeconds(10);
+                    while (dialog.Список.Items.Count == 0 && DateTime.Now < until)
+                        System.Threading.Thread.Sleep(50);
+                    var строка = Assert.Single(dialog.Список.Items.Cast<ListViewItem>().Where(i => i.SubItems[2].Text == "Клиент"));
+                    Assert.Equal("admin", строка.SubItems[0].Text);
+                    Assert.StartsWith("127.0.0.1:", строка.SubItems[1].Text);
+                }
+            });
+        }
+
+        private static T Найти<T>(Control родитель, Func<T, bool> условие) where T : Control
+        {
+            return родитель.Controls.OfType<T>().First(условие);
+        }
+
+        [Fact]
+        public void Users_dialog_adds_a_user_to_the_server_refuses_a_taken_name_and_removes_the_user()
+        {
+            НаСервере(сервер =>
+            {
+                using (var dialog = new ВидеоКлиент.utils.Dialogs.ПользователиDialog(сервер, new Журнал()))
+                {
+                    var список = Найти<ListView>(dialog, c => true);
+                    // The list selects only with its window made (as in the side panel).
+                    Assert.NotEqual(IntPtr.Zero, список.Handle);
+                    Func<string[]> имена = () => список.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Assert.Contains("admin", имена());
+                    Найти<TextBox>(dialog, c => !c.UseSystemPasswordChar).Text = "oper";
+                    Найти<TextBox>(dialog, c => c.UseSystemPasswordChar).Text = "pass";
+                    Найти<NumericUpDown>(dialog, c => true).Value = 5;
+                    var добавить = Найти<Button>(dialog, c => c.Text == "Добавить");
+                    добавить.PerformClick();
+                    добавить.PerformClick();
+                    Assert.Equal(1, имена().Count(n => n == "oper"));
+                    Assert.Equal(5, сервер.Пользователи.Single(u => u.Имя == "oper").Уровень_доступа);
+                    список.Items.Cast<ListViewItem>().Single(i => i.Text == "oper").Selected = true;
+                    Найти<Button>(dialog, c => c.Text == "Удалить").PerformClick();
+                    Assert.DoesNotContain("oper", имена());
+                    Assert.DoesNotContain(сервер.Пользователи, u => u.Имя == "oper");
+                }
+            });
         }
     }
 }
