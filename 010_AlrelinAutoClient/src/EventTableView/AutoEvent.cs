@@ -1,4 +1,5 @@
 using System;
+using Alrelin.AutoClient.Controls.ClientListView;
 
 namespace Alrelin.AutoClient.EventTableView
 {
