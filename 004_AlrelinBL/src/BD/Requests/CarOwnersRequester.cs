@@ -31,7 +31,7 @@ namespace Alrelin.BL.BD.Requests
             else
                 if (!GetOwner(owner.CarNo).IsEmpty) return;
 
-            var groupId = GroupsRequestor.GetId(owner.Division == "[политика по умолчанию]" || owner.Division == null ? CheckStrAndCode("default_policy") : CheckStrAndCode(owner.Division));
+            var groupId = GroupsRequestor.GetId(owner.Division == "[политика по умолчанию]" || owner.Division == null ? "default_policy" : owner.Division);
             var conn = new MySqlConnection(m_connStr);
             using (
                 var command = new MySqlCommand("INSERT INTO " +
