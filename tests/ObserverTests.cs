@@ -21,6 +21,7 @@ namespace Tests
             private readonly ManualResetEvent received = new ManualResetEvent(false);
             private string login;
             private uint interval;
+            private readonly System.Collections.Generic.List<string> actions = new System.Collections.Generic.List<string>();
 
             public bool Start()
             {
@@ -30,7 +31,9 @@ namespace Tests
                     login = user.Name + "@" + user.Host;
                     interval = seconds;
                     received.Set();
+                    lock (actions) actions.Add("Login " + user.Name);
                 };
+                observer.OnLogout += user => { lock (actions) actions.Add("Logout " + user.Name); };
                 return observer.Start();
             }
 
@@ -39,6 +42,18 @@ namespace Tests
                 received.WaitOne(10000);
                 seconds = interval;
                 return login;
+            }
+
+            /// <summary>The logins and logouts received, once there are that many (or after 10 s).</summary>
+            public string[] Actions(int count)
+            {
+                for (var i = 0; i < 500; i++)
+                    lock (actions)
+                        if (actions.Count >= count)
+                            break;
+                        else
+                            Monitor.Wait(actions, 20);
+                lock (actions) return actions.ToArray();
             }
 
             public void Stop() => observer.Stop();

@@ -6,5 +6,10 @@ namespace ВидеоКлиент
     /// </summary>
     public interface ILoginManager : Логика.ILoginManager
     {
+        /// <summary>After a re-login (the new user's profile is loaded).</summary>
+        event System.Action OnReLogin;
+
+        /// <summary>The user logged out.</summary>
+        event System.Action OnLogout;
     }
 }

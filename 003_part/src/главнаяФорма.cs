@@ -192,6 +192,9 @@ namespace ВидеоКлиент
 
 		private XMLProject проект;
 		private ВидType вид;
+		private bool открываетсяВид;
+		/// <summary>Reports the user's actions to the users-actions observer.</summary>
+		protected IUsersActionsLogger usersActionsLogger;
 		private readonly Dictionary<Keys, Tuple<NetAddress, int>> горячиеКлавиши = new Dictionary<Keys, Tuple<NetAddress, int>>();
 
 		#endregion
@@ -259,6 +262,8 @@ namespace ВидеоКлиент
 		public virtual void stop()
 		{
 			секундныйТаймер.Enabled = false;
+			usersActionsLogger?.Logout();
+			(usersActionsLogger as IDisposable)?.Dispose();
 			диспетчерОткрытияВидовПоТревоге?.Dispose();
 			autoSearchServersLogic?.Dispose();
 			if (Project != null && Project.Savable)
@@ -279,9 +284,12 @@ namespace ВидеоКлиент
 				Project.Save();
 			закрытьВид();
 			удалитьВсеСервера();
+			usersActionsLogger?.Logout();
+			OnLogout?.Invoke();
 			неЗалогинились = true;
 			спроситьИмяИоткрытьПрофиль();
 			действияПриЛогине();
+			OnReLogin?.Invoke();
 			отметитьТекущийВидВЗаголовке();
 		}
 
@@ -292,12 +300,15 @@ namespace ВидеоКлиент
 				Project.Save();
 			закрытьВид();
 			удалитьВсеСервера();
+			usersActionsLogger?.Logout();
+			OnLogout?.Invoke();
 			Имя = login ?? string.Empty;
 			Пароль = password ?? string.Empty;
 			вошлиАнонимно = string.IsNullOrEmpty(login);
 			неЗалогинились = false;
 			открытьПрофиль(Имя);
 			действияПриЛогине();
+			OnReLogin?.Invoke();
 			отметитьТекущийВидВЗаголовке();
 		}
 
@@ -421,6 +432,7 @@ namespace ВидеоКлиент
 				this, секундныйТаймер, this, управляемаяФорма);
 			интеграцияСОрион.init(УправляемаяФорма, InitOrionConnectionFunc);
 			log_добавитьСобытие(new Событие(string.Format(res_GetString(Сообщение.ВходПользователя), вошлиАнонимно ? "guest" : Имя), ТипСобытияEnum.Информация));
+			usersActionsLogger?.Login(вошлиАнонимно ? "guest" : Имя);
 			открытьПервыйВид();
 			OnAfterLogin();
 		}
@@ -522,6 +534,9 @@ namespace ВидеоКлиент
 			// One project file a program in the user's data folder; each user has a section in it.
 			Directory.CreateDirectory(Helpers.AppDataPath);
 			проект = создатьПроект(Path.Combine(Helpers.AppDataPath, Title + StringConsts.xml_extension));
+			// The users' actions go to the observer that the shipped endpoint file names; without the file, nowhere.
+			usersActionsLogger = File.Exists(Path.Combine(Path.GetDirectoryName(typeof(UsersActionsObserverLogger).Assembly.Location), UsersActionsObserverLogger.ConfigFileName))
+				? new UsersActionsObserverLogger() : (IUsersActionsLogger)new UsersActionsLoggerStub();
 
 			логикаЛокПолитики = new Security.ЛогикаВызоваДиалогаНастроек(проект, this);
 			логикаЛокПолитики.СменаПолитикиБезопасности += логика => установитьПолитикуБезопасности(логика.Политика);
@@ -549,6 +564,9 @@ namespace ВидеоКлиент
 			панельПроигрывателя.Play += players.play;
 			панельПроигрывателя.PlayBack += players.playBack;
 			панельПроигрывателя.Stop += players.stop;
+			панельПроигрывателя.Play += (s, e) => usersActionsLogger.PlayerStart(Вид, камерыВида, Utils.TimeConverter.timeIndex2time(players.PlayTime), 1);
+			панельПроигрывателя.PlayBack += (s, e) => usersActionsLogger.PlayerStart(Вид, камерыВида, Utils.TimeConverter.timeIndex2time(players.PlayTime), -1);
+			панельПроигрывателя.Stop += (s, user) => usersActionsLogger.PlayerStop(Вид, камерыВида, Utils.TimeConverter.timeIndex2time(players.PlayTime));
 			панельПроигрывателя.СекНазад += players.СекНазад;
 			панельПроигрывателя.СекВперёд += players.СекВперёд;
 			панельПроигрывателя.КадрНазад += players.КадрНазад;
@@ -867,6 +885,7 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
+			открываетсяВид = true;
 			механизмПлавногоВключения?.происходитОткрытиеВида(новый, рабочийПроект);
 			if (!новый.Виртуальный && рабочийПроект.Settings != null)
 				рабочийПроект.Settings.LastActiveView = новый.имя;
@@ -874,13 +893,17 @@ namespace ВидеоКлиент
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
 				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no));
+			открываетсяВид = false;
 			OnИзменёнВид();
+			usersActionsLogger?.OpenView(новый, камерыВида);
 		}
 
 		private void закрытьВид()
 		{
 			if (VideoPanelsManager == null)
 				return;
+			if (вид != null)
+				usersActionsLogger?.CloseView(вид, камерыВида);
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			вид = null;
@@ -902,7 +925,26 @@ namespace ВидеоКлиент
 			cell.Caption = камера.ToString();
 			сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
 			OnCamAdded(камера, cell);
+			if (!открываетсяВид)
+				usersActionsLogger?.AddCam(камера);
 			return ErrorCodes.Success;
+		}
+
+		/// <summary>The cameras in the cells of the open view.</summary>
+		private IEnumerable<IИсточникВидеоСигнала> камерыВида()
+			=> VideoPanelsManager.Cells.Select(камераЯчейки).Where(к => к != null).ToList();
+
+		private IВидеовход камераЯчейки(IVideoCell cell)
+			=> !cell.IsEmpty && cell.Host is NetAddress na && диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) is Сервер сервер
+			   && cell.SourceNo >= 0 && cell.SourceNo < сервер.Видеоустройства.Count ? сервер.Видеоустройства[cell.SourceNo] : null;
+
+		/// <summary>The user took the cell's camera out of the view.</summary>
+		private void убратьКамеру(IVideoCell cell)
+		{
+			var камера = камераЯчейки(cell);
+			if (камера != null)
+				usersActionsLogger?.RemoveCam(камера);
+			cell.Clear();
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)
@@ -936,7 +978,7 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.GetCellBySource(номерКамеры, host);
 			if (cell == null)
 				return ErrorCodes.InvalidSource;
-			cell.Clear();
+			убратьКамеру(cell);
 			return ErrorCodes.Success;
 		}
 
@@ -1637,6 +1679,10 @@ namespace ВидеоКлиент
 		}
 
 		string Логика.ILoginManager.Name => Имя;
+		/// <summary>Raised after a re-login, once the new user's profile is loaded.</summary>
+		public event Action OnReLogin;
+		/// <summary>Raised when the user logs out (before a re-login).</summary>
+		public event Action OnLogout;
 		string Логика.ILoginManager.Password => Пароль;
 
 		public void setWaitCursor()
@@ -1852,7 +1898,7 @@ namespace ВидеоКлиент
 		/// <summary>The cell is emptied and the view of the project forgets its camera.</summary>
 		public void выключитьЯчейкуИОтвязатьОтКамеры(IVideoCell cell)
 		{
-			cell.Clear();
+			убратьКамеру(cell);
 			if (вид != null && !вид.Виртуальный)
 				рабочийПроект.RemoveCell(вид.имя, cell.CellNo);
 		}

@@ -27,5 +27,9 @@ namespace WpfCustomControlLibrary
             OnPropertyChanged(propertyName);
             return true;
         }
+
+        /// <summary>The same as SetProperty, under the name the analytics view models use.</summary>
+        protected bool RaisePropertyChanged<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+            => SetProperty(ref field, value, propertyName);
     }
 }

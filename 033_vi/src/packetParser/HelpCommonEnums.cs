@@ -73,7 +73,7 @@ namespace packetParser
         SecurityError     = 17,
 
         // Names of the SDK and macro-execution replies for the same codes.
-        PKTEC_NO_ERRORS = Success, IP_ERROR_OK = Success,
+        PKTEC_NO_ERRORS = Success, IP_ERROR_OK = Success, NO_ERROR = Success,
         PKTEC_INVALID_VALUE = InvalidArgument,
         PKTEC_CAMERA_NOT_AVAILABLE = InvalidSource,
         PKTEC_CANT_CONTROL = NotEnoughRight,
