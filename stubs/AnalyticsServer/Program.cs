@@ -58,7 +58,8 @@ namespace AnalyticsServer
 
         private void AnswerDiscovery()
         {
-            var answer = Encoding.UTF8.GetBytes("http://127.0.0.1:" + Port + "/");
+            // the address and the name the server goes by (this machine's)
+            var answer = Encoding.UTF8.GetBytes("http://127.0.0.1:" + Port + "/\n" + Environment.MachineName);
             try
             {
                 while (true)

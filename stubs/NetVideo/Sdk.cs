@@ -5,7 +5,7 @@
 //   GET  /counters?channel=N&date=yyyy-MM-dd one line an hour: yyyy-MM-ddTHH:mm:ss;ins;outs
 //   GET  /events?channels=1,2               a stream of lines: channel;yyyy-MM-ddTHH:mm:ss.fff;type;objectId
 //   GET  /images?id=N                       the JPEG of an event
-//   UDP  "DISCOVER" to DiscoveryPort        answer: the server's http URI
+//   UDP  "DISCOVER" to DiscoveryPort        answer: the server's http URI, a line feed, the server's name
 // Every HTTP request carries the user by Basic authentication.
 using System;
 using System.Collections.Generic;
@@ -109,6 +109,7 @@ namespace NetVideo.Analytics.SDK
     public class DiscoveredServerInfo
     {
         public Uri ServerUri { get; set; }
+        public string Name { get; set; }
     }
 
     /// <summary>Asks by UDP who serves analytics and reports each answer.</summary>
@@ -146,9 +147,10 @@ namespace NetVideo.Analytics.SDK
                     {
                         break;
                     }
-                    var text = Encoding.UTF8.GetString(answer.Buffer);
-                    if (seen.Add(text) && Uri.TryCreate(text, UriKind.Absolute, out var serverUri))
-                        found(new DiscoveredServerInfo { ServerUri = serverUri });
+                    // the answer: the server's address, then its name on the next line
+                    var text = Encoding.UTF8.GetString(answer.Buffer).Split('\n');
+                    if (seen.Add(text[0]) && Uri.TryCreate(text[0], UriKind.Absolute, out var serverUri))
+                        found(new DiscoveredServerInfo { ServerUri = serverUri, Name = text.Length > 1 ? text[1] : serverUri.Host });
                 }
             }
         }
