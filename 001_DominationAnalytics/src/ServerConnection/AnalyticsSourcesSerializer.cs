@@ -23,7 +23,7 @@ namespace DominationAnalytics.ServerConnection
             this.storage = storage;
         }
 
-        public IEnumerable<IAnalyticsServerConnectionInfo> DeserializeServers()
+        public List<IAnalyticsServerConnectionInfo> DeserializeServers()
         {
             return Elements(ServersSection)
                 .Select(e => (IAnalyticsServerConnectionInfo)new AnalyticsServerConnectionInfo(e.GetAttribute("Host"),

@@ -157,6 +157,7 @@ namespace packetParser
         control = ptReply,
         SP_RES = ptReply,
         pkTIMG = ptJpeg,
+        mjpg = ptMSJpeg,
         Sound_MP3 = ptGSM,
         HW = ptHW,
         Log = ptLog,

@@ -4,7 +4,6 @@ using DominationAnalytics.Utils;
 using NetVideo.Analytics.SDK;
 using vi;
 using vi.Annotations;
-using Расширения;
 using WpfCustomControlLibrary;
 
 
