@@ -1,0 +1,10 @@
+namespace DominationAnalytics
+{
+    public partial class AddAnalyticsServerView
+    {
+        public AddAnalyticsServerView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DominationAnalytics.View
+{
+    public partial class FindAnalyticsServerView
+    {
+        public FindAnalyticsServerView()
+        {
+            InitializeComponent();
+        }
+    }
+}
