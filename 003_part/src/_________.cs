@@ -1366,6 +1366,9 @@ namespace ВидеоКлиент
             if (объект.управлениеОтображением == null)
                 return;
             var node = (TreeNode)объект.управлениеОтображением.GetUIObject(this);
+            // A node already in the tree stays where it is (a rights setting re-adds its owner).
+            if (node.TreeView != null || node.Parent != null)
+                return;
             if (parent == null)
             {
                 добавитьВRoot(node);

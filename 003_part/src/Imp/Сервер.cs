@@ -348,6 +348,7 @@ namespace ВидеоКлиент.Imp
 
         private void соединение_LoginDenied(Соединение sender)
         {
+            LogSystem?.log_добавитьСобытие(new Событие(string.Format(Сообщение.ВходНаСерверОтклонён, this), ТипСобытияEnum.ОшибкаВхода, Маркер));
             var h = ОшибкаВхода;
             if (h != null)
                 h(this);

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Forms;
+using Domination.Net;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+
+namespace Tests
+{
+    /// <summary>
+    /// The client as its program starts it (009 Program.Main): the managed window with the client
+    /// form, the user's login, then the video server stand-in's camera put into a cell.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class ClientStartTests
+    {
+        static bool ЖдатьПока(Func<bool> условие, int мс = 15000)
+        {
+            var часы = Stopwatch.StartNew();
+            while (!условие())
+            {
+                if (часы.ElapsedMilliseconds > мс)
+                    return false;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
+
+        /// <summary>Starts the stand-in and the client (logged in as admin/secret), runs the job, stops both.</summary>
+        static void СКлиентом(string парольСервера, Action<КлиентскаяФорма, IPAddress> работа)
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", парольСервера, 1);
+            стенд.Запустить();
+            var управляемаяФорма = new УправляемаяФорма();
+            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
+            управляемаяФорма.Controls.Add(форма);
+            управляемаяФорма.CreateControl();
+            try
+            {
+                форма.start("admin", "secret");
+                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
+                работа(форма, адрес);
+            }
+            finally
+            {
+                форма.stop();
+                управляемаяФорма.Dispose();
+                стенд.Остановить();
+            }
+        }
+
+        static Сервер Готовый(КлиентскаяФорма форма)
+        {
+            Сервер сервер = null;
+            Assert.True(ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
+                "the server did not become ready");
+            return сервер;
+        }
+
+        [Fact]
+        public void TheClientLogsInToTheServerAndShowsItsCameraLive()
+        {
+            СКлиентом("secret", (форма, адрес) =>
+            {
+                var сервер = Готовый(форма);
+                Assert.Equal(2, сервер.Видеоустройства.Count);
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
+                var ячейка = форма.VideoPanelsManager.Cells.First(c => c.SourceNo == 1);
+                Assert.True(ЖдатьПока(() => ячейка.FrameSize.Width > 0), "the cell got no decoded frame");
+            });
+        }
+
+        [Fact]
+        public void AWrongPasswordIsRefusedAndTheLogTellsIt()
+        {
+            СКлиентом("other", (форма, адрес) =>
+            {
+                var список = Все(форма).OfType<ВидеоКлиент.utils.Log>().SelectMany(Все).OfType<ListView>().First();
+                Assert.True(ЖдатьПока(() => список.Items.Cast<ListViewItem>().Any(i => i.SubItems[3].Text.Contains("не принял имя пользователя или пароль"))),
+                    "the log does not tell the refused login");
+                Assert.DoesNotContain(форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>(), с => с.Готов);
+            });
+        }
+
+        [Fact]
+        public void ACameraSettingChangedInTheClientIsReadBack()
+        {
+            СКлиентом("secret", (форма, адрес) =>
+            {
+                var камера = Готовый(форма).Видеоустройства[0];
+                камера.Яркость = 70;
+                Assert.True(ЖдатьПока(() => камера.Яркость == 70), "the brightness was not read back");
+            });
+        }
+    }
+}
