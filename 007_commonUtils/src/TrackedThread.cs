@@ -36,7 +36,7 @@ namespace commonUtils
 
         public void Join()
         {
-            if (!IsCurrent && thread.ThreadState != ThreadState.Unstarted)
+            if (!IsCurrent && (thread.ThreadState & ThreadState.Unstarted) == 0)
                 thread.Join();
         }
 
@@ -47,7 +47,7 @@ namespace commonUtils
 
         public bool Join(TimeSpan timeout)
         {
-            if (IsCurrent || thread.ThreadState == ThreadState.Unstarted)
+            if (IsCurrent || (thread.ThreadState & ThreadState.Unstarted) != 0)
                 return true;
             return thread.Join(timeout);
         }
