@@ -21,6 +21,13 @@ namespace Domination
 		/// </summary>
 		static readonly byte[] serializationBuf = { 192, 10, 16, 3, 1, 8, 6, 8, 11, 13, 10, 11, 0, 0, 0, 0 };
 
+		/// <summary>
+		/// The packet constants, handed to packetConsts.Deserialize before start as TimeSync's Main does.
+		/// </summary>
+		static readonly byte[] magicDataStream = {
+			0x56, 0x49, 0x50, 0x41, 0x4b, 0x53, 0x52, 0x55, 0x10, 0x00, 0x00, 0x00, 0x0c, 0x00, 0x00, 0x00,
+			0x00, 0x00, 0x08, 0x00, 0x00, 0x00, 0x10, 0x00, 0xc0, 0x00, 0x00, 0x00, 0x80, 0x00, 0x00, 0x00 };
+
 		[STAThread]
 		static void Main(string[] args)
 		{
@@ -33,6 +40,7 @@ namespace Domination
 			управляемаяФорма.Controls.Add(клиентскаяФорма);
 			управляемаяФорма.CreateControl();
 
+			packetParser.packetConsts.Deserialize(magicDataStream);
 			packetParser.ProtectedConsts.Deserialize(serializationBuf);
 
 			клиентскаяФорма.start(null, null);
