@@ -36,7 +36,6 @@ namespace ВидеоКлиент
 
 			packetParser.packetConsts.Deserialize(magicDataStream);
 			packetParser.ProtectedConsts.Deserialize(serializationBuf);
-			packetParser.packetConsts.Deserialize(magicDataStream);
 
 			конфигуратор.start(null, null);
 			управляемаяФорма.Проект = конфигуратор.рабочийПроект;

@@ -42,7 +42,6 @@ namespace Domination
 
 			packetParser.packetConsts.Deserialize(magicDataStream);
 			packetParser.ProtectedConsts.Deserialize(serializationBuf);
-			packetParser.packetConsts.Deserialize(magicDataStream);
 
 			клиентскаяФорма.start(null, null);
 			управляемаяФорма.Проект = клиентскаяФорма.рабочийПроект;
