@@ -191,7 +191,7 @@ namespace Tests
             public readonly Log Журнал;
             public ВыборЗвука(ArrayList объекты, Log журнал) : base(объекты, журнал) { Журнал = журнал; }
             public ListView Список { get { return listView; } }
-            public void Play() { button_Action.PerformClick(); }
+            public void Play() { Raise(button_Action, "OnClick", EventArgs.Empty); }
             public void Ok() { OnOK(); }
         }
 
@@ -209,12 +209,10 @@ namespace Tests
                 File.WriteAllBytes(wav, header);
                 File.WriteAllText(Path.Combine(folder, "notes.txt"), "x");
                 var объекты = new ArrayList { new Оповещатель(), new Оповещатель() };
-                using (var form = new Form())
                 using (var dialog = new ВыборЗвука(объекты, new Log()))
                 {
-                    // Shown as in the side panel: the list selects only with its window made.
-                    form.Controls.Add(dialog);
-                    form.Show();
+                    // The list selects only with its window made (as in the side panel).
+                    Assert.NotEqual(IntPtr.Zero, dialog.Список.Handle);
                     dialog.InitialDirectory = folder;
                     var files = new List<string>();
                     foreach (ListViewItem item in dialog.Список.Items)
