@@ -1366,6 +1366,9 @@ namespace ВидеоКлиент
             if (объект.управлениеОтображением == null)
                 return;
             var node = (TreeNode)объект.управлениеОтображением.GetUIObject(this);
+            // A node already in the tree stays where it is (a rights setting re-adds its owner).
+            if (node.TreeView != null || node.Parent != null)
+                return;
             if (parent == null)
             {
                 добавитьВRoot(node);
@@ -1447,6 +1450,11 @@ namespace ВидеоКлиент
 				деревоОбъектов.BeginInvoke(new добавитьВRootInvoke(добавитьВRoot), node);
 				return;
 			}
+			// The add is queued (BeginInvoke), so a server node that was handed over and re-added
+			// can arrive when it is already in the tree. WinForms refuses a node in two places;
+			// Mono's TreeView would link it twice and loop, so an already placed node is left alone.
+			if (node == null || node.TreeView != null || node.Parent != null)
+				return;
 			деревоОбъектов.Nodes.Add(node);
 		}
 

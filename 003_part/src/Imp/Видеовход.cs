@@ -60,6 +60,7 @@ namespace ВидеоКлиент.Imp
             this.сервер = сервер;
             права = new Доступ(this, сервер.Версия);
             decorators = DecoratorsFactory.createDecorators(this);
+            ОбъектВПлеере = new ВидеоВПлеере(this);
             сервер.ИзмененыВременныеЗоны += сервер_ИзмененыВременныеЗоны;
         }
 
@@ -523,6 +524,10 @@ namespace ВидеоКлиент.Imp
             }
             else if (параметр == "detector" || параметр == "preddetector")
             {
+                // the server's detector signal (TControlClient: "signal detector=N=zones" comes as
+                // this setting): a non-zero zone mask is the camera's alarm or motion
+                if (value != "0")
+                    OnДетектор(параметр == "detector" ? packetParser.EEventType.etAlarm : packetParser.EEventType.etMotion);
                 if (ОбновитьДетекторыВЯчейке != null) ОбновитьДетекторыВЯчейке(this);
             }
             else if (параметр == "protocol" || параметр == "ptz.address" || параметр == "ptz.ipptz")
