@@ -756,9 +756,12 @@ namespace ВидеоКлиент
 		/// <summary>Searching the network for servers (the UDP hello) is on.</summary>
 		protected bool АвтопоискСерверов
 		{
-			get => фабрикаСерверов.АвтопоискСерверов;
+			get => фабрикаСерверов != null && фабрикаСерверов.АвтопоискСерверов;
 			set
 			{
+				// Before start (a host's designer code) there is no server factory yet: start applies the profile's setting.
+				if (фабрикаСерверов == null)
+					return;
 				фабрикаСерверов.АвтопоискСерверов = value;
 				if (value)
 					autoSearchServersLogic.SendHelloMessage();

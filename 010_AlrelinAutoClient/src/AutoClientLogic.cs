@@ -1,4 +1,5 @@
 using System;
+using Alrelin.Auto.Controls;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
@@ -97,7 +98,7 @@ namespace Alrelin.AutoClient
                 _clientConfig = _configManager.Options;
                 SqlSrver = new SqlServer();
                 _servers = new List<RemoteServer>();
-                ConnectingState = ConnectingState.None;
+                ConnectingState = ConnectingState.notConnected;
             }
             private static Connection instance;
             static readonly Object lockObject = new Object();
@@ -143,7 +144,7 @@ namespace Alrelin.AutoClient
                     var sqlSrvResult = SqlSrver.Connect();
                     try
                     {
-                        if (sqlSrvResult == ConnectingState.Read)
+                        if (sqlSrvResult == ConnectingState.sqlConnected)
                         {
                             var servers = ServersRequester.GetServersByUserId(SqlSrver.UserId);
                             var srv = SynchronizeWithConfig(servers);
@@ -152,24 +153,24 @@ namespace Alrelin.AutoClient
                             // when that server is marked as needed, otherwise Read; an empty list
                             // gives Read.
                             result = Servers.Select(x => x.ConnectionNeed).FirstOrDefault() ?
-                                                                              ConnectingState.Connected : ConnectingState.Read;
+                                                                              ConnectingState.serverConnected : ConnectingState.sqlConnected;
                         }
                         else
                         {
-                            result = ConnectingState.Read;
+                            result = ConnectingState.sqlConnected;
                         }
                       
                     }
                     catch(Exception ex)
                     {
                         Log.AddLog(ex);
-                        result = ConnectingState.Read;
+                        result = ConnectingState.sqlConnected;
                     }
                 }
                 catch(Exception ex)
                 {
                     Log.AddLog(ex);
-                    result = ConnectingState.None;
+                    result = ConnectingState.notConnected;
                 }
                 ConnectingState = result;
                 return result;
@@ -208,13 +209,13 @@ namespace Alrelin.AutoClient
                     catch(Exception ex)
                     {
                         Log.AddLog(ex);
-                        result = ConnectingState.Read;
+                        result = ConnectingState.sqlConnected;
                     }
                 }
                 catch(Exception ex)
                 {
                     Log.AddLog(ex);
-                    result = ConnectingState.None;
+                    result = ConnectingState.notConnected;
                 }
                 ConnectingState = result;
                 return result;
@@ -286,7 +287,7 @@ namespace Alrelin.AutoClient
                     server.ServerRTPort = (ushort)ep.Port;
                     server.RealtimeEndPoint = ep;
                     server.ServiceEndPoint = endpoint;
-                    server.ConnectingState = ConnectingState.ServerConnected;
+                    server.ConnectingState = ConnectingState.serverConnected;
                     _clientConfig.RecognitionServers.Add(new RecognitionServer(server.Ip,true, false));
                     if (!String.IsNullOrEmpty(server.OuterIp))
                         _clientConfig.RecognitionServers.Add(new RecognitionServer(server.OuterIp,false,false));
@@ -304,7 +305,7 @@ namespace Alrelin.AutoClient
                         server.ServerRTPort = (ushort)ep.Port;
                         server.RealtimeEndPoint = ep;
                         server.ServiceEndPoint = endpoint;
-                        server.ConnectingState = ConnectingState.ServerConnected;
+                        server.ConnectingState = ConnectingState.serverConnected;
                         _clientConfig.RecognitionServers.Add(new RecognitionServer(server.OuterIp, true, false));
                         _clientConfig.RecognitionServers.Add(new RecognitionServer(server.Ip, false, false));
                         _servers.Add(server);
@@ -323,7 +324,7 @@ namespace Alrelin.AutoClient
             public SqlServer()
             {
                 _authOption = ProjectOptions.Instance.Authentication;
-                ConnectingState = ConnectingState.None;
+                ConnectingState = ConnectingState.notConnected;
             }
             public string Address { set; get; }
             public ushort Port { set; get; }
@@ -349,7 +350,7 @@ namespace Alrelin.AutoClient
                 // On a successful login the user id, rights and remote registration and edit
                 // permissions are loaded. AddressChanged is set only when the host differs from
                 // the one used at the previous login, and it is never cleared here.
-                if (UserRequester.GetAuthorisationState(User, true, out int userId) == UserAuthorisationState.AuthorisationPassed)
+                if (UserRequester.GetAuthorisationState(User, true, out int userId) == UserAuthorisationState.OK)
                 {
                     if (AutoClientLogic._oldAddress != Address)
                     {
@@ -361,11 +362,11 @@ namespace Alrelin.AutoClient
                     AuthUserHelper.Instance.UserRights = UsrRights;
                     MayRemoteReg = UsrRights.AllowRemoteCarRegistry;
                     MayRemoteEdit = UsrRights.AllowRemoteCarEdit;
-                    ConnectingState = ConnectingState.Read;
-                    return ConnectingState.Read;
+                    ConnectingState = ConnectingState.sqlConnected;
+                    return ConnectingState.sqlConnected;
                 }
-                ConnectingState = ConnectingState.None;
-                return ConnectingState.None;
+                ConnectingState = ConnectingState.notConnected;
+                return ConnectingState.notConnected;
             }
         }
 
@@ -406,7 +407,7 @@ namespace Alrelin.AutoClient
             _screenshotImageId = 0;
             var user = new User("", "");
             ProjectOptions.Instance.Authentication.User.SetAutification(user, true);
-            OnConnectingStateChanged(ConnectingState.None);
+            OnConnectingStateChanged(ConnectingState.notConnected);
         }
         /// <summary>
         /// Перезапустить подключение и перезагрузить список причин
@@ -427,7 +428,7 @@ namespace Alrelin.AutoClient
                 result = conn.Connect();
                 // A single retry after three seconds is made when neither Connected nor Read was
                 // reached.
-                if (result != ConnectingState.Connected && result != ConnectingState.Read)
+                if (result != ConnectingState.serverConnected && result != ConnectingState.sqlConnected)
                 {
                     await TaskEx.Delay(3000);
                     result = conn.Connect();
@@ -441,7 +442,7 @@ namespace Alrelin.AutoClient
             var user = ProjectOptions.Instance.Authentication.User.GetUserAutification();
             foreach (var server in conn.Servers)
             { 
-                var cl = new RTClientMediator(ClientType.Service, user, server.Id) {
+                var cl = new RTClientMediator(ClientType.notConnected, user, server.Id) {
                     EndPointRT1 = server.RealtimeEndPoint,
                     ServiceEndPoint = server.ServiceEndPoint
                 };
@@ -463,7 +464,7 @@ namespace Alrelin.AutoClient
                 }
                 else
                 {
-                    if (_connectingState == ConnectingState.Read || _connectingState == ConnectingState.Connected)
+                    if (_connectingState == ConnectingState.sqlConnected || _connectingState == ConnectingState.serverConnected)
                     {
                         try
                         {
@@ -479,7 +480,7 @@ namespace Alrelin.AutoClient
             }   
             catch (SQLServerOpenException ex)
             {
-                OnConnectingStateChanged(ConnectingState.None);
+                OnConnectingStateChanged(ConnectingState.notConnected);
             }
         }
         /// <summary>
@@ -511,7 +512,7 @@ namespace Alrelin.AutoClient
 
                     if (net != null)
                     {
-                        if (filter.filterType != RequestFilter.FilterType.InParking)
+                        if (filter.filterType != RequestFilter.FilterType.Parking)
                         {
                             // The filter is passed by ref, so the stored filter may come back
                             // changed by the client. Only the first client is queried, so reports
@@ -530,7 +531,7 @@ namespace Alrelin.AutoClient
             }
             catch (SQLServerOpenException ex)
             {
-                OnConnectingStateChanged(ConnectingState.None);
+                OnConnectingStateChanged(ConnectingState.notConnected);
             }
         }
 
@@ -562,7 +563,7 @@ namespace Alrelin.AutoClient
                 }
                 catch (SQLServerOpenException ex)
                 {
-                    OnConnectingStateChanged(ConnectingState.None);
+                    OnConnectingStateChanged(ConnectingState.notConnected);
                 }
                 
             }
@@ -572,7 +573,7 @@ namespace Alrelin.AutoClient
             var client = obj as RTClientMediator;
             if (client == null) return;
             var user = ProjectOptions.Instance.Authentication.User.GetUserAutification();
-            client.SetMode(ClientType.Service, user);
+            client.SetMode(ClientType.notConnected, user);
 
             var conn = Connection.Instance;
             foreach (var server in conn.Servers)
@@ -580,13 +581,13 @@ namespace Alrelin.AutoClient
                 if (Equals(server.Ip, client.ServiceEndPoint.Address.ToString()) 
                     || Equals(server.OuterIp, client.ServiceEndPoint.Address.ToString()))
                 {
-                    server.ConnectingState = ConnectingState.Read;
+                    server.ConnectingState = ConnectingState.sqlConnected;
                     server.ConnectionNeed = true;
                     // When no server is still ServerConnected, the client falls back to Read and
                     // no reconnect dialog is shown.
-                    if (conn.Servers.All(s => s.ConnectingState != ConnectingState.ServerConnected))
+                    if (conn.Servers.All(s => s.ConnectingState != ConnectingState.serverConnected))
                     {
-                        OnConnectingStateChanged(ConnectingState.Read);
+                        OnConnectingStateChanged(ConnectingState.sqlConnected);
                         break;
                     }
                     // The dialog runs on a pool thread so that the close handler returns at once.
@@ -597,7 +598,7 @@ namespace Alrelin.AutoClient
                         var reconnect = ShowTimeoutForm(server);
 
                         if(reconnect)
-                            client.SetMode(ClientType.Write, user);
+                            client.SetMode(ClientType.fullRealtime, user);
                         else
                         {
 
@@ -627,7 +628,7 @@ namespace Alrelin.AutoClient
                 form.ShowDialog();
                 if (form.IsOk)
                 {
-                    if (Connection.Instance.ConnectToSingleServer(server) != ConnectingState.ServerConnected)
+                    if (Connection.Instance.ConnectToSingleServer(server) != ConnectingState.serverConnected)
                         return ShowTimeoutForm(server);
                     return true;
                 }
@@ -650,7 +651,7 @@ namespace Alrelin.AutoClient
             {
                 connectingState = Connection.Instance.ConnectToSingleServer(server);
                 Thread.Sleep(10000);
-            } while(connectingState != ConnectingState.ServerConnected);
+            } while(connectingState != ConnectingState.serverConnected);
             MessageBox.Show(string.Format("Подключение к серверу {0} выполнено", server), App.Name,
                 MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
@@ -669,7 +670,7 @@ namespace Alrelin.AutoClient
                 }
                 // Playback is paused before the event time is shifted by the delay; if the
                 // subtraction throws, nothing is shown.
-                SetPlayerMode(PlayMode.Pause);
+                SetPlayerMode(PlayMode.Stop);
                 try
                 {
                     autoEvent.time-=_delay;
@@ -704,7 +705,7 @@ namespace Alrelin.AutoClient
             }
             catch (SQLServerOpenException ex)
             {
-                OnConnectingStateChanged(ConnectingState.None);
+                OnConnectingStateChanged(ConnectingState.notConnected);
             }
         }
         private void StartResetAutoEventTask(CancellationToken ctsToken)
@@ -754,7 +755,7 @@ namespace Alrelin.AutoClient
                         if (ctsToken.IsCancellationRequested) break;
                         // Images are fetched only in the Connected state; in Read or None the
                         // focus change is taken off the queue and dropped.
-                        if (autoEvent.eventId != 0 && _connectingState == ConnectingState.Connected)
+                        if (autoEvent.eventId != 0 && _connectingState == ConnectingState.serverConnected)
                         {
                             // Resetting here stops the clear-images task from acting on the
                             // previous request while this event is processed.
@@ -775,11 +776,11 @@ namespace Alrelin.AutoClient
                             }
                             catch (SocketException)
                             {
-                                OnConnectingStateChanged(ConnectingState.Read);
+                                OnConnectingStateChanged(ConnectingState.sqlConnected);
                             }
                             catch (SQLServerOpenException ex)
                             {
-                                OnConnectingStateChanged(ConnectingState.None);
+                                OnConnectingStateChanged(ConnectingState.notConnected);
                             }
                             var id = autoEvent.eventId;
 
@@ -832,19 +833,19 @@ namespace Alrelin.AutoClient
             {
                 // Each case calls the opposite method: BackPlaying calls Play and Play calls
                 // PlayBack. Callers depend on this mapping as it stands.
-                case PlayMode.BackPlaying:
+                case PlayMode.Back:
                     _dominHelper.Play();
                     break;
-                case PlayMode.Play:
+                case PlayMode.Forward:
                     _dominHelper.PlayBack();
                     break;
-                case PlayMode.FrameBack:
+                case PlayMode.BackOneFrame:
                     _dominHelper.PlayFrameBack();
                     break;
-                case PlayMode.FrameForward:
+                case PlayMode.ForwardOneFrame:
                     _dominHelper.PlayFrameForward();
                     break;
-                case PlayMode.Pause:
+                case PlayMode.Stop:
                     _carsList.SetArchiveListHeadersEnabled(true);
                     _dominHelper.StopPlay();
                     break;
@@ -872,7 +873,7 @@ namespace Alrelin.AutoClient
             }
             catch (SQLServerOpenException ex)
             {
-                OnConnectingStateChanged(ConnectingState.None);
+                OnConnectingStateChanged(ConnectingState.notConnected);
             }
         }
         public string UserName
@@ -896,7 +897,7 @@ namespace Alrelin.AutoClient
             }
             catch (SQLServerOpenException ex)
             {
-                OnConnectingStateChanged(ConnectingState.None);
+                OnConnectingStateChanged(ConnectingState.notConnected);
             }
             return false;
         }
@@ -991,20 +992,20 @@ namespace Alrelin.AutoClient
         private void OnConnectingStateChanged(ConnectingState state)
         {
             _connectingState = state;
-            _carsList.ConnectedWithServer = state == ConnectingState.Connected;
-            _carsList.Enabled = state == ConnectingState.Connected || state == ConnectingState.Read;
-            SetPlayerMode(PlayMode.Pause);
+            _carsList.ConnectedWithServer = state == ConnectingState.serverConnected;
+            _carsList.Enabled = state == ConnectingState.serverConnected || state == ConnectingState.sqlConnected;
+            SetPlayerMode(PlayMode.Stop);
             var user = ProjectOptions.Instance.Authentication.User.GetUserAutification();
             switch (_connectingState)
             {
-                case ConnectingState.Read:
-                    SetClientMode(ClientType.Read, user);
+                case ConnectingState.sqlConnected:
+                    SetClientMode(ClientType.archiveOnly, user);
                     break;
-                case ConnectingState.Connected:
-                    SetClientMode(ClientType.Write, user);
+                case ConnectingState.serverConnected:
+                    SetClientMode(ClientType.fullRealtime, user);
                     break;
                 default:
-                    SetClientMode(ClientType.Service, user);
+                    SetClientMode(ClientType.notConnected, user);
                     break;
             }
             if (ConnectingStateChanged != null) ConnectingStateChanged(state);

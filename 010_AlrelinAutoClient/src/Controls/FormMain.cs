@@ -1,4 +1,5 @@
 using System;
+using Alrelin.Auto.Controls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -63,7 +64,7 @@ namespace Alrelin.AutoClient.Controls
         private TabPage tabPageRT;
         private Panel panelListView;
 
-        private PlayMode _myState = PlayMode.Pause;
+        private PlayMode _myState = PlayMode.Stop;
         private Button buttonFrameBack;
         private Button buttonFrameForvard;
         private MenuItem menuItemBlock;
@@ -135,7 +136,7 @@ namespace Alrelin.AutoClient.Controls
                 menuItemShowOnAlert.Checked = _clientConfig.ShowOnAlert;
                 // Starts in NoConfig until Start runs the first reconnect; _logic is still null
                 // here, which SetMode and ApplyUserRights allow for.
-                SetMode(ConnectingState.NoConfig);
+                SetMode(ConnectingState.notConnected);
 
             }
             finally
@@ -926,12 +927,12 @@ namespace Alrelin.AutoClient.Controls
 
         private void buttonPlayBack_Click(object sender, EventArgs e)
         {
-            if (_myState != PlayMode.Backward)
+            if (_myState != PlayMode.Back)
             {
-                _logic.SetPlayerMode(PlayMode.Backward);
+                _logic.SetPlayerMode(PlayMode.Back);
                 return;
             }
-            _logic.SetPlayerMode(PlayMode.Pause);
+            _logic.SetPlayerMode(PlayMode.Stop);
         }
 
         private void buttonPlay_Click(object sender, EventArgs e)
@@ -941,17 +942,17 @@ namespace Alrelin.AutoClient.Controls
                 _logic.SetPlayerMode(PlayMode.Forward);
                 return;
             }
-            _logic.SetPlayerMode(PlayMode.Pause);
+            _logic.SetPlayerMode(PlayMode.Stop);
         }
 
         private void buttonFrameBack_Click(object sender, EventArgs e)
         {
-            _logic.SetPlayerMode(PlayMode.OneBackward);
+            _logic.SetPlayerMode(PlayMode.BackOneFrame);
         }
 
         private void buttonFrameForvard_Click(object sender, EventArgs e)
         {
-            _logic.SetPlayerMode(PlayMode.OneForward);
+            _logic.SetPlayerMode(PlayMode.ForwardOneFrame);
         }
 
         private void menuItemConnect_Click(object sender, EventArgs e)
@@ -1155,11 +1156,11 @@ namespace Alrelin.AutoClient.Controls
             bool showConfig = false, reset = false;
             switch (state)
             {
-                case ConnectingState.NoDataServerAnser:
+                case ConnectingState.sqlConnected:
                     // A timeout prompt appears only when an established connection is lost on its
                     // own, not during a user-requested reconnect (_myConnect) or when the previous
                     // state was not Work.
-                    if (!_myConnect && _prevConnectingState == ConnectingState.Work)
+                    if (!_myConnect && _prevConnectingState == ConnectingState.fullConnect)
                     {
                         _logic.Unsbuscribe();
                         using (TimeoutForm tf = new TimeoutForm(false))
@@ -1179,7 +1180,7 @@ namespace Alrelin.AutoClient.Controls
                                           "Работа возможна только с зафиксированными событиями.",
                                     App.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     break;
-                case ConnectingState.NoConfig:
+                case ConnectingState.notConnected:
                     switch (MessageBox.Show(this, "Нет связи с сервером базы данных. Возможно, сервер перезагружается.\r\n\r\n" +
                                                   "Произвести настройку подключения сейчас?\r\n" +
                                                   "Да - изменить конфигурацию подключения\r\n" +
@@ -1195,7 +1196,7 @@ namespace Alrelin.AutoClient.Controls
                             break;
                     }
                     break;
-                case ConnectingState.ClosedConnection:
+                case ConnectingState.userNotExists:
                     string message;
                     string userName = _logic.UserName;
                     if (string.IsNullOrEmpty(userName)) 
@@ -1210,16 +1211,16 @@ namespace Alrelin.AutoClient.Controls
                         break;
                     showConfig = true;
                     break;
-                case ConnectingState.BadPassword:
+                case ConnectingState.wrongPassword:
                     if (DialogResult.Yes != MessageBox.Show(this, $"Неверный пароль подключения к серверу для пользователя \"{_logic.UserName}\".\r\n" +
                                                                    $"Произвести настройку подключения сейчас?",
                                                             App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Warning)) break;
                     showConfig = true;
                     break;
-                case ConnectingState.DatabaseVersionMissmatch:
+                case ConnectingState.wrongVersionNumber:
                     // Forced to NoConfig so the settings dialog opened from here treats the client
                     // as not connected. Answering No returns early and leaves this value in place.
-                    _prevConnectingState = ConnectingState.NoConfig;
+                    _prevConnectingState = ConnectingState.notConnected;
                     if (DialogResult.Yes != MessageBox.Show(this, "Работа с заданной базой данных невозможна. Версия клиента не совпадает базы данных.\r\n" +
                                                                    "Произвести настройку подключения сейчас?",
                                                             App.Name, MessageBoxButtons.YesNo, MessageBoxIcon.Error))
@@ -1229,7 +1230,7 @@ namespace Alrelin.AutoClient.Controls
 
                     showConfig = true;
                     break;
-                case ConnectingState.FataReadConfig:
+                case ConnectingState.readOptionsError:
                     string message2;
                     string userName2 = _logic.UserName;
                     if (string.IsNullOrEmpty(userName2))
@@ -1245,7 +1246,7 @@ namespace Alrelin.AutoClient.Controls
                         break;
                     showConfig = true;
                     break;
-                case ConnectingState.Work:
+                case ConnectingState.fullConnect:
                     break;
                 default:
                     // Any newly added ConnectingState must get a case here, or this throws.
@@ -1278,14 +1279,14 @@ namespace Alrelin.AutoClient.Controls
 
             switch (state)
             {
-                case ConnectingState.Work:
+                case ConnectingState.fullConnect:
                     panelPics.Visible = true;
                     menuItemConnect.Enabled = false;
                     if (!tabControl1.Contains(tabPageArch))
                         tabControl1.TabPages.Add(tabPageArch);
                     SelectView();
                     break;
-                case ConnectingState.NoDataServerAnser:
+                case ConnectingState.sqlConnected:
                     panelPics.Visible = false;
                     menuItemConnect.Enabled = true;
                     if (!tabControl1.Contains(tabPageArch))
@@ -1319,7 +1320,7 @@ namespace Alrelin.AutoClient.Controls
             {
                 // If the database cannot be opened while reading rights, falls back to NoConfig;
                 // that branch returns without reaching here again, so the recursion ends.
-                SetMode(ConnectingState.NoConfig);
+                SetMode(ConnectingState.notConnected);
                 return;
             }
             bool realTime = false;
@@ -1333,12 +1334,12 @@ namespace Alrelin.AutoClient.Controls
             }
             // With no realtime channel, or with no data server, the archive must be available;
             // otherwise the user has nothing usable and the mode drops to NoConfig.
-            if (!realTime || (state == ConnectingState.NoDataServerAnser))
+            if (!realTime || (state == ConnectingState.sqlConnected))
             {
                 if (!archive)
                 {
                     MessageBox.Show(this, string.Format("Пользователю {0} не доступен ни один из каналов.", _logic.UserName), "Доступ запрещен", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    SetMode(ConnectingState.NoConfig);
+                    SetMode(ConnectingState.notConnected);
                     return;
                 }
             }
@@ -1384,7 +1385,7 @@ namespace Alrelin.AutoClient.Controls
             SetPlayButtonsEnabled(true);
             switch (state)
             {
-                case PlayMode.Backward:
+                case PlayMode.Back:
                     // Images 0 and 1 are the idle play and play-back icons; image 2 marks the
                     // button that is currently playing.
                     buttonPlay.Image = imageListButtons.Images[0];
@@ -1432,8 +1433,8 @@ namespace Alrelin.AutoClient.Controls
             if (!ShowAuthDialog())
                 return;
             // The settings form is told whether a connection existed before the last change.
-            var isConnect = _prevConnectingState == ConnectingState.NoDataServerAnser ||
-                                  _prevConnectingState == ConnectingState.Work;
+            var isConnect = _prevConnectingState == ConnectingState.sqlConnected ||
+                                  _prevConnectingState == ConnectingState.fullConnect;
             _logic.DominationHelper.StopPlay();
             using (OptionsForm optsf = new OptionsForm(isConnect))
             {
@@ -1472,8 +1473,8 @@ namespace Alrelin.AutoClient.Controls
         {
             string blockPassword = Registry.Client.CryptedPassword;
             // The archive works without the data server; realtime needs the full Work state.
-            bool canArchive = ((_modeState == ConnectingState.NoDataServerAnser) || (_modeState == ConnectingState.Work));
-            bool canRealtime = (_modeState == ConnectingState.Work);
+            bool canArchive = ((_modeState == ConnectingState.sqlConnected) || (_modeState == ConnectingState.fullConnect));
+            bool canRealtime = (_modeState == ConnectingState.fullConnect);
             if (_logic != null)
             {
                 _logic.RealtimeListViewControl.Enabled = canRealtime;
@@ -1593,7 +1594,7 @@ namespace Alrelin.AutoClient.Controls
             }
             // Playback is paused and its buttons disabled after a list width change; they are
             // enabled again on the next player state event.
-            _logic.SetPlayerMode(PlayMode.Pause);
+            _logic.SetPlayerMode(PlayMode.Stop);
             SetPlayButtonsEnabled(false);
             // The list width is used only while the form is wider than two thirds of it; otherwise
             // the data panel is limited to two thirds of the form width.
@@ -1608,7 +1609,7 @@ namespace Alrelin.AutoClient.Controls
             if (DialogResult.OK != saveFileDialog.ShowDialog(this))
                 return;
             string fileName = saveFileDialog.FileName;
-            ExcelHelper.SaveXLS(_logic.ArchiveListViewControl, fileName);
+            ExcelHelper.SaveXLS((ListView)_logic.ArchiveListViewControl, fileName);
         }
 
         private void menuItem9_Click(object sender, EventArgs e)
@@ -1647,7 +1648,7 @@ namespace Alrelin.AutoClient.Controls
 
         private void t_Tick(object sender, EventArgs e)
         {
-            SelectNextIdex(_logic.ArchiveListViewControl);
+            SelectNextIdex((ListView)_logic.ArchiveListViewControl);
         }
 
         private void button3_Click(object sender, EventArgs e)
@@ -1672,7 +1673,7 @@ namespace Alrelin.AutoClient.Controls
 
         private void t2_Tick(object sender, EventArgs e)
         {
-            SelectNextIdex(_logic.RealtimeListViewControl);
+            SelectNextIdex((ListView)_logic.RealtimeListViewControl);
         }
 
         /// <summary>
@@ -1753,7 +1754,7 @@ namespace Alrelin.AutoClient.Controls
             // if it exists.
             if (WindowState == FormWindowState.Minimized && Created)
             {
-                Windows.ShowWindow(Handle, Windows.CmdShow.Restore);
+                Windows.ShowWindow(Handle, Windows.CmdShow.SW_RESTORE);
                 if (tabControl1.Controls.Contains(tabPageRT))
                     tabControl1.SelectedTab = tabPageRT;
             }
@@ -1775,7 +1776,7 @@ namespace Alrelin.AutoClient.Controls
 
         private void menuItemLegend_Click(object sender, EventArgs e)
         {
-            using (LegendForm lform = new LegendForm())
+            using (Alrelin.Auto.Controls.Lists.LegendListForm lform = new Alrelin.Auto.Controls.Lists.LegendListForm(false))
             {
                 lform.ShowDialog(this);
             }
@@ -1794,7 +1795,7 @@ namespace Alrelin.AutoClient.Controls
 
         private void MoveOldProfilesFromProgramDirectory()
         {
-            PathHelper.CopyOldProfileToCommonAppDataDir(Path.GetDirectoryName(Application.ExecutablePath), Alrelin.BL.App.ApplicationType, new[]
+            PathHelper.CopyOldProfileToCommonAppDataDir(Path.GetDirectoryName(Application.ExecutablePath), Alrelin.AppFramework.App.ApplicationType, new[]
             {
                 "client_options.xml",
             });

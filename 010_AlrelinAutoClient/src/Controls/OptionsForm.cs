@@ -523,7 +523,7 @@ namespace Alrelin.AutoClient.Controls {
                         textBoxPassword.SelectAll();
                         labelInfo.Text = "Ошибка подключения. Пароль неверен";
                         return;
-                    case UserAuthorisationState.BadUser:
+                    case UserAuthorisationState.UserNotExists:
                         MessageBox.Show(this, string.Format("Подключение к БД успешно, но пользователь {0} не существует", user.name), App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         textBoxUserName.Focus();
                         textBoxUserName.SelectAll();

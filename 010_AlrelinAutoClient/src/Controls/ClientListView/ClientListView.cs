@@ -1373,13 +1373,13 @@ namespace Alrelin.AutoClient.Controls.ClientListView
 
             switch (dsc.access)
             {
-                case Access.Allow:
+                case Access.ДоступРазрешен:
                     lv.ImageIndex = 0;
                     break;
-                case Access.Deny:
+                case Access.ДоступЗапрещен:
                     lv.ImageIndex = 1;
                     break;
-                case Access.NeverMind:
+                case Access.ИгнорироватьАвтомобиль:
                     lv.ImageIndex = 2;
                     break;
                 default:
