@@ -1338,9 +1338,12 @@ namespace ВидеоКлиент
 		}
 
 		/// <summary>The floor plans window.</summary>
-		private void показатьКарту()
+		private async void показатьКарту()
 		{
-			new global::Plans.MainWindow().Show();
+			Imp.Plans.IPlansDependencyResolver планы = global::ВидеоКлиент.Imp.Plans.Views.PlansDependencyResolver.Instance;
+			var провайдер = планы.GetPlanDataProvider(диспетчерСерверов, this, логикаЛокПолитики.Политика);
+			await провайдер.StartPlansActivity();
+			провайдер.Dispose();
 		}
 
 		/// <summary>A snapshot of the selected cell into the snapshots folder of the profile.</summary>

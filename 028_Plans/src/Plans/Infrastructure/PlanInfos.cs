@@ -62,5 +62,8 @@ namespace Plans.Infrastructure
     {
         /// <summary>True until the plans view has been set up once.</summary>
         public static bool IsFirstStart = true;
+
+        /// <summary>The deepest plan level (plans of levels 1..3; a level-3 plan gets no inner plans).</summary>
+        public const int PlansMaxLevel = 3;
     }
 }

@@ -214,7 +214,7 @@ namespace Plans.ViewModel
         /// </summary>
         public async void CreateElement(SourceDataBindingBase treeSelected, ElementType type, bool? state, PointD coordinates)
         {
-            var element = new PlanElement(treeSelected.Name, treeSelected.Uri, type, state) { Coordinates = coordinates, IsNewOnPanel = true };
+            var element = new Model.Types.PlanElement.PlanElement(treeSelected.Name, treeSelected.Uri, type, state) { Coordinates = coordinates, IsNewOnPanel = true };
 
             if (type == ElementType.PinInput || type == ElementType.PinOutput)
             {
