@@ -155,7 +155,7 @@ namespace Domination
                 BeginInvoke(new NoArgsHandler(onMove));
                 return;
             }
-            if(VideoPanelsManager.PrimaryVideoPanel != null)
+            if(VideoPanelsManager?.PrimaryVideoPanel != null)
             {
                 VideoPanelsManager.PrimaryVideoPanel.CalculateBounds();
             }

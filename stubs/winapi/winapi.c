@@ -1,5 +1,5 @@
-/* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device
- * names and drive types, winmm sndPlaySound, shell32 IsUserAnAdmin) for programs run under Mono:
+/* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device names, drive types, named mutexes, memory and disk figures, Beep,
+ * winmm sndPlaySound, shell32 IsUserAnAdmin) for programs run under Mono:
  * exports only the functions the code calls. The services and drives it knows come from winapi.ini (beside this library, or the file
  * named by WINAPI_INI): "service NAME STATE" (stopped/running) and "drive LETTER TARGET" lines.
  * A started service or a removed drive letter holds for the life of the process.
@@ -196,3 +196,38 @@ int sndPlaySound(const char *name, uint32_t flags) {
 
 /* shell32 */
 int IsUserAnAdmin(void) { return geteuid() == 0; }
+/* kernel32 for the plate-recognition suite (004 Alrelin.BL.WinApi Mutex, Memory, Beeper) */
+#include <sys/statvfs.h>
+#include <sys/sysinfo.h>
+#define ERROR_ALREADY_EXISTS 183
+static char mutex_names[16][260];
+static int nmutexes;
+/* a named mutex of this process: a second CreateMutex of the same name reports ERROR_ALREADY_EXISTS */
+int CreateMutex(void *attributes, int initialOwner, const char *name) {
+	last_error = 0;
+	if (!name) return 1;
+	for (int i = 0; i < nmutexes; i++)
+		if (!strcmp(mutex_names[i], name)) { last_error = ERROR_ALREADY_EXISTS; return i + 1; }
+	if (nmutexes < 16) snprintf(mutex_names[nmutexes++], 260, "%s", name);
+	return nmutexes;
+}
+int GetDiskFreeSpaceEx(const char *dir, uint64_t *avail, uint64_t *total, uint64_t *free_) {
+	struct statvfs s;
+	if (statvfs(dir && *dir ? dir : "/", &s) != 0) return fail(3 /* ERROR_PATH_NOT_FOUND */);
+	if (avail) *avail = (uint64_t)s.f_bavail * s.f_frsize;
+	if (total) *total = (uint64_t)s.f_blocks * s.f_frsize;
+	if (free_) *free_ = (uint64_t)s.f_bfree * s.f_frsize;
+	return 1;
+}
+typedef struct { uint32_t length, load; uint32_t totalPhys, availPhys, totalPage, availPage, totalVirt, availVirt; } MEMORYSTATUS;
+void GlobalMemoryStatus(MEMORYSTATUS *m) {
+	struct sysinfo si;
+	if (!m || sysinfo(&si) != 0) return;
+	uint64_t unit = si.mem_unit ? si.mem_unit : 1, tot = si.totalram * unit, fre = si.freeram * unit;
+	m->totalPhys = tot > 0xFFFFFFFFu ? 0xFFFFFFFFu : (uint32_t)tot;
+	m->availPhys = fre > 0xFFFFFFFFu ? 0xFFFFFFFFu : (uint32_t)fre;
+	m->load = tot ? (uint32_t)(100 - fre * 100 / tot) : 0;
+	m->totalPage = m->totalPhys; m->availPage = m->availPhys; m->totalVirt = m->totalPhys; m->availVirt = m->availPhys;
+}
+/* no speaker: the beep is not heard */
+int Beep(uint32_t freq, uint32_t duration) { return 1; }
