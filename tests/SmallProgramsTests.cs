@@ -79,27 +79,26 @@ namespace Tests
         }
 
         /// <summary>
-        /// Runs the Uninstaller program (its Main, in this process); the ActiveX unregistration has
-        /// no COM host here and reports its error in a message box, which is closed. Gives
-        /// "ActiveX" if that box came.
+        /// Runs the Uninstaller program (its Main, in this process, on the test's thread); the ActiveX
+        /// unregistration has no COM host here and reports its error in a message box, which a timer
+        /// of the same thread closes. Gives "ActiveX" if that box came.
         /// </summary>
         static string uninstaller(params string[] args)
         {
             var main = typeof(Installer.Uninstaller).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-            Exception error = null;
-            var thread = new Thread(() => { try { main.Invoke(null, new object[] { args }); } catch (Exception e) { error = e; } });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
             string result = null;
-            if (WaitFor(() => Application.OpenForms.Count > 0, 10000))
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
             {
-                var box = Application.OpenForms[0];
+                var box = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Visible);
+                if (box == null)
+                    return;
                 result = box.Text.Contains("ActiveX") ? "ActiveX" : box.Text;
-                box.Invoke(new Action(box.Close));
-            }
-            Assert.True(thread.Join(10000), "the uninstaller did not end");
-            Assert.Null(error);
+                box.Close();
+            };
+            timer.Start();
+            try { main.Invoke(null, new object[] { args }); }
+            finally { timer.Stop(); timer.Dispose(); }
             return result;
         }
     }
