@@ -18,7 +18,7 @@ namespace Tests
     [Collection("packetConsts")]
     public class ClientStartTests
     {
-        static bool ЖдатьПока(Func<bool> условие, int мс = 15000)
+        internal static bool ЖдатьПока(Func<bool> условие, int мс = 15000)
         {
             var часы = Stopwatch.StartNew();
             while (!условие())

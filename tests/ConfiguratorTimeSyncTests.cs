@@ -15,18 +15,7 @@ namespace Tests
     [Collection("packetConsts")]
     public class ConfiguratorTimeSyncTests
     {
-        static bool ЖдатьПока(Func<bool> условие, int мс = 15000)
-        {
-            var часы = Stopwatch.StartNew();
-            while (!условие())
-            {
-                if (часы.ElapsedMilliseconds > мс)
-                    return false;
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return true;
-        }
+        static bool ЖдатьПока(Func<bool> условие, int мс = 15000) => ClientStartTests.ЖдатьПока(условие, мс);
 
         /// <summary>The program's form in its managed window, started, then connected to the stand-in.</summary>
         static void СФормой(Func<УправляемаяФорма, главнаяФорма> создать, string логин, Action<VideoServer.Сервер, Сервер> работа)
