@@ -2,7 +2,7 @@
  * (033 vi.StorageSegmentDescriptor, used by Clients.StorageIndexFileName for version-2 names): a segment's
  * description packed into a 27-character file name of 6-bit symbols and read back. Bits, first to last: index 27,
  * timeoffset 32, duration 25, recordmask 32, alarmmask 32, miscmask 4, audiomask 10 (channels 1-10): 162 bits.
- * The archive engine itself (storageCreate ... storageWrite) is not here: see the README. */
+ * The archive engine (storageCreate ... storageWrite) is in engine.c beside it. */
 #include <stdint.h>
 #include <string.h>
 

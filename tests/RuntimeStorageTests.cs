@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Buffers;
+using Clients;
+using Connections;
+using Domination.Net;
+using packetParser;
+using vi;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.utils.Convertors;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The local storage: what the storage writer writes into a folder comes back through the
+    /// client's storage (a folder attached as ХранилищеИзПапки, its reader and player).
+    /// </summary>
+    [Collection("packetConsts")]
+    public class RuntimeStorageTests
+    {
+        private static readonly byte[] Block =
+        {
+            0x11, 0x22, 0x33, 0x44, 0x55, 0x66, 0x77, 0x88,
+            16, 0, 0, 0, 12, 0, 0, 0, 0, 0, 8, 0,
+        };
+
+        private class Collector : OnImageListener
+        {
+            public readonly List<Tuple<int, uint, byte[]>> Frames = new List<Tuple<int, uint, byte[]>>();
+
+            public void OnImage(TClient sender, TBuffer buffer)
+            {
+                lock (Frames)
+                    Frames.Add(Tuple.Create((int)buffer.ImageHeader.source, buffer.ImageHeader.time, buffer.buffer.Take(buffer.DataSize).ToArray()));
+            }
+        }
+
+        private static TBuffer frame(int camera, uint time, byte[] data)
+        {
+            var buffer = new TBuffer("storage test");
+            packetConsts.magic.CopyTo(buffer.pheader, 0);
+            BitConverter.GetBytes((int)EPacketType.ptJpeg).CopyTo(buffer.pheader, 8);
+            BitConverter.GetBytes(packetConsts.PIMAGEHEADERSIZE + data.Length).CopyTo(buffer.pheader, 12);
+            buffer.pimageheader[4] = (byte)camera;
+            BitConverter.GetBytes(time).CopyTo(buffer.pimageheader, 8);
+            buffer.PacketType = EPacketType.ptJpeg;
+            buffer.DataSize = data.Length;
+            data.CopyTo(buffer.buffer, 0);
+            return buffer;
+        }
+
+        [Fact]
+        public void FragmentWrittenToAStorageFolderIsPlayedBackByTheClientsStorage()
+        {
+            packetConsts.Deserialize(Block);
+            var folder = Path.Combine(Path.GetTempPath(), "storage-test-" + Guid.NewGuid().ToString("N"));
+            var log = new List<string>();
+            var журнал = new Журнал(log);
+            var date = new DateTime(2026, 3, 14, 10, 0, 0);
+            uint t0 = (uint)ВремяConverter.time2timeIndex(date);
+            try
+            {
+                // ten seconds of two cameras, in segments of five seconds (the export's writer)
+                var writer = new StorageWriter(new PathString(folder), журнал, 5);
+                for (uint s = 0; s < 10; s++)
+                    for (int camera = 0; camera < 2; camera++)
+                        Assert.True(writer.Write(frame(camera, t0 + s, new byte[] { (byte)camera, (byte)s, 0xAB })));
+                writer.Destroy();
+
+                // the folder attached in the client
+                var системные = new СистемныеОбъекты { logSystem = журнал };
+                var хранилище = new ХранилищеИзПапки(new PathString(folder), системные);
+                var подключено = new ManualResetEventSlim();
+                var дни = new ManualResetEventSlim();
+                var день = new ManualResetEventSlim();
+                хранилище.СерверПодключён += s => подключено.Set();
+                хранилище.ПолучениеСпискаДнейСЗаписями += p => дни.Set();
+                хранилище.ПолучениеСпискаЗаписейДня += p => день.Set();
+                хранилище.Init();
+                Assert.True(подключено.Wait(10000), "the storage did not open: " + string.Join("; ", log));
+                хранилище.включитьПросмотрЗаписи(false);
+                Assert.True(дни.Wait(5000));
+
+                IПлеер плеер = хранилище.Плеер;
+                var запись = Assert.Single(плеер.DaysList.Cast<StorageItemRecord>());
+                Assert.Equal(ВремяConverter.date2dayIndex(date.Date), запись.Index);
+                Assert.Equal(3u, запись.RecordMask);
+
+                плеер.GetDayList(запись.Index);
+                Assert.True(день.Wait(5000));
+                var сегменты = плеер.DayList.Cast<StorageItemRecord>().ToList();
+                Assert.Equal(new[] { (int)t0, (int)t0 + 5 }, сегменты.Select(r => r.Index));
+                Assert.All(сегменты, r => Assert.Equal(5, r.Duration));
+
+                // played from the third second: the frames of both cameras in time order, then the stop
+                var collector = new Collector();
+                var стоп = new ManualResetEventSlim();
+                хранилище.setOnImageListener(collector);
+                ((IPlayer)плеер).OnPlayerPosCallback += (p, pos) => { if (pos == 0) стоп.Set(); };
+                плеер.SelectCamera(0, true, false, false, false);
+                плеер.SelectCamera(1, true, false, false, false);
+                плеер.SetFilter();
+                плеер.Rewind((int)t0 + 2);
+                плеер.Play(3, false);
+                Assert.True(стоп.Wait(10000), "the player did not stop at the end");
+
+                var кадры = collector.Frames;
+                Assert.Equal(16, кадры.Count);
+                Assert.Equal(Enumerable.Range(2, 8).SelectMany(s => new[] { t0 + (uint)s, t0 + (uint)s }), кадры.Select(f => f.Item2));
+                Assert.All(кадры, f => Assert.Equal(new byte[] { (byte)f.Item1, (byte)(f.Item2 - t0), 0xAB }, f.Item3));
+                Assert.Equal(8, кадры.Count(f => f.Item1 == 1));
+                хранилище.Done();
+            }
+            finally
+            {
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
+        private class Журнал : ILogSystem
+        {
+            private readonly List<string> messages;
+            public Журнал(List<string> messages) { this.messages = messages; }
+            public void log_добавитьСобытие(Событие событие) { lock (messages) messages.Add(событие.Описание); }
+            public void logException(Exception e, string actionDescription) { lock (messages) messages.Add(actionDescription + ": " + e.Message); }
+        }
+    }
+}
