@@ -3,12 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Buffers;
 using Clients;
 using Connections;
 using Domination.Net;
 using packetParser;
 using vi;
+using ВидеоКлиент;
+using ВидеоКлиент.Логика;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Convertors;
 using Xunit;
@@ -71,19 +74,40 @@ namespace Tests
                         Assert.True(writer.Write(frame(camera, t0 + s, new byte[] { (byte)camera, (byte)s, 0xAB })));
                 writer.Destroy();
 
-                // the folder attached in the client
-                var системные = new СистемныеОбъекты { logSystem = журнал };
-                var хранилище = new ХранилищеИзПапки(new PathString(folder), системные);
-                var подключено = new ManualResetEventSlim();
+                // the folder attached in the client (as its "connect a local storage" button does)
+                var управляемаяФорма = new УправляемаяФорма();
+                var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
+                управляемаяФорма.Controls.Add(форма);
+                управляемаяФорма.CreateControl();
+                try
+                {
+                    форма.start("admin", "secret");
+                    var путь = new PathString(folder);
+                    форма.ДиспетчерХранилищ.подключитьХранилище(путь);
+                    var хранилище = (Хранилище)форма.ДиспетчерХранилищ.Найти(путь);
+                    Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.Готов, 10000), "the storage did not open: " + string.Join("; ", log));
+                    проиграть(хранилище, date, t0);
+                }
+                finally
+                {
+                    форма.stop();
+                    управляемаяФорма.Dispose();
+                }
+            }
+            finally
+            {
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
+        private static void проиграть(Хранилище хранилище, DateTime date, uint t0)
+        {
                 var дни = new ManualResetEventSlim();
                 var день = new ManualResetEventSlim();
-                хранилище.СерверПодключён += s => подключено.Set();
                 хранилище.ПолучениеСпискаДнейСЗаписями += p => дни.Set();
                 хранилище.ПолучениеСпискаЗаписейДня += p => день.Set();
-                хранилище.Init();
-                Assert.True(подключено.Wait(10000), "the storage did not open: " + string.Join("; ", log));
                 хранилище.включитьПросмотрЗаписи(false);
-                Assert.True(дни.Wait(5000));
+                Assert.True(ClientStartTests.ЖдатьПока(() => дни.IsSet, 5000));
 
                 IПлеер плеер = хранилище.Плеер;
                 var запись = Assert.Single(плеер.DaysList.Cast<StorageItemRecord>());
@@ -91,13 +115,15 @@ namespace Tests
                 Assert.Equal(3u, запись.RecordMask);
 
                 плеер.GetDayList(запись.Index);
-                Assert.True(день.Wait(5000));
+                Assert.True(ClientStartTests.ЖдатьПока(() => день.IsSet, 5000));
                 var сегменты = плеер.DayList.Cast<StorageItemRecord>().ToList();
                 Assert.Equal(new[] { (int)t0, (int)t0 + 5 }, сегменты.Select(r => r.Index));
                 Assert.All(сегменты, r => Assert.Equal(5, r.Duration));
 
-                // played from the third second: the frames of both cameras in time order, then the stop
+                // played from the third second without decoding (as the export reads it): the frames of
+                // both cameras in time order, then the stop
                 var collector = new Collector();
+                плеер.NeedDecode = false;
                 var стоп = new ManualResetEventSlim();
                 хранилище.setOnImageListener(collector);
                 ((IPlayer)плеер).OnPlayerPosCallback += (p, pos) => { if (pos == 0) стоп.Set(); };
@@ -106,19 +132,13 @@ namespace Tests
                 плеер.SetFilter();
                 плеер.Rewind((int)t0 + 2);
                 плеер.Play(3, false);
-                Assert.True(стоп.Wait(10000), "the player did not stop at the end");
+                Assert.True(ClientStartTests.ЖдатьПока(() => стоп.IsSet, 10000), "the player did not stop at the end: " + collector.Frames.Count + " frames");
 
                 var кадры = collector.Frames;
                 Assert.Equal(16, кадры.Count);
                 Assert.Equal(Enumerable.Range(2, 8).SelectMany(s => new[] { t0 + (uint)s, t0 + (uint)s }), кадры.Select(f => f.Item2));
                 Assert.All(кадры, f => Assert.Equal(new byte[] { (byte)f.Item1, (byte)(f.Item2 - t0), 0xAB }, f.Item3));
                 Assert.Equal(8, кадры.Count(f => f.Item1 == 1));
-                хранилище.Done();
-            }
-            finally
-            {
-                try { Directory.Delete(folder, true); } catch (IOException) { }
-            }
         }
 
         private class Журнал : ILogSystem
