@@ -141,6 +141,52 @@ namespace Tests
                 Assert.Equal(8, кадры.Count(f => f.Item1 == 1));
         }
 
+        [Fact]
+        public void StoragePlaysBackwardFromARewindAndTheWriterRefusesWhatItDoesNotKeep()
+        {
+            packetConsts.Deserialize(Block);
+            var folder = Path.Combine(Path.GetTempPath(), "storage-test-" + Guid.NewGuid().ToString("N"));
+            var log = new List<string>();
+            var журнал = new Журнал(log);
+            const uint t0 = 1773482400;
+            StorageReader reader = null;
+            try
+            {
+                var writer = new StorageWriter(new PathString(folder), журнал);
+                for (uint s = 0; s < 6; s++)
+                    Assert.True(writer.Write(frame(0, t0 + s, new byte[] { (byte)s })));
+                // a settings reply is no record: the writer reports it once and goes on
+                var reply = frame(0, t0 + 6, new byte[] { 6 });
+                BitConverter.GetBytes((int)EPacketType.ptReply).CopyTo(reply.pheader, 8);
+                Assert.True(writer.Write(reply));
+                Assert.True(writer.Write(reply));
+                writer.Destroy();
+                Assert.Single(log, m => m.Contains("неизвестного типа"));
+
+                var storageFolder = new StorageFolderManager(журнал).Acquire(new PathString(folder)).Result;
+                reader = new FolderStorageReader(new PathString(folder), storageFolder, журнал);
+                var filter = new SStorageFilter { cammask = 1 };
+                reader.SetFilter(ref filter);
+                reader.Rewind((int)t0 + 4);
+                reader.SetDirection(-3);
+                var times = new List<int>();
+                var header = new byte[packetConsts.PHEADERSIZE + packetConsts.PIMAGEHEADERSIZE];
+                IntPtr data = IntPtr.Zero;
+                byte stop = 0;
+                int position = 0;
+                while (reader.GetNewFrame(header, ref data, ref stop, ref position) > 0)
+                    times.Add(position - (int)t0);
+                Assert.Equal(new[] { 4, 3, 2, 1, 0 }, times);
+                Assert.Equal(0, position);
+            }
+            finally
+            {
+                if (reader != null)
+                    reader.Destroy();
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
         private class Журнал : ILogSystem
         {
             private readonly List<string> messages;

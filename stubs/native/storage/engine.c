@@ -239,7 +239,11 @@ int storageCreate(const uint16_t *path, handle **out)
     handle *h = calloc(1, sizeof *h);
     if (!h)
         return E_OUTOFMEMORY;
-    pthread_mutex_init(&h->lock, NULL);
+    pthread_mutexattr_t attr; /* recursive: the file-created callback may call back into its writer */
+    pthread_mutexattr_init(&attr);
+    pthread_mutexattr_settype(&attr, PTHREAD_MUTEX_RECURSIVE);
+    pthread_mutex_init(&h->lock, &attr);
+    pthread_mutexattr_destroy(&attr);
     utf16_to_utf8(path, h->path, sizeof h->path);
     size_t n = strlen(h->path);
     while (n > 1 && h->path[n - 1] == '/')
