@@ -89,6 +89,7 @@ namespace Tests
 		sealed class Виды : IViewManager
 		{
 			public ВидType Вид { get; set; }
+			public CommonControls.Interfaces.IView CurrentView => null;
 			public void сменаВидаНезакрываяДиалоги(string имяВида) { }
 			public void открытьВиртуальныйВид() { }
 			public void открытьВиртуальныйВид(ВидType вид) { }

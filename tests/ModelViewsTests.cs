@@ -20,6 +20,7 @@ namespace Tests
         private sealed class Views : IViewManager
         {
             public ВидType Вид { get; set; }
+            public CommonControls.Interfaces.IView CurrentView => null;
             public volatile string Открыт;
 
             public void сменаВидаНезакрываяДиалоги(string имяВида) { Открыт = имяВида; }

@@ -13,7 +13,6 @@ using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Convertors;
 using Decoders;
-using ImageProcessingUtils;
 using packetParser;
 using Utils;
 using vi;
@@ -92,6 +91,31 @@ namespace DominationAnalytics
         private static System.Drawing.Bitmap ResizeBitmap(System.Drawing.Bitmap sourceBmp, int width, int height)
         {
             return new System.Drawing.Bitmap(sourceBmp, width, height);
+        }
+
+        /// <summary>
+        /// The decoded frame as a bitmap at most maxWidth wide (its proportions kept): an RGB frame as it is,
+        /// a YUV or grey frame by its brightness plane.
+        /// </summary>
+        public static System.Drawing.Bitmap ToResizedBitmap(TBitmapBuffer buffer, int maxWidth)
+        {
+            int w = buffer.Width, h = buffer.Height;
+            var pixels = new int[w * h];
+            var rgb = buffer.ColorSpace == Codecs.J_COLOR_SPACE.JCS_RGB;
+            if (rgb)
+                System.Buffer.BlockCopy(buffer.data, 0, pixels, 0, pixels.Length * 4);
+            else
+                for (int i = 0; i < pixels.Length; i++)
+                    pixels[i] = buffer.data[i] * 0x010101;
+            var bmp = new System.Drawing.Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+            var bits = bmp.LockBits(new System.Drawing.Rectangle(0, 0, w, h), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+            for (int y = 0; y < h; y++)
+                System.Runtime.InteropServices.Marshal.Copy(pixels, y * w, bits.Scan0 + y * bits.Stride, w);
+            bmp.UnlockBits(bits);
+            if (w <= maxWidth)
+                return bmp;
+            using (bmp)
+                return ResizeBitmap(bmp, maxWidth, Math.Max(1, h * maxWidth / w));
         }
     }
 

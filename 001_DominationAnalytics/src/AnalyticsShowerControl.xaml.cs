@@ -5,7 +5,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using DominationAnalytics.AnalyticsView;
 using DominationAnalytics.Tools;
 
 namespace DominationAnalytics
@@ -19,6 +18,17 @@ namespace DominationAnalytics
 			_hideAnimation = new DoubleAnimation( 0, new Duration(TimeSpan.FromMilliseconds(500)));
 			_hideAnimation.Freeze();
 			InitializeComponent();
+		}
+
+		/// <summary>Puts the event into the panel (the view model's list, newest first).</summary>
+		public void AddEvent(AnalyticsEvent analyticsEvent)
+		{
+			(DataContext as AnalyticsViewModel)?.AddEvent(analyticsEvent);
+		}
+
+		public void ClearCollection()
+		{
+			(DataContext as AnalyticsViewModel)?.Clear();
 		}
 
 		private void ImageGrid_OnMouseEnter(object sender, MouseEventArgs e)

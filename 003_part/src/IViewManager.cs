@@ -22,5 +22,10 @@ namespace ВидеоКлиент
         ErrorCodes добавитьКамеруВВид(Host host, int номерКамеры, IVideoCell ячейка, bool подключатьОтключённую, OperationResultHandler результат);
 
         ErrorCodes убратьКамеруИзВида(Host host, int номерКамеры);
+
+        /// <summary>
+        /// The open view as plug-ins see it (an IPlayerView for an archive view); null when none is open.
+        /// </summary>
+        CommonControls.Interfaces.IView CurrentView { get; }
     }
 }

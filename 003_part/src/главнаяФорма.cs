@@ -888,6 +888,7 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
+			текущийВид = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
 			открываетсяВид = true;
 			механизмПлавногоВключения?.происходитОткрытиеВида(новый, рабочийПроект);
 			if (!новый.Виртуальный && рабочийПроект.Settings != null)
@@ -910,7 +911,14 @@ namespace ВидеоКлиент
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			вид = null;
+			текущийВид?.OnClosing();
+			текущийВид = null;
 		}
+
+		/// <summary>The open view's facade (IViewManager.CurrentView).</summary>
+		private Views.ViewFacadeBase текущийВид;
+
+		public CommonControls.Interfaces.IView CurrentView => текущийВид;
 
 		/// <summary>Puts the server's camera into the cell; an error code when it cannot.</summary>
 		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell)
@@ -946,7 +954,10 @@ namespace ВидеоКлиент
 		{
 			var камера = камераЯчейки(cell);
 			if (камера != null)
+			{
 				usersActionsLogger?.RemoveCam(камера);
+				текущийВид?.OnCamRemoved(камера);
+			}
 			cell.Clear();
 		}
 

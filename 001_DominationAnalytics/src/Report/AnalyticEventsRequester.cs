@@ -14,7 +14,6 @@ using packetParser;
 using vi;
 using vi.ServerElements;
 
-using СommonTypes;
 
 namespace DominationAnalytics.Report
 {
@@ -104,7 +103,7 @@ namespace DominationAnalytics.Report
 					_server.Player.filter = GetAnalyticsFilter(_cameraMask);
 					_server.Player.SetMaxACKCalculation(filter => 125);
 					_server.Player.SetFilter();
-					_server.Player.Rewind(date.Date.time2timeIndex());
+					_server.Player.Rewind(ВремяConverter.time2timeIndex(date.Date));
 
 					tcs.SetResult(true);
 				};
@@ -191,13 +190,6 @@ namespace DominationAnalytics.Report
 			if (!_eventTypes.Contains(analyticsEvent))
 			{
 				return;
-			}
-
-			// The filter checks the original type, so ObjectCount must be requested for counter
-			// events to arrive. They are then reported as MovementDetection.
-			if (analyticsEvent == AnalyticsEventType.ObjectCount)
-			{
-				analyticsEvent = AnalyticsEventType.MovementDetection;
 			}
 
 			var ev = new ReportEvent(vaEvent.Timestamp, analyticsEvent)

@@ -7,8 +7,6 @@ namespace DominationAnalytics.Report {
 	using System.Threading.Tasks;
 	using System.Collections.Concurrent;
 	using NetVideo.Analytics.SDK;
-	using NetVideo.Utils;
-	using Events;
 	using Utils;
 	using vi;
 	using WpfCustomControlLibrary;

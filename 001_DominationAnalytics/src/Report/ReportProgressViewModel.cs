@@ -41,7 +41,7 @@ namespace DominationAnalytics.Report
 			{
 				// Progress<int> posts OnProgress to the context captured here, so Progress updates
 				// on the UI thread when built there.
-				var progress = new Microsoft.Progress<int>(OnProgress);
+				var progress = new Progress<int>(OnProgress);
 				return await _generator.RequestEventsAsync(progress, _tokenSource.Token);
 			}
 		}

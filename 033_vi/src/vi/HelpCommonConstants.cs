@@ -34,7 +34,7 @@ namespace vi
         // Names the client's model, tree and editors use for the same sources.
         нет = Unkn, Неопределён = Unkn, Он = Unkn,
         Сервер = Server,
-        Камера = video, Видеовход = video, Видеокамера = video, ВидеоКамера = video, Видео = video,
+        Камера = video, CODE_CAMERA = video, Видеовход = video, Видеокамера = video, ВидеоКамера = video, Видео = video,
         видеоРегистратор = video, Видеоускройство = video, ПРО25камера = video,
         Аудио = audio, аудио = audio, Звук = audio, ЗвуковойКанал = audio, Аудиоустройство = audio,
         Хранилище = Storage,

@@ -1,0 +1,10 @@
+namespace DominationAnalytics.Report
+{
+    public partial class ReportView
+    {
+        public ReportView()
+        {
+            InitializeComponent();
+        }
+    }
+}
