@@ -1,31 +1,29 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Interop;
-using CommonControls.Dialogs;
 using vi.Settings;
 
 namespace DominationAnalytics.View
 {
     /// <summary>
-    /// Shows the analytics events panel either beside the client's views (its side dialog panel) or in a
+    /// Shows the analytics events panel either under the client's views (docked in the client's window) or in a
     /// window of its own owned by the client's window; the realtime panel keeps its mode and window place
     /// in the project's settings.
     /// </summary>
     public class ControlShowerManager
     {
-        private readonly IДиалогManager _dialogManager;
         private readonly IntPtr _ownerHandle;
         private readonly ProjectSettings _settings;
         private AnalyticsShowerControl _control;
         private bool _isInWindowMode;
         private string _title = "События аналитики";
-        private ДиалогBase _panel;
+        private System.Windows.Forms.Panel _panel;
         private Window _window;
 
         public ControlShowerManager(IServiceProvider serviceProvider, IntPtr ownerHandle, ProjectSettings settings = null)
         {
-            _dialogManager = serviceProvider.GetService(typeof(IДиалогManager)) as IДиалогManager;
             _ownerHandle = ownerHandle;
             _settings = settings;
         }
@@ -81,17 +79,15 @@ namespace DominationAnalytics.View
 
         private void ShowPanel()
         {
-            var host = new ElementHost { Dock = System.Windows.Forms.DockStyle.Fill, Child = _control };
-            var panel = new ДиалогBase { Text = _title, Dock = System.Windows.Forms.DockStyle.Fill };
-            panel.Controls.Add(host);
+            // docked under the client's views, in the client's own window (the dialog manager's)
+            var owner = System.Windows.Forms.Control.FromHandle(_ownerHandle);
+            if (owner == null)
+                return;
+            var panel = new System.Windows.Forms.Panel { Dock = System.Windows.Forms.DockStyle.Bottom, Height = 200, Text = _title };
+            panel.Controls.Add(new ElementHost { Dock = System.Windows.Forms.DockStyle.Fill, Child = _control });
+            owner.Controls.Add(panel);
+            owner.Controls.Add(new System.Windows.Forms.Splitter { Dock = System.Windows.Forms.DockStyle.Bottom, Tag = panel });
             _panel = panel;
-            _dialogManager?.показатьДиалогСбоку(panel, (d, m) =>
-            {
-                // the user closed the side panel: the control is free for the other mode
-                host.Child = null;
-                if (ReferenceEquals(_panel, panel))
-                    _panel = null;
-            });
         }
 
         private void ShowWindow()
@@ -132,7 +128,14 @@ namespace DominationAnalytics.View
             window?.Close();
             var panel = _panel;
             _panel = null;
-            panel?.Закрыть();
+            if (panel?.Parent == null)
+                return;
+            var owner = panel.Parent;
+            foreach (var splitter in owner.Controls.OfType<System.Windows.Forms.Splitter>().Where(c => c.Tag == panel).ToList())
+                owner.Controls.Remove(splitter);
+            owner.Controls.Remove(panel);
+            ((ElementHost)panel.Controls[0]).Child = null;
+            panel.Dispose();
         }
     }
 }
