@@ -16,7 +16,7 @@ namespace Tests
 {
     public class PluginTests
     {
-        class Config : IConfiguration
+        internal class Config : IConfiguration
         {
             public ObservableCollection<IAnalyticsServerConnectionInfo> AnalyticsServers { get; } = new ObservableCollection<IAnalyticsServerConnectionInfo>();
             public ObservableCollection<AnalyticsSourceType> ActiveAnalyticsSources { get; } = new ObservableCollection<AnalyticsSourceType>();

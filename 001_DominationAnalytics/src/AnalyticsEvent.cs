@@ -12,7 +12,8 @@ namespace DominationAnalytics
     /// </summary>
     public class AnalyticsEvent : NotifyObject
     {
-        private BitmapSource _image;
+        // kept as object: the event's other members are used without WPF's assemblies (a picture is only put and shown by the views)
+        private object _image;
         private bool _isValid;
 
         public AnalyticsEvent(DateTime time, KnownEventType eventType, Видеовход camera, string id)
@@ -41,7 +42,7 @@ namespace DominationAnalytics
 
         public BitmapSource Image
         {
-            get => _image;
+            get => (BitmapSource)_image;
             private set => RaisePropertyChanged(ref _image, value);
         }
 
@@ -62,7 +63,7 @@ namespace DominationAnalytics
         /// <summary>Tells again whether the event's picture is there (the view asks when the mouse comes over it).</summary>
         public void ValidMediaCheck()
         {
-            IsValid = Image != null;
+            IsValid = _image != null;
         }
 
         public override string ToString() => $"{Time:G} {EventName} {CameraName}";
