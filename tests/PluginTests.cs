@@ -123,5 +123,46 @@ namespace Tests
                 Assert.Equal(new[] { "10:2:1", "12:0:1" }, hours.Select(h => h.Hour.Hour + ":" + h.InsOuts.Ins + ":" + h.InsOuts.Outs));
             }
         }
+
+        [Fact]
+        public void AServerFoundOnTheNetworkIsAddedWithTheOperatorsUser()
+        {
+            var port = ObserverTests.FreePort();
+            var discoveryPort = ObserverTests.FreePort();
+            var oldPort = ServerDiscovery.DiscoveryPort;
+            var oldAddresses = ServerDiscovery.ProbeAddresses;
+            var oldContext = SynchronizationContext.Current;
+            ServerDiscovery.DiscoveryPort = discoveryPort;
+            ServerDiscovery.ProbeAddresses = new[] { IPAddress.Loopback };
+            SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+            try
+            {
+                using (new AnalyticsServer.AnalyticsServer(port, "admin:secret", new[] { "0;Вход;127.0.0.1:7000;3" }, discoveryPort))
+                {
+                    var config = new Config();
+                    // the servers dialog's "Найти" view: the search starts with the view
+                    var vmType = typeof(IConfiguration).Assembly.GetType("DominationAnalytics.AnalyticsServer.ViewModels.FindAnalyticsServerVm");
+                    var vm = Activator.CreateInstance(vmType, new object[] { config,
+                        new Func<IAnalyticsServerConnectionInfo, Task<IAnalyticsServerDescription>>(AnalyticsServersManager.GetAnalyticsServerDescriptionAsync), null });
+                    var found = (System.Collections.IList)vmType.GetProperty("FoundedServers").GetValue(vm);
+                    Assert.True(ClientStartTests.ЖдатьПока(() => found.Count > 0));
+                    var server = (DominationAnalytics.AnalyticsServer.AnalyticsServerVm)found[0];
+                    Assert.Equal(port, server.ServerConnectionInfo.Port);
+
+                    vmType.GetProperty("SelectedServer").SetValue(vm, server);
+                    vmType.GetProperty("Password").SetValue(vm, "secret");
+                    ((System.Windows.Input.ICommand)vmType.GetProperty("AddAnalyticsServersCommand").GetValue(vm)).Execute(null);
+
+                    var added = Assert.Single(config.AnalyticsServers);
+                    Assert.Equal("127.0.0.1:" + port + ":admin:secret", added.Host + ":" + added.Port + ":" + added.UserCredentials.UserName + ":" + added.UserCredentials.UserPassword);
+                }
+            }
+            finally
+            {
+                ServerDiscovery.DiscoveryPort = oldPort;
+                ServerDiscovery.ProbeAddresses = oldAddresses;
+                SynchronizationContext.SetSynchronizationContext(oldContext);
+            }
+        }
     }
 }
