@@ -96,6 +96,9 @@ namespace DominationAnalytics.Report
             private set => RaisePropertyChanged(ref _progress, value);
         }
 
+        /// <summary>Where a camera's counts may come from (the choice of each camera's line).</summary>
+        public Array DataSources { get; } = Enum.GetValues(typeof(CameraAnalyticDataSource));
+
         public ObservableCollection<ReportRow> Rows { get; } = new ObservableCollection<ReportRow>();
 
         /// <summary>Runs the report and puts its lines by camera and hour into Rows.</summary>
