@@ -23,7 +23,7 @@ namespace DominationAnalytics.Report {
 	//**********************************************************************
 		public async Task<ReadOnlyCollection<ReportEvent>> RequestEventsAsync(IProgress<int> progress, CancellationToken cancellationToken){
 			var nonAnalyticsServerCameras = (from c in Cameras where c.AnalyticDataSource != CameraAnalyticDataSource.ServerAnalyticsInOut
-							   select c.VideoInput as ВидеоКлиент.Imp.IPКамера).ToArray();
+							   select c.VideoInput as ВидеоКлиент.Imp.Видеовход).ToArray();
 
 			var analyticsServers = nonAnalyticsServerCameras.
 				Select(c => c.Сервер).Distinct().ToArray();
@@ -127,7 +127,7 @@ namespace DominationAnalytics.Report {
 				ToList().AsReadOnly();
 		}
 
-		static UInt32 GetMask(IEnumerable<ВидеоКлиент.Imp.IPКамера> cameras){
+		static UInt32 GetMask(IEnumerable<ВидеоКлиент.Imp.Видеовход> cameras){
 			uint mask = 0;
 			foreach(var c in cameras)
 				mask |= 1u << c.ПорядковыйНомер;
