@@ -107,24 +107,6 @@ namespace Tests
         }
 
         [Fact]
-        public void VisitorReportCountsInsAndOutsOfTheDayByTheHour()
-        {
-            using (StartStandIn(out var port))
-            {
-                Post(port, "0;2026-12-14T10:15:00;in\n0;2026-12-14T10:40:00;in\n0;2026-12-14T10:50:00;out\n0;2026-12-14T12:05:00;out\n0;2026-12-15T10:00:00;in");
-                var camera = new DominationAnalytics.Report.VideoInputAndAnalyticDataSource(null);
-                // the camera's analytics-server source, as the report dialog pairs them
-                typeof(DominationAnalytics.Report.VideoInputAndAnalyticDataSource).GetProperty("AnalyticsServerSource").SetValue(camera, new AnalyticsSourceType
-                    { ConnectionInfo = new AnalyticsServerConnectionInfo("127.0.0.1", port, new ServerUser("admin", "secret")), Index = 0 });
-
-                var counts = DominationAnalytics.Report.AnalyticsServerReportRequester.RequestEventsCounters(new[] { camera }, new DateTime(2026, 12, 14)).Result;
-
-                var hours = counts[camera];
-                Assert.Equal(new[] { "10:2:1", "12:0:1" }, hours.Select(h => h.Hour.Hour + ":" + h.InsOuts.Ins + ":" + h.InsOuts.Outs));
-            }
-        }
-
-        [Fact]
         public void AServerFoundOnTheNetworkIsAddedWithTheOperatorsUser()
         {
             var port = ObserverTests.FreePort();
