@@ -35,7 +35,7 @@ namespace Tests
                 var адрес = new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
                 ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
                 Сервер сервер = null;
-                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null));
+                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null), "the video server did not become ready");
                 var камера = сервер.Видеоустройства[1];
 
                 using (PluginTests.StartStandIn(out var port))
@@ -59,8 +59,19 @@ namespace Tests
 
                     var pageType = typeof(ReportGenerator).Assembly.GetType("DominationAnalytics.Report.ReportPage");
                     var page = Activator.CreateInstance(pageType, new object[] { null });
-                    var run = (Task)pageType.GetMethod("RunAsync").Invoke(page, new object[] { generator, CancellationToken.None });
-                    Assert.True(ClientStartTests.ЖдатьПока(() => run.IsCompleted));
+                    // no WinForms context for the awaits: under Mono its posts go to the process's first WinForms thread
+                    var context = SynchronizationContext.Current;
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    Task run;
+                    try
+                    {
+                        run = (Task)pageType.GetMethod("RunAsync").Invoke(page, new object[] { generator, CancellationToken.None });
+                    }
+                    finally
+                    {
+                        SynchronizationContext.SetSynchronizationContext(context);
+                    }
+                    Assert.True(ClientStartTests.ЖдатьПока(() => run.IsCompleted), "the report did not end");
                     run.Wait();
 
                     var rows = ((IEnumerable)pageType.GetProperty("Rows").GetValue(page)).Cast<ReportRow>()

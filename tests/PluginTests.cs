@@ -116,7 +116,8 @@ namespace Tests
             var oldContext = SynchronizationContext.Current;
             ServerDiscovery.DiscoveryPort = discoveryPort;
             ServerDiscovery.ProbeAddresses = new[] { IPAddress.Loopback };
-            SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+            // the view model hands found servers on through the context it is made in (the thread pool's here)
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             try
             {
                 using (new AnalyticsServer.AnalyticsServer(port, "admin:secret", new[] { "0;Вход;127.0.0.1:7000;3" }, discoveryPort))
