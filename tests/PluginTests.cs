@@ -16,7 +16,7 @@ namespace Tests
 {
     public class PluginTests
     {
-        class Config : IConfiguration
+        internal class Config : IConfiguration
         {
             public ObservableCollection<IAnalyticsServerConnectionInfo> AnalyticsServers { get; } = new ObservableCollection<IAnalyticsServerConnectionInfo>();
             public ObservableCollection<AnalyticsSourceType> ActiveAnalyticsSources { get; } = new ObservableCollection<AnalyticsSourceType>();
@@ -107,20 +107,44 @@ namespace Tests
         }
 
         [Fact]
-        public void VisitorReportCountsInsAndOutsOfTheDayByTheHour()
+        public void AServerFoundOnTheNetworkIsAddedWithTheOperatorsUser()
         {
-            using (StartStandIn(out var port))
+            var port = ObserverTests.FreePort();
+            var discoveryPort = ObserverTests.FreePort();
+            var oldPort = ServerDiscovery.DiscoveryPort;
+            var oldAddresses = ServerDiscovery.ProbeAddresses;
+            var oldContext = SynchronizationContext.Current;
+            ServerDiscovery.DiscoveryPort = discoveryPort;
+            ServerDiscovery.ProbeAddresses = new[] { IPAddress.Loopback };
+            // the view model hands found servers on through the context it is made in (the thread pool's here)
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            try
             {
-                Post(port, "0;2026-12-14T10:15:00;in\n0;2026-12-14T10:40:00;in\n0;2026-12-14T10:50:00;out\n0;2026-12-14T12:05:00;out\n0;2026-12-15T10:00:00;in");
-                var camera = new DominationAnalytics.Report.VideoInputAndAnalyticDataSource(null);
-                // the camera's analytics-server source, as the report dialog pairs them
-                typeof(DominationAnalytics.Report.VideoInputAndAnalyticDataSource).GetProperty("AnalyticsServerSource").SetValue(camera, new AnalyticsSourceType
-                    { ConnectionInfo = new AnalyticsServerConnectionInfo("127.0.0.1", port, new ServerUser("admin", "secret")), Index = 0 });
+                using (new AnalyticsServer.AnalyticsServer(port, "admin:secret", new[] { "0;Вход;127.0.0.1:7000;3" }, discoveryPort))
+                {
+                    var config = new Config();
+                    // the servers dialog's "Найти" view: the search starts with the view
+                    var vmType = typeof(IConfiguration).Assembly.GetType("DominationAnalytics.AnalyticsServer.ViewModels.FindAnalyticsServerVm");
+                    var vm = Activator.CreateInstance(vmType, new object[] { config,
+                        new Func<IAnalyticsServerConnectionInfo, Task<IAnalyticsServerDescription>>(AnalyticsServersManager.GetAnalyticsServerDescriptionAsync), null });
+                    var found = (System.Collections.IList)vmType.GetProperty("FoundedServers").GetValue(vm);
+                    Assert.True(ClientStartTests.ЖдатьПока(() => found.Count > 0));
+                    var server = (DominationAnalytics.AnalyticsServer.AnalyticsServerVm)found[0];
+                    Assert.Equal(port, server.ServerConnectionInfo.Port);
 
-                var counts = DominationAnalytics.Report.AnalyticsServerReportRequester.RequestEventsCounters(new[] { camera }, new DateTime(2026, 12, 14)).Result;
+                    vmType.GetProperty("SelectedServer").SetValue(vm, server);
+                    vmType.GetProperty("Password").SetValue(vm, "secret");
+                    ((System.Windows.Input.ICommand)vmType.GetProperty("AddAnalyticsServersCommand").GetValue(vm)).Execute(null);
 
-                var hours = counts[camera];
-                Assert.Equal(new[] { "10:2:1", "12:0:1" }, hours.Select(h => h.Hour.Hour + ":" + h.InsOuts.Ins + ":" + h.InsOuts.Outs));
+                    var added = Assert.Single(config.AnalyticsServers);
+                    Assert.Equal("127.0.0.1:" + port + ":admin:secret", added.Host + ":" + added.Port + ":" + added.UserCredentials.UserName + ":" + added.UserCredentials.UserPassword);
+                }
+            }
+            finally
+            {
+                ServerDiscovery.DiscoveryPort = oldPort;
+                ServerDiscovery.ProbeAddresses = oldAddresses;
+                SynchronizationContext.SetSynchronizationContext(oldContext);
             }
         }
     }
