@@ -192,6 +192,13 @@ namespace DominationAnalytics.Report
 				return;
 			}
 
+			// The filter checks the original type, so ObjectCount must be requested for counter
+			// events to arrive. They are then reported as MovementDetection.
+			if (analyticsEvent == AnalyticsEventType.ObjectCount)
+			{
+				analyticsEvent = AnalyticsEventType.MovementDetection;
+			}
+
 			var ev = new ReportEvent(vaEvent.Timestamp, analyticsEvent)
 			{
 				Host = _server.Host,

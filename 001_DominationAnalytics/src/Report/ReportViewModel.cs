@@ -131,8 +131,8 @@ namespace DominationAnalytics.Report
 
         private void GenerateReport()
         {
-            // Only people-counter events go into the report: a ReportEvent's in/out figures are made of them alone.
-            var evs = new[] { AnalyticsEventType.PeopleCounter };
+            // Only these four event types go into the report.
+            var evs = new[] { AnalyticsEventType.ATTENTION_FACE, AnalyticsEventType.COUNTER, AnalyticsEventType.DYNAMIC,AnalyticsEventType.SIMPLE };
             var cams = Cameras.Select(c => c.InputAndAnalyticDataSource).ToList();
             ReportGenerator reportGenerator = new ReportGenerator
                                               {

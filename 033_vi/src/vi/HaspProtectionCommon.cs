@@ -399,6 +399,20 @@ namespace vi
         [Description("Измерение температуры"), Порядок(20)]
         HikFever = 35,
 
+        // The kinds the analytics plug-in's archive report asks for (001 ReportViewModel, AnalyticEventsRequester).
+        [Description("Подсчёт объектов"), Порядок(2)]
+        ObjectCount = 36,
+        [Description("Обнаружение движения"), Порядок(10)]
+        MovementDetection = 37,
+        [Description("Внимание к камере"), Порядок(0)]
+        ATTENTION_FACE = 38,
+        [Description("Счётчик"), Порядок(2)]
+        COUNTER = 39,
+        [Description("Динамическое событие"), Порядок(14)]
+        DYNAMIC = 40,
+        [Description("Простое событие"), Порядок(14)]
+        SIMPLE = 41,
+
         /// <summary>
         /// An event whose kind is told by its description text (see VideoAnalyticsEventFactory).
         /// </summary>
