@@ -85,6 +85,8 @@ namespace Domination
             // whatever base.start reads from ProtectedConsts is already loaded.
             byte[] serializationBuf = new byte[16] { 192, 10, 16,3, 1, 8, 6, 8, 11, 13, 10, 11, 0, 0, 0, 0 };
             ProtectedConsts.Deserialize(serializationBuf);
+            // The packet constants, as the client programs (TimeSync's Main) hand them on before start.
+            packetConsts.Deserialize(magicDataStream);
 
             base.start(login, password);
 
@@ -101,6 +103,10 @@ namespace Domination
                 ServerList.beginInvoke(new NoArgsHandler(OnServerListStarted));
             }
         }
+
+        static readonly byte[] magicDataStream = {
+            0x56, 0x49, 0x50, 0x41, 0x4b, 0x53, 0x52, 0x55, 0x10, 0x00, 0x00, 0x00, 0x0c, 0x00, 0x00, 0x00,
+            0x00, 0x00, 0x08, 0x00, 0x00, 0x00, 0x10, 0x00, 0xc0, 0x00, 0x00, 0x00, 0x80, 0x00, 0x00, 0x00 };
 
         private bool clientList_Started;
         private bool serverList_Started;

@@ -168,7 +168,9 @@ namespace Alrelin.AutoClient.Controls
                         // the first check and TryEnter.
                         if (_s_instance != null) 
                         {
-                            _s_instance._logic.FullStop();
+                            // An error raised while Start builds the logic closes the form before there is one.
+                            if (_s_instance._logic != null)
+                                _s_instance._logic.FullStop();
                             if (message != null) 
                             {
                                 MessageBox.Show(_s_instance, message, App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
