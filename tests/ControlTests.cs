@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Domination;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The embeddable video control (018 DominationControl) as its host programs use it: made on a host's form,
+    /// started with a login, set up as the plate-recognition programs' wrapper does, a server added, its camera put in
+    /// the view and its pictures subscribed.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class ControlTests
+    {
+        /// <summary>Starts the stand-in and a host form with the started control, runs the job, stops both.</summary>
+        static void СКонтролом(Action<DominationControl, HOST> работа)
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var хост = new Form { Size = new System.Drawing.Size(640, 480) };
+            var контрол = new DominationControl { Dock = DockStyle.Fill };
+            хост.Controls.Add(контрол);
+            контрол.УправляемаяФорма = хост;
+            хост.Show();
+            try
+            {
+                контрол.start("admin", "secret");
+                работа(контрол, new HOST { ip = "127.0.0.1", port = (ushort)стенд.Порт });
+            }
+            finally
+            {
+                контрол.stop();
+                хост.Dispose();
+                стенд.Остановить();
+            }
+        }
+
+        [Fact]
+        public void AHostStartedControlLogsInToTheServerShowsItsCameraAndHandsOnItsPictures()
+        {
+            СКонтролом((контрол, сервер) =>
+            {
+                ServerState? подключён = null;
+                контрол.ServerStateChanged += (состояние, действие) => { if (состояние.State == ConnectionState.Connected) подключён = состояние; };
+                // As the plate-recognition programs' wrapper (019) sets the control up: its own controls hidden, a one-cell live view.
+                var помощник = new Alrelin.DominationWrapper.DominationHelperBase(контрол);
+                помощник.HideControls();
+                Assert.False(помощник.ControlsEnabled);
+                помощник.OpenNewView1x1(true);
+                Assert.Equal("virtual view", контрол.CurrentView.Description.Name);
+                var серверКонтрола = контрол.addServer2(сервер);
+                Assert.NotNull(серверКонтрола);
+                Assert.True(ClientStartTests.ЖдатьПока(() => подключён != null), "the server did not become connected");
+                Assert.Equal(сервер.port, подключён.Value.Server.port);
+                ICell ячейка = null;
+                ICell добавлена = null;
+                контрол.CamAdded += (вид, c) => добавлена = c;
+                контрол.CurrentView.addCam(сервер, 1, ref ячейка);
+                Assert.True(ClientStartTests.ЖдатьПока(() => добавлена != null), "the camera was not put in the view");
+                Assert.Equal(1, добавлена.VideoSource);
+                Assert.Equal(сервер.port, добавлена.Host.port);
+
+                int ширина = 0, высота = 0;
+                var картинки = (IImageDispatcher6)контрол.ImageDispatcher;
+                картинки.ImageRecieved2 += (ref ImageInfo2 картинка) => { ширина = картинка.width; высота = картинка.height; };
+                Assert.Equal(ErrorCodes.Success, картинки.subscribeImage(сервер, 0, true, true));
+                Assert.True(ClientStartTests.ЖдатьПока(() => ширина > 0), "no picture of the camera came");
+                Assert.True(высота > 0);
+            });
+        }
+    }
+}
