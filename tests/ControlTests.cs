@@ -70,5 +70,36 @@ namespace Tests
                 Assert.True(высота > 0);
             });
         }
+
+        /// <summary>
+        /// The COM decoder (ProgId Domination.Decoder) that hosts feed with the compressed frames the control hands
+        /// out: a camera's JPEG frame comes back as a picture of the frame's size. Made directly (no COM here).
+        /// </summary>
+        [Fact]
+        public void TheDecoderTurnsACamerasFrameIntoAPictureOfItsSize()
+        {
+            byte[] jpeg;
+            using (var картинка = new System.Drawing.Bitmap(64, 48))
+            using (var поток = new System.IO.MemoryStream())
+            {
+                картинка.Save(поток, System.Drawing.Imaging.ImageFormat.Jpeg);
+                jpeg = поток.ToArray();
+            }
+            // the frame as the control's VideoDataRecieved hands it on: the packet's data (its image header is read apart)
+            var кадр = jpeg;
+            var камера = new HOST { ip = "127.0.0.1", port = 7000 };
+            ImageInfo2? получена = null;
+            using (var декодер = new Decoder())
+            {
+                декодер.ImageDecoded2 += (ref ImageInfo2 info) => получена = info;
+                декодер.Decode(new VideoDataInfo { camHost = камера, camIndex = 2, data = кадр, dataSize = кадр.Length, dataTypeCode = VideoDataType.modJpeg });
+                Assert.True(ClientStartTests.ЖдатьПока(() => получена != null, 5000), "no picture came");
+            }
+            Assert.Equal(64, получена.Value.width);
+            Assert.Equal(48, получена.Value.height);
+            Assert.True(получена.Value.data.Length >= получена.Value.pitch * 48, "the picture's pixels are missing");
+            Assert.Equal(2, получена.Value.camIndex);
+            Assert.Equal(камера.port, получена.Value.camHost.port);
+        }
     }
 }
