@@ -61,6 +61,11 @@ namespace Tests
                 Assert.True(ClientStartTests.ЖдатьПока(() => добавлена != null), "the camera was not put in the view");
                 Assert.Equal(1, добавлена.VideoSource);
                 Assert.Equal(сервер.port, добавлена.Host.port);
+                // PTZ commands: the stand-in's cameras have no PTZ; a camera or a server it does not know is told apart.
+                var ptz = (IPTZCommandDispatcher)контрол.PTZCommandDispatcher;
+                Assert.Equal(ErrorCodes.InvalidValue, ptz.Pantilt(сервер, 0, PtzDirection.Up, 5));
+                Assert.Equal(ErrorCodes.InvalidSourceNo, ptz.Pantilt(сервер, 9, PtzDirection.Up, 5));
+                Assert.Equal(ErrorCodes.InvalidHost, ptz.Pantilt(new HOST { ip = "127.0.0.1", port = 1 }, 0, PtzDirection.Up, 5));
 
                 int ширина = 0, высота = 0;
                 var картинки = (IImageDispatcher6)контрол.ImageDispatcher;
