@@ -333,7 +333,8 @@ namespace ВидеоКлиент
 		/// <summary>The settings of the program and the client's inner objects.</summary>
 		protected void SetupObjects()
 		{
-			настройки = new Настройки(Title);
+			// A host's impersonateSettings before start has chosen them already.
+			настройки = настройки ?? new Настройки(Title);
 			создатьВнутреннийОбъекты();
 		}
 
@@ -2060,7 +2061,8 @@ namespace ВидеоКлиент
 		public void impersonateSettings(string programName)
 		{
 			настройки = new Настройки(programName);
-			системныеОбъекты.настройки = настройки;
+			if (системныеОбъекты != null)
+				системныеОбъекты.настройки = настройки;
 		}
 
 		/// <summary>Shows or hides the events window.</summary>

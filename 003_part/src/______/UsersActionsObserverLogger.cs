@@ -57,9 +57,10 @@ namespace ВидеоКлиент.Логика
                         channel = factory.CreateChannel();
                     call(channel);
                 }
-                catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
+                catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException || ex is ObjectDisposedException)
                 {
-                    // A faulted channel is dropped; the next report opens a new one.
+                    // A faulted channel is dropped; the next report opens a new one (Mono's channel takes its
+                    // factory down with it: then the reports are lost).
                     (channel as IClientChannel)?.Abort();
                     channel = null;
                 }

@@ -10,7 +10,8 @@ namespace Alrelin.BL.BD
     /// Takes the passages a recognizer finds on its channel and writes them to the database.
     /// Recognised cars wait BufferizationTime seconds: sightings of the same number are merged and
     /// the best-weighted one is saved with the time it was first seen; with 0 they are saved at
-    /// once. Unknown cars are saved at once. After a save the images go to StoreImagesDispatcher,
+    /// once. Unknown cars are saved at once. Before a save AlertDispather applies the operator's
+    /// realtime correction and sets the alert flag; after it the images go to StoreImagesDispatcher,
     /// AlertDispather handles the passage, and NewCarAdded / CarDescriptionAdded tell the server.
     /// </summary>
     public class DBCarDispatcher
@@ -158,6 +159,8 @@ namespace Alrelin.BL.BD
             try
             {
                 car.carId = 0;
+                AlertDispather.Instance.OnInternalCarLost(ref car);
+                AlertDispather.Instance.BeforeSaveLostCar(ref car);
                 DriveEventsRequester.SaveToDatabaseEx(ref car, firstTime);
                 if (car.carId == 0)
                     return;

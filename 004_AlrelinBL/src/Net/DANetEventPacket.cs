@@ -129,7 +129,7 @@ namespace Alrelin.BL.Net
         }
         protected override uint GetMaxTypeVal()
         {
-            return ((uint)NetEventPacketType.UserConnectAck);
+            return ((uint)NetEventPacketType.MaxVal);
         }
     }
 }

@@ -181,7 +181,7 @@ namespace Alrelin.BL.Net
         }
         protected override NetPacketDisposable ProcessRead(BinaryReader reader, uint type)
         {
-            if (type > (uint)NetEventPacketType.UserConnectAck)
+            if (type > (uint)NetEventPacketType.MaxVal)
             {
                 return new DANetServicePacket(reader);
             }

@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Alrelin.AppFramework;
+using Alrelin.AppFramework.Utils;
+using Alrelin.BL.BD;
+using Alrelin.BL.BD.Groups;
+using Alrelin.BL.BD.Requests;
+using Alrelin.BL.Net;
+using Devart.Data.MySql;
+using Mirivio.Extentions.Configuration.Implimentation;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The recognition server's path of a recognised plate (029's Recognizer hands its cars to 004's
+    /// DBCarDispatcher): the car is matched against the owners' groups, stored with the alert rule of
+    /// the operator's channel settings, and sent on the realtime port to the operator client's
+    /// receiver. Against the MariaDB account of the Alrelin.BL tests.
+    /// </summary>
+    [Collection("AlrelinBL")]
+    public class AnprServerTests : DBRequester
+    {
+        private const string Db = "alrelin_bl_test";
+        private const string Operator = "оператор";
+        private static string AppKey { get { return ConfigManager.Instance.Current.ApplicationKey; } }
+
+        /// <summary>The tables of the path as SQLSetup creates them; the operator's channel 0 has the given correction flags.</summary>
+        private static void UseDatabase(uint correction, string imageDir)
+        {
+            SetOptions("127.0.0.1", 3306, "alrelin_bl", "alrelin_bl", "");
+            ExecuteNonQueryCommand(new List<string>
+            {
+                "DROP DATABASE IF EXISTS " + Db,
+                "CREATE DATABASE " + Db,
+                "CREATE TABLE " + Db + ".groups (id_group int unsigned primary key not null auto_increment, name_group varchar(256) not null, info varchar(4096) not null default '', save_image enum ('Y','N') not null default 'Y', access enum ('Y', 'N','I') not null default 'I' ,color bigint not null default -16777216, bleep varchar(1024) not null default '', macros varchar(1024) not null default '')",
+                "CREATE TABLE " + Db + ".auto_owners (id int unsigned primary key not null auto_increment, carno varchar(128) not null unique, owner varchar(256), model varchar(256), mark varchar(256), group_id int unsigned not null, image longblob default null, color varchar(256) default null)",
+                "CREATE TABLE " + Db + ".channels (id_ch int unsigned primary key not null auto_increment, channel_index int not null, channel_name varchar(256) not null, host_ip varchar(256) not null, host_port int not null, cam_index int not null, app_key varchar(256) not null)",
+                "CREATE TABLE " + Db + ".servers (id int unsigned primary key not null auto_increment, ip varchar(256) unique not null, outer_ip varchar(256) unique DEFAULT null, port int not null, app_key varchar(256) not null)",
+                "CREATE TABLE " + Db + ".users (id_user int primary key not null auto_increment, name varchar(256) not null, password varchar(256) not null, flags int unsigned not null)",
+                "CREATE TABLE " + Db + ".access (id_access int primary key not null auto_increment, channel_id int not null, user_id int not null, correction int unsigned not null, remote int unsigned not null, request int unsigned not null, parking int unsigned not null)",
+                "CREATE TABLE " + Db + ".options (id_opt bigint unsigned primary key not null auto_increment, name varchar(256) not null unique, value varchar(256) not null)",
+                "CREATE TABLE " + Db + ".driveway_events (id bigint unsigned primary key not null auto_increment, carno_lost varchar(128) not null, first_time datetime not null, lost_time datetime not null, car_direction enum('up','down','unkn') not null, channel_index int not null, access enum('Y','N','I','U') not null default 'U', rec_weight int not null, speed int not null, correction_time datetime default null, correction_user_id int default null, alert enum('Y','N') not null default 'N')",
+                "CREATE TABLE " + Db + ".cars_inside_parking (id int unsigned primary key not null auto_increment, id_drEv bigint unsigned not null, carno varchar(128) not null unique, time datetime not null, direction enum('up','down','unkn') not null, channel_index int not null, access enum('Y','N','I','U') not null default 'U', correction_time datetime default null, correction_user_id int default null)",
+                "INSERT INTO " + Db + ".groups(name_group, access) VALUES ('default_policy', 'I'), ('" + CodeString("Запрещённые") + "', 'N')",
+                "INSERT INTO " + Db + ".auto_owners(carno, owner, group_id) VALUES ('" + StrToDataBaseStr("А123ВС|77") + "', 'Иванов', 2)",
+                // the server's four channels as ChannelsRequester.SetChannels stores them, each with the operator's rights
+                "INSERT INTO " + Db + ".channels VALUES (1, 0, '" + CodeString("Въезд") + "', '127.0.0.1', 7000, 0, '" + AppKey + "'), (2, 1, '', '', 0, -1, '" + AppKey + "'), (3, 2, '', '', 0, -1, '" + AppKey + "'), (4, 3, '', '', 0, -1, '" + AppKey + "')",
+                "INSERT INTO " + Db + ".servers VALUES (1, '127.0.0.1', '127.0.0.2', 3307, '" + AppKey + "')",
+                "INSERT INTO " + Db + ".users VALUES (7, '" + CodeString(Operator) + "', '" + Crypher.Instance.CodeString("secret") + "', " + Alrelin.BL.BD.Users.UserRights.DefaultFlags + ")",
+                "INSERT INTO " + Db + ".access VALUES (NULL, 1, 7, " + correction + ", 15, 9, 15), (NULL, 2, 7, 0, 15, 9, 15), (NULL, 3, 7, 0, 15, 9, 15), (NULL, 4, 7, 0, 15, 9, 15)",
+            });
+            SetOptions("127.0.0.1", 3306, "alrelin_bl", "alrelin_bl", Db);
+            OptionsRequester.ImagePath = imageDir + Path.DirectorySeparatorChar;
+            // the operator has logged in (FormDAAuthorisation): his channel settings rule the alerts
+            AuthUserHelper.Instance.UserRights = UserRequester.GetUser(7);
+        }
+
+        /// <summary>A car as Recognizer.LibRun makes it of a recognised plate: its group looked up by the number.</summary>
+        private static CarDescription Recognised(string carNo)
+        {
+            GroupDescription group = RegCarsRequester.GetDescription(carNo);
+            return new CarDescription
+            {
+                carNo = carNo,
+                time = DateTime.Now,
+                timeOnLocalComputer = DateTime.Now,
+                channelName = "Въезд",
+                channelIndex = 0,
+                carDirection = 0,
+                recognitionWeight = 90,
+                speed = 20,
+                groupDescription = group,
+                carInfo = group.Information,
+                access = group.Access,
+            };
+        }
+
+        private static List<string> Stored()
+        {
+            var rows = new List<string>();
+            MySqlCommand cmd = GetSqlCommand();
+            try
+            {
+                cmd.CommandText = "SELECT carno_lost, channel_index, access, alert FROM driveway_events ORDER BY id";
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read())
+                        rows.Add(r.GetString(0) + " " + r.GetInt32(1) + " " + r.GetString(2) + " " + r.GetString(3));
+            }
+            finally
+            {
+                cmd.Connection.Close();
+            }
+            return rows;
+        }
+
+        private static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "anpr-images-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void RecognisedPlatesAreStoredWithTheirGroupsAccessAndTheAlertOfTheChannelsRule()
+        {
+            string images = TempDir();
+            try
+            {
+                // correction level "all but registered ones" (4) on the operator's channel
+                UseDatabase(4 * 1024, images);
+                var added = new List<ulong>();
+                DBCarDispatcher.NewCarAddedHandler onAdded = id => added.Add(id);
+                DBCarDispatcher.NewCarAdded += onAdded;
+                try
+                {
+                    var dispatcher = new DBCarDispatcher();
+                    CarDescription owner = Recognised("А123ВС|77"), stranger = Recognised("В777ОР|99");
+                    Assert.True(owner.groupDescription.Registed);
+                    // sightings wait in the buffer; the recognizer's Flush writes them
+                    dispatcher.AddCorrectionCar(ref owner);
+                    dispatcher.AddCorrectionCar(ref stranger);
+                    Assert.Empty(Stored());
+                    dispatcher.Flush();
+                    owner.Release();
+                    stranger.Release();
+
+                    // the registered car keeps its group's refusal and raises no alert; the stranger does
+                    Assert.Equal(new List<string> { "a123bc|77 1 N N", "b777op|99 1 I Y" }, Stored());
+                    Assert.Equal(2, added.Count);
+                    Assert.True(AlertDispather.Instance.AlertsExists(new System.Collections.BitArray(new[] { true })));
+                }
+                finally
+                {
+                    DBCarDispatcher.NewCarAdded -= onAdded;
+                    AlertDispather.Instance.Clear();
+                }
+            }
+            finally
+            {
+                Directory.Delete(images, true);
+            }
+        }
+
+        [Fact]
+        public void ACarStoredByTheServerReachesTheOperatorClientOverTheRealtimePort()
+        {
+            string images = TempDir();
+            Server server = null;
+            RTClientMediator client = null;
+            try
+            {
+                UseDatabase(0, images);
+                // the server as FormMainBase starts it: its service and realtime ports on the address of the servers table
+                server = Server.Instance(null);
+                var service = new IPEndPoint(IPAddress.Loopback, NetServerInfo.Instance.GetListeningPort());
+                var user = new User(Operator, "secret");
+                // the operator client (010 AutoClientLogic) asks the service port for the realtime one
+                client = new RTClientMediator(ClientType.notConnected, user, 1)
+                {
+                    EndPointRT1 = new Client().GetRealtimeConnPoint(service),
+                    ServiceEndPoint = service,
+                };
+                var came = new List<string>();
+                client.CarDetected += (ref CarDescription car, bool realAdded) =>
+                {
+                    lock (came)
+                        came.Add(car.carNo + " " + car.channelName + " " + realAdded);
+                };
+                client.SetMode(ClientType.fullRealtime, user);
+                Assert.Equal(ClientType.fullRealtime, client.Type);
+
+                CarDescription lost = Recognised("В777ОР|99");
+                new DBCarDispatcher().AddLostCar1(lost);
+                lost.Release();
+
+                // the passage itself, and the stored row the client reads back by its id
+                for (int i = 0; i < 100 && came.Count < 2; i++)
+                    Thread.Sleep(50);
+                lock (came)
+                {
+                    came.Sort(string.CompareOrdinal);
+                    Assert.Equal(new List<string> { "В777ОР|99 Въезд False", "в777ор|99 Въезд True" }, came);
+                }
+            }
+            finally
+            {
+                client?.Stop();
+                server?.Stop();
+                AlertDispather.Instance.Clear();
+                Directory.Delete(images, true);
+            }
+        }
+    }
+}
