@@ -69,7 +69,7 @@ namespace Tests
         }
 
         /// <summary>A new run on a fresh server (root without password, no database) that creates the database.</summary>
-        static void FreshDatabase()
+        internal static void FreshDatabase()
         {
             SetRoot("");
             var cn = new MySqlConnection(Cs(""));

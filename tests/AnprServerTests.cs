@@ -153,6 +153,7 @@ namespace Tests
             RTClientMediator client = null;
             try
             {
+                AnprAppUITests.NewServerRun();
                 UseDatabase(0, images);
                 // the server as FormMainBase starts it: its service and realtime ports on the address of the servers table
                 server = Server.Instance(null);
@@ -172,6 +173,11 @@ namespace Tests
                 };
                 client.SetMode(ClientType.fullRealtime, user);
                 Assert.Equal(ClientType.fullRealtime, client.Type);
+                // the server's listening thread takes the client in after its user packet
+                var clients = (System.Collections.ArrayList)typeof(DARTServer).GetProperty("SockList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .GetValue(DARTServer.Instance(null));
+                for (int i = 0; i < 100 && clients.Count == 0; i++)
+                    Thread.Sleep(50);
 
                 CarDescription lost = Recognised("В777ОР|99");
                 new DBCarDispatcher().AddLostCar1(lost);
@@ -180,6 +186,7 @@ namespace Tests
                 // the passage itself, and the stored row the client reads back by its id
                 for (int i = 0; i < 100 && came.Count < 2; i++)
                     Thread.Sleep(50);
+                Assert.Equal(new List<string> { "b777op|99 1 I N" }, Stored());
                 lock (came)
                 {
                     came.Sort(string.CompareOrdinal);
