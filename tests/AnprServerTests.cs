@@ -49,7 +49,7 @@ namespace Tests
                 "INSERT INTO " + Db + ".auto_owners(carno, owner, group_id) VALUES ('" + StrToDataBaseStr("А123ВС|77") + "', 'Иванов', 2)",
                 // the server's four channels as ChannelsRequester.SetChannels stores them, each with the operator's rights
                 "INSERT INTO " + Db + ".channels VALUES (1, 0, '" + CodeString("Въезд") + "', '127.0.0.1', 7000, 0, '" + AppKey + "'), (2, 1, '', '', 0, -1, '" + AppKey + "'), (3, 2, '', '', 0, -1, '" + AppKey + "'), (4, 3, '', '', 0, -1, '" + AppKey + "')",
-                "INSERT INTO " + Db + ".servers VALUES (1, '127.0.0.1', '127.0.0.2', 3307, '" + AppKey + "')",
+                "INSERT INTO " + Db + ".servers VALUES (1, '127.0.0.1', NULL, 3307, '" + AppKey + "')",
                 "INSERT INTO " + Db + ".users VALUES (7, '" + CodeString(Operator) + "', '" + Crypher.Instance.CodeString("secret") + "', " + Alrelin.BL.BD.Users.UserRights.DefaultFlags + ")",
                 "INSERT INTO " + Db + ".access VALUES (NULL, 1, 7, " + correction + ", 15, 9, 15), (NULL, 2, 7, 0, 15, 9, 15), (NULL, 3, 7, 0, 15, 9, 15), (NULL, 4, 7, 0, 15, 9, 15)",
             });
@@ -157,10 +157,12 @@ namespace Tests
                 UseDatabase(0, images);
                 // the server as FormMainBase starts it: its service and realtime ports on the address of the servers table
                 server = Server.Instance(null);
-                var service = new IPEndPoint(IPAddress.Loopback, NetServerInfo.Instance.GetListeningPort());
                 var user = new User(Operator, "secret");
-                // the operator client (010 AutoClientLogic) asks the service port for the realtime one
-                client = new RTClientMediator(ClientType.notConnected, user, 1)
+                // the operator client (010 AutoClientLogic.Connection) finds the servers of its user's channels
+                // (the server has no outer address) and asks the service port for the realtime one
+                RemoteServer found = Assert.Single(ServersRequester.GetServersByUserId(7));
+                var service = new Client().ConstructEndPoint(found.Ip, found.Port);
+                client = new RTClientMediator(ClientType.notConnected, user, found.Id)
                 {
                     EndPointRT1 = new Client().GetRealtimeConnPoint(service),
                     ServiceEndPoint = service,

@@ -117,7 +117,7 @@ namespace Alrelin.BL.BD.Requests
 
                     id = reader.GetInt32(0);
                     ip = reader.GetString(1);
-                    outerIp = reader.GetString(2);
+                    outerIp = reader.IsDBNull(2) ? null : reader.GetString(2);
                     port = (ushort)reader.GetInt32(3);
                     appKey = reader.GetString(4);
                 }
