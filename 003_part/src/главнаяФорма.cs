@@ -765,10 +765,11 @@ namespace ВидеоКлиент
 		/// <summary>A camera's alarm (its zones and kind), for the ActiveX host.</summary>
 		public event ТревогаДляActiveXHandler ТревогаДляActiveX;
 
-		/// <summary>A camera reported an alarm: the host learns of it.</summary>
+		/// <summary>A camera reported an alarm: the host and the Orion link learn of it.</summary>
 		protected void OnТревогаКамеры(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры)
 		{
 			ТревогаДляActiveX?.Invoke(камера, маскаЗон, событиеКамеры);
+			интеграцияСОрион?.тревога(камера, маскаЗон, событиеКамеры);
 		}
 
 		/// <summary>Searching the network for servers (the UDP hello) is on.</summary>
@@ -825,6 +826,8 @@ namespace ВидеоКлиент
 		{
 			сервер.setOnImageListener(this);
 			менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
+			сервер.ТревогаНаКамере -= OnТревогаКамеры;
+			сервер.ТревогаНаКамере += OnТревогаКамеры;
 			// The server's video analytics events reach its IP cameras.
 			lock (аналитикаСерверов)
 				if (сервер.соединение.Server != null && !аналитикаСерверов.ContainsKey(сервер))
@@ -1650,14 +1653,19 @@ namespace ВидеоКлиент
 		{
 		}
 
+		/// <summary>The alarm view's cell shows the camera (while the alarm view is open; opened, it asks the dispatcher).</summary>
 		void Imp.События.IТревожныйВидService.Выводить(int номерЯчейки, МаркерИсточника номерКамеры)
 		{
+			if (вид == null || вид.имя != ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД)
+				return;
 			поставитьКамеруВЯчейку(номерКамеры.Host, номерКамеры.Номер, VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки));
 		}
 
 		/// <summary>Clears the alarm view's cell; an expanded cell is left unless unconditionally.</summary>
 		bool Imp.События.IТревожныйВидService.ОчиститьЯчейку(int номерЯчейки, bool безусловно)
 		{
+			if (вид == null || вид.имя != ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД)
+				return true;
 			var cell = VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки);
 			if (cell == null || (!безусловно && cell.Expanded))
 				return false;

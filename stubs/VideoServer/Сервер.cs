@@ -173,6 +173,16 @@ namespace VideoServer
             }
         }
 
+        /// <summary>A camera's detector fired in those zones (bit a zone; the motion pre-detector or the alarm detector):
+        /// "signal preddetector=N=zones" or "signal detector=N=zones" to every session that reads settings.</summary>
+        public void Детектор(int камера, uint зоны, bool движение)
+        {
+            var событие = Протокол.Текст(EPacketType.ptEvent,
+                string.Format("signal {0}={1}={2}", движение ? "preddetector" : "detector", камера, зоны));
+            foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
+                сеанс.Послать(событие);
+        }
+
         void Отправлять()
         {
             while (работает)

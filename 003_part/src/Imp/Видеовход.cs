@@ -434,7 +434,13 @@ namespace ВидеоКлиент.Imp
 
         utils.Decorators IОбъектВДереве.Декораторы { get { return decorators; } }
         public int Отображение { get { return 1; } }
-        public void добавитьСебяВДерево() { ОбъектВДеревеHelper.добавитьСебяВДерево(сервер, this); }
+        public void добавитьСебяВДерево()
+        {
+            ОбъектВДеревеHelper.добавитьСебяВДерево(сервер, this);
+            // the camera's alarms reach the client's journal and sound (as a pin's do)
+            if (_управлениеОтображением != null)
+                _управлениеОтображением.управление.настроитьСигналTревоги(this);
+        }
         public void убратьСебяИзДерева() { ОбъектВДеревеHelper.убратьСебяИзДерева(this); }
         public IОбъектВДереве ОбъектВПлеере { get; protected set; }
         IОбъектВДереве IОбъектВДереве.ОбъектВРеале { get { return this; } }
@@ -503,8 +509,15 @@ namespace ВидеоКлиент.Imp
             else if (параметр == "nosignal" && value != "0")
             {
                 времяПотериСигнала = DateTime.Now;
+                сигналБылПотерян = true;
                 if (ПотеряСигнала != null) ПотеряСигнала(this);
                 if (НарисоватьРамкуПоПотереСигнала != null) НарисоватьРамкуПоПотереСигнала(this);
+                оповестить(packetParser.EEventType.etSignalLost, 0);
+            }
+            else if (параметр == "nosignal" && сигналБылПотерян)
+            {
+                сигналБылПотерян = false;
+                оповестить(packetParser.EEventType.etSignalRestore, 0);
             }
             else if (параметр == "title.position")
             {
@@ -525,9 +538,10 @@ namespace ВидеоКлиент.Imp
             else if (параметр == "detector" || параметр == "preddetector")
             {
                 // the server's detector signal (TControlClient: "signal detector=N=zones" comes as
-                // this setting): a non-zero zone mask is the camera's alarm or motion
-                if (value != "0")
-                    OnДетектор(параметр == "detector" ? packetParser.EEventType.etAlarm : packetParser.EEventType.etMotion);
+                // this setting): a non-zero zone mask is the camera's alarm or motion in those zones
+                uint зоны;
+                if (uint.TryParse(value, out зоны) && зоны != 0)
+                    OnДетектор(параметр == "detector" ? packetParser.EEventType.etAlarm : packetParser.EEventType.etMotion, зоны);
                 if (ОбновитьДетекторыВЯчейке != null) ОбновитьДетекторыВЯчейке(this);
             }
             else if (параметр == "protocol" || параметр == "ptz.address" || параметр == "ptz.ipptz")
@@ -569,11 +583,12 @@ namespace ВидеоКлиент.Imp
                 ОбновитьДетекторыВЯчейке(this);
         }
 
-        /// <summary>The server's detector event for this camera (packetParser's event type).</summary>
-        public void OnДетектор(packetParser.EEventType eventType)
+        /// <summary>The server's detector event for this camera (packetParser's event type) in those zones.</summary>
+        public void OnДетектор(packetParser.EEventType eventType, uint зоны = uint.MaxValue)
         {
             if (Детектор != null)
                 Детектор(this, eventType);
+            оповестить(eventType, зоны);
         }
 
         #endregion
@@ -586,6 +601,12 @@ namespace ВидеоКлиент.Imp
         /// </summary>
         public const int ПлатаJPEG = 0, ПлатаPRO25 = 1, ПлатаHL = 2, ПлатаD7MJPEG = 3, ПлатаD7H264 = 4,
             ПлатаDahua25 = 5, ПлатаDahuaNew = 6, ПлатаEvveDex = 7, ПлатаФантом = 8;
+
+        /// <summary>The inputs of these boards carry their sound (their work modes take a КамераСоЗвуком).</summary>
+        public static bool ПлатаСоЗвуком(int типПлаты)
+        {
+            return типПлаты == ПлатаPRO25 || типПлаты == ПлатаHL || типПлаты == ПлатаD7MJPEG || типПлаты == ПлатаDahua25 || типПлаты == ПлатаDahuaNew;
+        }
 
         public virtual bool IsH264 { get { return ТипПлаты == ПлатаD7H264 || IsEvveDex || IsDahuaNew; } }
         public virtual bool IsDahuaNew { get { return ТипПлаты == ПлатаDahuaNew; } }
@@ -708,6 +729,7 @@ namespace ВидеоКлиент.Imp
         #region сигнал, тревоги
 
         private DateTime времяПотериСигнала = DateTime.MinValue;
+        private bool сигналБылПотерян;
         private ТипСобытияEnum уровеньТревоги = ТипСобытияEnum.НетСобытия;
         private string звукТревоги;
         private bool подписаныДляOrion;
@@ -727,7 +749,7 @@ namespace ВидеоКлиент.Imp
         public ТипСобытияEnum УровеньТревоги
         {
             get { return уровеньТревоги; }
-            set { уровеньТревоги = value; Refresh(); }
+            set { уровеньТревоги = value; OnОповещениеОТревогахИзменено(); Refresh(); }
         }
 
         public string ЗвукТревоги { get { return звукТревоги; } }

@@ -54,7 +54,8 @@ namespace ВидеоКлиент.Imp
 
         /// <summary>
         /// Makes the list match the server's counts: cameras beyond them go, missing ones are made
-        /// (board inputs as Видеовход, the slots after them as IPКамера) and shown in the tree.
+        /// (board inputs as Видеовход, those of a board with sound as КамераСоЗвуком, the slots after
+        /// them as IPКамера) and shown in the tree.
         /// </summary>
         public void Построить(ПередатчикКомманды передатчик, int числоВходовПлат, int числоIPКамер)
         {
@@ -76,9 +77,9 @@ namespace ВидеоКлиент.Imp
                 {
                     if (i < камеры.Count)
                         continue;
-                    Видеовход камера = i < числоВходовПлат
-                        ? new Видеовход(сервер, передатчик, i)
-                        : new IPКамера(сервер, передатчик, i);
+                    Видеовход камера = i >= числоВходовПлат ? new IPКамера(сервер, передатчик, i)
+                        : Видеовход.ПлатаСоЗвуком(передатчик.получитьНастройкуInt(Видеовход.базоваяCтрокаНастройки + ".[" + i + "].type"))
+                            ? new КамераСоЗвуком(сервер, передатчик, i) : new Видеовход(сервер, передатчик, i);
                     камеры.Add(камера);
                     добавленные.Add(камера);
                 }

@@ -25,6 +25,19 @@ namespace ВидеоКлиент.Imp
         public event IОбъектСОповещениемHandler ЗвукТревогиИзменён;
 
         /// <summary>
+        /// A camera of the server raised an alarm (its zones and kind): the main form hands it to
+        /// the ActiveX host and the Orion link.
+        /// </summary>
+        public event ТревогаНаКамереHandler ТревогаНаКамере;
+
+        internal void OnТревогаНаКамере(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры)
+        {
+            var h = ТревогаНаКамере;
+            if (h != null)
+                h(камера, маскаЗон, событиеКамеры);
+        }
+
+        /// <summary>
         /// What the last alarm of the server says.
         /// </summary>
         string IОбъектСОповещением.Сообщение

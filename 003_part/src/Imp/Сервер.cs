@@ -413,6 +413,7 @@ namespace ВидеоКлиент.Imp
             if (ioDevices != null)
             {
                 ioDevices.убратьСебяИзДерева();
+                ioDevices.Dispose();
                 ioDevices = null;
             }
             пользователи.Clear();

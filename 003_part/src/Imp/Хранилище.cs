@@ -247,13 +247,18 @@ namespace ВидеоКлиент.Imp
             foreach (АудиоЗаглушка заглушка in DevicesInfo.Звуки)
                 звуки.Add(new ЗвукВХранилище(this, заглушка.ПорядковыйНомер, заглушка.AudioChannel));
             аудиоустройства.Заменить(звуки);
+            // the contacts and controllers the description names
+            if (ioDevices != null)
+                ioDevices.Dispose();
+            ioDevices = null;
             if (DevicesInfo.Контакты.Count > 0 || DevicesInfo.Контролёры.Count > 0)
             {
-                if (ioDevices == null)
-                    ioDevices = new Hardware.IODevicesВХранилище(this);
+                ioDevices = new Hardware.IODevicesВХранилище(this);
+                foreach (Hardware.КонтактЗаглушка заглушка in DevicesInfo.Контакты)
+                    ioDevices._Контакты.добавитьКонтакт(new Hardware.НовыйКонтакт(ioDevices, заглушка.ПорядковыйНомер) { Имя = заглушка.Имя });
+                foreach (Hardware.КонтролёрЗаглушка заглушка in DevicesInfo.Контролёры)
+                    ioDevices.Контроллёры.добавитьКонтролёр(заглушка.создатьОбъект(ioDevices));
             }
-            else
-                ioDevices = null;
             Refresh();
         }
 

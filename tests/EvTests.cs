@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Domination.Net;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils.Dialogs.События;
+
+namespace Tests
+{
+    /// <summary>
+    /// Camera alarms as the client joins them: the video server stand-in's detector signal reaches the camera,
+    /// which raises the client's camera alarm and the local rules the events dialog gave it.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class EvTests
+    {
+        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
+
+        [Fact]
+        public void AMotionOnTheServerShowsTheCameraInTheAlarmViewAndTellsTheHost()
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var управляемаяФорма = new УправляемаяФорма();
+            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
+            управляемаяФорма.Controls.Add(форма);
+            управляемаяФорма.CreateControl();
+            try
+            {
+                форма.start("admin", "secret");
+                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+                форма.ДиспетчерСерверов.подключить(адрес);
+                Сервер сервер = null;
+                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
+                    "the server did not become ready");
+                var камера = сервер.Видеоустройства[0];
+                var тревоги = new List<Tuple<IВидеовход, uint, СобытиеКамеры>>();
+                форма.ТревогаДляActiveX += (к, зоны, событие) => тревоги.Add(Tuple.Create(к, зоны, событие));
+
+                // the alarm view is open, its one cell empty
+                ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД);
+                var ячейка = форма.VideoPanelsManager.Cells.First();
+                Assert.True(ячейка.Host == null || ячейка.Host.IsEmpty);
+
+                // the local events dialog: a new alarm-view rule for the camera chosen in the inspector, then closed (saved)
+                var инспектор = Все(управляемаяФорма).OfType<ИнспекторОбъектов>().First();
+                инспектор.ПоказатьЭлементВДереве(камера.Маркер);
+                Assert.True(ClientStartTests.ЖдатьПока(() => инспектор.ВыбранныйОбъект == камера), "the camera was not chosen in the inspector");
+                typeof(главнаяФорма).GetMethod("menuItem_ЛокСобытия_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(форма, new object[] { null, EventArgs.Empty });
+                var диалог = Все(управляемаяФорма).OfType<СписокЛокСобытийДиалог>().Single();
+                var закладки = Все(диалог).OfType<TabControl>().First();
+                закладки.SelectedTab = закладки.TabPages.Cast<TabPage>().First(t => t.Text == "Тревожный вид");
+                var панель = Все(диалог).OfType<ToolBar>().First();
+                typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(панель,
+                    new object[] { new ToolBarButtonClickEventArgs(панель.Buttons.Cast<ToolBarButton>().First(b => b.ToolTipText == "Новое событие")) });
+                форма.закрытьДиалогСбоку();
+
+                стенд.Детектор(0, 0x5, движение: true);
+                Assert.True(ClientStartTests.ЖдатьПока(() => ячейка.Host != null && !ячейка.Host.IsEmpty), "the alarm view did not show the camera");
+                Assert.Equal(адрес, ячейка.Host);
+                Assert.Equal(0, ячейка.SourceNo);
+                var тревога = Assert.Single(тревоги);
+                Assert.Same(камера, тревога.Item1);
+                Assert.Equal(0x5u, тревога.Item2);
+                Assert.Equal(СобытиеКамеры.Движение, тревога.Item3);
+            }
+            finally
+            {
+                форма.stop();
+                управляемаяФорма.Dispose();
+                стенд.Остановить();
+            }
+        }
+    }
+}
