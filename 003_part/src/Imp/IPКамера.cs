@@ -1,10 +1,10 @@
 // The IP camera slot over the settings chain ("video.input.[N]." of the slots after the board
 // inputs). Keys as the server's dictionary (033 vi.ServerDictionary.Video.Input) names them:
 // cammodel, mediatype, ip, port, port2 (the detector's), portOnvif, url, url2, use_proxy,
-// ptz.ipptz, gpio.*, username/cam_password, OnvifPTZPanVelocity/OnvifPTZZoomVelocity. Not in the
-// dictionary (this client's names): cam_protocol, port.rtsp, port.audio, ptz.enabled, rtsp.tcp,
-// onvif.events, detector_*, audio.backchannel, connected, connect.error, resolution.strategy,
-// manydelta, garnelio.[N].
+// ptz.ipptz, gpio.*, username/cam_password, OnvifPTZPanVelocity/OnvifPTZZoomVelocity, connect. Not in
+// the dictionary nor named by another caller or the stand-in (this client's names): cam_protocol,
+// port.rtsp, port.audio, ptz.enabled, rtsp.tcp, onvif.events, detector_*, audio.backchannel,
+// connect.error, resolution.strategy, manydelta, garnelio.[N].
 using System;
 using vi;
 using ВидеоКлиент.utils;
@@ -385,10 +385,10 @@ namespace ВидеоКлиент.Imp
             get { return Протокол == IPCamProtocolType.HTTP || Протокол == IPCamProtocolType.RTSP; }
         }
 
-        /// <summary>The server reports the camera connected ("connected").</summary>
+        /// <summary>The server reports the camera connected ("connect", vi.ServerDictionary.Video.Input.Connect).</summary>
         public bool Connected
         {
-            get { return получитьНастройкуBool("connected"); }
+            get { return получитьНастройкуBool("connect"); }
         }
 
         /// <summary>The server's last attempt to reach the camera failed ("connect.error").</summary>
@@ -496,7 +496,7 @@ namespace ВидеоКлиент.Imp
 
         public delegate void ConnectedStateChangedHandler(IPКамера камера, bool connected, bool connectedError);
 
-        /// <summary>The server's "connected"/"connect.error" of the camera changed.</summary>
+        /// <summary>The server's "connect"/"connect.error" of the camera changed.</summary>
         public event ConnectedStateChangedHandler ConnectedStateChanged;
 
         private НастройкиAMC настройкиAMC;
@@ -543,7 +543,7 @@ namespace ВидеоКлиент.Imp
             string параметр = настройка.Substring(строкаНастройки.Length);
             if (параметрыGarnelio != null)
                 параметрыGarnelio.опознатьНастройку(параметр, value);
-            if ((параметр == "connected" || параметр == "connect.error") && ConnectedStateChanged != null)
+            if ((параметр == "connect" || параметр == "connect.error") && ConnectedStateChanged != null)
                 ConnectedStateChanged(this, Connected, ConnectError);
             return true;
         }

@@ -1,9 +1,12 @@
 // A camera input of the server over ПередатчикКомманды ("video.input.[N].*", keys as the server's
 // dictionary (033 vi.ServerDictionary.Video.Input) names them where it does: caption.text, enabled,
 // source, brightness, contrast, saturation, deinterlace, nosignal, protocol (PTZ),
-// ptz.address, ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*). This client's own names:
-// type (the board), showspeed, stream, title.position, transform, picture, sound, ptz.slave,
-// ptz.*.interval. PTZ commands go to the server as its COMMAND_PTZ/COMMAND_IPPTZ ("N text").
+// ptz.address, ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*), and the detector
+// signals as 033 TControlClient writes them (detector, preddetector: the zones). This client's own names
+// (no caller, dictionary entry or stand-in names them): type (the board; the dictionary has only the
+// device flags video.device.[N].isHSI/isCX and server.d7/isDH), showspeed, stream, title.position,
+// transform, picture, sound, ptz.slave, ptz.*.interval. PTZ commands go to the server as its
+// COMMAND_PTZ/COMMAND_IPPTZ ("N text").
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -514,11 +517,6 @@ namespace ВидеоКлиент.Imp
                 if (НарисоватьРамкуПоПотереСигнала != null) НарисоватьРамкуПоПотереСигнала(this);
                 оповестить(packetParser.EEventType.etSignalLost, 0);
             }
-            else if (параметр == "nosignal" && сигналБылПотерян)
-            {
-                сигналБылПотерян = false;
-                оповестить(packetParser.EEventType.etSignalRestore, 0);
-            }
             else if (параметр == "title.position")
             {
                 if (ИзмененоПоложениеТитров != null) ИзмененоПоложениеТитров(this);
@@ -538,10 +536,16 @@ namespace ВидеоКлиент.Imp
             else if (параметр == "detector" || параметр == "preddetector")
             {
                 // the server's detector signal (TControlClient: "signal detector=N=zones" comes as
-                // this setting): a non-zero zone mask is the camera's alarm or motion in those zones
+                // this setting): a non-zero zone mask is the camera's alarm or motion in those zones;
+                // the detector's 0 after a loss is the signal's return (as the journal reads "signal detector=N=0")
                 uint зоны;
                 if (uint.TryParse(value, out зоны) && зоны != 0)
                     OnДетектор(параметр == "detector" ? packetParser.EEventType.etAlarm : packetParser.EEventType.etMotion, зоны);
+                else if (параметр == "detector" && value == "0" && сигналБылПотерян)
+                {
+                    сигналБылПотерян = false;
+                    оповестить(packetParser.EEventType.etSignalRestore, 0);
+                }
                 if (ОбновитьДетекторыВЯчейке != null) ОбновитьДетекторыВЯчейке(this);
             }
             else if (параметр == "protocol" || параметр == "ptz.address" || параметр == "ptz.ipptz")
