@@ -7,6 +7,7 @@ using Domination.Net;
 using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
+using ВидеоКлиент.Imp.Hardware;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils.Dialogs.События;
 
@@ -75,6 +76,39 @@ namespace Tests
                 форма.stop();
                 управляемаяФорма.Dispose();
                 стенд.Остановить();
+            }
+        }
+
+        [Fact]
+        public void AnAttachedStorageFolderHasTheContactsAndPanelsOfItsIndex()
+        {
+            string папка = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ev-storage-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(папка);
+            var путь = new PathString(папка);
+            var info = new StorageRecInfo(путь) { inn = "42", Начало = new DateTime(2020, 1, 2), Конец = new DateTime(2020, 1, 3) };
+            info.Контакты.Add(new КонтактЗаглушка(путь, 2) { Имя = "Дверь" });
+            info.Контролёры.Add(new ВэрсЗаглушка(путь, 7) { Имя = "Панель" });
+            info.сохранить(путь);
+            var управляемаяФорма = new УправляемаяФорма();
+            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
+            управляемаяФорма.Controls.Add(форма);
+            управляемаяФорма.CreateControl();
+            try
+            {
+                форма.start("admin", "secret");
+                форма.ДиспетчерХранилищ.подключитьХранилище(путь);
+                var хранилище = форма.ДиспетчерХранилищ.Найти(путь);
+                Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.IODevices != null), "the storage has no I/O devices");
+                var контакт = Assert.Single(хранилище.IODevices.Контакты.Cast<IКонтакт>());
+                Assert.Equal(2, контакт.ПорядковыйНомер);
+                Assert.Equal("Дверь", контакт.ToString());
+                Assert.Equal(7, Assert.Single(хранилище.IODevices.Контроллёры.Cast<IКонтроллёр>()).ПорядковыйНомер);
+            }
+            finally
+            {
+                форма.stop();
+                управляемаяФорма.Dispose();
+                System.IO.Directory.Delete(папка, true);
             }
         }
     }

@@ -1,10 +1,11 @@
 // The IP camera slot over the settings chain ("video.input.[N]." of the slots after the board
 // inputs). Keys as the server's dictionary (033 vi.ServerDictionary.Video.Input) names them:
 // cammodel, mediatype, ip, port, port2 (the detector's), portOnvif, url, url2, use_proxy,
-// ptz.ipptz, gpio.*, username/cam_password, OnvifPTZPanVelocity/OnvifPTZZoomVelocity, connect. Not in
-// the dictionary nor named by another caller or the stand-in (this client's names): cam_protocol,
-// port.rtsp, port.audio, ptz.enabled, rtsp.tcp, onvif.events, detector_*, audio.backchannel,
-// connect.error, resolution.strategy, manydelta, garnelio.[N].
+// ptz.ipptz, gpio.*, username/cam_password, OnvifPTZPanVelocity/OnvifPTZZoomVelocity; the server's
+// "signal ipcam=N connect|disconnect|IPCAM_ERROR …" as 033 TControlClient writes them (the journal reads
+// them so). Not in the dictionary nor named by another caller or the stand-in (this client's names):
+// cam_protocol, port.rtsp, port.audio, ptz.enabled, rtsp.tcp, onvif.events, detector_*,
+// audio.backchannel, resolution.strategy, manydelta, garnelio.[N].
 using System;
 using vi;
 using ВидеоКлиент.utils;
@@ -385,16 +386,19 @@ namespace ВидеоКлиент.Imp
             get { return Протокол == IPCamProtocolType.HTTP || Протокол == IPCamProtocolType.RTSP; }
         }
 
-        /// <summary>The server reports the camera connected ("connect", vi.ServerDictionary.Video.Input.Connect).</summary>
+        private bool connected, connectError;
+
+        /// <summary>The server reports the camera connected ("signal ipcam=N connect", 033 TControlClient
+        /// writes it as the camera's "connect"; "disconnect" when the link is lost).</summary>
         public bool Connected
         {
-            get { return получитьНастройкуBool("connect"); }
+            get { return connected; }
         }
 
-        /// <summary>The server's last attempt to reach the camera failed ("connect.error").</summary>
+        /// <summary>The server's last attempt to reach the camera failed ("signal ipcam=N IPCAM_ERROR …").</summary>
         public bool ConnectError
         {
-            get { return получитьНастройкуInt("connect.error") != 0; }
+            get { return connectError; }
         }
 
         /// <summary>The user may switch the camera on and off (a registrator's channels follow the registrator).</summary>
@@ -496,7 +500,7 @@ namespace ВидеоКлиент.Imp
 
         public delegate void ConnectedStateChangedHandler(IPКамера камера, bool connected, bool connectedError);
 
-        /// <summary>The server's "connect"/"connect.error" of the camera changed.</summary>
+        /// <summary>The server's connect/disconnect/IPCAM_ERROR of the camera came.</summary>
         public event ConnectedStateChangedHandler ConnectedStateChanged;
 
         private НастройкиAMC настройкиAMC;
@@ -543,8 +547,13 @@ namespace ВидеоКлиент.Imp
             string параметр = настройка.Substring(строкаНастройки.Length);
             if (параметрыGarnelio != null)
                 параметрыGarnelio.опознатьНастройку(параметр, value);
-            if ((параметр == "connect" || параметр == "connect.error") && ConnectedStateChanged != null)
-                ConnectedStateChanged(this, Connected, ConnectError);
+            if (параметр == "connect" || параметр == "disconnect" || параметр == "IPCAM_ERROR")
+            {
+                connected = параметр == "connect";
+                connectError = параметр == "IPCAM_ERROR";
+                if (ConnectedStateChanged != null)
+                    ConnectedStateChanged(this, connected, connectError);
+            }
             return true;
         }
     }
