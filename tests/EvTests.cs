@@ -62,6 +62,11 @@ namespace Tests
                     new object[] { new ToolBarButtonClickEventArgs(панель.Buttons.Cast<ToolBarButton>().First(b => b.ToolTipText == "Новое событие")) });
                 форма.закрытьДиалогСбоку();
 
+                // the rule stays with the client: the server connected anew gets it for its camera once ready
+                форма.ДиспетчерСерверов.отключить(сервер);
+                форма.ДиспетчерСерверов.подключить(адрес);
+                Assert.True(ClientStartTests.ЖдатьПока(() => (камера = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>()
+                    .FirstOrDefault(с => с.Готов && с != сервер)?.Видеоустройства[0]) != null), "the server did not become ready again");
                 стенд.Детектор(0, 0x5, движение: true);
                 Assert.True(ClientStartTests.ЖдатьПока(() => ячейка.Host != null && !ячейка.Host.IsEmpty), "the alarm view did not show the camera");
                 Assert.Equal(адрес, ячейка.Host);

@@ -265,6 +265,8 @@ namespace ВидеоКлиент
 			usersActionsLogger?.Logout();
 			(usersActionsLogger as IDisposable)?.Dispose();
 			диспетчерОткрытияВидовПоТревоге?.Dispose();
+			менеджерЛокальныхСобытий?.Dispose();
+			диспетчерТрВида?.Dispose();
 			autoSearchServersLogic?.Dispose();
 			if (Project != null && Project.Savable)
 				Project.Save();
@@ -826,8 +828,19 @@ namespace ВидеоКлиент
 		{
 			сервер.setOnImageListener(this);
 			менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
-			сервер.ТревогаНаКамере -= OnТревогаКамеры;
 			сервер.ТревогаНаКамере += OnТревогаКамеры;
+			// Ready, it has its cameras: they get their local rules and the Orion link learns of them.
+			сервер.СерверПодключён += s =>
+			{
+				менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
+				foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>())
+					интеграцияСОрион?.действиеДляКаждойПодключённойКамеры(камера);
+			};
+			сервер.СерверОтключён += s =>
+			{
+				foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>())
+					интеграцияСОрион?.действиеДляКаждойОтключённойКамеры(камера);
+			};
 			// The server's video analytics events reach its IP cameras.
 			lock (аналитикаСерверов)
 				if (сервер.соединение.Server != null && !аналитикаСерверов.ContainsKey(сервер))
