@@ -8,6 +8,7 @@ using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Hardware;
+using ВидеоКлиент.Imp.События;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils.Dialogs.События;
 
@@ -114,6 +115,36 @@ namespace Tests
                 форма.stop();
                 управляемаяФорма.Dispose();
                 System.IO.Directory.Delete(папка, true);
+            }
+        }
+
+        class ТревожныйВид : IТревожныйВидService
+        {
+            public readonly List<vi.МаркерИсточника> Выведены = new List<vi.МаркерИсточника>();
+            public void Выводить(int номерЯчейки, vi.МаркерИсточника номерКамеры) { Выведены.Add(номерКамеры); }
+            public bool ОчиститьЯчейку(int номерЯчейки, bool безусловно) { return true; }
+        }
+
+        [Fact]
+        public void ACameraRuleFiresOnlyOnItsEventKindInOneOfItsZones()
+        {
+            var вид = new ТревожныйВид();
+            using (var диспетчер = new ДиспетчерТрВида(вид, 1))
+            using (var менеджер = new МенеджерЛокальныхСобытий(диспетчер, null, null, null, null))
+            {
+                var камера = new vi.МаркерИсточника(new IPAddress(System.Net.IPAddress.Loopback, 7000), 1, vi.ТипИсточникаEnum.Видеовход);
+                var правило = new СобытиеТревожногоВида(
+                    new АргументыХранимогоСобытияДляКамеры(камера) { Параметр = packetParser.EEventType.etMotion, Зоны = 0x3 },
+                    vi.ФлагиВременныхЗон.Все, new vi.АргументыВыводаКамеры(камера, TimeSpan.FromSeconds(10), 1));
+                var зоны = new ВременныеЗоныCollection();
+                зоны[3].Включена = true;
+                менеджер.установить(зоны, new[] { правило }, null);
+
+                правило.check(null, new АргументыСобытияДляКамеры(камера, packetParser.EEventType.etMotion, 0x4), DateTime.Now);
+                правило.check(null, new АргументыСобытияДляКамеры(камера, packetParser.EEventType.etAlarm, 0x1), DateTime.Now);
+                Assert.Empty(вид.Выведены);
+                правило.check(null, new АргументыСобытияДляКамеры(камера, packetParser.EEventType.etMotion, 0x6), DateTime.Now);
+                Assert.Equal(0, камера.CompareTo(Assert.Single(вид.Выведены)));
             }
         }
     }
