@@ -121,6 +121,7 @@ namespace ВидеоКлиент
 			добавитьСервис(typeof (PropertiesManager), PropertiesManager);
 
 			добавитьСервис(typeof (ImageList), imageList);
+			добавитьСервис(typeof (IObjectsInspector), this);
 		}
 
 		protected override void OnHandleCreated(EventArgs e)
@@ -445,7 +446,7 @@ namespace ВидеоКлиент
 			{
 				панельСвойств.SelectedObjects = objects
 													.Select(obj => ВключенАрхивныйВид ? obj.ОбъектВПлеере : obj.ОбъектВРеале)
-													.Cast<object>()
+													.Select(вОболочке)
 													.ToArray();
 			}
 		}
@@ -458,9 +459,20 @@ namespace ВидеоКлиент
 				return;
 			}
 			if (ВключенАрхивныйВид)
-				панельСвойств.SelectedObject = ((IОбъектВДереве)node.Tag).ОбъектВПлеере;
+				панельСвойств.SelectedObject = вОболочке(((IОбъектВДереве)node.Tag).ОбъектВПлеере);
 			else
-				панельСвойств.SelectedObject = ((IОбъектВДереве)node.Tag).ОбъектВРеале;
+				панельСвойств.SelectedObject = вОболочке(((IОбъектВДереве)node.Tag).ОбъектВРеале);
+		}
+
+		/// <summary>
+		/// The object as the grid gets it: with the inspector's services, in the shell and, as Mono's
+		/// grid puts the object itself in the shell's place, on the object too (see ОбъектСоСлужбами).
+		/// </summary>
+		private object вОболочке(object объект)
+		{
+			if (объект is IComponent компонент && компонент.Site == null)
+				компонент.Site = site;
+			return объект == null ? null : new ОбъектСоСлужбами(объект, site);
 		}
 		private void деревоОбъектов_AfterSelect(Object sender, TreeViewEventArgs e)
 		{
@@ -476,12 +488,12 @@ namespace ВидеоКлиент
 				// A single selection goes through SelectedNode; several objects go to
 				// SelectedObjects.
 				показатьСвойства(деревоОбъектов.SelectedNode);
-				panelObject = панельСвойств.SelectedObject;
+				panelObject = ОбъектСоСлужбами.Снять(панельСвойств.SelectedObject);
 			}
 			else
 			{
 				показатьСвойства(selectedObjects);
-				panelObject = панельСвойств.SelectedObjects;
+				panelObject = панельСвойств.SelectedObjects.Select(ОбъектСоСлужбами.Снять).ToArray();
 			}
 
 			if (СменаАктивногоЭлементаВДеревеОбъектов != null)
@@ -716,7 +728,7 @@ namespace ВидеоКлиент
 		{
 			foreach (object tmpObj in array)
 			{
-				if (tmpObj == obj)
+				if (ОбъектСоСлужбами.Снять(tmpObj) == obj)
 					return true;
 			}
 			return false;

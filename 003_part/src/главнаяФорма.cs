@@ -648,6 +648,18 @@ namespace ВидеоКлиент
 
 			инспекторОбъектов.LogSystem = this;
 			инспекторОбъектов.InitUILogic(проект, this, treeViewPresenter);
+			// What the editors and converters of the inspector's rows ask of the grid.
+			инспекторОбъектов.добавитьСервис(typeof(IДиалогManager), this);
+			инспекторОбъектов.добавитьСервис(typeof(CommonControls.Dialogs.IДиалогManager), this);
+			инспекторОбъектов.добавитьСервис(typeof(ILogSystem), this);
+			инспекторОбъектов.добавитьСервис(typeof(СистемныеОбъекты), системныеОбъекты);
+			инспекторОбъектов.добавитьСервис(typeof(ДиспетчерСерверов), диспетчерСерверов);
+			инспекторОбъектов.добавитьСервис(typeof(ДиспетчерХранилищ), диспетчерХранилищ);
+			инспекторОбъектов.добавитьСервис(typeof(IHotKeysManager), this);
+			инспекторОбъектов.добавитьСервис(typeof(TProject), рабочийПроект);
+			инспекторОбъектов.добавитьСервис(typeof(Domination.VideoOutput.IVideoPanelsManager), VideoPanelsManager);
+			инспекторОбъектов.добавитьСервис(typeof(vi.IHaspProtection), new vi.HaspProtection());
+			инспекторОбъектов.добавитьСервис(typeof(НастройкиОбщие), new НастройкиОбщие(камера => VideoPanelsManager.PrimaryVideoPanel?.UseYUV == true));
 		}
 
 		/// <summary>The machine's clock for the alarm views.</summary>

@@ -15,6 +15,7 @@ namespace ВидеоКлиент.Imp
     /// An IP camera slot of the server: a Видеовход whose source is a network camera of a model,
     /// reached over a protocol at an address, with its own account, PTZ and GPIO.
     /// </summary>
+    [System.ComponentModel.TypeConverter(typeof(utils.Convertors.IPКамераConverter))]
     public partial class IPКамера : КамераСоЗвуком, IIPКамера, IIPCamSettings
     {
         private readonly УчётнаяЗаписьНаIPКамере учётнаяЗапись;

@@ -23,6 +23,7 @@ namespace ВидеоКлиент.Imp
     /// A camera input of the server (a capture-board input; IPКамера derives from it for the IP
     /// slots). Its settings live under "video.input.[N]." where N is the ordinal number.
     /// </summary>
+    [System.ComponentModel.TypeConverter(typeof(utils.Convertors.ВидеовходConverter))]
     public partial class Видеовход : ПередатчикКомманды, IВидеовход, IDisposable
     {
         public const string базоваяCтрокаНастройки = "video.input";

@@ -5,6 +5,7 @@ using ВидеоКлиент.utils;
 
 namespace ВидеоКлиент.Imp
 {
+    [System.ComponentModel.TypeConverter(typeof(utils.Convertors.КамераСоЗвукомConverter))]
     public partial class КамераСоЗвуком : Видеовход, IКамераСоЗвуком
     {
         private readonly ЗвукВКамере аудиовход;

@@ -22,8 +22,16 @@ namespace ВидеоКлиент.Imp
     /// put in front, so the keys grow up the chain until they reach the root (Соединение), which
     /// reads its copy of the server's dictionary and sends the commands.
     /// </summary>
-    public abstract class ПередатчикКомманды : IParamsStorage, IОбъектСоСтрокойНастройки, IИсточникСигнала
+    public abstract class ПередатчикКомманды : IParamsStorage, IОбъектСоСтрокойНастройки, IИсточникСигнала, System.ComponentModel.IComponent
     {
+        /// <summary>
+        /// The object inspector's site while the object is in its property grid: Mono's grid asks the
+        /// services of the rows' editors and converters of the shown object's own site.
+        /// </summary>
+        System.ComponentModel.ISite System.ComponentModel.IComponent.Site { get; set; }
+        event EventHandler System.ComponentModel.IComponent.Disposed { add { } remove { } }
+        void IDisposable.Dispose() { }
+
         /// <summary>
         /// Key of the title in Windows-1251, kept beside the older caption keys.
         /// </summary>

@@ -30,9 +30,10 @@ namespace ВидеоКлиент.utils.Convertors
  /// отображая "Живое название" вместо имени свойства.
  /// </summary>
  [Serializable, AttributeUsageAttribute(AttributeTargets.Property)]
- public class DisplayNameAttribute : Attribute
+ public class DisplayNameAttribute : System.ComponentModel.DisplayNameAttribute
  { //custom attribute
   public DisplayNameAttribute(string Text)
+   : base(Text)
   {
    _sText = Text;
   }

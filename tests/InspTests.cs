@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Domination.Net;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils.Dialogs;
+
+namespace Tests
+{
+    /// <summary>
+    /// The object inspector of the client as its program starts it: a row's editor opened by the
+    /// property grid's own button gets the form's services and its value reaches the server.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class InspTests
+    {
+        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
+        static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
+        static object Поле(object o, Type t, string имя) => t.GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        /// <summary>The client (logged in as admin) shown with its inspector, against a stand-in server of its own.</summary>
+        static void СКлиентом(Action<КлиентскаяФорма, IPAddress> работа)
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var управляемаяФорма = new УправляемаяФорма();
+            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
+            управляемаяФорма.Controls.Add(форма);
+            управляемаяФорма.CreateControl();
+            try
+            {
+                форма.start("admin", "secret");
+                управляемаяФорма.Show();
+                форма.установитьВидимостьИнспектора(true);
+                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+                форма.ДиспетчерСерверов.подключить(адрес);
+                работа(форма, адрес);
+            }
+            finally
+            {
+                форма.stop();
+                управляемаяФорма.Dispose();
+                стенд.Остановить();
+            }
+        }
+
+        static Сервер Готовый(КлиентскаяФорма форма)
+        {
+            Сервер сервер = null;
+            Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
+                "the server did not become ready");
+            return сервер;
+        }
+
+        [Fact]
+        public void ThePtzCalibrationRowsEditorOpenedByTheGridStoresTheChosenCalibrationOnTheServer()
+        {
+            var каталог = Path.Combine(Helpers.AppDataPath, "Калибровка камер");
+            Directory.CreateDirectory(каталог);
+            var файл = Path.Combine(каталог, "insp-" + Guid.NewGuid().ToString("N") + ".cal");
+            using (var w = new BinaryWriter(File.Create(файл)))
+            {
+                w.Write(5);
+                w.Write(20.0);
+                foreach (var zoom in new[] { 1.0, 5, 10, 15, 20 })
+                {
+                    w.Write(zoom);
+                    w.Write(60.0 / zoom);
+                    w.Write(45.0 / zoom);
+                }
+            }
+            try
+            {
+                СКлиентом((форма, адрес) =>
+                {
+                    var камера = (Видеовход)Готовый(форма).Видеоустройства[0];
+                    Assert.True(камера.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty);
+                    var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
+                    var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
+                    инспектор.отметитьВДереве(камера);
+                    GridItem строка = null;
+                    Assert.True(ClientStartTests.ЖдатьПока(() => (строка = Строки((GridItem)Поле(сетка, typeof(PropertyGrid), "root_grid_item"))
+                        .FirstOrDefault(g => g.Label == "Параметры поворотной камеры")) != null, 5000), "the camera's PTZ row is not in the grid");
+
+                    // The row's "..." button, as the grid's view handles its click.
+                    сетка.SelectedGridItem = строка;
+                    var вид = Поле(сетка, typeof(PropertyGrid), "property_grid_view");
+                    вид.GetType().GetMethod("DialogButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(вид, new object[] { null, EventArgs.Empty });
+
+                    // The editor opened its dialog beside the video through the form's dialog manager.
+                    var диалог = Все(форма).OfType<ПараметрыПоворотнойКамерыДиалог>().Single();
+                    var список = Все(диалог).OfType<ListView>().Single();
+                    список.Items.Cast<ListViewItem>().Single(i => i.Text == Path.GetFileName(файл)).Selected = true;
+                    Все(диалог).OfType<Button>().Single(b => b.Text == "Установить").PerformClick();
+
+                    Assert.True(ClientStartTests.ЖдатьПока(() => !камера.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty, 5000), "the calibration was not stored");
+                    Assert.Equal(20.0, камера.ПараметрыПоворотнойКамеры.Калибровка.maxZoom);
+                    // and the server keeps it: a new connection reads it back
+                    ClientStartTests.ЖдатьПока(() => false, 1000);
+                    форма.ДиспетчерСерверов.отключить(камера.Сервер);
+                    форма.ДиспетчерСерверов.подключить(адрес);
+                    var снова = (Видеовход)Готовый(форма).Видеоустройства[0];
+                    Assert.NotSame(камера, снова);
+                    Assert.Equal(20.0, снова.ПараметрыПоворотнойКамеры.Калибровка.maxZoom);
+                });
+            }
+            finally
+            {
+                File.Delete(файл);
+            }
+        }
+    }
+}
