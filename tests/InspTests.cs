@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Domination.Net;
+using Domination.VideoOutput;
 using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
@@ -114,6 +115,28 @@ namespace Tests
             {
                 File.Delete(файл);
             }
+        }
+
+        [Fact]
+        public void TheOpenViewTellsThePlugInsWhenACameraLeavesItAndWhenItClosesAndIsAPlayerInTheArchive()
+        {
+            СКлиентом((форма, адрес) =>
+            {
+                var сервер = Готовый(форма);
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид();
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
+                var живой = форма.CurrentView;
+                Assert.False(живой is CommonControls.Interfaces.IPlayerView);
+                var ушли = new List<IВидеовход>();
+                var закрыт = 0;
+                живой.CameraRemoved += ушли.Add;
+                живой.Closing += v => закрыт++;
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).убратьКамеруИзВида(адрес, 0));
+                Assert.Same(сервер.Видеоустройства[0], Assert.Single(ушли));
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new vi.ВидType(GridType.RowsByColumns, "", false, 1, 1));
+                Assert.Equal(1, закрыт);
+                Assert.IsAssignableFrom<CommonControls.Interfaces.IPlayerView>(форма.CurrentView);
+            });
         }
     }
 }

@@ -900,6 +900,7 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
+			фасадВида = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
 			открываетсяВид = true;
 			механизмПлавногоВключения?.происходитОткрытиеВида(новый, рабочийПроект);
 			if (!новый.Виртуальный && рабочийПроект.Settings != null)
@@ -922,7 +923,14 @@ namespace ВидеоКлиент
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			вид = null;
+			фасадВида.OnClosing();
+			фасадВида = new Views.EmptyViewFacade();
 		}
+
+		/// <summary>The open view as the plug-ins see it: it tells when it closes and when a camera leaves it.</summary>
+		public CommonControls.Interfaces.IView CurrentView => фасадВида;
+
+		private Views.ViewFacadeBase фасадВида = new Views.EmptyViewFacade();
 
 		/// <summary>Puts the server's camera into the cell; an error code when it cannot.</summary>
 		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell)
@@ -960,6 +968,8 @@ namespace ВидеоКлиент
 			if (камера != null)
 				usersActionsLogger?.RemoveCam(камера);
 			cell.Clear();
+			if (камера != null)
+				фасадВида.OnCamRemoved(камера);
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)
