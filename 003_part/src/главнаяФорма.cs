@@ -946,6 +946,8 @@ namespace ВидеоКлиент
 			cell.Host = host;
 			cell.SourceNo = номерКамеры;
 			cell.Caption = камера.ToString();
+			// the camera of the cell, as the snapshot, detectors, pins and privacy zones read it
+			cell.Tag = камера;
 			сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
