@@ -160,6 +160,7 @@ namespace ВидеоКлиент
 		protected ДиспетчерСерверов диспетчерСерверов;
 		protected ДиспетчерХранилищ диспетчерХранилищ;
 		private PinsPresenterLogic pinsPresenterLogic;
+		private PinsImageList pinsImageList;
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		private VideoPanelsLogic videoPanelsLogic;
 		private CLIDispatcher cliDispatcher;
@@ -638,7 +639,9 @@ namespace ВидеоКлиент
 			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
 			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
-			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, new ImageList(), проект, this);
+			// the pins' icons: the built-in state icons from the inspector's images and the files of Icons
+			pinsImageList = new PinsImageList(инспекторОбъектов.ImageList);
+			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, pinsImageList.ImageList, проект, this);
 			pinsPresenterLogic.Init();
 
 			механизмПереключенияВидовПоТаймеру = new МеханизмПереключенияВидовПоТаймеру(секундныйТаймер,
@@ -659,6 +662,7 @@ namespace ВидеоКлиент
 			инспекторОбъектов.добавитьСервис(typeof(TProject), рабочийПроект);
 			инспекторОбъектов.добавитьСервис(typeof(Domination.VideoOutput.IVideoPanelsManager), VideoPanelsManager);
 			инспекторОбъектов.добавитьСервис(typeof(vi.IHaspProtection), new vi.HaspProtection());
+			инспекторОбъектов.добавитьСервис(typeof(IPinsImageList), pinsImageList);
 			инспекторОбъектов.добавитьСервис(typeof(НастройкиОбщие), new НастройкиОбщие(камера => VideoPanelsManager.PrimaryVideoPanel?.UseYUV == true));
 		}
 
