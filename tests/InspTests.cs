@@ -138,5 +138,86 @@ namespace Tests
                 Assert.IsAssignableFrom<CommonControls.Interfaces.IPlayerView>(форма.CurrentView);
             });
         }
+
+        [Fact]
+        public void TheTimerButtonMovesToTheNextLiveViewAfterTheHoldTimeAndStopsWhenReleased()
+        {
+            СКлиентом((форма, адрес) =>
+            {
+                var проект = форма.рабочийПроект;
+                var индекс = проект.ИндексКнопкиПереключенияВидов;
+                var метка = Guid.NewGuid().ToString("N");
+                var a = new vi.ВидType(GridType.RowsByColumns, "A " + метка, true, 1, 1) { ВремяУдержания = 1 };
+                var b = new vi.ВидType(GridType.RowsByColumns, "B " + метка, true, 1, 1) { ВремяУдержания = 1 };
+                проект.SetView(a);
+                проект.SetView(b);
+                try
+                {
+                    проект.ИндексКнопкиПереключенияВидов = проект.GetViewList(false).Count;
+                    ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги((string)a.имя);
+                    Assert.Equal((string)a.имя, (string)форма.Вид.имя);
+                    var таймер = Поле(форма, typeof(главнаяФорма), "секундныйТаймер");
+                    Action тик = () => таймер.GetType().GetMethod("OnTick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(таймер, new object[] { EventArgs.Empty });
+                    var кнопка = Поле(форма, typeof(главнаяФорма), "кнопкаПереключенияВидовПоТаймеру");
+                    Action нажать = () => typeof(главнаяФорма).GetMethod("тулБарВидов_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(форма, new object[] { null, new ToolBarButtonClickEventArgs((ToolBarButton)кнопка) });
+                    нажать();
+                    тик();
+                    // the views of the profile before A (other runs') decide which one comes next: A is left
+                    var следующий = (string)форма.Вид.имя;
+                    Assert.NotEqual((string)a.имя, следующий);
+                    нажать();
+                    тик();
+                    тик();
+                    Assert.Equal(следующий, (string)форма.Вид.имя);
+                }
+                finally
+                {
+                    проект.RemoveView((string)a.имя, индекс);
+                    проект.RemoveView((string)b.имя, индекс);
+                    проект.ИндексКнопкиПереключенияВидов = индекс;
+                }
+            });
+        }
+
+        [Fact]
+        public void AnAlarmViewOfHigherPriorityTakesOverALowerOneWaitsAndTheTimerDoesNotSwitchAwayMeanwhile()
+        {
+            СКлиентом((форма, адрес) =>
+            {
+                var проект = форма.рабочийПроект;
+                var индекс = проект.ИндексКнопкиПереключенияВидов;
+                var метка = Guid.NewGuid().ToString("N");
+                var виды = new[] { "N ", "T1 ", "T2 " }.Select(n => new vi.ВидType(GridType.RowsByColumns, n + метка, true, 1, 1) { ВремяУдержания = 1 }).ToArray();
+                foreach (var вид in виды)
+                    проект.SetView(вид);
+                try
+                {
+                    проект.ИндексКнопкиПереключенияВидов = проект.GetViewList(false).Count;
+                    ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги((string)виды[0].имя);
+                    var таймер = Поле(форма, typeof(главнаяФорма), "секундныйТаймер");
+                    Action тик = () => таймер.GetType().GetMethod("OnTick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(таймер, new object[] { EventArgs.Empty });
+                    typeof(главнаяФорма).GetMethod("тулБарВидов_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(форма, new object[] { null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(форма, typeof(главнаяФорма), "кнопкаПереключенияВидовПоТаймеру")) });
+                    var тревоги = (ДиспетчерОткрытияВидовПоТревоге)Поле(форма, typeof(главнаяФорма), "диспетчерОткрытияВидовПоТревоге");
+                    Func<int, vi.АргументыУдержанияВида> тревога = i => new vi.АргументыУдержанияВида((string)виды[i].имя, TimeSpan.FromSeconds(30), i, false, false);
+
+                    тревоги.открытьВид(null, тревога(1));
+                    Assert.Equal((string)виды[1].имя, (string)форма.Вид.имя);
+                    тревоги.открытьВид(null, тревога(2));
+                    Assert.Equal((string)виды[2].имя, (string)форма.Вид.имя);
+                    тревоги.открытьВид(null, тревога(1));
+                    тик();
+                    тик();
+                    Assert.Equal((string)виды[2].имя, (string)форма.Вид.имя);
+                }
+                finally
+                {
+                    foreach (var вид in виды)
+                        проект.RemoveView((string)вид.имя, индекс);
+                    проект.ИндексКнопкиПереключенияВидов = индекс;
+                }
+            });
+        }
     }
 }
