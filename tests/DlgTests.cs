@@ -323,7 +323,9 @@ namespace Tests
                 using (var dialog = new ВидеоКлиент.utils.Dialogs.ПользователиDialog(сервер, new Журнал()))
                 {
                     var список = Найти<ListView>(dialog, c => true);
-                    // The list selects only with its window made (as in the side panel).
+                    // The dialog's and the list's windows made (as in the side panel): the list selects only
+                    // with its window, and the server's changes come to the dialog's thread, not the connection's.
+                    Assert.NotEqual(IntPtr.Zero, dialog.Handle);
                     Assert.NotEqual(IntPtr.Zero, список.Handle);
                     Func<string[]> имена = () => список.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
                     Assert.Contains("admin", имена());
