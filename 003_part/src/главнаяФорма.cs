@@ -553,6 +553,8 @@ namespace ВидеоКлиент
 				ObjectsInspector = инспекторОбъектов,
 				ObjectsFactory = new ObjectsFactory(),
 				XMSDKManager = new Imp.ZenroRixRegistrator.XMSDKLibManager(),
+				// the IP cameras' catalogue ships beside the programs
+				IPCamDescriptions = new IPCamDescriptionList(Path.GetDirectoryName(typeof(главнаяФорма).Assembly.Location), this),
 			};
 
 			ClientList = new TTCPClientList(this, false);
@@ -665,6 +667,7 @@ namespace ВидеоКлиент
 			инспекторОбъектов.добавитьСервис(typeof(Domination.VideoOutput.IVideoPanelsManager), VideoPanelsManager);
 			инспекторОбъектов.добавитьСервис(typeof(vi.IHaspProtection), new vi.HaspProtection());
 			инспекторОбъектов.добавитьСервис(typeof(IPinsImageList), pinsImageList);
+			инспекторОбъектов.добавитьСервис(typeof(IPCamDescriptionList), системныеОбъекты.IPCamDescriptions);
 			инспекторОбъектов.добавитьСервис(typeof(НастройкиОбщие), new НастройкиОбщие(камера => VideoPanelsManager.PrimaryVideoPanel?.UseYUV == true));
 		}
 
