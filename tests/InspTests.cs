@@ -219,5 +219,39 @@ namespace Tests
                 }
             });
         }
+
+        [Fact]
+        public void ACameraDroppedOnAViewButtonGoesIntoAFreeCellOfThatView()
+        {
+            СКлиентом((форма, адрес) =>
+            {
+                var камера = Готовый(форма).Видеоустройства[1];
+                var проект = форма.рабочийПроект;
+                var вид = new vi.ВидType(GridType.RowsByColumns, "V " + Guid.NewGuid().ToString("N"), true, 2, 2);
+                проект.SetView(вид);
+                try
+                {
+                    ВидеоКлиент.UI.TreeOfViews.TreeOfViewsLogic.AddFavorite(вид);
+                    var тулбар = ((MyMenu.ScrollableToolBox)Поле(форма, typeof(главнаяФорма), "тулБарВидов")).ToolBar;
+                    ToolBarButton кнопка = null;
+                    Assert.True(ClientStartTests.ЖдатьПока(() => (кнопка = тулбар.Buttons.Cast<ToolBarButton>()
+                        .FirstOrDefault(b => (string)(b.Tag as vi.ВидType)?.имя == (string)вид.имя)) != null, 3000), "the view has no button");
+                    // the point the toolbox takes for the button: it lays its buttons out at ButtonSize (separators 4 wide)
+                    var слева = тулбар.Buttons.Cast<ToolBarButton>().TakeWhile(b => b != кнопка)
+                        .Sum(b => b.Style == ToolBarButtonStyle.Separator ? 4 : b.Style == ToolBarButtonStyle.DropDownButton ? тулбар.ButtonSize.Width + 5 : тулбар.ButtonSize.Width + 1);
+                    var x = тулбар.PointToScreen(new System.Drawing.Point(слева + 1, 0)).X;
+                    var данные = new DataObject(new ВидеоКлиент.utils.DragNDropData(камера, null));
+                    typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(тулбар, new object[] { new DragEventArgs(данные, 0, x, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+                    Assert.True(проект.GetCellAttributes((string)вид.имя, 0, out var ячейка));
+                    Assert.Equal(камера.Host, ячейка.host);
+                    Assert.Equal(1, ячейка.source);
+                }
+                finally
+                {
+                    проект.RemoveView((string)вид.имя, проект.ИндексКнопкиПереключенияВидов);
+                }
+            });
+        }
     }
 }

@@ -701,6 +701,8 @@ namespace ВидеоКлиент
 				log, разделительНижний, panel_менюИТулбаров, panel as IVideoPanelControl, ползунок,
 				(TProject)Project, this, button_KeepRatio, log.button_KeepRatio);
 
+			// A camera dropped on a view button goes into a free cell of that view.
+			new МеханизмНатягиванияКамерыВЗначокВида(тулБарВидов, рабочийПроект, () => вид, перетаскиваемаяКамера, добавитьВСвободнуюЯчейку);
 			button_ПодключитьВинт.Visible = false;
 			if (настройки.ПоказыватьКомандыОтладки)
 				log.Controls.Add(new utils.CommandLineTextBox { Dock = DockStyle.Bottom, Command = cliDispatcher.OnCommand });
@@ -1559,6 +1561,16 @@ namespace ВидеоКлиент
 			if (камера == null || cell == null)
 				return;
 			if (поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
+				return;
+			if (вид != null && !вид.Виртуальный)
+				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));
+		}
+
+		/// <summary>The camera goes into the first free cell of the panel; a named view keeps it there.</summary>
+		private void добавитьВСвободнуюЯчейку(IВидеовход камера)
+		{
+			var cell = VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
+			if (cell == null || поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
 				return;
 			if (вид != null && !вид.Виртуальный)
 				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));

@@ -90,11 +90,10 @@ namespace ВидеоКлиент.Логика
       CellType cell;//перебираем все ячейки, и находим 1-ю пустую (без вида)
       for (int i = 0; i < вид.числоЯчеек; i++)
       {
-        // When no cell attributes come back, the cell is all zeros and only its number is set.
+        // When no cell attributes come back (the profile gives no cell), a blank cell with only its number set is used.
         if (!project.GetCellAttributes((string)вид.имя, i, out cell))
         {
-          cell.cell_no = i;//ячейка пустая, вид вернулась нулями, установим номер
-          return cell;
+          return new CellType { cell_no = i };//ячейка пустая, установим номер
         }
         // A negative source marks a cell with no camera.
         if (cell.source < 0) return cell;
