@@ -160,6 +160,7 @@ namespace ВидеоКлиент
 		protected ДиспетчерСерверов диспетчерСерверов;
 		protected ДиспетчерХранилищ диспетчерХранилищ;
 		private PinsPresenterLogic pinsPresenterLogic;
+		private PinsImageList pinsImageList;
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		private VideoPanelsLogic videoPanelsLogic;
 		private CLIDispatcher cliDispatcher;
@@ -555,6 +556,8 @@ namespace ВидеоКлиент
 				ObjectsInspector = инспекторОбъектов,
 				ObjectsFactory = new ObjectsFactory(),
 				XMSDKManager = new Imp.ZenroRixRegistrator.XMSDKLibManager(),
+				// the IP cameras' catalogue ships beside the programs
+				IPCamDescriptions = new IPCamDescriptionList(Path.GetDirectoryName(typeof(главнаяФорма).Assembly.Location), this),
 			};
 
 			ClientList = new TTCPClientList(this, false);
@@ -641,16 +644,34 @@ namespace ВидеоКлиент
 			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
 			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
-			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, new ImageList(), проект, this);
+			// the pins' icons: the built-in state icons from the inspector's images and the files of Icons
+			pinsImageList = new PinsImageList(инспекторОбъектов.ImageList);
+			pinsPresenterLogic = new PinsPresenterLogic(системныеОбъекты.ObjectsFactory, VideoPanelsManager, pinsImageList.ImageList, проект, this);
 			pinsPresenterLogic.Init();
 
 			механизмПереключенияВидовПоТаймеру = new МеханизмПереключенияВидовПоТаймеру(секундныйТаймер,
 				() => рабочийПроект.GetViewList(вошлиАнонимно),
 				() => рабочийПроект.ИндексКнопкиПереключенияВидов, this, this);
 			диспетчерОткрытияВидовПоТревоге = new ДиспетчерОткрытияВидовПоТревоге(this, управляемаяФорма, секундныйТаймер, new SystemTimeService(), this);
+			// While an alarm view is held, the views do not change by timer.
+			диспетчерОткрытияВидовПоТревоге.добавитьМеханизмСБлокировкой(механизмПереключенияВидовПоТаймеру);
 
 			инспекторОбъектов.LogSystem = this;
 			инспекторОбъектов.InitUILogic(проект, this, treeViewPresenter);
+			// What the editors and converters of the inspector's rows ask of the grid.
+			инспекторОбъектов.добавитьСервис(typeof(IДиалогManager), this);
+			инспекторОбъектов.добавитьСервис(typeof(CommonControls.Dialogs.IДиалогManager), this);
+			инспекторОбъектов.добавитьСервис(typeof(ILogSystem), this);
+			инспекторОбъектов.добавитьСервис(typeof(СистемныеОбъекты), системныеОбъекты);
+			инспекторОбъектов.добавитьСервис(typeof(ДиспетчерСерверов), диспетчерСерверов);
+			инспекторОбъектов.добавитьСервис(typeof(ДиспетчерХранилищ), диспетчерХранилищ);
+			инспекторОбъектов.добавитьСервис(typeof(IHotKeysManager), this);
+			инспекторОбъектов.добавитьСервис(typeof(TProject), рабочийПроект);
+			инспекторОбъектов.добавитьСервис(typeof(Domination.VideoOutput.IVideoPanelsManager), VideoPanelsManager);
+			инспекторОбъектов.добавитьСервис(typeof(vi.IHaspProtection), new vi.HaspProtection());
+			инспекторОбъектов.добавитьСервис(typeof(IPinsImageList), pinsImageList);
+			инспекторОбъектов.добавитьСервис(typeof(IPCamDescriptionList), системныеОбъекты.IPCamDescriptions);
+			инспекторОбъектов.добавитьСервис(typeof(НастройкиОбщие), new НастройкиОбщие(камера => VideoPanelsManager.PrimaryVideoPanel?.UseYUV == true));
 		}
 
 		/// <summary>The machine's clock for the alarm views.</summary>
@@ -683,6 +704,8 @@ namespace ВидеоКлиент
 				log, разделительНижний, panel_менюИТулбаров, panel as IVideoPanelControl, ползунок,
 				(TProject)Project, this, button_KeepRatio, log.button_KeepRatio);
 
+			// A camera dropped on a view button goes into a free cell of that view.
+			new МеханизмНатягиванияКамерыВЗначокВида(тулБарВидов, рабочийПроект, () => вид, перетаскиваемаяКамера, добавитьВСвободнуюЯчейку);
 			button_ПодключитьВинт.Visible = false;
 			if (настройки.ПоказыватьКомандыОтладки)
 				log.Controls.Add(new utils.CommandLineTextBox { Dock = DockStyle.Bottom, Command = cliDispatcher.OnCommand });
@@ -905,7 +928,7 @@ namespace ВидеоКлиент
 		{
 			закрытьВид();
 			вид = новый;
-			текущийВид = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
+			фасадВида = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
 			открываетсяВид = true;
 			механизмПлавногоВключения?.происходитОткрытиеВида(новый, рабочийПроект);
 			if (!новый.Виртуальный && рабочийПроект.Settings != null)
@@ -928,14 +951,14 @@ namespace ВидеоКлиент
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			вид = null;
-			текущийВид?.OnClosing();
-			текущийВид = null;
+			фасадВида.OnClosing();
+			фасадВида = new Views.EmptyViewFacade();
 		}
 
-		/// <summary>The open view's facade (IViewManager.CurrentView).</summary>
-		private Views.ViewFacadeBase текущийВид;
+		/// <summary>The open view as the plug-ins see it: it tells when it closes and when a camera leaves it.</summary>
+		public CommonControls.Interfaces.IView CurrentView => фасадВида;
 
-		public CommonControls.Interfaces.IView CurrentView => текущийВид;
+		private Views.ViewFacadeBase фасадВида = new Views.EmptyViewFacade();
 
 		/// <summary>Puts the server's camera into the cell; an error code when it cannot.</summary>
 		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell)
@@ -951,6 +974,8 @@ namespace ВидеоКлиент
 			cell.Host = host;
 			cell.SourceNo = номерКамеры;
 			cell.Caption = камера.ToString();
+			// the camera of the cell, as the snapshot, detectors, pins and privacy zones read it
+			cell.Tag = камера;
 			сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
@@ -973,7 +998,7 @@ namespace ВидеоКлиент
 			if (камера != null)
 			{
 				usersActionsLogger?.RemoveCam(камера);
-				текущийВид?.OnCamRemoved(камера);
+				фасадВида.OnCamRemoved(камера);
 			}
 			cell.Clear();
 		}
@@ -1554,6 +1579,16 @@ namespace ВидеоКлиент
 			if (камера == null || cell == null)
 				return;
 			if (поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
+				return;
+			if (вид != null && !вид.Виртуальный)
+				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));
+		}
+
+		/// <summary>The camera goes into the first free cell of the panel; a named view keeps it there.</summary>
+		private void добавитьВСвободнуюЯчейку(IВидеовход камера)
+		{
+			var cell = VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
+			if (cell == null || поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
 				return;
 			if (вид != null && !вид.Виртуальный)
 				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));
