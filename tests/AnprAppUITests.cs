@@ -29,6 +29,16 @@ namespace Tests
             foreach (var t in new[] { typeof(Alrelin.BL.Net.Server), typeof(Alrelin.BL.Net.DARTServer) })
                 t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(Alrelin.BL.BD.AuthUserHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // ApplicationBase.Inic subscribes the run's handlers to App's events; the program's process ends with its run
+            foreach (var name in new[] { "UnhandledExeptionThrown", "ApplicationClosing" })
+            {
+                var field = typeof(App).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
+                var handlers = (Delegate)field.GetValue(null);
+                foreach (var handler in handlers?.GetInvocationList() ?? new Delegate[0])
+                    if (handler.Method.DeclaringType == typeof(ApplicationBase))
+                        handlers = Delegate.Remove(handlers, handler);
+                field.SetValue(null, handlers);
+            }
         }
 
         [Fact]
