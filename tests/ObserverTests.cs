@@ -31,10 +31,24 @@ namespace Tests
                     login = user.Name + "@" + user.Host;
                     interval = seconds;
                     received.Set();
-                    lock (actions) actions.Add("Login " + user.Name);
+                    Add("Login " + user.Name);
                 };
-                observer.OnLogout += user => { lock (actions) actions.Add("Logout " + user.Name); };
+                observer.OnLogout += user => Add("Logout " + user.Name);
+                observer.OnKeepAliveSignal += user => Add("KeepAlive " + user.Name);
+                observer.OnAddSound += (user, sound) => Add("AddSound " + sound.Name);
+                observer.OnRemoveSound += (user, sound) => Add("RemoveSound " + sound.Name);
+                observer.OnPlayerExport += (user, cams, sounds, begin, end, destinations) =>
+                    Add("Export " + string.Join(",", Array.ConvertAll(cams, c => c.Name)) + " " + (end - begin).TotalSeconds + " s to " + string.Join(",", destinations));
                 return observer.Start();
+            }
+
+            void Add(string action)
+            {
+                lock (actions)
+                {
+                    actions.Add(action);
+                    Monitor.PulseAll(actions);
+                }
             }
 
             public string WaitLogin(out uint seconds)
@@ -44,7 +58,21 @@ namespace Tests
                 return login;
             }
 
-            /// <summary>The logins and logouts received, once there are that many (or after 10 s).</summary>
+            /// <summary>The first action received that starts so (waits up to 10 s), else null.</summary>
+            public string WaitFor(string start)
+            {
+                for (var i = 0; i < 500; i++)
+                    lock (actions)
+                    {
+                        var found = actions.Find(a => a.StartsWith(start, StringComparison.Ordinal));
+                        if (found != null)
+                            return found;
+                        Monitor.Wait(actions, 20);
+                    }
+                return null;
+            }
+
+            /// <summary>The actions received (logins, logouts, keep-alives, sounds, exports), once there are that many (or after 10 s).</summary>
             public string[] Actions(int count)
             {
                 for (var i = 0; i < 500; i++)
@@ -71,12 +99,9 @@ namespace Tests
         internal static ObserverHost StartObserver(string address, out AppDomain domain)
         {
             var config = Path.Combine(Path.GetTempPath(), "observer-" + Guid.NewGuid().ToString("N") + ".config");
-            File.WriteAllText(config,
-                "<?xml version=\"1.0\"?><configuration><system.serviceModel>" +
-                "<behaviors><serviceBehaviors><behavior name=\"observer\"/></serviceBehaviors></behaviors><services>" +
-                "<service name=\"UsersActionsObserver.DominationUsersActionsObserver\" behaviorConfiguration=\"observer\">" +
-                "<endpoint address=\"" + address + "\" binding=\"basicHttpBinding\" contract=\"UsersActionsObserver.IUsersActionsObserver\"/>" +
-                "</service></services></system.serviceModel></configuration>");
+            // the observer's service configuration as it ships (UsersActionsObserver.dll.config), pointed at this run's port
+            var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UsersActionsObserver.dll.config");
+            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver", address));
             domain = AppDomain.CreateDomain("observer", null, new AppDomainSetup
             {
                 ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,

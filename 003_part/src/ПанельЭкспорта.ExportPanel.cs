@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using CommonControls.Interfaces;
 using Decoders;
 using ВидеоКлиент.Imp;
@@ -86,6 +87,29 @@ namespace ВидеоКлиент
             object текущий;
             if (сервисы.TryGetValue(typeof(T), out текущий) && Equals(текущий, service))
                 сервисы.Remove(typeof(T));
+        }
+
+        /// <summary>
+        /// The users-actions observer (the form's logger, handed in as a service) is told what the export takes:
+        /// the cameras and sounds whose filter is on, the period and where it is written.
+        /// </summary>
+        private void сообщитьОбЭкспорте()
+        {
+            var пути = new List<Domination.Net.PathString>();
+            if (режимЭкспортаВида)
+                пути.Add(new Domination.Net.PathString(textBox_ПутьЭкспортаВида.Text));
+            else if (режимЭкспортаВХранилище)
+                пути.AddRange(playerListener.Players.OfType<IОбъектСПутёмЭкспорта>().Select(плеер => плеер.ПутьЭкспорта));
+            else
+            {
+                var файл = режимЭкспортаВ_AVI ? textBox_Файл_AVI.Text : режимЭкспортаВ_WAV ? textBox_File_WAV.Text : textBox_H264File.Text;
+                var расширение = режимЭкспортаВ_AVI ? defaultAVIExtension : режимЭкспортаВ_WAV ? defaultWAVExtension : default264Extension;
+                пути.Add(new Domination.Net.PathString(System.IO.Path.HasExtension(файл) ? файл : файл + "." + расширение));
+            }
+            Сервис<Логика.IUsersActionsLogger>()?.PlayerExport(
+                списокКамер.OfType<ВидеоВПлеере>().Where(камера => камера.ФильтрКамеры != utils.ФильтрКамерыEnum.Ничего),
+                списокЗвуков.OfType<ЗвукВПлеере>().Where(звук => звук.ФильтрЗвука != utils.ФильтрПростойEnum.Ничего),
+                utils.Convertors.ВремяConverter.timeIndex2time(начало), utils.Convertors.ВремяConverter.timeIndex2time(конец), пути);
         }
 
         private T Сервис<T>()

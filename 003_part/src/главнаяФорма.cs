@@ -561,6 +561,10 @@ namespace ВидеоКлиент
 			системныеОбъекты.DecodersManager = decodersManager;
 			системныеОбъекты.SoundManager = new SoundManager(Handle, this, InitSoundFunc);
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
+			// The players' day lists go to the player's logic on this thread (PlayerEventListener.Add binds these
+			// handlers as they are then: they must be there before a player is added).
+			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
+			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			панельПроигрывателя.Play += players.play;
 			панельПроигрывателя.PlayBack += players.playBack;
 			панельПроигрывателя.Stop += players.stop;
@@ -1966,6 +1970,7 @@ namespace ВидеоКлиент
 				панельЭкспорта.AddService(панель);
 			панельЭкспорта.AddService<CommonControls.Dialogs.IДиалогManager>(this);
 			панельЭкспорта.AddService<Decoders.IDecodersManager>(decodersManager);
+			панельЭкспорта.AddService(usersActionsLogger);
 			var камеры = new System.Collections.ArrayList();
 			var звуки = new System.Collections.ArrayList();
 			foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
@@ -1977,7 +1982,10 @@ namespace ВидеоКлиент
 					if (звук.ОбъектВПлеере is ЗвукВПлеере вПлеере)
 						звуки.Add(вПлеере);
 			}
-			var время = логикаПлеера?.ВремяПоследнейПросматриваемойЗаписи ?? DateTime.Now;
+			// MinValue: no day chosen in the player yet (the period would start in year 1).
+			var время = логикаПлеера?.ВремяПоследнейПросматриваемойЗаписи ?? DateTime.MinValue;
+			if (время == DateTime.MinValue)
+				время = DateTime.Now;
 			панельЭкспорта.Init(players, время, камеры, звуки, ужеПодключённыеКамеры, ужеПодключённыеЗвуки, вид?.ПутьЭкспорта ?? string.Empty);
 		}
 
@@ -2026,7 +2034,10 @@ namespace ВидеоКлиент
 		{
 			var звук = sender as IАудиоустройство;
 			if (звук != null && системныеОбъекты.SoundManager != null)
+			{
 				системныеОбъекты.SoundManager.АктивныйАудиоКанал = звук;
+				usersActionsLogger?.AddSound(звук);
+			}
 		}
 
 		/// <summary>Context menu of a sound: the sound is no longer played.</summary>
@@ -2037,6 +2048,7 @@ namespace ВидеоКлиент
 				return;
 			менеджер.АктивныйАудиоКанал = null;
 			менеджер.звук_ClearBuffer(false);
+			usersActionsLogger?.RemoveSound((IАудиоустройство)sender);
 		}
 
 		/// <summary>Context menu of a storage: it is disconnected and the project forgets it.</summary>

@@ -28,11 +28,31 @@ namespace Domination
 			0x56, 0x49, 0x50, 0x41, 0x4b, 0x53, 0x52, 0x55, 0x10, 0x00, 0x00, 0x00, 0x0c, 0x00, 0x00, 0x00,
 			0x00, 0x00, 0x08, 0x00, 0x00, 0x00, 0x10, 0x00, 0xc0, 0x00, 0x00, 0x00, 0x80, 0x00, 0x00, 0x00 };
 
+		/// <summary>
+		/// The program's settings go to the client library (StartupSettings) before start: the keep-alive interval of the
+		/// users-actions observer, the WCF login, the titles' scale, the project's default timegap and the player's.
+		/// </summary>
+		internal static void передатьНастройки()
+		{
+			var настройки = Properties.Settings.Default;
+			var startup = StartupSettings.Instance;
+			startup.KeepAliveSignalIntervalSeconds = настройки.KeepAliveSignalIntervalSeconds;
+			startup.WcfLogin = настройки.WCF_login;
+			startup.WcfPassword = настройки.WCF_password;
+			startup.TitlesScaleFactor = настройки.TitlesScaleFactor;
+			startup.TitlesSizeDifferenceFactor = настройки.TitlesSizeDifferenceFactor;
+			startup.TimegapDefaultValue = настройки.TimegapDefaultValue;
+			startup.PlayerSpeedSkipFrames = настройки.PlayerSpeedSkipFrames;
+			startup.PlayerViewHoldPeriodMinutes = настройки.PlayerViewHoldPeriodMinutes;
+			startup.DontShowSecondNetworkWarning = настройки.DontShow2ndNetworkWarning;
+		}
+
 		[STAThread]
 		static void Main(string[] args)
 		{
 			Thread.CurrentThread.Name = "GUI Thread";
 			Application.EnableVisualStyles();
+			передатьНастройки();
 
 			var управляемаяФорма = new УправляемаяФорма();
 			var клиентскаяФорма = new КлиентскаяФорма(управляемаяФорма, false, args.Length > 0 ? args[0] : null, null);

@@ -23,7 +23,7 @@ namespace ВидеоКлиент.Логика
     {
         public const string ConfigFileName = "UsersActionsObserver.config";
 
-        private readonly ChannelFactory<IUsersActionsObserver> factory;
+        private ChannelFactory<IUsersActionsObserver> factory;
         private readonly object sync = new object();
         private IUsersActionsObserver channel;
         private Timer keepAlive;
@@ -43,7 +43,12 @@ namespace ВидеоКлиент.Логика
             if (endpoint.Binding == "netTcpBinding")
                 binding = new NetTcpBinding(SecurityMode.None);
             else
-                binding = new BasicHttpBinding();
+                // basicHttpBinding's SOAP 1.1 over HTTP, a connection a report: under Mono a kept-alive connection to the
+                // observer now and then leaves the receipt of a one-way report waiting until the send timeout.
+                binding = new CustomBinding(new TextMessageEncodingBindingElement(MessageVersion.Soap11, System.Text.Encoding.UTF8),
+                    new HttpTransportBindingElement { KeepAliveEnabled = false });
+            // The reports are one-way: the user's action waits for the observer's receipt a few seconds at most.
+            binding.SendTimeout = TimeSpan.FromSeconds(5);
             factory = new ChannelFactory<IUsersActionsObserver>(binding, new EndpointAddress(endpoint.Address));
         }
 
@@ -59,9 +64,12 @@ namespace ВидеоКлиент.Логика
                 }
                 catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
                 {
-                    // A faulted channel is dropped; the next report opens a new one.
+                    // A faulted channel is dropped with its factory (Mono disposes the factory's inner channel factory
+                    // with the channel); the next report opens new ones.
                     (channel as IClientChannel)?.Abort();
                     channel = null;
+                    factory.Abort();
+                    factory = new ChannelFactory<IUsersActionsObserver>(factory.Endpoint.Binding, factory.Endpoint.Address);
                 }
             }
         }
