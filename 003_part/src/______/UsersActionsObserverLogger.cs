@@ -62,7 +62,7 @@ namespace ВидеоКлиент.Логика
                         channel = factory.CreateChannel();
                     call(channel);
                 }
-                catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
+                catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException || ex is ObjectDisposedException)
                 {
                     // A faulted channel is dropped with its factory (Mono disposes the factory's inner channel factory
                     // with the channel); the next report opens new ones.
