@@ -160,6 +160,8 @@ namespace Tests
             Assert.False(channels[1].Correct);
             Assert.Equal(new[] { "Въезд \"север\" №1", "" }, ChannelsRequester.ChannelsNamesByAppKey("server-A"));
             Assert.Equal(channels[0].ch_id, ChannelsRequester.GetChannel("Въезд \"север\" №1").ch_id);
+            // the operator client maps a realtime passage's channel (index and name) to its id
+            Assert.Equal(channels[0].ch_id, ChannelsRequester.GetIdChannel(0, "Въезд \"север\" №1"));
         }
 
         [Fact]

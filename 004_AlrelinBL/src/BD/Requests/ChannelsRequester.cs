@@ -161,7 +161,7 @@ namespace Alrelin.BL.BD.Requests
                 command.CommandText = String.Format("UPDATE channels SET channel_index = {0}, channel_name = @channelName, ", newCh.channelIndex) +
                            String.Format("host_ip = @ip, host_port = '{0}', cam_index = {1}, ", newCh.port, newCh.camIndex) +
                            String.Format("app_key = @appKey WHERE id_ch = {0}", oldCh.ch_id);
-                command.Parameters.AddWithValue("@channelName", newCh.channelName ?? string.Empty);
+                command.Parameters.AddWithValue("@channelName", CodeString(newCh.channelName ?? string.Empty));
                 command.Parameters.AddWithValue("@ip", newCh.ip ?? string.Empty);
                 command.Parameters.AddWithValue("@appKey", appKey ?? string.Empty);
 
@@ -410,7 +410,7 @@ namespace Alrelin.BL.BD.Requests
         {
             MySqlCommand command = GetSqlCommand();
             command.CommandText = String.Format("SELECT id_ch FROM channels WHERE channel_index = {0} AND channel_name = @name", channelIndex);
-            command.Parameters.AddWithValue("@name", name);
+            command.Parameters.AddWithValue("@name", CodeString(name));
 
             // Stays -1 when no row matches or the query fails.
             int id = - 1;
