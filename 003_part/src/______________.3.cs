@@ -289,6 +289,8 @@ namespace ВидеоКлиент
 		/// </summary>
 		private void привязатьсяККамере(ВидеоКлиент.Imp.ВидеоВПлеере камера) {
 			if(ВидеоКлиент.utils.ФильтрКамерыEnum.Ничего != камера.ФильтрКамеры && !ужеПодключённыеКамеры.Contains(камера)) {
+				// A server's player is made when its playback is turned on (until then it has a NullPlayer).
+				камера.Сервер.Плеер.включитьПросмотрЗаписи(false);
 				ВидеоКлиент.Imp.IПлеер pl=камера.Сервер.Плеер;
 				// Only a player not yet in the listener gets the connect handler and is added; an
 				// already listened player must instead be reconnected below.
@@ -353,6 +355,7 @@ namespace ВидеоКлиент
 		/// </summary>
 		private void привязатьсяКЗвуку(ВидеоКлиент.Imp.ЗвукВПлеере звук) {
 			if(ВидеоКлиент.utils.ФильтрПростойEnum.Ничего != звук.ФильтрЗвука && !ужеПодключённыеЗвуки.Contains(звук)) {
+				звук.Сервер.Плеер.включитьПросмотрЗаписи(false);
 				ВидеоКлиент.Imp.IПлеер pl = звук.Сервер.Плеер;
 				bool is_new_player=!playerListener.Contains(pl);
 				if(is_new_player) {

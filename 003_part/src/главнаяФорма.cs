@@ -561,6 +561,10 @@ namespace ВидеоКлиент
 			системныеОбъекты.DecodersManager = decodersManager;
 			системныеОбъекты.SoundManager = new SoundManager(Handle, this, InitSoundFunc);
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
+			// The players' day lists go to the player's logic on this thread (PlayerEventListener.Add binds these
+			// handlers as they are then: they must be there before a player is added).
+			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
+			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			панельПроигрывателя.Play += players.play;
 			панельПроигрывателя.PlayBack += players.playBack;
 			панельПроигрывателя.Stop += players.stop;

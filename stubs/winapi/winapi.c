@@ -1,4 +1,5 @@
 /* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device names, drive types, named mutexes, memory and disk figures, Beep,
+ * kernel32 file sizes and cluster sizes, shlwapi PathIsNetworkPath,
  * winmm sndPlaySound, shell32 IsUserAnAdmin) for programs run under Mono:
  * exports only the functions the code calls. The services and drives it knows come from winapi.ini (beside this library, or the file
  * named by WINAPI_INI): "service NAME STATE" (stopped/running) and "drive LETTER TARGET" lines.
@@ -231,3 +232,74 @@ void GlobalMemoryStatus(MEMORYSTATUS *m) {
 }
 /* no speaker: the beep is not heard */
 int Beep(uint32_t freq, uint32_t duration) { return 1; }
+/* The archive folder walk (033 vi.Storage FileSystem/FileInfoHelper): a segment file's size on disk is its size rounded up to
+ * whole clusters of its volume; a network path gets its plain length instead. */
+#include <sys/stat.h>
+#define ERROR_PATH_NOT_FOUND 3
+#define INVALID_FILE_SIZE 0xFFFFFFFFu
+#include <dirent.h>
+/* Windows' file names are case-blind (the folder walk keys them in lower case): a path not found as written is
+ * looked up a component at a time ignoring case */
+static int stat_nocase(const char *name, struct stat *st) {
+	char path[4096], *p, *slash;
+	if (stat(name, st) == 0) return 0;
+	if (name[0] != '/' || strlen(name) >= sizeof path) return -1;
+	snprintf(path, sizeof path, "%s", name);
+	for (p = path + 1; *p; p = slash + 1) {
+		slash = strchr(p, '/');
+		if (slash) *slash = 0;
+		struct stat s;
+		if (stat(path, &s) != 0) {
+			DIR *d;
+			struct dirent *e;
+			p[-1] = 0;
+			d = opendir(p - 1 == path ? "/" : path);
+			p[-1] = '/';
+			if (!d) return -1;
+			while ((e = readdir(d)) && strcasecmp(e->d_name, p)) ;
+			if (e && strlen(e->d_name) == strlen(p)) memcpy(p, e->d_name, strlen(p));
+			closedir(d);
+			if (!e) return -1;
+		}
+		if (!slash) break;
+		*slash = '/';
+	}
+	return stat(path, st);
+}
+uint32_t GetCompressedFileSize(const char *name, uint32_t *high) {
+	struct stat st;
+	if (!name || stat_nocase(name, &st) != 0) { fail(ERROR_FILE_NOT_FOUND); return INVALID_FILE_SIZE; }
+	last_error = 0;
+	if (high) *high = (uint32_t)((uint64_t)st.st_size >> 32);
+	return (uint32_t)st.st_size;
+}
+/* a cluster is the volume's fragment size, told as 512-byte sectors where it divides */
+int GetDiskFreeSpace(const char *root, uint32_t *sectorsPerCluster, uint32_t *bytesPerSector, uint32_t *freeClusters, uint32_t *totalClusters) {
+	struct statvfs s;
+	if (statvfs(root && *root ? root : "/", &s) != 0) return fail(ERROR_PATH_NOT_FOUND);
+	uint32_t sector = s.f_frsize % 512 == 0 ? 512 : (uint32_t)s.f_frsize;
+	if (sectorsPerCluster) *sectorsPerCluster = (uint32_t)(s.f_frsize / sector);
+	if (bytesPerSector) *bytesPerSector = sector;
+	if (freeClusters) *freeClusters = s.f_bavail > 0xFFFFFFFFu ? 0xFFFFFFFFu : (uint32_t)s.f_bavail;
+	if (totalClusters) *totalClusters = s.f_blocks > 0xFFFFFFFFu ? 0xFFFFFFFFu : (uint32_t)s.f_blocks;
+	return 1;
+}
+/* shlwapi: a UNC path (\\server\share), or a path on a network file system mounted here (the mount in /proc/mounts
+ * that holds it, as GetDriveType types them) */
+int PathIsNetworkPath(const char *path) {
+	char dir[512], fs[64], line[1024], best[64] = "";
+	size_t bestn = 0;
+	FILE *f;
+	if (!path || !path[0]) return 0;
+	if ((path[0] == '\\' || path[0] == '/') && path[1] == path[0]) return 1;
+	if (path[0] != '/' || !(f = fopen("/proc/mounts", "r"))) return 0;
+	while (fgets(line, sizeof line, f)) {
+		if (sscanf(line, "%*s %511s %63s", dir, fs) != 2) continue;
+		size_t n = strlen(dir);
+		if (strncmp(path, dir, n) || (n > 1 && path[n] && path[n] != '/') || n < bestn) continue;
+		bestn = n;
+		snprintf(best, sizeof best, "%s", fs);
+	}
+	fclose(f);
+	return !strcmp(best, "nfs") || !strcmp(best, "nfs4") || !strcmp(best, "cifs") || !strcmp(best, "smb3");
+}

@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Buffers;
+using Clients;
+using Connections;
+using Domination.Net;
+using Domination.VideoOutput;
+using packetParser;
+using vi;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils;
+using ВидеоКлиент.utils.Convertors;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Export from the client's start against the video server stand-in: an archive view, the export
+    /// panel of the player, the panel's destination, period and start button as the user sets them.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class ExportPanelTests
+    {
+        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
+
+        static T Поле<T>(object o, string имя) =>
+            (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+        class Кадры : OnImageListener
+        {
+            public readonly List<Tuple<int, uint>> Список = new List<Tuple<int, uint>>();
+            public void OnImage(TClient sender, TBuffer buffer)
+            {
+                lock (Список)
+                    Список.Add(Tuple.Create((int)buffer.ImageHeader.source, buffer.ImageHeader.time));
+            }
+        }
+
+        /// <summary>
+        /// The client logged in to the stand-in, an archive view open and the export panel shown with
+        /// camera 1 of the server in the player; the job gets the form, the panel and the recorded hour's start.
+        /// </summary>
+        static void СПанелью(Action<КлиентскаяФорма, ПанельЭкспорта, DateTime> работа)
+        {
+            while (DateTime.Now.Minute == 59 && DateTime.Now.Second == 59)
+                Thread.Sleep(100);
+            var запуск = DateTime.Now;
+            var началоЗаписи = new DateTime(запуск.Year, запуск.Month, запуск.Day, запуск.Hour, 0, 0).AddHours(-1);
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var управляемаяФорма = new УправляемаяФорма();
+            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
+            управляемаяФорма.Controls.Add(форма);
+            управляемаяФорма.CreateControl();
+            try
+            {
+                форма.start("admin", "secret");
+                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+                форма.ДиспетчерСерверов.подключить(адрес);
+                Сервер сервер = null;
+                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
+                    "the server did not become ready");
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1));
+                // the server's archive channel is up before the user picks what to export
+                сервер.включитьПросмотрЗаписи(false);
+                Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay), "the server's player is not ready");
+                форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
+                var панель = Все(форма).OfType<ПанельЭкспорта>().Single();
+                var камера = (ВидеоВПлеере)сервер.Видеоустройства[1].ОбъектВПлеере;
+                камера.ФильтрКамеры = ФильтрКамерыEnum.Всё;
+                ClientStartTests.ЖдатьПока(() => false, 500); // the filter goes out on the player's channel
+                Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay), "the server's player is not ready");
+                работа(форма, панель, началоЗаписи);
+            }
+            finally
+            {
+                форма.stop();
+                управляемаяФорма.Dispose();
+                стенд.Остановить();
+            }
+        }
+
+        /// <summary>Sets the period and the destination tab and presses "export"; waits for the export to end by itself.</summary>
+        static void Экспортировать(ПанельЭкспорта панель, int назначение, DateTime начало, DateTime конец, Action настроить)
+        {
+            Поле<ComboBox>(панель, "comboBox_Destination").SelectedIndex = назначение;
+            Поле<Календарь>(панель, "НачалоДата").Дата = начало.Date;
+            Поле<TimeControl>(панель, "НачалоВремя").Value = начало.TimeOfDay;
+            Поле<Календарь>(панель, "КонецДата").Дата = конец.Date;
+            Поле<TimeControl>(панель, "КонецВремя").Value = конец.TimeOfDay;
+            настроить();
+            // the button's click as the user gives it (PerformClick needs a shown window)
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(Поле<Button>(панель, "button_Экспортировать"), new object[] { EventArgs.Empty });
+            Assert.True(панель.ИдётЭкспорт, "the export did not start: " + string.Join("; ", Журнал((Control)панель.LogSystem)));
+            Assert.True(ClientStartTests.ЖдатьПока(() => !панель.ИдётЭкспорт, 30000), "the export did not end: " + string.Join("; ", Журнал((Control)панель.LogSystem))
+                + " | players " + string.Join(",", Поле<PlayerEventListener>(панель, "playerListener").Players.Cast<IPlayer>().Select(p => p.СостояниеПлеера + "/" + p.ReadyToPlay)));
+        }
+
+        static List<string> Журнал(Control форма)
+        {
+            var список = Все(форма).OfType<ВидеоКлиент.utils.Log>().SelectMany(Все).OfType<ListView>().First();
+            return список.Items.Cast<ListViewItem>().Select(i => i.SubItems[3].Text).ToList();
+        }
+
+        [Fact]
+        public void AViewExportedIntoOneFolderIsAStorageTheClientPlaysBack()
+        {
+            var папка = Path.Combine(Path.GetTempPath(), "export-view-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(папка);
+            try
+            {
+                СПанелью((форма, панель, запись) =>
+                {
+                    var начало = запись.AddMinutes(10);
+                    Экспортировать(панель, 0, начало, начало.AddSeconds(3), () =>
+                    {
+                        Поле<RadioButton>(панель, "radioButton_вОднуПапку").Checked = true;
+                        Поле<TextBox>(панель, "textBox_ПутьЭкспортаВида").Text = папка;
+                    });
+
+                    // the names file tells the one camera that came, under its number in the view's storage
+                    StorageRecInfo описание = null;
+                    Assert.True(ClientStartTests.ЖдатьПока(() => (описание = StorageRecInfo.загрузить(new PathString(папка))) != null, 5000), "no names file");
+                    Assert.Equal(string.Empty, описание.inn);
+                    var записанная = Assert.Single(описание.Камеры.Cast<ВидеоЗаглушка>());
+                    Assert.Equal(0, записанная.ПорядковыйНомер);
+
+                    var путь = new PathString(папка);
+                    форма.ДиспетчерХранилищ.подключитьХранилище(путь);
+                    var хранилище = (Хранилище)форма.ДиспетчерХранилищ.Найти(путь);
+                    Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.Готов, 10000), "the storage did not open");
+                    var дни = new ManualResetEventSlim();
+                    хранилище.ПолучениеСпискаДнейСЗаписями += p => дни.Set();
+                    хранилище.включитьПросмотрЗаписи(false);
+                    Assert.True(ClientStartTests.ЖдатьПока(() => дни.IsSet, 5000));
+                    IПлеер плеер = хранилище.Плеер;
+                    var день = Assert.Single(плеер.DaysList.Cast<StorageItemRecord>());
+                    Assert.Equal(ВремяConverter.date2dayIndex(начало.Date), день.Index);
+                    Assert.Equal(1u, день.RecordMask);
+
+                    var кадры = new Кадры();
+                    плеер.NeedDecode = false;
+                    var стоп = new ManualResetEventSlim();
+                    хранилище.setOnImageListener(кадры);
+                    ((IPlayer)плеер).OnPlayerPosCallback += (p, pos) => { if (pos == 0) стоп.Set(); };
+                    плеер.SelectCamera(0, true, false, false, false);
+                    плеер.SetFilter();
+                    int t0 = ВремяConverter.time2timeIndex(начало);
+                    плеер.Rewind(t0);
+                    плеер.Play(3, false);
+                    Assert.True(ClientStartTests.ЖдатьПока(() => стоп.IsSet, 10000), "the storage's player did not stop at the end");
+                    // 5 frames a second of the server's camera 1, as camera 0 of the view's storage
+                    Assert.InRange(кадры.Список.Count, 15, 21);
+                    Assert.All(кадры.Список, к => Assert.Equal(0, к.Item1));
+                    Assert.All(кадры.Список, к => Assert.InRange(к.Item2, (uint)t0, (uint)t0 + 3));
+                    var ошибкиРазмера = Журнал(форма).Where(т => т.Contains("размера файла")).ToList();
+                    Assert.True(ошибкиРазмера.Count == 0, string.Join("; ", ошибкиРазмера));
+                });
+            }
+            finally
+            {
+                try { Directory.Delete(папка, true); } catch (IOException) { }
+            }
+        }
+    }
+}
