@@ -75,8 +75,8 @@ namespace Tests
                 var панель = Все(форма).OfType<ПанельЭкспорта>().Single();
                 var камера = (ВидеоВПлеере)сервер.Видеоустройства[1].ОбъектВПлеере;
                 камера.ФильтрКамеры = ФильтрКамерыEnum.Всё;
-                ClientStartTests.ЖдатьПока(() => false, 500); // the filter goes out on the player's channel
-                Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay), "the server's player is not ready");
+                // the camera's filter has gone round the player's channel: the days with records are back
+                Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DaysList.Count > 0), "the server's player got no days list");
                 работа(форма, панель, началоЗаписи);
             }
             finally
