@@ -70,7 +70,7 @@ namespace Tests
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1));
                 // the server's archive channel is up before the user picks what to export
                 сервер.включитьПросмотрЗаписи(false);
-                Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay), "the server's player is not ready");
+                Assert.True(ClientStartTests.ЖдатьПока(() => ((Connections.TTCPClient)((Плеер)сервер.Плеер).TClient).Accepted && сервер.Плеер.ReadyToPlay), "the server's player was not accepted");
                 форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
                 var панель = Все(форма).OfType<ПанельЭкспорта>().Single();
                 var камера = (ВидеоВПлеере)сервер.Видеоустройства[1].ОбъектВПлеере;
