@@ -112,6 +112,7 @@ namespace Tests
             }
             finally
             {
+                форма.ДиспетчерХранилищ.УдалитьВсех();
                 форма.stop();
                 управляемаяФорма.Dispose();
                 System.IO.Directory.Delete(папка, true);
