@@ -4,16 +4,20 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using Domination.PTZ;
 using Onvif;
 using Onvif.Imp;
 using Onvif.OnvifInterfaces;
+using WpfCustomControlLibrary.Dialogs;
 using packetParser;
 using Xunit;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Onvif;
+using ВидеоКлиент.utils.Dialogs;
 
 namespace Tests
 {
@@ -125,10 +129,10 @@ namespace Tests
             camera.Dispose();
         }
 
-        private async Task<OnvifCameraManager> FilledManager(bool onlyPTZ = false)
+        private async Task<OnvifCameraManager> FilledManager(bool onlyPTZ = false, PTZVelocitySettings speeds = null)
         {
             var manager = new OnvifCameraManager(server, new NetworkCredential("admin", "admin"), log,
-                new Uri("http://127.0.0.1:" + camera.Port), 1, null, relay);
+                new Uri("http://127.0.0.1:" + camera.Port), 1, speeds, relay);
             await manager.OnvifDeviceManager.FillSystemDateAndTimeAsync();
             await manager.FillCameraSettingsAsync(onlyPTZ);
             return manager;
@@ -186,6 +190,111 @@ namespace Tests
             camera.PanSpeed = 0.4f;
             await manager.ExecutePTZCommand(new PTZCommand(PTZCommands.Pantilt, "stop", 6, 0));
             Assert.Equal(0, camera.PanSpeed);
+        }
+
+        /// <summary>The end of a camera's settings chain with no server behind it: a dictionary.</summary>
+        private class Настройки : ПередатчикКомманды
+        {
+            public readonly Dictionary<string, string> Словарь = new Dictionary<string, string>();
+
+            public Настройки() : base(null, 0) { }
+
+            protected override string строкаНастройки { get { return string.Empty; } }
+
+            public override string получитьНастройку(string настройка, string значениеПоУмолчанию)
+            {
+                lock (Словарь)
+                    return Словарь.TryGetValue(настройка, out var значение) ? значение.Trim('"') : значениеПоУмолчанию;
+            }
+
+            protected override void изменитьНастройкуInternal(string настройка, string valueToSet, string valueToSend)
+            {
+                lock (Словарь)
+                    Словарь[настройка] = valueToSet;
+            }
+        }
+
+        /// <summary>Camera 0 of the model over the given settings (the paths under test touch no server).</summary>
+        private static IPКамера Камера(Настройки настройки)
+        {
+            var камера = (IPКамера)FormatterServices.GetUninitializedObject(typeof(IPКамера));
+            typeof(ПередатчикКомманды).GetField("передатчик", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(камера, настройки);
+            return камера;
+        }
+
+        private static void Ждать(Func<bool> условие)
+        {
+            var конец = DateTime.UtcNow.AddSeconds(20);
+            while (!условие() && DateTime.UtcNow < конец)
+                Thread.Sleep(20);
+            Assert.True(условие());
+        }
+
+        [Fact]
+        public async Task PanTiltAndZoomMoveAtTheSpeedsSetForTheCamera()
+        {
+            var камера = Камера(new Настройки());
+            камера.OnvifPTZPanVelocity = 40;
+            камера.OnvifPTZZoomVelocity = 50;
+            var manager = await FilledManager(onlyPTZ: true, speeds: new PTZVelocitySettings(камера));
+
+            // numpad 9 (up and right) at half speed: 50% of the camera's 40% of the velocity range
+            await manager.ExecutePTZCommand(new PTZCommand(PTZCommands.Pantilt, "pantilt", 9, 50));
+            Assert.Equal((0.2f, 0.2f, 0f), (camera.PanSpeed, camera.TiltSpeed, camera.ZoomSpeed));
+            // the left mouse button zooms in
+            await manager.ExecutePTZCommand(new PTZCommand(PTZCommands.Zoom, "zoom", 1, 100));
+            Assert.Equal((0f, 0f, 0.5f), (camera.PanSpeed, camera.TiltSpeed, camera.ZoomSpeed));
+        }
+
+        [Fact]
+        public void SettingsDialogAutotunesTheVideoAndSavesTheCameraSettings()
+        {
+            camera.Width = 640;
+            camera.Height = 360;
+            camera.FrameRate = 10;
+            var manager = FilledManager().GetAwaiter().GetResult();
+            ((OnvifDeviceManager)manager.OnvifDeviceManager).RTSPPort = 8554;
+
+            // the view's "Автонастройка": the widest resolution, full frame rate, a key frame a second
+            manager.OnvifMediaManager.AutotuneVideoEncoderConfigurations().GetAwaiter().GetResult();
+            Assert.Equal((1920, 1080, 30, 30, 75f, 3 * 1920 - 500), (camera.Width, camera.Height, camera.FrameRate, camera.GovLength, camera.Quality, camera.Bitrate));
+
+            // the dialog's "Сохранить" (a WinForms control: made, used and disposed on this thread): every part
+            // goes to the camera, the player gets the camera's address and ports
+            var сохранено = new TaskCompletionSource<(IPAddress, int?, int?)>();
+            using (var диалог = new OnvifCameraSettingsEditorViewWrapper(manager, null, (ip, rtsp, http) => сохранено.TrySetResult((ip, rtsp, http)), log))
+            {
+                typeof(OnvifCameraSettingsEditorViewWrapper).GetMethod("SaveButton_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(диалог, new object[] { null, EventArgs.Empty });
+                Assert.True(сохранено.Task.Wait(20000));
+            }
+            Assert.Equal((IPAddress.Parse("192.168.0.90"), (int?)8554, (int?)80), сохранено.Task.Result);
+            Assert.Equal(8554, camera.RtspPort);
+            Ждать(() => camera.RebootCount == 1); // the camera asked for a reboot after its network settings
+            Assert.Contains(log.Events, e => e.Contains("успешно сохранены"));
+        }
+
+        [Fact]
+        public async Task SettingsViewSendsThePinsItShowsToTheCamera()
+        {
+            var настройки = new Настройки();
+            настройки.Словарь["video.input.[0].gpio.numinpins"] = "1";
+            var камера = Камера(настройки);
+            var manager = await FilledManager();
+
+            var модель = new OnvifCameraSettingsViewModel(камера, manager, null);
+            Assert.Equal(new[] { 0, 1, 2 }, модель.RelaysPossibleCounts);
+            Assert.Equal(new[] { "input0" }, модель.Pins.Select(p => p.Token));
+            модель.RelaysCount = 2;
+            Assert.Equal(new[] { "input0", "relay0", "relay1" }, модель.Pins.Select(p => p.Token));
+            модель.Pins.OfType<InPinViewModel>().Single().IdleState = IdleState.Замкнут;
+            модель.Pins.OfType<OutPinViewModel>().First().DelayTime = 60;
+
+            модель.SetGPIOAction.Execute(null);
+            Ждать(() => настройки.получитьНастройку("video.input.[0].gpio.numoutpins", null) == "2");
+            Assert.Equal("closed", camera.InputIdleStates["input0"]);
+            Assert.Equal(("Bistable", "PT60S", "open"), camera.RelaySettings["relay0"]);
+            Assert.Equal("1", настройки.получитьНастройку("video.input.[0].gpio.numinpins", null));
         }
 
         [Fact]
