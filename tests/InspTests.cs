@@ -253,5 +253,29 @@ namespace Tests
                 }
             });
         }
+
+        [Fact]
+        public void WithNoObserverListeningTheUsersActionsAreLostAndTheClientGoesOn()
+        {
+            var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UsersActionsObserverLogger.ConfigFileName);
+            var config = Path.Combine(Path.GetTempPath(), "insp-observer-" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver",
+                "http://127.0.0.1:" + ObserverTests.FreePort() + "/UsersActionsObserver"));
+            try
+            {
+                using (var logger = new UsersActionsObserverLogger(config))
+                {
+                    var вид = new vi.ВидType(GridType.RowsByColumns, "V", true, 1, 1);
+                    logger.Login("оператор");
+                    // the second report after a lost one fell with ObjectDisposedException at the client's start
+                    logger.OpenView(вид, () => Enumerable.Empty<IИсточникВидеоСигнала>());
+                    logger.CloseView(вид, () => Enumerable.Empty<IИсточникВидеоСигнала>());
+                }
+            }
+            finally
+            {
+                File.Delete(config);
+            }
+        }
     }
 }

@@ -23,7 +23,7 @@ namespace ВидеоКлиент.Логика
     {
         public const string ConfigFileName = "UsersActionsObserver.config";
 
-        private readonly ChannelFactory<IUsersActionsObserver> factory;
+        private ChannelFactory<IUsersActionsObserver> factory;
         private readonly object sync = new object();
         private IUsersActionsObserver channel;
         private Timer keepAlive;
@@ -59,9 +59,12 @@ namespace ВидеоКлиент.Логика
                 }
                 catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
                 {
-                    // A faulted channel is dropped; the next report opens a new one.
+                    // A faulted channel is dropped; the next report opens a new one, from a new factory (Mono's
+                    // aborted channel takes its factory's inner channel factory down with it).
                     (channel as IClientChannel)?.Abort();
                     channel = null;
+                    factory.Abort();
+                    factory = new ChannelFactory<IUsersActionsObserver>(factory.Endpoint.Binding, factory.Endpoint.Address);
                 }
             }
         }
