@@ -266,6 +266,8 @@ namespace ВидеоКлиент
 			usersActionsLogger?.Logout();
 			(usersActionsLogger as IDisposable)?.Dispose();
 			диспетчерОткрытияВидовПоТревоге?.Dispose();
+			менеджерЛокальныхСобытий?.Dispose();
+			диспетчерТрВида?.Dispose();
 			autoSearchServersLogic?.Dispose();
 			if (Project != null && Project.Savable)
 				Project.Save();
@@ -334,7 +336,8 @@ namespace ВидеоКлиент
 		/// <summary>The settings of the program and the client's inner objects.</summary>
 		protected void SetupObjects()
 		{
-			настройки = new Настройки(Title);
+			// A host's impersonateSettings before start has chosen them already.
+			настройки = настройки ?? new Настройки(Title);
 			создатьВнутреннийОбъекты();
 		}
 
@@ -788,10 +791,11 @@ namespace ВидеоКлиент
 		/// <summary>A camera's alarm (its zones and kind), for the ActiveX host.</summary>
 		public event ТревогаДляActiveXHandler ТревогаДляActiveX;
 
-		/// <summary>A camera reported an alarm: the host learns of it.</summary>
+		/// <summary>A camera reported an alarm: the host and the Orion link learn of it.</summary>
 		protected void OnТревогаКамеры(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры)
 		{
 			ТревогаДляActiveX?.Invoke(камера, маскаЗон, событиеКамеры);
+			интеграцияСОрион?.тревога(камера, маскаЗон, событиеКамеры);
 		}
 
 		/// <summary>Searching the network for servers (the UDP hello) is on.</summary>
@@ -848,6 +852,19 @@ namespace ВидеоКлиент
 		{
 			сервер.setOnImageListener(this);
 			менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
+			сервер.ТревогаНаКамере += OnТревогаКамеры;
+			// Ready, it has its cameras: they get their local rules and the Orion link learns of them.
+			сервер.СерверПодключён += s =>
+			{
+				менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
+				foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>())
+					интеграцияСОрион?.действиеДляКаждойПодключённойКамеры(камера);
+			};
+			сервер.СерверОтключён += s =>
+			{
+				foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>())
+					интеграцияСОрион?.действиеДляКаждойОтключённойКамеры(камера);
+			};
 			// The server's video analytics events reach its IP cameras.
 			lock (аналитикаСерверов)
 				if (сервер.соединение.Server != null && !аналитикаСерверов.ContainsKey(сервер))
@@ -979,10 +996,11 @@ namespace ВидеоКлиент
 		{
 			var камера = камераЯчейки(cell);
 			if (камера != null)
+			{
 				usersActionsLogger?.RemoveCam(камера);
-			cell.Clear();
-			if (камера != null)
 				фасадВида.OnCamRemoved(камера);
+			}
+			cell.Clear();
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)
@@ -1695,14 +1713,19 @@ namespace ВидеоКлиент
 		{
 		}
 
+		/// <summary>The alarm view's cell shows the camera (while the alarm view is open; opened, it asks the dispatcher).</summary>
 		void Imp.События.IТревожныйВидService.Выводить(int номерЯчейки, МаркерИсточника номерКамеры)
 		{
+			if (вид == null || вид.имя != ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД)
+				return;
 			поставитьКамеруВЯчейку(номерКамеры.Host, номерКамеры.Номер, VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки));
 		}
 
 		/// <summary>Clears the alarm view's cell; an expanded cell is left unless unconditionally.</summary>
 		bool Imp.События.IТревожныйВидService.ОчиститьЯчейку(int номерЯчейки, bool безусловно)
 		{
+			if (вид == null || вид.имя != ПроектСТрВидом.ТРЕВОЖНЫЙ_ВИД)
+				return true;
 			var cell = VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки);
 			if (cell == null || (!безусловно && cell.Expanded))
 				return false;
@@ -2105,7 +2128,8 @@ namespace ВидеоКлиент
 		public void impersonateSettings(string programName)
 		{
 			настройки = new Настройки(programName);
-			системныеОбъекты.настройки = настройки;
+			if (системныеОбъекты != null)
+				системныеОбъекты.настройки = настройки;
 		}
 
 		/// <summary>Shows or hides the events window.</summary>

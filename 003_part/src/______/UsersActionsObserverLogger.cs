@@ -57,7 +57,7 @@ namespace ВидеоКлиент.Логика
                         channel = factory.CreateChannel();
                     call(channel);
                 }
-                catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
+                catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException || ex is ObjectDisposedException)
                 {
                     // A faulted channel is dropped; the next report opens a new one, from a new factory (Mono's
                     // aborted channel takes its factory's inner channel factory down with it).
