@@ -255,21 +255,26 @@ namespace Tests
         }
 
         [Fact]
-        public void WithNoObserverListeningTheUsersActionsAreLostAndTheClientGoesOn()
+        public void AReportLostWhileNoObserverListensDoesNotStopTheLaterOnes()
         {
+            var address = "http://127.0.0.1:" + ObserverTests.FreePort() + "/UsersActionsObserver";
             var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UsersActionsObserverLogger.ConfigFileName);
             var config = Path.Combine(Path.GetTempPath(), "insp-observer-" + Guid.NewGuid().ToString("N") + ".config");
-            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver",
-                "http://127.0.0.1:" + ObserverTests.FreePort() + "/UsersActionsObserver"));
+            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver", address));
             try
             {
                 using (var logger = new UsersActionsObserverLogger(config))
                 {
                     var вид = new vi.ВидType(GridType.RowsByColumns, "V", true, 1, 1);
-                    logger.Login("оператор");
-                    // the second report after a lost one fell with ObjectDisposedException at the client's start
+                    logger.Login("первый");
                     logger.OpenView(вид, () => Enumerable.Empty<IИсточникВидеоСигнала>());
-                    logger.CloseView(вид, () => Enumerable.Empty<IИсточникВидеоСигнала>());
+                    var host = ObserverTests.StartObserver(address, out _);
+                    try
+                    {
+                        logger.Login("второй");
+                        Assert.Equal("второй@" + Environment.MachineName, host.WaitLogin(out _));
+                    }
+                    finally { host.Stop(); }
                 }
             }
             finally
