@@ -253,5 +253,34 @@ namespace Tests
                 }
             });
         }
+
+        [Fact]
+        public void AReportLostWhileNoObserverListensDoesNotStopTheLaterOnes()
+        {
+            var address = "http://127.0.0.1:" + ObserverTests.FreePort() + "/UsersActionsObserver";
+            var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UsersActionsObserverLogger.ConfigFileName);
+            var config = Path.Combine(Path.GetTempPath(), "insp-observer-" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver", address));
+            try
+            {
+                using (var logger = new UsersActionsObserverLogger(config))
+                {
+                    var вид = new vi.ВидType(GridType.RowsByColumns, "V", true, 1, 1);
+                    logger.Login("первый");
+                    logger.OpenView(вид, () => Enumerable.Empty<IИсточникВидеоСигнала>());
+                    var host = ObserverTests.StartObserver(address, out _);
+                    try
+                    {
+                        logger.Login("второй");
+                        Assert.Equal("второй@" + Environment.MachineName, host.WaitLogin(out _));
+                    }
+                    finally { host.Stop(); }
+                }
+            }
+            finally
+            {
+                File.Delete(config);
+            }
+        }
     }
 }
