@@ -295,6 +295,9 @@ namespace Tests
             Assert.Equal("closed", camera.InputIdleStates["input0"]);
             Assert.Equal(("Bistable", "PT60S", "open"), camera.RelaySettings["relay0"]);
             Assert.Equal("1", настройки.получитьНастройку("video.input.[0].gpio.numinpins", null));
+            // the camera's outputs (as read at the next start) are the relays, switched through ONVIF
+            Assert.All(Камера(настройки).GPIO.OutPins, pin => Assert.IsType<GPIOOnvifOutPin>(pin));
+            Assert.Equal(2, Камера(настройки).GPIO.OutPins.Count);
         }
 
         [Fact]

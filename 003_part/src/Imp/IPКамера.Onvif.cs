@@ -27,10 +27,13 @@ namespace ВидеоКлиент.Imp
 
         /// <summary>
         /// The inputs and relays as the camera is now set (after the dialog sent them): the pins
-        /// follow their number, and their states are read again.
+        /// follow their number, a relay's ONVIF token makes its output switched through ONVIF
+        /// (GPIOOnvifOutPin), and their states are read again.
         /// </summary>
         public void GrabOnvifGPIO(DigitalInputConfig[] digitalInputs, RelayConfig[] relays)
         {
+            for (int i = 0; i < (relays?.Length ?? 0); i++)
+                изменитьНастройку("gpio.outpins.[" + i + "].token", relays[i].Token);
             изменитьНастройку("gpio.numinpins", digitalInputs?.Length ?? 0);
             изменитьНастройку("gpio.numoutpins", relays?.Length ?? 0);
             GPIO.ResetStates();
