@@ -247,18 +247,20 @@ namespace ВидеоКлиент.Imp
             foreach (АудиоЗаглушка заглушка in DevicesInfo.Звуки)
                 звуки.Add(new ЗвукВХранилище(this, заглушка.ПорядковыйНомер, заглушка.AudioChannel));
             аудиоустройства.Заменить(звуки);
-            // the contacts and controllers the description names
-            if (ioDevices != null)
-                ioDevices.Dispose();
-            ioDevices = null;
+            // the contacts and controllers the description names (shown once made)
+            Hardware.IODevicesВХранилище новые = null;
             if (DevicesInfo.Контакты.Count > 0 || DevicesInfo.Контролёры.Count > 0)
             {
-                ioDevices = new Hardware.IODevicesВХранилище(this);
+                новые = new Hardware.IODevicesВХранилище(this);
                 foreach (Hardware.КонтактЗаглушка заглушка in DevicesInfo.Контакты)
-                    ioDevices._Контакты.добавитьКонтакт(new Hardware.НовыйКонтакт(ioDevices, заглушка.ПорядковыйНомер) { Имя = заглушка.Имя });
+                    новые._Контакты.добавитьКонтакт(new Hardware.НовыйКонтакт(новые, заглушка.ПорядковыйНомер) { Имя = заглушка.Имя });
                 foreach (Hardware.КонтролёрЗаглушка заглушка in DevicesInfo.Контролёры)
-                    ioDevices.Контроллёры.добавитьКонтролёр(заглушка.создатьОбъект(ioDevices));
+                    новые.Контроллёры.добавитьКонтролёр(заглушка.создатьОбъект(новые));
             }
+            var прежние = ioDevices;
+            ioDevices = новые;
+            if (прежние != null)
+                прежние.Dispose();
             Refresh();
         }
 
