@@ -1,17 +1,27 @@
 #!/usr/bin/env bash
 # Builds the whole solution and runs the tests under Mono on an X display.
+# Mono's WinForms keeps per-process state (the first WinForms thread, the programs' App handlers), so the tests that
+# run a whole program's Main, and the observer's WCF test that stalls after them, each run in a test host of their own.
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
 # then the run is made again (three tries at most); a failed test fails at once.
 set -uo pipefail
 cd "$(dirname "$0")/.."
 dotnet build Surveillance.sln || exit 1
+own="AutoClientTests AnprAppUITests ObserverClientTests"
+rest=$(for c in $own; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
 log=$(mktemp)
-for try in 1 2 3; do
-  timeout -k 20 300 xvfb-run -a dotnet test tests/Tests.csproj --no-build --blame 2>&1 | tee "$log"
-  rc=${PIPESTATUS[0]}
-  [ "$rc" -eq 0 ] && break
-  [ "$rc" -eq 124 ] || grep -q "Test host process crashed" "$log" || break
-  echo "the test host crashed or did not end: running the tests once more"
-done
+run() {
+  for try in 1 2 3; do
+    timeout -k 20 300 xvfb-run -a dotnet test tests/Tests.csproj --no-build --blame --filter "$1" 2>&1 | tee "$log"
+    rc=${PIPESTATUS[0]}
+    [ "$rc" -eq 0 ] && return 0
+    [ "$rc" -eq 124 ] || grep -q "Test host process crashed" "$log" || return "$rc"
+    echo "the test host crashed or did not end: running the tests once more"
+  done
+  return "$rc"
+}
+status=0
+run "${rest#&}" || status=1
+for c in $own; do run "FullyQualifiedName~Tests.$c" || status=1; done
 rm -f "$log"
-exit "$rc"
+exit "$status"
