@@ -30,7 +30,7 @@ namespace Domination
 
 		/// <summary>
 		/// The program's settings go to the client library (StartupSettings) before start: the keep-alive interval of the
-		/// users-actions observer, the WCF login, the titles' scale, the project's default timegap and the player's.
+		/// users-actions observer, the WCF login, the titles' scale, the project's default timegap, the player's and the pseudo-server's port.
 		/// </summary>
 		internal static void передатьНастройки()
 		{
@@ -45,6 +45,7 @@ namespace Domination
 			startup.PlayerSpeedSkipFrames = настройки.PlayerSpeedSkipFrames;
 			startup.PlayerViewHoldPeriodMinutes = настройки.PlayerViewHoldPeriodMinutes;
 			startup.DontShowSecondNetworkWarning = настройки.DontShow2ndNetworkWarning;
+			startup.PseudoServerPort = настройки.PseudoServerPort;
 		}
 
 		[STAThread]

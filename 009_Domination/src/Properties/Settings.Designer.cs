@@ -95,5 +95,14 @@ namespace Domination.Properties {
                 return ((bool)(this["DontShow2ndNetworkWarning"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("7000")]
+        public int PseudoServerPort {
+            get {
+                return ((int)(this["PseudoServerPort"]));
+            }
+        }
     }
 }
