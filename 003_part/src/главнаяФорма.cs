@@ -565,7 +565,9 @@ namespace ВидеоКлиент
 			var decodersFactory = new Decoders.DecodersFactory(this, new MemoryWatcher(), секундныйТаймер, настройки.MaxSkipIFrames);
 			decodersManager = new Decoders.DecodersManager(decodersFactory, this, () => false);
 			системныеОбъекты.DecodersManager = decodersManager;
-			системныеОбъекты.SoundManager = new SoundManager(Handle, this, InitSoundFunc);
+			var soundManager = new SoundManager(Handle, this, InitSoundFunc);
+			системныеОбъекты.SoundManager = soundManager;
+			decodersManager.SoundDecoded += soundManager.звукДекодирован;
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
 			// The players' day lists go to the player's logic on this thread (PlayerEventListener.Add binds these
 			// handlers as they are then: they must be there before a player is added).
@@ -2101,9 +2103,14 @@ namespace ВидеоКлиент
 		public void комманда_Звук_Выводить(object sender, EventArgs e)
 		{
 			var звук = sender as IАудиоустройство;
-			if (звук != null && системныеОбъекты.SoundManager != null)
+			var менеджер = системныеОбъекты.SoundManager;
+			if (звук != null && менеджер != null)
 			{
-				системныеОбъекты.SoundManager.АктивныйАудиоКанал = звук;
+				if (менеджер.АктивныйАудиоКанал != null && менеджер.АктивныйАудиоКанал != звук)
+					менеджер.АктивныйАудиоКанал.отключиться();
+				менеджер.ЗвукВВиде = менеджер.АктивныйАудиоКанал = звук;
+				звук.подключиться();
+				звук.Сервер.ReconnectClients();
 				usersActionsLogger?.AddSound(звук);
 			}
 		}
@@ -2114,7 +2121,8 @@ namespace ВидеоКлиент
 			var менеджер = системныеОбъекты.SoundManager;
 			if (менеджер == null || менеджер.АктивныйАудиоКанал != sender)
 				return;
-			менеджер.АктивныйАудиоКанал = null;
+			менеджер.ЗвукВВиде = менеджер.АктивныйАудиоКанал = null;
+			((IАудиоустройство)sender).отключиться();
 			менеджер.звук_ClearBuffer(false);
 			usersActionsLogger?.RemoveSound((IАудиоустройство)sender);
 		}

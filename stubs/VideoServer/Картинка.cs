@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace VideoServer
 {
-    static class Картинка
+    public static class Картинка
     {
         public const int Ширина = 352, Высота = 288;
         public const int ЧастотаЗвука = 8000;

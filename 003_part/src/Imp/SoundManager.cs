@@ -1,5 +1,9 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Buffers;
+using Clients;
+using Connections;
+using Decoders;
 using vi;
 
 namespace ВидеоКлиент.Imp
@@ -43,6 +47,27 @@ namespace ВидеоКлиент.Imp
         public void установитьГромкость(int громкость)
         {
             звук?.SetVolume(громкость);
+        }
+
+        /// <summary>
+        /// Sound the decoders decoded (DecodersManager.SoundDecoded): the active audio input's live sound
+        /// goes to the output, in the format of its buffer; every decoded buffer is then given back.
+        /// </summary>
+        public unsafe void звукДекодирован(IDecoder decoder, IStreamClient client, TDecodedBuffer буфер)
+        {
+            var канал = АктивныйАудиоКанал;
+            var wave = буфер.WavBuf;
+            if (звук != null && канал != null && wave.size > 0 && client is TAudioClient аудио
+                && аудио.Host == канал.Host && аудио.SourceNo == канал.ПорядковыйНомер)
+            {
+                if (звук.GetSegmentSize() != wave.SegmentSize)
+                    звук.ChangeSegmentSize(handle, wave.SegmentSize, wave.SamplesPerSecond, 1);
+                fixed (byte* data = wave.data)
+                    звук.WriteWave(data, wave.size, true);
+            }
+            if (decoder.IsSynchronized)
+                client.OutBuffer_Release("SoundManager.звукДекодирован(" + client + ")");
+            буфер.setReaded("SoundManager.звукДекодирован");
         }
 
         public void звук_ClearBuffer(bool logErrors)

@@ -107,6 +107,7 @@ namespace Decoders
       if (soundDecoded != null)
       {
         soundDecoded(decoder, streamClient, streamClient.OutDecodedBuffer);
+        args.SetProcessed();
       }
     }
 
