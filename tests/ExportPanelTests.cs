@@ -68,9 +68,6 @@ namespace Tests
                 Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
                     "the server did not become ready");
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1));
-                // the server's archive channel is up before the user picks what to export
-                сервер.включитьПросмотрЗаписи(false);
-                Assert.True(ClientStartTests.ЖдатьПока(() => ((Connections.TTCPClient)((Плеер)сервер.Плеер).TClient).Accepted && сервер.Плеер.ReadyToPlay), "the server's player was not accepted");
                 форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
                 var панель = Все(форма).OfType<ПанельЭкспорта>().Single();
                 var камера = (ВидеоВПлеере)сервер.Видеоустройства[1].ОбъектВПлеере;

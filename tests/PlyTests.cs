@@ -130,4 +130,62 @@ namespace Tests
             Assert.Contains(плеер.Вызовы, в => в.Key == "SetFilter");
         }
     }
+
+    /// <summary>The server's archive channel (Clients.TPlayer) against the video-server stand-in.</summary>
+    [Collection("VideoServer")]
+    public class PlyChannelTests
+    {
+        class Журнал : ILogSystem
+        {
+            public void log_добавитьСобытие(Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        /// <summary>
+        /// The filter and the days list asked for before the channel is open, and the day's list asked for once it is
+        /// accepted but before its login is through, are put off and sent after the login: all are answered.
+        /// </summary>
+        [Fact]
+        public void RequestsMadeBeforeThePlayersLoginAreSentOnceItIsLoggedIn()
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var журнал = new Журнал();
+            var память = new MemoryWatcher();
+            var клиенты = new Connections.TTCPClientList(журнал, false);
+            var декодеры = new Decoders.DecodersManager(new Decoders.DecodersFactory(журнал, память, new Таймер { Interval = 1000 }, 0), журнал, () => false);
+            var серверы = new Clients.TServerList(журнал);
+            var сервер = new Clients.TServer(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), декодеры, клиенты, журнал, память, null, "admin", "secret", false);
+            try
+            {
+                var готов = new System.Threading.ManualResetEventSlim();
+                var дни = new System.Threading.ManualResetEventSlim();
+                var день = new System.Threading.ManualResetEventSlim();
+                сервер.Ready += c => готов.Set();
+                серверы.AddServer(сервер);
+                Assert.True(готов.Wait(10000), "the server was not ready");
+                сервер.PlayerAdd(false);
+                var плеер = сервер.Player;
+                плеер.OnDaysListReadCallback += p => дни.Set();
+                плеер.OnDayListReadCallback += p => день.Set();
+                плеер.AcceptCompleted += c => плеер.GetDayList(Utils.TimeConverter.date2dayIndex(DateTime.Now.AddHours(-1)));
+                плеер.SetFilter();
+                плеер.GetDaysList();
+                сервер.ReconnectClients();
+                Assert.True(дни.Wait(10000), "no days list");
+                Assert.True(день.Wait(10000), "no day's list");
+                Assert.True(ClientStartTests.ЖдатьПока(() => плеер.ReadyToPlay, 5000), "a request is still put off");
+                Assert.NotEmpty(плеер.DaysList);
+                Assert.NotEmpty(плеер.DayList);
+            }
+            finally
+            {
+                серверы.RemoveServer(сервер);
+                серверы.Abort();
+                клиенты.Abort();
+                декодеры.Dispose();
+                стенд.Остановить();
+            }
+        }
+    }
 }

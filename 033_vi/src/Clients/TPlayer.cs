@@ -347,7 +347,7 @@ namespace Clients
         {
         	using(TimedLock.Lock(откладыватьПосылкуФильров_SyncRoot))
             {
-	        	if (откладыватьПосылкуФильров || Accepted == false)
+	        	if (откладыватьПосылкуФильров || !LoggedIn)
 	        	{
 	        		посылкаФильтровОтложена = true;
 	        		return;
@@ -449,7 +449,7 @@ namespace Clients
         {
         	using(TimedLock.Lock(откладыватьПосылкуФильров_SyncRoot))
         	{
-	        	if (откладыватьПосылкуФильров || Accepted == false)
+	        	if (откладыватьПосылкуФильров || !LoggedIn)
 	        	{
 	        		посылкаDaysListОтложена = true;
 	        		return;
@@ -473,7 +473,7 @@ namespace Clients
         	using(TimedLock.Lock(откладыватьПосылкуФильров_SyncRoot))
         	{
         	
-	        	if (откладыватьПосылкуФильров || Accepted == false)
+	        	if (откладыватьПосылкуФильров || !LoggedIn)
 	        	{
 	        		посылкаDayListОтложена = true;
 	        		отложенныйDayIndex = day_index;
@@ -885,6 +885,8 @@ namespace Clients
         	
             FVersion = (ВерсияСервера)server.Version.Clone();
             this.outputManager = this;
+            // запросы, отложенные до входа на канал плеера, уходят сразу после входа
+            OnClientLogin += client => ОткладыватьПосылкуФильров = откладыватьПосылкуФильров;
 
             for (int i = 0; i < codecSettings.Length; i++)
                 codecSettings[i] = new Codecs.CodecSetting();
