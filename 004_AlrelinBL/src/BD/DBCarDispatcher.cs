@@ -168,8 +168,9 @@ namespace Alrelin.BL.BD
                 if (buffered)
                     AlertDispather.Instance.OnNewCarDetected(ref car);
                 AlertDispather.Instance.AfterSaveLostCar(ref car);
-                NewCarAdded?.Invoke(car.carId);
+                // the passage first, then its stored row: the operator client replaces the passage's row by the stored one
                 CarDescriptionAdded?.Invoke(ref car);
+                NewCarAdded?.Invoke(car.carId);
             }
             catch (Exception ex)
             {
