@@ -54,8 +54,7 @@ namespace Tests
             var columns = ProjectOptions.Instance.RealTimeTableColumnsViewOptions.Value;
             columns.Group = true;
             ProjectOptions.Instance.RealTimeTableColumnsViewOptions.Value = columns;
-            // the program's name (ClientApp) and the embedded control's stored login ("Входить автоматически") under it
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientApp).TypeHandle);
+            // the embedded control's stored login ("Входить автоматически") under the program's name
             var settings = new Настройки(App.Name) { ПоследнийЛогин = "admin", ПоследнийПароль = "secret" };
             var host = new Form();
             var control = new DominationControl { Dock = DockStyle.Fill };
