@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Alrelin.AppFramework;
 using Alrelin.AutoClient;
 using Alrelin.BL;
 using Alrelin.AutoClient.Options;
 using Alrelin.AutoClient.Options.Config;
+using Alrelin.BL.BaseControls;
 using Alrelin.BL.BD;
 using Alrelin.BL.BD.Requests;
 using Alrelin.BL.Net;
@@ -21,13 +21,30 @@ namespace Tests
     /// <summary>
     /// The operator client's realtime list (010 AutoClientLogic as FormMain builds it): after its Reconnect against the
     /// database SQLSetup installs, a passage stored by the recognition server comes over the realtime port into the
-    /// list (plate, time, channel) and, with "Всплывать при распознавании" on, the window is asked to pop up.
+    /// list (plate, time, channel, the chosen group column) and, with "Всплывать при распознавании" on, the window is
+    /// asked to pop up; the search by plate mask asks the server and lists the matching passages.
     /// </summary>
     [Collection("MariaDB")]
     public class AutoClientRealtimeTests
     {
-        [Fact]
-        public void APassageStoredByTheServerShowsInTheClientsRealtimeListAndPopsItUp()
+        /// <summary>A passage the recognition server stores (under its own account: both share DBRequester in this process).</summary>
+        static CarDescription Store(string carNo)
+        {
+            var conf = ConfigManager.Instance.Current;
+            DBRequester.SetOptions("127.0.0.1", conf.DbPort, "root", conf.NewRootPassword, conf.DatabaseName);
+            var car = new CarDescription
+            {
+                carNo = carNo, time = DateTime.Now, timeOnLocalComputer = DateTime.Now, channelName = "Въезд", channelIndex = 0,
+                recognitionWeight = 90, speed = 20, groupDescription = RegCarsRequester.GetDescription(carNo),
+            };
+            car.access = car.groupDescription.Access;
+            new DBCarDispatcher().AddLostCar1(car);
+            car.Release();
+            return car;
+        }
+
+        /// <summary>The server running, the client's logic connected to it; runs the job, stops both.</summary>
+        static void WithClient(Action<AutoClientLogic, Form> job)
         {
             AlrelinSQLSetupTests.FreshDatabase();
             AnprAppUITests.NewServerRun();
@@ -73,11 +90,6 @@ namespace Tests
             try
             {
                 logic = new AutoClientLogic(control, host);
-                // FormMain shows the realtime list beside the control
-                var list = (ListView)logic.RealtimeListViewControl;
-                host.Controls.Add(list);
-                int popups = 0;
-                logic.NewCarsComing += () => popups++;
                 ConnectingState state = ConnectingState.notConnected;
                 logic.ConnectingStateChanged += st => state = st;
                 logic.Reconnect();
@@ -85,25 +97,7 @@ namespace Tests
                 var clients = (System.Collections.ArrayList)typeof(DARTServer).GetProperty("SockList", BindingFlags.NonPublic | BindingFlags.Instance)
                     .GetValue(DARTServer.Instance(null));
                 Assert.True(ClientStartTests.ЖдатьПока(() => clients.Count > 0), "the client did not join the realtime port");
-
-                // the recognition server stores a passage (under its own account: both share DBRequester in this process)
-                DBRequester.SetOptions("127.0.0.1", conf.DbPort, "root", conf.NewRootPassword, conf.DatabaseName);
-                var car = new CarDescription
-                {
-                    carNo = "В777ОР|99", time = DateTime.Now, timeOnLocalComputer = DateTime.Now, channelName = "Въезд", channelIndex = 0,
-                    recognitionWeight = 90, speed = 20, groupDescription = RegCarsRequester.GetDescription("В777ОР|99"),
-                };
-                car.access = car.groupDescription.Access;
-                new DBCarDispatcher().AddLostCar1(car);
-                car.Release();
-
-                // the passage's row, then the stored one in its place; each pops the window up
-                Assert.True(ClientStartTests.ЖдатьПока(() => popups >= 2), "the passage did not reach the client");
-                var row = Assert.Single(list.Items.Cast<ListViewItem>());
-                Assert.Equal(new[] { "", "в777ор|99", car.time.ToString(), "Въезд", "неизвестно", "Запрещённые" },
-                    row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text).ToArray());
-                Assert.Equal(1, row.ImageIndex); // refused
-                Assert.Equal(2, popups);
+                job(logic, host);
             }
             finally
             {
@@ -118,6 +112,58 @@ namespace Tests
                 server.Stop();
                 AnprAppUITests.NewServerRun();
             }
+        }
+
+        [Fact]
+        public void APassageStoredByTheServerShowsInTheClientsRealtimeListAndPopsItUp()
+        {
+            WithClient((logic, host) =>
+            {
+                // FormMain shows the realtime list beside the control
+                var list = (ListView)logic.RealtimeListViewControl;
+                host.Controls.Add(list);
+                int popups = 0;
+                logic.NewCarsComing += () => popups++;
+                CarDescription car = Store("В777ОР|99");
+
+                // the passage's row, then the stored one in its place; each pops the window up
+                Assert.True(ClientStartTests.ЖдатьПока(() => popups >= 2), "the passage did not reach the client");
+                var row = Assert.Single(list.Items.Cast<ListViewItem>());
+                Assert.Equal(new[] { "", "в777ор|99", car.time.ToString(), "Въезд", "неизвестно", "Запрещённые" },
+                    row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text).ToArray());
+                Assert.Equal(1, row.ImageIndex); // refused
+                Assert.Equal(2, popups);
+            });
+        }
+
+        [Fact]
+        public void SearchByPlateMaskAsksTheServerAndListsTheMatchingPassages()
+        {
+            WithClient((logic, host) =>
+            {
+                Store("В777ОР|99");
+                Store("А123ВС|77");
+                // "поиск автомобилей": the filter dialog with the search by mask (its default) for today on all channels
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    var form = Application.OpenForms.OfType<RequestFilterForm>().FirstOrDefault(f => f.Visible);
+                    if (form == null) return;
+                    timer.Stop();
+                    Field<TextBox>(form, "textBoxMask").Text = "В7*";
+                    Field<Button>(form, "buttonOK").PerformClick();
+                };
+                timer.Start();
+                try { logic.ShowFilterDialog(host); }
+                finally { timer.Dispose(); }
+                var found = ((ListView)logic.ArchiveListViewControl).Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text.ToLowerInvariant());
+                Assert.Equal(new[] { "в777ор|99" }, found.ToArray());
+            });
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
     }
 }
