@@ -33,11 +33,9 @@ namespace Tests
 
         static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
 
-        /// <summary>Starts the stand-in and the client (logged in as admin/secret), runs the job, stops both.</summary>
-        static void СКлиентом(string парольСервера, Action<КлиентскаяФорма, IPAddress> работа)
+        /// <summary>The client as its program starts it (the managed window with the client form, logged in as admin/secret): runs the job, stops it.</summary>
+        internal static void СФормой(Action<КлиентскаяФорма> работа)
         {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", парольСервера, 1);
-            стенд.Запустить();
             var управляемаяФорма = new УправляемаяФорма();
             var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
             управляемаяФорма.Controls.Add(форма);
@@ -45,19 +43,39 @@ namespace Tests
             try
             {
                 форма.start("admin", "secret");
-                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
-                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
-                работа(форма, адрес);
+                работа(форма);
             }
             finally
             {
                 форма.stop();
                 управляемаяФорма.Dispose();
+            }
+        }
+
+        /// <summary>Starts the video server stand-in (admin with the given password), then the client of СФормой; the job gets the stand-in's address.</summary>
+        internal static void СоСтендом(string парольСервера, Action<КлиентскаяФорма, IPAddress, VideoServer.Сервер> работа)
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", парольСервера, 1);
+            стенд.Запустить();
+            try
+            {
+                СФормой(форма => работа(форма, new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), стенд));
+            }
+            finally
+            {
                 стенд.Остановить();
             }
         }
 
-        static Сервер Готовый(КлиентскаяФорма форма)
+        /// <summary>СоСтендом with the stand-in's camera 0 put into a cell (which connects the server).</summary>
+        internal static void СКлиентом(string парольСервера, Action<КлиентскаяФорма, IPAddress> работа) =>
+            СоСтендом(парольСервера, (форма, адрес, стенд) =>
+            {
+                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
+                работа(форма, адрес);
+            });
+
+        internal static Сервер Готовый(КлиентскаяФорма форма)
         {
             Сервер сервер = null;
             Assert.True(ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),

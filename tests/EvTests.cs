@@ -26,20 +26,11 @@ namespace Tests
         [Fact]
         public void AMotionOnTheServerShowsTheCameraInTheAlarmViewAndTellsTheHost()
         {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            try
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                форма.start("admin", "secret");
-                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+                var управляемаяФорма = форма.УправляемаяФорма;
                 форма.ДиспетчерСерверов.подключить(адрес);
-                Сервер сервер = null;
-                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
-                    "the server did not become ready");
+                var сервер = ClientStartTests.Готовый(форма);
                 var камера = сервер.Видеоустройства[0];
                 var тревоги = new List<Tuple<IВидеовход, uint, СобытиеКамеры>>();
                 форма.ТревогаДляActiveX += (к, зоны, событие) => тревоги.Add(Tuple.Create(к, зоны, событие));
@@ -76,13 +67,7 @@ namespace Tests
                 Assert.Same(камера, тревога.Item1);
                 Assert.Equal(0x5u, тревога.Item2);
                 Assert.Equal(СобытиеКамеры.Движение, тревога.Item3);
-            }
-            finally
-            {
-                форма.stop();
-                управляемаяФорма.Dispose();
-                стенд.Остановить();
-            }
+            });
         }
 
         [Fact]
@@ -95,26 +80,28 @@ namespace Tests
             info.Контакты.Add(new КонтактЗаглушка(путь, 2) { Имя = "Дверь" });
             info.Контролёры.Add(new ВэрсЗаглушка(путь, 7) { Имя = "Панель" });
             info.сохранить(путь);
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
             try
             {
-                форма.start("admin", "secret");
-                форма.ДиспетчерХранилищ.подключитьХранилище(путь);
-                var хранилище = форма.ДиспетчерХранилищ.Найти(путь);
-                Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.IODevices != null), "the storage has no I/O devices");
-                var контакт = Assert.Single(хранилище.IODevices.Контакты.Cast<IКонтакт>());
-                Assert.Equal(2, контакт.ПорядковыйНомер);
-                Assert.Equal("Дверь", контакт.ToString());
-                Assert.Equal(7, Assert.Single(хранилище.IODevices.Контроллёры.Cast<IКонтроллёр>()).ПорядковыйНомер);
+                ClientStartTests.СФормой(форма =>
+                {
+                    try
+                    {
+                        форма.ДиспетчерХранилищ.подключитьХранилище(путь);
+                        var хранилище = форма.ДиспетчерХранилищ.Найти(путь);
+                        Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.IODevices != null), "the storage has no I/O devices");
+                        var контакт = Assert.Single(хранилище.IODevices.Контакты.Cast<IКонтакт>());
+                        Assert.Equal(2, контакт.ПорядковыйНомер);
+                        Assert.Equal("Дверь", контакт.ToString());
+                        Assert.Equal(7, Assert.Single(хранилище.IODevices.Контроллёры.Cast<IКонтроллёр>()).ПорядковыйНомер);
+                    }
+                    finally
+                    {
+                        форма.ДиспетчерХранилищ.УдалитьВсех();
+                    }
+                });
             }
             finally
             {
-                форма.ДиспетчерХранилищ.УдалитьВсех();
-                форма.stop();
-                управляемаяФорма.Dispose();
                 System.IO.Directory.Delete(папка, true);
             }
         }

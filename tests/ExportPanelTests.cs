@@ -53,20 +53,10 @@ namespace Tests
                 Thread.Sleep(100);
             var запуск = DateTime.Now;
             var началоЗаписи = new DateTime(запуск.Year, запуск.Month, запуск.Day, запуск.Hour, 0, 0).AddHours(-1);
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            try
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                форма.start("admin", "secret");
-                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
                 форма.ДиспетчерСерверов.подключить(адрес);
-                Сервер сервер = null;
-                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
-                    "the server did not become ready");
+                var сервер = ClientStartTests.Готовый(форма);
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1));
                 форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
                 var панель = Все(форма).OfType<ПанельЭкспорта>().Single();
@@ -75,13 +65,7 @@ namespace Tests
                 // the camera's filter has gone round the player's channel: the days with records are back
                 Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DaysList.Count > 0), "the server's player got no days list");
                 работа(форма, панель, началоЗаписи);
-            }
-            finally
-            {
-                форма.stop();
-                управляемаяФорма.Dispose();
-                стенд.Остановить();
-            }
+            });
         }
 
         /// <summary>Sets the period and the destination tab and presses "export"; waits for the export to end by itself.</summary>

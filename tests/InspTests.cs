@@ -26,38 +26,14 @@ namespace Tests
         static object Поле(object o, Type t, string имя) => t.GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         /// <summary>The client (logged in as admin) shown with its inspector, against a stand-in server of its own.</summary>
-        static void СКлиентом(Action<КлиентскаяФорма, IPAddress> работа)
-        {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            try
+        static void СКлиентом(Action<КлиентскаяФорма, IPAddress> работа) =>
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                форма.start("admin", "secret");
-                управляемаяФорма.Show();
+                форма.УправляемаяФорма.Show();
                 форма.установитьВидимостьИнспектора(true);
-                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
                 форма.ДиспетчерСерверов.подключить(адрес);
                 работа(форма, адрес);
-            }
-            finally
-            {
-                форма.stop();
-                управляемаяФорма.Dispose();
-                стенд.Остановить();
-            }
-        }
-
-        static Сервер Готовый(КлиентскаяФорма форма)
-        {
-            Сервер сервер = null;
-            Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
-                "the server did not become ready");
-            return сервер;
-        }
+            });
 
         [Fact]
         public void ThePtzCalibrationRowsEditorOpenedByTheGridStoresTheChosenCalibrationOnTheServer()
@@ -80,7 +56,7 @@ namespace Tests
             {
                 СКлиентом((форма, адрес) =>
                 {
-                    var камера = (Видеовход)Готовый(форма).Видеоустройства[0];
+                    var камера = (Видеовход)ClientStartTests.Готовый(форма).Видеоустройства[0];
                     Assert.True(камера.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty);
                     var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
                     var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
@@ -106,7 +82,7 @@ namespace Tests
                     ClientStartTests.ЖдатьПока(() => false, 1000);
                     форма.ДиспетчерСерверов.отключить(камера.Сервер);
                     форма.ДиспетчерСерверов.подключить(адрес);
-                    var снова = (Видеовход)Готовый(форма).Видеоустройства[0];
+                    var снова = (Видеовход)ClientStartTests.Готовый(форма).Видеоустройства[0];
                     Assert.NotSame(камера, снова);
                     Assert.Equal(20.0, снова.ПараметрыПоворотнойКамеры.Калибровка.maxZoom);
                 });
@@ -122,7 +98,7 @@ namespace Tests
         {
             СКлиентом((форма, адрес) =>
             {
-                var сервер = Готовый(форма);
+                var сервер = ClientStartTests.Готовый(форма);
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид();
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
                 var живой = форма.CurrentView;
@@ -225,7 +201,7 @@ namespace Tests
         {
             СКлиентом((форма, адрес) =>
             {
-                var камера = Готовый(форма).Видеоустройства[1];
+                var камера = ClientStartTests.Готовый(форма).Видеоустройства[1];
                 var проект = форма.рабочийПроект;
                 var вид = new vi.ВидType(GridType.RowsByColumns, "V " + Guid.NewGuid().ToString("N"), true, 2, 2);
                 проект.SetView(вид);

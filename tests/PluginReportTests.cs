@@ -23,20 +23,9 @@ namespace Tests
         [Fact]
         public void TheReportCountsTheVisitorsOfAClientCameraByTheHour()
         {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            try
+            ClientStartTests.СКлиентом("secret", (форма, адрес) =>
             {
-                форма.start("admin", "secret");
-                var адрес = new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
-                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
-                Сервер сервер = null;
-                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null), "the video server did not become ready");
-                var камера = сервер.Видеоустройства[1];
+                var камера = ClientStartTests.Готовый(форма).Видеоустройства[1];
 
                 using (PluginTests.StartStandIn(out var port))
                 {
@@ -78,13 +67,7 @@ namespace Tests
                         .Select(r => r.Camera + " " + r.Hour.Hour + ":" + r.Ins + ":" + r.Outs);
                     Assert.Equal(new[] { камера + " 10:2:1", камера + " 12:0:1" }, rows);
                 }
-            }
-            finally
-            {
-                форма.stop();
-                управляемаяФорма.Dispose();
-                стенд.Остановить();
-            }
+            });
         }
     }
 }

@@ -36,30 +36,26 @@ namespace Tests
             int порт = ((System.Net.IPEndPoint)слушатель.LocalEndpoint).Port;
             слушатель.Stop();
             StartupSettings.Instance.PseudoServerPort = порт;
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            var журнал = new Журнал();
-            var клиенты = new TTCPClientList(журнал, false);
-            var серверы = new TServerList(журнал);
-            try
+            ClientStartTests.СФормой(форма =>
             {
-                форма.start("admin", "secret");
-                var сервер = new TServer(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, порт), null, клиенты,
-                    журнал, new MemoryWatcher(), null, "admin", пароль, false);
-                серверы.AddServer(сервер);
-                работа(сервер);
-                серверы.RemoveServer(сервер);
-            }
-            finally
-            {
-                StartupSettings.Instance.PseudoServerPort = 0;
-                серверы.Abort();
-                клиенты.Abort();
-                форма.stop();
-                управляемаяФорма.Dispose();
-            }
+                var журнал = new Журнал();
+                var клиенты = new TTCPClientList(журнал, false);
+                var серверы = new TServerList(журнал);
+                try
+                {
+                    var сервер = new TServer(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, порт), null, клиенты,
+                        журнал, new MemoryWatcher(), null, "admin", пароль, false);
+                    серверы.AddServer(сервер);
+                    работа(сервер);
+                    серверы.RemoveServer(сервер);
+                }
+                finally
+                {
+                    StartupSettings.Instance.PseudoServerPort = 0;
+                    серверы.Abort();
+                    клиенты.Abort();
+                }
+            });
         }
 
         [Fact]

@@ -75,24 +75,14 @@ namespace Tests
                 writer.Destroy();
 
                 // the folder attached in the client (as its "connect a local storage" button does)
-                var управляемаяФорма = new УправляемаяФорма();
-                var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-                управляемаяФорма.Controls.Add(форма);
-                управляемаяФорма.CreateControl();
-                try
+                ClientStartTests.СФормой(форма =>
                 {
-                    форма.start("admin", "secret");
                     var путь = new PathString(folder);
                     форма.ДиспетчерХранилищ.подключитьХранилище(путь);
                     var хранилище = (Хранилище)форма.ДиспетчерХранилищ.Найти(путь);
                     Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.Готов, 10000), "the storage did not open: " + string.Join("; ", log));
                     проиграть(хранилище, date, t0);
-                }
-                finally
-                {
-                    форма.stop();
-                    управляемаяФорма.Dispose();
-                }
+                });
             }
             finally
             {

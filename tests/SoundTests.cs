@@ -48,18 +48,9 @@ namespace Tests
         [Fact]
         public void AMicrophonePlayedFromItsMenuReachesTheSoundOutputAsPcm()
         {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            try
+            ClientStartTests.СКлиентом("secret", (форма, адрес) =>
             {
-                форма.start("admin", "secret");
-                ((IViewManager)форма).добавитьКамеруВВид(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), 0, null, true, null);
-                Сервер сервер = null;
-                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null));
+                var сервер = ClientStartTests.Готовый(форма);
                 var звук = сервер.Аудиоустройства.OfType<IАудиоустройство>().First();
                 var команда = звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Добавить звук в вид");
                 команда.handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
@@ -73,13 +64,7 @@ namespace Tests
                     .decode(new MemoryStream(VideoServer.Картинка.Звук(0, 1600)), pcm);
                 Assert.Equal(pcm.ToArray(), устройство.Memory.Take(3200).ToArray());
                 Assert.Same(звук, сервер.СистемныеОбъекты.SoundManager.ЗвукВВиде);
-            }
-            finally
-            {
-                форма.stop();
-                управляемаяФорма.Dispose();
-                стенд.Остановить();
-            }
+            });
         }
     }
 }
