@@ -31,7 +31,7 @@ namespace Tests
             return true;
         }
 
-        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
+        internal static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
 
         /// <summary>The client as its program starts it (the managed window with the client form, logged in as admin/secret): runs the job, stops it.</summary>
         internal static void СФормой(Action<КлиентскаяФорма> работа)

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Domination.Net;
 using Xunit;
+using static Tests.ClientStartTests;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Imp.Hardware;
@@ -21,8 +22,6 @@ namespace Tests
     [Collection("packetConsts")]
     public class EvTests
     {
-        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
-
         [Fact]
         public void AMotionOnTheServerShowsTheCameraInTheAlarmViewAndTellsTheHost()
         {

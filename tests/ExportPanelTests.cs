@@ -18,6 +18,7 @@ using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using Xunit;
+using static Tests.ClientStartTests;
 
 namespace Tests
 {
@@ -28,8 +29,6 @@ namespace Tests
     [Collection("packetConsts")]
     public class ExportPanelTests
     {
-        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
-
         static T Поле<T>(object o, string имя) =>
             (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Domination.Net;
 using Domination.VideoOutput;
 using Xunit;
+using static Tests.ClientStartTests;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
@@ -21,7 +22,6 @@ namespace Tests
     [Collection("packetConsts")]
     public class InspTests
     {
-        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
         static object Поле(object o, Type t, string имя) => t.GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
@@ -56,7 +56,7 @@ namespace Tests
             {
                 СКлиентом((форма, адрес) =>
                 {
-                    var камера = (Видеовход)ClientStartTests.Готовый(форма).Видеоустройства[0];
+                    var камера = (Видеовход)Готовый(форма).Видеоустройства[0];
                     Assert.True(камера.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty);
                     var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
                     var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
@@ -82,7 +82,7 @@ namespace Tests
                     ClientStartTests.ЖдатьПока(() => false, 1000);
                     форма.ДиспетчерСерверов.отключить(камера.Сервер);
                     форма.ДиспетчерСерверов.подключить(адрес);
-                    var снова = (Видеовход)ClientStartTests.Готовый(форма).Видеоустройства[0];
+                    var снова = (Видеовход)Готовый(форма).Видеоустройства[0];
                     Assert.NotSame(камера, снова);
                     Assert.Equal(20.0, снова.ПараметрыПоворотнойКамеры.Калибровка.maxZoom);
                 });
@@ -98,7 +98,7 @@ namespace Tests
         {
             СКлиентом((форма, адрес) =>
             {
-                var сервер = ClientStartTests.Готовый(форма);
+                var сервер = Готовый(форма);
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид();
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
                 var живой = форма.CurrentView;
@@ -201,7 +201,7 @@ namespace Tests
         {
             СКлиентом((форма, адрес) =>
             {
-                var камера = ClientStartTests.Готовый(форма).Видеоустройства[1];
+                var камера = Готовый(форма).Видеоустройства[1];
                 var проект = форма.рабочийПроект;
                 var вид = new vi.ВидType(GridType.RowsByColumns, "V " + Guid.NewGuid().ToString("N"), true, 2, 2);
                 проект.SetView(вид);
