@@ -51,6 +51,8 @@ namespace ВидеоКлиент.Imp
         /// <summary>
         /// The server's serial number; empty until the server has sent it.
         /// </summary>
+        [Category("Общие")]
+        [DisplayName("ИНН")]
         public string INN
         {
             get { return получитьНастройку("inn", string.Empty); }
@@ -65,6 +67,9 @@ namespace ВидеоКлиент.Imp
         /// The address the client reaches the server at, as text (shown when the server sits behind
         /// a firewall and its own addresses differ).
         /// </summary>
+        [Description("IP адрес")]
+        [Category("Сеть")]
+        [DisplayName("IP")]
         public string IP_Host
         {
             get { return host.Host; }
@@ -109,6 +114,9 @@ namespace ВидеоКлиент.Imp
         public IPAddress Шлюз { get { return получитьIP("gateway"); } set { изменитьНастройку("gateway", value.ToString()); } }
         public IPAddress TunnelIP { get { return получитьIP("tunnel_ip"); } }
 
+        [Description("Номер TCP порта")]
+        [Category("Сеть")]
+        [DisplayName("Порт")]
         public int Порт_reg
         {
             get { return получитьНастройкуInt("port", host.Port); }
@@ -139,6 +147,8 @@ namespace ВидеоКлиент.Imp
             return хост != 0 && хост != ~mask;
         }
 
+        [Category("Общие")]
+        [DisplayName("Стикер")]
         public string Sticker
         {
             get { return получитьНастройку("sticker", string.Empty); }
@@ -188,11 +198,15 @@ namespace ВидеоКлиент.Imp
             get { return !ТолькоПодводкаВремени && МожемНастраивать; }
         }
 
+        [Category("Время")]
+        [DisplayName("Дата")]
         public DateTime Дата
         {
             get { return Now.Date; }
         }
 
+        [Category("Время")]
+        [DisplayName("Время на сервере")]
         public TimeSpan Время
         {
             get { return Now.TimeOfDay; }
@@ -215,6 +229,9 @@ namespace ВидеоКлиент.Imp
             get { return соединение.УровеньДоступа; }
         }
 
+        [Description("Права доступа")]
+        [Category("Безопасность")]
+        [DisplayName("Права")]
         public ДоступДляСервера Права
         {
             get { return права; }
@@ -277,6 +294,9 @@ namespace ВидеоКлиент.Imp
             }
         }
 
+        [Category("Безопасность")]
+        [DisplayName("Пользователи")]
+        [Editor(typeof(utils.Editors.ПользователиEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public IEnumerable<IПользователь> Пользователи
         {
             get { lock (пользователи) return пользователи.Cast<IПользователь>().ToList(); }
@@ -608,11 +628,17 @@ namespace ВидеоКлиент.Imp
             remove { соединение.ПолучилиPTZ3Ответ -= value; }
         }
 
+        [Category("События")]
+        [DisplayName("Макросы")]
+        [Editor(typeof(utils.Editors.СписокМакросовИСобытийEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public IEnumerable<SMacrosHeader> СписокМакросов
         {
             get { return соединение.Server.MacrosList; }
         }
 
+        [Category("События")]
+        [DisplayName("Список событий")]
+        [Editor(typeof(utils.Editors.СписокСобытийEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public IEnumerable<SEvent> СписокСобытий
         {
             get { return соединение.Server.EventList; }
@@ -711,6 +737,9 @@ namespace ВидеоКлиент.Imp
             get { return Версия.ПоддерживаемРасширеннуюИнформациюОНосителях; }
         }
 
+        [Category("Носители")]
+        [DisplayName("Список носителей")]
+        [Editor(typeof(utils.Editors.ВинтыEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public int Носители
         {
             get { return получитьНастройкуInt("disks"); }

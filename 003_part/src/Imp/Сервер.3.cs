@@ -32,16 +32,24 @@ namespace ВидеоКлиент.Imp
             get { return статистика ?? (статистика = new СтатистикаСервера(this)); }
         }
 
+        [Category("Сеть")]
+        [utils.Convertors.DisplayName("SNMP Trap")]
+        [Editor(typeof(utils.Editors.SNMPTrapEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public SnmpTrapSettings SnmpTrapSettings
         {
             get { return snmpTrapSettings ?? (snmpTrapSettings = new SnmpTrapSettings(this)); }
         }
 
+        [Category("Время")]
+        [utils.Convertors.DisplayName("NTP")]
         public NTPSettings NTPSettings
         {
             get { return ntpSettings ?? (ntpSettings = new NTPSettings(this)); }
         }
 
+        [Category("Носители")]
+        [utils.Convertors.DisplayName("Шифрование архива")]
+        [Editor(typeof(utils.Editors.ArchiveEcryptionSettingsEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public ArchiveEncryptionSettings ArchiveEncryption
         {
             get { return archiveEncryption ?? (archiveEncryption = new ArchiveEncryptionSettings(this)); }
@@ -50,11 +58,16 @@ namespace ВидеоКлиент.Imp
         /// <summary>
         /// The server's analytics channel ("anal.[0]."), a root key like "video." and "audio.".
         /// </summary>
+        [Category("Служебные")]
+        [utils.Convertors.DisplayName("Аналитика")]
+        [Editor(typeof(utils.Editors.ServerAnalyticsEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public ServerAnalyticsSettings AnalyticsSettings
         {
             get { return analyticsSettings ?? (analyticsSettings = new ServerAnalyticsSettings(this, соединение)); }
         }
 
+        [Category("Туннель")]
+        [utils.Convertors.DisplayName("Статистика туннеля")]
         public TunnelStatistic TunnelStatistic
         {
             get { return tunnelStatistic ?? (tunnelStatistic = new TunnelStatistic(this)); }
@@ -150,6 +163,8 @@ namespace ВидеоКлиент.Imp
         /// Layout of the server's local (debug) monitor; the key is a guess, no first-commit file
         /// names it.
         /// </summary>
+        [Category("Служебные")]
+        [utils.Convertors.DisplayName("Локальный монитор")]
         public ОтладочныйМониторType Отладочный_монитор
         {
             get { return (ОтладочныйМониторType)получитьНастройкуInt("monitor", (int)ОтладочныйМониторType.Выкл); }
@@ -159,6 +174,8 @@ namespace ВидеоКлиент.Imp
         /// <summary>
         /// Layout of the local monitor in archive (field player) mode; -1 follows the live layout.
         /// </summary>
+        [Category("Служебные")]
+        [utils.Convertors.DisplayName("Архивный монитор")]
         public ОтладочныйМониторType Архивный_монитор
         {
             get { return (ОтладочныйМониторType)получитьНастройкуInt("monitor.player", (int)ОтладочныйМониторType.Выкл); }

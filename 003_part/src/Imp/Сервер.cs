@@ -460,6 +460,9 @@ namespace ВидеоКлиент.Imp
         /// </summary>
         public IЖурнал Журнал { get; private set; }
 
+        [Category("Безопасность")]
+        [utils.Convertors.DisplayName("Политика безопасности")]
+        [Editor(typeof(utils.Editors.ПолитикаБезопасностиEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public ПолитикиБезопасности ПолитикиБезопасности
         {
             get { return политикиБезопасности; }
@@ -477,9 +480,13 @@ namespace ВидеоКлиент.Imp
         /// Number of IP cameras the server is set up for ("video.ipcams"); they follow the board
         /// inputs.
         /// </summary>
+        [Category("Служебные")]
+        [utils.Convertors.DisplayName("Число IP камер")]
+        [Editor(typeof(utils.Editors.ЧислоIPКамерEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public int ЧислоIPКамер
         {
             get { return Math.Max(0, соединение.получитьНастройкуInt("video.ipcams")); }
+            set { изменитьЧислоIPКамер(value); }
         }
 
         public int ОбщееЧислоВидеоВходов
@@ -509,6 +516,9 @@ namespace ВидеоКлиент.Imp
             get { return временныеЗоны; }
         }
 
+        [Category("Время")]
+        [utils.Convertors.DisplayName("Временные зоны")]
+        [Editor(typeof(utils.Editors.ВременнаяЗонаEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public ВременныеЗоныCollection Временные_зоны
         {
             get { return new ВременныеЗоныCollection(временныеЗоны); }
