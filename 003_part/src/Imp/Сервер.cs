@@ -489,9 +489,13 @@ namespace ВидеоКлиент.Imp
             set { изменитьЧислоIPКамер(value); }
         }
 
+        /// <summary>
+        /// Number of video inputs of the server ("video.inputs"): the board inputs and the slots IP
+        /// cameras may take (the IP camera count's editor and the registrators' managers bound it so).
+        /// </summary>
         public int ОбщееЧислоВидеоВходов
         {
-            get { return ЧислоВидеоВходовСПлатВидеоЗахвата + ЧислоIPКамер; }
+            get { return Math.Max(0, соединение.получитьНастройкуInt("video.inputs")); }
         }
 
         /// <summary>
