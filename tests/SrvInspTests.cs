@@ -64,6 +64,9 @@ namespace Tests
                 Assert.True((bool)строка.GetType().GetMethod("SetValue", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(строка, args), (string)args[1]);
                 Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Порт_reg == 7123, 5000), "the port was not set on the server");
+                // the grid shows the server's rows again after it refreshes (Mono's root row: no instance)
+                сетка.Refresh();
+                Assert.Contains("Политика безопасности", строки().Select(g => g.Label));
 
                 // and the video server keeps it: a new connection reads it back
                 ClientStartTests.ЖдатьПока(() => false, 1000);

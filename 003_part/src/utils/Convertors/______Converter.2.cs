@@ -118,9 +118,10 @@ namespace ВидеоКлиент.utils.Convertors
           }
         }
       }
-      else if (context.Instance is Сервер)
+      // Mono's grid gives its root row no instance: the server is then the value itself.
+      else if ((context.Instance ?? value) is Сервер)
       {
-        сервер = (Сервер)context.Instance;
+        сервер = (Сервер)(context.Instance ?? value);
         Настройки настройки = сервер.СистемныеОбъекты.настройки;
 
         comPortCategoryVisible = сервер.ComPortCategoryVisible.HasValue ? сервер.ComPortCategoryVisible.GetValueOrDefault()
