@@ -18,6 +18,7 @@ using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils;
 using ВидеоКлиент.utils.Convertors;
 using Xunit;
+using static Tests.ClientStartTests;
 
 namespace Tests
 {
@@ -28,8 +29,6 @@ namespace Tests
     [Collection("packetConsts")]
     public class ExportPanelTests
     {
-        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
-
         static T Поле<T>(object o, string имя) =>
             (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
@@ -53,20 +52,10 @@ namespace Tests
                 Thread.Sleep(100);
             var запуск = DateTime.Now;
             var началоЗаписи = new DateTime(запуск.Year, запуск.Month, запуск.Day, запуск.Hour, 0, 0).AddHours(-1);
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            try
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                форма.start("admin", "secret");
-                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
                 форма.ДиспетчерСерверов.подключить(адрес);
-                Сервер сервер = null;
-                Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
-                    "the server did not become ready");
+                var сервер = ClientStartTests.Готовый(форма);
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1));
                 форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
                 var панель = Все(форма).OfType<ПанельЭкспорта>().Single();
@@ -75,13 +64,7 @@ namespace Tests
                 // the camera's filter has gone round the player's channel: the days with records are back
                 Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DaysList.Count > 0), "the server's player got no days list");
                 работа(форма, панель, началоЗаписи);
-            }
-            finally
-            {
-                форма.stop();
-                управляемаяФорма.Dispose();
-                стенд.Остановить();
-            }
+            });
         }
 
         /// <summary>Sets the period and the destination tab and presses "export"; waits for the export to end by itself.</summary>

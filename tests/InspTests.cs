@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Domination.Net;
 using Domination.VideoOutput;
 using Xunit;
+using static Tests.ClientStartTests;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
@@ -21,43 +22,18 @@ namespace Tests
     [Collection("packetConsts")]
     public class InspTests
     {
-        static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
         static object Поле(object o, Type t, string имя) => t.GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         /// <summary>The client (logged in as admin) shown with its inspector, against a stand-in server of its own.</summary>
-        static void СКлиентом(Action<КлиентскаяФорма, IPAddress> работа)
-        {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
-            var управляемаяФорма = new УправляемаяФорма();
-            var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
-            управляемаяФорма.Controls.Add(форма);
-            управляемаяФорма.CreateControl();
-            try
+        static void СКлиентом(Action<КлиентскаяФорма, IPAddress> работа) =>
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                форма.start("admin", "secret");
-                управляемаяФорма.Show();
+                форма.УправляемаяФорма.Show();
                 форма.установитьВидимостьИнспектора(true);
-                var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
                 форма.ДиспетчерСерверов.подключить(адрес);
                 работа(форма, адрес);
-            }
-            finally
-            {
-                форма.stop();
-                управляемаяФорма.Dispose();
-                стенд.Остановить();
-            }
-        }
-
-        static Сервер Готовый(КлиентскаяФорма форма)
-        {
-            Сервер сервер = null;
-            Assert.True(ClientStartTests.ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
-                "the server did not become ready");
-            return сервер;
-        }
+            });
 
         [Fact]
         public void ThePtzCalibrationRowsEditorOpenedByTheGridStoresTheChosenCalibrationOnTheServer()
