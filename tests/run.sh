@@ -6,6 +6,7 @@
 # then the run is made again (three tries at most); a failed test fails at once.
 set -uo pipefail
 cd "$(dirname "$0")/.."
+export MONO_IOMAP=all  # the code's backslash paths
 dotnet build Surveillance.sln || exit 1
 own="AutoClientTests AnprAppUITests ObserverClientTests"
 rest=$(for c in $own; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
