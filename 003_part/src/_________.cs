@@ -1302,6 +1302,8 @@ namespace ВидеоКлиент
 
 		private void деревоОбъектов_AfterLabelEdit(object sender, NodeLabelEditEventArgs e)
 		{
+			if (e.Label != null && e.Node.Tag is IОбъектСИменем объект)
+				объект.Название = e.Label;
 			if (ДеревоОбъектов_AfterLabelEdit != null)
 				ДеревоОбъектов_AfterLabelEdit(sender, e);
 		}

@@ -27,7 +27,7 @@ namespace ВидеоКлиент.Imp
     /// slots). Its settings live under "video.input.[N]." where N is the ordinal number.
     /// </summary>
     [System.ComponentModel.TypeConverter(typeof(utils.Convertors.ВидеовходConverter))]
-    public partial class Видеовход : ПередатчикКомманды, IВидеовход, IDisposable
+    public partial class Видеовход : ПередатчикКомманды, IВидеовход, IОбъектСИменем, IDisposable
     {
         public const string базоваяCтрокаНастройки = "video.input";
 

@@ -25,7 +25,7 @@ namespace ВидеоКлиент.Imp
     /// Every setting that arrives is offered to these objects.
     /// </summary>
     [TypeConverter(typeof(СерверConverter))]
-    public partial class Сервер : ПередатчикКомманды, IСервер, IСерверВДиспетчере, IШтукаСВинтами, IОбъектСПользователями
+    public partial class Сервер : ПередатчикКомманды, IСервер, IСерверВДиспетчере, IШтукаСВинтами, IОбъектСПользователями, IОбъектСИменем
     {
         public const int ЧислоВременныхЗон = ВременныеЗоныCollection.ЧислоЗон;
 
