@@ -10,7 +10,7 @@ namespace Tests
 {
     /// <summary>
     /// Server jobs of the client's menu against the video server stand-in: rename a server (the menu's
-    /// "Переименовать", then the object tree's label edit) and delete it (the menu's "Удалить").
+    /// "Переименовать", then the object tree's label edit), delete it (the menu's "Удалить"), connect a server found on the LAN.
     /// </summary>
     [Collection("packetConsts")]
     public class LanTests
@@ -55,6 +55,25 @@ namespace Tests
                 Команда(сервер, "Удалить");
                 Assert.Null(форма.ДиспетчерСерверов.найти(адрес, СостоянияСерверов.Подключаемый | СостоянияСерверов.Подключённый));
                 Assert.False(ЖдатьПока(() => форма.ДиспетчерСерверов.Подключённые.Any(), 3000), "the deleted server came back");
+            });
+        }
+
+        /// <summary>A server added by hand answers the LAN search (the dispatcher gets its description as
+        /// AutoSearchServersLogic hands on the UDP answer: the wire half stays out, as TUDPClient binds the fixed port 7002
+        /// and sends to 255.255.255.255, which leaves loopback; no setting points it elsewhere) and is connected from the found list.</summary>
+        [Fact]
+        public void AServerFoundOnTheLanIsConnectedFromTheFoundList()
+        {
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                var диспетчер = форма.ДиспетчерСерверов;
+                диспетчер.создатьНеподключённыйСервер(адрес);
+                диспетчер.полученUDPпакет(new vi.ServerDescription(адрес, "000000000001", "Video server"));
+                var найденный = Assert.Single(диспетчер.Найденные);
+                Assert.Equal("000000000001", найденный.INN);
+                диспетчер.подключить(найденный);
+                Assert.Equal("Video server", Готовый(форма).Название);
+                Assert.Empty(диспетчер.Найденные);
             });
         }
     }
