@@ -200,7 +200,11 @@ namespace ВидеоКлиент
 		public void установитьДату(DateTime дата)
 		{
 			Ползунок?.установитьНаВремя(дата);
-			календарь.Дата = дата.Date;
+			// A time of the day shown is only a seek: the day is chosen (and its records asked for) when it changes.
+			if (календарь.Дата != дата.Date)
+				календарь.Дата = дата.Date;
+			// The players go to that time: the slider reports the move (the form rewinds the players on it).
+			Ползунок?.промотатьНаВремя(дата.TimeOfDay);
 			ПоказатьВремя(дата);
 		}
 

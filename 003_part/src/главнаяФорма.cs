@@ -575,6 +575,17 @@ namespace ВидеоКлиент
 			// handlers as they are then: they must be there before a player is added).
 			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
+			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
+			// goes on) to the cell showing that camera.
+			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); };
+			players.OnImageOutputCallback += (decoder, client) =>
+			{
+				var ячейка = VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == client.OutBuffer_ImageHeaderCopy.source);
+				if (ячейка != null)
+					ячейка.GrabDecodedBuffers(client.OutDecodedBuffer);
+				else
+					client.OutDecodedBuffer.setReaded("главнаяФорма: no cell");
+			};
 			панельПроигрывателя.Play += players.play;
 			панельПроигрывателя.PlayBack += players.playBack;
 			панельПроигрывателя.Stop += players.stop;
@@ -984,7 +995,19 @@ namespace ВидеоКлиент
 			cell.Caption = камера.ToString();
 			// the camera of the cell, as the snapshot, detectors, pins and privacy zones read it
 			cell.Tag = камера;
-			сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
+			if (вид != null && !вид.вРеальномВремени && камера.ОбъектВПлеере is ВидеоВПлеере вПлеере)
+			{
+				// An archive view plays the camera's records: the server's player is made, listened to and asked for
+				// its days (a request made before the player's login is sent at login).
+				сервер.включитьПросмотрЗаписи(false);
+				if (!players.Contains(сервер.Плеер))
+					players.Add(сервер.Плеер);
+				вПлеере.ФильтрКамеры = utils.ФильтрКамерыEnum.Всё;
+				вПлеере.подключиться();
+				сервер.Плеер.GetDaysList();
+			}
+			else
+				сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
