@@ -16,8 +16,7 @@ namespace Tests
         [Fact]
         public void TheHostsWrapperPlaysACameraOfTheArchiveFromTheAskedTime()
         {
-            var м = typeof(ControlTests).GetMethod("СКонтролом", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-            м.Invoke(null, new object[] { new Action<DominationControl, HOST>((контрол, сервер) =>
+            ControlTests.СКонтролом((контрол, сервер) =>
             {
                 var помощник = new Alrelin.DominationWrapper.DominationHelperBase(контрол);
                 DateTime? время = null;
@@ -34,7 +33,7 @@ namespace Tests
                 Assert.Equal(1, ячейка.SourceNo);
                 // it plays on: the recorded frames are put out in time order and the play time goes forward
                 Assert.True(ClientStartTests.ЖдатьПока(() => время.Value.ToLocalTime() > запрошено), "the play time did not advance");
-            }) });
+            });
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Tests
     public class ControlTests
     {
         /// <summary>Starts the stand-in and a host form with the started control, runs the job, stops both.</summary>
-        static void СКонтролом(Action<DominationControl, HOST> работа)
+        internal static void СКонтролом(Action<DominationControl, HOST> работа)
         {
             var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
             стенд.Запустить();

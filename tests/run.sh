@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Builds the whole solution and runs the tests under Mono on an X display.
 # Mono's WinForms keeps per-process state (the first WinForms thread, the programs' App handlers), so the tests that
-# run a whole program's Main, and the observer's WCF test that stalls after them, each run in a test host of their own.
+# run a whole program's Main, the observer's WCF test that stalls after them and the archive-view test (it hung after
+# another control had run in the same host), each run in a test host of their own.
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
 # then the run is made again (three tries at most), and so it is when Mono's X11 driver loses the handle of a window it
 # is making (a NullReferenceException inside XplatUIX11.SetMenu, seen now and then with the operator client's main
@@ -10,7 +11,7 @@ set -uo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
 dotnet build Surveillance.sln || exit 1
-own="AutoClientTests AnprAppUITests ObserverClientTests"
+own="AutoClientTests AnprAppUITests ObserverClientTests ArchTests"
 rest=$(for c in $own; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
 log=$(mktemp)
 run() {
