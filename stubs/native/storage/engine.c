@@ -23,6 +23,7 @@
 #include <sys/stat.h>
 #include <time.h>
 #include <unistd.h>
+#include "storage.h"
 
 #define E_OUTOFMEMORY ((int)0x8007000e)
 #define E_INVALIDARG ((int)0x80070057)
@@ -45,14 +46,6 @@ typedef struct { uint32_t NewFileDelay, Version; } settings; /* vi.Storage.Stora
 
 typedef void (*file_created_cb)(const uint16_t *fileName, int writer);
 
-typedef struct { /* as in storage.c */
-    uint32_t recordmask, alarmmask, motionmask;
-    uint8_t miscmask;
-    uint32_t index;
-    int32_t timeoffset;
-    uint32_t duration, audiomask;
-} description;
-void base64_fn_from_seg(const description *desc, char *fileName);
 
 #pragma pack(push, 1)
 typedef struct {

@@ -5,17 +5,10 @@
  * The archive engine (storageCreate ... storageWrite) is in engine.c beside it. */
 #include <stdint.h>
 #include <string.h>
+#include "storage.h"
 
 #define NAME_LENGTH 27
 static const char symbols[] = "-0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ`abcdefghijklmnopqrstuvwxyz";
-
-typedef struct {
-    uint32_t recordmask, alarmmask, motionmask;
-    uint8_t miscmask;
-    uint32_t index;
-    int32_t timeoffset;
-    uint32_t duration, audiomask;
-} description;
 
 static const int widths[] = { 27, 32, 25, 32, 32, 4, 10 };
 
