@@ -224,6 +224,11 @@ namespace VideoServer
             if (равно <= 0)
                 return;
             string имя = текст.Substring(0, равно).Trim(), значение = текст.Substring(равно + 1).Trim();
+            if (имя == "signal camIO")
+            {
+                сервер.КонтактыIPКамеры(значение);
+                return;
+            }
             int число;
             if (имя == "timegap")
             {

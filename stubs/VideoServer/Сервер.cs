@@ -183,6 +183,56 @@ namespace VideoServer
                 сеанс.Послать(событие);
         }
 
+        // IP camera slots (after the board inputs): camera number -> its relay outputs' states (bit a output, set: closed)
+        readonly Dictionary<int, int> выходыIPКамер = new Dictionary<int, int>();
+
+        /// <summary>An IP camera slot after the board inputs and the slots before it ("video.ipcams", "video.inputs"), with
+        /// relay outputs ("gpio.numoutpins"), all open; a client switches them with "signal camIO=…". Its number.</summary>
+        public int ДобавитьIPКамеру(int выходов)
+        {
+            int номер;
+            lock (выходыIPКамер)
+            {
+                номер = ЧислоКамер + выходыIPКамер.Count;
+                выходыIPКамер[номер] = 0;
+                Настройки.Задать("video.ipcams", выходыIPКамер.Count.ToString());
+            }
+            Настройки.Задать("video.inputs", (номер + 1).ToString());
+            string камера = "video.input.[" + номер + "].";
+            Настройки.Задать(камера + "enabled", "1");
+            Настройки.Задать(камера + "caption.text", "\"IP camera " + (номер + 1) + "\"");
+            Настройки.Задать(камера + "ip", "\"127.0.0.1\"");
+            foreach (var права in new[] { "read", "write", "play", "ptz" })
+                Настройки.Задать(камера + "access." + права, "10");
+            Настройки.Задать(камера + "gpio.numinpins", "0");
+            Настройки.Задать(камера + "gpio.numoutpins", выходов.ToString());
+            return номер;
+        }
+
+        /// <summary>"signal camIO=camera inputsState inputsMask outputsState outputsMask" from a client: the outputs in the
+        /// mask take their bits of the state; the camera's new output states go to every session that reads settings as the
+        /// same signal, with the switched outputs in its mask. A camera with no such outputs: nothing.</summary>
+        internal void КонтактыIPКамеры(string значение)
+        {
+            var числа = значение.Split(' ');
+            int камера, состояние, маска, было;
+            if (числа.Length < 5 || !int.TryParse(числа[0], out камера) || !int.TryParse(числа[3], out состояние) || !int.TryParse(числа[4], out маска))
+                return;
+            int выходов;
+            if (!int.TryParse(Настройки["video.input.[" + камера + "].gpio.numoutpins"], out выходов))
+                return;
+            маска &= (int)((1L << Math.Min(выходов, 31)) - 1);
+            lock (выходыIPКамер)
+            {
+                if (маска == 0 || !выходыIPКамер.TryGetValue(камера, out было))
+                    return;
+                выходыIPКамер[камера] = состояние = (было & ~маска) | (состояние & маска);
+            }
+            var событие = Протокол.Текст(EPacketType.ptEvent, string.Format("signal camIO={0} 0 0 {1} {2}", камера, состояние, маска));
+            foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
+                сеанс.Послать(событие);
+        }
+
         void Отправлять()
         {
             while (работает)

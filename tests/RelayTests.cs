@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using static Tests.ClientStartTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// A relay output of an IP camera switched from the client's menu ("Замкнуть"/"Разомкнуть" send "signal camIO=…")
+    /// against the video server stand-in: the pin and its node in the object tree show the state the server reports back.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class RelayTests
+    {
+        static IEnumerable<TreeNode> Узлы(TreeNodeCollection узлы) =>
+            узлы.Cast<TreeNode>().SelectMany(у => new[] { у }.Concat(Узлы(у.Nodes)));
+
+        static void Команда(IОбъектВДереве объект, string название) =>
+            объект.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == название)
+                .handler(new List<IОбъектВДереве> { объект }.AsReadOnly(), new System.ComponentModel.CancelEventArgs());
+
+        [Fact]
+        public void ARelayOfAnIPCameraIsClosedAndOpenedFromItsMenu()
+        {
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                int номер = стенд.ДобавитьIPКамеру(2);
+                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
+                var камера = Assert.IsType<IPКамера>(Готовый(форма).Видеоустройства[номер]);
+                Assert.Equal(2, камера.GPIO.OutPins.Count);
+                var выход = (GPIOOutPinBase)камера.GPIO.OutPins[1];
+                var дерево = Все(Все(форма).OfType<ИнспекторОбъектов>().First()).OfType<TreeView>().First();
+                TreeNode узел = null;
+                Assert.True(ЖдатьПока(() => (узел = Узлы(дерево.Nodes).FirstOrDefault(у => у.Tag == выход)) != null), "the relay has no node in the tree");
+                Команда(выход, "Замкнуть");
+                Assert.True(ЖдатьПока(() => выход.State == true && узел.ImageIndex == (int)PictureIndex.Reds), "the relay did not close");
+                Assert.Null(камера.GPIO.OutPins[0].State);
+                Команда(выход, "Разомкнуть");
+                Assert.True(ЖдатьПока(() => выход.State == false && узел.ImageIndex == (int)PictureIndex.Greens), "the relay did not open");
+            });
+        }
+    }
+}
