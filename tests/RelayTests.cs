@@ -30,11 +30,12 @@ namespace Tests
                 int номер = стенд.ДобавитьIPКамеру(2);
                 ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
                 var камера = Assert.IsType<IPКамера>(Готовый(форма).Видеоустройства[номер]);
-                Assert.Equal(2, камера.GPIO.OutPins.Count);
-                var выход = (GPIOOutPinBase)камера.GPIO.OutPins[1];
                 var дерево = Все(Все(форма).OfType<ИнспекторОбъектов>().First()).OfType<TreeView>().First();
                 TreeNode узел = null;
-                Assert.True(ЖдатьПока(() => (узел = Узлы(дерево.Nodes).FirstOrDefault(у => у.Tag == выход)) != null), "the relay has no node in the tree");
+                Assert.True(ЖдатьПока(() => (узел = Узлы(дерево.Nodes).Where(у => у.Tag is GPIOOutPinBase).ElementAtOrDefault(1)) != null),
+                    "the camera's second relay has no node in the tree");
+                var выход = (GPIOOutPinBase)узел.Tag;
+                Assert.Same(камера.GPIO.OutPins[1], выход);
                 Команда(выход, "Замкнуть");
                 Assert.True(ЖдатьПока(() => выход.State == true && узел.ImageIndex == (int)PictureIndex.Reds), "the relay did not close");
                 Assert.Null(камера.GPIO.OutPins[0].State);

@@ -162,6 +162,14 @@ namespace ВидеоКлиент.Imp
             get { return gpio ?? (gpio = new IPCameraGPIO(this)); }
         }
 
+        /// <summary>The camera's contacts go into the tree under it (they are built once the camera is there).</summary>
+        public override void добавитьСебяВДерево()
+        {
+            base.добавитьСебяВДерево();
+            if (gpio == null)
+                gpio = new IPCameraGPIO(this);
+        }
+
         /// <summary>Whether the model has sound on this server (its description and version decide).</summary>
         public override bool ПоддерживаемЗвук
         {

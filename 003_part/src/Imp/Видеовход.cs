@@ -438,7 +438,7 @@ namespace ВидеоКлиент.Imp
 
         utils.Decorators IОбъектВДереве.Декораторы { get { return decorators; } }
         public int Отображение { get { return 1; } }
-        public void добавитьСебяВДерево()
+        public virtual void добавитьСебяВДерево()
         {
             ОбъектВДеревеHelper.добавитьСебяВДерево(сервер, this);
             // the camera's alarms reach the client's journal and sound (as a pin's do)
