@@ -97,15 +97,12 @@ namespace ВидеоКлиент.Imp
                 pin.убратьСебяИзДерева();
             inPins.Clear();
             outPins.Clear();
+            // the factory tells the pins' presenter logic (a contact's state in a cell's titles)
+            var фабрика = (camera.Сервер as Сервер)?.СистемныеОбъекты?.ObjectsFactory ?? new ObjectsFactory();
             for (int i = 0; i < NumInPins; i++)
-                inPins.Add(new GPIOInPin(this, i));
+                inPins.Add(фабрика.CreateGPIOInPin(this, i));
             for (int i = 0; i < NumOutPins; i++)
-            {
-                if (string.IsNullOrEmpty(получитьНастройку("outpins.[" + i + "].token", null)))
-                    outPins.Add(new GPIOOutPin(this, i));
-                else
-                    outPins.Add(new GPIOOnvifOutPin(this, i));
-            }
+                outPins.Add(фабрика.CreateGPIOOutPin(this, i, !string.IsNullOrEmpty(получитьНастройку("outpins.[" + i + "].token", null))));
             if (camera.управлениеОтображением != null)
                 foreach (var pin in inPins.Concat<IGPIOPin>(outPins))
                     pin.добавитьСебяВДерево();
