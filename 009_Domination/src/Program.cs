@@ -30,7 +30,7 @@ namespace Domination
 
 		/// <summary>
 		/// The program's settings go to the client library (StartupSettings) before start: the keep-alive interval of the
-		/// users-actions observer, the WCF login, the titles' scale, the project's default timegap, the player's and the pseudo-server's port.
+		/// users-actions observer, the WCF login, the titles' scale, the project's default timegap, the player's and the pseudo-server's port, the address the LAN search for servers goes to.
 		/// </summary>
 		internal static void передатьНастройки()
 		{
@@ -46,6 +46,7 @@ namespace Domination
 			startup.PlayerViewHoldPeriodMinutes = настройки.PlayerViewHoldPeriodMinutes;
 			startup.DontShowSecondNetworkWarning = настройки.DontShow2ndNetworkWarning;
 			startup.PseudoServerPort = настройки.PseudoServerPort;
+			startup.ServersSearchAddress = настройки.ServersSearchAddress;
 		}
 
 		[STAThread]

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using packetParser;
@@ -216,7 +217,8 @@ namespace VideoServer
         }
 
         /// <summary>LAN discovery: to "servers" (a command packet, sent to the broadcast address) the answer
-        /// host="…" inn="…" port=… title="…", sent to the broadcast address as well, where the asking client listens.</summary>
+        /// host="…" inn="…" port=… title="…" (as 033 TUDPClient.DoRead reads it), sent to the broadcast address of the asking
+        /// client's network at its port, where the client listens (its socket shares the port with others: see Широковещательный).</summary>
         void ОтвечатьНаПоиск()
         {
             var буфер = new byte[2048];
@@ -244,13 +246,32 @@ namespace VideoServer
                     Адрес, Настройки["server.inn"], Порт, Настройки["server.caption.text"]));
                 try
                 {
-                    udp.SendTo(ответ, new IPEndPoint(IPAddress.Broadcast, ((IPEndPoint)откуда).Port));
+                    udp.SendTo(ответ, new IPEndPoint(Широковещательный(((IPEndPoint)откуда).Address), ((IPEndPoint)откуда).Port));
                 }
                 catch (SocketException x)
                 {
                     Console.Error.WriteLine("VideoServer: discovery answer: " + x.Message);
                 }
             }
+        }
+
+        /// <summary>The broadcast address of this machine's network that holds the asking client (on loopback 127.255.255.255).
+        /// Not the client's own address: every client on a machine binds the discovery port with address reuse, and a datagram
+        /// sent to one address of it reaches only one of those sockets; a broadcast reaches them all, as the client's own answer
+        /// (033 TUDPClient.HereIam) goes.</summary>
+        static IPAddress Широковещательный(IPAddress клиент)
+        {
+            uint кто = BitConverter.ToUInt32(клиент.GetAddressBytes(), 0);
+            foreach (var адрес in NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses))
+            {
+                if (адрес.Address.AddressFamily != AddressFamily.InterNetwork || адрес.IPv4Mask == null)
+                    continue;
+                uint маска = BitConverter.ToUInt32(адрес.IPv4Mask.GetAddressBytes(), 0);
+                uint сеть = BitConverter.ToUInt32(адрес.Address.GetAddressBytes(), 0) & маска;
+                if ((кто & маска) == сеть)
+                    return new IPAddress(BitConverter.GetBytes(сеть | ~маска));
+            }
+            return IPAddress.Broadcast;
         }
     }
 }

@@ -70,5 +70,13 @@ namespace ВидеоКлиент.Логика
         {
             get; set;
         }
+
+        /// <summary>
+        /// Адрес, на который уходит поиск серверов в сети (UDP "servers", порт 7002).
+        /// </summary>
+        public string ServersSearchAddress
+        {
+            get; set;
+        } = "255.255.255.255";
     }
 }

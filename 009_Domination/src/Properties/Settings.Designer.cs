@@ -104,5 +104,14 @@ namespace Domination.Properties {
                 return ((int)(this["PseudoServerPort"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("255.255.255.255")]
+        public string ServersSearchAddress {
+            get {
+                return ((string)(this["ServersSearchAddress"]));
+            }
+        }
     }
 }

@@ -53,7 +53,7 @@ namespace Clients
 			socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
 			socket.Bind(ep);
 
-			BcastPoint = new IPEndPoint(IPAddress.Broadcast, 7002);
+			BcastPoint = new IPEndPoint(IPAddress.Parse(ВидеоКлиент.Логика.StartupSettings.Instance.ServersSearchAddress), 7002);
 		}
 
 		public void Dispose()
