@@ -101,6 +101,7 @@ namespace Tests
             {
                 typeof(Domination.Plugins.PluginsManager).Assembly.GetType("Domination.Program")
                     .GetMethod("передатьНастройки", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                LanSearchTests.ПоискНаЭтойМашине();
                 СНаблюдателем(null, (форма, host) =>
                 {
                     форма.start("первый", "");
