@@ -59,8 +59,7 @@ namespace Tests
         }
 
         /// <summary>A server added by hand answers the LAN search (the dispatcher gets its description as
-        /// AutoSearchServersLogic hands on the UDP answer: the wire half stays out, as TUDPClient binds the fixed port 7002
-        /// and sends to 255.255.255.255, which leaves loopback; no setting points it elsewhere) and is connected from the found list.</summary>
+        /// AutoSearchServersLogic hands on the UDP answer; the wire half is LanSearchTests') and is connected from the found list.</summary>
         [Fact]
         public void AServerFoundOnTheLanIsConnectedFromTheFoundList()
         {
