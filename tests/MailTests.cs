@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using Xunit;
+using static Tests.ClientStartTests;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Imp.События;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils.Dialogs.События;
+
+namespace Tests
+{
+    /// <summary>
+    /// Enough of an SMTP server on 127.0.0.1 for the client's mail: greets, says yes to each command,
+    /// keeps what comes after DATA up to the lone dot.
+    /// </summary>
+    internal sealed class ПочтовыйСервер : IDisposable
+    {
+        private readonly TcpListener слушатель = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        public readonly List<string> Письма = new List<string>();
+        public int Порт => ((System.Net.IPEndPoint)слушатель.LocalEndpoint).Port;
+
+        public ПочтовыйСервер()
+        {
+            слушатель.Start();
+            new System.Threading.Thread(принимать) { IsBackground = true }.Start();
+        }
+
+        private void принимать()
+        {
+            try
+            {
+                while (true)
+                    using (var клиент = слушатель.AcceptTcpClient())
+                    {
+                        var поток = клиент.GetStream();
+                        var чтец = new StreamReader(поток, Encoding.ASCII);
+                        var писец = new StreamWriter(поток, Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" };
+                        писец.WriteLine("220 127.0.0.1 SMTP");
+                        for (string строка; (строка = чтец.ReadLine()) != null;)
+                        {
+                            var команда = строка.Split(' ')[0].ToUpperInvariant();
+                            if (команда == "DATA")
+                            {
+                                писец.WriteLine("354 end with a dot");
+                                var письмо = new StringBuilder();
+                                while ((строка = чтец.ReadLine()) != null && строка != ".")
+                                    письмо.Append(строка.StartsWith("..") ? строка.Substring(1) : строка).Append("\r\n");
+                                lock (Письма) Письма.Add(письмо.ToString());
+                                писец.WriteLine("250 queued");
+                            }
+                            else if (команда == "QUIT")
+                            {
+                                писец.WriteLine("221 bye");
+                                break;
+                            }
+                            else
+                                писец.WriteLine("250 ok");
+                        }
+                    }
+            }
+            catch (Exception) // the listener stopped, or the client dropped the link
+            {
+            }
+        }
+
+        /// <summary>A mail's subject and body text: the subject's encoded words (=?charset?B|Q?...?=) and a base64 body decoded.</summary>
+        public static Tuple<string, string> Прочесть(string письмо)
+        {
+            int граница = письмо.IndexOf("\r\n\r\n");
+            string заголовок = письмо.Substring(0, граница), тело = письмо.Substring(граница + 4);
+            string тема = Regex.Match(заголовок, @"^Subject: (.*(\r\n\s.*)*)", RegexOptions.Multiline).Groups[1].Value;
+            тема = Regex.Replace(тема, @"=\?([^?]+)\?([BbQq])\?([^?]*)\?=\s*", m => Encoding.GetEncoding(m.Groups[1].Value).GetString(
+                char.ToUpperInvariant(m.Groups[2].Value[0]) == 'B' ? Convert.FromBase64String(m.Groups[3].Value) : Q(m.Groups[3].Value)));
+            if (заголовок.Contains("Content-Transfer-Encoding: base64"))
+                тело = Encoding.UTF8.GetString(Convert.FromBase64String(тело));
+            return Tuple.Create(тема, тело);
+        }
+
+        private static byte[] Q(string текст)
+        {
+            var байты = new List<byte>();
+            for (int i = 0; i < текст.Length; i++)
+                if (текст[i] == '=')
+                {
+                    байты.Add(Convert.ToByte(текст.Substring(i + 1, 2), 16));
+                    i += 2;
+                }
+                else
+                    байты.Add((byte)(текст[i] == '_' ? ' ' : текст[i]));
+            return байты.ToArray();
+        }
+
+        public void Dispose() => слушатель.Stop();
+    }
+
+    /// <summary>
+    /// E-mail alarm notices as the client joins them: the local events dialog gives the camera a mail rule and the
+    /// SMTP settings; the camera's motion on the video server stand-in is mailed by the client's e-mail system.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class MailTests
+    {
+        private static void Нажать(Control диалог, string подсказка)
+        {
+            var панель = Все(диалог).OfType<ToolBar>().First();
+            typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(панель,
+                new object[] { new ToolBarButtonClickEventArgs(панель.Buttons.Cast<ToolBarButton>().First(b => b.ToolTipText == подсказка)) });
+        }
+
+        [Fact]
+        public void AMotionOnTheServerIsMailedToTheSmtpServerOfTheSettings()
+        {
+            using (var почтовый = new ПочтовыйСервер())
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    форма.ДиспетчерСерверов.подключить(адрес);
+                    var камера = Готовый(форма).Видеоустройства[0];
+                    var инспектор = Все(форма.УправляемаяФорма).OfType<ИнспекторОбъектов>().First();
+                    инспектор.ПоказатьЭлементВДереве(камера.Маркер);
+                    Assert.True(ЖдатьПока(() => инспектор.ВыбранныйОбъект == камера), "the camera was not chosen in the inspector");
+
+                    // the local events dialog: the SMTP settings (this machine's listener), a new mail rule for the camera
+                    typeof(главнаяФорма).GetMethod("menuItem_ЛокСобытия_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(форма, new object[] { null, EventArgs.Empty });
+                    var диалог = Все(форма.УправляемаяФорма).OfType<СписокЛокСобытийДиалог>().Single();
+                    var закладки = Все(диалог).OfType<TabControl>().First();
+                    Func<string, TabPage> закладка = текст => закладки.TabPages.Cast<TabPage>().First(t => t.Text == текст);
+                    var настройки = (EmailSettings)Все(закладка("E-mail")).OfType<PropertyGrid>().Single().SelectedObject;
+                    настройки.Host = "127.0.0.1";
+                    настройки.Port = почтовый.Порт;
+                    настройки.From = "client@localhost";
+                    закладки.SelectedTab = закладка("E-mail оповещения");
+                    Нажать(диалог, "Новое событие");
+                    var правило = (СобытиеТревогиEmail)Все(закладки.SelectedTab).OfType<ListViewEx.ListViewEx>().Single().Items.Cast<object>().Last();
+                    правило.Адресаты = "guard@localhost";
+                    форма.закрытьДиалогСбоку();
+
+                    // the e-mail system sends its buffer once a mailing interval (5 minutes at the least): its timer is made quick
+                    var почта = typeof(главнаяФорма).GetField("почта", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(форма);
+                    var таймер = (System.Timers.Timer)typeof(EmailSystem).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(почта);
+                    try
+                    {
+                        таймер.Interval = 200;
+                        стенд.Детектор(0, 0x1, движение: true);
+                        Assert.True(ЖдатьПока(() => { lock (почтовый.Письма) return почтовый.Письма.Count > 0; }), "no mail reached the SMTP server");
+                    }
+                    finally
+                    {
+                        таймер.Stop();
+                    }
+                    var письмо = ПочтовыйСервер.Прочесть(почтовый.Письма.Single());
+                    Assert.Equal(StringConsts.DominationTitle + ". Тестовое сообщение", письмо.Item1);
+                    Assert.Contains("\tКамера " + камера + ": Движение", письмо.Item2);
+                });
+        }
+    }
+}
