@@ -161,5 +161,58 @@ namespace Tests
                     Assert.Contains("\tКамера " + камера + ": Движение", письмо.Item2);
                 });
         }
+
+        static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
+
+        /// <summary>The client shown with its inspector: the row of the object chosen there.</summary>
+        private static GridItem Строка(КлиентскаяФорма форма, IОбъектВДереве объект, string строка)
+        {
+            форма.УправляемаяФорма.Show();
+            форма.установитьВидимостьИнспектора(true);
+            var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
+            var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
+            инспектор.отметитьВДереве(объект);
+            GridItem найдена = null;
+            Assert.True(ЖдатьПока(() => (найдена = Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(сетка)).FirstOrDefault(g => g.Label == строка)) != null, 5000), "no row " + строка + " in the grid");
+            return найдена;
+        }
+
+        /// <summary>
+        /// The ONVIF camera finder of an IP camera: its row in the inspector, and its search as the finder runs it, over
+        /// the server's ONVIF channel as OnvifDependencyResolver builds it (the resolver's type does not load under Mono:
+        /// its interface returns WPF types), the video server stand-in relaying the probe to its network.
+        /// </summary>
+        [Fact]
+        public void AnIpCamerasOnvifSearchThroughItsServerFindsTheCameraOnTheServersNetwork()
+        {
+            using (var камераOnvif = new OnvifCamera.Camera())
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    // a server that relays ONVIF (from 1.8.4.8), its network's search reaching the camera stand-in
+                    стенд.ЗадатьВерсию("1.8.4.8");
+                    стенд.ПоискOnvif = new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, камераOnvif.DiscoveryPort);
+                    форма.ДиспетчерСерверов.подключить(адрес);
+                    var сервер = Готовый(форма);
+                    сервер.ЧислоIPКамер = 1;
+                    IPКамера камера = null;
+                    Assert.True(ЖдатьПока(() => (камера = сервер.Видеоустройства.OfType<IPКамера>().FirstOrDefault()) != null), "the server has no IP camera");
+                    Assert.IsType<ВидеоКлиент.utils.Editors.FindOnvifКамеруEditor>(
+                        Строка(форма, камера, "Найти камеру Onvif").PropertyDescriptor.GetEditor(typeof(System.Drawing.Design.UITypeEditor)));
+
+                    var найдены = new List<Tuple<string, Uri>>();
+                    using (var канал = new ServerOnvifPacketsInteractionManager(сервер))
+                    {
+                        // on a pool thread, as the finder starts it (LoadDevice)
+                        var поиск = System.Threading.Tasks.Task.Run(() => new Onvif.Imp.OnvifServerInteractionManager(канал, new vi.OnvifCommandsPacketWork(сервер.Версия))
+                            .StartDiscovery(TimeSpan.FromSeconds(2), System.Threading.CancellationToken.None, (имя, uri) => { lock (найдены) найдены.Add(Tuple.Create(имя, uri)); })
+                            .Await());
+                        Assert.True(ЖдатьПока(() => поиск.IsCompleted), "the search did not end");
+                    }
+                    var найдена = Assert.Single(найдены);
+                    Assert.Equal("StandIn", найдена.Item1);
+                    Assert.Equal(new Uri("http://127.0.0.1:" + камераOnvif.Port), найдена.Item2);
+                });
+        }
     }
 }

@@ -259,6 +259,11 @@ namespace VideoServer
                         режимы[i] = (RealtimeFilterChannelMode)данные[5 + i];
                 return;
             }
+            if (команда == Сервер.КомандаOnvif)
+            {
+                сервер.Onvif(this, данные);
+                return;
+            }
             if (Архивный)
                 сервер.Архив.Команда(this, команда, данные);
         }

@@ -6,6 +6,15 @@ namespace ВидеоКлиент.Imp
     public partial class IPКамера
     {
         /// <summary>
+        /// The search for ONVIF cameras on the server's network (its editor opens the finder; the camera chosen there
+        /// gives this one its address, ports, account and streams); shows the camera's ONVIF address.
+        /// </summary>
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Найти камеру Onvif")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.FindOnvifКамеруEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        public string НайтиКамеруOnvif => IP + ":" + PortOnvif;
+
+        /// <summary>
         /// The streams chosen in the ONVIF dialog (null: unchanged, empty: the second stream off),
         /// the number of inputs and relays the server polls, and the camera's ONVIF data (profile,
         /// services) saved to the server.
