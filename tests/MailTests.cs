@@ -214,5 +214,36 @@ namespace Tests
                     Assert.Equal(new Uri("http://127.0.0.1:" + камераOnvif.Port), найдена.Item2);
                 });
         }
+
+        /// <summary>
+        /// The factory QC dialog (ОТКДиалог: nothing in the client opens it, see mail.notes), shown beside the video through
+        /// the client's dialog manager as its side dialogs are: its grid shows the server's values and the cameras'
+        /// shared ones, and its "Вывести камеры" puts the server's cameras into the open view.
+        /// </summary>
+        [Fact]
+        public void TheQcDialogShowsTheServersValuesAndPutsItsCamerasIntoTheView()
+        {
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                форма.ДиспетчерСерверов.подключить(адрес);
+                var сервер = Готовый(форма);
+                // the server's first time zone on (the stand-in starts with none): the camera rows read its work mode
+                var зоны = сервер.Временные_зоны;
+                зоны[0].Включена = true;
+                сервер.установитьВременныеЗоны(зоны);
+                Assert.True(ЖдатьПока(() => сервер.Видеоустройства.All(к => ((Видеовход)к).РежимыРаботы.Length > 0)), "the cameras have no work mode");
+                форма.УправляемаяФорма.Show();
+                var диалог = new ВидеоКлиент.utils.Dialogs.ОТКДиалог(сервер, форма);
+                ((CommonControls.Dialogs.IДиалогManager)форма).показатьДиалогСбоку(диалог, null);
+
+                var строки = Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(Все(диалог).OfType<PropertyGrid>().Single())).ToList();
+                Assert.Equal(стенд.Порт, строки.Single(g => g.Label == "Порт").Value);
+                Assert.Contains(строки, g => g.Label == "Буфер предзаписи");
+                Assert.DoesNotContain(форма.VideoPanelsManager.Cells, c => адрес.Equals(c.Host));
+                Все(диалог).OfType<Button>().Single(b => b.Text == "Вывести камеры").PerformClick();
+                Assert.True(ЖдатьПока(() => форма.VideoPanelsManager.Cells.Any(c => адрес.Equals(c.Host))), "no camera of the server went into the view");
+            });
+        }
     }
 }

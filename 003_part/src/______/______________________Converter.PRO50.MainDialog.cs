@@ -18,9 +18,9 @@ namespace ВидеоКлиент.Логика
     {
         public override System.ComponentModel.PropertyDescriptorCollection GetProperties(System.ComponentModel.ITypeDescriptorContext context, object value, System.Attribute[] attributes)
         {
-            // context must be set and its Instance must be the describer, otherwise the cast or
-            // dereference fails.
-            var сервер = ((ОписательСервераДляОТК)context.Instance).Сервер;
+            // value must be the describer (the grid's object), otherwise the cast or dereference
+            // fails; the root row's context holds no instance under Mono's grid.
+            var сервер = ((ОписательСервераДляОТК)value).Сервер;
             var isPROorHL = сервер.Версия.IsPROorHL;
             var typeDescriptorContext = new TypeDescriptorContext(сервер, (System.ComponentModel.PropertyDescriptor)null, context);
             // Each entry is cast to MyPropertyDescriptor in the loop below, so the server's
