@@ -643,6 +643,13 @@ namespace ВидеоКлиент
 			// has shown a frame or 5 seconds have gone.
 			механизмПлавногоВключения = new МеханизмПлавногоВключения25ксПриОткрытииВида(диспетчерСерверов, decodersManager);
 			секундныйТаймер.Tick += (sender, e) => механизмПлавногоВключения.ОтработалТаймаут(Environment.TickCount);
+			// the statistics tick of the connected servers' cameras (their buffer warnings)
+			секундныйТаймер.Tick += (sender, e) =>
+			{
+				foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
+					foreach (var камера in сервер.Видеоустройства)
+						камера.таймерСтатистики_Tick(секундныйТаймер.Interval);
+			};
 
 			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);

@@ -183,6 +183,37 @@ namespace VideoServer
                 сеанс.Послать(событие);
         }
 
+        /// <summary>A setting the server changes by itself (its version after an update, its buffer size …): kept, and its
+        /// new value sent to every session that reads settings.</summary>
+        public void Задать(string имя, string значение)
+        {
+            Настройки.Задать(имя, значение);
+            Всем(Протокол.Текст(EPacketType.ptEvent, "value " + имя + "=" + значение));
+        }
+
+        /// <summary>The server's clock is put to another time (by hand on the server, a flat BIOS battery): its new time
+        /// to every session that reads settings.</summary>
+        public void ПеревестиЧасы(DateTime время)
+        {
+            УстановитьВремя(Utils.TimeConverter.time2timeIndex(время));
+            Всем(Протокол.Текст(EPacketType.ptEvent, "value time=" + ВремяСейчас));
+        }
+
+        void Всем(byte[] событие)
+        {
+            foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
+                сеанс.Послать(событие);
+        }
+
+        /// <summary>One frame of the camera of this packet type and data size (blank) to the sessions that show its video,
+        /// as a camera sends a large key frame.</summary>
+        public void Кадр(int камера, EPacketType тип, int размер)
+        {
+            var кадр = Протокол.Кадр(тип, камера, 0, ВремяСейчас, 0, new byte[размер]);
+            foreach (var сеанс in Сеансы().Where(s => s.ПоказываетКамеру(камера)))
+                сеанс.Послать(кадр);
+        }
+
         void Отправлять()
         {
             while (работает)

@@ -8,7 +8,7 @@ namespace ВидеоКлиент.Imp
     /// time-zone offset. Sync is on while a server address is set; switching it off erases the
     /// address.
     /// </summary>
-    [TypeConverter(typeof(ExpandableObjectConverter))]
+    [TypeConverter(typeof(utils.Convertors.СложныйОбъектConverter))]
     [Editor(typeof(utils.Editors.NTPSettingsEditor), typeof(System.Drawing.Design.UITypeEditor))]
     public class NTPSettings : ПередатчикКомманды
     {

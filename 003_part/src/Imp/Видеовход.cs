@@ -199,9 +199,15 @@ namespace ВидеоКлиент.Imp
 
         public bool РефрешитьПоСтатистике { set { рефрешитьПоСтатистике = value; } }
 
-        /// <summary>Refreshes the object's view once a second while the statistics are shown.</summary>
+        private ServerSideBuffersOverflowReporter buffersOverflowReporter;
+
+        /// <summary>Warns in the log of frames near the size of the server's buffers; refreshes the
+        /// object's view once a second while the statistics are shown.</summary>
         public void таймерСтатистики_Tick(int ms)
         {
+            TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
+            if (client != null)
+                (buffersOverflowReporter ?? (buffersOverflowReporter = new ServerSideBuffersOverflowReporter(сервер.LogSystem, this))).Check(client.BuffersOverflowWatcher);
             if (!рефрешитьПоСтатистике) return;
             мсСтатистики += ms;
             if (мсСтатистики < 1000) return;

@@ -112,7 +112,7 @@ namespace ВидеоКлиент.Imp
         public IPAddress IP_reg4 { get { return получитьIP("ip4"); } set { изменитьНастройку("ip4", value.ToString()); } }
         public IPAddress Маска { get { return получитьIP("mask"); } set { изменитьНастройку("mask", value.ToString()); } }
         public IPAddress Шлюз { get { return получитьIP("gateway"); } set { изменитьНастройку("gateway", value.ToString()); } }
-        public IPAddress TunnelIP { get { return получитьIP("tunnel_ip"); } }
+        public IPAddress TunnelIP { get { return получитьIP("uplink.ip"); } }
 
         [Description("Номер TCP порта")]
         [Category("Сеть")]
@@ -203,13 +203,29 @@ namespace ВидеоКлиент.Imp
         public DateTime Дата
         {
             get { return Now.Date; }
+            set { установитьЧасы(value.Date + Время); }
         }
 
+        /// <summary>
+        /// The editor gives TimeSpan.Zero when the time was left as it was.
+        /// </summary>
         [Category("Время")]
         [DisplayName("Время на сервере")]
+        [Editor(typeof(utils.Editors.ВремяНаСервереEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public TimeSpan Время
         {
             get { return Now.TimeOfDay; }
+            set { if (value != TimeSpan.Zero) установитьЧасы(Дата + value); }
+        }
+
+        /// <summary>
+        /// Sets the server's clock once the time observer lets the date through (it asks when the
+        /// date differs from this computer's).
+        /// </summary>
+        private void установитьЧасы(DateTime время)
+        {
+            if (serverTimeObserver == null || serverTimeObserver.Check(this, время))
+                Now = время;
         }
 
         /// <summary>

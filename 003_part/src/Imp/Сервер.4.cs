@@ -48,7 +48,9 @@ namespace ВидеоКлиент.Imp
         /// <summary>
         /// The sound file the client plays on the server's alarms ("server.alarmsound").
         /// </summary>
-        [Browsable(false)]
+        [Category("Служебные")]
+        [utils.Convertors.DisplayName("Сигнал тревоги")]
+        [Editor(typeof(utils.Editors.СигналТревогиEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string СигналTревоги
         {
             get { return получитьНастройку("alarmsound", string.Empty).Trim('"'); }
