@@ -82,6 +82,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AServerWithoutCaptureBoardsHasNoAlarmSoundRow()
+        {
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                стенд.Задать("video.totalChannels", "0");
+                var строка = ВИнспекторе(форма, адрес, out var сервер, out var сетка);
+                Assert.Null(строка("Сигнал тревоги"));
+            });
+        }
+
+        [Fact]
         public void TheTimeTypedIntoTheServersClockRowSetsTheServersClock()
         {
             ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
