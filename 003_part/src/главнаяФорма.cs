@@ -165,6 +165,8 @@ namespace ВидеоКлиент
 		private VideoPanelsLogic videoPanelsLogic;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
+		private PTZLogic ptzLogic;
+		private МеханизмУправленияПодчинённойПоворотнойКамерой подчинённаяPTZКамера;
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
 		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
 		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
@@ -657,9 +659,13 @@ namespace ВидеоКлиент
 
 			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
 			// the cell double-clicked.
-			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, null, null, null,
-				VideoPanel_MouseDown, null, VideoPanel_DoubleClick, null,
-				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(), null, null);
+			// The keys and the mouse over a cell steer its PTZ camera (the form holds no cell editing of its own).
+			ptzLogic = new PTZLogic(this, панель => (панель as IVideoPanel)?.ClearZoomRect(), () => VideoPanelsManager.Panels, () => { });
+			подчинённаяPTZКамера = new МеханизмУправленияПодчинённойПоворотнойКамерой(диспетчерСерверов, this);
+			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, VideoPanel_MouseUp, VideoPanel_MouseMove, ptzLogic.VideoPanel_MouseWheel,
+				VideoPanel_MouseDown, ptzLogic.VideoPanel_MouseLeave, VideoPanel_DoubleClick, null,
+				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(),
+				(sender, e) => ptzLogic.главнаяФорма_KeyDown(e, камераВыбраннойЯчейки), (sender, e) => ptzLogic.главнаяФорма_KeyUp(камераВыбраннойЯчейки(), e));
 			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
 			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
@@ -1635,6 +1641,27 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
 			if (cell != null)
 				VideoPanelsManager.SelectedCell = cell;
+		}
+
+		/// <summary>
+		/// A click on a cell: the slave PTZ camera of the cell's camera turns to the point clicked; without one the
+		/// cell's camera is steered by the mouse from then on (a second click, or leaving the panel, ends it).
+		/// </summary>
+		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (e.Button != MouseButtons.Left || cell == null || cell.IsEmpty || !(sender is Control панель))
+				return;
+			var точка = панель.PointToScreen(e.Location);
+			if (!подчинённаяPTZКамера.обработать(new Domination.Drawing.AbsoluteRectangle(точка.X, точка.Y, 0, 0), cell))
+				ptzLogic.перейтиКУправлениюPTZСМыши(камераВыбраннойЯчейки(), cell, Rectangle.Empty);
+		}
+
+		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera.</summary>
+		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
+		{
+			if (ptzLogic.PTZКамераУправляемаяСМыши != null)
+				ptzLogic.timerPTZ_Start(0);
 		}
 
 		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>

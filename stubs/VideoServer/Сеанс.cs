@@ -159,6 +159,10 @@ namespace VideoServer
                     if (int.TryParse(текст.Split(' ')[0], out камера) && (камера & 31) < Сервер.ЧислоКамер)
                         Послать(сервер.ЖивойКадр(камера & 31, DateTime.Now));
                     break;
+                case commandConsts.COMMAND_PTZ:
+                case commandConsts.COMMAND_IPPTZ:
+                    сервер.КомандаPTZ(текст);
+                    break;
             }
         }
 
@@ -257,6 +261,11 @@ namespace VideoServer
                 lock (состояние)
                     for (int i = 0; i < каналов; i++)
                         режимы[i] = (RealtimeFilterChannelMode)данные[5 + i];
+                return;
+            }
+            if (команда == commandConsts.COMMAND_PTZ3)
+            {
+                сервер.ПакетPTZ(данные.Skip(1).ToArray());
                 return;
             }
             if (Архивный)

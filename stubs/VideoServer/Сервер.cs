@@ -11,7 +11,7 @@ using packetParser;
 
 namespace VideoServer
 {
-    public class Сервер
+    public partial class Сервер
     {
         public const int ЧислоКамер = 2;
         public const string Версия = "1.8.0.0";

@@ -1,6 +1,6 @@
 /* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device names, drive types, named mutexes, memory and disk figures, Beep,
  * kernel32 file sizes and cluster sizes, shlwapi PathIsNetworkPath,
- * winmm sndPlaySound, shell32 IsUserAnAdmin) for programs run under Mono:
+ * winmm sndPlaySound, shell32 IsUserAnAdmin, user32 SetCursorPos) for programs run under Mono:
  * exports only the functions the code calls. The services and drives it knows come from winapi.ini (beside this library, or the file
  * named by WINAPI_INI): "service NAME STATE" (stopped/running) and "drive LETTER TARGET" lines.
  * A started service or a removed drive letter holds for the life of the process.
@@ -302,4 +302,23 @@ int PathIsNetworkPath(const char *path) {
 	}
 	fclose(f);
 	return !strcmp(best, "nfs") || !strcmp(best, "nfs4") || !strcmp(best, "cifs") || !strcmp(best, "smb3");
+}
+/* user32 SetCursorPos (003 PTZLogic centres the pointer on the steered cell): the pointer of the X display the
+ * program draws on ($DISPLAY) is moved there, through libX11 (loaded when first asked; no display: fails). */
+int SetCursorPos(int x, int y) {
+	static void *x11, *dpy;
+	static void *(*open_display)(const char *);
+	static unsigned long (*root_window)(void *);
+	static int (*warp)(void *, unsigned long, unsigned long, int, int, unsigned, unsigned, int, int), (*flush)(void *);
+	if (!dpy) {
+		if (!x11 && !(x11 = dlopen("libX11.so.6", RTLD_NOW))) return 0;
+		open_display = dlsym(x11, "XOpenDisplay");
+		root_window = dlsym(x11, "XDefaultRootWindow");
+		warp = dlsym(x11, "XWarpPointer");
+		flush = dlsym(x11, "XFlush");
+		if (!open_display || !root_window || !warp || !flush || !(dpy = open_display(NULL))) return 0;
+	}
+	warp(dpy, 0, root_window(dpy), 0, 0, 0, 0, x, y);
+	flush(dpy);
+	return 1;
 }

@@ -279,7 +279,7 @@ namespace ВидеоКлиент.Imp
         {
             // Quotes are stripped first. The cache holds the stripped form, so a later echo with
             // the same content is recognised.
-            value = value.Replace("\"", "");
+            value = (value ?? string.Empty).Replace("\"", "");
 
             кэшированноеЗначение = value;
 

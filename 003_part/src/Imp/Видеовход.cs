@@ -62,7 +62,7 @@ namespace ВидеоКлиент.Imp
             : base(передатчик, порядковыйНомер)
         {
             this.сервер = сервер;
-            права = new Доступ(this, сервер.Версия);
+            права = new ДоступСУправлением(this, сервер.Версия); // a camera is controlled (PTZ): its "access.ptz"
             decorators = DecoratorsFactory.createDecorators(this);
             ОбъектВПлеере = new ВидеоВПлеере(this);
             сервер.ИзмененыВременныеЗоны += сервер_ИзмененыВременныеЗоны;

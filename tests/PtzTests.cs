@@ -1,0 +1,99 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using ВидеоКлиент.Imp;
+using static Tests.ClientStartTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// PTZ from the client's video cells (003 ВидеоКлиент.UI.PTZLogic and the slave PTZ mechanism, as the main form
+    /// joins them to the video panel): what reaches the video server stand-in, which keeps what the PTZ commands ask.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class PtzTests
+    {
+        static void Raise(Control c, string метод, EventArgs e) =>
+            c.GetType().GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
+
+        /// <summary>Camera 0 with a Pelco-D PTZ, its cell selected; the job gets the panel and the cell's centre on it.</summary>
+        static void СPTZКамерой(Action<VideoServer.Сервер, Сервер, Control, Point> работа) =>
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                форма.ДиспетчерСерверов.подключить(адрес);
+                var сервер = Готовый(форма);
+                Assert.Equal(packetParser.ErrorCodes.Success, ((ВидеоКлиент.IViewManager)форма).добавитьКамеруВВид(адрес, 0));
+                сервер.Видеоустройства[0].PTZ_Протокол = PTZ.ProtocolType.PelcoD;
+                Assert.True(ЖдатьПока(() => сервер.Видеоустройства[0].IsPTZ), "the camera took no PTZ protocol");
+                var ячейка = форма.VideoPanelsManager.Cells.First(c => c.SourceNo == 0);
+                var панель = (Control)форма.VideoPanelsManager.PrimaryVideoPanel;
+                var r = ячейка.GetCellBoundsInScreenCoords(false);
+                var центр = панель.PointToClient(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+                Raise(панель, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
+                Assert.Same(ячейка, форма.VideoPanelsManager.SelectedCell);
+                работа(стенд, сервер, панель, центр);
+            });
+
+        [Fact]
+        public void ANumpadKeyTurnsTheSelectedCellsCameraAndItsReleaseStopsIt()
+        {
+            СPTZКамерой((стенд, сервер, панель, центр) =>
+            {
+                Raise(панель, "OnKeyDown", new KeyEventArgs(Keys.NumPad8));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Тилт == 1, 5000), "no tilt up reached the server");
+                Assert.True(стенд.PTZ(0).СкоростьТилт > 0);
+                Assert.Equal(0, стенд.PTZ(0).Пан);
+                Raise(панель, "OnKeyUp", new KeyEventArgs(Keys.NumPad8));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Тилт == 0, 5000), "the release did not stop the camera");
+                Raise(панель, "OnKeyDown", new KeyEventArgs(Keys.Add));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Зум == 1, 5000), "no zoom in reached the server");
+                Raise(панель, "OnKeyUp", new KeyEventArgs(Keys.Add));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Зум == 0, 5000), "the release did not stop the zoom");
+            });
+        }
+
+        [Fact]
+        public void AClickGivesTheCameraToTheMouseWhoseWheelFocusesAndLeavingStops()
+        {
+            СPTZКамерой((стенд, сервер, панель, центр) =>
+            {
+                Raise(панель, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, центр.X, центр.Y, 120));
+                ЖдатьПока(() => false, 300);
+                Assert.Null(стенд.PTZ(0).ПоследняяКоманда); // not steered by the mouse yet: the wheel does nothing
+                Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
+                Raise(панель, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, центр.X, центр.Y, 120));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Фокус == -1, 5000), "the wheel did not focus near");
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Фокус == 0, 5000), "the focus was not stopped after the wheel");
+                Raise(панель, "OnKeyDown", new KeyEventArgs(Keys.NumPad6));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Пан == 1, 5000), "no pan right reached the server");
+                Raise(панель, "OnMouseLeave", EventArgs.Empty);
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Пан == 0, 5000), "leaving the panel did not stop the camera");
+            });
+        }
+
+        [Fact]
+        public void AClickOnTheMasterCellTurnsItsSlavePtzCamera()
+        {
+            СPTZКамерой((стенд, сервер, панель, центр) =>
+            {
+                Видеовход мастер = сервер.Видеоустройства[0], подчинённая = сервер.Видеоустройства[1];
+                подчинённая.PTZ_Протокол = PTZ.ProtocolType.Panasonic_850;
+                мастер.УправляемаяPTZКамера = подчинённая.Маркер;
+                var точки = мастер.ТочкиСоответствияСPTZКамерой;
+                foreach (var (x, y) in new[] { (0, 0), (4095, 0), (0, 4095), (4095, 4095) })
+                    точки.создатьНовую(new Point(x, y), new ПоложениеПоворотнойКамеры(10 + x / 100.0, 20 + y / 200.0, 0));
+                точки.сохранитьТочки();
+                мастер.ИспользоватьУправляемуюPTZКамеру = true;
+                Assert.True(ЖдатьПока(() => подчинённая.IsPTZ && мастер.ИспользоватьУправляемуюPTZКамеру), "the slave PTZ settings were not taken");
+                Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 1, 5000), "the slave camera got no move");
+                Assert.NotEmpty(стенд.PTZ(1).КомандыПакета);
+                Assert.Equal(0, стенд.PTZ(0).ПакетовКоманд);
+                Assert.Null(стенд.PTZ(0).ПоследняяКоманда); // the click went to the slave, the master is not steered
+            });
+        }
+    }
+}
