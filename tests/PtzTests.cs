@@ -19,10 +19,11 @@ namespace Tests
         static void Raise(Control c, string метод, EventArgs e) =>
             c.GetType().GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
 
-        /// <summary>Camera 0 with a Pelco-D PTZ, its cell selected; the job gets the panel and the cell's centre on it.</summary>
-        static void СPTZКамерой(Action<VideoServer.Сервер, Сервер, Control, Point> работа) =>
+        /// <summary>Camera 0 with a Pelco-D PTZ, its cell selected; the job gets the panel, the cell's centre on it and its width.</summary>
+        static void СPTZКамерой(Action<VideoServer.Сервер, Сервер, Control, Point, int> работа) =>
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
+                форма.УправляемаяФорма.Show();
                 форма.ДиспетчерСерверов.подключить(адрес);
                 var сервер = Готовый(форма);
                 Assert.Equal(packetParser.ErrorCodes.Success, ((ВидеоКлиент.IViewManager)форма).добавитьКамеруВВид(адрес, 0));
@@ -30,17 +31,19 @@ namespace Tests
                 Assert.True(ЖдатьПока(() => сервер.Видеоустройства[0].IsPTZ), "the camera took no PTZ protocol");
                 var ячейка = форма.VideoPanelsManager.Cells.First(c => c.SourceNo == 0);
                 var панель = (Control)форма.VideoPanelsManager.PrimaryVideoPanel;
+                форма.УправляемаяФорма.Width -= 10; // the panel lays its cells out when it is resized (not when its window is first shown)
+                Assert.True(ЖдатьПока(() => ячейка.GetCellBoundsInScreenCoords(false).Width > 0), "the cell was not laid out");
                 var r = ячейка.GetCellBoundsInScreenCoords(false);
                 var центр = панель.PointToClient(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
                 Raise(панель, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
                 Assert.Same(ячейка, форма.VideoPanelsManager.SelectedCell);
-                работа(стенд, сервер, панель, центр);
+                работа(стенд, сервер, панель, центр, r.Width);
             });
 
         [Fact]
         public void ANumpadKeyTurnsTheSelectedCellsCameraAndItsReleaseStopsIt()
         {
-            СPTZКамерой((стенд, сервер, панель, центр) =>
+            СPTZКамерой((стенд, сервер, панель, центр, ширина) =>
             {
                 Raise(панель, "OnKeyDown", new KeyEventArgs(Keys.NumPad8));
                 Assert.True(ЖдатьПока(() => стенд.PTZ(0).Тилт == 1, 5000), "no tilt up reached the server");
@@ -56,19 +59,21 @@ namespace Tests
         }
 
         [Fact]
-        public void AClickGivesTheCameraToTheMouseWhoseWheelFocusesAndLeavingStops()
+        public void AClickGivesTheCameraToTheMouseWhichTurnsItsWheelFocusesAndLeavingStops()
         {
-            СPTZКамерой((стенд, сервер, панель, центр) =>
+            СPTZКамерой((стенд, сервер, панель, центр, ширина) =>
             {
                 Raise(панель, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, центр.X, центр.Y, 120));
                 ЖдатьПока(() => false, 300);
                 Assert.Null(стенд.PTZ(0).ПоследняяКоманда); // not steered by the mouse yet: the wheel does nothing
                 Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
+                Assert.Equal(панель.PointToScreen(центр), Control.MousePosition); // the pointer is put on the cell's centre
                 Raise(панель, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, центр.X, центр.Y, 120));
                 Assert.True(ЖдатьПока(() => стенд.PTZ(0).Фокус == -1, 5000), "the wheel did not focus near");
                 Assert.True(ЖдатьПока(() => стенд.PTZ(0).Фокус == 0, 5000), "the focus was not stopped after the wheel");
-                Raise(панель, "OnKeyDown", new KeyEventArgs(Keys.NumPad6));
-                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Пан == 1, 5000), "no pan right reached the server");
+                Cursor.Position = панель.PointToScreen(new Point(центр.X + ширина / 4, центр.Y)); // right of the centre, in the cell
+                Raise(панель, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, центр.X + ширина / 4, центр.Y, 0));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Пан == 1, 5000), "the mouse right of the centre did not pan right");
                 Raise(панель, "OnMouseLeave", EventArgs.Empty);
                 Assert.True(ЖдатьПока(() => стенд.PTZ(0).Пан == 0, 5000), "leaving the panel did not stop the camera");
             });
@@ -77,7 +82,7 @@ namespace Tests
         [Fact]
         public void AClickOnTheMasterCellTurnsItsSlavePtzCamera()
         {
-            СPTZКамерой((стенд, сервер, панель, центр) =>
+            СPTZКамерой((стенд, сервер, панель, центр, ширина) =>
             {
                 Видеовход мастер = сервер.Видеоустройства[0], подчинённая = сервер.Видеоустройства[1];
                 подчинённая.PTZ_Протокол = PTZ.ProtocolType.Panasonic_850;
