@@ -159,6 +159,10 @@ namespace VideoServer
                     if (int.TryParse(текст.Split(' ')[0], out камера) && (камера & 31) < Сервер.ЧислоКамер)
                         Послать(сервер.ЖивойКадр(камера & 31, DateTime.Now));
                     break;
+                case commandConsts.COMMAND_PTZ:
+                case commandConsts.COMMAND_IPPTZ:
+                    сервер.КомандаPTZ(текст);
+                    break;
             }
         }
 
@@ -267,6 +271,11 @@ namespace VideoServer
             if (команда == Сервер.КомандаOnvif)
             {
                 сервер.Onvif(this, данные);
+                return;
+            }
+            if (команда == commandConsts.COMMAND_PTZ3)
+            {
+                сервер.ПакетPTZ(данные.Skip(1).ToArray());
                 return;
             }
             if (Архивный)
