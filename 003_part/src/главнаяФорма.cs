@@ -175,6 +175,7 @@ namespace ВидеоКлиент
 		protected AutoSearchServersLogic autoSearchServersLogic;
 		protected GUILogic guiLogic;
 		protected readonly Таймер секундныйТаймер = new Таймер(1000, true);
+		private IVideoWatchdog videoWatchdog;
 		protected МеханизмПереключенияВидовПоТаймеру механизмПереключенияВидовПоТаймеру;
 		protected ДиспетчерОткрытияВидовПоТревоге диспетчерОткрытияВидовПоТревоге;
 		protected ToolBarButton кнопкаПереключенияВидовПоТаймеру;
@@ -643,6 +644,9 @@ namespace ВидеоКлиент
 			// has shown a frame or 5 seconds have gone.
 			механизмПлавногоВключения = new МеханизмПлавногоВключения25ксПриОткрытииВида(диспетчерСерверов, decodersManager);
 			секундныйТаймер.Tick += (sender, e) => механизмПлавногоВключения.ОтработалТаймаут(Environment.TickCount);
+			// A camera on the panels whose stream stopped is subscribed again.
+			videoWatchdog = new VideoWatchdog(this);
+			секундныйТаймер.Tick += (sender, e) => ПереподписатьсяЕслиЗависли(секундныйТаймер.Interval);
 
 			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
@@ -1006,8 +1010,10 @@ namespace ВидеоКлиент
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
 			}
+			else if (сервер.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
+				клиент.Subscribe();
 			else
-				сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
+				камера.подключиться(); // a live camera's stream: its video client subscribes once it has logged in
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
@@ -1473,6 +1479,17 @@ namespace ВидеоКлиент
 			var провайдер = планы.GetPlanDataProvider(диспетчерСерверов, this, логикаЛокПолитики.Политика);
 			await провайдер.StartPlansActivity();
 			провайдер.Dispose();
+		}
+
+		/// <summary>Each camera on the panels whose stream has sent nothing for longer than its client allows goes to the watchdog.</summary>
+		private void ПереподписатьсяЕслиЗависли(int прошлоМс)
+		{
+			foreach (var камера in VideoPanelsManager.Cells.Select(c => c.Tag).OfType<Видеовход>().Distinct())
+			{
+				var client = камера.Сервер.найтиВидеоКлиента(камера.ПорядковыйНомер);
+				if (client != null && client.Зависли(прошлоМс))
+					videoWatchdog.OnFreeze(камера, client);
+			}
 		}
 
 		/// <summary>A snapshot of the selected cell into the snapshots folder of the profile.</summary>

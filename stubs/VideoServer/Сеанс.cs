@@ -42,6 +42,7 @@ namespace VideoServer
         // protocol 1: the real-time filter, one mode a channel
         readonly RealtimeFilterChannelMode[] режимы = new RealtimeFilterChannelMode[128];
         readonly DateTime[] следующийКадр = new DateTime[Сервер.ЧислоКамер];
+        readonly bool[] заморожены = new bool[Сервер.ЧислоКамер];
         DateTime следующийЗвук;
         long отсчётЗвука;
 
@@ -157,7 +158,7 @@ namespace VideoServer
                 case commandConsts.COMMAND_GETIMAGE:
                     int камера;
                     if (int.TryParse(текст.Split(' ')[0], out камера) && (камера & 31) < Сервер.ЧислоКамер)
-                        Послать(сервер.ЖивойКадр(камера & 31, DateTime.Now));
+                        Послать(сервер.Снимок(камера & 31, DateTime.Now));
                     break;
             }
         }
@@ -298,7 +299,7 @@ namespace VideoServer
             for (int камера = 0; камера < Сервер.ЧислоКамер; камера++)
             {
                 int интервал = ИнтервалВидео(камера);
-                if (интервал <= 0 || сейчас < следующийКадр[камера])
+                if (интервал <= 0 || сейчас < следующийКадр[камера] || заморожены[камера])
                     continue;
                 следующийКадр[камера] = сейчас.AddMilliseconds(интервал);
                 Послать(сервер.ЖивойКадр(камера, сейчас));
@@ -313,6 +314,8 @@ namespace VideoServer
                 отсчётЗвука += отсчётов;
             }
         }
+
+        internal void Заморозить(int камера) => заморожены[камера] = true;
 
         /// <summary>0: no video of this camera; else the interval between its frames, in ms.</summary>
         int ИнтервалВидео(int камера)

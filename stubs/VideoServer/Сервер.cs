@@ -215,6 +215,24 @@ namespace VideoServer
                 Картинка.Кадр(камера, номер, время, false));
         }
 
+        /// <summary>The answer to "get image N" (a single frame, as the client's snapshot asks for it): the camera's
+        /// current frame as a plain JPEG in a pkTIMG (ptJpeg) packet.</summary>
+        internal byte[] Снимок(int камера, DateTime сейчас)
+        {
+            uint номер = НомерЖивогоКадра(сейчас);
+            var время = Сейчас;
+            return Протокол.Кадр(EPacketType.pkTIMG, камера, номер, Utils.TimeConverter.time2timeIndex(время), время.Millisecond,
+                Картинка.Кадр(камера, номер, время, false));
+        }
+
+        /// <summary>Test switch: the camera's stream stops on the connections open now (a frozen camera); a connection
+        /// made later (the client's resubscription) gets it again.</summary>
+        public void ЗаморозитьКамеру(int камера)
+        {
+            foreach (var сеанс in Сеансы())
+                сеанс.Заморозить(камера);
+        }
+
         /// <summary>LAN discovery: to "servers" (a command packet, sent to the broadcast address) the answer
         /// host="…" inn="…" port=… title="…", sent to the broadcast address as well, where the asking client listens.</summary>
         void ОтвечатьНаПоиск()

@@ -726,7 +726,7 @@ namespace ВидеоКлиент.Imp
         {
             TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
             if (client != null)
-                client.Subscribe();
+                client.Server.SendCommand(packetParser.CommandAndNotifyCode.GetImage, порядковыйНомер.ToString());
         }
 
         #endregion

@@ -441,7 +441,8 @@ namespace ВидеоКлиент.Imp
         /// </summary>
         public void подписатьсяНаВидеоПоток(IВидеовход камера)
         {
-            подписатьсяНаВидеоПоток(камера.ПорядковыйНомер, камера.Скорость_просмотра, -1, true, false, false, камера.ПолучатьКадрыПоЗапросу);
+            // a camera whose frames come on request only gets no stream (no viewing speed): its frames answer "get image"
+            подписатьсяНаВидеоПоток(камера.ПорядковыйНомер, камера.ПолучатьКадрыПоЗапросу ? -1 : камера.Скорость_просмотра, -1, true, false, false, камера.ПолучатьКадрыПоЗапросу);
         }
 
         public void отписатьсяСВидеопотока(IВидеовход камера, bool reconnect)

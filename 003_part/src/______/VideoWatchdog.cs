@@ -32,7 +32,8 @@ namespace ВидеоКлиент.Логика
 
         public void OnFreeze(Видеовход cam, Clients.TVideoClient videoClient)
         {
-            var message = $"Повисла камера {this} на сервере {cam.Сервер}. Переподписка.";
+            var message = $"Повисла камера {cam} на сервере {cam.Сервер}. Переподписка.";
+            logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.Предупреждение));
 
             // The output buffer is freed before unsubscribing, so stale frames are not shown after
             // the new subscription starts.
