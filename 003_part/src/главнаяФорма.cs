@@ -1481,10 +1481,10 @@ namespace ВидеоКлиент
 			провайдер.Dispose();
 		}
 
-		/// <summary>Each camera on the panels whose stream has sent nothing for longer than its client allows goes to the watchdog.</summary>
+		/// <summary>Each camera on the panels of a ready server whose stream has sent nothing for longer than its client allows goes to the watchdog.</summary>
 		private void ПереподписатьсяЕслиЗависли(int прошлоМс)
 		{
-			foreach (var камера in VideoPanelsManager.Cells.Select(c => c.Tag).OfType<Видеовход>().Distinct())
+			foreach (var камера in VideoPanelsManager.Cells.Select(c => c.Tag).OfType<Видеовход>().Distinct().Where(к => к.Сервер.Готов))
 			{
 				var client = камера.Сервер.найтиВидеоКлиента(камера.ПорядковыйНомер);
 				if (client != null && client.Зависли(прошлоМс))
