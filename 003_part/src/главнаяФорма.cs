@@ -177,6 +177,7 @@ namespace ВидеоКлиент
 		protected AutoSearchServersLogic autoSearchServersLogic;
 		protected GUILogic guiLogic;
 		protected readonly Таймер секундныйТаймер = new Таймер(1000, true);
+		private IVideoWatchdog videoWatchdog;
 		protected МеханизмПереключенияВидовПоТаймеру механизмПереключенияВидовПоТаймеру;
 		protected ДиспетчерОткрытияВидовПоТревоге диспетчерОткрытияВидовПоТревоге;
 		protected ToolBarButton кнопкаПереключенияВидовПоТаймеру;
@@ -653,6 +654,9 @@ namespace ВидеоКлиент
 					foreach (var камера in сервер.Видеоустройства)
 						камера.таймерСтатистики_Tick(секундныйТаймер.Interval);
 			};
+			// A camera on the panels whose stream stopped is subscribed again.
+			videoWatchdog = new VideoWatchdog(this);
+			секундныйТаймер.Tick += (sender, e) => ПереподписатьсяЕслиЗависли(секундныйТаймер.Interval);
 
 			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
@@ -1020,8 +1024,10 @@ namespace ВидеоКлиент
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
 			}
+			else if (сервер.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
+				клиент.Subscribe();
 			else
-				сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
+				камера.подключиться(); // a live camera's stream: its video client subscribes once it has logged in
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
@@ -1490,6 +1496,17 @@ namespace ВидеоКлиент
 			var провайдер = планы.GetPlanDataProvider(диспетчерСерверов, this, логикаЛокПолитики.Политика);
 			await провайдер.StartPlansActivity();
 			провайдер.Dispose();
+		}
+
+		/// <summary>Each camera on the panels of a ready server whose stream has sent nothing for longer than its client allows goes to the watchdog.</summary>
+		private void ПереподписатьсяЕслиЗависли(int прошлоМс)
+		{
+			foreach (var камера in VideoPanelsManager.Cells.Select(c => c.Tag).OfType<Видеовход>().Distinct().Where(к => к.Сервер.Готов))
+			{
+				var client = камера.Сервер.найтиВидеоКлиента(камера.ПорядковыйНомер);
+				if (client != null && client.Зависли(прошлоМс))
+					videoWatchdog.OnFreeze(камера, client);
+			}
 		}
 
 		/// <summary>A snapshot of the selected cell into the snapshots folder of the profile.</summary>
