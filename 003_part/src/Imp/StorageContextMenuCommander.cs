@@ -6,7 +6,7 @@ using Domination.Net;
 namespace ВидеоКлиент.Imp
 {
     /// <summary>
-    /// Passes the storage delete command to the main form.
+    /// Passes the storage delete command to the main form; the index rebuild opens its dialog beside the video.
     /// </summary>
     public class StorageContextMenuCommander
     {
@@ -20,6 +20,14 @@ namespace ВидеоКлиент.Imp
         internal void Удалить(Хранилище хранилище)
         {
             главнаяФорма.Хранилище_Удалить(хранилище);
+        }
+
+        internal void ПостроитьОписание(Хранилище хранилище)
+        {
+            if (хранилище is Винт)
+                ПостроитьОписаниеВинтаДиалог.Вызвать(хранилище, главнаяФорма, главнаяФорма);
+            else
+                ПостроитьОписаниеХранилищаДиалог.Вызвать(хранилище, главнаяФорма, главнаяФорма);
         }
     }
 }

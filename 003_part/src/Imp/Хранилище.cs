@@ -647,7 +647,7 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>
-        /// Takes the storage out of the client (the main form's Хранилище_Удалить).
+        /// Takes the storage out of the client (the main form's Хранилище_Удалить), rebuilds its index.
         /// </summary>
         public StorageContextMenuCommander ContextMenuCommander { get; set; }
 
@@ -655,7 +655,10 @@ namespace ВидеоКлиент.Imp
         {
             var результат = new List<КоммандаКонтекстногоМеню>();
             if (ContextMenuCommander != null)
+            {
                 результат.Add(new КоммандаКонтекстногоМеню("Отключить хранилище", (sender, e) => ContextMenuCommander.Удалить(this)));
+                результат.Add(new КоммандаКонтекстногоМеню("Построить описание", (sender, e) => ContextMenuCommander.ПостроитьОписание(this)));
+            }
             return результат;
         }
 

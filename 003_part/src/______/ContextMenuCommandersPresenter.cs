@@ -8,7 +8,7 @@ namespace ВидеоКлиент.Логика
 {
     /// <summary>
     /// Gives each object that appears in the tree the commands of its context menu (servers,
-    /// unconnected servers, cameras, sounds, journals): the objects build their menus from them.
+    /// unconnected servers, cameras, sounds, journals, storages): the objects build their menus from them.
     /// </summary>
     public class ContextMenuCommandersPresenter : IPresenter
     {
@@ -23,6 +23,7 @@ namespace ВидеоКлиент.Логика
         private VideoContextMenuCommander видео;
         private SoundContextMenuCommander звук;
         private JournalContextMenuCommander журнал;
+        private StorageContextMenuCommander хранилище;
 
         /// <param name="диспетчерСерверов">the dispatcher, made after the presenters</param>
         public ContextMenuCommandersPresenter(главнаяФорма форма, Func<ДиспетчерСерверов> диспетчерСерверов, Func<TProject> проект,
@@ -46,6 +47,7 @@ namespace ВидеоКлиент.Логика
             видео = new VideoContextMenuCommander(форма, переименовать);
             звук = new SoundContextMenuCommander(форма, переименовать);
             журнал = new JournalContextMenuCommander(форма);
+            хранилище = new StorageContextMenuCommander(форма);
         }
 
         public void создатьОтображение(IОбъектВДереве объект)
@@ -72,6 +74,8 @@ namespace ВидеоКлиент.Логика
                 аудио.ContextMenuCommander = звук;
             else if (объект is IЖурнал ж && ж.ContextMenuCommander == null)
                 ж.ContextMenuCommander = журнал;
+            else if (объект is Хранилище х && х.ContextMenuCommander == null)
+                х.ContextMenuCommander = хранилище;
         }
 
         public void ИзменениеСвойствОбъекта(IОбъектВДереве sender, string свойство)

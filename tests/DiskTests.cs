@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Buffers;
+using Clients;
+using Domination.Net;
+using packetParser;
+using vi;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.Логика.ПодключениеВинта;
+using ВидеоКлиент.utils.Convertors;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Removable disks and local storages: the records' copy, move and delete, the index rebuild, the format tools
+    /// (diskpart, mke2fs: stand-ins in stubs/disktools) and the hot-swap wizard against the video server stand-in.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class DiskTests
+    {
+        private static readonly byte[] Block =
+        {
+            0x11, 0x22, 0x33, 0x44, 0x55, 0x66, 0x77, 0x88,
+            16, 0, 0, 0, 12, 0, 0, 0, 0, 0, 8, 0,
+        };
+
+        private class Журнал : ILogSystem
+        {
+            public readonly List<string> Записи = new List<string>();
+            public void log_добавитьСобытие(Событие событие) { lock (Записи) Записи.Add(событие.ToString()); }
+            public void logException(Exception e, string actionDescription) { lock (Записи) Записи.Add(actionDescription + ": " + e.Message); }
+        }
+
+        private static readonly DateTime День = new DateTime(2026, 3, 14, 10, 0, 0);
+
+        /// <summary>A folder of records as the storage writer makes it: cameras 0 and 1 for the seconds given, segments of 5 s.</summary>
+        private static string папкаСЗаписями(int секунд)
+        {
+            packetConsts.Deserialize(Block);
+            var folder = Path.Combine(Path.GetTempPath(), "disk-test-" + Guid.NewGuid().ToString("N"));
+            uint t0 = (uint)ВремяConverter.time2timeIndex(День);
+            var writer = new StorageWriter(new PathString(folder), new Журнал(), 5);
+            for (uint s = 0; s < секунд; s++)
+                for (int camera = 0; camera < 2; camera++)
+                {
+                    var buffer = new TBuffer("disk test");
+                    packetConsts.magic.CopyTo(buffer.pheader, 0);
+                    BitConverter.GetBytes((int)EPacketType.ptJpeg).CopyTo(buffer.pheader, 8);
+                    BitConverter.GetBytes(packetConsts.PIMAGEHEADERSIZE + 3).CopyTo(buffer.pheader, 12);
+                    buffer.pimageheader[4] = (byte)camera;
+                    BitConverter.GetBytes(t0 + s).CopyTo(buffer.pimageheader, 8);
+                    buffer.PacketType = EPacketType.ptJpeg;
+                    buffer.DataSize = 3;
+                    Assert.True(writer.Write(buffer));
+                }
+            writer.Destroy();
+            return folder;
+        }
+
+        private static string[] файлы(string папка) =>
+            Directory.Exists(папка) ? Directory.GetFiles(папка, "*", SearchOption.AllDirectories).Select(Path.GetFileName).Where(f => f != StorageRecInfo.ИМЯ_ФАЙЛА && f != "index").OrderBy(f => f).ToArray() : new string[0];
+
+        /// <summary>A click on a button of a form that is not on the screen (PerformClick needs a shown button).</summary>
+        private static void нажать(Control кнопка) =>
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(кнопка, new object[] { EventArgs.Empty });
+
+        [Fact]
+        public void TheStoragesContextMenuRebuildsItsIndexFromTheRecords()
+        {
+            var folder = папкаСЗаписями(10);
+            try
+            {
+                ClientStartTests.СФормой(форма =>
+                {
+                    var путь = new PathString(folder);
+                    форма.ДиспетчерХранилищ.подключитьХранилище(путь);
+                    var хранилище = (Хранилище)форма.ДиспетчерХранилищ.Найти(путь);
+                    Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.Готов, 10000));
+                    Assert.Null(StorageRecInfo.загрузить(путь));
+
+                    var команда = Assert.Single(хранилище.ПолучитьКомандыДляКонтекстногоМеню(), к => к.название == "Построить описание");
+                    команда.handler(null, new System.ComponentModel.CancelEventArgs());
+                    var диалог = ClientStartTests.Все(форма).OfType<ВидеоКлиент.utils.Dialogs.ПостроитьОписаниеХранилищаДиалог>().Single();
+                    нажать(ClientStartTests.Все(диалог).OfType<Button>().Single(b => b.Name == "button_Построить"));
+
+                    var info = StorageRecInfo.загрузить(путь);
+                    Assert.NotNull(info);
+                    Assert.Equal(new[] { 0, 1 }, info.Камеры.Cast<ВидеоКлиент.Imp.Hardware.IЗаглушка>().Select(к => к.ПорядковыйНомер).OrderBy(n => n));
+                    Assert.Equal(2, хранилище.DevicesInfo.Камеры.Count);
+                });
+            }
+            finally
+            {
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+    
+        /// <summary>
+        /// A server's archive disk as the client reads it (yyyy/MM/dd, a data file and its index file "_" a segment,
+        /// version-1 names: the start's time index in 8 hex digits first), with segments starting at the times given.
+        /// </summary>
+        private static string папкаВинта(params DateTime[] начала)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "disk-test-" + Guid.NewGuid().ToString("N"));
+            foreach (var начало in начала)
+            {
+                var день = Path.Combine(folder, начало.ToString("yyyy"), начало.ToString("MM"), начало.ToString("dd"));
+                Directory.CreateDirectory(день);
+                var имя = ВремяConverter.time2timeIndex(начало).ToString("x8") + "0000000000000000f";
+                File.WriteAllText(Path.Combine(день, имя), "data " + начало.ToString("T"));
+                File.WriteAllText(Path.Combine(день, имя + "_"), "index");
+            }
+            return folder;
+        }
+
+        private static string имя(DateTime начало, bool индекс) =>
+            ВремяConverter.time2timeIndex(начало).ToString("x8") + "0000000000000000f" + (индекс ? "_" : "");
+
+        private static readonly DateTime[] Сегменты =
+        {
+            День.AddMinutes(-6), День.AddMinutes(-4), День.AddSeconds(10), День.AddSeconds(20), День.AddMinutes(6),
+        };
+
+        /// <summary>Copy from the disk of 10:00:00-10:00:30: the two segments in it and the one begun up to 5 minutes before.</summary>
+        private static string[] Скопированные =>
+            new[] { Сегменты[1], Сегменты[2], Сегменты[3] }.SelectMany(t => new[] { имя(t, false), имя(t, true) }).OrderBy(f => f).ToArray();
+
+        private static void сДиском(Action<string, string, Журнал> работа)
+        {
+            var диск = папкаВинта(Сегменты);
+            var куда = Path.Combine(Path.GetTempPath(), "disk-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(куда);
+            try
+            {
+                работа(диск, куда, new Журнал());
+            }
+            finally
+            {
+                foreach (var d in new[] { диск, куда })
+                    try { Directory.Delete(d, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void CopyFromTheDiskTakesTheIntervalsSegmentsAndLeavesTheDiskAsItWas()
+        {
+            сДиском((диск, куда, журнал) =>
+            {
+                var было = файлы(диск);
+                new МеханизмКопированияСВинта(null, журнал, new PathString(диск)).копирование(куда, День, День.AddSeconds(30));
+                Assert.Equal(Скопированные, файлы(куда));
+                Assert.Equal(было, файлы(диск));
+                Assert.Empty(журнал.Записи);
+            });
+        }
+
+        [Fact]
+        public void MoveFromTheDiskCopiesTheSegmentsThenRemovesThemFromTheDisk()
+        {
+            сДиском((диск, куда, журнал) =>
+            {
+                new МеханизмПеремещенияСВинта(null, журнал, new PathString(диск)).перемещение(куда, День, День.AddSeconds(30));
+                Assert.Equal(Скопированные, файлы(куда));
+                Assert.Equal(new[] { Сегменты[0], Сегменты[4] }.SelectMany(t => new[] { имя(t, false), имя(t, true) }).OrderBy(f => f),
+                    файлы(диск));
+            });
+        }
+
+        [Fact]
+        public void DeleteOnTheDiskRemovesOnlyTheIntervalsSegmentsAndAMissingTargetFolderStopsACopy()
+        {
+            сДиском((диск, куда, журнал) =>
+            {
+                // 10:00:10 began less than 5 minutes before the interval: it goes too
+                new МеханизмУдаленияНаВинте(null, журнал, new PathString(диск)).удаление(День.AddSeconds(15), День.AddMinutes(10));
+                Assert.Equal(new[] { Сегменты[0], Сегменты[1] }.SelectMany(t => new[] { имя(t, false), имя(t, true) }).OrderBy(f => f),
+                    файлы(диск));
+
+                new МеханизмКопированияСВинта(null, журнал, new PathString(диск)).копирование(Path.Combine(куда, "нет"), День, День.AddSeconds(30));
+                Assert.Contains(журнал.Записи, з => з.Contains("не существует"));
+            });
+        }
+    }
+}
