@@ -185,5 +185,55 @@ namespace Tests
                 Assert.Contains(журнал.Записи, з => з.Contains("не существует"));
             });
         }
+    
+        /// <summary>stubs/disktools of the checkout the tests run from.</summary>
+        private static string Инструменты()
+        {
+            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "stubs", "disktools")))
+                    return Path.Combine(d.FullName, "stubs", "disktools");
+            throw new DirectoryNotFoundException("stubs/disktools");
+        }
+
+        [Fact]
+        public void TheFormatToolsRunWithTheScriptAndDriveTheClientBuildsAndReportTheirEnd()
+        {
+            // diskpart is found on the PATH, mke2fs beside the client's library (as DiskFormat looks for it)
+            var инструменты = Инструменты();
+            var путь = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", инструменты + Path.PathSeparator + путь);
+            var mke2fs = Path.Combine(Path.GetDirectoryName(typeof(DiskFormat).Assembly.Location), "mke2fs.exe");
+            File.Copy(Path.Combine(инструменты, "mke2fs.exe"), mke2fs, true);
+            System.Diagnostics.Process.Start("chmod", "+x \"" + mke2fs + "\"").WaitForExit();
+            var консоль = new Консоль();
+            консоль.CreateControl();
+            try
+            {
+                var diskPart = new DiskPart(консоль);
+                bool создан = false;
+                diskPart.EndProcess += (s, e) => создан = true;
+                diskPart.createPartition(3);
+                Assert.True(ClientStartTests.ЖдатьПока(() => создан, 10000), консоль.Text);
+                Assert.True(diskPart.РазделСоздан);
+                Assert.Contains("Disk 3 is now the selected disk.", консоль.Text);
+                Assert.Contains("succeeded in cleaning disk 3", консоль.Text);
+                Assert.Contains("creating partition 1 on disk 3", консоль.Text);
+                Assert.Contains("Создание раздела закончено.", консоль.Text);
+
+                var diskFormat = new DiskFormat(консоль);
+                bool отформатирован = false;
+                diskFormat.EndFormat += (s, e) => отформатирован = true;
+                diskFormat.FormatExt2('E');
+                Assert.True(ClientStartTests.ЖдатьПока(() => отформатирован, 10000), консоль.Text);
+                Assert.Equal('E', diskFormat.Disk);
+                Assert.Contains("Creating filesystem on E" + Path.VolumeSeparatorChar, консоль.Text);
+                Assert.Contains("Форматирование закончено.", консоль.Text);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", путь);
+                консоль.Dispose();
+            }
+        }
     }
 }
