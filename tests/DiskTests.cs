@@ -8,6 +8,7 @@ using Clients;
 using Domination.Net;
 using packetParser;
 using vi;
+using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.Логика.ПодключениеВинта;
@@ -234,6 +235,56 @@ namespace Tests
                 Environment.SetEnvironmentVariable("PATH", путь);
                 консоль.Dispose();
             }
+        }
+    
+        [Fact]
+        public void TheHotSwapWizardOfTheDiskListSwitchesTheServersDiskOffAndShowsItsBay()
+        {
+            ClientStartTests.СКлиентом("secret", (форма, адрес) =>
+            {
+                var сервер = ClientStartTests.Готовый(форма);
+                // the server's disk list (its "Список носителей" row), then its details
+                сервер.ПоказатьДиалогНосителей();
+                var список = ClientStartTests.Все(форма).OfType<ВидеоКлиент.utils.Dialogs.ВинтыРасширенныйViewer>().Single();
+                нажать(ClientStartTests.Все(список).OfType<Button>().Single(b => b.Name == "button_Advanced"));
+                ВидеоКлиент.utils.Dialogs.РасширеннаяИнфаОВинтахДиалог подробно = null;
+                Assert.True(ClientStartTests.ЖдатьПока(() => (подробно = ClientStartTests.Все(форма).OfType<ВидеоКлиент.utils.Dialogs.РасширеннаяИнфаОВинтахДиалог>().FirstOrDefault()) != null, 10000));
+                var винты = ClientStartTests.Все(подробно).OfType<ListView>().Single();
+                Assert.Equal(3, винты.Items.Count);
+                винты.CreateControl();
+                Assert.NotEqual(IntPtr.Zero, винты.Handle);
+
+                // the system disk (numbered -1) cannot be placed in a bay: no wizard
+                винты.Items[0].Selected = true;
+                винты.ContextMenu.MenuItems[0].PerformClick();
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is WizardForm);
+
+                // the first archive disk: start, "switch off" (the server is told, then asked until the disk is off)
+                винты.Items[0].Selected = false;
+                винты.Items[1].Selected = true;
+                var кадры = new List<string>();
+                int шаг = 0;
+                var таймер = new Timer { Interval = 100 };
+                таймер.Tick += (s, e) =>
+                {
+                    var мастер = Application.OpenForms.OfType<WizardForm>().FirstOrDefault();
+                    var далее = мастер == null ? null : ClientStartTests.Все(мастер).OfType<Button>().FirstOrDefault(b => b.Visible && b.Enabled && b.Text == "Далее");
+                    if (далее == null)
+                        return;
+                    кадры.Add(ClientStartTests.Все(мастер).OfType<Label>().First(l => l.Font.Bold).Text);
+                    if (шаг++ < 2)
+                        далее.PerformClick();
+                    else
+                        мастер.Close();
+                };
+                таймер.Start();
+                винты.ContextMenu.MenuItems[0].PerformClick();
+                таймер.Dispose();
+
+                Assert.Equal(new[] { "", "Отключение диска.", "Жесткий диск отключен." }, кадры);
+                Assert.Equal(0, сервер.DiskInfo.Single(d => d.Index == 0).Enabled);
+                Assert.Equal(1, сервер.DiskInfo.Single(d => d.Index == 1).Enabled);
+            });
         }
     }
 }

@@ -72,6 +72,7 @@ namespace VideoServer
             Задать("security.user.[0].login", "\"" + пользователь + "\"");
             Задать("security.user.[0].enabled", "1");
             Задать("security.user.[0].accesslevel", "101");
+            Диски.Задать(this);
         }
 
         public void Задать(string имя, string значение)

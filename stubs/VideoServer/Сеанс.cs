@@ -251,6 +251,11 @@ namespace VideoServer
                 Послать(Протокол.Пакет(EPacketType.ptClientList, сервер.СписокКлиентов()));
                 return;
             }
+            if (команда == commandConsts.COMMAND_GET_DISKINFO)
+            {
+                Послать(Протокол.Пакет(EPacketType.ptDiskInfo, Диски.Описание(сервер.Настройки)));
+                return;
+            }
             if (команда == commandConsts.COMMAND_RT_FILTER && данные.Length >= 5)
             {
                 int каналов = Math.Min(BitConverter.ToUInt16(данные, 3), Math.Min(режимы.Length, данные.Length - 5));

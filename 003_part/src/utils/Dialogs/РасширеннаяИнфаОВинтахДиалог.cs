@@ -11,7 +11,8 @@ namespace ВидеоКлиент.utils.Dialogs
 	/// <summary>
 	/// The detailed disk list of a server: each disk's controller and slot, model, total and free
 	/// space, state, SMART, temperature and (with the quality-check columns) the write buffer and
-	/// dropped frames; below, the RAID controller's state when the server has one (Areca).
+	/// dropped frames; below, the RAID controller's state when the server has one (Areca). A disk of a server with
+	/// hot-swap bays is changed through the hot-swap wizard (the list's context menu).
 	/// </summary>
 	public class РасширеннаяИнфаОВинтахДиалог : ДиалогBase
 	{
@@ -46,6 +47,9 @@ namespace ВидеоКлиент.utils.Dialogs
 				винты.Columns.Add("Буфер", 80);
 				винты.Columns.Add("Потеряно кадров", 90);
 			}
+			// a server with hot-swap bays: the selected disk is changed through the wizard
+			if (сервер.HotSwappedHddCount > 0)
+				винты.ContextMenu = new ContextMenu(new[] { new MenuItem("Заменить диск", (s, e) => заменитьДиск()) });
 			areca = new Label { Location = new Point(4, 258), Size = new Size(552, 56), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
 			Controls.AddRange(new Control[] { заголовок, закрыть, винты, areca });
 			сервер.ПолучилиИнформациюОНосителях += сервер_ПолучилиИнформациюОНосителях;
@@ -69,6 +73,12 @@ namespace ВидеоКлиент.utils.Dialogs
 					value.raidFailMask, value.volFailMask, value.volStatus, value.volProgress, value.fanSpeed, value.cpuTemp, value.controllerTemp,
 					value.hddTemp == null ? string.Empty : "; t° дисков " + string.Join(", ", value.hddTemp.Select(t => t.ToString())));
 			}
+		}
+
+		private void заменитьДиск()
+		{
+			if (винты.SelectedItems.Count == 1)
+				new ВидеоКлиент.Логика.ПодключениеВинта.HDDHotExchangeLogic((DiskInfo)винты.SelectedItems[0].Tag, сервер, this, this).Run();
 		}
 
 		private void сервер_ПолучилиИнформациюОНосителях(Clients.TControlClient sender, List<DiskInfo> info)
