@@ -232,6 +232,7 @@ namespace ВидеоКлиент
 			button_ПодключитьВинт = new Button { Size = new Size(18, 16), Location = new Point(80, 0), Text = "H" };
 			button_ПодключитьЛокХранилище = new Button { Size = new Size(18, 16), Location = new Point(104, 0), Text = "L" };
 			button_ПодключитьЛокХранилище.Click += button_ПодключитьЛокХранилище_Click;
+			button_ПодключитьВинт.Click += (s, e) => new Логика.ПодключениеВинта.ЛогикаПодключенияВинта(this, диспетчерХранилищ, рабочийПроект).вызвать(this);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьВинт);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьЛокХранилище);
 			кнопкаПереключенияВидовПоТаймеру = new ToolBarButton { Style = ToolBarButtonStyle.ToggleButton, ToolTipText = "Переключать виды по таймеру", ImageIndex = индексИконкиСтартТаймера };
@@ -725,7 +726,6 @@ namespace ВидеоКлиент
 
 			// A camera dropped on a view button goes into a free cell of that view.
 			new МеханизмНатягиванияКамерыВЗначокВида(тулБарВидов, рабочийПроект, () => вид, перетаскиваемаяКамера, добавитьВСвободнуюЯчейку);
-			button_ПодключитьВинт.Visible = false;
 			if (настройки.ПоказыватьКомандыОтладки)
 				log.Controls.Add(new utils.CommandLineTextBox { Dock = DockStyle.Bottom, Command = cliDispatcher.OnCommand });
 			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
