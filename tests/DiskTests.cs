@@ -286,5 +286,63 @@ namespace Tests
                 Assert.Equal(1, сервер.DiskInfo.Single(d => d.Index == 1).Enabled);
             });
         }
+    
+        /// <summary>A camera catalogue beside the client's library (where the client reads it at start) with a Dahua encoder and its channel.</summary>
+        private const string КаталогDahua =
+            "<ipcams ver=\"5\"><types/><models><brand Название=\"Dahua\">" +
+            "<cam Номер=\"8285\" Название=\"Encoder\" MediaType=\"RTSP_H264\" PortRTSP=\"554\" URL=\"/enc\"/>" +
+            "<cam Номер=\"8314\" Название=\"Encoder channel\" MediaType=\"RTSP_H264\" PortRTSP=\"554\"><urls>" +
+            "<url value=\"/ch0\" desc=\"1\"/><url value=\"/ch1\" desc=\"2\"/><url value=\"/ch2\" desc=\"3\"/><url value=\"/ch3\" desc=\"4\"/>" +
+            "</urls></cam></brand></models><OldModels/></ipcams>";
+
+        [Fact]
+        public void ADahuaEncoderModelChosenForAnIPCameraMapsTheFollowingChannelsToItAndLeavingItLetsThemGo()
+        {
+            var каталог = Path.Combine(Path.GetDirectoryName(typeof(главнаяФорма).Assembly.Location), "ipcams.desc");
+            File.WriteAllText(каталог, КаталогDahua);
+            try
+            {
+                ClientStartTests.СКлиентом("secret", (форма, адрес) =>
+                {
+                    var сервер = ClientStartTests.Готовый(форма);
+                    // a server with room for 4 IP cameras after its 2 board inputs, all 4 in use
+                    сервер.соединение.изменитьНастройку("video.inputs", 6);
+                    сервер.ЧислоIPКамер = 4;
+                    Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Видеоустройства.OfType<IPКамера>().Count() == 4, 10000));
+                    var энкодер = (IPКамера)сервер.Видеоустройства[2];
+                    энкодер.IPDirectly = System.Net.IPAddress.Loopback;
+
+                    // the encoder's model in the camera's row: the setup dialog offers channels 2-5 of the server
+                    энкодер.Model = IPCamModelType.DahuaEncoder;
+                    var диалог = ClientStartTests.Все(форма).OfType<ВидеоКлиент.utils.Dialogs.DahuaEncoderSetupDialog>().Single();
+                    Assert.Contains("Будет использовано 4 канала", диалог.resumeLabel.Text);
+                    // what its "add" button hands the manager (the button's own method names WPF's MessageBox, which Mono
+                    // has not: it cannot be compiled here)
+                    Func<string, object> поле = имя => typeof(ВидеоКлиент.utils.Dialogs.DahuaEncoderSetupDialog)
+                        .GetField(имя, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(диалог);
+                    ((Delegate)поле("_addEncoder")).DynamicInvoke(диалог, поле("_countOfAddedCameras"), поле("_channelsCountToBeUsed"),
+                        поле("_firstChannelNumber"), "admin", "pass", "127.0.0.1");
+                    Assert.True(ClientStartTests.ЖдатьПока(() => диалог.resumeLabel.Text == "Энкодер включен!", 10000), диалог.resumeLabel.Text);
+
+                    var каналы = Enumerable.Range(3, 3).Select(i => (IPКамера)сервер.Видеоустройства[i]).ToList();
+                    Assert.Equal(IPCamModelType.DahuaEncoder, энкодер.Model);
+                    Assert.Equal("/enc", энкодер.URL);
+                    Assert.All(каналы, к => Assert.Equal(IPCamModelType.DahuaEncoderChannel, к.Model));
+                    Assert.Equal(new[] { "/ch1", "/ch2", "/ch3" }, каналы.Select(к => к.URL));
+                    Assert.All(каналы, к => Assert.Equal(System.Net.IPAddress.Loopback, к.IP));
+                    Assert.Equal(new[] { 0, 1, 2, 3 }, Enumerable.Range(2, 4).Select(сервер.DahuaEncoderManager.GetChannelNumber));
+                    Assert.NotNull(сервер.DahuaEncoderManager.GetRegistratorManager(4));
+
+                    // a channel taken off the encoder's models lets the whole group go
+                    каналы[1].Model = IPCamModelType.Auto;
+                    Assert.Null(сервер.DahuaEncoderManager.GetRegistratorManager(2));
+                    Assert.All(Enumerable.Range(2, 4), i => Assert.Equal(IPCamModelType.Auto, ((IPКамера)сервер.Видеоустройства[i]).Model));
+                });
+            }
+            finally
+            {
+                File.Delete(каталог);
+            }
+        }
     }
 }

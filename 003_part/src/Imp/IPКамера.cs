@@ -37,10 +37,23 @@ namespace ВидеоКлиент.Imp
             get { return учётнаяЗапись; }
         }
 
+        /// <summary>
+        /// The camera's model; a change is first offered to the server's encoder managers (a Dahua or XM encoder model
+        /// connects the encoder's group of channels, leaving one lets it go), which may cancel it.
+        /// </summary>
         public vi.IPCamModelType Model
         {
             get { return (vi.IPCamModelType)получитьНастройкуInt("cammodel"); }
-            set { SetModelInternal(value); }
+            set
+            {
+                var старая = Model;
+                var args = new System.ComponentModel.CancelEventArgs();
+                сервер.DahuaEncoderManager.ModelChanging(this, value, старая, args);
+                сервер.DahuaEncoderHybridManager.ModelChanging(this, value, старая, args);
+                сервер.xmRegistratorsManager.ModelChanging(this, value, старая, args);
+                if (!args.Cancel)
+                    SetModelInternal(value);
+            }
         }
 
         /// <summary>Writes the model with no other setting touched (the registrators' channels).</summary>

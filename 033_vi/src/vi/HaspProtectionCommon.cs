@@ -210,8 +210,8 @@ namespace vi
         ШтриховКод = 122,
 
         // Other names of the models above.
-        DahuaEncoder = DominationDahua_Encoder,
-        DahuaEncoderChannel = DominationDahua_Channel,
+        DahuaEncoder = Dahua_Reg,
+        DahuaEncoderChannel = Dahua_Channel,
         IPCamModelUnknown = Неизвестная_Jpeg,
         unknown = Неизвестная_Jpeg,
         rtspСтрим = Неизвестная_RTSP_H264,
