@@ -344,5 +344,38 @@ namespace Tests
                 File.Delete(каталог);
             }
         }
+    
+        [Fact]
+        public void GarnelioParametersSetOnACameraAreKeptByTheServerAndReadBackOnTheNextConnection()
+        {
+            ClientStartTests.СКлиентом("secret", (форма, адрес) =>
+            {
+                var сервер = ClientStartTests.Готовый(форма);
+                сервер.соединение.изменитьНастройку("video.inputs", 3);
+                сервер.ЧислоIPКамер = 1;
+                Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Видеоустройства[2] is IPКамера, 10000));
+                var камера = (IPКамера)сервер.Видеоустройства[2];
+                камера.Model = IPCamModelType.Garnelio_Vision;
+                // not reported by the camera yet: the read asks the server for it
+                Assert.Throws<InvalidOperationException>(() => камера.ПараметрыGarnelio.Автоэкспозиция);
+
+                // what the tuning dialog sets through the parameters' descriptors
+                var параметры = камера.ПараметрыGarnelio;
+                параметры.Автоэкспозиция = true;
+                параметры.Компенсация_засветки = ПараметрыGarnelio.BLCType.по_области;
+                параметры.BLC_WINDOW = new System.Drawing.Rectangle(16, 8, 320, -5);
+                параметры.РазмерЗоныДД = 32;
+                ClientStartTests.ЖдатьПока(() => false, 1000); // the changes go out before the link is dropped
+                форма.ДиспетчерСерверов.отключить(сервер);
+                форма.ДиспетчерСерверов.подключить(адрес);
+                Assert.NotSame(сервер, сервер = ClientStartTests.Готовый(форма));
+
+                var прочитанные = ((IPКамера)сервер.Видеоустройства[2]).ПараметрыGarnelio;
+                Assert.True(прочитанные.Автоэкспозиция);
+                Assert.Equal(ПараметрыGarnelio.BLCType.по_области, прочитанные.Компенсация_засветки);
+                Assert.Equal(new System.Drawing.Rectangle(16, 8, 320, 0), прочитанные.BLC_WINDOW);
+                Assert.Equal(32, прочитанные.РазмерЗоныДД);
+            });
+        }
     }
 }
