@@ -66,6 +66,37 @@ namespace Tests
         private static string[] файлы(string папка) =>
             Directory.Exists(папка) ? Directory.GetFiles(папка, "*", SearchOption.AllDirectories).Select(Path.GetFileName).Where(f => f != StorageRecInfo.ИМЯ_ФАЙЛА && f != "index").OrderBy(f => f).ToArray() : new string[0];
 
+        /// <summary>
+        /// Runs the job with its await continuations sent to the client form's thread, as the program's UI thread has
+        /// them (xunit's context sends them to its busy workers; Mono's WindowsFormsSynchronizationContext to the first
+        /// thread that made a window in this process, and a window made puts that one back unless told not to); the
+        /// waits pump this thread.
+        /// </summary>
+        private static void вКонтекстеОкон(Control окно, Action работа)
+        {
+            var был = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new КонтекстОкна(окно));
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            try
+            {
+                работа();
+            }
+            finally
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = true;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(был);
+            }
+        }
+
+        private class КонтекстОкна : System.Threading.SynchronizationContext
+        {
+            private readonly Control окно;
+            public КонтекстОкна(Control окно) { this.окно = окно; }
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => окно.BeginInvoke(d, state);
+            public override void Send(System.Threading.SendOrPostCallback d, object state) => окно.Invoke(d, state);
+            public override System.Threading.SynchronizationContext CreateCopy() => this;
+        }
+
         /// <summary>A click on a button of a form that is not on the screen (PerformClick needs a shown button).</summary>
         private static void нажать(Control кнопка) =>
             typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(кнопка, new object[] { EventArgs.Empty });
@@ -263,11 +294,13 @@ namespace Tests
                 винты.Items[0].Selected = false;
                 винты.Items[1].Selected = true;
                 var кадры = new List<string>();
-                int шаг = 0;
+                int шаг = 0, тиков = 0;
                 var таймер = new Timer { Interval = 100 };
                 таймер.Tick += (s, e) =>
                 {
                     var мастер = Application.OpenForms.OfType<WizardForm>().FirstOrDefault();
+                    if (++тиков > 300)
+                        мастер?.Dispose(); // 30 s: the wizard is stuck, end its modal loop (the frames then tell)
                     var далее = мастер == null ? null : ClientStartTests.Все(мастер).OfType<Button>().FirstOrDefault(b => b.Visible && b.Enabled && b.Text == "Далее");
                     if (далее == null)
                         return;
@@ -278,7 +311,7 @@ namespace Tests
                         мастер.Close();
                 };
                 таймер.Start();
-                винты.ContextMenu.MenuItems[0].PerformClick();
+                вКонтекстеОкон(форма, () => винты.ContextMenu.MenuItems[0].PerformClick());
                 таймер.Dispose();
 
                 Assert.Equal(new[] { "", "Отключение диска.", "Жесткий диск отключен." }, кадры);
@@ -320,9 +353,12 @@ namespace Tests
                     // has not: it cannot be compiled here)
                     Func<string, object> поле = имя => typeof(ВидеоКлиент.utils.Dialogs.DahuaEncoderSetupDialog)
                         .GetField(имя, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(диалог);
-                    ((Delegate)поле("_addEncoder")).DynamicInvoke(диалог, поле("_countOfAddedCameras"), поле("_channelsCountToBeUsed"),
-                        поле("_firstChannelNumber"), "admin", "pass", "127.0.0.1");
-                    Assert.True(ClientStartTests.ЖдатьПока(() => диалог.resumeLabel.Text == "Энкодер включен!", 10000), диалог.resumeLabel.Text);
+                    вКонтекстеОкон(форма, () =>
+                    {
+                        ((Delegate)поле("_addEncoder")).DynamicInvoke(диалог, поле("_countOfAddedCameras"), поле("_channelsCountToBeUsed"),
+                            поле("_firstChannelNumber"), "admin", "pass", "127.0.0.1");
+                        Assert.True(ClientStartTests.ЖдатьПока(() => диалог.resumeLabel.Text == "Энкодер включен!", 10000), диалог.resumeLabel.Text);
+                    });
 
                     var каналы = Enumerable.Range(3, 3).Select(i => (IPКамера)сервер.Видеоустройства[i]).ToList();
                     Assert.Equal(IPCamModelType.DahuaEncoder, энкодер.Model);
