@@ -224,6 +224,11 @@ namespace VideoServer
             if (равно <= 0)
                 return;
             string имя = текст.Substring(0, равно).Trim(), значение = текст.Substring(равно + 1).Trim();
+            if (имя == "signal camIO")
+            {
+                сервер.КонтактыIPКамеры(значение);
+                return;
+            }
             int число;
             if (имя == "timegap")
             {
@@ -262,6 +267,11 @@ namespace VideoServer
                 lock (состояние)
                     for (int i = 0; i < каналов; i++)
                         режимы[i] = (RealtimeFilterChannelMode)данные[5 + i];
+                return;
+            }
+            if (команда == Сервер.КомандаOnvif)
+            {
+                сервер.Onvif(this, данные);
                 return;
             }
             if (Архивный)
@@ -332,6 +342,8 @@ namespace VideoServer
                 return (режим & (RealtimeFilterChannelMode.MainVideoKeyFrames | RealtimeFilterChannelMode.SubVideoKeyFrames)) != 0 ? 1000 : 0;
             }
         }
+
+        internal bool ПоказываетКамеру(int камера) => Вошёл && !Архивный && ИнтервалВидео(камера) > 0;
 
         bool ЗвукВключён()
         {
