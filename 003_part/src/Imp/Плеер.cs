@@ -23,8 +23,13 @@ namespace ВидеоКлиент.Imp
     /// server's. It keeps the archive's own settings: export folder and quotas, NVR and auto-export
     /// modes, and the position the user moved to.
     /// </summary>
-    public class Плеер : IПлеер, IОбъектВДереве
+    public class Плеер : IПлеер, IОбъектВДереве, IComponent
     {
+        /// <summary>The object inspector's site while the object is in its property grid (see ПередатчикКомманды).</summary>
+        ISite IComponent.Site { get; set; }
+        event EventHandler IComponent.Disposed { add { } remove { } }
+        void IDisposable.Dispose() { }
+
         private readonly Сервер сервер;
         private readonly Соединение соединение;
         private readonly IPlayer player;
@@ -213,6 +218,7 @@ namespace ВидеоКлиент.Imp
         #region экспорт и квоты
 
         [Description("Папка, в которую выгружается архив"), Category("Экспорт"), System.ComponentModel.DisplayName("Путь экспорта")]
+        [Editor(typeof(ВидеоКлиент.utils.Editors.ВыборПутиЭкспортаEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public PathString ПутьЭкспорта
         {
             get { return путьЭкспорта; }

@@ -18,8 +18,12 @@ namespace ВидеоКлиент.Imp
     /// player (ПлеерПодключен) and asks for the days with records. Its cameras and audio inputs
     /// are those its description (info.xml, StorageRecInfo) lists.
     /// </summary>
-    public abstract class Хранилище : IСервер, IОбъектВДереве, IDisposable
+    public abstract class Хранилище : IСервер, IОбъектВДереве, IComponent
     {
+        /// <summary>The object inspector's site while the object is in its property grid (see ПередатчикКомманды).</summary>
+        ISite IComponent.Site { get; set; }
+        event EventHandler IComponent.Disposed { add { } remove { } }
+
         private readonly ГруппаКамерВХранилище видеоустройства = new ГруппаКамерВХранилище();
         private readonly ГруппаЗвуковВХранилище аудиоустройства = new ГруппаЗвуковВХранилище();
         private Hardware.IODevicesВХранилище ioDevices;
@@ -577,6 +581,7 @@ namespace ВидеоКлиент.Imp
         #region экспорт и квоты
 
         [Description("Папка, в которую выгружается архив"), Category("Экспорт"), DisplayName("Путь экспорта")]
+        [Editor(typeof(ВидеоКлиент.utils.Editors.ВыборПутиЭкспортаEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public PathString ПутьЭкспорта
         {
             get { return путьЭкспорта; }

@@ -23,8 +23,13 @@ namespace ВидеоКлиент.Imp
     /// rights and the other events are the storage's. Like Плеер, it keeps the archive's own
     /// settings: export folder and quotas, NVR and auto-export modes.
     /// </summary>
-    public class ХранилищеВПлеере : IПлеер, IОбъектВДереве
+    public class ХранилищеВПлеере : IПлеер, IОбъектВДереве, IComponent
     {
+        /// <summary>The object inspector's site while the object is in its property grid (see ПередатчикКомманды).</summary>
+        ISite IComponent.Site { get; set; }
+        event EventHandler IComponent.Disposed { add { } remove { } }
+        void IDisposable.Dispose() { }
+
         private readonly IСерверПлеера сервер;
         private readonly StoragePlayer storage;
         private readonly IPlayer player;
@@ -211,6 +216,7 @@ namespace ВидеоКлиент.Imp
         #region экспорт и квоты
 
         [Description("Папка, в которую выгружается архив"), Category("Экспорт"), System.ComponentModel.DisplayName("Путь экспорта")]
+        [Editor(typeof(ВидеоКлиент.utils.Editors.ВыборПутиЭкспортаEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public PathString ПутьЭкспорта
         {
             get { return путьЭкспорта; }

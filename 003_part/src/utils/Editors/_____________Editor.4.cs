@@ -45,6 +45,12 @@ namespace ВидеоКлиент.utils.Editors
 			{
 				СписокСобытийДиалог dialog = new СписокСобытийДиалог();
 				dialog.MessageBoxManager = editorService;
+				dialog.HotKeysManager = (IHotKeysManager)provider.GetService(typeof(IHotKeysManager));
+				dialog.LogSystem = (vi.ILogSystem)provider.GetService(typeof(vi.ILogSystem));
+				dialog.ObjectsInspector = (IObjectsInspector)provider.GetService(typeof(IObjectsInspector));
+				dialog.ImageList = dialog.ObjectsInspector.ImageList;
+				dialog.ДиспетчерСерверов = (ДиспетчерСерверов)provider.GetService(typeof(ДиспетчерСерверов));
+				dialog.Init();
 				// The dialog is shown before it is bound to the server, and the continuation
 				// closes it through the main form.
 				editorService.показатьДиалогСбоку(dialog, продолжение);

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Drawing.Design;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Domination.Net;
+using Xunit;
+using Xunit.Abstractions;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using static Tests.ClientStartTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// Every row of the object inspector that carries an editor (a server, its camera and IP camera, a
+    /// local storage) opened as the grid opens it: the editor gets the row as its context and the
+    /// grid's services, its dialog is shown and closed (its drop-down gets a control), and what it
+    /// returns is set back on the row.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class EdsTests
+    {
+        private readonly ITestOutputHelper вывод;
+        public EdsTests(ITestOutputHelper вывод) { this.вывод = вывод; }
+
+        static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
+        static string Путь(GridItem g) => g.Parent == null ? "" : Путь(g.Parent) + "/" + g.Label;
+        static object Вызвать(object o, string метод, params object[] args) =>
+            o.GetType().GetMethod(метод, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+
+        /// <summary>The grid's row as the editor's context and its services (as Mono's GridEntry.EditValue gives them,
+        /// its view's editor service in place): a service asked and not given is a fault of the row.</summary>
+        sealed class Службы : ITypeDescriptorContext, IWindowsFormsEditorService
+        {
+            readonly ITypeDescriptorContext строка;
+            readonly ServiceContainer службы;
+            readonly Action<string> сбой;
+            public readonly List<string> Показано = new List<string>();
+
+            public Службы(GridItem строка, Action<string> сбой)
+            {
+                this.строка = (ITypeDescriptorContext)строка;
+                this.сбой = сбой;
+                службы = new ServiceContainer(this.строка.GetService(typeof(IServiceContainer)) as IServiceContainer);
+                службы.AddService(typeof(IWindowsFormsEditorService), this);
+            }
+
+            public object Instance => строка.Instance;
+            public IContainer Container => строка.Container;
+            public PropertyDescriptor PropertyDescriptor => строка.PropertyDescriptor;
+            public bool OnComponentChanging() => строка.OnComponentChanging();
+            public void OnComponentChanged() => строка.OnComponentChanged();
+            public object GetService(Type тип)
+            {
+                var служба = службы.GetService(тип);
+                if (служба == null)
+                    сбой("no service " + тип.Name);
+                return служба;
+            }
+            public IServiceProvider Провайдер => new Провайдер(this);
+
+            public void CloseDropDown() { }
+            public void DropDownControl(Control control)
+            {
+                if (control == null)
+                {
+                    сбой("DropDownControl got no control");
+                    return;
+                }
+                Показано.Add(control.GetType().Name);
+                using (var окно = new Form())
+                {
+                    окно.Controls.Add(control);
+                    окно.Show();
+                    Application.DoEvents();
+                    окно.Controls.Remove(control);
+                }
+            }
+            public DialogResult ShowDialog(Form dialog)
+            {
+                Показано.Add(dialog.GetType().Name);
+                dialog.Show();
+                Application.DoEvents();
+                dialog.Close();
+                return DialogResult.Cancel;
+            }
+        }
+
+        sealed class Провайдер : IServiceProvider
+        {
+            readonly Службы службы;
+            public Провайдер(Службы службы) { this.службы = службы; }
+            public object GetService(Type тип) => службы.GetService(тип);
+        }
+
+        /// <summary>Opens the editor of each row of the object shown in the grid; the faults go to the list.</summary>
+        void ОткрытьРедакторы(КлиентскаяФорма форма, PropertyGrid сетка, string имя, List<string> сбои)
+        {
+            Func<IEnumerable<GridItem>> строки = () => Строки((GridItem)typeof(PropertyGrid)
+                .GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка));
+            // the rows the grid opens the client's editors on: writable ones, and read-only ones of an object edited in place by a dialog
+            Func<GridItem, UITypeEditor> редактор = g =>
+            {
+                var р = g.PropertyDescriptor == null ? null : (UITypeEditor)Вызвать(g, "GetEditor");
+                return р != null && р.GetType().Assembly == typeof(ИнспекторОбъектов).Assembly && (!(bool)g.GetType().GetProperty("IsReadOnly").GetValue(g)
+                    || р.GetEditStyle((ITypeDescriptorContext)g) == UITypeEditorEditStyle.Modal && !g.PropertyDescriptor.PropertyType.IsValueType) ? р : null;
+            };
+            var пути = строки().Where(g => редактор(g) != null).Select(Путь).Distinct().ToList();
+            вывод.WriteLine(имя + ": " + string.Join(" | ", пути));
+            foreach (var путь in пути)
+            {
+                var строка = строки().FirstOrDefault(g => Путь(g) == путь);
+                if (строка == null)
+                    continue;
+                var где = имя + путь;
+                var службы = new Службы(строка, s => сбои.Add(где + ": " + s));
+                var ред = редактор(строка);
+                var стиль = ред.GetEditStyle(службы);
+                if (стиль == UITypeEditorEditStyle.None)
+                    continue;
+                if (службы.Instance == null)
+                    сбои.Add(где + ": no instance");
+                var диалоги = Все(форма).OfType<CommonControls.Dialogs.IДиалог>().ToList();
+                try
+                {
+                    var значение = ред.EditValue(службы, службы.Провайдер, строка.Value);
+                    Application.DoEvents();
+                    службы.Показано.AddRange(Все(форма).OfType<CommonControls.Dialogs.IДиалог>().Except(диалоги).Select(d => d.GetType().Name));
+                    форма.закрытьДиалогСбоку();
+                    форма.закрытьДиалог();
+                    Application.DoEvents();
+                    var args = new object[] { значение, null };
+                    if (!(bool)Вызвать(строка, "SetValue", args) && args[1] != null)
+                        сбои.Add(где + ": the value was not set: " + args[1]);
+                }
+                catch (Exception e)
+                {
+                    сбои.Add(где + ": " + (e is TargetInvocationException ? e.InnerException : e));
+                }
+                вывод.WriteLine(где + " (" + ред.GetType().Name + ", " + стиль + "): " + string.Join(", ", службы.Показано));
+            }
+        }
+
+        [Fact]
+        public void EveryEditorOfTheInspectorsRowsOpensWithTheGridsServices()
+        {
+            var папка = Path.Combine(Path.GetTempPath(), "eds-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(папка);
+            // modal windows the editors open themselves (message boxes, dialogs) are closed as they come
+            var модальные = new List<string>();
+            var закрыватель = new Timer { Interval = 300 };
+            закрыватель.Tick += (s, e) =>
+            {
+                foreach (var окно in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    модальные.Add(окно.GetType().Name + " " + окно.Text);
+                    окно.DialogResult = DialogResult.Cancel;
+                    окно.Close();
+                }
+            };
+            try
+            {
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    стенд.ДобавитьIPКамеру(1);
+                    форма.УправляемаяФорма.Show();
+                    форма.установитьВидимостьИнспектора(true);
+                    форма.ДиспетчерСерверов.подключить(адрес);
+                    var сервер = Готовый(форма);
+                    var путь = new PathString(папка);
+                    форма.ДиспетчерХранилищ.подключитьХранилище(путь);
+                    var хранилище = форма.ДиспетчерХранилищ.Найти(путь);
+                    var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
+                    var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
+                    закрыватель.Start();
+                    var сбои = new List<string>();
+                    var объекты = new IОбъектВДереве[] { сервер, сервер.Видеоустройства[0], сервер.Видеоустройства.OfType<IPКамера>().Single(), хранилище };
+                    // live, then as the archive view shows them (the objects in the player)
+                    foreach (var архив in new[] { false, true })
+                    {
+                        инспектор.ВключенАрхивныйВид = архив;
+                        foreach (var объект in объекты)
+                        {
+                            инспектор.отметитьВДереве(объект);
+                            var показан = архив ? объект.ОбъектВПлеере : объект.ОбъектВРеале;
+                            Assert.True(ЖдатьПока(() => ВидеоКлиент.utils.ОбъектСоСлужбами.Снять(сетка.SelectedObject) == показан, 5000), показан + " is not shown");
+                            ОткрытьРедакторы(форма, сетка, показан.GetType().Name, сбои);
+                        }
+                    }
+                    вывод.WriteLine("modal: " + string.Join(", ", модальные));
+                    Assert.True(сбои.Count == 0, string.Join("\n", сбои));
+                });
+            }
+            finally
+            {
+                закрыватель.Dispose();
+                try { Directory.Delete(папка, true); } catch (IOException) { }
+            }
+        }
+    }
+}
