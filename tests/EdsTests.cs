@@ -173,6 +173,9 @@ namespace Tests
                     форма.установитьВидимостьИнспектора(true);
                     форма.ДиспетчерСерверов.подключить(адрес);
                     var сервер = Готовый(форма);
+                    // a time zone switched on: the cameras get their work mode in it (recording, quality, detectors)
+                    сервер.Временные_зоны[0].Включена = true;
+                    Assert.True(ЖдатьПока(() => ((Видеовход)сервер.Видеоустройства[0]).РежимыРаботы.Length == 1, 5000), "the time zone was not switched on");
                     var путь = new PathString(папка);
                     форма.ДиспетчерХранилищ.подключитьХранилище(путь);
                     var хранилище = форма.ДиспетчерХранилищ.Найти(путь);

@@ -45,11 +45,13 @@ namespace ВидеоКлиент.utils.Editors
 			{
 				СписокСобытийДиалог dialog = new СписокСобытийДиалог();
 				dialog.MessageBoxManager = editorService;
+				// The services the dialog's lists use, as the macros and events dialog hands them.
+				var система = (СистемныеОбъекты)provider.GetService(typeof(СистемныеОбъекты));
 				dialog.HotKeysManager = (IHotKeysManager)provider.GetService(typeof(IHotKeysManager));
-				dialog.LogSystem = (vi.ILogSystem)provider.GetService(typeof(vi.ILogSystem));
-				dialog.ObjectsInspector = (IObjectsInspector)provider.GetService(typeof(IObjectsInspector));
-				dialog.ImageList = dialog.ObjectsInspector.ImageList;
-				dialog.ДиспетчерСерверов = (ДиспетчерСерверов)provider.GetService(typeof(ДиспетчерСерверов));
+				dialog.LogSystem = система.logSystem;
+				dialog.ObjectsInspector = система.ObjectsInspector;
+				dialog.ImageList = система.ObjectsInspector.ImageList;
+				dialog.ДиспетчерСерверов = система.ServersManager;
 				dialog.Init();
 				// The dialog is shown before it is bound to the server, and the continuation
 				// closes it through the main form.
