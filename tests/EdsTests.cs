@@ -27,6 +27,7 @@ namespace Tests
     public class EdsTests
     {
         private readonly ITestOutputHelper вывод;
+        private readonly List<string> открыто = new List<string>();
         public EdsTests(ITestOutputHelper вывод) { this.вывод = вывод; }
 
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
@@ -99,8 +100,9 @@ namespace Tests
             public object GetService(Type тип) => службы.GetService(тип);
         }
 
-        /// <summary>Opens the editor of each row of the object shown in the grid; the faults go to the list.</summary>
-        void ОткрытьРедакторы(КлиентскаяФорма форма, PropertyGrid сетка, string имя, List<string> сбои)
+        /// <summary>Opens the editor of each row of the object shown in the grid (the dialogs it shows beside the video
+        /// get the answer, then are closed); the faults go to the list.</summary>
+        void ОткрытьРедакторы(КлиентскаяФорма форма, PropertyGrid сетка, string имя, List<string> сбои, Action<Control> ответ)
         {
             Func<IEnumerable<GridItem>> строки = () => Строки((GridItem)typeof(PropertyGrid)
                 .GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка));
@@ -129,20 +131,25 @@ namespace Tests
                 var диалоги = Все(форма).OfType<CommonControls.Dialogs.IДиалог>().ToList();
                 try
                 {
-                    var значение = ред.EditValue(службы, службы.Провайдер, строка.Value);
+                    // as the grid does: what the editor returns is set on the row at once (a dialog beside the video answers later)
+                    var args = new object[] { ред.EditValue(службы, службы.Провайдер, строка.Value), null };
+                    if (!(bool)Вызвать(строка, "SetValue", args) && args[1] != null)
+                        сбои.Add(где + ": the value was not set: " + args[1]);
                     Application.DoEvents();
-                    службы.Показано.AddRange(Все(форма).OfType<CommonControls.Dialogs.IДиалог>().Except(диалоги).Select(d => d.GetType().Name));
+                    var новые = Все(форма).OfType<CommonControls.Dialogs.IДиалог>().Except(диалоги).ToList();
+                    службы.Показано.AddRange(новые.Select(d => d.GetType().Name));
+                    новые.OfType<Control>().ToList().ForEach(ответ);
+                    if (службы.Показано.Count == 0)
+                        сбои.Add(где + ": the editor showed nothing");
                     форма.закрытьДиалогСбоку();
                     форма.закрытьДиалог();
                     Application.DoEvents();
-                    var args = new object[] { значение, null };
-                    if (!(bool)Вызвать(строка, "SetValue", args) && args[1] != null)
-                        сбои.Add(где + ": the value was not set: " + args[1]);
                 }
                 catch (Exception e)
                 {
                     сбои.Add(где + ": " + (e is TargetInvocationException ? e.InnerException : e));
                 }
+                открыто.Add(где);
                 вывод.WriteLine(где + " (" + ред.GetType().Name + ", " + стиль + "): " + string.Join(", ", службы.Показано));
             }
         }
@@ -193,11 +200,22 @@ namespace Tests
                             инспектор.отметитьВДереве(объект);
                             var показан = архив ? объект.ОбъектВПлеере : объект.ОбъектВРеале;
                             Assert.True(ЖдатьПока(() => ВидеоКлиент.utils.ОбъектСоСлужбами.Снять(сетка.SelectedObject) == показан, 5000), показан + " is not shown");
-                            ОткрытьРедакторы(форма, сетка, показан.GetType().Name, сбои);
+                            // the storage's export folder chosen in its dialog (OK)
+                            ОткрытьРедакторы(форма, сетка, показан.GetType().Name, сбои, диалог =>
+                            {
+                                if (диалог is ВидеоКлиент.utils.Dialogs.ВыборПутиЭкспортаДиалог выбор && показан == хранилище)
+                                {
+                                    выбор.Путь = папка;
+                                    Все(выбор).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                                }
+                            });
                         }
                     }
                     вывод.WriteLine("modal: " + string.Join(", ", модальные));
                     Assert.True(сбои.Count == 0, string.Join("\n", сбои));
+                    Assert.Equal(new PathString(папка).ToString(), хранилище.ПутьЭкспорта?.ToString());
+                    // the camera's work mode in the time zone is among the rows
+                    Assert.Contains(открыто, где => где.StartsWith("Видеовход/Режим работы/Режимы записи/"));
                 });
             }
             finally
