@@ -132,14 +132,16 @@ namespace Tests
                 try
                 {
                     // as the grid does: what the editor returns is set on the row at once (a dialog beside the video answers later)
-                    var args = new object[] { ред.EditValue(службы, службы.Провайдер, строка.Value), null };
+                    var было = строка.Value;
+                    var args = new object[] { ред.EditValue(службы, службы.Провайдер, было), null };
                     if (!(bool)Вызвать(строка, "SetValue", args) && args[1] != null)
                         сбои.Add(где + ": the value was not set: " + args[1]);
                     Application.DoEvents();
                     var новые = Все(форма).OfType<CommonControls.Dialogs.IДиалог>().Except(диалоги).ToList();
                     службы.Показано.AddRange(новые.Select(d => d.GetType().Name));
                     новые.OfType<Control>().ToList().ForEach(ответ);
-                    if (службы.Показано.Count == 0)
+                    // showing nothing is the editor's own choice only when it had its object and kept the value
+                    if (службы.Показано.Count == 0 && !(Equals(args[0], было) && строка.PropertyDescriptor.ComponentType.IsInstanceOfType(службы.Instance)))
                         сбои.Add(где + ": the editor showed nothing");
                     форма.закрытьДиалогСбоку();
                     форма.закрытьДиалог();
@@ -183,6 +185,10 @@ namespace Tests
                     // a time zone switched on: the cameras get their work mode in it (recording, quality, detectors)
                     сервер.Временные_зоны[0].Включена = true;
                     Assert.True(ЖдатьПока(() => ((Видеовход)сервер.Видеоустройства[0]).РежимыРаботы.Length == 1, 5000), "the time zone was not switched on");
+                    // an IP camera's connection settings are edited while it is off
+                    var ipКамера = сервер.Видеоустройства.OfType<IPКамера>().Single();
+                    ipКамера.Состояние = ВидеоКлиент.utils.ВклВыклType.Выкл;
+                    Assert.True(ЖдатьПока(() => ipКамера.Состояние == ВидеоКлиент.utils.ВклВыклType.Выкл, 5000), "the IP camera was not switched off");
                     var путь = new PathString(папка);
                     форма.ДиспетчерХранилищ.подключитьХранилище(путь);
                     var хранилище = форма.ДиспетчерХранилищ.Найти(путь);
@@ -190,7 +196,7 @@ namespace Tests
                     var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
                     закрыватель.Start();
                     var сбои = new List<string>();
-                    var объекты = new IОбъектВДереве[] { сервер, сервер.Видеоустройства[0], сервер.Видеоустройства.OfType<IPКамера>().Single(), хранилище };
+                    var объекты = new IОбъектВДереве[] { сервер, сервер.Видеоустройства[0], ipКамера, хранилище };
                     // live, then as the archive view shows them (the objects in the player)
                     foreach (var архив in new[] { false, true })
                     {

@@ -32,11 +32,18 @@ namespace ВидеоКлиент.Imp
         public override bool IsIP { get { return true; } }
         public override bool IsAdam { get { return MediaType.IsAdam(); } }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Учётная запись")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.УчётнаяЗаписьEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public УчётнаяЗаписьНаIPКамере УчётнаяЗапись
         {
             get { return учётнаяЗапись; }
         }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Модель")]
+        [System.ComponentModel.TypeConverter(typeof(utils.Convertors.IPCamModelConverter))]
+        [System.ComponentModel.Editor(typeof(utils.Editors.IPCamModelEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public vi.IPCamModelType Model
         {
             get { return (vi.IPCamModelType)получитьНастройкуInt("cammodel"); }
@@ -55,6 +62,9 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("mediatype", (int)value); }
         }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Протокол")]
+        [System.ComponentModel.TypeConverter(typeof(utils.Convertors.IPCamProtocolConverter))]
         public IPCamProtocolType Протокол
         {
             get { return (IPCamProtocolType)получитьНастройкуInt("cam_protocol"); }
@@ -72,6 +82,9 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>The camera's address (0.0.0.0 while none is set).</summary>
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("IP адрес")]
+        [System.ComponentModel.TypeConverter(typeof(IPAdressConverter))]
         public System.Net.IPAddress IP
         {
             get
@@ -89,6 +102,8 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("ip", value == null ? string.Empty : value.ToString()); }
         }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Порт")]
         public int Port
         {
             get { return получитьНастройкуInt("port", 80); }
@@ -113,6 +128,9 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("port.audio", value); }
         }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("URL")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.IPCamURLEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string URL
         {
             get { return получитьНастройку("url", string.Empty); }
@@ -277,6 +295,9 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>The camera's own ONVIF event detector (pull point).</summary>
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Детектор ONVIF")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.OnvifDetectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public ВклВыклType OnvifDetector
         {
             get { return MediaType.IsOnvifPullPoint() ? ВклВыклType.Вкл : ВклВыклType.Выкл; }

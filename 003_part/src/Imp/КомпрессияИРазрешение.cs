@@ -38,7 +38,7 @@ namespace ВидеоКлиент.Imp
 
         [Description("Качество при постоянной записи")]
         [DisplayName("Всегда")]
-        [TypeConverter(typeof(ExpandableObjectConverter))]
+        [TypeConverter(typeof(ВидеоКлиент.utils.Convertors.СложныйОбъектConverter))]
         public КачествоПостоянно Всегда
         {
             get { return постоянно; }
@@ -47,7 +47,7 @@ namespace ВидеоКлиент.Imp
 
         [Description("Качество при записи по движению")]
         [DisplayName("Движение")]
-        [TypeConverter(typeof(ExpandableObjectConverter))]
+        [TypeConverter(typeof(ВидеоКлиент.utils.Convertors.СложныйОбъектConverter))]
         public КачествоДвижение Движение
         {
             get { return движение; }
@@ -56,7 +56,7 @@ namespace ВидеоКлиент.Imp
 
         [Description("Качество при записи по тревоге")]
         [DisplayName("Тревога")]
-        [TypeConverter(typeof(ExpandableObjectConverter))]
+        [TypeConverter(typeof(ВидеоКлиент.utils.Convertors.СложныйОбъектConverter))]
         public КачествоТревога Тревога
         {
             get { return тревога; }
