@@ -106,12 +106,12 @@ namespace Tests
         {
             Func<IEnumerable<GridItem>> строки = () => Строки((GridItem)typeof(PropertyGrid)
                 .GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка));
-            // the rows the grid opens the client's editors on: writable ones, and read-only ones of an object edited in place by a dialog
+            // the rows the grid opens the client's editors on: writable ones, and read-only ones whose dialog edits the object in place
             Func<GridItem, UITypeEditor> редактор = g =>
             {
                 var р = g.PropertyDescriptor == null ? null : (UITypeEditor)Вызвать(g, "GetEditor");
                 return р != null && р.GetType().Assembly == typeof(ИнспекторОбъектов).Assembly && (!(bool)g.GetType().GetProperty("IsReadOnly").GetValue(g)
-                    || р.GetEditStyle((ITypeDescriptorContext)g) == UITypeEditorEditStyle.Modal && !g.PropertyDescriptor.PropertyType.IsValueType) ? р : null;
+                    || р.GetEditStyle((ITypeDescriptorContext)g) == UITypeEditorEditStyle.Modal) ? р : null;
             };
             var пути = строки().Where(g => редактор(g) != null).Select(Путь).Distinct().ToList();
             вывод.WriteLine(имя + ": " + string.Join(" | ", пути));
