@@ -200,6 +200,13 @@ namespace Tests
                     // live, then as the archive view shows them (the objects in the player)
                     foreach (var архив in new[] { false, true })
                     {
+                        if (архив)
+                        {
+                            // an archive view with the camera: the server is shown as its player
+                            ((ВидеоКлиент.Логика.IМенеджерВидов)форма).открытьВиртуальныйВид(new vi.ВидType(Domination.VideoOutput.GridType.RowsByColumns, "", false, 1, 1));
+                            ((IViewManager)форма).добавитьКамеруВВид(адрес, 0);
+                            Assert.True(ЖдатьПока(() => сервер.ОбъектВПлеере is Плеер, 5000), "the archive view made no player");
+                        }
                         инспектор.ВключенАрхивныйВид = архив;
                         foreach (var объект in объекты)
                         {
