@@ -196,7 +196,7 @@ namespace Tests
                     var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
                     закрыватель.Start();
                     var сбои = new List<string>();
-                    var объекты = new IОбъектВДереве[] { сервер, сервер.Видеоустройства[0], ipКамера, хранилище };
+                    var объекты = new IОбъектВДереве[] { сервер, сервер.Видеоустройства[0], ipКамера, (IОбъектВДереве)сервер.Аудиоустройства[0], хранилище };
                     // live, then as the archive view shows them (the objects in the player)
                     foreach (var архив in new[] { false, true })
                     {
