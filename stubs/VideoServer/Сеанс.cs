@@ -42,6 +42,7 @@ namespace VideoServer
         // protocol 1: the real-time filter, one mode a channel
         readonly RealtimeFilterChannelMode[] режимы = new RealtimeFilterChannelMode[128];
         readonly DateTime[] следующийКадр = new DateTime[Сервер.ЧислоКамер];
+        readonly bool[] заморожены = new bool[Сервер.ЧислоКамер];
         DateTime следующийЗвук;
         long отсчётЗвука;
 
@@ -157,7 +158,11 @@ namespace VideoServer
                 case commandConsts.COMMAND_GETIMAGE:
                     int камера;
                     if (int.TryParse(текст.Split(' ')[0], out камера) && (камера & 31) < Сервер.ЧислоКамер)
-                        Послать(сервер.ЖивойКадр(камера & 31, DateTime.Now));
+                        Послать(сервер.Снимок(камера & 31, DateTime.Now));
+                    break;
+                case commandConsts.COMMAND_PTZ:
+                case commandConsts.COMMAND_IPPTZ:
+                    сервер.КомандаPTZ(текст);
                     break;
             }
         }
@@ -269,6 +274,11 @@ namespace VideoServer
                 сервер.Onvif(this, данные);
                 return;
             }
+            if (команда == commandConsts.COMMAND_PTZ3)
+            {
+                сервер.ПакетPTZ(данные.Skip(1).ToArray());
+                return;
+            }
             if (Архивный)
                 сервер.Архив.Команда(this, команда, данные);
         }
@@ -308,7 +318,7 @@ namespace VideoServer
             for (int камера = 0; камера < Сервер.ЧислоКамер; камера++)
             {
                 int интервал = ИнтервалВидео(камера);
-                if (интервал <= 0 || сейчас < следующийКадр[камера])
+                if (интервал <= 0 || сейчас < следующийКадр[камера] || заморожены[камера])
                     continue;
                 следующийКадр[камера] = сейчас.AddMilliseconds(интервал);
                 Послать(сервер.ЖивойКадр(камера, сейчас));
@@ -324,6 +334,8 @@ namespace VideoServer
             }
         }
 
+        internal void Заморозить(int камера) => заморожены[камера] = true;
+
         /// <summary>0: no video of this camera; else the interval between its frames, in ms.</summary>
         int ИнтервалВидео(int камера)
         {
@@ -337,6 +349,8 @@ namespace VideoServer
                 return (режим & (RealtimeFilterChannelMode.MainVideoKeyFrames | RealtimeFilterChannelMode.SubVideoKeyFrames)) != 0 ? 1000 : 0;
             }
         }
+
+        internal bool ПоказываетКамеру(int камера) => Вошёл && !Архивный && ИнтервалВидео(камера) > 0;
 
         bool ЗвукВключён()
         {
