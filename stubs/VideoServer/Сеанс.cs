@@ -264,6 +264,8 @@ namespace VideoServer
                         режимы[i] = (RealtimeFilterChannelMode)данные[5 + i];
                 return;
             }
+            if (!Архивный && сервер.СобытияИМакросы.Команда(this, команда, данные))
+                return;
             if (Архивный)
                 сервер.Архив.Команда(this, команда, данные);
         }

@@ -24,6 +24,7 @@ namespace VideoServer
         internal string Пароль { get; }
         internal Настройки Настройки { get; }
         internal Архив Архив { get; }
+        internal СобытияИМакросы СобытияИМакросы { get; } = new СобытияИМакросы();
 
         readonly List<Сеанс> сеансы = new List<Сеанс>();
         TcpListener живые, архивные;

@@ -45,6 +45,14 @@ namespace ВидеоКлиент.utils.Editors
 			{
 				СписокСобытийДиалог dialog = new СписокСобытийДиалог();
 				dialog.MessageBoxManager = editorService;
+				// The services the dialog's lists use, as the macros and events dialog hands them.
+				var система = (СистемныеОбъекты)provider.GetService(typeof(СистемныеОбъекты));
+				dialog.HotKeysManager = (IHotKeysManager)provider.GetService(typeof(IHotKeysManager));
+				dialog.LogSystem = система.logSystem;
+				dialog.ObjectsInspector = система.ObjectsInspector;
+				dialog.ImageList = система.ObjectsInspector.ImageList;
+				dialog.ДиспетчерСерверов = система.ServersManager;
+				dialog.Init();
 				// The dialog is shown before it is bound to the server, and the continuation
 				// closes it through the main form.
 				editorService.показатьДиалогСбоку(dialog, продолжение);
