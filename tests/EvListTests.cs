@@ -80,5 +80,36 @@ namespace Tests
                 Assert.Equal(EEventType.ДС_ТИП_ПОЛЬЗ, Assert.Single(снова.СписокСобытий).et);
             });
         }
+
+        [Fact]
+        public void AMacroMadeInTheMacrosDialogIsStoredOnTheServerWithItsCommand()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                ОткрытьРедактор(форма, сервер, "Макросы");
+                var внешний = Все(форма).OfType<МакросыИСобытияДиалог>().Single();
+                ((TabControl)Поле(внешний, "tabControl")).SelectedTab = (TabPage)Поле(внешний, "tabPage_Макросы");
+                var диалог = (СписокМакросовДиалог)Поле(внешний, "списокМакросов");
+                var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_Макросы");
+                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty, 5000), "the server's macro list did not come");
+                Action<string> кнопка = имя => Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, имя)));
+                кнопка("toolBarButton_НовыйМакрос");
+                кнопка("toolBarButton_НоваяКоманда"); // a pause, the default command
+                кнопка("toolBarButton_Save");
+
+                var снова = Снова(форма, адрес, сервер);
+                снова.получитьСписокМакросов();
+                Assert.True(ЖдатьПока(() => снова.СписокМакросов.Any(), 5000), "the macro list did not come back");
+                var заголовок = Assert.Single(снова.СписокМакросов);
+                Assert.Equal("Новый макрос 1", заголовок.caption);
+                Assert.True(заголовок.macros_id >= 0, "the new macro was stored under id " + заголовок.macros_id);
+                macros.TMacros макрос = null;
+                снова.ПолучилиМакрос += m => макрос = m;
+                снова.получитьМакрос(заголовок.macros_id);
+                Assert.True(ЖдатьПока(() => макрос != null, 5000), "the macro did not come back");
+                Assert.Equal(заголовок.macros_id, макрос.macros_id);
+                Assert.Single(макрос.CommandList);
+            });
+        }
     }
 }

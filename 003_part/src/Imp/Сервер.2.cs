@@ -662,10 +662,9 @@ namespace ВидеоКлиент.Imp
             соединение.Server.GetMacros(id);
         }
 
-        public void сохранитьМакрос(TMacros макрос)
+        public int сохранитьМакрос(TMacros макрос)
         {
-            соединение.Server.CurMacros = макрос;
-            соединение.Server.SetMacros(false);
+            return соединение.сохранитьМакрос(макрос);
         }
 
         /// <summary>

@@ -118,7 +118,7 @@ namespace ВидеоКлиент.Imp.Макросы
 		public void Save()
 		{
 			var макрос = new TMacros { caption = имя, macros_id = id, CommandList = Commands };
-			сервер.сохранитьМакрос(макрос);
+			id = сервер.сохранитьМакрос(макрос);
 			NeedSave = false;
 			OnМакросИзменён(new ListChangedEventArgs(ListChangedType.Reset, -1));
 		}
