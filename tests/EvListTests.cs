@@ -111,5 +111,45 @@ namespace Tests
                 Assert.Single(макрос.CommandList);
             });
         }
+
+        [Fact]
+        public void ATimeZoneAddedInTheTimeZonesDialogIsStoredOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                Assert.False(сервер.Временные_зоны[0].Включена);
+                ОткрытьРедактор(форма, сервер, "Временные зоны");
+                var диалог = Все(форма).OfType<ВременнаяЗонаDialog>().Single();
+                ((NumericUpDown)Поле(Все(диалог).OfType<ВременнаяЗонаControl>().Single(), "числоЗон")).Value = 2;
+                Все(диалог).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+
+                var снова = Снова(форма, адрес, сервер);
+                Assert.True(снова.Временные_зоны[0].Включена, "the morning zone is not on");
+                Assert.True(снова.Временные_зоны[3].Включена, "the night zone is not on");
+            });
+        }
+
+        [Fact]
+        public void AUsersRightChangedInTheSecurityPolicyDialogIsStoredOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                сервер.добавитьПользователя("operator", "1", 5);
+                Assert.True(ЖдатьПока(() => сервер.Пользователи.Any(п => п.Имя == "operator"), 5000), "the user was not added");
+                ОткрытьРедактор(форма, сервер, "Политика безопасности");
+                var диалог = Все(форма).OfType<ПолитикаБезопасностиСервераДиалог>().Single();
+                Пользователь п = null;
+                Assert.True(ЖдатьПока(() => (п = диалог.Пользователи.Cast<Пользователь>().FirstOrDefault(x => x.Имя == "operator")) != null, 3000), "the user is not in the dialog");
+                диалог.ВыбранныйПользователь = п; // chosen in the dialog's list of users
+                var строка = Assert.IsType<ПолитикаБезопасностиОбъектаДляСервера>(диалог.Разрешения[0]);
+                Assert.True(строка.Воспроизведение_Архива);
+                строка.Воспроизведение_Архива = false;
+                Вызвать(диалог, "button_Save_Click", null, EventArgs.Empty);
+
+                var снова = Снова(форма, адрес, сервер);
+                var пользователь = снова.Пользователи.Single(п => п.Имя == "operator");
+                Assert.False(new ПолитикиБезопасности(пользователь, снова.Версия).политикаНа(снова).Воспроизведение_Архива);
+            });
+        }
     }
 }
