@@ -90,9 +90,13 @@ namespace Tests
             {
                 var сервер = Готовый(форма);
                 Assert.Equal(2, сервер.Видеоустройства.Count);
+                // the camera's own video connection is opened and subscribed: its frames are decoded one after another
+                int кадров = 0;
+                форма.СистемныеОбъекты.DecodersManager.ImageDecoded += (decoder, client, buffer) => кадров += client is Clients.IVideoClient в && в.SourceNo == 1 ? 1 : 0;
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
-                var ячейка = форма.VideoPanelsManager.Cells.First(c => c.SourceNo == 1);
-                Assert.True(ЖдатьПока(() => ячейка.FrameSize.Width > 0), "the cell got no decoded frame");
+                Assert.True(ЖдатьПока(() => кадров > 2), "the camera's live video was not decoded");
+                ((IViewManager)форма).убратьКамеруИзВида(адрес, 1);
+                Assert.Null(сервер.найтиВидеоКлиента(1));
             });
         }
 

@@ -578,7 +578,7 @@ namespace ВидеоКлиент
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
 			// goes on) to the cell showing that camera.
-			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); };
+			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
 				var ячейка = VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == client.OutBuffer_ImageHeaderCopy.source);
@@ -946,14 +946,14 @@ namespace ВидеоКлиент
 
 		void IМенеджерВидов.открытьВиртуальныйВид(ВидType вид) => открытьВид(вид);
 
-		void IМенеджерВидов.закрытьВиртуальныйВид() => закрытьВид();
+		void IМенеджерВидов.закрытьВиртуальныйВид() => отключитьКамерыВнеВида(закрытьВид());
 
 		/// <summary>
 		/// Lays the view's panels out and puts each of its cameras into its cell.
 		/// </summary>
 		private void открытьВид(ВидType новый)
 		{
-			закрытьВид();
+			var бывшие = закрытьВид();
 			вид = новый;
 			фасадВида = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
 			открываетсяВид = true;
@@ -964,22 +964,26 @@ namespace ВидеоКлиент
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
 				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no));
+			отключитьКамерыВнеВида(бывшие);
 			открываетсяВид = false;
 			OnИзменёнВид();
 			usersActionsLogger?.OpenView(новый, камерыВида);
 		}
 
-		private void закрытьВид()
+		/// <summary>Empties the cells; the cameras they showed.</summary>
+		private IEnumerable<IИсточникВидеоСигнала> закрытьВид()
 		{
 			if (VideoPanelsManager == null)
-				return;
+				return Enumerable.Empty<IИсточникВидеоСигнала>();
 			if (вид != null)
 				usersActionsLogger?.CloseView(вид, камерыВида);
+			var бывшие = камерыВида();
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			вид = null;
 			фасадВида.OnClosing();
 			фасадВида = new Views.EmptyViewFacade();
+			return бывшие;
 		}
 
 		/// <summary>The open view as the plug-ins see it: it tells when it closes and when a camera leaves it.</summary>
@@ -992,6 +996,7 @@ namespace ВидеоКлиент
 		{
 			if (cell == null)
 				return ErrorCodes.InvalidArgument;
+			var бывшая = камераЯчейки(cell);
 			var сервер = host is NetAddress na ? диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) as Сервер : null;
 			if (сервер == null)
 				return ErrorCodes.ServerDisconnect;
@@ -1014,12 +1019,28 @@ namespace ВидеоКлиент
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
 			}
+			else if (сервер.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
+				клиент.Subscribe();
 			else
-				сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
+				камера.подключиться(); // the camera's video connection: it opens and subscribes at its login
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
+			отключитьКамерыВнеВида(new[] { бывшая });
 			return ErrorCodes.Success;
+		}
+
+		/// <summary>A live camera's decoded frame goes to the cell showing it; a synchronized decoder's packet is given back.</summary>
+		private void живойКадрДекодирован(Decoders.IDecoder decoder, IStreamClient client, Buffers.TDecodedBuffer buffer)
+		{
+			if (decoder.IsSynchronized)
+				client.OutBuffer_Release("главнаяФорма: a live frame");
+			var ячейка = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is IVideoClient видео
+				? VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == видео.SourceNo) : null;
+			if (ячейка != null)
+				ячейка.GrabDecodedBuffers(buffer);
+			else
+				buffer.setReaded("главнаяФорма: no cell");
 		}
 
 		/// <summary>The cameras in the cells of the open view.</summary>
@@ -1040,6 +1061,15 @@ namespace ВидеоКлиент
 				фасадВида.OnCamRemoved(камера);
 			}
 			cell.Clear();
+			отключитьКамерыВнеВида(new[] { камера });
+		}
+
+		/// <summary>The cameras that left the cells close their live video connection unless a live cell still shows them.</summary>
+		private void отключитьКамерыВнеВида(IEnumerable<IИсточникВидеоСигнала> бывшие)
+		{
+			var показываются = вид == null || вид.вРеальномВремени ? камерыВида() : Enumerable.Empty<IИсточникВидеоСигнала>();
+			foreach (var камера in бывшие.OfType<IВидеовход>().Except(показываются).Distinct().ToList())
+				камера.отключиться();
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)
@@ -1332,10 +1362,11 @@ namespace ВидеоКлиент
 			if (Question(string.Format("Удалить вид \"{0}\"?", вид.имя), Title, MessageBoxButtons.YesNo) != DialogResult.Yes)
 				return;
 			var имя = (string)вид.имя;
-			закрытьВид();
+			var бывшие = закрытьВид();
 			рабочийПроект.RemoveView(имя, рабочийПроект.ИндексКнопкиПереключенияВидов);
 			TreeOfViewsLogic.Refresh();
 			открытьПервыйВид();
+			отключитьКамерыВнеВида(бывшие);
 			скорректироватьМенюРедактированиеИУдаление();
 		}
 
@@ -1358,8 +1389,10 @@ namespace ВидеоКлиент
 		{
 			if (вид == null)
 				return;
+			var бывшие = камерыВида();
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
+			отключитьКамерыВнеВида(бывшие);
 			foreach (CellType cell in вид.Cells.ToList())
 				рабочийПроект.RemoveCell(вид.имя, cell.cell_no);
 		}
@@ -1771,7 +1804,9 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки);
 			if (cell == null || (!безусловно && cell.Expanded))
 				return false;
+			var камера = камераЯчейки(cell);
 			cell.Clear();
+			отключитьКамерыВнеВида(new[] { камера });
 			return true;
 		}
 

@@ -117,6 +117,7 @@ namespace Decoders
       if (imageDecoded != null)
       {
         imageDecoded(decoder, streamClient, streamClient.OutDecodedBuffer);
+        args.SetProcessed();
       }
     }
 
