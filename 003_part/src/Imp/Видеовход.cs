@@ -732,7 +732,7 @@ namespace ВидеоКлиент.Imp
         {
             TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
             if (client != null)
-                client.Subscribe();
+                client.Server.SendCommand(packetParser.CommandAndNotifyCode.GetImage, порядковыйНомер.ToString());
         }
 
         #endregion
