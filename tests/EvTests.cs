@@ -51,7 +51,7 @@ namespace Tests
                 var панель = Все(диалог).OfType<ToolBar>().First();
                 typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(панель,
                     new object[] { new ToolBarButtonClickEventArgs(панель.Buttons.Cast<ToolBarButton>().First(b => b.ToolTipText == "Новое событие")) });
-                форма.закрытьДиалогСбоку();
+                диалог.Закрыть(); // closed as its own close button does (its continuation saves the rules)
 
                 // the rule stays with the client: the server connected anew gets it for its camera once ready
                 форма.ДиспетчерСерверов.отключить(сервер);

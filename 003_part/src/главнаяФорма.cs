@@ -256,6 +256,7 @@ namespace ВидеоКлиент
 			наляпатьКонтролы();
 			createToolTips();
 			VideoPanel_Start();
+			запуститьКоманды();
 			запуститьПсевдосервер();
 			отметитьТекущийВидВЗаголовке();
 		}
@@ -264,6 +265,7 @@ namespace ВидеоКлиент
 		public virtual void stop()
 		{
 			секундныйТаймер.Enabled = false;
+			open1stViewLogic?.Stop();
 			usersActionsLogger?.Logout();
 			(usersActionsLogger as IDisposable)?.Dispose();
 			диспетчерОткрытияВидовПоТревоге?.Dispose();
@@ -1870,9 +1872,16 @@ namespace ВидеоКлиент
 			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
 		}
 
+		/// <summary>
+		/// The side dialog leaves the panel and the inspector comes back; the dialog's continuation runs when
+		/// the dialog itself ends (the continuations call this first; the settings export calls it before
+		/// its overwrite question, while its file dialog is still going on).
+		/// </summary>
 		public void закрытьДиалогСбоку()
 		{
-			закрытьСбоку?.Invoke();
+			foreach (var диалог in panel_ДиалогаИИнспектора.Controls.OfType<IДиалог>().ToList())
+				panel_ДиалогаИИнспектора.Controls.Remove((Control)диалог);
+			вернутьИнспектор();
 		}
 
 		/// <summary>Shows the dialog over the middle of the form.</summary>
@@ -1978,6 +1987,7 @@ namespace ВидеоКлиент
 				РасстройкаПлеера?.Invoke(логикаПлеера);
 				логикаПлеера = null;
 			}
+			настроитьАвтовоспроизведение(архив && новый.Autoplay);
 			ползунок.Visible = архив;
 			panel_Плеера.Visible = архив;
 			splitter.Visible = архив;

@@ -259,6 +259,17 @@ namespace VideoServer
                         режимы[i] = (RealtimeFilterChannelMode)данные[5 + i];
                 return;
             }
+            if (!Архивный && (команда == commandConsts.COMMAND_GET_DETECTOR || команда == commandConsts.COMMAND_SET_DETECTOR) && данные.Length >= 3)
+            {
+                // a camera's detector mask in a time zone: set, or sent back as ptDetector (camera, zone, mask)
+                var маска = сервер.МаскаДетектора(данные[1], данные[2]);
+                lock (маска)
+                    if (команда == commandConsts.COMMAND_SET_DETECTOR)
+                        Array.Copy(данные, 3, маска, 0, Math.Min(маска.Length, данные.Length - 3));
+                    else
+                        Послать(Протокол.Пакет(EPacketType.ptDetector, new[] { данные[1], данные[2] }.Concat(маска).ToArray()));
+                return;
+            }
             if (Архивный)
                 сервер.Архив.Команда(this, команда, данные);
         }

@@ -173,6 +173,19 @@ namespace VideoServer
             }
         }
 
+        readonly Dictionary<int, byte[]> маскиДетектора = new Dictionary<int, byte[]>();
+
+        /// <summary>The detector mask of a camera in a time zone (the client's 0x1B0 bytes; all zero at first).</summary>
+        internal byte[] МаскаДетектора(byte камера, byte зона)
+        {
+            lock (маскиДетектора)
+            {
+                if (!маскиДетектора.TryGetValue(камера * 256 + зона, out var маска))
+                    маскиДетектора[камера * 256 + зона] = маска = new byte[Clients.TControlClient.РАЗМЕР_МАСКИ_ДЕТЕКТОРА];
+                return маска;
+            }
+        }
+
         /// <summary>A camera's detector fired in those zones (bit a zone; the motion pre-detector or the alarm detector):
         /// "signal preddetector=N=zones" or "signal detector=N=zones" to every session that reads settings.</summary>
         public void Детектор(int камера, uint зоны, bool движение)

@@ -288,15 +288,14 @@ namespace Clients
 
         /// <summary>
         /// Asks for the mask of the built-in motion detector of a camera in a time zone; it comes
-        /// back as a ptDetector packet (DetectorDataReaded). Code 10 sits between the event list
-        /// (8 get, 9 set) and SetDetector (11), as the macro commands pair theirs.
+        /// back as a ptDetector packet (DetectorDataReaded).
         /// </summary>
         public unsafe void GetDetector(byte camno, byte timezone)
         {
             byte* buffer = stackalloc byte[2];
             buffer[0] = camno;
             buffer[1] = timezone;
-            SendPlayerCommand((byte)10, buffer, 2);
+            SendPlayerCommand(commandConsts.COMMAND_GET_DETECTOR, buffer, 2);
         }
 
         public unsafe void SetDetector(byte camno, byte timezone, byte[] mask)
@@ -308,7 +307,7 @@ namespace Clients
             mask.CopyTo(buffer, 2);
 
             fixed (byte* ptr = buffer)
-                SendPlayerCommand((byte)11, ptr, 2 + РАЗМЕР_МАСКИ_ДЕТЕКТОРА);
+                SendPlayerCommand(commandConsts.COMMAND_SET_DETECTOR, ptr, 2 + РАЗМЕР_МАСКИ_ДЕТЕКТОРА);
         }
 
         protected virtual void OnDetector(byte[] buffer)

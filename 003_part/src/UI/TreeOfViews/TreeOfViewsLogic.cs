@@ -137,14 +137,15 @@ namespace ВидеоКлиент.UI.TreeOfViews
 		{
 			if (!show)
 			{
-				dialogManager.закрытьДиалогСбоку();
+				// the tree's own close: its continuation saves it
+				диалогДерева?.Закрыть();
 				return;
 			}
 			treeUI = new TreeOfViewsUI();
 			treeUI.SetLocalSecurityPolitics(изменение);
 			presenter = new TreeOfViewsPresenter(treeUI, null, ImageIndex, Commands, () => null, LogSystem, dialogManager);
 			presenter.Init(new TreeOfViewsSerializer(project, LogSystem, false), null);
-			dialogManager.показатьДиалогСбоку(new ДиалогДерева(treeUI), (d, m) =>
+			dialogManager.показатьДиалогСбоку(диалогДерева = new ДиалогДерева(treeUI), (d, m) =>
 			{
 				// The tree window edits its own copy; saved to the profile, it is read back here.
 				presenter.Save();
@@ -201,6 +202,9 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			return result;
 		}
 	
+		/// <summary>The tree window shown now (the toolbar button hides it).</summary>
+		private static ДиалогДерева диалогДерева;
+
 		/// <summary>The tree window as a side dialog of the main form.</summary>
 		private class ДиалогДерева : UserControl, CommonControls.Dialogs.IДиалог
 		{
