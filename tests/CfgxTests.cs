@@ -2,10 +2,17 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using Domination.VideoOutput;
+using Microsoft.Win32;
+using packetParser;
+using vi;
 using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.Логика.Отладка;
 using ВидеоКлиент.utils.Dialogs;
 using static Tests.ClientStartTests;
 
@@ -27,12 +34,22 @@ namespace Tests
         static T Диалог<T>(Control форма) where T : Control
         {
             T диалог = null;
-            Assert.True(ЖдатьПока(() => (диалог = Все(форма).OfType<T>().FirstOrDefault(d => d.Parent != null)) != null), typeof(T).Name + " was not shown");
+            Assert.True(ЖдатьПока(() => (диалог = Все(форма).OfType<T>().FirstOrDefault(d => d.Parent != null)) != null), typeof(T).Name + " was not shown: " + Журнал(форма));
             return диалог;
         }
 
         static string Журнал(Control форма) => string.Join("; ", Все(форма).OfType<ВидеоКлиент.utils.Log>().SelectMany(Все).OfType<ListView>().First()
             .Items.Cast<ListViewItem>().Select(i => i.SubItems[3].Text));
+
+        static object Поле(object объект, string имя)
+        {
+            for (var тип = объект.GetType(); ; тип = тип.BaseType)
+            {
+                var поле = тип.GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (поле != null)
+                    return поле.GetValue(объект);
+            }
+        }
 
         static void Команда(КлиентскаяФорма форма, IОбъектВДереве объект, string название)
         {
@@ -86,6 +103,94 @@ namespace Tests
             finally
             {
                 Directory.Delete(папка, true);
+            }
+        }
+
+        [Fact]
+        public void AnIdleArchiveViewGoesBackToTheFirstLiveViewAfterTheProgramsHoldPeriod()
+        {
+            var период = StartupSettings.Instance.PlayerViewHoldPeriodMinutes;
+            StartupSettings.Instance.PlayerViewHoldPeriodMinutes = 1;
+            try
+            {
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    var проект = форма.рабочийПроект;
+                    var индекс = проект.ИндексКнопкиПереключенияВидов;
+                    var метка = Guid.NewGuid().ToString("N");
+                    var живой = new ВидType(GridType.RowsByColumns, "Live " + метка, true, 1, 1);
+                    var архив = new ВидType(GridType.RowsByColumns, "Arch " + метка, false, 1, 1);
+                    проект.SetView(живой);
+                    проект.SetView(архив);
+                    try
+                    {
+                        var первый = (string)проект.GetViewList(false).First(v => v.вРеальномВремени).имя;
+                        ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги((string)архив.имя);
+                        Assert.False(форма.Вид.вРеальномВремени);
+                        // the logic the form made at start with the program's period; its timer is made to fire now
+                        var логика = Поле(форма, "open1stViewLogic");
+                        Assert.Equal(TimeSpan.FromMinutes(1), Поле(логика, "period"));
+                        ((System.Threading.Timer)Поле(логика, "timer")).Change(50, Timeout.Infinite);
+                        Assert.True(ЖдатьПока(() => форма.Вид.вРеальномВремени, 5000), "the first live view was not opened");
+                        Assert.Equal(первый, (string)форма.Вид.имя);
+                    }
+                    finally
+                    {
+                        проект.RemoveView((string)живой.имя, индекс);
+                        проект.RemoveView((string)архив.имя, индекс);
+                    }
+                });
+            }
+            finally
+            {
+                StartupSettings.Instance.PlayerViewHoldPeriodMinutes = период;
+            }
+        }
+
+        [Fact]
+        public void AnArchiveViewMarkedAutoplayPlaysByItself()
+        {
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                форма.ДиспетчерСерверов.подключить(адрес);
+                Готовый(форма);
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1) { Autoplay = true });
+                Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
+                var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();
+                Assert.True(ЖдатьПока(() => панель.IsPlaying), "the archive view did not start playing");
+            });
+        }
+
+        /// <summary>The debug commands (the registry flag ShowDebug of the program, as the events window's command line): a camera's diagnostics from its context menu, the threads from the help menu.</summary>
+        [Fact]
+        public void TheDebugCommandsShowACamerasDiagnosticObjectsAndTheThreads()
+        {
+            var ключ = @"Software\" + StringConsts.TorlarexTitle + @"\" + StringConsts.DominationTitle;
+            using (var раздел = Registry.LocalMachine.CreateSubKey(ключ))
+                раздел.SetValue("ShowDebug", 1);
+            try
+            {
+                СКлиентом("secret", (форма, адрес) =>
+                {
+                    var сервер = Готовый(форма);
+                    // the camera's own stream (as the export panel subscribes its cameras): the diagnostics look at its connection
+                    var камера = сервер.Видеоустройства[1];
+                    камера.подключиться();
+                    Assert.True(ЖдатьПока(() => сервер.найтиВидеоКлиента(1)?.OutBuffer != null), "the camera's stream brought nothing");
+                    Команда(форма, камера, "Диагностика");
+                    var объекты = Все(Диалог<ДиагностикаКамеры>(форма)).OfType<ListBox>().First().Items.Cast<object>().ToList();
+                    Assert.Contains(объекты, o => o is Clients.TVideoClient);
+                    Assert.Contains(объекты, o => o is Buffers.TBuffer);
+
+                    ((MenuItem)Поле(форма, "menuItem_Помощь")).MenuItems.Cast<MenuItem>().Single(m => m.Text == "Потоки").PerformClick();
+                    var потоки = Все(Диалог<ThreadsDialog>(форма)).OfType<ListView>().First();
+                    Assert.NotEmpty(потоки.Items);
+                });
+            }
+            finally
+            {
+                using (var раздел = Registry.LocalMachine.OpenSubKey(ключ, true))
+                    раздел?.DeleteValue("ShowDebug", false);
             }
         }
     }
