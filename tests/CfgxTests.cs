@@ -161,9 +161,9 @@ namespace Tests
             });
         }
 
-        /// <summary>The debug commands (the registry flag ShowDebug of the program, as the events window's command line): a camera's diagnostics from its context menu, the threads from the help menu.</summary>
+        /// <summary>The debug commands (the registry flag ShowDebug of the program): a camera's diagnostics from its context menu, the threads from the help menu, the console of the events window.</summary>
         [Fact]
-        public void TheDebugCommandsShowACamerasDiagnosticObjectsAndTheThreads()
+        public void TheDebugCommandsShowACamerasDiagnosticObjectsTheThreadsAndRunAConsoleCommand()
         {
             var ключ = @"Software\" + StringConsts.TorlarexTitle + @"\" + StringConsts.DominationTitle;
             using (var раздел = Registry.LocalMachine.CreateSubKey(ключ))
@@ -185,6 +185,12 @@ namespace Tests
                     ((MenuItem)Поле(форма, "menuItem_Помощь")).MenuItems.Cast<MenuItem>().Single(m => m.Text == "Потоки").PerformClick();
                     var потоки = Все(Диалог<ThreadsDialog>(форма)).OfType<ListView>().First();
                     Assert.NotEmpty(потоки.Items);
+
+                    // the console at the bottom of the events window runs a command on the form's subsystems
+                    var консоль = Все(форма).OfType<ВидеоКлиент.utils.CommandLineTextBox>().Single();
+                    консоль.Text = "log joystick enable";
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(консоль, new object[] { new KeyEventArgs(Keys.Enter) });
+                    Assert.Equal("log joystick enable\tВыполнено", Поле(консоль, "cueText"));
                 });
             }
             finally
