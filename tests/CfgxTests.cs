@@ -12,6 +12,7 @@ using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
+using ВидеоКлиент.Логика.ИпортЭкспортКонфигурации;
 using ВидеоКлиент.Логика.Отладка;
 using ВидеоКлиент.utils.Dialogs;
 using static Tests.ClientStartTests;
@@ -104,6 +105,23 @@ namespace Tests
             {
                 Directory.Delete(папка, true);
             }
+        }
+
+        /// <summary>The export filter's rules: a camera left out, names and camera passwords by their options; the count keys go into the file but are never written back.</summary>
+        [Fact]
+        public void TheSettingsFilterFollowsTheChosenCamerasNamesAndPasswordsAndWritesNoCountsBack()
+        {
+            var параметры = new Параметры { КопироватьНастройкиСервера = true, КопируемыеКамеры = new[] { true, false } };
+            var фильтр = new ФильтрНастроек(параметры);
+            Assert.True(фильтр.настройкаПроходитДляСохранения("video.input.[0].brightness"));
+            Assert.False(фильтр.настройкаПроходитДляСохранения("video.input.[1].brightness"));
+            Assert.False(фильтр.настройкаПроходитДляСохранения("video.input.[0].caption.text"));
+            Assert.False(фильтр.настройкаПроходитДляСохранения("video.input.[0].cam_password"));
+            параметры.КопироватьИмена = параметры.КопироватьПароли = true;
+            Assert.True(фильтр.настройкаПроходитДляСохранения("video.input.[0].caption.text"));
+            Assert.True(фильтр.настройкаПроходитДляСохранения("video.input.[0].cam_password"));
+            Assert.True(фильтр.настройкаПроходитДляСохранения("video.inputs"));
+            Assert.False(фильтр.настройкаПроходитДляЗаписи("video.inputs"));
         }
 
         [Fact]
