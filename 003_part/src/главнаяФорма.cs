@@ -165,6 +165,8 @@ namespace ВидеоКлиент
 		private VideoPanelsLogic videoPanelsLogic;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
+		private PTZLogic ptzLogic;
+		private МеханизмУправленияПодчинённойПоворотнойКамерой подчинённаяPTZКамера;
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
 		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
 		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
@@ -175,6 +177,7 @@ namespace ВидеоКлиент
 		protected AutoSearchServersLogic autoSearchServersLogic;
 		protected GUILogic guiLogic;
 		protected readonly Таймер секундныйТаймер = new Таймер(1000, true);
+		private IVideoWatchdog videoWatchdog;
 		protected МеханизмПереключенияВидовПоТаймеру механизмПереключенияВидовПоТаймеру;
 		protected ДиспетчерОткрытияВидовПоТревоге диспетчерОткрытияВидовПоТревоге;
 		protected ToolBarButton кнопкаПереключенияВидовПоТаймеру;
@@ -458,6 +461,7 @@ namespace ВидеоКлиент
 			if (проект is ПроектСТрВидом проектСТрВидом)
 				проектСТрВидом.ДиспетчерТрВида = диспетчерТрВида;
 			почта = почта ?? new EmailSystem(this);
+			почта.DeserializeSettings(проект);
 			менеджерЛокальныхСобытий = new Imp.События.МенеджерЛокальныхСобытий(диспетчерТрВида, диспетчерОткрытияВидовПоТревоге,
 				this, new SoundSystem(), почта);
 			менеджерЛокальныхСобытий.Загрузить(проект);
@@ -645,6 +649,16 @@ namespace ВидеоКлиент
 			// has shown a frame or 5 seconds have gone.
 			механизмПлавногоВключения = new МеханизмПлавногоВключения25ксПриОткрытииВида(диспетчерСерверов, decodersManager);
 			секундныйТаймер.Tick += (sender, e) => механизмПлавногоВключения.ОтработалТаймаут(Environment.TickCount);
+			// the statistics tick of the connected servers' cameras (their buffer warnings)
+			секундныйТаймер.Tick += (sender, e) =>
+			{
+				foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
+					foreach (var камера in сервер.Видеоустройства)
+						камера.таймерСтатистики_Tick(секундныйТаймер.Interval);
+			};
+			// A camera on the panels whose stream stopped is subscribed again.
+			videoWatchdog = new VideoWatchdog(this);
+			секундныйТаймер.Tick += (sender, e) => ПереподписатьсяЕслиЗависли(секундныйТаймер.Interval);
 
 			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
@@ -659,9 +673,13 @@ namespace ВидеоКлиент
 
 			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
 			// the cell double-clicked.
-			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, null, null, null,
-				VideoPanel_MouseDown, null, VideoPanel_DoubleClick, null,
-				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(), null, null);
+			// The keys and the mouse over a cell steer its PTZ camera (the form holds no cell editing of its own).
+			ptzLogic = new PTZLogic(this, панель => (панель as IVideoPanel)?.ClearZoomRect(), () => VideoPanelsManager.Panels, () => { });
+			подчинённаяPTZКамера = new МеханизмУправленияПодчинённойПоворотнойКамерой(диспетчерСерверов, this);
+			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, VideoPanel_MouseUp, VideoPanel_MouseMove, ptzLogic.VideoPanel_MouseWheel,
+				VideoPanel_MouseDown, ptzLogic.VideoPanel_MouseLeave, VideoPanel_DoubleClick, null,
+				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(),
+				(sender, e) => ptzLogic.главнаяФорма_KeyDown(e, камераВыбраннойЯчейки), (sender, e) => ptzLogic.главнаяФорма_KeyUp(камераВыбраннойЯчейки(), e));
 			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
 			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
@@ -1008,8 +1026,10 @@ namespace ВидеоКлиент
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
 			}
+			else if (сервер.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
+				клиент.Subscribe();
 			else
-				сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
+				камера.подключиться(); // a live camera's stream: its video client subscribes once it has logged in
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
@@ -1140,7 +1160,7 @@ namespace ВидеоКлиент
 
 		protected virtual void применитьПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
 		{
-			фабрикаСерверов.АвтопоискСерверов = установки.АвтопоискСерверов;
+			АвтопоискСерверов = установки.АвтопоискСерверов;
 			log.ПорогЗначимостиСобытий = установки.LogEventsThreshold;
 			VideoPanelsManager?.SetSettings(установки.GetVideoPanelSettings());
 			логикаИзмененияШириныИнспектора(установки);
@@ -1228,7 +1248,10 @@ namespace ВидеоКлиент
 				менеджерЛокальныхСобытий.установить(зоны, события, таймеры);
 				менеджерЛокальныхСобытий.Сохранить(проект);
 				if (настройкиПочты != null)
+				{
 					почта.Settings = настройкиПочты;
+					почта.SerializeSettings(проект);
+				}
 				foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
 					менеджерЛокальныхСобытий.выставитьЛокальныеСобытия(сервер);
 			};
@@ -1477,6 +1500,17 @@ namespace ВидеоКлиент
 			провайдер.Dispose();
 		}
 
+		/// <summary>Each camera on the panels of a ready server whose stream has sent nothing for longer than its client allows goes to the watchdog.</summary>
+		private void ПереподписатьсяЕслиЗависли(int прошлоМс)
+		{
+			foreach (var камера in VideoPanelsManager.Cells.Select(c => c.Tag).OfType<Видеовход>().Distinct().Where(к => к.Сервер.Готов))
+			{
+				var client = камера.Сервер.найтиВидеоКлиента(камера.ПорядковыйНомер);
+				if (client != null && client.Зависли(прошлоМс))
+					videoWatchdog.OnFreeze(камера, client);
+			}
+		}
+
 		/// <summary>A snapshot of the selected cell into the snapshots folder of the profile.</summary>
 		private void снимок()
 		{
@@ -1637,6 +1671,27 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
 			if (cell != null)
 				VideoPanelsManager.SelectedCell = cell;
+		}
+
+		/// <summary>
+		/// A click on a cell: the slave PTZ camera of the cell's camera turns to the point clicked; without one the
+		/// cell's camera is steered by the mouse from then on (a second click, or leaving the panel, ends it).
+		/// </summary>
+		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
+		{
+			var cell = VideoPanelsManager.SelectedCell;
+			if (e.Button != MouseButtons.Left || cell == null || cell.IsEmpty || !(sender is Control панель))
+				return;
+			var точка = панель.PointToScreen(e.Location);
+			if (!подчинённаяPTZКамера.обработать(new Domination.Drawing.AbsoluteRectangle(точка.X, точка.Y, 0, 0), cell))
+				ptzLogic.перейтиКУправлениюPTZСМыши(камераВыбраннойЯчейки(), cell, Rectangle.Empty);
+		}
+
+		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera.</summary>
+		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
+		{
+			if (ptzLogic.PTZКамераУправляемаяСМыши != null)
+				ptzLogic.timerPTZ_Start(0);
 		}
 
 		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>

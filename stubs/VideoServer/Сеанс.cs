@@ -42,6 +42,7 @@ namespace VideoServer
         // protocol 1: the real-time filter, one mode a channel
         readonly RealtimeFilterChannelMode[] режимы = new RealtimeFilterChannelMode[128];
         readonly DateTime[] следующийКадр = new DateTime[Сервер.ЧислоКамер];
+        readonly bool[] заморожены = new bool[Сервер.ЧислоКамер];
         DateTime следующийЗвук;
         long отсчётЗвука;
 
@@ -157,7 +158,11 @@ namespace VideoServer
                 case commandConsts.COMMAND_GETIMAGE:
                     int камера;
                     if (int.TryParse(текст.Split(' ')[0], out камера) && (камера & 31) < Сервер.ЧислоКамер)
-                        Послать(сервер.ЖивойКадр(камера & 31, DateTime.Now));
+                        Послать(сервер.Снимок(камера & 31, DateTime.Now));
+                    break;
+                case commandConsts.COMMAND_PTZ:
+                case commandConsts.COMMAND_IPPTZ:
+                    сервер.КомандаPTZ(текст);
                     break;
             }
         }
@@ -224,6 +229,11 @@ namespace VideoServer
             if (равно <= 0)
                 return;
             string имя = текст.Substring(0, равно).Trim(), значение = текст.Substring(равно + 1).Trim();
+            if (имя == "signal camIO")
+            {
+                сервер.КонтактыIPКамеры(значение);
+                return;
+            }
             int число;
             if (имя == "timegap")
             {
@@ -257,6 +267,16 @@ namespace VideoServer
                 lock (состояние)
                     for (int i = 0; i < каналов; i++)
                         режимы[i] = (RealtimeFilterChannelMode)данные[5 + i];
+                return;
+            }
+            if (команда == Сервер.КомандаOnvif)
+            {
+                сервер.Onvif(this, данные);
+                return;
+            }
+            if (команда == commandConsts.COMMAND_PTZ3)
+            {
+                сервер.ПакетPTZ(данные.Skip(1).ToArray());
                 return;
             }
             if (!Архивный && (команда == commandConsts.COMMAND_GET_DETECTOR || команда == commandConsts.COMMAND_SET_DETECTOR) && данные.Length >= 3)
@@ -309,7 +329,7 @@ namespace VideoServer
             for (int камера = 0; камера < Сервер.ЧислоКамер; камера++)
             {
                 int интервал = ИнтервалВидео(камера);
-                if (интервал <= 0 || сейчас < следующийКадр[камера])
+                if (интервал <= 0 || сейчас < следующийКадр[камера] || заморожены[камера])
                     continue;
                 следующийКадр[камера] = сейчас.AddMilliseconds(интервал);
                 Послать(сервер.ЖивойКадр(камера, сейчас));
@@ -325,6 +345,8 @@ namespace VideoServer
             }
         }
 
+        internal void Заморозить(int камера) => заморожены[камера] = true;
+
         /// <summary>0: no video of this camera; else the interval between its frames, in ms.</summary>
         int ИнтервалВидео(int камера)
         {
@@ -338,6 +360,8 @@ namespace VideoServer
                 return (режим & (RealtimeFilterChannelMode.MainVideoKeyFrames | RealtimeFilterChannelMode.SubVideoKeyFrames)) != 0 ? 1000 : 0;
             }
         }
+
+        internal bool ПоказываетКамеру(int камера) => Вошёл && !Архивный && ИнтервалВидео(камера) > 0;
 
         bool ЗвукВключён()
         {

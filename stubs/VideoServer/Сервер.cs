@@ -5,13 +5,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using packetParser;
 
 namespace VideoServer
 {
-    public class Сервер
+    public partial class Сервер
     {
         public const int ЧислоКамер = 2;
         public const string Версия = "1.8.0.0";
@@ -196,6 +197,86 @@ namespace VideoServer
                 сеанс.Послать(событие);
         }
 
+        // IP camera slots (after the board inputs): camera number -> its relay outputs' states (bit a output, set: closed)
+        readonly Dictionary<int, int> выходыIPКамер = new Dictionary<int, int>();
+
+        /// <summary>An IP camera slot after the board inputs and the slots before it ("video.ipcams", "video.inputs"), with
+        /// relay outputs ("gpio.numoutpins"), all open; a client switches them with "signal camIO=…". Its number.</summary>
+        public int ДобавитьIPКамеру(int выходов)
+        {
+            int номер;
+            lock (выходыIPКамер)
+            {
+                номер = ЧислоКамер + выходыIPКамер.Count;
+                выходыIPКамер[номер] = 0;
+                Настройки.Задать("video.ipcams", выходыIPКамер.Count.ToString());
+            }
+            Настройки.Задать("video.inputs", (номер + 1).ToString());
+            string камера = "video.input.[" + номер + "].";
+            Настройки.Задать(камера + "enabled", "1");
+            Настройки.Задать(камера + "caption.text", "\"IP camera " + (номер + 1) + "\"");
+            Настройки.Задать(камера + "ip", "\"127.0.0.1\"");
+            foreach (var права in new[] { "read", "write", "play", "ptz" })
+                Настройки.Задать(камера + "access." + права, "10");
+            Настройки.Задать(камера + "gpio.numinpins", "0");
+            Настройки.Задать(камера + "gpio.numoutpins", выходов.ToString());
+            return номер;
+        }
+
+        /// <summary>"signal camIO=camera inputsState inputsMask outputsState outputsMask" from a client: the outputs in the
+        /// mask take their bits of the state; the camera's new output states go to every session that reads settings as the
+        /// same signal, with the switched outputs in its mask. A camera with no such outputs: nothing.</summary>
+        internal void КонтактыIPКамеры(string значение)
+        {
+            var числа = значение.Split(' ');
+            int камера, состояние, маска, было;
+            if (числа.Length < 5 || !int.TryParse(числа[0], out камера) || !int.TryParse(числа[3], out состояние) || !int.TryParse(числа[4], out маска))
+                return;
+            int выходов;
+            if (!int.TryParse(Настройки["video.input.[" + камера + "].gpio.numoutpins"], out выходов))
+                return;
+            маска &= (int)((1L << Math.Min(выходов, 31)) - 1);
+            lock (выходыIPКамер)
+            {
+                if (маска == 0 || !выходыIPКамер.TryGetValue(камера, out было))
+                    return;
+                выходыIPКамер[камера] = состояние = (было & ~маска) | (состояние & маска);
+            }
+            var событие = Протокол.Текст(EPacketType.ptEvent, string.Format("signal camIO={0} 0 0 {1} {2}", камера, состояние, маска));
+            Всем(событие);
+        }
+
+        /// <summary>A setting the server changes by itself (its version after an update, its buffer size …): kept, and its
+        /// new value sent to every session that reads settings.</summary>
+        public void Задать(string имя, string значение)
+        {
+            Настройки.Задать(имя, значение);
+            Всем(Протокол.Текст(EPacketType.ptEvent, "value " + имя + "=" + значение));
+        }
+
+        /// <summary>The server's clock is put to another time (by hand on the server, a flat BIOS battery): its new time
+        /// to every session that reads settings.</summary>
+        public void ПеревестиЧасы(DateTime время)
+        {
+            УстановитьВремя(Utils.TimeConverter.time2timeIndex(время));
+            Всем(Протокол.Текст(EPacketType.ptEvent, "value time=" + ВремяСейчас));
+        }
+
+        void Всем(byte[] событие)
+        {
+            foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
+                сеанс.Послать(событие);
+        }
+
+        /// <summary>One frame of the camera of this packet type and data size (blank) to the sessions that show its video,
+        /// as a camera sends a large key frame.</summary>
+        public void Кадр(int камера, EPacketType тип, int размер)
+        {
+            var кадр = Протокол.Кадр(тип, камера, 0, ВремяСейчас, 0, new byte[размер]);
+            foreach (var сеанс in Сеансы().Where(s => s.ПоказываетКамеру(камера)))
+                сеанс.Послать(кадр);
+        }
+
         void Отправлять()
         {
             while (работает)
@@ -228,8 +309,27 @@ namespace VideoServer
                 Картинка.Кадр(камера, номер, время, false));
         }
 
+        /// <summary>The answer to "get image N" (a single frame, as the client's snapshot asks for it): the camera's
+        /// current frame as a plain JPEG in a pkTIMG (ptJpeg) packet.</summary>
+        internal byte[] Снимок(int камера, DateTime сейчас)
+        {
+            uint номер = НомерЖивогоКадра(сейчас);
+            var время = Сейчас;
+            return Протокол.Кадр(EPacketType.pkTIMG, камера, номер, Utils.TimeConverter.time2timeIndex(время), время.Millisecond,
+                Картинка.Кадр(камера, номер, время, false));
+        }
+
+        /// <summary>Test switch: the camera's stream stops on the connections open now (a frozen camera); a connection
+        /// made later (the client's resubscription) gets it again.</summary>
+        public void ЗаморозитьКамеру(int камера)
+        {
+            foreach (var сеанс in Сеансы())
+                сеанс.Заморозить(камера);
+        }
+
         /// <summary>LAN discovery: to "servers" (a command packet, sent to the broadcast address) the answer
-        /// host="…" inn="…" port=… title="…", sent to the broadcast address as well, where the asking client listens.</summary>
+        /// host="…" inn="…" port=… title="…" (as 033 TUDPClient.DoRead reads it), sent to the broadcast address of the asking
+        /// client's network at its port, where the client listens (its socket shares the port with others: see Широковещательный).</summary>
         void ОтвечатьНаПоиск()
         {
             var буфер = new byte[2048];
@@ -257,13 +357,32 @@ namespace VideoServer
                     Адрес, Настройки["server.inn"], Порт, Настройки["server.caption.text"]));
                 try
                 {
-                    udp.SendTo(ответ, new IPEndPoint(IPAddress.Broadcast, ((IPEndPoint)откуда).Port));
+                    udp.SendTo(ответ, new IPEndPoint(Широковещательный(((IPEndPoint)откуда).Address), ((IPEndPoint)откуда).Port));
                 }
                 catch (SocketException x)
                 {
                     Console.Error.WriteLine("VideoServer: discovery answer: " + x.Message);
                 }
             }
+        }
+
+        /// <summary>The broadcast address of this machine's network that holds the asking client (on loopback 127.255.255.255).
+        /// Not the client's own address: every client on a machine binds the discovery port with address reuse, and a datagram
+        /// sent to one address of it reaches only one of those sockets; a broadcast reaches them all, as the client's own answer
+        /// (033 TUDPClient.HereIam) goes.</summary>
+        static IPAddress Широковещательный(IPAddress клиент)
+        {
+            uint кто = BitConverter.ToUInt32(клиент.GetAddressBytes(), 0);
+            foreach (var адрес in NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses))
+            {
+                if (адрес.Address.AddressFamily != AddressFamily.InterNetwork || адрес.IPv4Mask == null)
+                    continue;
+                uint маска = BitConverter.ToUInt32(адрес.IPv4Mask.GetAddressBytes(), 0);
+                uint сеть = BitConverter.ToUInt32(адрес.Address.GetAddressBytes(), 0) & маска;
+                if ((кто & маска) == сеть)
+                    return new IPAddress(BitConverter.GetBytes(сеть | ~маска));
+            }
+            return IPAddress.Broadcast;
         }
     }
 }

@@ -62,7 +62,7 @@ namespace ВидеоКлиент.Imp
             : base(передатчик, порядковыйНомер)
         {
             this.сервер = сервер;
-            права = new Доступ(this, сервер.Версия);
+            права = new ДоступСУправлением(this, сервер.Версия);
             decorators = DecoratorsFactory.createDecorators(this);
             ОбъектВПлеере = new ВидеоВПлеере(this);
             сервер.ИзмененыВременныеЗоны += сервер_ИзмененыВременныеЗоны;
@@ -199,9 +199,15 @@ namespace ВидеоКлиент.Imp
 
         public bool РефрешитьПоСтатистике { set { рефрешитьПоСтатистике = value; } }
 
-        /// <summary>Refreshes the object's view once a second while the statistics are shown.</summary>
+        private ServerSideBuffersOverflowReporter buffersOverflowReporter;
+
+        /// <summary>Warns in the log of frames near the size of the server's buffers; refreshes the
+        /// object's view once a second while the statistics are shown.</summary>
         public void таймерСтатистики_Tick(int ms)
         {
+            TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
+            if (client != null)
+                (buffersOverflowReporter ?? (buffersOverflowReporter = new ServerSideBuffersOverflowReporter(сервер.LogSystem, this))).Check(client.BuffersOverflowWatcher);
             if (!рефрешитьПоСтатистике) return;
             мсСтатистики += ms;
             if (мсСтатистики < 1000) return;
@@ -438,7 +444,7 @@ namespace ВидеоКлиент.Imp
 
         utils.Decorators IОбъектВДереве.Декораторы { get { return decorators; } }
         public int Отображение { get { return 1; } }
-        public void добавитьСебяВДерево()
+        public virtual void добавитьСебяВДерево()
         {
             ОбъектВДеревеHelper.добавитьСебяВДерево(сервер, this);
             // the camera's alarms reach the client's journal and sound (as a pin's do)
@@ -726,7 +732,7 @@ namespace ВидеоКлиент.Imp
         {
             TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
             if (client != null)
-                client.Subscribe();
+                client.Server.SendCommand(packetParser.CommandAndNotifyCode.GetImage, порядковыйНомер.ToString());
         }
 
         #endregion
