@@ -973,7 +973,12 @@ namespace ВидеоКлиент
 			настроитьПлеерДляВида(новый);
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
-				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no));
+				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no), cell);
+			// the view's sound is chosen again
+			if (рабочийПроект.GetSoundAttributes(новый.имя, out var хостЗвука, out var номерЗвука) && хостЗвука is NetAddress адресЗвука
+				&& (диспетчерСерверов.найти(адресЗвука, СостоянияСерверов.Подключённый) as Сервер)?.Аудиоустройства[номерЗвука] is IАудиоустройство звукВида
+				&& звукВида != системныеОбъекты.SoundManager?.АктивныйАудиоКанал)
+				комманда_Звук_Выводить(звукВида, EventArgs.Empty);
 			открываетсяВид = false;
 			OnИзменёнВид();
 			usersActionsLogger?.OpenView(новый, камерыВида);
@@ -997,8 +1002,8 @@ namespace ВидеоКлиент
 
 		private Views.ViewFacadeBase фасадВида = new Views.EmptyViewFacade();
 
-		/// <summary>Puts the server's camera into the cell; an error code when it cannot.</summary>
-		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell)
+		/// <summary>Puts the server's camera into the cell (a live view's cell settings go to the camera); an error code when it cannot.</summary>
+		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell, CellType настройки = null)
 		{
 			if (cell == null)
 				return ErrorCodes.InvalidArgument;
@@ -1013,6 +1018,8 @@ namespace ВидеоКлиент
 			cell.Caption = камера.ToString();
 			// the camera of the cell, as the snapshot, detectors, pins and privacy zones read it
 			cell.Tag = камера;
+			if (настройки != null && вид.вРеальномВремени)
+				камера.ПолучатьКадрыПоЗапросу = cell.ПолучаемКадрыПоЗапросу = настройки.ПолучатьКадрыПоЗапросу;
 			if (вид != null && !вид.вРеальномВремени && камера.ОбъектВПлеере is ВидеоВПлеере вПлеере)
 			{
 				// An archive view plays the camera's records: the server's player is made, listened to and asked for
@@ -2189,6 +2196,8 @@ namespace ВидеоКлиент
 				if (менеджер.АктивныйАудиоКанал != null && менеджер.АктивныйАудиоКанал != звук)
 					менеджер.АктивныйАудиоКанал.отключиться();
 				менеджер.ЗвукВВиде = менеджер.АктивныйАудиоКанал = звук;
+				if (вид != null && !вид.Виртуальный)
+					рабочийПроект.SetSound(вид.имя, звук.Host, звук.ПорядковыйНомер);
 				звук.подключиться();
 				звук.Сервер.ReconnectClients();
 				usersActionsLogger?.AddSound(звук);
@@ -2202,6 +2211,8 @@ namespace ВидеоКлиент
 			if (менеджер == null || менеджер.АктивныйАудиоКанал != sender)
 				return;
 			менеджер.ЗвукВВиде = менеджер.АктивныйАудиоКанал = null;
+			if (вид != null && !вид.Виртуальный)
+				рабочийПроект.RemoveSound(вид.имя);
 			((IАудиоустройство)sender).отключиться();
 			менеджер.звук_ClearBuffer(false);
 			usersActionsLogger?.RemoveSound((IАудиоустройство)sender);

@@ -193,7 +193,11 @@ namespace ВидеоКлиент.Imp
                 if (получатьКадрыПоЗапросу == value) return;
                 получатьКадрыПоЗапросу = value;
                 if (сервер.подписаныНаВидеопоток(порядковыйНомер))
+                {
+                    // a client of the new mode takes the old one's place (beside it, the old one would stream on)
+                    сервер.отписатьсяСВидеопотока(this, false);
                     сервер.подписатьсяНаВидеоПоток(this);
+                }
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Linq;
 using commonUtils;
+using Domination.Net;
 using vi;
 
 namespace ВидеоКлиент.UI.TreeOfViews
@@ -115,6 +116,29 @@ namespace ВидеоКлиент.UI.TreeOfViews
                 if (старыйВид.вРеальномВремени && !новыйВид.вРеальномВремени)
                     дописатьФильтрыВАрхивныйВид(новыйВид);
             }
+        }
+
+        /// <summary>The view's sound is its ВидType.Sound (what the serializer keeps).</summary>
+        public override bool GetSoundAttributes(string view_name, out Host host, out int source)
+        {
+            var sound = GetViewAttributes(view_name)?.Sound;
+            host = sound?.Item1;
+            source = sound?.Item2 ?? -1;
+            return sound != null;
+        }
+
+        public override void SetSound(string view_name, Host host, int source)
+        {
+            var view = GetViewAttributes(view_name);
+            if (view != null)
+                view.Sound = Tuple.Create(host, source);
+        }
+
+        public override void RemoveSound(string view_name)
+        {
+            var view = GetViewAttributes(view_name);
+            if (view != null)
+                view.Sound = null;
         }
 
         public override ReadOnlyCollection<ВидType> GetViewList(bool вошлиАнонимно)
