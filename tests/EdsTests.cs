@@ -42,12 +42,14 @@ namespace Tests
             readonly ITypeDescriptorContext строка;
             readonly ServiceContainer службы;
             readonly Action<string> сбой;
+            readonly Action<Control> ответ;
             public readonly List<string> Показано = new List<string>();
 
-            public Службы(GridItem строка, Action<string> сбой)
+            public Службы(GridItem строка, Action<string> сбой, Action<Control> ответ)
             {
                 this.строка = (ITypeDescriptorContext)строка;
                 this.сбой = сбой;
+                this.ответ = ответ;
                 службы = new ServiceContainer(this.строка.GetService(typeof(IServiceContainer)) as IServiceContainer);
                 службы.AddService(typeof(IWindowsFormsEditorService), this);
             }
@@ -80,6 +82,7 @@ namespace Tests
                     окно.Controls.Add(control);
                     окно.Show();
                     Application.DoEvents();
+                    ответ(control);
                     окно.Controls.Remove(control);
                 }
             }
@@ -100,8 +103,8 @@ namespace Tests
             public object GetService(Type тип) => службы.GetService(тип);
         }
 
-        /// <summary>Opens the editor of each row of the object shown in the grid (the dialogs it shows beside the video
-        /// get the answer, then are closed); the faults go to the list.</summary>
+        /// <summary>Opens the editor of each row of the object shown in the grid (its drop-down control and the dialogs it
+        /// shows beside the video get the answer, then the dialogs are closed); the faults go to the list.</summary>
         void ОткрытьРедакторы(КлиентскаяФорма форма, PropertyGrid сетка, string имя, List<string> сбои, Action<Control> ответ)
         {
             Func<IEnumerable<GridItem>> строки = () => Строки((GridItem)typeof(PropertyGrid)
@@ -121,7 +124,7 @@ namespace Tests
                 if (строка == null)
                     continue;
                 var где = имя + путь;
-                var службы = new Службы(строка, s => сбои.Add(где + ": " + s));
+                var службы = new Службы(строка, s => сбои.Add(где + ": " + s), ответ);
                 var ред = редактор(строка);
                 var стиль = ред.GetEditStyle(службы);
                 if (стиль == UITypeEditorEditStyle.None)
@@ -196,6 +199,7 @@ namespace Tests
                     var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
                     закрыватель.Start();
                     var сбои = new List<string>();
+                    vi.IPCamModelType? модель = null;
                     var объекты = new IОбъектВДереве[] { сервер, сервер.Видеоустройства[0], ipКамера, (IОбъектВДереве)сервер.Аудиоустройства[0], хранилище };
                     // live, then as the archive view shows them (the objects in the player)
                     foreach (var архив in new[] { false, true })
@@ -213,9 +217,16 @@ namespace Tests
                             инспектор.отметитьВДереве(объект);
                             var показан = архив ? объект.ОбъектВПлеере : объект.ОбъектВРеале;
                             Assert.True(ЖдатьПока(() => ВидеоКлиент.utils.ОбъектСоСлужбами.Снять(сетка.SelectedObject) == показан, 5000), показан + " is not shown");
-                            // the storage's export folder chosen in its dialog (OK)
+                            // the storage's export folder chosen in its dialog (OK), another model picked for the IP camera
                             ОткрытьРедакторы(форма, сетка, показан.GetType().Name, сбои, диалог =>
                             {
+                                if (диалог is TreeView модели && показан == ipКамера && !архив && модель == null)
+                                {
+                                    var узел = модели.Nodes.Cast<TreeNode>().SelectMany(у => new[] { у }.Concat(у.Nodes.Cast<TreeNode>()))
+                                        .First(у => у.Tag is vi.IPCamDescription d && d.Index != (int)ipКамера.Model && !vi.IPCamModelHelper.IsInternal((vi.IPCamModelType)d.Index));
+                                    модель = (vi.IPCamModelType)((vi.IPCamDescription)узел.Tag).Index;
+                                    модели.SelectedNode = узел;
+                                }
                                 if (диалог is ВидеоКлиент.utils.Dialogs.ВыборПутиЭкспортаДиалог выбор && показан == хранилище)
                                 {
                                     выбор.Путь = папка;
@@ -227,6 +238,7 @@ namespace Tests
                     вывод.WriteLine("modal: " + string.Join(", ", модальные));
                     Assert.True(сбои.Count == 0, string.Join("\n", сбои));
                     Assert.Equal(new PathString(папка).ToString(), хранилище.ПутьЭкспорта?.ToString());
+                    Assert.True(модель != null && ЖдатьПока(() => ipКамера.Model == модель, 5000), "the IP camera's model was not stored");
                     // the camera's work mode in the time zone is among the rows
                     Assert.Contains(открыто, где => где.StartsWith("Видеовход/Режим работы/Режимы записи/"));
                 });
