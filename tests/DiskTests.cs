@@ -131,7 +131,7 @@ namespace Tests
                 try { Directory.Delete(folder, true); } catch (IOException) { }
             }
         }
-    
+
         /// <summary>
         /// A server's archive disk as the client reads it (yyyy/MM/dd, a data file and its index file "_" a segment,
         /// version-1 names: the start's time index in 8 hex digits first), with segments starting at the times given.
@@ -217,7 +217,7 @@ namespace Tests
                 Assert.Contains(журнал.Записи, з => з.Contains("не существует"));
             });
         }
-    
+
         /// <summary>stubs/disktools of the checkout the tests run from.</summary>
         private static string Инструменты()
         {
@@ -267,7 +267,7 @@ namespace Tests
                 консоль.Dispose();
             }
         }
-    
+
         [Fact]
         public void TheHotSwapWizardOfTheDiskListSwitchesTheServersDiskOffAndShowsItsBay()
         {
@@ -319,7 +319,7 @@ namespace Tests
                 Assert.Equal(1, сервер.DiskInfo.Single(d => d.Index == 1).Enabled);
             });
         }
-    
+
         /// <summary>A camera catalogue beside the client's library (where the client reads it at start) with a Dahua encoder and its channel.</summary>
         private const string КаталогDahua =
             "<ipcams ver=\"5\"><types/><models><brand Название=\"Dahua\">" +
@@ -380,7 +380,7 @@ namespace Tests
                 File.Delete(каталог);
             }
         }
-    
+
         [Fact]
         public void GarnelioParametersSetOnACameraAreKeptByTheServerAndReadBackOnTheNextConnection()
         {
