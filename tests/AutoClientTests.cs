@@ -43,7 +43,11 @@ namespace Tests
                 if (контрол?.ДиспетчерСерверов != null && !добавлен)
                     добавлен = контрол.addServer(new HOST { ip = "127.0.0.1", port = (ushort)стенд.Порт });
                 вошёл |= контрол?.ДиспетчерСерверов?.Подключённые.OfType<Сервер>().Any(с => с.Готов) == true;
-                if (вошёл || часы.ElapsedMilliseconds > 30000)
+                // Closed only once FormMain.Start is over: it runs inside the window's creation and pumps messages, and a
+                // form closed there is disposed inside its own CreateControl, which Mono then ends by running
+                // OnCreateControl again on it (NullReferenceException in XplatUIX11.SetMenu).
+                var запуск = главное != null && (bool)формаТип.GetField("_onStart", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(главное);
+                if (вошёл && !запуск || часы.ElapsedMilliseconds > 30000)
                 {
                     таймер.Stop();
                     выход.Invoke(null, new object[] { null });

@@ -4,9 +4,7 @@
 # run a whole program's Main, the observer's WCF test that stalls after them and the archive-view test (it hung after
 # another control had run in the same host), each run in a test host of their own.
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
-# then the run is made again (three tries at most), and so it is when Mono's X11 driver loses the handle of a window it
-# is making (a NullReferenceException inside XplatUIX11.SetMenu, seen now and then with the operator client's main
-# window); any other failed test fails at once.
+# then the run is made again (three tries at most); a failed test fails at once.
 set -uo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
@@ -19,8 +17,8 @@ run() {
     timeout -k 20 300 xvfb-run -a dotnet test tests/Tests.csproj --no-build --blame --filter "$1" 2>&1 | tee "$log"
     rc=${PIPESTATUS[0]}
     [ "$rc" -eq 0 ] && return 0
-    [ "$rc" -eq 124 ] || grep -q "Test host process crashed" "$log" || grep -q "at System.Windows.Forms.XplatUIX11.SetMenu" "$log" || return "$rc"
-    echo "the test host crashed, did not end, or Mono's X11 driver lost a window it was making: running the tests once more"
+    [ "$rc" -eq 124 ] || grep -q "Test host process crashed" "$log" || return "$rc"
+    echo "the test host crashed or did not end: running the tests once more"
   done
   return "$rc"
 }
