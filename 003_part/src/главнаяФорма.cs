@@ -630,7 +630,12 @@ namespace ВидеоКлиент
 			диспетчерСерверов.ПодключениеСервера += сервер =>
 			{
 				if (сервер is Сервер s)
+				{
+					// a server connected from the UI stays in the profile: it is connected again at the next login
+					if (рабочийПроект.GetServerAttributes(s.Host) == null)
+						рабочийПроект.SetServer(new ServerAttributes(s.Host, true, PathString.Empty, false));
 					OnСерверПодключён?.Invoke(s);
+				}
 			};
 			диспетчерСерверов.ОтключениеСервера += сервер =>
 			{
@@ -899,6 +904,14 @@ namespace ВидеоКлиент
 				менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
 				foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>())
 					интеграцияСОрион?.действиеДляКаждойПодключённойКамеры(камера);
+				// the open view's empty cells on this server (it opened before the server was ready) get their cameras, as открытьВид puts them in
+				if (IsHandleCreated)
+					BeginInvoke((Action)(() =>
+					{
+						foreach (CellType cell in вид?.Cells ?? new List<CellType>())
+							if (Equals(cell.host, сервер.Host) && VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no) is IVideoCell ячейка && ячейка.IsEmpty)
+								поставитьКамеруВЯчейку(cell.host, cell.source, ячейка, cell);
+					}));
 			};
 			сервер.СерверОтключён += s =>
 			{
