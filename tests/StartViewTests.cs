@@ -19,7 +19,7 @@ namespace Tests
     public class StartViewTests
     {
         [Fact]
-        public void TheLastViewOpenedAtLoginGetsItsCameraOnceItsServerIsReady()
+        public void TheLastViewOpenedAtLoginGetsItsCameraAndSoundOnceItsServerIsReady()
         {
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
@@ -27,6 +27,7 @@ namespace Tests
                 форма.рабочийПроект.SetServer(new ServerAttributes(адрес, true, PathString.Empty, false));
                 форма.рабочийПроект.SetView(new ВидType(GridType.Simple, имя, true, 1, 2));
                 форма.рабочийПроект.SetCell(имя, new CellType(1, адрес, 1, 0, false));
+                форма.рабочийПроект.SetSound(имя, адрес, 0);
                 try
                 {
                     ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя); // the last active view
@@ -36,6 +37,7 @@ namespace Tests
                     сервер.соединение.Server.OnImageReadCallback += (клиент, буфер) => кадров += буфер.ImageHeader.source == 1 ? 1 : 0;
                     Assert.True(ЖдатьПока(() => форма.VideoPanelsManager.Cells.ElementAt(1).Tag == сервер.Видеоустройства[1] && кадров > 2),
                         "the view's cell did not get its camera's video");
+                    Assert.Same(сервер.Аудиоустройства[0], сервер.СистемныеОбъекты.SoundManager.АктивныйАудиоКанал);
                 }
                 finally
                 {

@@ -904,13 +904,16 @@ namespace ВидеоКлиент
 				менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
 				foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>())
 					интеграцияСОрион?.действиеДляКаждойПодключённойКамеры(камера);
-				// the open view's empty cells on this server (it opened before the server was ready) get their cameras, as открытьВид puts them in
+				// the open view's empty cells on this server (it opened before the server was ready) get their cameras and the view its sound, as открытьВид puts them in
 				if (IsHandleCreated)
 					BeginInvoke((Action)(() =>
 					{
 						foreach (CellType cell in вид?.Cells ?? new List<CellType>())
 							if (Equals(cell.host, сервер.Host) && VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no) is IVideoCell ячейка && ячейка.IsEmpty)
 								поставитьКамеруВЯчейку(cell.host, cell.source, ячейка, cell);
+						if (вид != null && рабочийПроект.GetSoundAttributes(вид.имя, out var хостЗвука, out var номерЗвука) && Equals(хостЗвука, сервер.Host)
+							&& сервер.Аудиоустройства[номерЗвука] is IАудиоустройство звукВида && звукВида != системныеОбъекты.SoundManager?.АктивныйАудиоКанал)
+							комманда_Звук_Выводить(звукВида, EventArgs.Empty);
 					}));
 			};
 			сервер.СерверОтключён += s =>
