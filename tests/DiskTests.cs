@@ -124,6 +124,7 @@ namespace Tests
                     Assert.NotNull(info);
                     Assert.Equal(new[] { 0, 1 }, info.Камеры.Cast<ВидеоКлиент.Imp.Hardware.IЗаглушка>().Select(к => к.ПорядковыйНомер).OrderBy(n => n));
                     Assert.Equal(2, хранилище.DevicesInfo.Камеры.Count);
+                    Assert.Equal(new[] { День, День.AddSeconds(5) }, new[] { info.Начало, info.Конец });
                 });
             }
             finally

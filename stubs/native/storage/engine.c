@@ -260,7 +260,7 @@ static void close_segment(handle *h, int writer)
     uint32_t day_start = w->start - (uint32_t)(tm.tm_hour * 3600 + tm.tm_min * 60 + tm.tm_sec);
     uint32_t year_start = day_start - (uint32_t)tm.tm_yday * 86400u;
     description d = { 0 };
-    d.index = w->start - day_start;
+    d.index = w->start;
     d.timeoffset = (int32_t)(w->start - year_start + 300);
     d.duration = w->last - w->start;
     d.recordmask = w->recordmask;

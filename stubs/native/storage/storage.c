@@ -1,7 +1,8 @@
 /* Stands in for storage.dll / storage_x64.dll, the local archive library, as far as its segment names go
  * (033 vi.StorageSegmentDescriptor, used by Clients.StorageIndexFileName for version-2 names): a segment's
- * description packed into a 27-character file name of 6-bit symbols and read back. Bits, first to last: index 27,
- * timeoffset 32, duration 25, recordmask 32, alarmmask 32, miscmask 4, audiomask 10 (channels 1-10): 162 bits.
+ * description packed into a 27-character file name of 6-bit symbols and read back. Bits, first to last: index 32
+ * (the segment's start as a time index, as the client's readers take it), timeoffset 32, duration 20 (a segment
+ * never outlasts its day), recordmask 32, alarmmask 32, miscmask 4, audiomask 10 (channels 1-10): 162 bits.
  * The archive engine (storageCreate ... storageWrite) is in engine.c beside it. */
 #include <stdint.h>
 #include <string.h>
@@ -10,7 +11,7 @@
 #define NAME_LENGTH 27
 static const char symbols[] = "-0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ`abcdefghijklmnopqrstuvwxyz";
 
-static const int widths[] = { 27, 32, 25, 32, 32, 4, 10 };
+static const int widths[] = { 32, 32, 20, 32, 32, 4, 10 };
 
 void base64_fn_from_seg(const description *desc, char *fileName)
 {
