@@ -59,7 +59,12 @@ namespace Tests
             стенд.Запустить();
             try
             {
-                СФормой(форма => работа(форма, new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт), стенд));
+                СФормой(форма =>
+                {
+                    var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+                    try { работа(форма, адрес, стенд); }
+                    finally { форма.рабочийПроект?.RemoveServer(адрес); } // the client keeps a server it connected in the profile
+                });
             }
             finally
             {
