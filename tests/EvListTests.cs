@@ -113,6 +113,53 @@ namespace Tests
         }
 
         [Fact]
+        public void ADetectorFieldClickedInTheCameraCellWhileItsRowIsChosenIsStoredOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                // the night zone on: the cameras' work mode in it
+                сервер.установитьВременныеЗоны(new ВременныеЗоныCollection(Enumerable.Range(0, 4).Select(i => (IВременнаяЗона)new ЛокальнаяВременнаяЗона(i, TimeSpan.Zero, i == 3))));
+                Assert.True(ЖдатьПока(() => сервер.Временные_зоны[3].Включена, 5000), "the time zone was not set");
+                var камера = (Видеовход)сервер.Видеоустройства[0];
+                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
+                var ячейка = (Cells.TVideoCell)форма.VideoPanelsManager.Cells.First(c => c.Tag == камера);
+                ячейка.ParentPanel.CalculateBounds(); // the cells' places, as the panel's layout gives them
+                var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
+                var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
+                инспектор.отметитьВДереве(камера);
+                GridItem строка = null;
+                Func<IEnumerable<GridItem>> строки = () => Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка));
+                Assert.True(ЖдатьПока(() => строки().Any(g => g.Label == "Режим работы"), 5000), "the camera has no work mode row");
+                for (int i = 0; i < 3; i++) // the work mode, its zone, its detectors
+                    foreach (var g in Строки(строки().First(x => x.Label == "Режим работы")).Where(x => x.Expandable && !x.Expanded).ToList())
+                        g.Expanded = true;
+                Assert.True(ЖдатьПока(() => (строка = строки().FirstOrDefault(g => g.Value is Детектор && g.Label == "Тревога")) != null, 5000),
+                    "no detector row in " + string.Join("|", строки().Select(g => g.Label)));
+                var детекторы = ((Детектор)строка.Value).ДваДетектора;
+                сетка.SelectedGridItem = строка;
+                Assert.True(ячейка.ShowMask, "the cell does not show the detector's field");
+
+                // a click in the cell's top left field, as the video panel hands it to the form
+                var панель = ячейка.ParentPanel;
+                var границы = ячейка.GetCurrentBounds();
+                var точка = new System.Drawing.Point(границы.Left + 2, границы.Top + границы.Height / 2);
+                int поле = ячейка.GetDetectorZone(точка.X, точка.Y);
+                typeof(главнаяФорма).GetMethod("VideoPanel_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(форма, new object[] { панель, new MouseEventArgs(MouseButtons.Left, 1, точка.X, точка.Y, 0) });
+                Assert.True(ячейка.AlarmMask[поле], "the click did not fill the field");
+                сетка.SelectedGridItem = строки().First(g => g.Label == "Яркость"); // another row: the field is kept
+                Assert.Equal(0x80, детекторы.Маска[поле] & 0x80);
+
+                ((IViewManager)форма).убратьКамеруИзВида(адрес, 0); // the cell would connect the server again by itself
+                var снова = Снова(форма, адрес, сервер);
+                var маска = ((Видеовход)снова.Видеоустройства[0]).РежимыРаботы.Single().Детекторы.Маска;
+                Assert.True(ЖдатьПока(() => (маска = ((Видеовход)снова.Видеоустройства[0]).РежимыРаботы.Single().Детекторы.Маска)[поле] != 0, 5000),
+                    "the field did not come back from the server");
+                Assert.Equal(1, маска.Count(b => b != 0));
+            });
+        }
+
+        [Fact]
         public void ATimeZoneAddedInTheTimeZonesDialogIsStoredOnTheServer()
         {
             СИнспектором((форма, адрес, сервер) =>

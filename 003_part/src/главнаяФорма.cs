@@ -163,6 +163,7 @@ namespace ВидеоКлиент
 		private PinsImageList pinsImageList;
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		private VideoPanelsLogic videoPanelsLogic;
+		private МеханизмРедактированияДетекторов механизмРедактированияДетекторов;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
@@ -661,6 +662,19 @@ namespace ВидеоКлиент
 			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, null, null, null,
 				VideoPanel_MouseDown, null, VideoPanel_DoubleClick, null,
 				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(), null, null);
+			// A detector's row chosen in the inspector shows its field in the camera's cells for editing (a click fills,
+			// another button clears); choosing another row keeps the field on the server.
+			механизмРедактированияДетекторов = new МеханизмРедактированияДетекторов(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, инспекторОбъектов, this);
+			SelectedGridItemChangedEventHandler строкаДетектора = (s, e) =>
+			{
+				var детектор = e.NewSelection?.Value as Детектор ?? (e.NewSelection?.Value as РисованиеСвязка)?.ДваДетектора.Тревога;
+				if (детектор != null)
+					механизмРедактированияДетекторов.начатьРедактированиеЗонДетекции(детектор);
+				else
+					механизмРедактированияДетекторов.закончитьРедактированиеЗонДетекцииДляВсехИПоказДляВсехКроме(null);
+			};
+			инспекторОбъектов._СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
+			инспекторОбъектов.СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
 			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
 			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
@@ -1636,6 +1650,8 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
 			if (cell != null)
 				VideoPanelsManager.SelectedCell = cell;
+			if (cell is IVideoCellDetector детекторы && механизмРедактированияДетекторов.редактируемЯчейку(детекторы))
+				механизмРедактированияДетекторов.изменитьПолеДетектора(детекторы, детекторы.GetDetectorZone(e.X, e.Y), e.Button == MouseButtons.Left);
 		}
 
 		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>

@@ -25,6 +25,7 @@ namespace VideoServer
         internal Настройки Настройки { get; }
         internal Архив Архив { get; }
         internal СобытияИМакросы СобытияИМакросы { get; } = new СобытияИМакросы();
+        internal МаскиДетекторов МаскиДетекторов { get; } = new МаскиДетекторов();
 
         readonly List<Сеанс> сеансы = new List<Сеанс>();
         TcpListener живые, архивные;

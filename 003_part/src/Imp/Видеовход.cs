@@ -634,8 +634,13 @@ namespace ВидеоКлиент.Imp
 
         private РежимРаботыВоВременнойЗоне[] режимыРаботы;
 
-        /// <summary>One work mode for each enabled time zone of the server, in the server's order.</summary>
-        [Browsable(false)]
+        /// <summary>One work mode for each enabled time zone of the server, in the server's order (the rows of the
+        /// recording modes, as the sound input's).</summary>
+        [Description("Настройки записи во временных зонах")]
+        [Category("Режим работы")]
+        [TypeConverter(typeof(utils.Convertors.РежимыРаботыConvertor))]
+        [Editor(typeof(System.Drawing.Design.UITypeEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        [utils.Convertors.DisplayName("Режимы записи")]
         public РежимРаботыВоВременнойЗоне[] РежимыРаботы
         {
             get { return режимыРаботы ?? (режимыРаботы = построитьРежимыРаботы()); }
