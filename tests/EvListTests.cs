@@ -35,8 +35,8 @@ namespace Tests
                 работа(форма, адрес, Готовый(форма));
             });
 
-        /// <summary>Presses the "..." button of the object's row with this label, as the grid's view handles its click.</summary>
-        static void ОткрытьРедактор(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
+        /// <summary>Chooses the object's row with this label in the inspector's grid; gives the grid.</summary>
+        static PropertyGrid ОткрытьСтроку(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
         {
             var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
             var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
@@ -45,8 +45,24 @@ namespace Tests
             Assert.True(ЖдатьПока(() => (строка = Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка))
                 .FirstOrDefault(g => g.Label == подпись)) != null, 5000), подпись + " is not in the grid");
             сетка.SelectedGridItem = строка;
-            var вид = typeof(PropertyGrid).GetField("property_grid_view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка);
+            return сетка;
+        }
+
+        /// <summary>Presses the "..." button of the object's row with this label, as the grid's view handles its click.</summary>
+        static void ОткрытьРедактор(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
+        {
+            var вид = typeof(PropertyGrid).GetField("property_grid_view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ОткрытьСтроку(форма, объект, подпись));
             вид.GetType().GetMethod("DialogButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(вид, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>The camera put into a cell of the view, the cells placed as the panel's layout places them.</summary>
+        static Cells.TVideoCell Ячейка(КлиентскаяФорма форма, IPAddress адрес, Видеовход камера)
+        {
+            ((IViewManager)форма).добавитьКамеруВВид(адрес, камера.ПорядковыйНомер, null, true, null);
+            Cells.TVideoCell ячейка = null;
+            Assert.True(ЖдатьПока(() => (ячейка = форма.VideoPanelsManager.Cells.OfType<Cells.TVideoCell>().FirstOrDefault(c => c.Tag == камера)) != null, 5000), "the camera is not in a cell");
+            ячейка.ParentPanel.CalculateBounds();
+            return ячейка;
         }
 
         /// <summary>The server again over a new connection.</summary>
@@ -54,7 +70,8 @@ namespace Tests
         {
             ЖдатьПока(() => false, 1000); // what was sent goes out before the link is dropped
             форма.ДиспетчерСерверов.отключить(сервер);
-            форма.ДиспетчерСерверов.подключить(адрес);
+            if (форма.ДиспетчерСерверов.Find(адрес, СостоянияСерверов.Подключённый | СостоянияСерверов.Подключаемый) == null) // a view's cell may connect it by itself
+                форма.ДиспетчерСерверов.подключить(адрес);
             var снова = Готовый(форма);
             Assert.NotSame(сервер, снова);
             return снова;
@@ -121,9 +138,7 @@ namespace Tests
                 сервер.установитьВременныеЗоны(new ВременныеЗоныCollection(Enumerable.Range(0, 4).Select(i => (IВременнаяЗона)new ЛокальнаяВременнаяЗона(i, TimeSpan.Zero, i == 3))));
                 Assert.True(ЖдатьПока(() => сервер.Временные_зоны[3].Включена, 5000), "the time zone was not set");
                 var камера = (Видеовход)сервер.Видеоустройства[0];
-                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
-                var ячейка = (Cells.TVideoCell)форма.VideoPanelsManager.Cells.First(c => c.Tag == камера);
-                ячейка.ParentPanel.CalculateBounds(); // the cells' places, as the panel's layout gives them
+                var ячейка = Ячейка(форма, адрес, камера);
                 var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
                 var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
                 инспектор.отметитьВДереве(камера);
@@ -139,23 +154,51 @@ namespace Tests
                 сетка.SelectedGridItem = строка;
                 Assert.True(ячейка.ShowMask, "the cell does not show the detector's field");
 
-                // a click in the cell's top left field, as the video panel hands it to the form
+                // a click in a field at the cell's left edge, as the video panel hands it to the form
                 var панель = ячейка.ParentPanel;
                 var границы = ячейка.GetCurrentBounds();
-                var точка = new System.Drawing.Point(границы.Left + 2, границы.Top + границы.Height / 2);
+                var точка = new System.Drawing.Point(границы.Left + 2, границы.Top + границы.Height / 2); // on the screen
                 int поле = ячейка.GetDetectorZone(точка.X, точка.Y);
+                точка.Offset(-панель.PointToScreen(System.Drawing.Point.Empty).X, -панель.PointToScreen(System.Drawing.Point.Empty).Y);
                 typeof(главнаяФорма).GetMethod("VideoPanel_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(форма, new object[] { панель, new MouseEventArgs(MouseButtons.Left, 1, точка.X, точка.Y, 0) });
                 Assert.True(ячейка.AlarmMask[поле], "the click did not fill the field");
                 сетка.SelectedGridItem = строки().First(g => g.Label == "Яркость"); // another row: the field is kept
                 Assert.Equal(0x80, детекторы.Маска[поле] & 0x80);
 
-                ((IViewManager)форма).убратьКамеруИзВида(адрес, 0); // the cell would connect the server again by itself
                 var снова = Снова(форма, адрес, сервер);
                 var маска = ((Видеовход)снова.Видеоустройства[0]).РежимыРаботы.Single().Детекторы.Маска;
                 Assert.True(ЖдатьПока(() => (маска = ((Видеовход)снова.Видеоустройства[0]).РежимыРаботы.Single().Детекторы.Маска)[поле] != 0, 5000),
                     "the field did not come back from the server");
                 Assert.Equal(1, маска.Count(b => b != 0));
+            });
+        }
+
+        [Fact]
+        public void APrivacyZoneDrawnInTheCameraCellWhileItsRowIsChosenIsStoredOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                сервер.изменитьНастройку("isDH", 1); // the server's boards: the privacy zone is theirs
+                Assert.True(ЖдатьПока(() => сервер.Версия.IsDahua, 5000), "the server is not a Dahua one");
+                var камера = (Видеовход)сервер.Видеоустройства[0];
+                var ячейка = Ячейка(форма, адрес, камера);
+                ОткрытьСтроку(форма, камера, "Зона приватности");
+
+                // a drag from the cell's middle to its bottom right quarter, as the video panel hands it to the form
+                var границы = ячейка.GetCurrentBounds(); // on the screen
+                границы.Offset(-ячейка.ParentPanel.PointToScreen(System.Drawing.Point.Empty).X, -ячейка.ParentPanel.PointToScreen(System.Drawing.Point.Empty).Y);
+                Action<string, int, int> мышь = (метод, x, y) => typeof(главнаяФорма).GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(форма, new object[] { ячейка.ParentPanel, new MouseEventArgs(MouseButtons.Left, 1, границы.Left + x, границы.Top + y, 0) });
+                мышь("VideoPanel_MouseDown", границы.Width / 2, границы.Height / 2);
+                мышь("VideoPanel_MouseMove", границы.Width * 3 / 4, границы.Height * 3 / 4);
+                мышь("VideoPanel_MouseUp", границы.Width * 3 / 4, границы.Height * 3 / 4);
+                var зона = камера.PrivacyZone.PrivacyRectangle;
+                Assert.True(ЖдатьПока(() => !(зона = камера.PrivacyZone.PrivacyRectangle).IsEmpty, 5000), "the zone was not stored");
+                Assert.True(зона.Width > 0 && зона.Height > 0 && зона.X > 0, зона.ToString());
+
+                var снова = Снова(форма, адрес, сервер);
+                Assert.Equal(зона, ((Видеовход)снова.Видеоустройства[0]).PrivacyZone.PrivacyRectangle);
             });
         }
 

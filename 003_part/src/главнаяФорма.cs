@@ -164,6 +164,7 @@ namespace ВидеоКлиент
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		private VideoPanelsLogic videoPanelsLogic;
 		private МеханизмРедактированияДетекторов механизмРедактированияДетекторов;
+		private МеханизмРедактированияPrivacyZone механизмРедактированияPrivacyZone;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
@@ -659,12 +660,13 @@ namespace ВидеоКлиент
 
 			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
 			// the cell double-clicked.
-			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, null, null, null,
+			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, VideoPanel_MouseUp, VideoPanel_MouseMove, null,
 				VideoPanel_MouseDown, null, VideoPanel_DoubleClick, null,
 				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(), null, null);
 			// A detector's row chosen in the inspector shows its field in the camera's cells for editing (a click fills,
 			// another button clears); choosing another row keeps the field on the server.
 			механизмРедактированияДетекторов = new МеханизмРедактированияДетекторов(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, инспекторОбъектов, this);
+			механизмРедактированияPrivacyZone = new МеханизмРедактированияPrivacyZone(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, this, секундныйТаймер);
 			SelectedGridItemChangedEventHandler строкаДетектора = (s, e) =>
 			{
 				var детектор = e.NewSelection?.Value as Детектор ?? (e.NewSelection?.Value as РисованиеСвязка)?.ДваДетектора.Тревога;
@@ -672,6 +674,10 @@ namespace ВидеоКлиент
 					механизмРедактированияДетекторов.начатьРедактированиеЗонДетекции(детектор);
 				else
 					механизмРедактированияДетекторов.закончитьРедактированиеЗонДетекцииДляВсехИПоказДляВсехКроме(null);
+				if (e.NewSelection?.Value is PrivacyZone зона)
+					механизмРедактированияPrivacyZone.начатьРедактирование(зона);
+				else
+					механизмРедактированияPrivacyZone.закончитьРедактирование();
 			};
 			инспекторОбъектов._СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
 			инспекторОбъектов.СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
@@ -1651,7 +1657,22 @@ namespace ВидеоКлиент
 			if (cell != null)
 				VideoPanelsManager.SelectedCell = cell;
 			if (cell is IVideoCellDetector детекторы && механизмРедактированияДетекторов.редактируемЯчейку(детекторы))
-				механизмРедактированияДетекторов.изменитьПолеДетектора(детекторы, детекторы.GetDetectorZone(e.X, e.Y), e.Button == MouseButtons.Left);
+				механизмРедактированияДетекторов.изменитьПолеДетектора(детекторы, детекторы.GetDetectorZone(точка.X, точка.Y), e.Button == MouseButtons.Left);
+			if (механизмРедактированияPrivacyZone.Камера != null)
+				механизмРедактированияPrivacyZone.обработатьКлик(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
+		}
+
+		/// <summary>Dragging with the left button draws the privacy zone being edited; letting go keeps it on the server.</summary>
+		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
+		{
+			if (механизмРедактированияPrivacyZone.Камера != null)
+				механизмРедактированияPrivacyZone.OnVideoPanelMouseMove((Control)sender, e);
+		}
+
+		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
+		{
+			if (механизмРедактированияPrivacyZone.Камера != null)
+				механизмРедактированияPrivacyZone.сохранитьРедактирование();
 		}
 
 		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>

@@ -632,6 +632,18 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("source", (int)value); }
         }
 
+        private PrivacyZone privacyZone;
+
+        /// <summary>The part of the picture the server hides (the row the converter names "PrivacyZone"; chosen in the
+        /// inspector, it is drawn in the camera's cell).</summary>
+        [Description("Скрываемая часть кадра")]
+        [Category("Изображение")]
+        [utils.Convertors.DisplayName("Зона приватности")]
+        public PrivacyZone PrivacyZone
+        {
+            get { return privacyZone ?? (privacyZone = new PrivacyZone(this)); }
+        }
+
         private РежимРаботыВоВременнойЗоне[] режимыРаботы;
 
         /// <summary>One work mode for each enabled time zone of the server, in the server's order (the rows of the
