@@ -167,6 +167,8 @@ namespace ВидеоКлиент
 		private МеханизмРедактированияPrivacyZone механизмРедактированияPrivacyZone;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
+		private PTZLogic ptzLogic;
+		private МеханизмУправленияПодчинённойПоворотнойКамерой подчинённаяPTZКамера;
 		private Логика.Интеграция.ИнтеграцияСОрион интеграцияСОрион;
 		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
 		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
@@ -177,6 +179,7 @@ namespace ВидеоКлиент
 		protected AutoSearchServersLogic autoSearchServersLogic;
 		protected GUILogic guiLogic;
 		protected readonly Таймер секундныйТаймер = new Таймер(1000, true);
+		private IVideoWatchdog videoWatchdog;
 		protected МеханизмПереключенияВидовПоТаймеру механизмПереключенияВидовПоТаймеру;
 		protected ДиспетчерОткрытияВидовПоТревоге диспетчерОткрытияВидовПоТревоге;
 		protected ToolBarButton кнопкаПереключенияВидовПоТаймеру;
@@ -234,6 +237,7 @@ namespace ВидеоКлиент
 			button_ПодключитьВинт = new Button { Size = new Size(18, 16), Location = new Point(80, 0), Text = "H" };
 			button_ПодключитьЛокХранилище = new Button { Size = new Size(18, 16), Location = new Point(104, 0), Text = "L" };
 			button_ПодключитьЛокХранилище.Click += button_ПодключитьЛокХранилище_Click;
+			button_ПодключитьВинт.Click += (s, e) => new Логика.ПодключениеВинта.ЛогикаПодключенияВинта(this, диспетчерХранилищ, рабочийПроект).вызвать(this);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьВинт);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьЛокХранилище);
 			кнопкаПереключенияВидовПоТаймеру = new ToolBarButton { Style = ToolBarButtonStyle.ToggleButton, ToolTipText = "Переключать виды по таймеру", ImageIndex = индексИконкиСтартТаймера };
@@ -258,6 +262,7 @@ namespace ВидеоКлиент
 			наляпатьКонтролы();
 			createToolTips();
 			VideoPanel_Start();
+			запуститьКоманды();
 			запуститьПсевдосервер();
 			отметитьТекущийВидВЗаголовке();
 		}
@@ -266,6 +271,7 @@ namespace ВидеоКлиент
 		public virtual void stop()
 		{
 			секундныйТаймер.Enabled = false;
+			open1stViewLogic?.Stop();
 			usersActionsLogger?.Logout();
 			(usersActionsLogger as IDisposable)?.Dispose();
 			диспетчерОткрытияВидовПоТревоге?.Dispose();
@@ -458,6 +464,7 @@ namespace ВидеоКлиент
 			if (проект is ПроектСТрВидом проектСТрВидом)
 				проектСТрВидом.ДиспетчерТрВида = диспетчерТрВида;
 			почта = почта ?? new EmailSystem(this);
+			почта.DeserializeSettings(проект);
 			менеджерЛокальныхСобытий = new Imp.События.МенеджерЛокальныхСобытий(диспетчерТрВида, диспетчерОткрытияВидовПоТревоге,
 				this, new SoundSystem(), почта);
 			менеджерЛокальныхСобытий.Загрузить(проект);
@@ -579,7 +586,7 @@ namespace ВидеоКлиент
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
 			// goes on) to the cell showing that camera.
-			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); };
+			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
 				var ячейка = VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == client.OutBuffer_ImageHeaderCopy.source);
@@ -646,6 +653,16 @@ namespace ВидеоКлиент
 			// has shown a frame or 5 seconds have gone.
 			механизмПлавногоВключения = new МеханизмПлавногоВключения25ксПриОткрытииВида(диспетчерСерверов, decodersManager);
 			секундныйТаймер.Tick += (sender, e) => механизмПлавногоВключения.ОтработалТаймаут(Environment.TickCount);
+			// the statistics tick of the connected servers' cameras (their buffer warnings)
+			секундныйТаймер.Tick += (sender, e) =>
+			{
+				foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
+					foreach (var камера in сервер.Видеоустройства)
+						камера.таймерСтатистики_Tick(секундныйТаймер.Interval);
+			};
+			// A camera on the panels whose stream stopped is subscribed again.
+			videoWatchdog = new VideoWatchdog(this);
+			секундныйТаймер.Tick += (sender, e) => ПереподписатьсяЕслиЗависли(секундныйТаймер.Interval);
 
 			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
@@ -660,9 +677,13 @@ namespace ВидеоКлиент
 
 			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
 			// the cell double-clicked.
-			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, VideoPanel_MouseUp, VideoPanel_MouseMove, null,
-				VideoPanel_MouseDown, null, VideoPanel_DoubleClick, null,
-				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(), null, null);
+			// The keys and the mouse over a cell steer its PTZ camera (unless a zone or a detector field is being edited there).
+			ptzLogic = new PTZLogic(this, панель => (панель as IVideoPanel)?.ClearZoomRect(), () => VideoPanelsManager.Panels, () => { });
+			подчинённаяPTZКамера = new МеханизмУправленияПодчинённойПоворотнойКамерой(диспетчерСерверов, this);
+			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, VideoPanel_MouseUp, VideoPanel_MouseMove, ptzLogic.VideoPanel_MouseWheel,
+				VideoPanel_MouseDown, ptzLogic.VideoPanel_MouseLeave, VideoPanel_DoubleClick, null,
+				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(),
+				(sender, e) => ptzLogic.главнаяФорма_KeyDown(e, камераВыбраннойЯчейки), (sender, e) => ptzLogic.главнаяФорма_KeyUp(камераВыбраннойЯчейки(), e));
 			// A detector's row chosen in the inspector shows its field in the camera's cells for editing (a click fills,
 			// another button clears); choosing another row keeps the field on the server.
 			механизмРедактированияДетекторов = new МеханизмРедактированияДетекторов(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, инспекторОбъектов, this);
@@ -746,7 +767,6 @@ namespace ВидеоКлиент
 
 			// A camera dropped on a view button goes into a free cell of that view.
 			new МеханизмНатягиванияКамерыВЗначокВида(тулБарВидов, рабочийПроект, () => вид, перетаскиваемаяКамера, добавитьВСвободнуюЯчейку);
-			button_ПодключитьВинт.Visible = false;
 			if (настройки.ПоказыватьКомандыОтладки)
 				log.Controls.Add(new utils.CommandLineTextBox { Dock = DockStyle.Bottom, Command = cliDispatcher.OnCommand });
 			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
@@ -959,14 +979,14 @@ namespace ВидеоКлиент
 
 		void IМенеджерВидов.открытьВиртуальныйВид(ВидType вид) => открытьВид(вид);
 
-		void IМенеджерВидов.закрытьВиртуальныйВид() => закрытьВид();
+		void IМенеджерВидов.закрытьВиртуальныйВид() => отключитьКамерыВнеВида(закрытьВид());
 
 		/// <summary>
 		/// Lays the view's panels out and puts each of its cameras into its cell.
 		/// </summary>
 		private void открытьВид(ВидType новый)
 		{
-			закрытьВид();
+			var бывшие = закрытьВид();
 			вид = новый;
 			фасадВида = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
 			открываетсяВид = true;
@@ -977,22 +997,26 @@ namespace ВидеоКлиент
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
 				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no));
+			отключитьКамерыВнеВида(бывшие);
 			открываетсяВид = false;
 			OnИзменёнВид();
 			usersActionsLogger?.OpenView(новый, камерыВида);
 		}
 
-		private void закрытьВид()
+		/// <summary>Empties the cells; the cameras they showed.</summary>
+		private IEnumerable<IИсточникВидеоСигнала> закрытьВид()
 		{
 			if (VideoPanelsManager == null)
-				return;
+				return Enumerable.Empty<IИсточникВидеоСигнала>();
 			if (вид != null)
 				usersActionsLogger?.CloseView(вид, камерыВида);
+			var бывшие = камерыВида();
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			вид = null;
 			фасадВида.OnClosing();
 			фасадВида = new Views.EmptyViewFacade();
+			return бывшие;
 		}
 
 		/// <summary>The open view as the plug-ins see it: it tells when it closes and when a camera leaves it.</summary>
@@ -1005,6 +1029,7 @@ namespace ВидеоКлиент
 		{
 			if (cell == null)
 				return ErrorCodes.InvalidArgument;
+			var бывшая = камераЯчейки(cell);
 			var сервер = host is NetAddress na ? диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) as Сервер : null;
 			if (сервер == null)
 				return ErrorCodes.ServerDisconnect;
@@ -1027,12 +1052,28 @@ namespace ВидеоКлиент
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
 			}
+			else if (сервер.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
+				клиент.Subscribe();
 			else
-				сервер.найтиВидеоКлиента(номерКамеры)?.Subscribe();
+				камера.подключиться(); // a live camera's stream: its video client subscribes once it has logged in
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
+			отключитьКамерыВнеВида(new[] { бывшая });
 			return ErrorCodes.Success;
+		}
+
+		/// <summary>A live camera's decoded frame goes to the cell showing it; a synchronized decoder's packet is given back.</summary>
+		private void живойКадрДекодирован(Decoders.IDecoder decoder, IStreamClient client, Buffers.TDecodedBuffer buffer)
+		{
+			if (decoder.IsSynchronized)
+				client.OutBuffer_Release("главнаяФорма: a live frame");
+			var ячейка = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is IVideoClient видео
+				? VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == видео.SourceNo) : null;
+			if (ячейка != null)
+				ячейка.GrabDecodedBuffers(buffer);
+			else
+				buffer.setReaded("главнаяФорма: no cell");
 		}
 
 		/// <summary>The cameras in the cells of the open view.</summary>
@@ -1053,6 +1094,15 @@ namespace ВидеоКлиент
 				фасадВида.OnCamRemoved(камера);
 			}
 			cell.Clear();
+			отключитьКамерыВнеВида(new[] { камера });
+		}
+
+		/// <summary>The cameras that left the cells close their live video connection unless a live cell still shows them.</summary>
+		private void отключитьКамерыВнеВида(IEnumerable<IИсточникВидеоСигнала> бывшие)
+		{
+			var показываются = вид == null || вид.вРеальномВремени ? камерыВида() : Enumerable.Empty<IИсточникВидеоСигнала>();
+			foreach (var камера in бывшие.OfType<IВидеовход>().Except(показываются).Distinct().ToList())
+				камера.отключиться();
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)
@@ -1159,7 +1209,7 @@ namespace ВидеоКлиент
 
 		protected virtual void применитьПользовательскиеУстановки(ПользовательскиеУстановкиType установки)
 		{
-			фабрикаСерверов.АвтопоискСерверов = установки.АвтопоискСерверов;
+			АвтопоискСерверов = установки.АвтопоискСерверов;
 			log.ПорогЗначимостиСобытий = установки.LogEventsThreshold;
 			VideoPanelsManager?.SetSettings(установки.GetVideoPanelSettings());
 			логикаИзмененияШириныИнспектора(установки);
@@ -1247,7 +1297,10 @@ namespace ВидеоКлиент
 				менеджерЛокальныхСобытий.установить(зоны, события, таймеры);
 				менеджерЛокальныхСобытий.Сохранить(проект);
 				if (настройкиПочты != null)
+				{
 					почта.Settings = настройкиПочты;
+					почта.SerializeSettings(проект);
+				}
 				foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
 					менеджерЛокальныхСобытий.выставитьЛокальныеСобытия(сервер);
 			};
@@ -1342,10 +1395,11 @@ namespace ВидеоКлиент
 			if (Question(string.Format("Удалить вид \"{0}\"?", вид.имя), Title, MessageBoxButtons.YesNo) != DialogResult.Yes)
 				return;
 			var имя = (string)вид.имя;
-			закрытьВид();
+			var бывшие = закрытьВид();
 			рабочийПроект.RemoveView(имя, рабочийПроект.ИндексКнопкиПереключенияВидов);
 			TreeOfViewsLogic.Refresh();
 			открытьПервыйВид();
+			отключитьКамерыВнеВида(бывшие);
 			скорректироватьМенюРедактированиеИУдаление();
 		}
 
@@ -1368,8 +1422,10 @@ namespace ВидеоКлиент
 		{
 			if (вид == null)
 				return;
+			var бывшие = камерыВида();
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
+			отключитьКамерыВнеВида(бывшие);
 			foreach (CellType cell in вид.Cells.ToList())
 				рабочийПроект.RemoveCell(вид.имя, cell.cell_no);
 		}
@@ -1494,6 +1550,17 @@ namespace ВидеоКлиент
 			var провайдер = планы.GetPlanDataProvider(диспетчерСерверов, this, логикаЛокПолитики.Политика);
 			await провайдер.StartPlansActivity();
 			провайдер.Dispose();
+		}
+
+		/// <summary>Each camera on the panels of a ready server whose stream has sent nothing for longer than its client allows goes to the watchdog.</summary>
+		private void ПереподписатьсяЕслиЗависли(int прошлоМс)
+		{
+			foreach (var камера in VideoPanelsManager.Cells.Select(c => c.Tag).OfType<Видеовход>().Distinct().Where(к => к.Сервер.Готов))
+			{
+				var client = камера.Сервер.найтиВидеоКлиента(камера.ПорядковыйНомер);
+				if (client != null && client.Зависли(прошлоМс))
+					videoWatchdog.OnFreeze(камера, client);
+			}
 		}
 
 		/// <summary>A snapshot of the selected cell into the snapshots folder of the profile.</summary>
@@ -1662,17 +1729,32 @@ namespace ВидеоКлиент
 				механизмРедактированияPrivacyZone.обработатьКлик(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
 		}
 
-		/// <summary>Dragging with the left button draws the privacy zone being edited; letting go keeps it on the server.</summary>
+		/// <summary>
+		/// A click on a cell: the slave PTZ camera of the cell's camera turns to the point clicked; without one the
+		/// cell's camera is steered by the mouse from then on (a second click, or leaving the panel, ends it).
+		/// </summary>
+		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
+		{
+			// a privacy zone or a detector's field being edited takes the clicks (letting go keeps the zone on the server)
+			if (механизмРедактированияPrivacyZone.Камера != null)
+				механизмРедактированияPrivacyZone.сохранитьРедактирование();
+			if (механизмРедактированияPrivacyZone.Камера != null || механизмРедактированияДетекторов.РедактируемДетекторы)
+				return;
+			var cell = VideoPanelsManager.SelectedCell;
+			if (e.Button != MouseButtons.Left || cell == null || cell.IsEmpty || !(sender is Control панель))
+				return;
+			var точка = панель.PointToScreen(e.Location);
+			if (!подчинённаяPTZКамера.обработать(new Domination.Drawing.AbsoluteRectangle(точка.X, точка.Y, 0, 0), cell))
+				ptzLogic.перейтиКУправлениюPTZСМыши(камераВыбраннойЯчейки(), cell, Rectangle.Empty);
+		}
+
+		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera.</summary>
 		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
 		{
 			if (механизмРедактированияPrivacyZone.Камера != null)
-				механизмРедактированияPrivacyZone.OnVideoPanelMouseMove((Control)sender, e);
-		}
-
-		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
-		{
-			if (механизмРедактированияPrivacyZone.Камера != null)
-				механизмРедактированияPrivacyZone.сохранитьРедактирование();
+				механизмРедактированияPrivacyZone.OnVideoPanelMouseMove((Control)sender, e); // draws the privacy zone being edited
+			else if (ptzLogic.PTZКамераУправляемаяСМыши != null)
+				ptzLogic.timerPTZ_Start(0);
 		}
 
 		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>
@@ -1798,7 +1880,9 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки);
 			if (cell == null || (!безусловно && cell.Expanded))
 				return false;
+			var камера = камераЯчейки(cell);
 			cell.Clear();
+			отключитьКамерыВнеВида(new[] { камера });
 			return true;
 		}
 
@@ -1908,9 +1992,16 @@ namespace ВидеоКлиент
 			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
 		}
 
+		/// <summary>
+		/// The side dialog leaves the panel and the inspector comes back; the dialog's continuation runs when
+		/// the dialog itself ends (the continuations call this first; the settings export calls it before
+		/// its overwrite question, while its file dialog is still going on).
+		/// </summary>
 		public void закрытьДиалогСбоку()
 		{
-			закрытьСбоку?.Invoke();
+			foreach (var диалог in panel_ДиалогаИИнспектора.Controls.OfType<IДиалог>().ToList())
+				panel_ДиалогаИИнспектора.Controls.Remove((Control)диалог);
+			вернутьИнспектор();
 		}
 
 		/// <summary>Shows the dialog over the middle of the form.</summary>
@@ -2016,6 +2107,7 @@ namespace ВидеоКлиент
 				РасстройкаПлеера?.Invoke(логикаПлеера);
 				логикаПлеера = null;
 			}
+			настроитьАвтовоспроизведение(архив && новый.Autoplay);
 			ползунок.Visible = архив;
 			panel_Плеера.Visible = архив;
 			splitter.Visible = архив;

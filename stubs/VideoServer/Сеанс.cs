@@ -42,6 +42,7 @@ namespace VideoServer
         // protocol 1: the real-time filter, one mode a channel
         readonly RealtimeFilterChannelMode[] режимы = new RealtimeFilterChannelMode[128];
         readonly DateTime[] следующийКадр = new DateTime[Сервер.ЧислоКамер];
+        readonly bool[] заморожены = new bool[Сервер.ЧислоКамер];
         DateTime следующийЗвук;
         long отсчётЗвука;
 
@@ -157,7 +158,11 @@ namespace VideoServer
                 case commandConsts.COMMAND_GETIMAGE:
                     int камера;
                     if (int.TryParse(текст.Split(' ')[0], out камера) && (камера & 31) < Сервер.ЧислоКамер)
-                        Послать(сервер.ЖивойКадр(камера & 31, DateTime.Now));
+                        Послать(сервер.Снимок(камера & 31, DateTime.Now));
+                    break;
+                case commandConsts.COMMAND_PTZ:
+                case commandConsts.COMMAND_IPPTZ:
+                    сервер.КомандаPTZ(текст);
                     break;
             }
         }
@@ -256,6 +261,11 @@ namespace VideoServer
                 Послать(Протокол.Пакет(EPacketType.ptClientList, сервер.СписокКлиентов()));
                 return;
             }
+            if (команда == commandConsts.COMMAND_GET_DISKINFO)
+            {
+                Послать(Протокол.Пакет(EPacketType.ptDiskInfo, Диски.Описание(сервер.Настройки)));
+                return;
+            }
             if (команда == commandConsts.COMMAND_RT_FILTER && данные.Length >= 5)
             {
                 int каналов = Math.Min(BitConverter.ToUInt16(данные, 3), Math.Min(режимы.Length, данные.Length - 5));
@@ -264,10 +274,29 @@ namespace VideoServer
                         режимы[i] = (RealtimeFilterChannelMode)данные[5 + i];
                 return;
             }
+            if (команда == Сервер.КомандаOnvif)
+            {
+                сервер.Onvif(this, данные);
+                return;
+            }
+            if (команда == commandConsts.COMMAND_PTZ3)
+            {
+                сервер.ПакетPTZ(данные.Skip(1).ToArray());
+                return;
+            }
             if (!Архивный && сервер.СобытияИМакросы.Команда(this, команда, данные))
                 return;
-            if (!Архивный && сервер.МаскиДетекторов.Команда(this, команда, данные))
+            if (!Архивный && (команда == commandConsts.COMMAND_GET_DETECTOR || команда == commandConsts.COMMAND_SET_DETECTOR) && данные.Length >= 3)
+            {
+                // a camera's detector mask in a time zone: set, or sent back as ptDetector (camera, zone, mask)
+                var маска = сервер.МаскаДетектора(данные[1], данные[2]);
+                lock (маска)
+                    if (команда == commandConsts.COMMAND_SET_DETECTOR)
+                        Array.Copy(данные, 3, маска, 0, Math.Min(маска.Length, данные.Length - 3));
+                    else
+                        Послать(Протокол.Пакет(EPacketType.ptDetector, new[] { данные[1], данные[2] }.Concat(маска).ToArray()));
                 return;
+            }
             if (Архивный)
                 сервер.Архив.Команда(this, команда, данные);
         }
@@ -307,7 +336,7 @@ namespace VideoServer
             for (int камера = 0; камера < Сервер.ЧислоКамер; камера++)
             {
                 int интервал = ИнтервалВидео(камера);
-                if (интервал <= 0 || сейчас < следующийКадр[камера])
+                if (интервал <= 0 || сейчас < следующийКадр[камера] || заморожены[камера])
                     continue;
                 следующийКадр[камера] = сейчас.AddMilliseconds(интервал);
                 Послать(сервер.ЖивойКадр(камера, сейчас));
@@ -323,6 +352,8 @@ namespace VideoServer
             }
         }
 
+        internal void Заморозить(int камера) => заморожены[камера] = true;
+
         /// <summary>0: no video of this camera; else the interval between its frames, in ms.</summary>
         int ИнтервалВидео(int камера)
         {
@@ -336,6 +367,8 @@ namespace VideoServer
                 return (режим & (RealtimeFilterChannelMode.MainVideoKeyFrames | RealtimeFilterChannelMode.SubVideoKeyFrames)) != 0 ? 1000 : 0;
             }
         }
+
+        internal bool ПоказываетКамеру(int камера) => Вошёл && !Архивный && ИнтервалВидео(камера) > 0;
 
         bool ЗвукВключён()
         {

@@ -5,13 +5,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using packetParser;
 
 namespace VideoServer
 {
-    public class Сервер
+    public partial class Сервер
     {
         public const int ЧислоКамер = 2;
         public const string Версия = "1.8.0.0";
@@ -25,7 +26,6 @@ namespace VideoServer
         internal Настройки Настройки { get; }
         internal Архив Архив { get; }
         internal СобытияИМакросы СобытияИМакросы { get; } = new СобытияИМакросы();
-        internal МаскиДетекторов МаскиДетекторов { get; } = new МаскиДетекторов();
 
         readonly List<Сеанс> сеансы = new List<Сеанс>();
         TcpListener живые, архивные;
@@ -175,6 +175,19 @@ namespace VideoServer
             }
         }
 
+        readonly Dictionary<int, byte[]> маскиДетектора = new Dictionary<int, byte[]>();
+
+        /// <summary>The detector mask of a camera in a time zone (the client's 0x1B0 bytes; all zero at first).</summary>
+        internal byte[] МаскаДетектора(byte камера, byte зона)
+        {
+            lock (маскиДетектора)
+            {
+                if (!маскиДетектора.TryGetValue(камера * 256 + зона, out var маска))
+                    маскиДетектора[камера * 256 + зона] = маска = new byte[Clients.TControlClient.РАЗМЕР_МАСКИ_ДЕТЕКТОРА];
+                return маска;
+            }
+        }
+
         /// <summary>A camera's detector fired in those zones (bit a zone; the motion pre-detector or the alarm detector):
         /// "signal preddetector=N=zones" or "signal detector=N=zones" to every session that reads settings.</summary>
         public void Детектор(int камера, uint зоны, bool движение)
@@ -231,8 +244,38 @@ namespace VideoServer
                 выходыIPКамер[камера] = состояние = (было & ~маска) | (состояние & маска);
             }
             var событие = Протокол.Текст(EPacketType.ptEvent, string.Format("signal camIO={0} 0 0 {1} {2}", камера, состояние, маска));
+            Всем(событие);
+        }
+
+        /// <summary>A setting the server changes by itself (its version after an update, its buffer size …): kept, and its
+        /// new value sent to every session that reads settings.</summary>
+        public void Задать(string имя, string значение)
+        {
+            Настройки.Задать(имя, значение);
+            Всем(Протокол.Текст(EPacketType.ptEvent, "value " + имя + "=" + значение));
+        }
+
+        /// <summary>The server's clock is put to another time (by hand on the server, a flat BIOS battery): its new time
+        /// to every session that reads settings.</summary>
+        public void ПеревестиЧасы(DateTime время)
+        {
+            УстановитьВремя(Utils.TimeConverter.time2timeIndex(время));
+            Всем(Протокол.Текст(EPacketType.ptEvent, "value time=" + ВремяСейчас));
+        }
+
+        void Всем(byte[] событие)
+        {
             foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
                 сеанс.Послать(событие);
+        }
+
+        /// <summary>One frame of the camera of this packet type and data size (blank) to the sessions that show its video,
+        /// as a camera sends a large key frame.</summary>
+        public void Кадр(int камера, EPacketType тип, int размер)
+        {
+            var кадр = Протокол.Кадр(тип, камера, 0, ВремяСейчас, 0, new byte[размер]);
+            foreach (var сеанс in Сеансы().Where(s => s.ПоказываетКамеру(камера)))
+                сеанс.Послать(кадр);
         }
 
         void Отправлять()
@@ -267,8 +310,27 @@ namespace VideoServer
                 Картинка.Кадр(камера, номер, время, false));
         }
 
+        /// <summary>The answer to "get image N" (a single frame, as the client's snapshot asks for it): the camera's
+        /// current frame as a plain JPEG in a pkTIMG (ptJpeg) packet.</summary>
+        internal byte[] Снимок(int камера, DateTime сейчас)
+        {
+            uint номер = НомерЖивогоКадра(сейчас);
+            var время = Сейчас;
+            return Протокол.Кадр(EPacketType.pkTIMG, камера, номер, Utils.TimeConverter.time2timeIndex(время), время.Millisecond,
+                Картинка.Кадр(камера, номер, время, false));
+        }
+
+        /// <summary>Test switch: the camera's stream stops on the connections open now (a frozen camera); a connection
+        /// made later (the client's resubscription) gets it again.</summary>
+        public void ЗаморозитьКамеру(int камера)
+        {
+            foreach (var сеанс in Сеансы())
+                сеанс.Заморозить(камера);
+        }
+
         /// <summary>LAN discovery: to "servers" (a command packet, sent to the broadcast address) the answer
-        /// host="…" inn="…" port=… title="…", sent to the broadcast address as well, where the asking client listens.</summary>
+        /// host="…" inn="…" port=… title="…" (as 033 TUDPClient.DoRead reads it), sent to the broadcast address of the asking
+        /// client's network at its port, where the client listens (its socket shares the port with others: see Широковещательный).</summary>
         void ОтвечатьНаПоиск()
         {
             var буфер = new byte[2048];
@@ -296,13 +358,32 @@ namespace VideoServer
                     Адрес, Настройки["server.inn"], Порт, Настройки["server.caption.text"]));
                 try
                 {
-                    udp.SendTo(ответ, new IPEndPoint(IPAddress.Broadcast, ((IPEndPoint)откуда).Port));
+                    udp.SendTo(ответ, new IPEndPoint(Широковещательный(((IPEndPoint)откуда).Address), ((IPEndPoint)откуда).Port));
                 }
                 catch (SocketException x)
                 {
                     Console.Error.WriteLine("VideoServer: discovery answer: " + x.Message);
                 }
             }
+        }
+
+        /// <summary>The broadcast address of this machine's network that holds the asking client (on loopback 127.255.255.255).
+        /// Not the client's own address: every client on a machine binds the discovery port with address reuse, and a datagram
+        /// sent to one address of it reaches only one of those sockets; a broadcast reaches them all, as the client's own answer
+        /// (033 TUDPClient.HereIam) goes.</summary>
+        static IPAddress Широковещательный(IPAddress клиент)
+        {
+            uint кто = BitConverter.ToUInt32(клиент.GetAddressBytes(), 0);
+            foreach (var адрес in NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses))
+            {
+                if (адрес.Address.AddressFamily != AddressFamily.InterNetwork || адрес.IPv4Mask == null)
+                    continue;
+                uint маска = BitConverter.ToUInt32(адрес.IPv4Mask.GetAddressBytes(), 0);
+                uint сеть = BitConverter.ToUInt32(адрес.Address.GetAddressBytes(), 0) & маска;
+                if ((кто & маска) == сеть)
+                    return new IPAddress(BitConverter.GetBytes(сеть | ~маска));
+            }
+            return IPAddress.Broadcast;
         }
     }
 }

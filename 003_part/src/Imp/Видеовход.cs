@@ -199,9 +199,15 @@ namespace ВидеоКлиент.Imp
 
         public bool РефрешитьПоСтатистике { set { рефрешитьПоСтатистике = value; } }
 
-        /// <summary>Refreshes the object's view once a second while the statistics are shown.</summary>
+        private ServerSideBuffersOverflowReporter buffersOverflowReporter;
+
+        /// <summary>Warns in the log of frames near the size of the server's buffers; refreshes the
+        /// object's view once a second while the statistics are shown.</summary>
         public void таймерСтатистики_Tick(int ms)
         {
+            TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
+            if (client != null)
+                (buffersOverflowReporter ?? (buffersOverflowReporter = new ServerSideBuffersOverflowReporter(сервер.LogSystem, this))).Check(client.BuffersOverflowWatcher);
             if (!рефрешитьПоСтатистике) return;
             мсСтатистики += ms;
             if (мсСтатистики < 1000) return;
@@ -646,8 +652,7 @@ namespace ВидеоКлиент.Imp
 
         private РежимРаботыВоВременнойЗоне[] режимыРаботы;
 
-        /// <summary>One work mode for each enabled time zone of the server, in the server's order (the rows of the
-        /// recording modes, as the sound input's).</summary>
+        /// <summary>One work mode for each enabled time zone of the server, in the server's order (shown as the audio input's are).</summary>
         [Description("Настройки записи во временных зонах")]
         [Category("Режим работы")]
         [TypeConverter(typeof(utils.Convertors.РежимыРаботыConvertor))]
@@ -743,7 +748,7 @@ namespace ВидеоКлиент.Imp
         {
             TVideoClient client = сервер.найтиВидеоКлиента(порядковыйНомер);
             if (client != null)
-                client.Subscribe();
+                client.Server.SendCommand(packetParser.CommandAndNotifyCode.GetImage, порядковыйНомер.ToString());
         }
 
         #endregion
