@@ -43,7 +43,7 @@ namespace Tests
             инспектор.отметитьВДереве(объект);
             GridItem строка = null;
             Assert.True(ЖдатьПока(() => (строка = Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка))
-                .FirstOrDefault(g => g.Label == подпись)) != null, 5000), подпись + " is not in the grid");
+                .FirstOrDefault(g => g.Label == подпись)) != null), подпись + " is not in the grid");
             сетка.SelectedGridItem = строка;
             return сетка;
         }
@@ -60,7 +60,7 @@ namespace Tests
         {
             ((IViewManager)форма).добавитьКамеруВВид(адрес, камера.ПорядковыйНомер, null, true, null);
             Cells.TVideoCell ячейка = null;
-            Assert.True(ЖдатьПока(() => (ячейка = форма.VideoPanelsManager.Cells.OfType<Cells.TVideoCell>().FirstOrDefault(c => c.Tag == камера)) != null, 5000), "the camera is not in a cell");
+            Assert.True(ЖдатьПока(() => (ячейка = форма.VideoPanelsManager.Cells.OfType<Cells.TVideoCell>().FirstOrDefault(c => c.Tag == камера)) != null), "the camera is not in a cell");
             ячейка.ParentPanel.CalculateBounds();
             return ячейка;
         }
@@ -85,7 +85,7 @@ namespace Tests
                 ОткрытьРедактор(форма, сервер, "Список событий");
                 var диалог = Все(форма).OfType<СписокСобытийДиалог>().Single();
                 var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_списокПользовательских");
-                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty, 5000), "the server's event list did not come");
+                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty), "the server's event list did not come");
                 ((TabControl)Поле(диалог, "tabControl")).SelectedTab = (TabPage)Поле(диалог, "tabPage_Пользовательские");
                 Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, "toolBarButton_New")));
                 Assert.Equal(1, список.Items.Count);
@@ -93,7 +93,7 @@ namespace Tests
 
                 var снова = Снова(форма, адрес, сервер);
                 снова.получитьСписокСобытий();
-                Assert.True(ЖдатьПока(() => снова.СписокСобытий.Any(), 5000), "the event list did not come back");
+                Assert.True(ЖдатьПока(() => снова.СписокСобытий.Any()), "the event list did not come back");
                 Assert.Equal(EEventType.ДС_ТИП_ПОЛЬЗ, Assert.Single(снова.СписокСобытий).et);
             });
         }
@@ -108,7 +108,7 @@ namespace Tests
                 ((TabControl)Поле(внешний, "tabControl")).SelectedTab = (TabPage)Поле(внешний, "tabPage_Макросы");
                 var диалог = (СписокМакросовДиалог)Поле(внешний, "списокМакросов");
                 var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_Макросы");
-                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty, 5000), "the server's macro list did not come");
+                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty), "the server's macro list did not come");
                 Action<string> кнопка = имя => Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, имя)));
                 кнопка("toolBarButton_НовыйМакрос");
                 кнопка("toolBarButton_НоваяКоманда"); // a pause, the default command
@@ -116,14 +116,14 @@ namespace Tests
 
                 var снова = Снова(форма, адрес, сервер);
                 снова.получитьСписокМакросов();
-                Assert.True(ЖдатьПока(() => снова.СписокМакросов.Any(), 5000), "the macro list did not come back");
+                Assert.True(ЖдатьПока(() => снова.СписокМакросов.Any()), "the macro list did not come back");
                 var заголовок = Assert.Single(снова.СписокМакросов);
                 Assert.Equal("Новый макрос 1", заголовок.caption);
                 Assert.True(заголовок.macros_id >= 0, "the new macro was stored under id " + заголовок.macros_id);
                 macros.TMacros макрос = null;
                 снова.ПолучилиМакрос += m => макрос = m;
                 снова.получитьМакрос(заголовок.macros_id);
-                Assert.True(ЖдатьПока(() => макрос != null, 5000), "the macro did not come back");
+                Assert.True(ЖдатьПока(() => макрос != null), "the macro did not come back");
                 Assert.Equal(заголовок.macros_id, макрос.macros_id);
                 Assert.Single(макрос.CommandList);
             });
@@ -136,7 +136,7 @@ namespace Tests
             {
                 // the night zone on: the cameras' work mode in it
                 сервер.установитьВременныеЗоны(new ВременныеЗоныCollection(Enumerable.Range(0, 4).Select(i => (IВременнаяЗона)new ЛокальнаяВременнаяЗона(i, TimeSpan.Zero, i == 3))));
-                Assert.True(ЖдатьПока(() => сервер.Временные_зоны[3].Включена, 5000), "the time zone was not set");
+                Assert.True(ЖдатьПока(() => сервер.Временные_зоны[3].Включена), "the time zone was not set");
                 var камера = (Видеовход)сервер.Видеоустройства[0];
                 var ячейка = Ячейка(форма, адрес, камера);
                 var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
@@ -144,7 +144,7 @@ namespace Tests
                 инспектор.отметитьВДереве(камера);
                 GridItem строка = null;
                 Func<IEnumerable<GridItem>> строки = () => Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка));
-                Assert.True(ЖдатьПока(() => строки().Any(g => g.Label == "Режим работы"), 5000), "the camera has no work mode row");
+                Assert.True(ЖдатьПока(() => строки().Any(g => g.Label == "Режим работы")), "the camera has no work mode row");
                 for (int i = 0; i < 3; i++) // the work mode, its zone, its detectors
                     foreach (var g in Строки(строки().First(x => x.Label == "Режим работы")).Where(x => x.Expandable && !x.Expanded).ToList())
                         g.Expanded = true;
@@ -180,7 +180,7 @@ namespace Tests
             СИнспектором((форма, адрес, сервер) =>
             {
                 сервер.изменитьНастройку("isDH", 1); // the server's boards: the privacy zone is theirs
-                Assert.True(ЖдатьПока(() => сервер.Версия.IsDahua, 5000), "the server is not a Dahua one");
+                Assert.True(ЖдатьПока(() => сервер.Версия.IsDahua), "the server is not a Dahua one");
                 var камера = (Видеовход)сервер.Видеоустройства[0];
                 var ячейка = Ячейка(форма, адрес, камера);
                 ОткрытьСтроку(форма, камера, "Зона приватности");
@@ -194,7 +194,7 @@ namespace Tests
                 мышь("VideoPanel_MouseMove", границы.Width * 3 / 4, границы.Height * 3 / 4);
                 мышь("VideoPanel_MouseUp", границы.Width * 3 / 4, границы.Height * 3 / 4);
                 var зона = камера.PrivacyZone.PrivacyRectangle;
-                Assert.True(ЖдатьПока(() => !(зона = камера.PrivacyZone.PrivacyRectangle).IsEmpty, 5000), "the zone was not stored");
+                Assert.True(ЖдатьПока(() => !(зона = камера.PrivacyZone.PrivacyRectangle).IsEmpty), "the zone was not stored");
                 Assert.True(зона.Width > 0 && зона.Height > 0 && зона.X > 0, зона.ToString());
 
                 var снова = Снова(форма, адрес, сервер);
@@ -225,11 +225,11 @@ namespace Tests
             СИнспектором((форма, адрес, сервер) =>
             {
                 сервер.добавитьПользователя("operator", "1", 5);
-                Assert.True(ЖдатьПока(() => сервер.Пользователи.Any(п => п.Имя == "operator"), 5000), "the user was not added");
+                Assert.True(ЖдатьПока(() => сервер.Пользователи.Any(п => п.Имя == "operator")), "the user was not added");
                 ОткрытьРедактор(форма, сервер, "Политика безопасности");
                 var диалог = Все(форма).OfType<ПолитикаБезопасностиСервераДиалог>().Single();
                 Пользователь п = null;
-                Assert.True(ЖдатьПока(() => (п = диалог.Пользователи.Cast<Пользователь>().FirstOrDefault(x => x.Имя == "operator")) != null, 3000), "the user is not in the dialog");
+                Assert.True(ЖдатьПока(() => (п = диалог.Пользователи.Cast<Пользователь>().FirstOrDefault(x => x.Имя == "operator")) != null), "the user is not in the dialog");
                 диалог.ВыбранныйПользователь = п; // chosen in the dialog's list of users
                 var строка = Assert.IsType<ПолитикаБезопасностиОбъектаДляСервера>(диалог.Разрешения[0]);
                 Assert.True(строка.Воспроизведение_Архива);
