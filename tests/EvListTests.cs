@@ -35,18 +35,34 @@ namespace Tests
                 работа(форма, адрес, Готовый(форма));
             });
 
-        /// <summary>Presses the "..." button of the object's row with this label, as the grid's view handles its click.</summary>
-        static void ОткрытьРедактор(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
+        /// <summary>Chooses the object's row with this label in the inspector's grid; gives the grid.</summary>
+        static PropertyGrid ОткрытьСтроку(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
         {
             var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
             var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
             инспектор.отметитьВДереве(объект);
             GridItem строка = null;
             Assert.True(ЖдатьПока(() => (строка = Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка))
-                .FirstOrDefault(g => g.Label == подпись)) != null, 5000), подпись + " is not in the grid");
+                .FirstOrDefault(g => g.Label == подпись)) != null), подпись + " is not in the grid");
             сетка.SelectedGridItem = строка;
-            var вид = typeof(PropertyGrid).GetField("property_grid_view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка);
+            return сетка;
+        }
+
+        /// <summary>Presses the "..." button of the object's row with this label, as the grid's view handles its click.</summary>
+        static void ОткрытьРедактор(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
+        {
+            var вид = typeof(PropertyGrid).GetField("property_grid_view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ОткрытьСтроку(форма, объект, подпись));
             вид.GetType().GetMethod("DialogButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(вид, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>The camera put into a cell of the view, the cells placed as the panel's layout places them.</summary>
+        static Cells.TVideoCell Ячейка(КлиентскаяФорма форма, IPAddress адрес, Видеовход камера)
+        {
+            ((IViewManager)форма).добавитьКамеруВВид(адрес, камера.ПорядковыйНомер, null, true, null);
+            Cells.TVideoCell ячейка = null;
+            Assert.True(ЖдатьПока(() => (ячейка = форма.VideoPanelsManager.Cells.OfType<Cells.TVideoCell>().FirstOrDefault(c => c.Tag == камера)) != null), "the camera is not in a cell");
+            ячейка.ParentPanel.CalculateBounds();
+            return ячейка;
         }
 
         /// <summary>The server again over a new connection.</summary>
@@ -54,7 +70,8 @@ namespace Tests
         {
             ЖдатьПока(() => false, 1000); // what was sent goes out before the link is dropped
             форма.ДиспетчерСерверов.отключить(сервер);
-            форма.ДиспетчерСерверов.подключить(адрес);
+            if (форма.ДиспетчерСерверов.Find(адрес, СостоянияСерверов.Подключённый | СостоянияСерверов.Подключаемый) == null) // a view's cell may connect it by itself
+                форма.ДиспетчерСерверов.подключить(адрес);
             var снова = Готовый(форма);
             Assert.NotSame(сервер, снова);
             return снова;
@@ -68,7 +85,7 @@ namespace Tests
                 ОткрытьРедактор(форма, сервер, "Список событий");
                 var диалог = Все(форма).OfType<СписокСобытийДиалог>().Single();
                 var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_списокПользовательских");
-                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty, 5000), "the server's event list did not come");
+                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty), "the server's event list did not come");
                 ((TabControl)Поле(диалог, "tabControl")).SelectedTab = (TabPage)Поле(диалог, "tabPage_Пользовательские");
                 Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, "toolBarButton_New")));
                 Assert.Equal(1, список.Items.Count);
@@ -76,7 +93,7 @@ namespace Tests
 
                 var снова = Снова(форма, адрес, сервер);
                 снова.получитьСписокСобытий();
-                Assert.True(ЖдатьПока(() => снова.СписокСобытий.Any(), 5000), "the event list did not come back");
+                Assert.True(ЖдатьПока(() => снова.СписокСобытий.Any()), "the event list did not come back");
                 Assert.Equal(EEventType.ДС_ТИП_ПОЛЬЗ, Assert.Single(снова.СписокСобытий).et);
             });
         }
@@ -91,7 +108,7 @@ namespace Tests
                 ((TabControl)Поле(внешний, "tabControl")).SelectedTab = (TabPage)Поле(внешний, "tabPage_Макросы");
                 var диалог = (СписокМакросовДиалог)Поле(внешний, "списокМакросов");
                 var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_Макросы");
-                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty, 5000), "the server's macro list did not come");
+                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty), "the server's macro list did not come");
                 Action<string> кнопка = имя => Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, имя)));
                 кнопка("toolBarButton_НовыйМакрос");
                 кнопка("toolBarButton_НоваяКоманда"); // a pause, the default command
@@ -99,16 +116,89 @@ namespace Tests
 
                 var снова = Снова(форма, адрес, сервер);
                 снова.получитьСписокМакросов();
-                Assert.True(ЖдатьПока(() => снова.СписокМакросов.Any(), 5000), "the macro list did not come back");
+                Assert.True(ЖдатьПока(() => снова.СписокМакросов.Any()), "the macro list did not come back");
                 var заголовок = Assert.Single(снова.СписокМакросов);
                 Assert.Equal("Новый макрос 1", заголовок.caption);
                 Assert.True(заголовок.macros_id >= 0, "the new macro was stored under id " + заголовок.macros_id);
                 macros.TMacros макрос = null;
                 снова.ПолучилиМакрос += m => макрос = m;
                 снова.получитьМакрос(заголовок.macros_id);
-                Assert.True(ЖдатьПока(() => макрос != null, 5000), "the macro did not come back");
+                Assert.True(ЖдатьПока(() => макрос != null), "the macro did not come back");
                 Assert.Equal(заголовок.macros_id, макрос.macros_id);
                 Assert.Single(макрос.CommandList);
+            });
+        }
+
+        [Fact]
+        public void ADetectorFieldClickedInTheCameraCellWhileItsRowIsChosenIsStoredOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                // the night zone on: the cameras' work mode in it
+                сервер.установитьВременныеЗоны(new ВременныеЗоныCollection(Enumerable.Range(0, 4).Select(i => (IВременнаяЗона)new ЛокальнаяВременнаяЗона(i, TimeSpan.Zero, i == 3))));
+                Assert.True(ЖдатьПока(() => сервер.Временные_зоны[3].Включена), "the time zone was not set");
+                var камера = (Видеовход)сервер.Видеоустройства[0];
+                var ячейка = Ячейка(форма, адрес, камера);
+                var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
+                var сетка = Все(инспектор).OfType<PropertyGrid>().Single();
+                инспектор.отметитьВДереве(камера);
+                GridItem строка = null;
+                Func<IEnumerable<GridItem>> строки = () => Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка));
+                Assert.True(ЖдатьПока(() => строки().Any(g => g.Label == "Режим работы")), "the camera has no work mode row");
+                for (int i = 0; i < 3; i++) // the work mode, its zone, its detectors
+                    foreach (var g in Строки(строки().First(x => x.Label == "Режим работы")).Where(x => x.Expandable && !x.Expanded).ToList())
+                        g.Expanded = true;
+                Assert.True(ЖдатьПока(() => (строка = строки().FirstOrDefault(g => g.Value is Детектор && g.Label == "Тревога")) != null, 5000),
+                    "no detector row in " + string.Join("|", строки().Select(g => g.Label)));
+                var детекторы = ((Детектор)строка.Value).ДваДетектора;
+                сетка.SelectedGridItem = строка;
+                Assert.True(ячейка.ShowMask, "the cell does not show the detector's field");
+
+                // a click in a field at the cell's left edge, as the video panel hands it to the form
+                var панель = ячейка.ParentPanel;
+                var границы = ячейка.GetCurrentBounds();
+                var точка = new System.Drawing.Point(границы.Left + 2, границы.Top + границы.Height / 2); // on the screen
+                int поле = ячейка.GetDetectorZone(точка.X, точка.Y);
+                точка.Offset(-панель.PointToScreen(System.Drawing.Point.Empty).X, -панель.PointToScreen(System.Drawing.Point.Empty).Y);
+                typeof(главнаяФорма).GetMethod("VideoPanel_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(форма, new object[] { панель, new MouseEventArgs(MouseButtons.Left, 1, точка.X, точка.Y, 0) });
+                Assert.True(ячейка.AlarmMask[поле], "the click did not fill the field");
+                сетка.SelectedGridItem = строки().First(g => g.Label == "Яркость"); // another row: the field is kept
+                Assert.Equal(0x80, детекторы.Маска[поле] & 0x80);
+
+                var снова = Снова(форма, адрес, сервер);
+                var маска = ((Видеовход)снова.Видеоустройства[0]).РежимыРаботы.Single().Детекторы.Маска;
+                Assert.True(ЖдатьПока(() => (маска = ((Видеовход)снова.Видеоустройства[0]).РежимыРаботы.Single().Детекторы.Маска)[поле] != 0, 5000),
+                    "the field did not come back from the server");
+                Assert.Equal(1, маска.Count(b => b != 0));
+            });
+        }
+
+        [Fact]
+        public void APrivacyZoneDrawnInTheCameraCellWhileItsRowIsChosenIsStoredOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                сервер.изменитьНастройку("isDH", 1); // the server's boards: the privacy zone is theirs
+                Assert.True(ЖдатьПока(() => сервер.Версия.IsDahua), "the server is not a Dahua one");
+                var камера = (Видеовход)сервер.Видеоустройства[0];
+                var ячейка = Ячейка(форма, адрес, камера);
+                ОткрытьСтроку(форма, камера, "Зона приватности");
+
+                // a drag from the cell's middle to its bottom right quarter, as the video panel hands it to the form
+                var границы = ячейка.GetCurrentBounds(); // on the screen
+                границы.Offset(-ячейка.ParentPanel.PointToScreen(System.Drawing.Point.Empty).X, -ячейка.ParentPanel.PointToScreen(System.Drawing.Point.Empty).Y);
+                Action<string, int, int> мышь = (метод, x, y) => typeof(главнаяФорма).GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(форма, new object[] { ячейка.ParentPanel, new MouseEventArgs(MouseButtons.Left, 1, границы.Left + x, границы.Top + y, 0) });
+                мышь("VideoPanel_MouseDown", границы.Width / 2, границы.Height / 2);
+                мышь("VideoPanel_MouseMove", границы.Width * 3 / 4, границы.Height * 3 / 4);
+                мышь("VideoPanel_MouseUp", границы.Width * 3 / 4, границы.Height * 3 / 4);
+                var зона = камера.PrivacyZone.PrivacyRectangle;
+                Assert.True(ЖдатьПока(() => !(зона = камера.PrivacyZone.PrivacyRectangle).IsEmpty), "the zone was not stored");
+                Assert.True(зона.Width > 0 && зона.Height > 0 && зона.X > 0, зона.ToString());
+
+                var снова = Снова(форма, адрес, сервер);
+                Assert.Equal(зона, ((Видеовход)снова.Видеоустройства[0]).PrivacyZone.PrivacyRectangle);
             });
         }
 
@@ -135,11 +225,11 @@ namespace Tests
             СИнспектором((форма, адрес, сервер) =>
             {
                 сервер.добавитьПользователя("operator", "1", 5);
-                Assert.True(ЖдатьПока(() => сервер.Пользователи.Any(п => п.Имя == "operator"), 5000), "the user was not added");
+                Assert.True(ЖдатьПока(() => сервер.Пользователи.Any(п => п.Имя == "operator")), "the user was not added");
                 ОткрытьРедактор(форма, сервер, "Политика безопасности");
                 var диалог = Все(форма).OfType<ПолитикаБезопасностиСервераДиалог>().Single();
                 Пользователь п = null;
-                Assert.True(ЖдатьПока(() => (п = диалог.Пользователи.Cast<Пользователь>().FirstOrDefault(x => x.Имя == "operator")) != null, 3000), "the user is not in the dialog");
+                Assert.True(ЖдатьПока(() => (п = диалог.Пользователи.Cast<Пользователь>().FirstOrDefault(x => x.Имя == "operator")) != null), "the user is not in the dialog");
                 диалог.ВыбранныйПользователь = п; // chosen in the dialog's list of users
                 var строка = Assert.IsType<ПолитикаБезопасностиОбъектаДляСервера>(диалог.Разрешения[0]);
                 Assert.True(строка.Воспроизведение_Архива);

@@ -163,6 +163,8 @@ namespace ВидеоКлиент
 		private PinsImageList pinsImageList;
 		private МеханизмПлавногоВключения25ксПриОткрытииВида механизмПлавногоВключения;
 		private VideoPanelsLogic videoPanelsLogic;
+		private МеханизмРедактированияДетекторов механизмРедактированияДетекторов;
+		private МеханизмРедактированияPrivacyZone механизмРедактированияPrivacyZone;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
 		private PTZLogic ptzLogic;
@@ -680,13 +682,31 @@ namespace ВидеоКлиент
 
 			// Each video panel takes cameras dropped from the tree, selects the cell clicked and zooms
 			// the cell double-clicked.
-			// The keys and the mouse over a cell steer its PTZ camera (the form holds no cell editing of its own).
+			// The keys and the mouse over a cell steer its PTZ camera (unless a zone or a detector field is being edited there).
 			ptzLogic = new PTZLogic(this, панель => (панель as IVideoPanel)?.ClearZoomRect(), () => VideoPanelsManager.Panels, () => { });
 			подчинённаяPTZКамера = new МеханизмУправленияПодчинённойПоворотнойКамерой(диспетчерСерверов, this);
 			videoPanelsLogic = new VideoPanelsLogic(VideoPanel_DragEnter, VideoPanel_DragDrop, VideoPanel_MouseUp, VideoPanel_MouseMove, ptzLogic.VideoPanel_MouseWheel,
 				VideoPanel_MouseDown, ptzLogic.VideoPanel_MouseLeave, VideoPanel_DoubleClick, null,
 				() => рабочийПроект.GetПользовательскиеУстановки().GetVideoPanelSettings(),
 				(sender, e) => ptzLogic.главнаяФорма_KeyDown(e, камераВыбраннойЯчейки), (sender, e) => ptzLogic.главнаяФорма_KeyUp(камераВыбраннойЯчейки(), e));
+			// A detector's row chosen in the inspector shows its field in the camera's cells for editing (a click fills,
+			// another button clears); choosing another row keeps the field on the server.
+			механизмРедактированияДетекторов = new МеханизмРедактированияДетекторов(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, инспекторОбъектов, this);
+			механизмРедактированияPrivacyZone = new МеханизмРедактированияPrivacyZone(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, this, секундныйТаймер);
+			SelectedGridItemChangedEventHandler строкаДетектора = (s, e) =>
+			{
+				var детектор = e.NewSelection?.Value as Детектор ?? (e.NewSelection?.Value as РисованиеСвязка)?.ДваДетектора.Тревога;
+				if (детектор != null)
+					механизмРедактированияДетекторов.начатьРедактированиеЗонДетекции(детектор);
+				else
+					механизмРедактированияДетекторов.закончитьРедактированиеЗонДетекцииДляВсехИПоказДляВсехКроме(null);
+				if (e.NewSelection?.Value is PrivacyZone зона)
+					механизмРедактированияPrivacyZone.начатьРедактирование(зона);
+				else
+					механизмРедактированияPrivacyZone.закончитьРедактирование();
+			};
+			инспекторОбъектов._СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
+			инспекторОбъектов.СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
 			VideoPanelsManager.PanelAdded += videoPanelsLogic.AddPanel;
 			VideoPanelsManager.PanelRemoved += videoPanelsLogic.RemovePanel;
 			// The pins' state icons and titles in the cells of the objects the pins are bound to.
@@ -1726,6 +1746,10 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.GetCellByCoords(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
 			if (cell != null)
 				VideoPanelsManager.SelectedCell = cell;
+			if (cell is IVideoCellDetector детекторы && механизмРедактированияДетекторов.редактируемЯчейку(детекторы))
+				механизмРедактированияДетекторов.изменитьПолеДетектора(детекторы, детекторы.GetDetectorZone(точка.X, точка.Y), e.Button == MouseButtons.Left);
+			if (механизмРедактированияPrivacyZone.Камера != null)
+				механизмРедактированияPrivacyZone.обработатьКлик(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
 		}
 
 		/// <summary>
@@ -1734,6 +1758,11 @@ namespace ВидеоКлиент
 		/// </summary>
 		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
 		{
+			// a privacy zone or a detector's field being edited takes the clicks (letting go keeps the zone on the server)
+			if (механизмРедактированияPrivacyZone.Камера != null)
+				механизмРедактированияPrivacyZone.сохранитьРедактирование();
+			if (механизмРедактированияPrivacyZone.Камера != null || механизмРедактированияДетекторов.РедактируемДетекторы)
+				return;
 			var cell = VideoPanelsManager.SelectedCell;
 			if (e.Button != MouseButtons.Left || cell == null || cell.IsEmpty || !(sender is Control панель))
 				return;
@@ -1745,7 +1774,9 @@ namespace ВидеоКлиент
 		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera.</summary>
 		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
 		{
-			if (ptzLogic.PTZКамераУправляемаяСМыши != null)
+			if (механизмРедактированияPrivacyZone.Камера != null)
+				механизмРедактированияPrivacyZone.OnVideoPanelMouseMove((Control)sender, e); // draws the privacy zone being edited
+			else if (ptzLogic.PTZКамераУправляемаяСМыши != null)
 				ptzLogic.timerPTZ_Start(0);
 		}
 
