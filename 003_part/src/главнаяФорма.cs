@@ -1513,7 +1513,7 @@ namespace ВидеоКлиент
 			else if (button == toolBarButton_Панель)
 				установитьВидимостьИнспектора(!panel_ДиалогаИИнспектора.Visible);
 			else if (button == toolBarButton_Log)
-				log.Visible = !log.Visible;
+				LogShow(!log.Visible);
 			else if (button == toolBarButton_Снимок)
 				снимок();
 			else if (button == toolBarButton_Print)
@@ -1631,11 +1631,6 @@ namespace ВидеоКлиент
 		{
 			разделительНижний.Visible = log.Visible;
 			toolBarButton_Log.Pushed = log.Visible;
-			if (проект == null)
-				return;
-			var установки = рабочийПроект.GetПользовательскиеУстановки();
-			guiLogic?.логикаИзмененияВидимостиЛога(log.Visible, установки);
-			рабочийПроект.SetПользовательскиеУстановки(установки);
 		}
 
 		private void инспекторОбъектов_СменаАктивногоЭлементаВПанелиСвойств(object sender, SelectedGridItemChangedEventArgs e)
@@ -2291,6 +2286,11 @@ namespace ВидеоКлиент
 		public void LogShow(bool show)
 		{
 			log.Visible = show;
+			if (проект == null)
+				return;
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			guiLogic?.логикаИзмененияВидимостиЛога(show, установки);
+			рабочийПроект.SetПользовательскиеУстановки(установки);
 		}
 
 		public bool ИнспекторВидим
