@@ -1549,7 +1549,7 @@ namespace ВидеоКлиент
 			else if (button == toolBarButton_Панель)
 				установитьВидимостьИнспектора(!panel_ДиалогаИИнспектора.Visible);
 			else if (button == toolBarButton_Log)
-				log.Visible = !log.Visible;
+				LogShow(!log.Visible);
 			else if (button == toolBarButton_Снимок)
 				снимок();
 			else if (button == toolBarButton_Print)
@@ -1667,11 +1667,6 @@ namespace ВидеоКлиент
 		{
 			разделительНижний.Visible = log.Visible;
 			toolBarButton_Log.Pushed = log.Visible;
-			if (проект == null)
-				return;
-			var установки = рабочийПроект.GetПользовательскиеУстановки();
-			guiLogic?.логикаИзмененияВидимостиЛога(log.Visible, установки);
-			рабочийПроект.SetПользовательскиеУстановки(установки);
 		}
 
 		private void инспекторОбъектов_СменаАктивногоЭлементаВПанелиСвойств(object sender, SelectedGridItemChangedEventArgs e)
@@ -2338,6 +2333,11 @@ namespace ВидеоКлиент
 		public void LogShow(bool show)
 		{
 			log.Visible = show;
+			if (проект == null)
+				return;
+			var установки = рабочийПроект.GetПользовательскиеУстановки();
+			guiLogic?.логикаИзмененияВидимостиЛога(show, установки);
+			рабочийПроект.SetПользовательскиеУстановки(установки);
 		}
 
 		public bool ИнспекторВидим
