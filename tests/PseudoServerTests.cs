@@ -28,7 +28,7 @@ namespace Tests
         }
 
         /// <summary>Starts the client (admin/secret) with its pseudo-server, connects a TServer to it, runs the job.</summary>
-        static void СПсевдосервером(string пароль, Action<TServer> работа)
+        static void СПсевдосервером(string пароль, Action<TServer> работа, Action<TServer> доПодключения = null)
         {
             packetParser.packetConsts.Deserialize(Константы);
             var слушатель = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -45,6 +45,7 @@ namespace Tests
                 {
                     var сервер = new TServer(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, порт), null, клиенты,
                         журнал, new MemoryWatcher(), null, "admin", пароль, false);
+                    доПодключения?.Invoke(сервер); // events handled before AddServer opens the link, as the client's Соединение does
                     серверы.AddServer(сервер);
                     работа(сервер);
                     серверы.RemoveServer(сервер);
@@ -73,14 +74,13 @@ namespace Tests
         [Fact]
         public void AnotherPasswordThanTheClientsIsRefused()
         {
+            bool отказ = false;
             СПсевдосервером("other", сервер =>
             {
-                bool отказ = false;
-                сервер.OnLoginDeniedCallback += c => отказ = true;
                 Assert.True(ClientStartTests.ЖдатьПока(() => отказ || сервер.IsReady), "the pseudo-server did not answer the login");
                 Assert.False(сервер.IsReady);
                 Assert.False(сервер.LoggedIn);
-            });
+            }, сервер => сервер.OnLoginDeniedCallback += c => отказ = true);
         }
     }
 }
