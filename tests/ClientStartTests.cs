@@ -75,10 +75,12 @@ namespace Tests
                 работа(форма, адрес);
             });
 
-        internal static Сервер Готовый(КлиентскаяФорма форма)
+        /// <remarks>With the address, only that server: the profile's views (shared ~/.config) name other tests' stand-ins,
+        /// which may be up in another test process at the time and then become ready too.</remarks>
+        internal static Сервер Готовый(КлиентскаяФорма форма, IPAddress адрес = null)
         {
             Сервер сервер = null;
-            Assert.True(ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов)) != null),
+            Assert.True(ЖдатьПока(() => (сервер = форма.ДиспетчерСерверов.Подключённые.OfType<Сервер>().FirstOrDefault(с => с.Готов && (адрес == null || Equals(с.Host, адрес)))) != null),
                 "the server did not become ready");
             return сервер;
         }

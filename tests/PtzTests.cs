@@ -25,7 +25,7 @@ namespace Tests
             {
                 форма.УправляемаяФорма.Show();
                 форма.ДиспетчерСерверов.подключить(адрес);
-                var сервер = Готовый(форма);
+                var сервер = Готовый(форма, адрес);
                 Assert.Equal(packetParser.ErrorCodes.Success, ((ВидеоКлиент.IViewManager)форма).добавитьКамеруВВид(адрес, 0));
                 сервер.Видеоустройства[0].PTZ_Протокол = PTZ.ProtocolType.PelcoD;
                 Assert.True(ЖдатьПока(() => сервер.Видеоустройства[0].IsPTZ), "the camera took no PTZ protocol");
@@ -69,7 +69,9 @@ namespace Tests
                 Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
                 Assert.Equal(панель.PointToScreen(центр), Control.MousePosition); // the pointer is put on the cell's centre
                 Raise(панель, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, центр.X, центр.Y, 120));
-                Assert.True(ЖдатьПока(() => стенд.PTZ(0).Фокус == -1, 5000), "the wheel did not focus near");
+                // the focus lasts only until the next stop, which the form's timers send (the focus stop 100 ms later, the
+                // mouse PTZ's dead-zone stop): waited for without pumping the form's messages, so the short focus is not missed
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => стенд.PTZ(0).Фокус == -1, 5000), "the wheel did not focus near");
                 Assert.True(ЖдатьПока(() => стенд.PTZ(0).Фокус == 0, 5000), "the focus was not stopped after the wheel");
                 Cursor.Position = панель.PointToScreen(new Point(центр.X + ширина / 4, центр.Y)); // right of the centre, in the cell
                 Raise(панель, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, центр.X + ширина / 4, центр.Y, 0));

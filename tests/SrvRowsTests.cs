@@ -29,7 +29,7 @@ namespace Tests
             форма.FindForm().Show();
             форма.установитьВидимостьИнспектора(true);
             форма.ДиспетчерСерверов.подключить(адрес);
-            сервер = ClientStartTests.Готовый(форма);
+            сервер = ClientStartTests.Готовый(форма, адрес);
             var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
             var с = сетка = ClientStartTests.Все(инспектор).OfType<PropertyGrid>().Single();
             инспектор.отметитьВДереве(сервер);
@@ -135,8 +135,9 @@ namespace Tests
             {
                 ClientStartTests.СФормой(форма =>
                 {
-                    форма.ДиспетчерСерверов.подключить(new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт));
-                    var камера = ClientStartTests.Готовый(форма).Видеоустройства[0];
+                    var адрес = new Domination.Net.IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+                    форма.ДиспетчерСерверов.подключить(адрес);
+                    var камера = ClientStartTests.Готовый(форма, адрес).Видеоустройства[0];
                     камера.подключиться();
                     // a large key frame now and then until the camera's own connection shows it
                     int раз = 0;
@@ -160,7 +161,7 @@ namespace Tests
             ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 форма.ДиспетчерСерверов.подключить(адрес);
-                ClientStartTests.Готовый(форма);
+                ClientStartTests.Готовый(форма, адрес);
                 string заголовок = null;
                 using (var таймер = new Timer { Interval = 50 })
                 {
