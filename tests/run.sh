@@ -8,6 +8,7 @@
 set -uo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
+export XDG_CONFIG_HOME="$(mktemp -d)"  # the programs' profiles and settings: this run's own (servers named by earlier runs' views are not met)
 dotnet build Surveillance.sln || exit 1
 own="AutoClientTests AnprAppUITests ObserverClientTests ArchTests"
 rest=$(for c in $own; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
