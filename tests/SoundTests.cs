@@ -27,7 +27,7 @@ namespace Tests
             o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
         /// <summary>The device buffer under the client's output: SoundManager → SoundWrapper → sound.Sound → SoundImp.</summary>
-        static unsafe DirectSoundBuffer Устройство(Сервер сервер)
+        internal static unsafe DirectSoundBuffer Устройство(Сервер сервер)
         {
             var sound = (sound.Sound)Поле(Поле(сервер.СистемныеОбъекты.SoundManager, "звук"), "_sound");
             // sound.Sound holds its engine by a pointer field: read it as an address

@@ -573,7 +573,8 @@ namespace ВидеоКлиент
 			системныеОбъекты.DecodersManager = decodersManager;
 			var soundManager = new SoundManager(Handle, this, InitSoundFunc);
 			системныеОбъекты.SoundManager = soundManager;
-			decodersManager.SoundDecoded += soundManager.звукДекодирован;
+			// A player's sound goes to the players' list (put out in time order with the pictures), the live sound to the output.
+			decodersManager.SoundDecoded += (decoder, client, буфер) => { if (!(((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) && players.AddClientAsync(client, decoder))) soundManager.звукДекодирован(decoder, client, буфер); };
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
 			// The players' day lists go to the player's logic on this thread (PlayerEventListener.Add binds these
 			// handlers as they are then: they must be there before a player is added).
@@ -584,6 +585,17 @@ namespace ВидеоКлиент
 			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
+				var тип = client.OutBuffer_PacketType;
+				if (тип.IsSound())
+				{
+					// The archive sound: the first stream put out after play (or a rewind) takes the output, played while
+					// the sound matches the picture.
+					var источник = client.OutBuffer_ImageHeaderCopy.source;
+					if (players.ВоспроизводимЗвук(-1, EPacketType.ptNone))
+						players.БудемВоспроизводитьЗвук(источник, тип);
+					soundManager.вывести(decoder, client, client.OutDecodedBuffer, !players.отброситьЗвук && players.ВоспроизводимЗвук(источник, тип));
+					return;
+				}
 				var ячейка = VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == client.OutBuffer_ImageHeaderCopy.source);
 				if (ячейка != null)
 					ячейка.GrabDecodedBuffers(client.OutDecodedBuffer);

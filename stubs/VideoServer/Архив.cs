@@ -1,6 +1,6 @@
 // Stand-in of the video server (see Program.cs): its archive — one recorded hour (the hour before the server
 // started) of both cameras, 5 frames a second, and the player's commands on the archive port: the list of days
-// with records, the records of one day, the filter (which cameras), rewind and play (direction 3 forward, -3 back,
+// with records, the records of one day, the filter (which cameras and sound), rewind and play (direction 3 forward, -3 back,
 // ±2 four times faster, ±1 one frame, 0 stop). At the end of the record the position 0 tells the player to stop.
 using System;
 using System.Collections.Generic;
@@ -12,6 +12,7 @@ namespace VideoServer
     {
         public readonly object SyncRoot = new object();
         public uint Камеры;
+        public uint Звуки;
         public long ПозицияМс;
         public sbyte Направление;
         public DateTime Следующий;
@@ -60,7 +61,11 @@ namespace VideoServer
                 case commandConsts.COMMAND_PLAYER_FILTER:
                     if (данные.Length >= 5)
                         lock (плеер.SyncRoot)
+                        {
                             плеер.Камеры = BitConverter.ToUInt32(данные, 1) & МаскаКамер;
+                            // the 32 cameras' filter (PlayerFilter_32): ext_audio_mask at 24, the audio input 0 recorded
+                            плеер.Звуки = данные.Length >= 29 ? BitConverter.ToUInt32(данные, 25) & 1 : 0;
+                        }
                     break;
                 case commandConsts.COMMAND_PLAYER_REWIND:
                     if (данные.Length < 5)
@@ -104,12 +109,25 @@ namespace VideoServer
                     return;
                 }
                 ПослатьКадры(сеанс, плеер);
+                if (d == 3)
+                    ПослатьЗвук(сеанс, плеер);
                 int шаг = 1000 / КадровВСекунду * (Math.Abs(d) == 2 ? 4 : 1);
                 плеер.ПозицияМс += Math.Sign(d) * шаг;
                 плеер.Следующий = сейчас.AddMilliseconds(1000 / КадровВСекунду);
                 if (Math.Abs(d) == 1)
                     плеер.Направление = 0;
             }
+        }
+
+        /// <summary>Forward play: the recorded sound of the audio input 0 of the frame's step (200 ms of G.711 u-law), when the filter asks for it.</summary>
+        void ПослатьЗвук(Сеанс сеанс, Воспроизведение плеер)
+        {
+            if (плеер.Звуки == 0)
+                return;
+            const int отсчётов = Картинка.ЧастотаЗвука / КадровВСекунду;
+            long отсчёт = (плеер.ПозицияМс - НачалоИндекс * 1000L) * Картинка.ЧастотаЗвука / 1000;
+            сеанс.Послать(Протокол.Кадр(EPacketType.ptAxisAudio, 0, (uint)(отсчёт / отсчётов), (int)(плеер.ПозицияМс / 1000),
+                (int)(плеер.ПозицияМс % 1000), Картинка.Звук(отсчёт, отсчётов)));
         }
 
         void ПослатьКадры(Сеанс сеанс, Воспроизведение плеер)

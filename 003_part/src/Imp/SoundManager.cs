@@ -53,12 +53,21 @@ namespace ВидеоКлиент.Imp
         /// Sound the decoders decoded (DecodersManager.SoundDecoded): the active audio input's live sound
         /// goes to the output, in the format of its buffer; every decoded buffer is then given back.
         /// </summary>
-        public unsafe void звукДекодирован(IDecoder decoder, IStreamClient client, TDecodedBuffer буфер)
+        public void звукДекодирован(IDecoder decoder, IStreamClient client, TDecodedBuffer буфер)
         {
             var канал = АктивныйАудиоКанал;
+            вывести(decoder, client, буфер, канал != null && client is TAudioClient аудио
+                && аудио.Host == канал.Host && аудио.SourceNo == канал.ПорядковыйНомер);
+        }
+
+        /// <summary>
+        /// The decoded buffer goes to the output when it is to be played (the live input's, or the archive sound
+        /// the players' list put out), then it is given back.
+        /// </summary>
+        public unsafe void вывести(IDecoder decoder, IStreamClient client, TDecodedBuffer буфер, bool играть)
+        {
             var wave = буфер.WavBuf;
-            if (звук != null && канал != null && wave.size > 0 && client is TAudioClient аудио
-                && аудио.Host == канал.Host && аудио.SourceNo == канал.ПорядковыйНомер)
+            if (играть && звук != null && wave.size > 0)
             {
                 if (звук.GetSegmentSize() != wave.SegmentSize)
                     звук.ChangeSegmentSize(handle, wave.SegmentSize, wave.SamplesPerSecond, 1);
