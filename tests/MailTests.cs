@@ -141,7 +141,7 @@ namespace Tests
                     Нажать(диалог, "Новое событие");
                     var правило = (СобытиеТревогиEmail)Все(закладки.SelectedTab).OfType<ListViewEx.ListViewEx>().Single().Items.Cast<object>().Last();
                     правило.Адресаты = "guard@localhost";
-                    форма.закрытьДиалогСбоку();
+                    диалог.Закрыть(); // closed as its own close button does (its continuation saves the rules)
 
                     // the e-mail system sends its buffer once a mailing interval (5 minutes at the least): its timer is made quick
                     var почта = typeof(главнаяФорма).GetField("почта", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(форма);

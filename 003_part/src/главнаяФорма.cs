@@ -235,6 +235,7 @@ namespace ВидеоКлиент
 			button_ПодключитьВинт = new Button { Size = new Size(18, 16), Location = new Point(80, 0), Text = "H" };
 			button_ПодключитьЛокХранилище = new Button { Size = new Size(18, 16), Location = new Point(104, 0), Text = "L" };
 			button_ПодключитьЛокХранилище.Click += button_ПодключитьЛокХранилище_Click;
+			button_ПодключитьВинт.Click += (s, e) => new Логика.ПодключениеВинта.ЛогикаПодключенияВинта(this, диспетчерХранилищ, рабочийПроект).вызвать(this);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьВинт);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьЛокХранилище);
 			кнопкаПереключенияВидовПоТаймеру = new ToolBarButton { Style = ToolBarButtonStyle.ToggleButton, ToolTipText = "Переключать виды по таймеру", ImageIndex = индексИконкиСтартТаймера };
@@ -259,6 +260,7 @@ namespace ВидеоКлиент
 			наляпатьКонтролы();
 			createToolTips();
 			VideoPanel_Start();
+			запуститьКоманды();
 			запуститьПсевдосервер();
 			отметитьТекущийВидВЗаголовке();
 		}
@@ -267,6 +269,7 @@ namespace ВидеоКлиент
 		public virtual void stop()
 		{
 			секундныйТаймер.Enabled = false;
+			open1stViewLogic?.Stop();
 			usersActionsLogger?.Logout();
 			(usersActionsLogger as IDisposable)?.Dispose();
 			диспетчерОткрытияВидовПоТревоге?.Dispose();
@@ -582,7 +585,7 @@ namespace ВидеоКлиент
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
 			// goes on) to the cell showing that camera.
-			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); };
+			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
 				var тип = client.OutBuffer_PacketType;
@@ -635,6 +638,7 @@ namespace ВидеоКлиент
 				инспекторОбъектов.переименоватьВыбранныйОбъект, () => UDPClient);
 			presentersManager = new PresentersManager(this, () => инспекторОбъектов.ВключенАрхивныйВид, коммандеры, инспекторОбъектов, treeViewPresenter);
 			диспетчерСерверов = new ДиспетчерСерверов(фабрикаСерверов, presentersManager);
+			системныеОбъекты.ServersManager = диспетчерСерверов;
 			диспетчерСерверов.ПодключениеСервера += сервер =>
 			{
 				if (сервер is Сервер s)
@@ -755,7 +759,6 @@ namespace ВидеоКлиент
 
 			// A camera dropped on a view button goes into a free cell of that view.
 			new МеханизмНатягиванияКамерыВЗначокВида(тулБарВидов, рабочийПроект, () => вид, перетаскиваемаяКамера, добавитьВСвободнуюЯчейку);
-			button_ПодключитьВинт.Visible = false;
 			if (настройки.ПоказыватьКомандыОтладки)
 				log.Controls.Add(new utils.CommandLineTextBox { Dock = DockStyle.Bottom, Command = cliDispatcher.OnCommand });
 			панельЭкспорта = CreateExportPanel?.Invoke() ?? new ExportPanelStub();
@@ -968,14 +971,14 @@ namespace ВидеоКлиент
 
 		void IМенеджерВидов.открытьВиртуальныйВид(ВидType вид) => открытьВид(вид);
 
-		void IМенеджерВидов.закрытьВиртуальныйВид() => закрытьВид();
+		void IМенеджерВидов.закрытьВиртуальныйВид() => отключитьКамерыВнеВида(закрытьВид());
 
 		/// <summary>
 		/// Lays the view's panels out and puts each of its cameras into its cell.
 		/// </summary>
 		private void открытьВид(ВидType новый)
 		{
-			закрытьВид();
+			var бывшие = закрытьВид();
 			вид = новый;
 			фасадВида = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
 			открываетсяВид = true;
@@ -986,22 +989,26 @@ namespace ВидеоКлиент
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
 				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no));
+			отключитьКамерыВнеВида(бывшие);
 			открываетсяВид = false;
 			OnИзменёнВид();
 			usersActionsLogger?.OpenView(новый, камерыВида);
 		}
 
-		private void закрытьВид()
+		/// <summary>Empties the cells; the cameras they showed.</summary>
+		private IEnumerable<IИсточникВидеоСигнала> закрытьВид()
 		{
 			if (VideoPanelsManager == null)
-				return;
+				return Enumerable.Empty<IИсточникВидеоСигнала>();
 			if (вид != null)
 				usersActionsLogger?.CloseView(вид, камерыВида);
+			var бывшие = камерыВида();
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			вид = null;
 			фасадВида.OnClosing();
 			фасадВида = new Views.EmptyViewFacade();
+			return бывшие;
 		}
 
 		/// <summary>The open view as the plug-ins see it: it tells when it closes and when a camera leaves it.</summary>
@@ -1014,6 +1021,7 @@ namespace ВидеоКлиент
 		{
 			if (cell == null)
 				return ErrorCodes.InvalidArgument;
+			var бывшая = камераЯчейки(cell);
 			var сервер = host is NetAddress na ? диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) as Сервер : null;
 			if (сервер == null)
 				return ErrorCodes.ServerDisconnect;
@@ -1043,7 +1051,21 @@ namespace ВидеоКлиент
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
+			отключитьКамерыВнеВида(new[] { бывшая });
 			return ErrorCodes.Success;
+		}
+
+		/// <summary>A live camera's decoded frame goes to the cell showing it; a synchronized decoder's packet is given back.</summary>
+		private void живойКадрДекодирован(Decoders.IDecoder decoder, IStreamClient client, Buffers.TDecodedBuffer buffer)
+		{
+			if (decoder.IsSynchronized)
+				client.OutBuffer_Release("главнаяФорма: a live frame");
+			var ячейка = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is IVideoClient видео
+				? VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == видео.SourceNo) : null;
+			if (ячейка != null)
+				ячейка.GrabDecodedBuffers(buffer);
+			else
+				buffer.setReaded("главнаяФорма: no cell");
 		}
 
 		/// <summary>The cameras in the cells of the open view.</summary>
@@ -1064,6 +1086,15 @@ namespace ВидеоКлиент
 				фасадВида.OnCamRemoved(камера);
 			}
 			cell.Clear();
+			отключитьКамерыВнеВида(new[] { камера });
+		}
+
+		/// <summary>The cameras that left the cells close their live video connection unless a live cell still shows them.</summary>
+		private void отключитьКамерыВнеВида(IEnumerable<IИсточникВидеоСигнала> бывшие)
+		{
+			var показываются = вид == null || вид.вРеальномВремени ? камерыВида() : Enumerable.Empty<IИсточникВидеоСигнала>();
+			foreach (var камера in бывшие.OfType<IВидеовход>().Except(показываются).Distinct().ToList())
+				камера.отключиться();
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)
@@ -1356,10 +1387,11 @@ namespace ВидеоКлиент
 			if (Question(string.Format("Удалить вид \"{0}\"?", вид.имя), Title, MessageBoxButtons.YesNo) != DialogResult.Yes)
 				return;
 			var имя = (string)вид.имя;
-			закрытьВид();
+			var бывшие = закрытьВид();
 			рабочийПроект.RemoveView(имя, рабочийПроект.ИндексКнопкиПереключенияВидов);
 			TreeOfViewsLogic.Refresh();
 			открытьПервыйВид();
+			отключитьКамерыВнеВида(бывшие);
 			скорректироватьМенюРедактированиеИУдаление();
 		}
 
@@ -1382,8 +1414,10 @@ namespace ВидеоКлиент
 		{
 			if (вид == null)
 				return;
+			var бывшие = камерыВида();
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
+			отключитьКамерыВнеВида(бывшие);
 			foreach (CellType cell in вид.Cells.ToList())
 				рабочийПроект.RemoveCell(вид.имя, cell.cell_no);
 		}
@@ -1827,7 +1861,9 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.Cells.ElementAtOrDefault(номерЯчейки);
 			if (cell == null || (!безусловно && cell.Expanded))
 				return false;
+			var камера = камераЯчейки(cell);
 			cell.Clear();
+			отключитьКамерыВнеВида(new[] { камера });
 			return true;
 		}
 
@@ -1937,9 +1973,16 @@ namespace ВидеоКлиент
 			panel_ИнспектораОбъектовИПанелиПроигрывателя.Visible = true;
 		}
 
+		/// <summary>
+		/// The side dialog leaves the panel and the inspector comes back; the dialog's continuation runs when
+		/// the dialog itself ends (the continuations call this first; the settings export calls it before
+		/// its overwrite question, while its file dialog is still going on).
+		/// </summary>
 		public void закрытьДиалогСбоку()
 		{
-			закрытьСбоку?.Invoke();
+			foreach (var диалог in panel_ДиалогаИИнспектора.Controls.OfType<IДиалог>().ToList())
+				panel_ДиалогаИИнспектора.Controls.Remove((Control)диалог);
+			вернутьИнспектор();
 		}
 
 		/// <summary>Shows the dialog over the middle of the form.</summary>
@@ -2045,6 +2088,7 @@ namespace ВидеоКлиент
 				РасстройкаПлеера?.Invoke(логикаПлеера);
 				логикаПлеера = null;
 			}
+			настроитьАвтовоспроизведение(архив && новый.Autoplay);
 			ползунок.Visible = архив;
 			panel_Плеера.Visible = архив;
 			splitter.Visible = архив;

@@ -261,6 +261,11 @@ namespace VideoServer
                 Послать(Протокол.Пакет(EPacketType.ptClientList, сервер.СписокКлиентов()));
                 return;
             }
+            if (команда == commandConsts.COMMAND_GET_DISKINFO)
+            {
+                Послать(Протокол.Пакет(EPacketType.ptDiskInfo, Диски.Описание(сервер.Настройки)));
+                return;
+            }
             if (команда == commandConsts.COMMAND_RT_FILTER && данные.Length >= 5)
             {
                 int каналов = Math.Min(BitConverter.ToUInt16(данные, 3), Math.Min(режимы.Length, данные.Length - 5));
@@ -277,6 +282,19 @@ namespace VideoServer
             if (команда == commandConsts.COMMAND_PTZ3)
             {
                 сервер.ПакетPTZ(данные.Skip(1).ToArray());
+                return;
+            }
+            if (!Архивный && сервер.СобытияИМакросы.Команда(this, команда, данные))
+                return;
+            if (!Архивный && (команда == commandConsts.COMMAND_GET_DETECTOR || команда == commandConsts.COMMAND_SET_DETECTOR) && данные.Length >= 3)
+            {
+                // a camera's detector mask in a time zone: set, or sent back as ptDetector (camera, zone, mask)
+                var маска = сервер.МаскаДетектора(данные[1], данные[2]);
+                lock (маска)
+                    if (команда == commandConsts.COMMAND_SET_DETECTOR)
+                        Array.Copy(данные, 3, маска, 0, Math.Min(маска.Length, данные.Length - 3));
+                    else
+                        Послать(Протокол.Пакет(EPacketType.ptDetector, new[] { данные[1], данные[2] }.Concat(маска).ToArray()));
                 return;
             }
             if (Архивный)

@@ -25,6 +25,7 @@ namespace VideoServer
         internal string Пароль { get; }
         internal Настройки Настройки { get; }
         internal Архив Архив { get; }
+        internal СобытияИМакросы СобытияИМакросы { get; } = new СобытияИМакросы();
 
         readonly List<Сеанс> сеансы = new List<Сеанс>();
         TcpListener живые, архивные;
@@ -171,6 +172,19 @@ namespace VideoServer
             {
                 сеанс.Послать(событие);
                 сеанс.Послать(журнал);
+            }
+        }
+
+        readonly Dictionary<int, byte[]> маскиДетектора = new Dictionary<int, byte[]>();
+
+        /// <summary>The detector mask of a camera in a time zone (the client's 0x1B0 bytes; all zero at first).</summary>
+        internal byte[] МаскаДетектора(byte камера, byte зона)
+        {
+            lock (маскиДетектора)
+            {
+                if (!маскиДетектора.TryGetValue(камера * 256 + зона, out var маска))
+                    маскиДетектора[камера * 256 + зона] = маска = new byte[Clients.TControlClient.РАЗМЕР_МАСКИ_ДЕТЕКТОРА];
+                return маска;
             }
         }
 

@@ -32,15 +32,35 @@ namespace ВидеоКлиент.Imp
         public override bool IsIP { get { return true; } }
         public override bool IsAdam { get { return MediaType.IsAdam(); } }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Учётная запись")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.УчётнаяЗаписьEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public УчётнаяЗаписьНаIPКамере УчётнаяЗапись
         {
             get { return учётнаяЗапись; }
         }
 
+        /// <summary>
+        /// The camera's model; a change is first offered to the server's encoder managers (a Dahua or XM encoder model
+        /// connects the encoder's group of channels, leaving one lets it go), which may cancel it.
+        /// </summary>
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Модель")]
+        [System.ComponentModel.TypeConverter(typeof(utils.Convertors.IPCamModelConverter))]
+        [System.ComponentModel.Editor(typeof(utils.Editors.IPCamModelEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public vi.IPCamModelType Model
         {
             get { return (vi.IPCamModelType)получитьНастройкуInt("cammodel"); }
-            set { SetModelInternal(value); }
+            set
+            {
+                var старая = Model;
+                var args = new System.ComponentModel.CancelEventArgs();
+                сервер.DahuaEncoderManager.ModelChanging(this, value, старая, args);
+                сервер.DahuaEncoderHybridManager.ModelChanging(this, value, старая, args);
+                сервер.xmRegistratorsManager.ModelChanging(this, value, старая, args);
+                if (!args.Cancel)
+                    SetModelInternal(value);
+            }
         }
 
         /// <summary>Writes the model with no other setting touched (the registrators' channels).</summary>
@@ -55,6 +75,9 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("mediatype", (int)value); }
         }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Протокол")]
+        [System.ComponentModel.TypeConverter(typeof(utils.Convertors.IPCamProtocolConverter))]
         public IPCamProtocolType Протокол
         {
             get { return (IPCamProtocolType)получитьНастройкуInt("cam_protocol"); }
@@ -72,6 +95,9 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>The camera's address (0.0.0.0 while none is set).</summary>
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("IP адрес")]
+        [System.ComponentModel.TypeConverter(typeof(IPAdressConverter))]
         public System.Net.IPAddress IP
         {
             get
@@ -89,6 +115,8 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("ip", value == null ? string.Empty : value.ToString()); }
         }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Порт")]
         public int Port
         {
             get { return получитьНастройкуInt("port", 80); }
@@ -113,6 +141,9 @@ namespace ВидеоКлиент.Imp
             set { изменитьНастройку("port.audio", value); }
         }
 
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("URL")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.IPCamURLEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string URL
         {
             get { return получитьНастройку("url", string.Empty); }
@@ -277,6 +308,9 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>The camera's own ONVIF event detector (pull point).</summary>
+        [System.ComponentModel.Category("Камера")]
+        [System.ComponentModel.DisplayName("Детектор ONVIF")]
+        [System.ComponentModel.Editor(typeof(utils.Editors.OnvifDetectorEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public ВклВыклType OnvifDetector
         {
             get { return MediaType.IsOnvifPullPoint() ? ВклВыклType.Вкл : ВклВыклType.Выкл; }
