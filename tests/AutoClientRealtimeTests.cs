@@ -127,7 +127,9 @@ namespace Tests
                 CarDescription car = Store("В777ОР|99");
 
                 // the passage's row, then the stored one in its place; each pops the window up
-                Assert.True(ClientStartTests.ЖдатьПока(() => popups >= 2), "the passage did not reach the client");
+                // (the window pops up before the list takes the row)
+                Assert.True(ClientStartTests.ЖдатьПока(() => popups >= 2 && list.Items.Count == 1 && list.Items[0].SubItems[1].Text == "в777ор|99"),
+                    "the passage and then its stored row did not reach the client's list as one row");
                 var row = Assert.Single(list.Items.Cast<ListViewItem>());
                 Assert.Equal(new[] { "", "в777ор|99", car.time.ToString(), "Въезд", "неизвестно", "Запрещённые" },
                     row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text).ToArray());
