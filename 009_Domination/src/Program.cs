@@ -47,6 +47,7 @@ namespace Domination
 			startup.DontShowSecondNetworkWarning = настройки.DontShow2ndNetworkWarning;
 			startup.PseudoServerPort = настройки.PseudoServerPort;
 			startup.ServersSearchAddress = настройки.ServersSearchAddress;
+			startup.SDKPort = настройки.SDKPort;
 		}
 
 		[STAThread]

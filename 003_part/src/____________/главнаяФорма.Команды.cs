@@ -32,7 +32,8 @@ namespace ВидеоКлиент
 		/// <summary>
 		/// The logic nothing else starts: the form's context-menu commands, the return to the first view
 		/// (period: StartupSettings.PlayerViewHoldPeriodMinutes, 0 = off) and, with the debug commands
-		/// shown, the threads dialog in the help menu.
+		/// shown, the threads dialog in the help menu; with StartupSettings.SDKPort (0 = off), the
+		/// remote control of the client over that TCP port.
 		/// </summary>
 		private void запуститьКоманды()
 		{
@@ -42,6 +43,9 @@ namespace ВидеоКлиент
 			open1stViewLogic.Start();
 			if (настройки.ПоказыватьКомандыОтладки)
 				menuItem_Помощь.MenuItems.Add(new System.Windows.Forms.MenuItem("Потоки", (s, e) => ThreadsDialog.Start(this, this)));
+			if (StartupSettings.Instance.SDKPort != 0)
+				new ЛогикаSDKСоединения(this, this, ClientList, cliDispatcher) { УправляемаяФорма = управляемаяФорма, МенеджерВидов = this, ДиспетчерСерверов = диспетчерСерверов,
+					VideoPanel = VideoPanelsManager, ПанельПроигрывателя = панельПроигрывателя }.инициализировать(StartupSettings.Instance.SDKPort);
 		}
 
 		/// <summary>Plays the archive view's records by itself when the view says so (ВидType.Autoplay, kept in the views tree).</summary>

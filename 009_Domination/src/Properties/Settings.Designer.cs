@@ -113,5 +113,14 @@ namespace Domination.Properties {
                 return ((string)(this["ServersSearchAddress"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public int SDKPort {
+            get {
+                return ((int)(this["SDKPort"]));
+            }
+        }
     }
 }
