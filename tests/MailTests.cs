@@ -216,8 +216,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// The factory QC dialog (ОТКДиалог: nothing in the client opens it, see mail.notes), shown beside the video through
-        /// the client's dialog manager as its side dialogs are: its grid shows the server's values and the cameras'
+        /// The factory QC dialog (ОТКДиалог), opened by the server's context command "ОТК" that shows while the user's
+        /// flag OTK is set, beside the video as the client's side dialogs are: its grid shows the server's values and the cameras'
         /// shared ones, and its "Вывести камеры" puts the server's cameras into the open view.
         /// </summary>
         [Fact]
@@ -233,8 +233,16 @@ namespace Tests
                 сервер.установитьВременныеЗоны(зоны);
                 Assert.True(ЖдатьПока(() => сервер.Видеоустройства.All(к => ((Видеовход)к).РежимыРаботы.Length > 0)), "the cameras have no work mode");
                 форма.УправляемаяФорма.Show();
-                var диалог = new ВидеоКлиент.utils.Dialogs.ОТКДиалог(сервер, форма);
-                ((CommonControls.Dialogs.IДиалогManager)форма).показатьДиалогСбоку(диалог, null);
+                // the QC commands of the user's flag "OTK": the server's context menu opens the dialog
+                var ключ = @"Software\" + StringConsts.TorlarexTitle + @"\" + StringConsts.DominationTitle;
+                Func<IEnumerable<MenuItem>> меню = () => форма.СистемныеОбъекты.ObjectsInspector.ПолучитьКонтекстноеменю(new[] { сервер }).MenuItems.Cast<MenuItem>();
+                Assert.DoesNotContain(меню(), m => m.Text == "ОТК");
+                // (the keys stay open: Mono's keys of one path share a handle, and closing one closes the client's settings key)
+                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(ключ).SetValue("OTK", 1);
+                try { меню().Single(m => m.Text == "ОТК").PerformClick(); }
+                finally { Microsoft.Win32.Registry.CurrentUser.OpenSubKey(ключ, true).DeleteValue("OTK", false); }
+                ВидеоКлиент.utils.Dialogs.ОТКДиалог диалог = null;
+                Assert.True(ЖдатьПока(() => (диалог = Все(форма).OfType<ВидеоКлиент.utils.Dialogs.ОТКДиалог>().FirstOrDefault(d => d.Parent != null)) != null), "the QC dialog was not shown");
 
                 var строки = Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance)
                     .GetValue(Все(диалог).OfType<PropertyGrid>().Single())).ToList();

@@ -13,7 +13,8 @@ namespace ВидеоКлиент
 		/// <summary>
 		/// The form's own commands in the inspector's context menu: a connected server the user may
 		/// configure exports its settings to a file and imports them (the export mechanism is the one
-		/// user of the form's ICursorManager); with the debug commands shown, a camera's diagnostics.
+		/// user of the form's ICursorManager); with the QC commands shown, a ready server's QC dialog;
+		/// with the debug commands shown, a camera's diagnostics.
 		/// </summary>
 		IEnumerable<КоммандаКонтекстногоМеню> UI.IContextMenuExtender.GetCommands(IОбъектВДереве obj)
 		{
@@ -22,6 +23,8 @@ namespace ВидеоКлиент
 				yield return new КоммандаКонтекстногоМеню("Экспорт настроек", (s, e) => new МеханизмЭкспорта(сервер, this, this, this).вызвать(), 5);
 				yield return new КоммандаКонтекстногоМеню("Импорт настроек", (s, e) => new МеханизмИмпорта(сервер, this, this).вызвать(), 6);
 			}
+			if (obj is Сервер серверОТК && серверОТК.Готов && настройки.ПоказыватьКомандыОТК)
+				yield return new КоммандаКонтекстногоМеню("ОТК", (s, e) => показатьДиалогСбоку(new utils.Dialogs.ОТКДиалог(серверОТК, this), (CommonControls.Dialogs.IДиалог d, CommonControls.Dialogs.IДиалогManager m) => m.закрытьДиалогСбоку()), 7);
 			if (obj is Видеовход && настройки.ПоказыватьКомандыОтладки)
 				yield return new КоммандаКонтекстногоМеню("Отладка\\Диагностика", (s, e) => ДиагностикаЗависшейКамеры.Start(new[] { obj }, decodersManager, this, this), 200);
 		}
