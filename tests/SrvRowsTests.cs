@@ -68,7 +68,8 @@ namespace Tests
                     Assert.NotNull(строка(подпись));
 
                 Кнопка(сетка, строка("Подключённые клиенты"));
-                var клиенты = ClientStartTests.Все(форма).OfType<ConnectedClients2Dialog>().Single();
+                ConnectedClients2Dialog клиенты = null;
+                Assert.True(ClientStartTests.ЖдатьПока(() => (клиенты = ClientStartTests.Все(форма).OfType<ConnectedClients2Dialog>().SingleOrDefault()) != null), "no clients dialog");
                 Assert.True(ClientStartTests.ЖдатьПока(() => ClientStartTests.Все(клиенты).OfType<ListView>().Single().Items.Count > 0, 5000), "no client listed");
                 Кнопка(сетка, строка("Proxy-сервер"));
                 var прокси = (ВидеоКлиент.RightClickMenus.Menus.НастройкиProxy)ClientStartTests.Все(ClientStartTests.Все(форма).OfType<ProxyDialog>().Single())
