@@ -94,9 +94,13 @@ namespace Tests
                     точки.создатьНовую(new Point(x, y), new ПоложениеПоворотнойКамеры(10 + x / 100.0, 20 + y / 200.0, 0));
                 точки.сохранитьТочки();
                 мастер.ИспользоватьУправляемуюPTZКамеру = true;
-                Assert.True(ЖдатьПока(() => подчинённая.IsPTZ && мастер.ИспользоватьУправляемуюPTZКамеру), "the slave PTZ settings were not taken");
+                // all the mechanism asks of the two cameras (the rights and the slave's state come from the server)
+                Func<string> готовность = () => $"PTZ {подчинённая.IsPTZ}, slave {мастер.ИспользоватьУправляемуюPTZКамеру} {мастер.УправляемаяPTZКамера}, " +
+                    $"rights {подчинённая.МожемУправлять}, state {подчинённая.Состояние}, PTZ3 {сервер.Версия.ПоддерживаемPTZ3}";
+                Assert.True(ЖдатьПока(() => подчинённая.IsPTZ && мастер.ИспользоватьУправляемуюPTZКамеру && подчинённая.МожемУправлять
+                    && подчинённая.Состояние == ВидеоКлиент.utils.ВклВыклType.Вкл && сервер.Версия.ПоддерживаемPTZ3), "the slave PTZ settings were not taken: " + готовность());
                 Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
-                Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 1, 5000), "the slave camera got no move");
+                Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 1, 5000), "the slave camera got no move: " + готовность());
                 Assert.NotEmpty(стенд.PTZ(1).КомандыПакета);
                 Assert.Equal(0, стенд.PTZ(0).ПакетовКоманд);
                 Assert.Null(стенд.PTZ(0).ПоследняяКоманда); // the click went to the slave, the master is not steered
