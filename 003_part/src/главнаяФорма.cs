@@ -1695,6 +1695,10 @@ namespace ВидеоКлиент
 				if (cell != null)
 					VideoPanelsManager.SelectedCell = cell;
 			}
+			// a server chosen in the tree is the active server: the open dialogs (at the side or over the video) that follow it change to it
+			if (e.Element is Сервер активныйСервер)
+				foreach (var слушатель in panel_ДиалогаИИнспектора.Controls.Cast<Control>().Concat(Controls.Cast<Control>()).OfType<utils.Dialogs.IСлушательСменыАктивногоСервера>().ToList())
+					слушатель.сменаСервера(активныйСервер);
 		}
 
 		private void инспекторОбъектов_СменаОтношенияРазмераПанелиСвойств(object sender, EventArgs e)
