@@ -45,6 +45,7 @@ namespace Tests
                         var зоны = Все(диалог).OfType<ВременнаяЗонаControl>().Single();
                         Assert.False(зоны.Зоны[0].Включена);
 
+                        Assert.True(ЖдатьПока(() => сервер2.управлениеОтображением != null), "the second server has no node in the tree");
                         ((ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector).отметитьВДереве(сервер2);
                         Assert.True(ЖдатьПока(() => зоны.Зоны[0].Включена), "the dialog stayed on the first server's zones");
                         Assert.Contains(диалог, Все(форма).OfType<ВременнаяЗонаDialog>());
