@@ -1757,11 +1757,16 @@ namespace ВидеоКлиент
 				механизмРедактированияДетекторов.изменитьПолеДетектора(детекторы, детекторы.GetDetectorZone(точка.X, точка.Y), e.Button == MouseButtons.Left);
 			if (механизмРедактированияPrivacyZone.Камера != null)
 				механизмРедактированияPrivacyZone.обработатьКлик(new Domination.Drawing.AbsoluteCoords(точка.X, точка.Y));
+			else if (ptzLogic.PTZКамераУправляемаяСМыши != null) // while the mouse steers, a button held zooms (left in, right out; PTZLogic's zoom timer repeats it until let go)
+				ptzLogic.управлениеЗумом(ptzLogic.PTZКамераУправляемаяСМыши, e.Button, ptzLogic.ЯчейкаPTZКамерыУправляемойСМыши.Zoomed);
+			else if (e.Button == MouseButtons.Left && !механизмРедактированияДетекторов.РедактируемДетекторы)
+				(панель as IVideoPanel)?.SetZoomFirstPoint(new Domination.Drawing.ClientCoords(e.Location)); // a drag draws the zoom rectangle
 		}
 
 		/// <summary>
-		/// A click on a cell: the slave PTZ camera of the cell's camera turns to the point clicked; without one the
-		/// cell's camera is steered by the mouse from then on (a second click, or leaving the panel, ends it).
+		/// A click on a cell: the slave PTZ camera of the cell's camera turns to the point clicked (to a rectangle drawn: zooms
+		/// to it); without one the cell's camera is steered by the mouse from then on, in the rectangle drawn zoomed into
+		/// (a second click, or leaving the panel, ends it and clears the rectangle).
 		/// </summary>
 		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
 		{
@@ -1773,18 +1778,23 @@ namespace ВидеоКлиент
 			var cell = VideoPanelsManager.SelectedCell;
 			if (e.Button != MouseButtons.Left || cell == null || cell.IsEmpty || !(sender is Control панель))
 				return;
-			var точка = панель.PointToScreen(e.Location);
-			if (!подчинённаяPTZКамера.обработать(new Domination.Drawing.AbsoluteRectangle(точка.X, точка.Y, 0, 0), cell))
-				ptzLogic.перейтиКУправлениюPTZСМыши(камераВыбраннойЯчейки(), cell, Rectangle.Empty);
+			var зона = (панель as IVideoPanel)?.ZoomRect.ToRectangle() ?? Rectangle.Empty; // the rectangle the drag drew (a click: the point)
+			if (зона.Width == 0 || зона.Height == 0)
+				зона = new Rectangle(e.Location, Size.Empty);
+			var экран = панель.RectangleToScreen(зона);
+			if (!подчинённаяPTZКамера.обработать(new Domination.Drawing.AbsoluteRectangle(экран.X, экран.Y, экран.Width, экран.Height), cell))
+				ptzLogic.перейтиКУправлениюPTZСМыши(камераВыбраннойЯчейки(), cell, зона);
 		}
 
-		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera.</summary>
+		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera; else a drag draws the zoom rectangle.</summary>
 		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
 		{
 			if (механизмРедактированияPrivacyZone.Камера != null)
 				механизмРедактированияPrivacyZone.OnVideoPanelMouseMove((Control)sender, e); // draws the privacy zone being edited
 			else if (ptzLogic.PTZКамераУправляемаяСМыши != null)
 				ptzLogic.timerPTZ_Start(0);
+			else if (e.Button == MouseButtons.Left && !механизмРедактированияДетекторов.РедактируемДетекторы)
+				(sender as IVideoPanel)?.SetZoomSecondPoint(new Domination.Drawing.ClientCoords(e.Location));
 		}
 
 		/// <summary>A double click zooms the selected cell to the whole panel, or back.</summary>
