@@ -16,11 +16,11 @@ namespace Tests
     [Collection("packetConsts")]
     public class PtzTests
     {
-        static void Raise(Control c, string метод, EventArgs e) =>
+        internal static void Raise(Control c, string метод, EventArgs e) =>
             c.GetType().GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
 
         /// <summary>Camera 0 with a Pelco-D PTZ, its cell selected; the job gets the panel, the cell's centre on it and its width.</summary>
-        static void СPTZКамерой(Action<VideoServer.Сервер, Сервер, Control, Point, int> работа) =>
+        internal static void СPTZКамерой(Action<VideoServer.Сервер, Сервер, Control, Point, int> работа) =>
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 форма.УправляемаяФорма.Show();
@@ -88,6 +88,10 @@ namespace Tests
             {
                 Видеовход мастер = сервер.Видеоустройства[0], подчинённая = сервер.Видеоустройства[1];
                 подчинённая.PTZ_Протокол = PTZ.ProtocolType.Panasonic_850;
+                подчинённая.изменитьНастройку("ptz.control.calibration1", "0;40;0;0;40;0"); // zoom = 40 / view angle, both ways
+                подчинённая.изменитьНастройку("ptz.control.maxzoom", "20");
+                подчинённая.изменитьНастройку("ptz.control.interpolation_vert", 2);
+                подчинённая.изменитьНастройку("ptz.control.interpolation_horiz", 2);
                 мастер.УправляемаяPTZКамера = подчинённая.Маркер;
                 var точки = мастер.ТочкиСоответствияСPTZКамерой;
                 foreach (var (x, y) in new[] { (0, 0), (4095, 0), (0, 4095), (4095, 4095) })
@@ -98,12 +102,19 @@ namespace Tests
                 Func<string> готовность = () => $"PTZ {подчинённая.IsPTZ}, slave {мастер.ИспользоватьУправляемуюPTZКамеру} {мастер.УправляемаяPTZКамера}, " +
                     $"rights {подчинённая.МожемУправлять}, state {подчинённая.Состояние}, PTZ3 {сервер.Версия.ПоддерживаемPTZ3}";
                 Assert.True(ЖдатьПока(() => подчинённая.IsPTZ && мастер.ИспользоватьУправляемуюPTZКамеру && подчинённая.МожемУправлять
-                    && подчинённая.Состояние == ВидеоКлиент.utils.ВклВыклType.Вкл && сервер.Версия.ПоддерживаемPTZ3), "the slave PTZ settings were not taken: " + готовность());
+                    && подчинённая.Состояние == ВидеоКлиент.utils.ВклВыклType.Вкл && сервер.Версия.ПоддерживаемPTZ3
+                    && !подчинённая.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty), "the slave PTZ settings were not taken: " + готовность());
                 Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
                 Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 1, 5000), "the slave camera got no move: " + готовность());
                 Assert.NotEmpty(стенд.PTZ(1).КомандыПакета);
                 Assert.Equal(0, стенд.PTZ(0).ПакетовКоманд);
                 Assert.Null(стенд.PTZ(0).ПоследняяКоманда); // the click went to the slave, the master is not steered
+                var угол = new Point(центр.X + ширина / 5, центр.Y + ширина / 5); // a rectangle drawn from the centre
+                Raise(панель, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
+                Raise(панель, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, угол.X, угол.Y, 0));
+                Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, угол.X, угол.Y, 0));
+                Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 2, 5000), "the rectangle did not move the slave camera");
+                Assert.Equal(4, стенд.PTZ(1).КомандыПакета.Length); // pan, tilt, zoom and an autofocus (a point: no zoom)
             });
         }
     }

@@ -1,12 +1,12 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Domination.VideoOutput;
 using Xunit;
 using ВидеоКлиент.Imp;
 using static Tests.ClientStartTests;
+using static Tests.PtzTests;
 
 namespace Tests
 {
@@ -17,12 +17,6 @@ namespace Tests
     [Collection("packetConsts")]
     public class ZoomTests
     {
-        static void Raise(Control c, string метод, EventArgs e) =>
-            c.GetType().GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
-
-        static void СPTZКамерой(Action<VideoServer.Сервер, Сервер, Control, Point, int> работа) =>
-            typeof(PtzTests).GetMethod("СPTZКамерой", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { работа });
-
         [Fact]
         public void AButtonPressedWhileTheMouseSteersZoomsUntilNoButtonIsHeld()
         {
@@ -54,33 +48,6 @@ namespace Tests
                 Raise(панель, "OnMouseLeave", EventArgs.Empty);
                 Assert.False(ячейка.Zoomed);
                 Assert.True(((IVideoPanel)панель).ZoomRect.IsEmpty, "the end of the mouse PTZ did not clear the rectangle");
-            });
-        }
-        [Fact]
-        public void ARectangleDrawnOnTheMasterCellZoomsItsSlavePtzCamera()
-        {
-            СPTZКамерой((стенд, сервер, панель, центр, ширина) =>
-            {
-                Видеовход мастер = сервер.Видеоустройства[0], подчинённая = сервер.Видеоустройства[1];
-                подчинённая.PTZ_Протокол = PTZ.ProtocolType.Panasonic_850;
-                подчинённая.изменитьНастройку("ptz.control.calibration1", "0;40;0;0;40;0"); // zoom = 40 / view angle, both ways
-                подчинённая.изменитьНастройку("ptz.control.maxzoom", "20");
-                подчинённая.изменитьНастройку("ptz.control.interpolation_vert", 2);
-                подчинённая.изменитьНастройку("ptz.control.interpolation_horiz", 2);
-                мастер.УправляемаяPTZКамера = подчинённая.Маркер;
-                var точки = мастер.ТочкиСоответствияСPTZКамерой;
-                foreach (var (x, y) in new[] { (0, 0), (4095, 0), (0, 4095), (4095, 4095) })
-                    точки.создатьНовую(new Point(x, y), new ПоложениеПоворотнойКамеры(10 + x / 100.0, 20 + y / 200.0, 0));
-                точки.сохранитьТочки();
-                мастер.ИспользоватьУправляемуюPTZКамеру = true;
-                Assert.True(ЖдатьПока(() => подчинённая.IsPTZ && мастер.ИспользоватьУправляемуюPTZКамеру && подчинённая.МожемУправлять
-                    && подчинённая.Состояние == ВидеоКлиент.utils.ВклВыклType.Вкл && сервер.Версия.ПоддерживаемPTZ3
-                    && !подчинённая.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty), "the slave PTZ settings were not taken");
-                var угол = new Point(центр.X + ширина / 5, центр.Y + ширина / 5);
-                Raise(панель, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, угол.X, угол.Y, 0));
-                Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, угол.X, угол.Y, 0));
-                Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 1, 5000), "the slave camera got no move");
-                Assert.Equal(4, стенд.PTZ(1).КомандыПакета.Length); // pan, tilt, zoom and an autofocus (a point: no zoom)
             });
         }
     }
