@@ -35,6 +35,7 @@ namespace VideoServer
         {
             var з = new byte[РазмерЗаписи];
             BitConverter.GetBytes(РазмерЗаписи).CopyTo(з, 0);
+            з[4] = (byte)(id == 0 ? 0 : 1); // SCSI host: the system disk on the board's, the bays on the hot-swap controller
             з[5] = (byte)id;
             з[8] = (byte)(включён ? 1 : 0);
             з[9] = (byte)FileSystemType.Ext2;

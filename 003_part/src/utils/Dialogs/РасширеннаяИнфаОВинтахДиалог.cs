@@ -12,7 +12,8 @@ namespace ВидеоКлиент.utils.Dialogs
 	/// The detailed disk list of a server: each disk's controller and slot, model, total and free
 	/// space, state, SMART, temperature and (with the quality-check columns) the write buffer and
 	/// dropped frames; below, the RAID controller's state when the server has one (Areca). A disk of a server with
-	/// hot-swap bays is changed through the hot-swap wizard (the list's context menu).
+	/// hot-swap bays is changed through the hot-swap wizard (the list's context menu); with the quality-check commands
+	/// the menu also opens the check of all the bays (HotSwapVerifyForm).
 	/// </summary>
 	public class РасширеннаяИнфаОВинтахДиалог : ДиалогBase
 	{
@@ -50,6 +51,9 @@ namespace ВидеоКлиент.utils.Dialogs
 			// a server with hot-swap bays: the selected disk is changed through the wizard
 			if (сервер.HotSwappedHddCount > 0)
 				винты.ContextMenu = new ContextMenu(new[] { new MenuItem("Заменить диск", (s, e) => заменитьДиск()) });
+			// with the QC commands, the factory check of the server's hot-swap bays
+			if (showOtk && сервер.HotSwappedHddCount > 0 && сервер is Сервер серверОТК)
+				винты.ContextMenu.MenuItems.Add("Проверка HotSwap", (s, e) => new ВидеоКлиент.Логика.ПроверкаHotSwap.HotSwapVerifyForm(серверОТК).Show(this));
 			areca = new Label { Location = new Point(4, 258), Size = new Size(552, 56), Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
 			Controls.AddRange(new Control[] { заголовок, закрыть, винты, areca });
 			сервер.ПолучилиИнформациюОНосителях += сервер_ПолучилиИнформациюОНосителях;
