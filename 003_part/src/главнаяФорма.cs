@@ -1091,6 +1091,8 @@ namespace ВидеоКлиент
 				клиент.Subscribe();
 			else
 				камера.подключиться(); // a live camera's stream: its video client subscribes once it has logged in
+			if (настройки?.timegap > 0 && вид.вРеальномВремени && !камера.ПолучатьКадрыПоЗапросу)
+				сервер.установитьСкоростьДляВидеоПотока(номерКамеры, настройки.timegap, -1); // the cell's own viewing speed (0: the camera's)
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
@@ -1098,15 +1100,16 @@ namespace ВидеоКлиент
 			return ErrorCodes.Success;
 		}
 
-		/// <summary>A live camera's decoded frame goes to the cell showing it; a synchronized decoder's packet is given back.</summary>
+		/// <summary>A live camera's decoded frame goes to every cell showing it (the first one read lets the decoder go on;
+		/// the others copy the frame under its bitmap's lock); a synchronized decoder's packet is given back.</summary>
 		private void живойКадрДекодирован(Decoders.IDecoder decoder, IStreamClient client, Buffers.TDecodedBuffer buffer)
 		{
 			if (decoder.IsSynchronized)
 				client.OutBuffer_Release("главнаяФорма: a live frame");
-			var ячейка = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is IVideoClient видео
-				? VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == видео.SourceNo) : null;
-			if (ячейка != null)
-				ячейка.GrabDecodedBuffers(buffer);
+			var ячейки = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is IVideoClient видео
+				? VideoPanelsManager?.Cells.Where(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == видео.SourceNo).ToList() : null;
+			if (ячейки?.Count > 0)
+				ячейки.ForEach(ячейка => ячейка.GrabDecodedBuffers(buffer));
 			else
 				buffer.setReaded("главнаяФорма: no cell");
 		}

@@ -355,7 +355,7 @@ namespace VideoServer
         internal void Заморозить(int камера) => заморожены[камера] = true;
 
         /// <summary>0: no video of this camera; else the interval between its frames, in ms.</summary>
-        int ИнтервалВидео(int камера)
+        internal int ИнтервалВидео(int камера)
         {
             lock (состояние)
             {

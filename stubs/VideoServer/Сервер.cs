@@ -320,6 +320,10 @@ namespace VideoServer
                 Картинка.Кадр(камера, номер, время, false));
         }
 
+        /// <summary>Test look: the interval in ms between the camera's live frames on each connection that shows it, as
+        /// its subscription asked (protocol 1: 100 with the delta frames, 1000 for key frames only).</summary>
+        public int[] ИнтервалыКамеры(int камера) => Сеансы().Where(с => с.ПоказываетКамеру(камера)).Select(с => с.ИнтервалВидео(камера)).ToArray();
+
         /// <summary>Test switch: the camera's stream stops on the connections open now (a frozen camera); a connection
         /// made later (the client's resubscription) gets it again.</summary>
         public void ЗаморозитьКамеру(int камера)

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Domination.VideoOutput;
+using Domination.Net;
+using vi;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Логика;
+using static Tests.ClientStartTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// The cells of a view and their camera's live video: the same camera in two cells, a cell's saved settings, against
+    /// the video server stand-in.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class CellsTests
+    {
+        /// <summary>The stand-in's server connected and a new live view of two cells holding the given cells opened; the
+        /// job gets the stand-in; the view leaves the profile.</summary>
+        static void СВидом(Action<КлиентскаяФорма, VideoServer.Сервер> работа, Func<IPAddress, CellType[]> ячейки) =>
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null); // connects the server
+                Готовый(форма, адрес);
+                var имя = "cells-" + Guid.NewGuid().ToString("N");
+                форма.рабочийПроект.SetView(new ВидType(GridType.Simple, имя, true, 1, 2));
+                try
+                {
+                    foreach (var ячейка in ячейки(адрес))
+                        форма.рабочийПроект.SetCell(имя, ячейка);
+                    ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя);
+                    работа(форма, стенд);
+                }
+                finally
+                {
+                    форма.рабочийПроект.RemoveView(имя, форма.рабочийПроект.ИндексКнопкиПереключенияВидов);
+                    форма.Project.Save();
+                }
+            });
+
+        [Fact]
+        public void BothCellsShowingTheSameCameraGetItsLiveFrames()
+        {
+            СВидом((форма, стенд) =>
+            {
+                int кадров = 0, прочтений = 0;
+                var буферы = new HashSet<Buffers.TDecodedBuffer>();
+                // runs after the form's handler has handed the frame to the cells; a cell that cannot draw (no DirectDraw
+                // here) reads the frame at once: its setReaded raises the buffer's Released
+                форма.СистемныеОбъекты.DecodersManager.ImageDecoded += (decoder, client, buffer) =>
+                {
+                    if (!(client is Clients.IVideoClient в && в.SourceNo == 1))
+                        return;
+                    lock (буферы)
+                        if (буферы.Add(buffer))
+                            buffer.Released += (к, б) =>
+                            {
+                                if (new System.Diagnostics.StackTrace().GetFrames().Any(f => f.GetMethod().DeclaringType == typeof(Cells.TVideoCell)))
+                                    Interlocked.Increment(ref прочтений);
+                            };
+                        else
+                            Interlocked.Increment(ref кадров);
+                };
+                Assert.True(ЖдатьПока(() => Volatile.Read(ref кадров) > 3), "the camera's live video was not decoded");
+                int k = Volatile.Read(ref кадров), r = Volatile.Read(ref прочтений);
+                Assert.True(r >= 2 * k, r + " readings by the cells of " + k + " frames");
+            }, адрес => new[] { new CellType(0, адрес, 1, 0, false), new CellType(1, адрес, 1, 0, false) });
+        }
+
+        [Fact]
+        public void ACellsSavedTimegapReachesTheCamerasSubscriptionWhenTheViewOpens()
+        {
+            // 500 ms a frame asks for key frames only (the delta frames come below 110 ms; the camera's own speed: 25)
+            СВидом((форма, стенд) => Assert.True(ЖдатьПока(() => стенд.ИнтервалыКамеры(1).SequenceEqual(new[] { 1000 })),
+                    "camera 1 is sent at " + string.Join(",", стенд.ИнтервалыКамеры(1)) + " ms"),
+                адрес => new[] { new CellType(0, адрес, 1, 500, false) });
+        }
+    }
+}
