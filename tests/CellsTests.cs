@@ -7,6 +7,7 @@ using Domination.Net;
 using vi;
 using Xunit;
 using ВидеоКлиент;
+using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
 using static Tests.ClientStartTests;
 
@@ -20,12 +21,12 @@ namespace Tests
     public class CellsTests
     {
         /// <summary>The stand-in's server connected and a new live view of two cells holding the given cells opened; the
-        /// job gets the stand-in; the view leaves the profile.</summary>
-        static void СВидом(Action<КлиентскаяФорма, VideoServer.Сервер> работа, Func<IPAddress, CellType[]> ячейки) =>
+        /// job gets the stand-in and the server; the view leaves the profile.</summary>
+        static void СВидом(Action<КлиентскаяФорма, VideoServer.Сервер, Сервер> работа, Func<IPAddress, CellType[]> ячейки) =>
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null); // connects the server
-                Готовый(форма, адрес);
+                var сервер = Готовый(форма, адрес);
                 var имя = "cells-" + Guid.NewGuid().ToString("N");
                 форма.рабочийПроект.SetView(new ВидType(GridType.Simple, имя, true, 1, 2));
                 try
@@ -33,7 +34,7 @@ namespace Tests
                     foreach (var ячейка in ячейки(адрес))
                         форма.рабочийПроект.SetCell(имя, ячейка);
                     ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя);
-                    работа(форма, стенд);
+                    работа(форма, стенд, сервер);
                 }
                 finally
                 {
@@ -45,7 +46,7 @@ namespace Tests
         [Fact]
         public void BothCellsShowingTheSameCameraGetItsLiveFrames()
         {
-            СВидом((форма, стенд) =>
+            СВидом((форма, стенд, сервер) =>
             {
                 int кадров = 0, прочтений = 0;
                 var буферы = new HashSet<Buffers.TDecodedBuffer>();
@@ -72,12 +73,16 @@ namespace Tests
         }
 
         [Fact]
-        public void ACellsSavedTimegapReachesTheCamerasSubscriptionWhenTheViewOpens()
+        public void ACellsSavedTimegapAndPictureReachTheCamerasStreamWhenTheViewOpens()
         {
-            // 500 ms a frame asks for key frames only (the delta frames come below 110 ms; the camera's own speed: 25)
-            СВидом((форма, стенд) => Assert.True(ЖдатьПока(() => стенд.ИнтервалыКамеры(1).SequenceEqual(new[] { 1000 })),
-                    "camera 1 is sent at " + string.Join(",", стенд.ИнтервалыКамеры(1)) + " ms"),
-                адрес => new[] { new CellType(0, адрес, 1, 500, false) });
+            СВидом((форма, стенд, сервер) =>
+            {
+                // 500 ms a frame asks for key frames only (the delta frames come below 110 ms; the camera's own speed: 25)
+                Assert.True(ЖдатьПока(() => стенд.ИнтервалыКамеры(1).SequenceEqual(new[] { 1000 })),
+                    "camera 1 is sent at " + string.Join(",", стенд.ИнтервалыКамеры(1)) + " ms");
+                var кодек = сервер.найтиВидеоКлиента(1).CodecSetting;
+                Assert.Equal((20, 10, 1.5), (кодек.Brightness, кодек.Contrast, кодек.Gamma));
+            }, адрес => new[] { new CellType(0, адрес, 1, 500, false) { Яркость = 20, Контраст = 10, Гамма = 1.5 } });
         }
     }
 }

@@ -1091,8 +1091,15 @@ namespace ВидеоКлиент
 				клиент.Subscribe();
 			else
 				камера.подключиться(); // a live camera's stream: its video client subscribes once it has logged in
-			if (настройки?.timegap > 0 && вид.вРеальномВремени && !камера.ПолучатьКадрыПоЗапросу)
-				сервер.установитьСкоростьДляВидеоПотока(номерКамеры, настройки.timegap, -1); // the cell's own viewing speed (0: the camera's)
+			if (настройки != null && вид.вРеальномВремени)
+			{
+				if (настройки.timegap > 0 && !камера.ПолучатьКадрыПоЗапросу)
+					сервер.установитьСкоростьДляВидеоПотока(номерКамеры, настройки.timegap, -1); // the cell's own viewing speed (0: the camera's)
+				var картинка = камера.НастройкиИзображения; // the cell's picture settings go to the camera's decoder
+				картинка.ЯркостьДекодера = настройки.Яркость;
+				картинка.КонтрастДекодера = настройки.Контраст;
+				картинка.ГаммаДекодера = настройки.Гамма;
+			}
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);

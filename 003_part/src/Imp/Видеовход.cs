@@ -281,6 +281,13 @@ namespace ВидеоКлиент.Imp
         public void OnСменаНастроекДекомпрессора(НастройкаИзображенияКамеры sender)
         {
             НастройкиИзображения = sender;
+            if (сервер.найтиВидеоКлиента(порядковыйНомер)?.CodecSetting is Codecs.ICodecSetting кодек)
+            {
+                // the live stream's decoder takes them from its client
+                кодек.Brightness = sender.ЯркостьДекодера;
+                кодек.Contrast = sender.КонтрастДекодера;
+                кодек.Gamma = sender.ГаммаДекодера;
+            }
             if (СменаНастроекДекомпрессора != null)
                 СменаНастроекДекомпрессора(sender);
             if (ИзменениеНастроекИзображения != null)
