@@ -60,7 +60,7 @@ namespace Tests
                         if (буферы.Add(buffer))
                             buffer.Released += (к, б) =>
                             {
-                                if (new System.Diagnostics.StackTrace().GetFrames().Any(f => f.GetMethod().DeclaringType == typeof(Cells.TVideoCell)))
+                                if (new System.Diagnostics.StackTrace().GetFrames().Any(f => f.GetMethod()?.DeclaringType == typeof(Cells.TVideoCell)))
                                     Interlocked.Increment(ref прочтений);
                             };
                         else
