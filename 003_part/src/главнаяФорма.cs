@@ -586,7 +586,7 @@ namespace ВидеоКлиент
 			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
-			// goes on) to the cell showing that camera.
+			// goes on) to the cells showing that camera.
 			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
@@ -601,9 +601,9 @@ namespace ВидеоКлиент
 					soundManager.вывести(decoder, client, client.OutDecodedBuffer, !players.отброситьЗвук && players.ВоспроизводимЗвук(источник, тип));
 					return;
 				}
-				var ячейка = VideoPanelsManager?.Cells.FirstOrDefault(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == client.OutBuffer_ImageHeaderCopy.source);
-				if (ячейка != null)
-					ячейка.GrabDecodedBuffers(client.OutDecodedBuffer);
+				var ячейки = VideoPanelsManager?.Cells.Where(c => !c.IsEmpty && Equals(c.Host, client.Host) && c.SourceNo == client.OutBuffer_ImageHeaderCopy.source).ToList();
+				if (ячейки?.Count > 0)
+					ячейки.ForEach(ячейка => ячейка.GrabDecodedBuffers(client.OutDecodedBuffer));
 				else
 					client.OutDecodedBuffer.setReaded("главнаяФорма: no cell");
 			};
