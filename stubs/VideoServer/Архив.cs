@@ -19,6 +19,19 @@ namespace VideoServer
         public uint Номер;
     }
 
+    public partial class Сервер
+    {
+        /// <summary>The cameras the clients' archive players ask for now (the camera masks of their filters together).</summary>
+        public uint КамерыАрхива()
+        {
+            uint маска = 0;
+            foreach (var сеанс in Сеансы())
+                lock (сеанс.Плеер.SyncRoot)
+                    маска |= сеанс.Плеер.Камеры;
+            return маска;
+        }
+    }
+
     class Архив
     {
         public const int КадровВСекунду = 5;

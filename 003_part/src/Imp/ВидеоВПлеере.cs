@@ -176,8 +176,9 @@ namespace ВидеоКлиент.Imp
 
         private void добавитьКоманду(List<КоммандаКонтекстногоМеню> команды, string текст, ФильтрКамерыEnum фильтр, int порядок)
         {
+            // the archive view plays what the chosen filter asks for: the camera is selected on the player with it, as a cell's camera is
             if (фильтрКамеры != фильтр)
-                команды.Add(new КоммандаКонтекстногоМеню(текст, (s, e) => ФильтрКамеры = фильтр, порядок));
+                команды.Add(new КоммандаКонтекстногоМеню(текст, (s, e) => { ФильтрКамеры = фильтр; if (фильтр == ФильтрКамерыEnum.Ничего) отключиться(); else подключиться(); }, порядок));
         }
 
         public УправлениеОтображением управлениеОтображением { get; set; }

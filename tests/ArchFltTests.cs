@@ -1,0 +1,40 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using Domination.VideoOutput;
+using vi;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+
+namespace Tests
+{
+    /// <summary>
+    /// The archive tree's camera menu: the client started as its program starts it, an archive view with the stand-in's
+    /// camera 0; "Движение" chosen in the tree for its camera 1 reaches the stand-in's player as its filter.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class ArchFltTests
+    {
+        [Fact]
+        public void AFilterChosenInTheArchiveTreeReachesTheServersPlayer()
+        {
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "Архив", false, 1, 1));
+                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null); // connects the server
+                var сервер = ClientStartTests.Готовый(форма, адрес);
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
+                Assert.True(ClientStartTests.ЖдатьПока(() => стенд.КамерыАрхива() == 1u), "the cell's camera did not reach the server's player");
+
+                var камера = (ВидеоВПлеере)сервер.Видеоустройства[1].ОбъектВПлеере;
+                var команда = камера.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Движение");
+                команда.handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { камера }), new CancelEventArgs());
+
+                Assert.True(ClientStartTests.ЖдатьПока(() => стенд.КамерыАрхива() == 3u), "the chosen camera did not reach the server's player");
+                Assert.Equal(2u, ((Clients.IPlayer)сервер.Плеер).filter.motionmask); // its records with motion only
+            });
+        }
+    }
+}
