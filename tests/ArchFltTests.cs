@@ -12,7 +12,8 @@ namespace Tests
 {
     /// <summary>
     /// The archive tree's camera menu: the client started as its program starts it, an archive view with the stand-in's
-    /// camera 0; "Движение" chosen in the tree for its camera 1 reaches the stand-in's player as its filter.
+    /// camera 0; "Движение" chosen in the tree for its camera 1 reaches the stand-in's player as its filter. And an
+    /// autoplaying archive view follows the files the server records.
     /// </summary>
     [Collection("packetConsts")]
     public class ArchFltTests
@@ -34,6 +35,28 @@ namespace Tests
 
                 Assert.True(ClientStartTests.ЖдатьПока(() => стенд.КамерыАрхива() == 3u), "the chosen camera did not reach the server's player");
                 Assert.Equal(2u, ((Clients.IPlayer)сервер.Плеер).filter.motionmask); // its records with motion only
+            });
+        }
+
+        /// <summary>An autoplaying archive view whose player the server stopped (no record where it started; the player drains):
+        /// the server records a new file ("signal addfile"), the view plays its players again.</summary>
+        [Fact]
+        public void AnAutoplayingArchiveViewPlaysAgainWhenTheServerRecordsANewFile()
+        {
+            ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                форма.ДиспетчерСерверов.подключить(адрес);
+                var сервер = ClientStartTests.Готовый(форма, адрес);
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1) { Autoplay = true });
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
+                var панель = ClientStartTests.Все(форма).OfType<ПанельПроигрывателя>().Single();
+                var плеер = (Clients.IPlayer)сервер.Плеер;
+                Assert.True(ClientStartTests.ЖдатьПока(() => панель.IsPlaying && плеер.Direction == 0 && плеер.СостояниеПлеера == Clients.СостояниеПлеераEnum.ВыкачиваемМусор),
+                    "the server did not stop the autoplaying player");
+
+                стенд.Записать(5);
+
+                Assert.True(ClientStartTests.ЖдатьПока(() => плеер.Direction == 3), "the new file did not play the players again");
             });
         }
     }

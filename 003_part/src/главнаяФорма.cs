@@ -1083,6 +1083,8 @@ namespace ВидеоКлиент
 				сервер.включитьПросмотрЗаписи(false);
 				if (!players.Contains(сервер.Плеер))
 					players.Add(сервер.Плеер);
+				сервер.ДобавилиФайлЗаписи -= файлЗаписиДобавлен; // one handler a server (each of its cameras comes here)
+				сервер.ДобавилиФайлЗаписи += файлЗаписиДобавлен;
 				вПлеере.ФильтрКамеры = utils.ФильтрКамерыEnum.Всё;
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
@@ -1096,6 +1098,13 @@ namespace ВидеоКлиент
 				usersActionsLogger?.AddCam(камера);
 			отключитьКамерыВнеВида(new[] { бывшая });
 			return ErrorCodes.Success;
+		}
+
+		/// <summary>A server recorded a new file (raised on its connection's thread): an autoplaying archive view plays it.</summary>
+		private void файлЗаписиДобавлен(object sender, uint time, uint duration, uint alarm, uint motion, uint record, byte sound, uint ex_sound)
+		{
+			if (IsHandleCreated)
+				BeginInvoke((Action)(() => autoplayController?.OnAddFile(sender)));
 		}
 
 		/// <summary>A live camera's decoded frame goes to the cell showing it; a synchronized decoder's packet is given back.</summary>

@@ -2,8 +2,10 @@
 // started) of both cameras, 5 frames a second, and the player's commands on the archive port: the list of days
 // with records, the records of one day, the filter (which cameras and sound), rewind and play (direction 3 forward, -3 back,
 // ±2 four times faster, ±1 one frame, 0 stop). At the end of the record the position 0 tells the player to stop.
+// Сервер.Записать: the server records on, a new segment after the hour, announced as "signal addfile".
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using packetParser;
 
 namespace VideoServer
@@ -30,6 +32,15 @@ namespace VideoServer
                     маска |= сеанс.Плеер.Камеры;
             return маска;
         }
+
+        /// <summary>The server records on for those seconds: its archive grows by a new segment of both cameras, announced to
+        /// every session that reads settings ("signal addfile=day folder/segment name", the name as a storage names it).</summary>
+        public void Записать(int секунд)
+        {
+            var событие = Протокол.Текст(EPacketType.ptEvent, "signal addfile=" + Архив.Начало.ToString("yyyyMMdd") + "/" + Архив.Дописать(секунд));
+            foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
+                сеанс.Послать(событие);
+        }
     }
 
     class Архив
@@ -38,7 +49,8 @@ namespace VideoServer
         const byte ЖурналЗаписан = 8;
 
         public DateTime Начало { get; }
-        public DateTime Конец => Начало.AddHours(1);
+        public DateTime Конец => Начало.AddSeconds(записано);
+        volatile int записано = 3600; // the recorded seconds from Начало
         int НачалоИндекс => Utils.TimeConverter.time2timeIndex(Начало);
 
         public Архив(DateTime запуск)
@@ -69,7 +81,7 @@ namespace VideoServer
                         return;
                     bool естьЗаписи = BitConverter.ToInt32(данные, 1) == Utils.TimeConverter.date2dayIndex(Начало);
                     сеанс.Послать(Протокол.Пакет(EPacketType.ptDayList2,
-                        естьЗаписи ? Запись(НачалоИндекс, 3600, ProtectedConsts.Cams32DaySegmentRecordSize) : new byte[4]));
+                        естьЗаписи ? Запись(НачалоИндекс, записано, ProtectedConsts.Cams32DaySegmentRecordSize) : new byte[4]));
                     break;
                 case commandConsts.COMMAND_PLAYER_FILTER:
                     if (данные.Length >= 5)
@@ -102,9 +114,18 @@ namespace VideoServer
             }
         }
 
+        /// <summary>Records those seconds more (a new segment after the recorded ones); the segment's file name.</summary>
+        public string Дописать(int секунд)
+        {
+            var сегмент = new vi.StorageSegmentDescriptor { Index = (uint)(НачалоИндекс + записано), Duration = (uint)секунд,
+                Recordmask = МаскаКамер, Miscmask = ЖурналЗаписан, Audiomask = 1 };
+            записано += секунд;
+            return сегмент.ToFileName();
+        }
+
         bool ВЗаписи(long позицияМс)
         {
-            return позицияМс >= НачалоИндекс * 1000L && позицияМс < (НачалоИндекс + 3600) * 1000L;
+            return позицияМс >= НачалоИндекс * 1000L && позицияМс < (НачалоИндекс + записано) * 1000L;
         }
 
         public void Шаг(Сеанс сеанс, DateTime сейчас)
