@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -13,7 +14,7 @@ namespace Tests
     /// <summary>
     /// The archive tree's camera menu: the client started as its program starts it, an archive view with the stand-in's
     /// camera 0; "Движение" chosen in the tree for its camera 1 reaches the stand-in's player as its filter. And an
-    /// autoplaying archive view follows the files the server records.
+    /// autoplaying archive view plays on into the files the server records.
     /// </summary>
     [Collection("packetConsts")]
     public class ArchFltTests
@@ -23,9 +24,9 @@ namespace Tests
         {
             ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "Архив", false, 1, 1));
-                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null); // connects the server
+                форма.ДиспетчерСерверов.подключить(адрес);
                 var сервер = ClientStartTests.Готовый(форма, адрес);
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "Архив", false, 1, 1));
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
                 Assert.True(ClientStartTests.ЖдатьПока(() => стенд.КамерыАрхива() == 1u), "the cell's camera did not reach the server's player");
 
@@ -38,10 +39,10 @@ namespace Tests
             });
         }
 
-        /// <summary>An autoplaying archive view whose player the server stopped (no record where it started; the player drains):
-        /// the server records a new file ("signal addfile"), the view plays its players again.</summary>
+        /// <summary>An autoplaying archive view played to the end of the record (the server stops its player there): the
+        /// server records a new file ("signal addfile"), the view plays on into it.</summary>
         [Fact]
-        public void AnAutoplayingArchiveViewPlaysAgainWhenTheServerRecordsANewFile()
+        public void AnAutoplayingArchiveViewPlaysOnIntoTheFileTheServerRecords()
         {
             ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
@@ -50,13 +51,18 @@ namespace Tests
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1) { Autoplay = true });
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
                 var панель = ClientStartTests.Все(форма).OfType<ПанельПроигрывателя>().Single();
-                var плеер = (Clients.IPlayer)сервер.Плеер;
-                Assert.True(ClientStartTests.ЖдатьПока(() => панель.IsPlaying && плеер.Direction == 0 && плеер.СостояниеПлеера == Clients.СостояниеПлеераEnum.ВыкачиваемМусор),
-                    "the server did not stop the autoplaying player");
+                var плеер = ((Плеер)сервер.Плеер).TClient;
+                Assert.True(ClientStartTests.ЖдатьПока(() => панель.IsPlaying && плеер.LastFrameTime > 0), "the autoplaying view played no record");
+                var конец = стенд.КонецАрхива;
+                long конецМс = Utils.TimeConverter.time2timeIndex(конец) * 1000L;
+                панель.установитьДату(конец.AddSeconds(-1));
+                // its last frame read and the player stopped: the server's end of the record
+                Assert.True(ClientStartTests.ЖдатьПока(() => плеер.LastFrameTime >= конецМс - 200 && ((Clients.IPlayer)плеер).Direction == 0),
+                    "the player did not stop at the end of the record");
 
                 стенд.Записать(5);
 
-                Assert.True(ClientStartTests.ЖдатьПока(() => плеер.Direction == 3), "the new file did not play the players again");
+                Assert.True(ClientStartTests.ЖдатьПока(() => плеер.LastFrameTime >= конецМс), "the view did not play the new file");
             });
         }
     }

@@ -1,8 +1,9 @@
 // Stand-in of the video server (see Program.cs): its archive — one recorded hour (the hour before the server
 // started) of both cameras, 5 frames a second, and the player's commands on the archive port: the list of days
 // with records, the records of one day, the filter (which cameras and sound), rewind and play (direction 3 forward, -3 back,
-// ±2 four times faster, ±1 one frame, 0 stop). At the end of the record the position 0 tells the player to stop.
-// Сервер.Записать: the server records on, a new segment after the hour, announced as "signal addfile".
+// ±2 four times faster, ±1 one frame, 0 stop). Forward play before the record goes on to its start; at the end of the
+// record the position 0 tells the player to stop. Сервер.Записать: the server records on, a new segment after the
+// recorded time, announced as "signal addfile".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +33,9 @@ namespace VideoServer
                     маска |= сеанс.Плеер.Камеры;
             return маска;
         }
+
+        /// <summary>The end of the recorded time.</summary>
+        public DateTime КонецАрхива => Архив.Конец;
 
         /// <summary>The server records on for those seconds: its archive grows by a new segment of both cameras, announced to
         /// every session that reads settings ("signal addfile=day folder/segment name", the name as a storage names it).</summary>
@@ -136,6 +140,8 @@ namespace VideoServer
                 int d = плеер.Направление;
                 if (d == 0 || сейчас < плеер.Следующий)
                     return;
+                if (d > 0 && плеер.ПозицияМс < НачалоИндекс * 1000L)
+                    плеер.ПозицияМс = НачалоИндекс * 1000L; // forward through the time before the record: on to its start
                 if (!ВЗаписи(плеер.ПозицияМс))
                 {
                     плеер.Направление = 0;
