@@ -1,9 +1,12 @@
 // Stand-in of the video server (see Program.cs): its archive — one recorded hour (the hour before the server
 // started) of both cameras, 5 frames a second, and the player's commands on the archive port: the list of days
 // with records, the records of one day, the filter (which cameras and sound), rewind and play (direction 3 forward, -3 back,
-// ±2 four times faster, ±1 one frame, 0 stop). At the end of the record the position 0 tells the player to stop.
+// ±2 four times faster, ±1 one frame, 0 stop). Forward play before the record goes on to its start; at the end of the
+// record the position 0 tells the player to stop. Сервер.Записать: the server records on, a new segment after the
+// recorded time, announced as "signal addfile".
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using packetParser;
 
 namespace VideoServer
@@ -19,13 +22,39 @@ namespace VideoServer
         public uint Номер;
     }
 
+    public partial class Сервер
+    {
+        /// <summary>The cameras the clients' archive players ask for now (the camera masks of their filters together).</summary>
+        public uint КамерыАрхива()
+        {
+            uint маска = 0;
+            foreach (var сеанс in Сеансы())
+                lock (сеанс.Плеер.SyncRoot)
+                    маска |= сеанс.Плеер.Камеры;
+            return маска;
+        }
+
+        /// <summary>The end of the recorded time.</summary>
+        public DateTime КонецАрхива => Архив.Конец;
+
+        /// <summary>The server records on for those seconds: its archive grows by a new segment of both cameras, announced to
+        /// every session that reads settings ("signal addfile=day folder/segment name", the name as a storage names it).</summary>
+        public void Записать(int секунд)
+        {
+            var событие = Протокол.Текст(EPacketType.ptEvent, "signal addfile=" + Архив.Начало.ToString("yyyyMMdd") + "/" + Архив.Дописать(секунд));
+            foreach (var сеанс in Сеансы().Where(s => s.ЧитаетНастройки))
+                сеанс.Послать(событие);
+        }
+    }
+
     class Архив
     {
         public const int КадровВСекунду = 5;
         const byte ЖурналЗаписан = 8;
 
         public DateTime Начало { get; }
-        public DateTime Конец => Начало.AddHours(1);
+        public DateTime Конец => Начало.AddSeconds(записано);
+        volatile int записано = 3600; // the recorded seconds from Начало
         int НачалоИндекс => Utils.TimeConverter.time2timeIndex(Начало);
 
         public Архив(DateTime запуск)
@@ -56,7 +85,7 @@ namespace VideoServer
                         return;
                     bool естьЗаписи = BitConverter.ToInt32(данные, 1) == Utils.TimeConverter.date2dayIndex(Начало);
                     сеанс.Послать(Протокол.Пакет(EPacketType.ptDayList2,
-                        естьЗаписи ? Запись(НачалоИндекс, 3600, ProtectedConsts.Cams32DaySegmentRecordSize) : new byte[4]));
+                        естьЗаписи ? Запись(НачалоИндекс, записано, ProtectedConsts.Cams32DaySegmentRecordSize) : new byte[4]));
                     break;
                 case commandConsts.COMMAND_PLAYER_FILTER:
                     if (данные.Length >= 5)
@@ -89,9 +118,18 @@ namespace VideoServer
             }
         }
 
+        /// <summary>Records those seconds more (a new segment after the recorded ones); the segment's file name.</summary>
+        public string Дописать(int секунд)
+        {
+            var сегмент = new vi.StorageSegmentDescriptor { Index = (uint)(НачалоИндекс + записано), Duration = (uint)секунд,
+                Recordmask = МаскаКамер, Miscmask = ЖурналЗаписан, Audiomask = 1 };
+            записано += секунд;
+            return сегмент.ToFileName();
+        }
+
         bool ВЗаписи(long позицияМс)
         {
-            return позицияМс >= НачалоИндекс * 1000L && позицияМс < (НачалоИндекс + 3600) * 1000L;
+            return позицияМс >= НачалоИндекс * 1000L && позицияМс < (НачалоИндекс + записано) * 1000L;
         }
 
         public void Шаг(Сеанс сеанс, DateTime сейчас)
@@ -102,6 +140,8 @@ namespace VideoServer
                 int d = плеер.Направление;
                 if (d == 0 || сейчас < плеер.Следующий)
                     return;
+                if (d > 0 && плеер.ПозицияМс < НачалоИндекс * 1000L)
+                    плеер.ПозицияМс = НачалоИндекс * 1000L; // forward through the time before the record: on to its start
                 if (!ВЗаписи(плеер.ПозицияМс))
                 {
                     плеер.Направление = 0;
