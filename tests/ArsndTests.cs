@@ -28,8 +28,8 @@ namespace Tests
             ClientStartTests.СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "Архив", false, 1, 1));
-                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null); // connects the server
-                var сервер = ClientStartTests.Готовый(форма);
+                форма.ДиспетчерСерверов.подключить(адрес); // (connected before the camera is put in: a server ready at once would fill the only cell)
+                var сервер = ClientStartTests.Готовый(форма, адрес);
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
                 var звук = (ЗвукВПлеере)сервер.Аудиоустройства.OfType<IАудиоустройство>().First().ОбъектВПлеере;
                 var команда = звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Всё");

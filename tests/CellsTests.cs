@@ -84,5 +84,25 @@ namespace Tests
                 Assert.Equal((20, 10, 1.5), (кодек.Brightness, кодек.Contrast, кодек.Gamma));
             }, адрес => new[] { new CellType(0, адрес, 1, 500, false) { Яркость = 20, Контраст = 10, Гамма = 1.5 } });
         }
+
+        [Fact]
+        public void ACameraDroppedIntoACellOfTheOpenViewIsKeptWithItsSpeedAndPicture()
+        {
+            СВидом((форма, стенд, сервер) =>
+            {
+                var камера = (Видеовход)сервер.Видеоустройства[1];
+                камера.НастройкиИзображения.ЯркостьДекодера = 20;
+                форма.УправляемаяФорма.Show();
+                форма.УправляемаяФорма.Width -= 10; // the panel lays its cells out when it is resized
+                var ячейка = форма.VideoPanelsManager.Cells.Last();
+                Assert.True(ЖдатьПока(() => ячейка.GetCellBoundsInScreenCoords(false).Width > 0), "the cell was not laid out");
+                var r = ячейка.GetCellBoundsInScreenCoords(false);
+                typeof(System.Windows.Forms.Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(форма.VideoPanelsManager.PrimaryVideoPanel, new object[] { new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject(
+                        new ВидеоКлиент.utils.DragNDropData(камера, null)), 0, r.X + r.Width / 2, r.Y + r.Height / 2, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy) });
+                Assert.True(форма.рабочийПроект.GetCellAttributes((string)форма.Вид.имя, 1, out var сохранённая), "the view kept no cell");
+                Assert.Equal((1, камера.Скорость_просмотра, (sbyte)20), (сохранённая.source, сохранённая.timegap, сохранённая.Яркость));
+            }, адрес => new CellType[0]);
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace Tests
             return диалог;
         }
 
-        static string Журнал(Control форма) => string.Join("; ", Все(форма).OfType<ВидеоКлиент.utils.Log>().SelectMany(Все).OfType<ListView>().First()
+        internal static string Журнал(Control форма) => string.Join("; ", Все(форма).OfType<ВидеоКлиент.utils.Log>().SelectMany(Все).OfType<ListView>().First()
             .Items.Cast<ListViewItem>().Select(i => i.SubItems[3].Text));
 
         static object Поле(object объект, string имя)

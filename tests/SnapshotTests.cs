@@ -42,24 +42,24 @@ namespace Tests
                         var кнопка = typeof(главнаяФорма).GetField("toolBarButton_Снимок", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(форма);
                         typeof(главнаяФорма).GetMethod("toolBar_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
                             .Invoke(форма, new object[] { null, new ToolBarButtonClickEventArgs((ToolBarButton)кнопка) });
-                        Bitmap снимок = null;
+                        (Guid формат, Size размер) снимок = default;
                         Assert.True(ЖдатьПока(() =>
                         {
                             var файл = Directory.GetFiles(папка, "*.jpg").FirstOrDefault();
                             try
                             {
-                                return файл != null && (снимок = new Bitmap(new MemoryStream(File.ReadAllBytes(файл)))) != null;
+                                if (файл != null)
+                                    using (var картинка = new Bitmap(new MemoryStream(File.ReadAllBytes(файл))))
+                                        снимок = (картинка.RawFormat.Guid, картинка.Size);
+                                return файл != null;
                             }
                             catch (ArgumentException)
                             {
                                 return false; // still being written
                             }
                         }, 5000), "no snapshot file that decodes");
-                        using (снимок)
-                        {
-                            Assert.Equal(ImageFormat.Jpeg.Guid, снимок.RawFormat.Guid);
-                            Assert.Equal(new Size(VideoServer.Картинка.Ширина, VideoServer.Картинка.Высота), снимок.Size);
-                        }
+                        Assert.Equal(ImageFormat.Jpeg.Guid, снимок.формат);
+                        Assert.Equal(new Size(VideoServer.Картинка.Ширина, VideoServer.Картинка.Высота), снимок.размер);
                     }
                     finally
                     {
@@ -79,8 +79,8 @@ namespace Tests
         {
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null); // connects the server
-                var сервер = Готовый(форма);
+                форма.ДиспетчерСерверов.подключить(адрес);
+                var сервер = Готовый(форма, адрес);
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
                 var последнийКадр = DateTime.MinValue;
                 сервер.соединение.Server.OnImageReadCallback += (клиент, буфер) =>

@@ -1753,7 +1753,17 @@ namespace ВидеоКлиент
 			if (поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
 				return;
 			if (вид != null && !вид.Виртуальный)
-				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));
+				рабочийПроект.SetCell(вид.имя, свойстваЯчейки(камера, cell));
+		}
+
+		/// <summary>What a view keeps of a camera put into its cell: a live camera's own settings (speed, picture, slave PTZ).</summary>
+		private CellType свойстваЯчейки(IВидеовход камера, IVideoCell cell)
+		{
+			var свойства = камера is Видеовход живая ? ПроектСТрВидом.CreateCellProperties(живая) : new CellType();
+			свойства.cell_no = VideoPanelsManager.Cells.ToList().IndexOf(cell);
+			свойства.host = камера.Host;
+			свойства.source = камера.ПорядковыйНомер;
+			return свойства;
 		}
 
 		/// <summary>The camera goes into the first free cell of the panel; a named view keeps it there.</summary>
@@ -1763,7 +1773,7 @@ namespace ВидеоКлиент
 			if (cell == null || поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) != ErrorCodes.Success)
 				return;
 			if (вид != null && !вид.Виртуальный)
-				рабочийПроект.SetCell(вид.имя, new CellType(VideoPanelsManager.Cells.ToList().IndexOf(cell), камера.Host, камера.ПорядковыйНомер, 0, false));
+				рабочийПроект.SetCell(вид.имя, свойстваЯчейки(камера, cell));
 		}
 
 		/// <summary>A click selects the cell under the mouse.</summary>
