@@ -87,6 +87,8 @@ namespace Tests
             СPTZКамерой((стенд, сервер, панель, центр, ширина) =>
             {
                 Видеовход мастер = сервер.Видеоустройства[0], подчинённая = сервер.Видеоустройства[1];
+                bool эхо = false; // the server's echo of the last setting (after that of the points)
+                мастер.ParameterChanged += (о, настройка, значение) => эхо |= настройка.EndsWith("ptz.slave");
                 подчинённая.PTZ_Протокол = PTZ.ProtocolType.Panasonic_850;
                 подчинённая.изменитьНастройку("ptz.control.calibration1", "0;40;0;0;40;0"); // zoom = 40 / view angle, both ways
                 подчинённая.изменитьНастройку("ptz.control.maxzoom", "20");
@@ -105,7 +107,9 @@ namespace Tests
                     ", log " + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => { try { return CfgxTests.Журнал(f); } catch (InvalidOperationException) { return ""; } }));
                 Assert.True(ЖдатьПока(() => подчинённая.IsPTZ && мастер.ИспользоватьУправляемуюPTZКамеру && подчинённая.МожемУправлять
                     && подчинённая.Состояние == ВидеоКлиент.utils.ВклВыклType.Вкл && сервер.Версия.ПоддерживаемPTZ3
-                    && !подчинённая.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty), "the slave PTZ settings were not taken: " + готовность());
+                    && !подчинённая.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty && эхо), "the slave PTZ settings were not taken: " + готовность());
+                // the echo of its own points is not read again (it would keep pan and tilt in tenths only)
+                Assert.Contains(50.95, точки.получитьПоложенияПоворотнойКамеры().Cast<ПоложениеПоворотнойКамеры>().Select(п => п.pan));
                 Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
                 Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 1, 5000), "the slave camera got no move: " + готовность());
                 Assert.NotEmpty(стенд.PTZ(1).КомандыПакета);

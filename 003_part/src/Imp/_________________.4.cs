@@ -321,7 +321,7 @@ namespace ВидеоКлиент.Imp
 
             // Returns true for this key even when nothing changed, so the caller treats the
             // setting as handled.
-            if (value == кэшированноеЗначение)
+            if ((value ?? string.Empty).Replace("\"", "") == кэшированноеЗначение) // the server's echo comes quoted
             {
                 // не обновлять
             }
