@@ -123,8 +123,8 @@ namespace Tests
                     var info = StorageRecInfo.загрузить(путь);
                     Assert.NotNull(info);
                     Assert.Equal(new[] { 0, 1 }, info.Камеры.Cast<ВидеоКлиент.Imp.Hardware.IЗаглушка>().Select(к => к.ПорядковыйНомер).OrderBy(n => n));
-                    Assert.Equal(2, хранилище.DevicesInfo.Камеры.Count);
                     Assert.Equal(new[] { День, День.AddSeconds(5) }, new[] { info.Начало, info.Конец });
+                    Assert.True(ClientStartTests.ЖдатьПока(() => хранилище.DevicesInfo.Камеры.Count == 2), "the storage did not read its new description"); // reopened after the build
                 });
             }
             finally

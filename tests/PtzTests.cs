@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using static Tests.ClientStartTests;
 
@@ -121,6 +122,41 @@ namespace Tests
                 Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, угол.X, угол.Y, 0));
                 Assert.True(ЖдатьПока(() => стенд.PTZ(1).ПакетовКоманд == 2, 5000), "the rectangle did not move the slave camera");
                 Assert.Equal(4, стенд.PTZ(1).КомандыПакета.Length); // pan, tilt, zoom and an autofocus (a point: no zoom)
+            });
+        }
+
+        [Fact]
+        public void TheUsersJoystickTurnsAndZoomsTheSelectedCellsCamera()
+        {
+            СPTZКамерой((стенд, сервер, панель, центр, ширина) =>
+            {
+                var форма = (главнаяФорма)панель.FindForm().Controls.OfType<КлиентскаяФорма>().Single();
+                var id = Guid.NewGuid();
+                var установки = форма.рабочийПроект.GetПользовательскиеУстановки();
+                установки.JoystickSettings = new vi.JoystickSettings { Id = id, Precision = 3, PanTiltMaxSpeed = 16, ZoomMaxSpeed = 7 };
+                форма.рабочийПроект.SetПользовательскиеУстановки(установки);
+                var применить = typeof(главнаяФорма).GetMethod("установитьНастройкиИзПрофиля", BindingFlags.NonPublic | BindingFlags.Instance);
+                try
+                {
+                    применить.Invoke(форма, null); // no such joystick: the client goes on without it
+                    var джойстик = DirectInput.Joystick.Attach(id);
+                    применить.Invoke(форма, null);
+                    джойстик.Y = 0; // stick full forward
+                    Assert.True(ЖдатьПока(() => стенд.PTZ(0).Тилт == 1, 5000), "the stick pushed forward did not tilt the camera up");
+                    Assert.Equal(0, стенд.PTZ(0).Пан);
+                    джойстик.Y = DirectInput.Joystick.Centre;
+                    Assert.True(ЖдатьПока(() => стенд.PTZ(0).Тилт == 0, 5000), "the stick at rest did not stop the camera");
+                    джойстик.Z = 65535;
+                    Assert.True(ЖдатьПока(() => стенд.PTZ(0).Зум == 1, 5000), "the lever did not zoom in");
+                    джойстик.Z = DirectInput.Joystick.Centre;
+                    Assert.True(ЖдатьПока(() => стенд.PTZ(0).Зум == 0, 5000), "the lever at rest did not stop the zoom");
+                }
+                finally
+                {
+                    установки.JoystickSettings = null;
+                    форма.рабочийПроект.SetПользовательскиеУстановки(установки);
+                    применить.Invoke(форма, null);
+                }
             });
         }
     }

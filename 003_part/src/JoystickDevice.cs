@@ -1,8 +1,7 @@
-// Stands in for the joystick device (a DirectInput game controller named by its instance Guid):
-// there is no DirectInput here, so opening a device finds none and the constructor fails the way
-// a missing device does; the caller's own "joystick not connected" path runs. The mapping of a
-// stick position to PTZ commands (PTZPosition) is the client's own logic and is complete.
+// The joystick (a DirectInput game controller named by its instance Guid): its stick and zoom lever
+// are polled every Period ms and each change of position is raised as PanTilt or Zoom.
 using System;
+using System.Threading;
 
 namespace ВидеоКлиент
 {
@@ -77,17 +76,67 @@ namespace ВидеоКлиент
 		public int MaxDeviation { get; set; }
 
 		/// <summary>Polling period of the stick, ms.</summary>
-		public int Period { get; set; }
+		public int Period
+		{
+			get { return period; }
+			set
+			{
+				period = Math.Max(1, value);
+				timer.Change(period, period);
+			}
+		}
+
+		private readonly DirectInput.Joystick device;
+		private readonly Timer timer;
+		private int period = 100;
+		private int x, y, z;
 
 		public JoystickDevice(Guid id)
 		{
-			throw new InvalidOperationException("Джойстик " + id + " не найден");
+			device = DirectInput.Joystick.Open(id);
+			timer = new Timer(poll, null, period, period);
 		}
 
+		/// <summary>The deviation of a raw axis (0..65535) from its middle, the low Precision bits dropped.</summary>
+		private int deviation(int raw)
+		{
+			var full = DirectInput.Joystick.Centre >> Precision;
+			var d = ((raw >> Precision) - full) * MaxDeviation / full;
+			return Math.Max(-MaxDeviation, Math.Min(MaxDeviation, d));
+		}
+
+		private void poll(object state)
+		{
+			if (!Monitor.TryEnter(timer))
+				return;
+			try
+			{
+				int nx = deviation(device.X), ny = -deviation(device.Y), nz = deviation(device.Z);
+				var moved = nx != x || ny != y;
+				var zoomed = nz != z;
+				x = nx;
+				y = ny;
+				z = nz;
+				if (moved)
+					PanTilt?.Invoke(new PTZPosition(x, y, z, MaxDeviation));
+				if (zoomed)
+					Zoom?.Invoke(new PTZPosition(x, y, z, MaxDeviation));
+			}
+			finally
+			{
+				Monitor.Exit(timer);
+			}
+		}
+
+		/// <summary>Waits for a poll under way, so no handler runs once it returns.</summary>
 		public void Dispose()
 		{
-			PanTilt = null;
-			Zoom = null;
+			lock (timer)
+			{
+				timer.Dispose();
+				PanTilt = null;
+				Zoom = null;
+			}
 		}
 	}
 }

@@ -187,6 +187,9 @@ namespace vi
                     // An unreadable value keeps its default.
                 }
             }
+            var joystick = node["JoystickSettings"];
+            if (joystick != null)
+                установки.JoystickSettings = (JoystickSettings)new XmlSerializer(typeof(JoystickSettings)).Deserialize(new XmlNodeReader(joystick));
             return установки;
         }
 
@@ -208,6 +211,16 @@ namespace vi
                 else
                     node.SetAttribute(property.Name, System.ComponentModel.TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(value));
             }
+            // the joystick's settings are kept as an element of their own
+            if (node["JoystickSettings"] != null)
+                node.RemoveChild(node["JoystickSettings"]);
+            if (установки.JoystickSettings != null)
+            {
+                var joystick = new XmlDocument();
+                using (var writer = joystick.CreateNavigator().AppendChild())
+                    new XmlSerializer(typeof(JoystickSettings)).Serialize(writer, установки.JoystickSettings, new XmlSerializerNamespaces(new[] { XmlQualifiedName.Empty }));
+                node.AppendChild(Doc.ImportNode(joystick.DocumentElement, true));
+            }
         }
 
         /// <summary>The settings' properties that read and write as text (simple values, colours, sizes).</summary>
@@ -217,7 +230,7 @@ namespace vi
                 .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
                 .Where(p => p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string)
                             || p.PropertyType == typeof(System.Drawing.Color) || p.PropertyType == typeof(System.Drawing.Size)
-                            || p.PropertyType == typeof(System.Drawing.Point));
+                            || p.PropertyType == typeof(System.Drawing.Point) || p.PropertyType == typeof(System.Drawing.Rectangle));
         }
 
         private XmlNode settingsNode(bool create)
