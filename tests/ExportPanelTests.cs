@@ -63,6 +63,9 @@ namespace Tests
                 камера.ФильтрКамеры = ФильтрКамерыEnum.Всё;
                 // the camera's filter has gone round the player's channel: the days with records are back
                 Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DaysList.Count > 0), "the server's player got no days list");
+                // the view then asks for the records of the day it shows: the export starts once they are in (and shown)
+                Assert.True(ClientStartTests.ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the server's player got no day list");
+                ClientStartTests.ЖдатьПока(() => false, 300);
                 работа(форма, панель, началоЗаписи);
             });
         }
@@ -81,7 +84,24 @@ namespace Tests
                 .Invoke(Поле<Button>(панель, "button_Экспортировать"), new object[] { EventArgs.Empty });
             Assert.True(панель.ИдётЭкспорт, "the export did not start: " + string.Join("; ", Журнал((Control)панель.LogSystem)));
             Assert.True(ClientStartTests.ЖдатьПока(() => !панель.ИдётЭкспорт, 30000), "the export did not end: " + string.Join("; ", Журнал((Control)панель.LogSystem))
-                + " | players " + string.Join(",", Поле<PlayerEventListener>(панель, "playerListener").Players.Cast<IPlayer>().Select(p => p.СостояниеПлеера + "/" + p.ReadyToPlay)));
+                + " | players " + Состояние(Поле<PlayerEventListener>(панель, "playerListener")));
+        }
+
+        static string Состояние(PlayerEventListener список)
+        {
+            object поле(object o, string и)
+            {
+                for (var t = o?.GetType(); t != null; t = t.BaseType)
+                    if (t.GetField(и, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f)
+                        return f.GetValue(o);
+                return o?.GetType().GetProperty(и)?.GetValue(o);
+            }
+            string поля(object o, params string[] имена) => string.Join(" ", имена.Select(и => и + "=" + поле(o, и)));
+            return string.Join(",", список.Players.Cast<IPlayer>().Select(п => поле(п, "player") as IPlayer ?? п).Select(p => p.СостояниеПлеера + "/" + p.ReadyToPlay + " logged " + поле(p, "LoggedIn") + " dir " + p.Direction + " pos " + p.ПозицияПлеера
+                + " " + поля(p, "посылкаФильтровОтложена", "посылкаDaysListОтложена", "посылкаDayListОтложена", "откладыватьПосылкуФильров")
+                + " days " + поля(поле(p, "FDaysList"), "ОжидаемПриходДанных") + " day " + поля(поле(p, "FDayList"), "ОжидаемПриходДанных")))
+                + " | list dir " + список.Direction + " time " + список.PlayTime + " ignore " + поля(список, "IgnoreClients") + " flush " + ((System.Windows.Forms.Timer)поле(список, "таймерВыкачиванияМусора")).Enabled
+                + " clients " + поле(поле(список, "ClientList"), "Count");
         }
 
         static List<string> Журнал(Control форма)
