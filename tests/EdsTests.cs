@@ -223,7 +223,8 @@ namespace Tests
                                 if (диалог is TreeView модели && показан == ipКамера && !архив && модель == null)
                                 {
                                     var узел = модели.Nodes.Cast<TreeNode>().SelectMany(у => new[] { у }.Concat(у.Nodes.Cast<TreeNode>()))
-                                        .First(у => у.Tag is vi.IPCamDescription d && d.Index != (int)ipКамера.Model && !vi.IPCamModelHelper.IsInternal((vi.IPCamModelType)d.Index));
+                                        .First(у => у.Tag is vi.IPCamDescription d && d.Index != (int)ipКамера.Model && !vi.IPCamModelHelper.IsInternal((vi.IPCamModelType)d.Index)
+                                        && !vi.IPCamModelHelper.IsGarnelio((vi.IPCamModelType)d.Index)); // (a Garnelio camera's parameter rows read what the camera answers, which can come after the rows are walked)
                                     модель = (vi.IPCamModelType)((vi.IPCamDescription)узел.Tag).Index;
                                     модели.SelectedNode = узел;
                                 }
