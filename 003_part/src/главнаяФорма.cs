@@ -173,6 +173,8 @@ namespace ВидеоКлиент
 		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
 		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
 		private EmailSystem почта;
+		/// <summary>The alarms' sounds (winmm); its default is the project's preset "Сигнал тревоги".</summary>
+		private readonly SoundSystem звуки = new SoundSystem();
 		private readonly Dictionary<Сервер, AnalyticsEventsDispatcher> аналитикаСерверов = new Dictionary<Сервер, AnalyticsEventsDispatcher>();
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
@@ -466,7 +468,7 @@ namespace ВидеоКлиент
 			почта = почта ?? new EmailSystem(this);
 			почта.DeserializeSettings(проект);
 			менеджерЛокальныхСобытий = new Imp.События.МенеджерЛокальныхСобытий(диспетчерТрВида, диспетчерОткрытияВидовПоТревоге,
-				this, new SoundSystem(), почта);
+				this, звуки, почта);
 			менеджерЛокальныхСобытий.Загрузить(проект);
 		}
 
@@ -1265,6 +1267,7 @@ namespace ВидеоКлиент
 		{
 			АвтопоискСерверов = установки.АвтопоискСерверов;
 			log.ПорогЗначимостиСобытий = установки.LogEventsThreshold;
+			звуки.DefaultSound = установки.ЗвукТревоги;
 			VideoPanelsManager?.SetSettings(установки.GetVideoPanelSettings());
 			логикаИзмененияШириныИнспектора(установки);
 			логикаИзмененияВысотыЛога(установки);
@@ -1845,17 +1848,20 @@ namespace ВидеоКлиент
 			e.Effect = DragDropEffects.None;
 		}
 
-		/// <summary>A view dragged onto the views toolbar becomes a favourite.</summary>
+		/// <summary>A view dragged onto the views toolbar (a node of the views tree) becomes a favourite (a camera: МеханизмНатягиванияКамерыВЗначокВида).</summary>
 		private void тулБарВидов_DragEnter(object sender, DragEventArgs e)
 		{
-			e.Effect = e.Data.GetDataPresent(typeof(ВидType)) ? DragDropEffects.Copy : DragDropEffects.None;
+			e.Effect = видДляИзбранного(e) != null ? e.AllowedEffect : DragDropEffects.None;
 		}
 
 		private void тулБарВидов_DragDrop(object sender, DragEventArgs e)
 		{
-			if (e.Data.GetData(typeof(ВидType)) is ВидType видДляИзбранного)
-				TreeOfViewsLogic.AddFavorite(видДляИзбранного);
+			if (видДляИзбранного(e) is ВидType вид)
+				TreeOfViewsLogic.AddFavorite(вид);
 		}
+
+		private static ВидType видДляИзбранного(DragEventArgs e) => e.Data.GetData(typeof(ВидType)) as ВидType
+			?? (((e.Data.GetData(typeof(TreeNode)) as TreeNode)?.Tag as commonUtils.TreeNode<ViewsTree.TreeObject>)?.Data as ViewsTree.ViewObject)?.View;
 
 		/// <summary>Closing the window stops the client; the project is saved.</summary>
 		protected virtual void главнаяФорма_Closing(object sender, CancelEventArgs e)
@@ -1919,17 +1925,11 @@ namespace ВидеоКлиент
 			}
 			if (args.Событие != null)
 				log_добавитьСобытие(args.Событие);
+			// its own sound, else its server's ("server.alarmsound"), else the project's preset
 			var сигнал = оповещатель.СигналTревоги;
-			if (string.IsNullOrEmpty(сигнал) || !File.Exists(сигнал))
-				return;
-			try
-			{
-				new System.Media.SoundPlayer(сигнал).Play();
-			}
-			catch (Exception ex)
-			{
-				logException(ex, res_GetString(Сообщение.ОшибкаПриРаботеСоЗвуком));
-			}
+			if (string.IsNullOrEmpty(сигнал) && оповещатель is IИсточникСигнала источник && источник.Сервер is IОбъектСОповещением сервер)
+				сигнал = сервер.СигналTревоги;
+			звуки.Play(сигнал);
 		}
 
 		/// <summary>An alarm for the ActiveX host; the control overrides it.</summary>

@@ -2,7 +2,7 @@
 // the protocol as the client's code (033 Clients, Connections, packetParser, vi/LoginLogic.cs; 003 Imp/Connect.cs)
 // sends and reads it, and nothing more: on TCP port P (default 7000) the control and live connections (session key,
 // plain or digest login of one user, get/set/unset/subscribe/unsubscribe, the settings tree of two cameras, one
-// audio input and the I/O contacts, live JPEG frames of a generated picture with a moving frame counter, G.711
+// audio input and the I/O contacts (their state with the settings and on each change), live JPEG frames of a generated picture with a moving frame counter, G.711
 // sound, events when a setting changes, the server version), on P+1 archive playback (day list, player filter,
 // recorded frames of one recorded hour), on UDP 7002 the answer to the LAN discovery. It listens on 127.0.0.1.
 //

@@ -217,7 +217,10 @@ namespace VideoServer
             if (имя == "time")
                 Ответ("value time=" + сервер.ВремяСейчас);
             else if (имя == "all")
+            {
                 Послать(Протокол.Текст(EPacketType.AllSettings, сервер.Настройки.ВсеНастройки()));
+                Послать(сервер.ПакетКонтактов());
+            }
             else
                 foreach (var p in сервер.Настройки.Найти(имя))
                     Ответ("value " + p.Key + "=" + p.Value);

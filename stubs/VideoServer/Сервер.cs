@@ -198,6 +198,18 @@ namespace VideoServer
                 сеанс.Послать(событие);
         }
 
+        byte контакты;
+
+        /// <summary>The board's contacts ("hw.contacts", bit a contact, set: closed) as a ptHW packet of one byte.</summary>
+        internal byte[] ПакетКонтактов() => Протокол.Кадр(EPacketType.ptHW, 0, 0, ВремяСейчас, 0, new[] { контакты });
+
+        /// <summary>The board's contacts change (bit a contact, set: closed): their state to every session that reads settings.</summary>
+        public void Контакты(byte состояние)
+        {
+            контакты = состояние;
+            Всем(ПакетКонтактов());
+        }
+
         // IP camera slots (after the board inputs): camera number -> its relay outputs' states (bit a output, set: closed)
         readonly Dictionary<int, int> выходыIPКамер = new Dictionary<int, int>();
 

@@ -198,9 +198,12 @@ namespace ВидеоКлиент.Imp.Hardware
             get { return this; }
         }
 
+        /// <summary>Under the server, with its controllers and contacts under it.</summary>
         public void добавитьСебяВДерево()
         {
             ОбъектВДеревеHelper.добавитьСебяВДерево(сервер, this);
+            foreach (var объект in this)
+                (объект as IОбъектВДереве)?.добавитьСебяВДерево();
         }
 
         public void убратьСебяИзДерева()

@@ -335,6 +335,7 @@ namespace ВидеоКлиент.Imp.События
 
       #region Оформление
       [TypeConverterAttribute(typeof(EmailAddressConverter))]
+      [Editor(typeof(ListViewEx.StringEditor), typeof(System.Drawing.Design.UITypeEditor))]
       public string Адресаты
       {
          get { return аргументыТревогиEmail.Адресаты; }

@@ -103,6 +103,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
             // empty, or whose views no longer exist, stays empty.
             if (!views.Any() && !deserializer.Exist(@"list"))
                 views = allViews.ToList();
+            ChangeViewOnTimerButtonIndex = project.Settings.ChangeViewOnTimerButtonIndex;
         }
 
         public void Serialize(XMLProject project)
@@ -114,6 +115,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
             favoriteViews.RemoveAll();
             var serializer = new XmlSerializeHelper(favoriteViews, project.Document);
             serializer.serializeCollection(@"list", viewsNames, LogHandler);
+            project.Settings.ChangeViewOnTimerButtonIndex = ChangeViewOnTimerButtonIndex;
         }
 
         private void LogHandler(string attributeName, Exception ex)

@@ -59,7 +59,10 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			TreeOfViewsLogic.project = project;
 			project.BeforeSave += Сохранить;
 			анонимно = вошлиАнонимно;
+			if (toolBox != null)
+				toolBox.КнопкаПереставлена -= КнопкаПереставлена;
 			toolBox = тулБарВидов;
+			toolBox.КнопкаПереставлена += КнопкаПереставлена;
 			timerButton = кнопкаПереключенияВидовПоТаймеру;
 			separator = разделительРеальныхИАрхивныхВидов;
 			onViewsChanged = () =>
@@ -169,6 +172,13 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			}
 			var index = Math.Min(Math.Max(favorites.ChangeViewOnTimerButtonIndex, 0), buttons.Count);
 			buttons.Insert(index, timerButton);
+		}
+
+		/// <summary>A button moved on the toolbar: the favourites take the buttons' order and the timer button's place.</summary>
+		private static void КнопкаПереставлена(object sender, System.ComponentModel.ListChangedEventArgs e)
+		{
+			var buttons = toolBox.Buttons.Cast<ToolBarButton>().ToList();
+			favorites.SetViewList(buttons.Select(b => b.Tag).OfType<ВидType>().ToList(), buttons.IndexOf(timerButton));
 		}
 
 		private static ToolBarButton CreateButton(ВидType view)

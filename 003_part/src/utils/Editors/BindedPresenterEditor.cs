@@ -26,7 +26,8 @@ namespace ВидеоКлиент.utils.Editors
 				return false;
 			var binded = объект as IОбъектСМаркером;
 			var маркер = binded?.Маркер ?? МаркерИсточника.Empty;
-			return маркер.Тип == ТипИсточникаEnum.Камера || маркер.Тип == ТипИсточникаEnum.Монитор;
+			// servers are added so their cameras can be reached
+			return маркер.Тип == ТипИсточникаEnum.Камера || маркер.Тип == ТипИсточникаEnum.Монитор || маркер.Тип == ТипИсточникаEnum.Сервер;
 		}
 		
 		protected override bool добавлятьНичего => true;
