@@ -236,7 +236,7 @@ namespace Tests
             var address = "http://127.0.0.1:" + ObserverTests.FreePort() + "/UsersActionsObserver";
             var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UsersActionsObserverLogger.ConfigFileName);
             var config = Path.Combine(Path.GetTempPath(), "insp-observer-" + Guid.NewGuid().ToString("N") + ".config");
-            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver", address));
+            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8734/UsersActionsObserver", address));
             try
             {
                 using (var logger = new UsersActionsObserverLogger(config))

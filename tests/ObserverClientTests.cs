@@ -41,7 +41,7 @@ namespace Tests
             var host = ObserverTests.StartObserver(address, out _);
             var shipped = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UsersActionsObserverLogger.ConfigFileName);
             var config = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N") + ".config");
-            System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver", address));
+            System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(shipped).Replace("http://127.0.0.1:8734/UsersActionsObserver", address));
             var стенд = парольСервера == null ? null : new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", парольСервера, 1);
             стенд?.Запустить();
             var управляемаяФорма = new УправляемаяФорма();

@@ -17,7 +17,7 @@ namespace Tests
                 // the client's endpoint file as it ships, pointed at this run's port
                 var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, UsersActionsObserverLogger.ConfigFileName);
                 var config = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N") + ".config");
-                File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver", address));
+                File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8734/UsersActionsObserver", address));
                 using (var logger = new UsersActionsObserverLogger(config))
                     logger.Login("оператор");
 

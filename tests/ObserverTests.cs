@@ -101,7 +101,7 @@ namespace Tests
             var config = Path.Combine(Path.GetTempPath(), "observer-" + Guid.NewGuid().ToString("N") + ".config");
             // the observer's service configuration as it ships (UsersActionsObserver.dll.config), pointed at this run's port
             var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UsersActionsObserver.dll.config");
-            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8733/UsersActionsObserver", address));
+            File.WriteAllText(config, File.ReadAllText(shipped).Replace("http://127.0.0.1:8734/UsersActionsObserver", address));
             domain = AppDomain.CreateDomain("observer", null, new AppDomainSetup
             {
                 ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,

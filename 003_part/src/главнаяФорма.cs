@@ -771,6 +771,8 @@ namespace ВидеоКлиент
 
 			var установки = ((TProject)Project).GetПользовательскиеУстановки();
 			var panel = VideoPanelsManager.CreatePrimaryPanel(установки.Monitor, установки.ГрафУскорение);
+			if (вид != null)
+				VideoPanelsManager.UpdateCells(вид.Panels); // the view opened at login came before its panel: its cells now
 			if (panel is Control control)
 			{
 				control.Dock = DockStyle.Fill;
@@ -1101,6 +1103,17 @@ namespace ВидеоКлиент
 				картинка.ЯркостьДекодера = настройки.Яркость;
 				картинка.КонтрастДекодера = настройки.Контраст;
 				картинка.ГаммаДекодера = настройки.Гамма;
+				// so do the cell's full-frame mode, slave PTZ use, sound, resolution strategy and delta mode (sent only when they differ)
+				if ((камера.ПолучатьКартинку == utils.ПолучатьКартинкуEnum.Кадрами) != настройки.FullFrame)
+					камера.ПолучатьКартинку = настройки.FullFrame ? utils.ПолучатьКартинкуEnum.Кадрами : utils.ПолучатьКартинкуEnum.Полями;
+				if (камера.ИспользоватьУправляемуюPTZКамеру != настройки.ИспользоватьУправляемуюPTZКамеру)
+					камера.ИспользоватьУправляемуюPTZКамеру = настройки.ИспользоватьУправляемуюPTZКамеру;
+				if (настройки.soundHost == host && камера.ВыводимыйЗвук != настройки.soundNo)
+					камера.ВыводимыйЗвук = настройки.soundNo;
+				if (камера is IPКамера ip && (int)ip.ResolutionStrategy != настройки.ResolutionStrategy)
+					ip.ResolutionStrategy = (utils.ResolutionStrategyType)настройки.ResolutionStrategy;
+				if (камера is IPКамера ipc && (int)ipc.ManyDeltaForUI != настройки.ManyDeltaMode)
+					ipc.ManyDeltaForUI = (utils.ManyDeltaMode)настройки.ManyDeltaMode;
 			}
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
@@ -1576,7 +1589,7 @@ namespace ВидеоКлиент
 			if (button == toolBarButton_Map)
 				показатьКарту();
 			else if (button == toolBarButton_ViewsTree)
-				TreeOfViewsLogic.ShowTree(this, !button.Pushed);
+				TreeOfViewsLogic.ShowTree(this, button.Pushed = !TreeOfViewsLogic.TreeShown);
 			else if (button == toolBarButton_Панель)
 				установитьВидимостьИнспектора(!panel_ДиалогаИИнспектора.Visible);
 			else if (button == toolBarButton_Log)
@@ -1763,6 +1776,7 @@ namespace ВидеоКлиент
 			свойства.cell_no = VideoPanelsManager.Cells.ToList().IndexOf(cell);
 			свойства.host = камера.Host;
 			свойства.source = камера.ПорядковыйНомер;
+			свойства.soundHost = камера.Host; // the camera's sound is an input of its own server (the views file keeps the number with its host)
 			return свойства;
 		}
 
@@ -2324,7 +2338,8 @@ namespace ВидеоКлиент
 			if (камера == null || VideoPanelsManager == null)
 				return;
 			var cell = VideoPanelsManager.SelectedCell ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
-			поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell);
+			if (поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) == ErrorCodes.Success && вид != null && !вид.Виртуальный)
+				рабочийПроект.SetCell(вид.имя, свойстваЯчейки(камера, cell));
 		}
 
 		/// <summary>Context menu of a sound: its sound is played through the client's output.</summary>

@@ -62,8 +62,9 @@ namespace ВидеоКлиент.Логика
                         channel = factory.CreateChannel();
                     call(channel);
                 }
-                catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException || ex is ObjectDisposedException)
+                catch (Exception ex) when (ex is CommunicationException || ex is System.Net.WebException || ex is TimeoutException || ex is ObjectDisposedException)
                 {
+                    // (Mono gives an HTTP error answer, such as another service's on the observer's port, as a WebException.)
                     // A faulted channel is dropped with its factory (Mono disposes the factory's inner channel factory
                     // with the channel); the next report opens new ones.
                     (channel as IClientChannel)?.Abort();

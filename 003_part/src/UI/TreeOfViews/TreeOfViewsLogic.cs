@@ -144,6 +144,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			treeUI = new TreeOfViewsUI();
 			treeUI.SetLocalSecurityPolitics(изменение);
 			presenter = new TreeOfViewsPresenter(treeUI, null, ImageIndex, Commands, () => null, LogSystem, dialogManager);
+			Сохранить(project); // the window reads the views from the profile: the views made or changed since it was read go there first
 			presenter.Init(new TreeOfViewsSerializer(project, LogSystem, false), null);
 			dialogManager.показатьДиалогСбоку(диалогДерева = new ДиалогДерева(treeUI), (d, m) =>
 			{
@@ -204,6 +205,9 @@ namespace ВидеоКлиент.UI.TreeOfViews
 	
 		/// <summary>The tree window shown now (the toolbar button hides it).</summary>
 		private static ДиалогДерева диалогДерева;
+
+		/// <summary>The tree window is on the form (the toolbar button shows or hides it).</summary>
+		public static bool TreeShown => диалогДерева?.Parent != null;
 
 		/// <summary>The tree window as a side dialog of the main form.</summary>
 		private class ДиалогДерева : UserControl, CommonControls.Dialogs.IДиалог
