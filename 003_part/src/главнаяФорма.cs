@@ -165,6 +165,7 @@ namespace ВидеоКлиент
 		private VideoPanelsLogic videoPanelsLogic;
 		private МеханизмРедактированияДетекторов механизмРедактированияДетекторов;
 		private МеханизмРедактированияPrivacyZone механизмРедактированияPrivacyZone;
+		private МеханизмРедактированияТочекСоответствия механизмРедактированияТочекСоответствия;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
 		private PTZLogic ptzLogic;
@@ -705,6 +706,7 @@ namespace ВидеоКлиент
 			// another button clears); choosing another row keeps the field on the server.
 			механизмРедактированияДетекторов = new МеханизмРедактированияДетекторов(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, инспекторОбъектов, this);
 			механизмРедактированияPrivacyZone = new МеханизмРедактированияPrivacyZone(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, this, секундныйТаймер);
+			механизмРедактированияТочекСоответствия = new МеханизмРедактированияТочекСоответствия(диспетчерСерверов, VideoPanelsManager, инспекторОбъектов.ПанельКомманд, this, секундныйТаймер);
 			SelectedGridItemChangedEventHandler строкаДетектора = (s, e) =>
 			{
 				var детектор = e.NewSelection?.Value as Детектор ?? (e.NewSelection?.Value as РисованиеСвязка)?.ДваДетектора.Тревога;
@@ -716,6 +718,11 @@ namespace ВидеоКлиент
 					механизмРедактированияPrivacyZone.начатьРедактирование(зона);
 				else
 					механизмРедактированияPrivacyZone.закончитьРедактирование();
+				// the slave PTZ camera's calibration points row: clicks on the camera's cell place the current point
+				if (e.NewSelection?.Value is ТочкиСоответствия точки)
+					механизмРедактированияТочекСоответствия.начатьРедактированиеТочекСоответствия(точки);
+				else
+					механизмРедактированияТочекСоответствия.закончитьРедактированиеТочекСоответствия();
 			};
 			инспекторОбъектов._СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
 			инспекторОбъектов.СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
@@ -1223,6 +1230,7 @@ namespace ВидеоКлиент
 			menuItem_ВидРедактировать.Enabled = естьВид;
 			menuItem_ВидУдалить.Enabled = естьВид;
 			menuItem_ВидКопировать.Enabled = естьВид;
+			menuItem_Вид_Очистить.Enabled = естьВид;
 			menuItem_ВидНовый.Enabled = !вошлиАнонимно;
 		}
 
@@ -1663,7 +1671,7 @@ namespace ВидеоКлиент
 		{
 			var включён = toolBarButton_Sound.ImageIndex == иконкаЗвука;
 			toolBarButton_Sound.ImageIndex = включён ? иконкаЗвукаВыкл : иконкаЗвука;
-			системныеОбъекты.SoundManager?.установитьГромкость(включён ? 0 : рабочийПроект.GetПользовательскиеУстановки().Громкость);
+			системныеОбъекты.SoundManager?.установитьГромкость(включён ? -10000 : рабочийПроект.GetПользовательскиеУстановки().Громкость); // DirectSound's silence
 		}
 
 		#endregion
@@ -1803,6 +1811,10 @@ namespace ВидеоКлиент
 		/// </summary>
 		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
 		{
+			// while calibration points are edited, a click on the camera's cell places the current point
+			if (механизмРедактированияТочекСоответствия.УправляемаяКамера != null && sender is Control p
+				&& механизмРедактированияТочекСоответствия.обработатьКлик(new Domination.Drawing.AbsoluteCoords(p.PointToScreen(e.Location))))
+				return;
 			// a privacy zone or a detector's field being edited takes the clicks (letting go keeps the zone on the server)
 			if (механизмРедактированияPrivacyZone.Камера != null)
 				механизмРедактированияPrivacyZone.сохранитьРедактирование();
@@ -1822,6 +1834,7 @@ namespace ВидеоКлиент
 		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera; else a drag draws the zoom rectangle.</summary>
 		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
 		{
+			механизмРедактированияТочекСоответствия.OnVideoPanelMouseMove(new Domination.Drawing.AbsoluteCoords(((Control)sender).PointToScreen(e.Location)));
 			if (механизмРедактированияPrivacyZone.Камера != null)
 				механизмРедактированияPrivacyZone.OnVideoPanelMouseMove((Control)sender, e); // draws the privacy zone being edited
 			else if (ptzLogic.PTZКамераУправляемаяСМыши != null)
@@ -2185,6 +2198,10 @@ namespace ВидеоКлиент
 			panel_Плеера.Visible = архив;
 			splitter.Visible = архив;
 			инспекторОбъектов.ВключенАрхивныйВид = архив;
+			// the toolbar's play buttons follow the panel's (off in a live view)
+			панельПроигрывателя.Enabled = архив;
+			кнопкаВоспр.Update();
+			кнопкаВоспрНазад.Update();
 		}
 
 		/// <summary>The profile logs in by itself at start.</summary>
@@ -2342,6 +2359,7 @@ namespace ВидеоКлиент
 				звук.подключиться();
 				звук.Сервер.ReconnectClients();
 				usersActionsLogger?.AddSound(звук);
+				toolBarButton_Sound.Enabled = true; // the sound button mutes the sound played, and back
 			}
 		}
 
@@ -2357,6 +2375,7 @@ namespace ВидеоКлиент
 			((IАудиоустройство)sender).отключиться();
 			менеджер.звук_ClearBuffer(false);
 			usersActionsLogger?.RemoveSound((IАудиоустройство)sender);
+			toolBarButton_Sound.Enabled = false;
 		}
 
 		/// <summary>Context menu of a storage: it is disconnected and the project forgets it.</summary>

@@ -3,6 +3,8 @@
 // camera's COMMAND_IPPTZ: "N command", the camera's protocol bytes in hex, as 003 Видеовход.послатьКоммандуPTZ
 // sends them) read as Pelco-D (pan/tilt direction and speed, zoom, focus; stop), and the commands of a command
 // package (COMMAND_PTZ3: camera, delay, priority, then a 033 ptz.CommandPackage: the slave PTZ's absolute moves).
+// A Panasonic camera's position (its absolute pan and tilt moves) is kept, and its position queries in a package are
+// answered as the server passes the camera's answers back: a ptPTZ3 packet whose commands carry the answers as masks.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,6 +24,8 @@ namespace VideoServer
         public string ПоследняяКоманда;
         public byte[][] КомандыПакета = new byte[0][];
         public int ПакетовКоманд;
+        /// <summary>Where the camera points (degrees): its last absolute moves.</summary>
+        public double ПоложениеПан, ПоложениеТилт;
 
         internal СостояниеPTZ Копия() => (СостояниеPTZ)MemberwiseClone();
     }
@@ -64,11 +68,22 @@ namespace VideoServer
             }
         }
 
-        /// <summary>A command package: camera, delay (s), priority, the package.</summary>
-        internal void ПакетPTZ(byte[] данные)
+        /// <summary>The camera turned by hand (a test switch): where it points now.</summary>
+        public void ПовернутьPTZ(int камера, double пан, double тилт)
+        {
+            lock (состоянияPTZ)
+            {
+                var с = СостояниеКамеры(камера);
+                с.ПоложениеПан = пан;
+                с.ПоложениеТилт = тилт;
+            }
+        }
+
+        /// <summary>A command package: camera, delay (s), priority, the package; the camera's answers to its queries (null: none).</summary>
+        internal byte[] ПакетPTZ(byte[] данные)
         {
             if (данные.Length < 4)
-                return;
+                return null;
             global::ptz.CommandPackage пакет;
             try
             {
@@ -76,14 +91,35 @@ namespace VideoServer
             }
             catch (ApplicationException)
             {
-                return;
+                return null;
             }
+            var ответы = new global::ptz.CommandPackage();
             lock (состоянияPTZ)
             {
                 var с = СостояниеКамеры(данные[0]);
                 с.КомандыПакета = Enumerable.Range(0, пакет.CommandCountInPackage).Select(i => пакет[i].Cmd).ToArray();
                 с.ПакетовКоманд++;
+                foreach (var команда in с.КомандыПакета)
+                {
+                    // Panasonic: STX "AD" address ";GCN:20214C" 0|1 (pan|tilt) ":2022" dd "8:2022" dd "1" ETX sets the position
+                    // in tenths of a degree; ";GCF:20203A0:20203B0" (pan) or "3C0..3D0" (tilt) asks it
+                    var т = System.Text.Encoding.ASCII.GetString(команда);
+                    if (т.Length >= 34 && т.Substring(6, 4) == "GCN:" && т.Substring(14, 2) == "4C")
+                    {
+                        double значение = int.Parse("" + т[22] + т[23] + т[30] + т[31]) / 10.0;
+                        if (т[16] == '0') с.ПоложениеПан = значение; else с.ПоложениеТилт = значение;
+                    }
+                    else if (т.Length >= 26 && т.Substring(6, 4) == "GCF:" && (т.Substring(13, 3) == "03A" || т.Substring(13, 3) == "03C"))
+                    {
+                        char первая = т[15];
+                        var д = ((int)Math.Round((первая == 'A' ? с.ПоложениеПан : с.ПоложениеТилт) * 10)).ToString("0000");
+                        var ответ = "\u0006\u0002AD" + т.Substring(3, 2) + ";GC7:2023" + первая + д.Substring(0, 2) + "\u0003\u0002AD" + т.Substring(3, 2)
+                            + ";GC7:2023" + (char)(первая + 1) + д.Substring(2, 2) + "\u0003";
+                        ответы.AddCommand(new global::ptz.Command(команда, System.Text.Encoding.ASCII.GetBytes(ответ), 250000, 1));
+                    }
+                }
             }
+            return ответы.CommandCountInPackage == 0 ? null : new[] { данные[0] }.Concat(ответы.GetBytes()).ToArray();
         }
     }
 }

@@ -281,7 +281,9 @@ namespace VideoServer
             }
             if (команда == commandConsts.COMMAND_PTZ3)
             {
-                сервер.ПакетPTZ(данные.Skip(1).ToArray());
+                var ответ = сервер.ПакетPTZ(данные.Skip(1).ToArray());
+                if (ответ != null)
+                    Послать(Протокол.Пакет(EPacketType.ptPTZ3, ответ));
                 return;
             }
             if (!Архивный && сервер.СобытияИМакросы.Команда(this, команда, данные))

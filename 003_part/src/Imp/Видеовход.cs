@@ -825,7 +825,7 @@ namespace ВидеоКлиент.Imp
 
         public PTZ.ProtocolType PTZ_Протокол
         {
-            get { return (PTZ.ProtocolType)получитьНастройкуInt("protocol"); }
+            get { return (PTZ.ProtocolType)получитьНастройкуInt("protocol", (int)global::PTZ.ProtocolType._UNDEFINE); } // none set: undefined, as the inspector's PTZ rows read it
             set { изменитьНастройку("protocol", (int)value); }
         }
 
@@ -853,6 +853,10 @@ namespace ВидеоКлиент.Imp
             }
         }
 
+        [Description("Точки соответствия изображения камеры положениям управляемой поворотной камеры")]
+        [Category("Поворотное устройство")]
+        [utils.Convertors.DisplayName("Точки соответствия")]
+        [Editor(typeof(utils.Editors.ТочкиСоответствияEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public ТочкиСоответствия ТочкиСоответствияСPTZКамерой
         {
             get
