@@ -164,6 +164,8 @@ namespace Tests
                         "the slave camera's position was not taken for the point");
                 }
                 Assert.Equal(0, стенд.PTZ(0).ПакетовКоманд); // the clicks placed points: the master is not steered
+                ЖдатьПока(() => false, 1500); // the grid refreshes the camera's rows after its changes: the row stays
+                Assert.NotNull(строка("Точки соответствия"));
                 сетка.SelectedGridItem = строка("Название"); // another row: the editing ends, the points are read from the server
                 Assert.True(ЖдатьПока(() => точки.Count == 3), "the points were not kept: " + точки);
                 var места = точки.получитьТочкиСтационарнойКамеры().Cast<Point>().ToArray();

@@ -74,6 +74,10 @@ namespace ВидеоКлиент.utils
 				=> конвертер.ConvertTo(context, culture, Снять(value), destinationType);
 		}
 
+		/// <summary>The grid's context, given the object as its instance where it has none (Mono's grid refreshing its root row asks the object's own converter).</summary>
+		public static ITypeDescriptorContext СОбъектом(ITypeDescriptorContext context, object объект)
+			=> context != null && context.Instance == null ? new Контекст(context, Снять(объект)) : context;
+
 		/// <summary>The grid's context with the object as its instance.</summary>
 		private sealed class Контекст : ITypeDescriptorContext
 		{

@@ -15,6 +15,7 @@ namespace ВидеоКлиент.utils.Convertors
     {
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, Object value, Attribute[] attributes)
         {
+            context = ОбъектСоСлужбами.СОбъектом(context, value);
             PropertyDescriptorCollection pdc = base.GetProperties(context, value, attributes);
             ProtocolType protocol = ProtocolType._UNDEFINE;
             НастройкиОбщие настройкиОбщие = (НастройкиОбщие)context.GetService(typeof(НастройкиОбщие));
