@@ -52,7 +52,7 @@ namespace ВидеоКлиент
 		private System.Windows.Forms.Button button_Экспортировать;
         private ВидеоКлиент.Логика.ЛогикаПлеера логикаПлеера;
 		
-		private ЗаписьAVI записьAVI;
+		internal ЗаписьAVI записьAVI;
 		public override IЗаписьWAV записьWAV { get; set; }
 		private ЗаписьH264 записьH264;
 

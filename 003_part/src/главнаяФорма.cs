@@ -598,6 +598,7 @@ namespace ВидеоКлиент
 					var источник = client.OutBuffer_ImageHeaderCopy.source;
 					if (players.ВоспроизводимЗвук(-1, EPacketType.ptNone))
 						players.БудемВоспроизводитьЗвук(источник, тип);
+					экспортироватьЗвук(client.OutDecodedBuffer.WavBuf, client.OutBuffer_ImageHeaderCopy.time);
 					soundManager.вывести(decoder, client, client.OutDecodedBuffer, !players.отброситьЗвук && players.ВоспроизводимЗвук(источник, тип));
 					return;
 				}
@@ -1109,6 +1110,21 @@ namespace ВидеоКлиент
 			return ErrorCodes.Success;
 		}
 
+		/// <summary>The archive's sound goes to the export panel's writer while a WAV or an AVI export runs.</summary>
+		private unsafe void экспортироватьЗвук(Buffers.TWaveBuffer wave, uint time)
+		{
+			var wav = панельЭкспорта.записьWAV;
+			var avi = (панельЭкспорта as ПанельЭкспорта)?.записьAVI;
+			if (wave.size > 0)
+				fixed (byte* data = wave.data)
+				{
+					if (панельЭкспорта.IsWavRecording && wav != null)
+						wav.PushWave(data, (uint)wave.size, time, (uint)wave.SamplesPerSecond);
+					if (панельЭкспорта.IsAviRecording && avi != null)
+						avi.PushWave(data, wave.size, time);
+				}
+		}
+
 		/// <summary>A server recorded a new file (raised on its connection's thread): an autoplaying archive view plays it.</summary>
 		private void файлЗаписиДобавлен(object sender, uint time, uint duration, uint alarm, uint motion, uint record, byte sound, uint ex_sound)
 		{
@@ -1165,9 +1181,17 @@ namespace ВидеоКлиент
 		ErrorCodes IViewManager.добавитьКамеруВВиртуальныйВид(Host host, int номерКамеры, OperationResultHandler результат)
 		{
 			var cell = VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
-			var result = поставитьКамеруВЯчейку(host, номерКамеры, cell);
-			результат?.Invoke(result);
-			return result;
+			return результатЧерезОбработчик(поставитьКамеруВЯчейку(host, номерКамеры, cell), результат);
+		}
+
+		/// <summary>With a callback the final result goes through it and the call answers PKTEC_PROCESSING (so the SDK
+		/// link, which answers an immediate code itself, answers once); without one the call answers the result.</summary>
+		private static ErrorCodes результатЧерезОбработчик(ErrorCodes result, OperationResultHandler результат)
+		{
+			if (результат == null)
+				return result;
+			результат(result);
+			return ErrorCodes.PKTEC_PROCESSING;
 		}
 
 		ErrorCodes IViewManager.добавитьКамеруВВид(Host host, int номерКамеры)
@@ -1177,9 +1201,7 @@ namespace ВидеоКлиент
 		{
 			if (подключатьОтключённую && host is NetAddress na)
 				подключитьСервер(na);
-			var result = поставитьКамеруВЯчейку(host, номерКамеры, ячейка ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty));
-			результат?.Invoke(result);
-			return result;
+			return результатЧерезОбработчик(поставитьКамеруВЯчейку(host, номерКамеры, ячейка ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty)), результат);
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВид(string host, int source, TVideoCell cell, bool connectDisconnected, OperationResultHandler resultCallback)

@@ -130,6 +130,12 @@ namespace ВидеоКлиент.Imp
         {
             get { return политикаСервера.Объект; }
         }
+
+        /// <summary>The dialog's "Устройство" column shows the row's object by its name.</summary>
+        public override string ToString()
+        {
+            return Объект != null ? Объект.ToString() : base.ToString();
+        }
     }
 
     /// <summary>
