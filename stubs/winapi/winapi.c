@@ -322,3 +322,71 @@ int SetCursorPos(int x, int y) {
 	flush(dpy);
 	return 1;
 }
+/* kernel32 GetCurrentThreadId (026 MyMenu's thread mouse hook): the calling thread's id */
+#include <sys/syscall.h>
+uint32_t GetCurrentThreadId(void) { return (uint32_t)syscall(SYS_gettid); }
+/* user32 SetWindowsHookEx, UnhookWindowsHookEx (026 MyMenu, while a submenu's ContextMenu is open): X gives no hook into
+ * a program's own message loop, so the hook is not installed (its procedure is never called); it still gets a handle of
+ * its own, and its removal succeeds */
+static uintptr_t hooks;
+void *SetWindowsHookEx(int id, void *proc, void *instance, uint32_t thread) { return proc ? (void *)++hooks : NULL; }
+int UnhookWindowsHookEx(void *hook) { return hook != NULL && (uintptr_t)hook <= hooks; }
+/* user32 calls on windows (026 ListViewEx's drop-down editors, 022 ViewOptionsStorage, 010 FormMain): under Mono a window
+ * handle is one of Mono's WinForms windows, so the answer comes from Mono's own window layer, the static methods of
+ * System.Windows.Forms.XplatUI, called through Mono's embedding functions. Gives 1 when the method ran and copies its
+ * result (when it has one) to result. */
+static int xplatui(const char *name, int nargs, void **args, void *result, size_t size) {
+	static void *klass, *(*method_of)(void *, const char *, int), *(*invoke)(void *, void *, void **, void **), *(*unbox)(void *);
+	void *method, *r, *exc = NULL;
+	if (!klass) {
+		void *(*image_loaded)(const char *) = dlsym(RTLD_DEFAULT, "mono_image_loaded");
+		void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
+		void *image = image_loaded ? image_loaded("System.Windows.Forms") : NULL;
+		method_of = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
+		invoke = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
+		unbox = dlsym(RTLD_DEFAULT, "mono_object_unbox");
+		if (!image || !class_from_name || !method_of || !invoke || !unbox || !(klass = class_from_name(image, "System.Windows.Forms", "XplatUI"))) return 0;
+	}
+	if (!(method = method_of(klass, name, nargs))) return 0;
+	r = invoke(method, NULL, args, &exc);
+	if (exc) return 0;
+	if (result && r) memcpy(result, unbox(r), size);
+	return 1;
+}
+/* IsChild: the parent chain of the tested window (owners are not parents) */
+int IsChild(intptr_t parent, intptr_t child) {
+	uint8_t owner = 0;
+	void *args[2] = { &child, &owner };
+	while (child && xplatui("GetParent", 2, args, &child, sizeof child))
+		if (child && child == parent) return 1;
+	return 0;
+}
+/* GetWindowRect: the window's place in its parent's client area (a top-level window's on the screen), turned into
+ * screen coordinates, and its whole size */
+typedef struct { int32_t left, top, right, bottom; } RECT;
+int GetWindowRect(intptr_t window, RECT *rect) {
+	intptr_t parent = 0;
+	uint8_t owner = 0, toplevel;
+	int32_t x, y, width, height, cw, ch;
+	void *p[2] = { &window, &owner }, *pos[8] = { &window, &toplevel, &x, &y, &width, &height, &cw, &ch }, *screen[3] = { &parent, &x, &y };
+	if (!window || !rect || !xplatui("GetParent", 2, p, &parent, sizeof parent)) return 0;
+	toplevel = parent == 0;
+	if (!xplatui("GetWindowPos", 8, pos, NULL, 0) || (parent && !xplatui("ClientToScreen", 3, screen, NULL, 0))) return 0;
+	rect->left = x; rect->top = y; rect->right = x + width; rect->bottom = y + height;
+	return 1;
+}
+/* PostMessage: into the window's message queue */
+int PostMessage(intptr_t window, int32_t msg, intptr_t wparam, intptr_t lparam) {
+	uint8_t posted = 0;
+	void *args[4] = { &window, &msg, &wparam, &lparam };
+	return xplatui("PostMessage", 4, args, &posted, 1) && posted;
+}
+/* ShowWindow: SW_SHOWMAXIMIZED maximizes; SW_SHOWMINIMIZED, SW_MINIMIZE, SW_SHOWMINNOACTIVE and SW_FORCEMINIMIZE
+ * minimize; SW_SHOWNORMAL and SW_RESTORE give the normal state; SW_HIDE hides and the others show the window */
+int ShowWindow(intptr_t window, int cmd) {
+	int32_t state = cmd == 3 ? 2 : cmd == 2 || cmd == 6 || cmd == 7 || cmd == 11 ? 1 : 0;
+	uint8_t visible = cmd != 0, activate = cmd != 0 && cmd != 4 && cmd != 7 && cmd != 8;
+	void *show[3] = { &window, &visible, &activate }, *set[2] = { &window, &state };
+	if (cmd == 1 || cmd == 2 || cmd == 3 || cmd == 6 || cmd == 7 || cmd == 9 || cmd == 11) return xplatui("SetWindowState", 2, set, NULL, 0);
+	return xplatui("SetVisible", 3, show, NULL, 0);
+}

@@ -657,8 +657,11 @@ namespace ListViewEx
                 c.Width = r.Width;
             }
 
-            // bring it to the front and give it focus
+            // bring it to the front and give it focus (added again once shown: Mono's WinForms stacks a child shown
+            // after it was added under the list's own item window, and BringToFront of the list's only child does not move it)
             c.Visible = true;
+            Controls.Remove(c);
+            Controls.Add(c);
             c.BringToFront();
             c.Focus();
             _editingControl = c;
