@@ -1,6 +1,7 @@
 /* Stand-in for the Windows host (advapi32 service manager, kernel32 volume manager's DOS device names, drive types, named mutexes, memory and disk figures, Beep,
  * kernel32 file sizes and cluster sizes, shlwapi PathIsNetworkPath,
- * winmm sndPlaySound, shell32 IsUserAnAdmin, user32 SetCursorPos) for programs run under Mono:
+ * winmm sndPlaySound, shell32 IsUserAnAdmin, user32 SetCursorPos, kernel32 GetCurrentThreadId, user32 SetWindowsHookEx,
+ * UnhookWindowsHookEx, and user32 IsChild, GetWindowRect, PostMessage, ShowWindow on Mono's WinForms windows) for programs run under Mono:
  * exports only the functions the code calls. The services and drives it knows come from winapi.ini (beside this library, or the file
  * named by WINAPI_INI): "service NAME STATE" (stopped/running) and "drive LETTER TARGET" lines.
  * A started service or a removed drive letter holds for the life of the process.
