@@ -1162,7 +1162,7 @@ namespace Alrelin.AutoClient.Controls
                     // A timeout prompt appears only when an established connection is lost on its
                     // own, not during a user-requested reconnect (_myConnect) or when the previous
                     // state was not Work.
-                    if (!_myConnect && _prevConnectingState == ConnectingState.fullConnect)
+                    if (!_myConnect && _prevConnectingState == ConnectingState.serverConnected)
                     {
                         _logic.Unsbuscribe();
                         using (TimeoutForm tf = new TimeoutForm(false))
@@ -1248,7 +1248,7 @@ namespace Alrelin.AutoClient.Controls
                         break;
                     showConfig = true;
                     break;
-                case ConnectingState.fullConnect:
+                case ConnectingState.serverConnected:
                     break;
                 default:
                     // Any newly added ConnectingState must get a case here, or this throws.
@@ -1281,7 +1281,7 @@ namespace Alrelin.AutoClient.Controls
 
             switch (state)
             {
-                case ConnectingState.fullConnect:
+                case ConnectingState.serverConnected:
                     panelPics.Visible = true;
                     menuItemConnect.Enabled = false;
                     if (!tabControl1.Contains(tabPageArch))
@@ -1436,7 +1436,7 @@ namespace Alrelin.AutoClient.Controls
                 return;
             // The settings form is told whether a connection existed before the last change.
             var isConnect = _prevConnectingState == ConnectingState.sqlConnected ||
-                                  _prevConnectingState == ConnectingState.fullConnect;
+                                  _prevConnectingState == ConnectingState.serverConnected;
             _logic.DominationHelper.StopPlay();
             using (OptionsForm optsf = new OptionsForm(isConnect))
             {
@@ -1475,8 +1475,8 @@ namespace Alrelin.AutoClient.Controls
         {
             string blockPassword = Registry.Client.CryptedPassword;
             // The archive works without the data server; realtime needs the full Work state.
-            bool canArchive = ((_modeState == ConnectingState.sqlConnected) || (_modeState == ConnectingState.fullConnect));
-            bool canRealtime = (_modeState == ConnectingState.fullConnect);
+            bool canArchive = ((_modeState == ConnectingState.sqlConnected) || (_modeState == ConnectingState.serverConnected));
+            bool canRealtime = (_modeState == ConnectingState.serverConnected);
             if (_logic != null)
             {
                 _logic.RealtimeListViewControl.Enabled = canRealtime;

@@ -8,7 +8,7 @@ using Alrelin.BL.BD.AutoOwners;
 namespace Alrelin.AutoClient.Controls
 {
     /// <summary>
-    /// Remote registration of the car of an event: its owner card (as AutoOwner is edited, in a
+    /// Remote registration of a car (of an event, or a new one from the menu): its owner card (as AutoOwner is edited, in a
     /// property grid); the client sends the card to the recognition server on OK.
     /// </summary>
     public class RemoteAddOwnerForm : Form
@@ -21,7 +21,9 @@ namespace Alrelin.AutoClient.Controls
         {
             AutoEvent = evn;
             AutoOwner = AutoOwner.Empty();
-            AutoOwner.CarNo = evn.carNo;
+            // the menu's registration has no event: the card starts empty
+            if (evn != null)
+                AutoOwner.CarNo = evn.carNo;
             PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = AutoOwner, ToolbarVisible = false };
             Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 36 };
             Button ok = new Button { Text = "OK", Location = new Point(200, 6) };
