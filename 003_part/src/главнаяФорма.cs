@@ -860,7 +860,7 @@ namespace ВидеоКлиент
 		public event СерверHandler OnСерверОтключён;
 		public delegate void OnImageHandler(IStreamClient client, int source, uint time_sec);
 
-		/// <summary>A picture of a camera came from a server (its source and time).</summary>
+		/// <summary>A live picture of a camera was decoded (its client holds it; its source and time).</summary>
 		public event OnImageHandler OnImage;
 
 		public delegate void ТревогаДляActiveXHandler(IВидеовход камера, uint маскаЗон, СобытиеКамеры событиеКамеры);
@@ -985,7 +985,6 @@ namespace ВидеоКлиент
 		{
 			if (PacketTypeHelper.IsVideo(buffer.PacketType))
 				механизмПлавногоВключения?.сигналОтКамеры(new МаркерИсточника(sender.Host, buffer.ImageHeader.source, ТипИсточникаEnum.ПРО25камера));
-			OnImage?.Invoke(sender, buffer.ImageHeader.source, buffer.ImageHeader.time);
 		}
 
 		#endregion
@@ -1116,10 +1115,13 @@ namespace ВидеоКлиент
 				BeginInvoke((Action)(() => autoplayController?.OnAddFile(sender)));
 		}
 
-		/// <summary>A live camera's decoded frame goes to every cell showing it (the first one read lets the decoder go on;
-		/// the others copy the frame under its bitmap's lock); a synchronized decoder's packet is given back.</summary>
+		/// <summary>A live camera's decoded frame goes to the host program (OnImage: the picture of the frame, its source and time)
+		/// and to every cell showing it (the first one read lets the decoder go on; the others copy the frame under its
+		/// bitmap's lock); a synchronized decoder's packet is given back.</summary>
 		private void живойКадрДекодирован(Decoders.IDecoder decoder, IStreamClient client, Buffers.TDecodedBuffer buffer)
 		{
+			var заголовок = client.OutBuffer_ImageHeaderCopy;
+			OnImage?.Invoke(client, заголовок.source, заголовок.time);
 			if (decoder.IsSynchronized)
 				client.OutBuffer_Release("главнаяФорма: a live frame");
 			var ячейки = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is IVideoClient видео
