@@ -15,14 +15,14 @@ namespace Alrelin.BL.BD.Requests
         private static DBColor[] _colors;
 
         /// <summary>
-        /// Runs only once per process, on the first call. The array has seven slots, so ids must
-        /// lie between 0 and 6, and a row with any other id makes the indexing throw.
+        /// Runs only once per process, on the first call. The array has a slot for each colour of
+        /// ColorEnum, the ids of the color table.
         /// </summary>
         private static void LoadColors()
         {
             if (_colors == null)
             {
-                _colors = new DBColor[7];
+                _colors = new DBColor[(int)ColorEnum.SIZE];
                 MySqlCommand command = GetSqlCommand();
                 command.CommandText = "select id, color from color";
                 try
