@@ -288,6 +288,10 @@ namespace Alrelin.Common.Controls
 		/// </summary>
 		protected override void OnCreateControl()
 		{
+			// A start that failed closed (disposed) the form inside this call; Mono's CreateControl then calls it
+			// once more on the disposed form, whose menu is gone.
+			if (IsDisposed)
+				return;
 			base.OnCreateControl();
 			if (!_createdByDesiner_fixBug)
 			{
