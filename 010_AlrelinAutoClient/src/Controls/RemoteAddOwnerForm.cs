@@ -20,10 +20,8 @@ namespace Alrelin.AutoClient.Controls
         public RemoteAddOwnerForm(AutoEvent evn)
         {
             AutoEvent = evn;
-            AutoOwner = AutoOwner.Empty();
-            // the menu's registration has no event: the card starts empty
-            if (evn != null)
-                AutoOwner.CarNo = evn.carNo;
+            // the card starts empty (the menu's registration has no event), its fields empty strings: the packet writes each
+            AutoOwner = new AutoOwner(0, evn?.carNo ?? "", "", "", "", AutoOwner.Empty().Division, new byte[0], "");
             PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = AutoOwner, ToolbarVisible = false };
             Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 36 };
             Button ok = new Button { Text = "OK", Location = new Point(200, 6) };
