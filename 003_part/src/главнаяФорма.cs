@@ -648,6 +648,20 @@ namespace ВидеоКлиент
 					// a server connected from the UI stays in the profile: it is connected again at the next login
 					if (рабочийПроект.GetServerAttributes(s.Host) == null)
 						рабочийПроект.SetServer(new ServerAttributes(s.Host, true, PathString.Empty, false));
+					// its clock sync is the profile's "autosync": switched on again once the server is ready, kept at each switch
+					s.СерверПодключён += _ =>
+					{
+						if (рабочийПроект.GetServerAttributes(s.Host)?.AutoSync == true)
+							s.ВключенаСинхронизацияВремени = true;
+					};
+					s.СинхронизацияВремени += _ =>
+					{
+						var атрибуты = рабочийПроект.GetServerAttributes(s.Host);
+						if (атрибуты == null)
+							return;
+						атрибуты.AutoSync = s.ВключенаСинхронизацияВремени;
+						рабочийПроект.SetServer(атрибуты);
+					};
 					OnСерверПодключён?.Invoke(s);
 				}
 			};

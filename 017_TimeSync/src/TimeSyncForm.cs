@@ -247,6 +247,10 @@ namespace TimeSync
             if (!createdNew) return;
 
             Thread.CurrentThread.Name = "GUI Thread";
+            // The search for servers and the group time sync go to the address of the program's setting, as the client's do.
+            var адресПоиска = System.Configuration.ConfigurationManager.AppSettings["ServersSearchAddress"];
+            if (!string.IsNullOrEmpty(адресПоиска))
+                StartupSettings.Instance.ServersSearchAddress = адресПоиска;
 
             var управляемаяФорма = new УправляемаяФорма();
             var timeSyncForm = new TimeSyncForm(управляемаяФорма);

@@ -71,6 +71,9 @@ namespace Devart.Data.MySql
                 ConnectionTimeout = (uint)_connectionTimeout,
                 AllowUserVariables = true,
             };
+            // Devart takes an empty host (the operator client's "локальный компьютер") as this computer.
+            if (string.IsNullOrEmpty(b.Server))
+                b.Server = "localhost";
             Inner.ConnectionString = b.ConnectionString;
         }
 
