@@ -1,7 +1,8 @@
 // Stand-in for an ONVIF camera (a device, not rebuilt): a small HTTP server on 127.0.0.1 that
 // answers the SOAP requests the client sends (device, device IO, media, PTZ, imaging, analytics)
 // from its own state: clock, presets and position, relays and inputs, image settings, encoders,
-// motion cells. WS-Security digests are checked against its account and clock.
+// motion cells. WS-Security digests are checked against its account and clock. WS-Discovery probes are
+// answered on UDP 3702 of this machine.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -70,8 +71,9 @@ namespace OnvifCamera
 
         public int Port { get; }
 
-        /// <summary>UDP port answering WS-Discovery probes (3702 on a real network).</summary>
-        public int DiscoveryPort { get; }
+        /// <summary>UDP port answering WS-Discovery probes: 3702 of this machine, bound with address reuse, so that a
+        /// probe to the loopback broadcast reaches every camera stand-in running here.</summary>
+        public int DiscoveryPort { get; } = 3702;
 
         public Camera(int port = 0)
         {
@@ -79,8 +81,9 @@ namespace OnvifCamera
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
             Task.Run(AcceptLoop);
-            _discovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            DiscoveryPort = ((IPEndPoint)_discovery.Client.LocalEndPoint).Port;
+            _discovery = new UdpClient();
+            _discovery.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            _discovery.Client.Bind(new IPEndPoint(IPAddress.Any, DiscoveryPort));
             Task.Run(DiscoveryLoop);
         }
 

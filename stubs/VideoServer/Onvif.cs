@@ -1,7 +1,7 @@
 // Stand-in of the video server (see Program.cs): its relay of ONVIF requests (player command 18 with a 033
 // packetParser.OnvifCommandsPacket, as 003 Imp/Connect.cs SendOnvifCommandPacket sends it). The request's bytes go to
-// the camera at the packet's address by TCP; a probe to the broadcast address goes by UDP to the network's discovery
-// address (ПоискOnvif). Each answer comes back to the session as a ptOnvif packet under the request's sequence number.
+// the camera at the packet's address by TCP; a probe to the broadcast address goes by UDP to the discovery address
+// (ПоискOnvif: this machine's by default). Each answer comes back to the session as a ptOnvif packet under the request's sequence number.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,8 +17,9 @@ namespace VideoServer
     {
         internal const byte КомандаOnvif = 18;
 
-        /// <summary>Where the ONVIF search's probes go (WS-Discovery: the network's broadcast address, port 3702).</summary>
-        public IPEndPoint ПоискOnvif { get; set; } = new IPEndPoint(IPAddress.Broadcast, 3702);
+        /// <summary>Where the ONVIF search's probes go (WS-Discovery port 3702): this machine's loopback broadcast, where every
+        /// camera stand-in listens; --onvif names another address (a real network's broadcast address).</summary>
+        public IPEndPoint ПоискOnvif { get; set; } = new IPEndPoint(IPAddress.Parse("127.255.255.255"), 3702);
 
         /// <summary>The server's software version as it reports it ("server.video.version"; Версия by default).</summary>
         public void ЗадатьВерсию(string версия)

@@ -8,6 +8,7 @@
 //
 //   mono bin/VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002]
 //                            [--protocol 1]        (protocol 1: digest login; 0: the older plain login)
+//                            [--onvif 127.255.255.255]  (where the ONVIF search's probes go, port 3702)
 using System;
 using System.Net;
 using System.Threading;
@@ -21,6 +22,7 @@ namespace VideoServer
             var адрес = IPAddress.Loopback;
             int порт = 7000, портUdp = 7002, протокол = 1;
             string пользователь = "admin", пароль = null;
+            IPAddress поискOnvif = null;
             try
             {
                 for (int i = 0; i + 1 < args.Length; i += 2)
@@ -34,6 +36,7 @@ namespace VideoServer
                         case "--user": пользователь = v; break;
                         case "--password": пароль = v; break;
                         case "--protocol": протокол = int.Parse(v); break;
+                        case "--onvif": поискOnvif = IPAddress.Parse(v); break;
                         default: throw new ArgumentException(args[i]);
                     }
                 }
@@ -42,11 +45,13 @@ namespace VideoServer
             }
             catch (Exception)
             {
-                Console.Error.WriteLine("usage: VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002 (0: none)] [--protocol 1|0]");
+                Console.Error.WriteLine("usage: VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002 (0: none)] [--protocol 1|0] [--onvif 127.255.255.255]");
                 return 2;
             }
 
             var сервер = new Сервер(адрес, порт, портUdp, пользователь, пароль, протокол);
+            if (поискOnvif != null)
+                сервер.ПоискOnvif = new IPEndPoint(поискOnvif, 3702);
             сервер.Запустить();
             Console.WriteLine("VideoServer: {0}:{1} (archive {2}, discovery udp {3}), user \"{4}\", protocol {5}, archive {6:yyyy-MM-dd HH:mm}-{7:HH:mm}",
                 адрес, сервер.Порт, сервер.Порт + 1, портUdp, пользователь, протокол, сервер.Архив.Начало, сервер.Архив.Конец);
