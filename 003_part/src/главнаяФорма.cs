@@ -165,6 +165,7 @@ namespace ВидеоКлиент
 		private VideoPanelsLogic videoPanelsLogic;
 		private МеханизмРедактированияДетекторов механизмРедактированияДетекторов;
 		private МеханизмРедактированияPrivacyZone механизмРедактированияPrivacyZone;
+		private МеханизмРедактированияТочекСоответствия механизмРедактированияТочекСоответствия;
 		private CLIDispatcher cliDispatcher;
 		private JoystickLogic joystickLogic;
 		private PTZLogic ptzLogic;
@@ -173,6 +174,8 @@ namespace ВидеоКлиент
 		private Imp.События.ДиспетчерТрВида диспетчерТрВида;
 		private Imp.События.МенеджерЛокальныхСобытий менеджерЛокальныхСобытий;
 		private EmailSystem почта;
+		/// <summary>The alarms' sounds (winmm); its default is the project's preset "Сигнал тревоги".</summary>
+		private readonly SoundSystem звуки = new SoundSystem();
 		private readonly Dictionary<Сервер, AnalyticsEventsDispatcher> аналитикаСерверов = new Dictionary<Сервер, AnalyticsEventsDispatcher>();
 		protected PresentersManager presentersManager;
 		protected TreeViewPresenter treeViewPresenter;
@@ -466,7 +469,7 @@ namespace ВидеоКлиент
 			почта = почта ?? new EmailSystem(this);
 			почта.DeserializeSettings(проект);
 			менеджерЛокальныхСобытий = new Imp.События.МенеджерЛокальныхСобытий(диспетчерТрВида, диспетчерОткрытияВидовПоТревоге,
-				this, new SoundSystem(), почта);
+				this, звуки, почта);
 			менеджерЛокальныхСобытий.Загрузить(проект);
 		}
 
@@ -598,6 +601,7 @@ namespace ВидеоКлиент
 					var источник = client.OutBuffer_ImageHeaderCopy.source;
 					if (players.ВоспроизводимЗвук(-1, EPacketType.ptNone))
 						players.БудемВоспроизводитьЗвук(источник, тип);
+					экспортироватьЗвук(client.OutDecodedBuffer.WavBuf, client.OutBuffer_ImageHeaderCopy.time);
 					soundManager.вывести(decoder, client, client.OutDecodedBuffer, !players.отброситьЗвук && players.ВоспроизводимЗвук(источник, тип));
 					return;
 				}
@@ -719,6 +723,7 @@ namespace ВидеоКлиент
 			// another button clears); choosing another row keeps the field on the server.
 			механизмРедактированияДетекторов = new МеханизмРедактированияДетекторов(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, инспекторОбъектов, this);
 			механизмРедактированияPrivacyZone = new МеханизмРедактированияPrivacyZone(VideoPanelsManager, инспекторОбъектов.ПанельКомманд, this, секундныйТаймер);
+			механизмРедактированияТочекСоответствия = new МеханизмРедактированияТочекСоответствия(диспетчерСерверов, VideoPanelsManager, инспекторОбъектов.ПанельКомманд, this, секундныйТаймер);
 			SelectedGridItemChangedEventHandler строкаДетектора = (s, e) =>
 			{
 				var детектор = e.NewSelection?.Value as Детектор ?? (e.NewSelection?.Value as РисованиеСвязка)?.ДваДетектора.Тревога;
@@ -730,6 +735,11 @@ namespace ВидеоКлиент
 					механизмРедактированияPrivacyZone.начатьРедактирование(зона);
 				else
 					механизмРедактированияPrivacyZone.закончитьРедактирование();
+				// the slave PTZ camera's calibration points row: clicks on the camera's cell place the current point
+				if (e.NewSelection?.Value is ТочкиСоответствия точки)
+					механизмРедактированияТочекСоответствия.начатьРедактированиеТочекСоответствия(точки);
+				else
+					механизмРедактированияТочекСоответствия.закончитьРедактированиеТочекСоответствия();
 			};
 			инспекторОбъектов._СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
 			инспекторОбъектов.СменаАктивногоЭлементаВПанелиСвойств += строкаДетектора;
@@ -785,6 +795,8 @@ namespace ВидеоКлиент
 
 			var установки = ((TProject)Project).GetПользовательскиеУстановки();
 			var panel = VideoPanelsManager.CreatePrimaryPanel(установки.Monitor, установки.ГрафУскорение);
+			if (вид != null)
+				VideoPanelsManager.UpdateCells(вид.Panels); // the view opened at login came before its panel: its cells now
 			if (panel is Control control)
 			{
 				control.Dock = DockStyle.Fill;
@@ -1115,12 +1127,38 @@ namespace ВидеоКлиент
 				картинка.ЯркостьДекодера = настройки.Яркость;
 				картинка.КонтрастДекодера = настройки.Контраст;
 				картинка.ГаммаДекодера = настройки.Гамма;
+				// so do the cell's full-frame mode, slave PTZ use, sound, resolution strategy and delta mode (sent only when they differ)
+				if ((камера.ПолучатьКартинку == utils.ПолучатьКартинкуEnum.Кадрами) != настройки.FullFrame)
+					камера.ПолучатьКартинку = настройки.FullFrame ? utils.ПолучатьКартинкуEnum.Кадрами : utils.ПолучатьКартинкуEnum.Полями;
+				if (камера.ИспользоватьУправляемуюPTZКамеру != настройки.ИспользоватьУправляемуюPTZКамеру)
+					камера.ИспользоватьУправляемуюPTZКамеру = настройки.ИспользоватьУправляемуюPTZКамеру;
+				if (настройки.soundHost == host && камера.ВыводимыйЗвук != настройки.soundNo)
+					камера.ВыводимыйЗвук = настройки.soundNo;
+				if (камера is IPКамера ip && (int)ip.ResolutionStrategy != настройки.ResolutionStrategy)
+					ip.ResolutionStrategy = (utils.ResolutionStrategyType)настройки.ResolutionStrategy;
+				if (камера is IPКамера ipc && (int)ipc.ManyDeltaForUI != настройки.ManyDeltaMode)
+					ipc.ManyDeltaForUI = (utils.ManyDeltaMode)настройки.ManyDeltaMode;
 			}
 			OnCamAdded(камера, cell);
 			if (!открываетсяВид)
 				usersActionsLogger?.AddCam(камера);
 			отключитьКамерыВнеВида(new[] { бывшая });
 			return ErrorCodes.Success;
+		}
+
+		/// <summary>The archive's sound goes to the export panel's writer while a WAV or an AVI export runs.</summary>
+		private unsafe void экспортироватьЗвук(Buffers.TWaveBuffer wave, uint time)
+		{
+			var wav = панельЭкспорта.записьWAV;
+			var avi = (панельЭкспорта as ПанельЭкспорта)?.записьAVI;
+			if (wave.size > 0)
+				fixed (byte* data = wave.data)
+				{
+					if (панельЭкспорта.IsWavRecording && wav != null)
+						wav.PushWave(data, (uint)wave.size, time, (uint)wave.SamplesPerSecond);
+					if (панельЭкспорта.IsAviRecording && avi != null)
+						avi.PushWave(data, wave.size, time);
+				}
 		}
 
 		/// <summary>A server recorded a new file (raised on its connection's thread): an autoplaying archive view plays it.</summary>
@@ -1179,9 +1217,17 @@ namespace ВидеоКлиент
 		ErrorCodes IViewManager.добавитьКамеруВВиртуальныйВид(Host host, int номерКамеры, OperationResultHandler результат)
 		{
 			var cell = VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
-			var result = поставитьКамеруВЯчейку(host, номерКамеры, cell);
-			результат?.Invoke(result);
-			return result;
+			return результатЧерезОбработчик(поставитьКамеруВЯчейку(host, номерКамеры, cell), результат);
+		}
+
+		/// <summary>With a callback the final result goes through it and the call answers PKTEC_PROCESSING (so the SDK
+		/// link, which answers an immediate code itself, answers once); without one the call answers the result.</summary>
+		private static ErrorCodes результатЧерезОбработчик(ErrorCodes result, OperationResultHandler результат)
+		{
+			if (результат == null)
+				return result;
+			результат(result);
+			return ErrorCodes.PKTEC_PROCESSING;
 		}
 
 		ErrorCodes IViewManager.добавитьКамеруВВид(Host host, int номерКамеры)
@@ -1191,9 +1237,7 @@ namespace ВидеоКлиент
 		{
 			if (подключатьОтключённую && host is NetAddress na)
 				подключитьСервер(na);
-			var result = поставитьКамеруВЯчейку(host, номерКамеры, ячейка ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty));
-			результат?.Invoke(result);
-			return result;
+			return результатЧерезОбработчик(поставитьКамеруВЯчейку(host, номерКамеры, ячейка ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty)), результат);
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВид(string host, int source, TVideoCell cell, bool connectDisconnected, OperationResultHandler resultCallback)
@@ -1237,6 +1281,7 @@ namespace ВидеоКлиент
 			menuItem_ВидРедактировать.Enabled = естьВид;
 			menuItem_ВидУдалить.Enabled = естьВид;
 			menuItem_ВидКопировать.Enabled = естьВид;
+			menuItem_Вид_Очистить.Enabled = естьВид;
 			menuItem_ВидНовый.Enabled = !вошлиАнонимно;
 		}
 
@@ -1279,6 +1324,7 @@ namespace ВидеоКлиент
 		{
 			АвтопоискСерверов = установки.АвтопоискСерверов;
 			log.ПорогЗначимостиСобытий = установки.LogEventsThreshold;
+			звуки.DefaultSound = установки.ЗвукТревоги;
 			VideoPanelsManager?.SetSettings(установки.GetVideoPanelSettings());
 			логикаИзмененияШириныИнспектора(установки);
 			логикаИзмененияВысотыЛога(установки);
@@ -1590,7 +1636,7 @@ namespace ВидеоКлиент
 			if (button == toolBarButton_Map)
 				показатьКарту();
 			else if (button == toolBarButton_ViewsTree)
-				TreeOfViewsLogic.ShowTree(this, !button.Pushed);
+				TreeOfViewsLogic.ShowTree(this, button.Pushed = !TreeOfViewsLogic.TreeShown);
 			else if (button == toolBarButton_Панель)
 				установитьВидимостьИнспектора(!panel_ДиалогаИИнспектора.Visible);
 			else if (button == toolBarButton_Log)
@@ -1677,7 +1723,7 @@ namespace ВидеоКлиент
 		{
 			var включён = toolBarButton_Sound.ImageIndex == иконкаЗвука;
 			toolBarButton_Sound.ImageIndex = включён ? иконкаЗвукаВыкл : иконкаЗвука;
-			системныеОбъекты.SoundManager?.установитьГромкость(включён ? 0 : рабочийПроект.GetПользовательскиеУстановки().Громкость);
+			системныеОбъекты.SoundManager?.установитьГромкость(включён ? -10000 : рабочийПроект.GetПользовательскиеУстановки().Громкость); // DirectSound's silence
 		}
 
 		#endregion
@@ -1777,6 +1823,7 @@ namespace ВидеоКлиент
 			свойства.cell_no = VideoPanelsManager.Cells.ToList().IndexOf(cell);
 			свойства.host = камера.Host;
 			свойства.source = камера.ПорядковыйНомер;
+			свойства.soundHost = камера.Host; // the camera's sound is an input of its own server (the views file keeps the number with its host)
 			return свойства;
 		}
 
@@ -1817,6 +1864,10 @@ namespace ВидеоКлиент
 		/// </summary>
 		private void VideoPanel_MouseUp(object sender, MouseEventArgs e)
 		{
+			// while calibration points are edited, a click on the camera's cell places the current point
+			if (механизмРедактированияТочекСоответствия.УправляемаяКамера != null && sender is Control p
+				&& механизмРедактированияТочекСоответствия.обработатьКлик(new Domination.Drawing.AbsoluteCoords(p.PointToScreen(e.Location))))
+				return;
 			// a privacy zone or a detector's field being edited takes the clicks (letting go keeps the zone on the server)
 			if (механизмРедактированияPrivacyZone.Камера != null)
 				механизмРедактированияPrivacyZone.сохранитьРедактирование();
@@ -1836,6 +1887,7 @@ namespace ВидеоКлиент
 		/// <summary>While the mouse steers a camera, its moves over the cell turn the camera; else a drag draws the zoom rectangle.</summary>
 		private void VideoPanel_MouseMove(object sender, MouseEventArgs e)
 		{
+			механизмРедактированияТочекСоответствия.OnVideoPanelMouseMove(new Domination.Drawing.AbsoluteCoords(((Control)sender).PointToScreen(e.Location)));
 			if (механизмРедактированияPrivacyZone.Камера != null)
 				механизмРедактированияPrivacyZone.OnVideoPanelMouseMove((Control)sender, e); // draws the privacy zone being edited
 			else if (ptzLogic.PTZКамераУправляемаяСМыши != null)
@@ -1859,17 +1911,20 @@ namespace ВидеоКлиент
 			e.Effect = DragDropEffects.None;
 		}
 
-		/// <summary>A view dragged onto the views toolbar becomes a favourite.</summary>
+		/// <summary>A view dragged onto the views toolbar (a node of the views tree) becomes a favourite (a camera: МеханизмНатягиванияКамерыВЗначокВида).</summary>
 		private void тулБарВидов_DragEnter(object sender, DragEventArgs e)
 		{
-			e.Effect = e.Data.GetDataPresent(typeof(ВидType)) ? DragDropEffects.Copy : DragDropEffects.None;
+			e.Effect = видДляИзбранного(e) != null ? e.AllowedEffect : DragDropEffects.None;
 		}
 
 		private void тулБарВидов_DragDrop(object sender, DragEventArgs e)
 		{
-			if (e.Data.GetData(typeof(ВидType)) is ВидType видДляИзбранного)
-				TreeOfViewsLogic.AddFavorite(видДляИзбранного);
+			if (видДляИзбранного(e) is ВидType вид)
+				TreeOfViewsLogic.AddFavorite(вид);
 		}
+
+		private static ВидType видДляИзбранного(DragEventArgs e) => e.Data.GetData(typeof(ВидType)) as ВидType
+			?? (((e.Data.GetData(typeof(TreeNode)) as TreeNode)?.Tag as commonUtils.TreeNode<ViewsTree.TreeObject>)?.Data as ViewsTree.ViewObject)?.View;
 
 		/// <summary>Closing the window stops the client; the project is saved.</summary>
 		protected virtual void главнаяФорма_Closing(object sender, CancelEventArgs e)
@@ -1933,17 +1988,11 @@ namespace ВидеоКлиент
 			}
 			if (args.Событие != null)
 				log_добавитьСобытие(args.Событие);
+			// its own sound, else its server's ("server.alarmsound"), else the project's preset
 			var сигнал = оповещатель.СигналTревоги;
-			if (string.IsNullOrEmpty(сигнал) || !File.Exists(сигнал))
-				return;
-			try
-			{
-				new System.Media.SoundPlayer(сигнал).Play();
-			}
-			catch (Exception ex)
-			{
-				logException(ex, res_GetString(Сообщение.ОшибкаПриРаботеСоЗвуком));
-			}
+			if (string.IsNullOrEmpty(сигнал) && оповещатель is IИсточникСигнала источник && источник.Сервер is IОбъектСОповещением сервер)
+				сигнал = сервер.СигналTревоги;
+			звуки.Play(сигнал);
 		}
 
 		/// <summary>An alarm for the ActiveX host; the control overrides it.</summary>
@@ -2199,6 +2248,10 @@ namespace ВидеоКлиент
 			panel_Плеера.Visible = архив;
 			splitter.Visible = архив;
 			инспекторОбъектов.ВключенАрхивныйВид = архив;
+			// the toolbar's play buttons follow the panel's (off in a live view)
+			панельПроигрывателя.Enabled = архив;
+			кнопкаВоспр.Update();
+			кнопкаВоспрНазад.Update();
 		}
 
 		/// <summary>The profile logs in by itself at start.</summary>
@@ -2338,7 +2391,8 @@ namespace ВидеоКлиент
 			if (камера == null || VideoPanelsManager == null)
 				return;
 			var cell = VideoPanelsManager.SelectedCell ?? VideoPanelsManager.Cells.FirstOrDefault(c => c.IsEmpty);
-			поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell);
+			if (поставитьКамеруВЯчейку(камера.Host, камера.ПорядковыйНомер, cell) == ErrorCodes.Success && вид != null && !вид.Виртуальный)
+				рабочийПроект.SetCell(вид.имя, свойстваЯчейки(камера, cell));
 		}
 
 		/// <summary>Context menu of a sound: its sound is played through the client's output.</summary>
@@ -2356,6 +2410,7 @@ namespace ВидеоКлиент
 				звук.подключиться();
 				звук.Сервер.ReconnectClients();
 				usersActionsLogger?.AddSound(звук);
+				toolBarButton_Sound.Enabled = true; // the sound button mutes the sound played, and back
 			}
 		}
 
@@ -2371,6 +2426,7 @@ namespace ВидеоКлиент
 			((IАудиоустройство)sender).отключиться();
 			менеджер.звук_ClearBuffer(false);
 			usersActionsLogger?.RemoveSound((IАудиоустройство)sender);
+			toolBarButton_Sound.Enabled = false;
 		}
 
 		/// <summary>Context menu of a storage: it is disconnected and the project forgets it.</summary>

@@ -217,7 +217,10 @@ namespace VideoServer
             if (имя == "time")
                 Ответ("value time=" + сервер.ВремяСейчас);
             else if (имя == "all")
+            {
                 Послать(Протокол.Текст(EPacketType.AllSettings, сервер.Настройки.ВсеНастройки()));
+                Послать(сервер.ПакетКонтактов());
+            }
             else
                 foreach (var p in сервер.Настройки.Найти(имя))
                     Ответ("value " + p.Key + "=" + p.Value);
@@ -281,7 +284,9 @@ namespace VideoServer
             }
             if (команда == commandConsts.COMMAND_PTZ3)
             {
-                сервер.ПакетPTZ(данные.Skip(1).ToArray());
+                var ответ = сервер.ПакетPTZ(данные.Skip(1).ToArray());
+                if (ответ != null)
+                    Послать(Протокол.Пакет(EPacketType.ptPTZ3, ответ));
                 return;
             }
             if (!Архивный && сервер.СобытияИМакросы.Команда(this, команда, данные))

@@ -59,7 +59,10 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			TreeOfViewsLogic.project = project;
 			project.BeforeSave += Сохранить;
 			анонимно = вошлиАнонимно;
+			if (toolBox != null)
+				toolBox.КнопкаПереставлена -= КнопкаПереставлена;
 			toolBox = тулБарВидов;
+			toolBox.КнопкаПереставлена += КнопкаПереставлена;
 			timerButton = кнопкаПереключенияВидовПоТаймеру;
 			separator = разделительРеальныхИАрхивныхВидов;
 			onViewsChanged = () =>
@@ -144,6 +147,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			treeUI = new TreeOfViewsUI();
 			treeUI.SetLocalSecurityPolitics(изменение);
 			presenter = new TreeOfViewsPresenter(treeUI, null, ImageIndex, Commands, () => null, LogSystem, dialogManager);
+			Сохранить(project); // the window reads the views from the profile: the views made or changed since it was read go there first
 			presenter.Init(new TreeOfViewsSerializer(project, LogSystem, false), null);
 			dialogManager.показатьДиалогСбоку(диалогДерева = new ДиалогДерева(treeUI), (d, m) =>
 			{
@@ -169,6 +173,13 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			}
 			var index = Math.Min(Math.Max(favorites.ChangeViewOnTimerButtonIndex, 0), buttons.Count);
 			buttons.Insert(index, timerButton);
+		}
+
+		/// <summary>A button moved on the toolbar: the favourites take the buttons' order and the timer button's place.</summary>
+		private static void КнопкаПереставлена(object sender, System.ComponentModel.ListChangedEventArgs e)
+		{
+			var buttons = toolBox.Buttons.Cast<ToolBarButton>().ToList();
+			favorites.SetViewList(buttons.Select(b => b.Tag).OfType<ВидType>().ToList(), buttons.IndexOf(timerButton));
 		}
 
 		private static ToolBarButton CreateButton(ВидType view)
@@ -204,6 +215,9 @@ namespace ВидеоКлиент.UI.TreeOfViews
 	
 		/// <summary>The tree window shown now (the toolbar button hides it).</summary>
 		private static ДиалогДерева диалогДерева;
+
+		/// <summary>The tree window is on the form (the toolbar button shows or hides it).</summary>
+		public static bool TreeShown => диалогДерева?.Parent != null;
 
 		/// <summary>The tree window as a side dialog of the main form.</summary>
 		private class ДиалогДерева : UserControl, CommonControls.Dialogs.IДиалог
