@@ -25,7 +25,7 @@ namespace TimeSync
         private IКонтроллёрСинхронизацииВремени контроллёрСинхронизацииВремени;
         bool спрашиватьЛогин = true;
         ВходDialog входDialog = null;
-        bool завершаемРаботу;
+        bool завершаемРаботу, вышли;
         Project project;
         private ContextMenu contextMenu_Иконки;
         private MenuItem menuItem_Свернуть;
@@ -502,6 +502,10 @@ namespace TimeSync
             // cancelled and the window goes to the tray.
             if (управляемаяФорма.QueryEndSession || завершаемРаботу)
             {
+                // Application.Exit below asks this window again (Mono): the program stops and saves its profile once
+                if (вышли)
+                    return;
+                вышли = true;
                 base.главнаяФорма_Closing(sender, e);
                 notifyIcon.Visible = false;
                 Application.Exit();

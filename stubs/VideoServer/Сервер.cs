@@ -369,12 +369,12 @@ namespace VideoServer
                 if (!Протокол.Разобрать(буфер, n, out тип, out данные) || тип != EPacketType.ptCommand)
                     continue;
                 // the group time sync (033 TUDPClient.TimeCfg): "login" "password" "time"; under the server's account the clock
-                // is set, as "set time=" on a connection sets it
+                // is set and its new time told to the connections, as "set time=" on a connection does
                 if (данные.Length > 0 && данные[0] == commandConsts.COMMAND_TIMECFG)
                 {
                     var части = Протокол.ТекстКоманды(данные).Split('"');
                     if (части.Length > 5 && части[1] == Пользователь && части[3] == Пароль && int.TryParse(части[5], out var время))
-                        УстановитьВремя(время);
+                        ПеревестиЧасы(Utils.TimeConverter.timeIndex2time(время));
                     continue;
                 }
                 if (!Протокол.ТекстКоманды(данные).StartsWith("servers"))
