@@ -45,13 +45,8 @@ namespace ВидеоКлиент.utils
 		/// <summary>The log's own keep-ratio button (its height follows the form's).</summary>
 		public readonly CheckBox button_KeepRatio;
 
-		/// <summary>The thread that made the window, and its context (see добавитьСобытие).</summary>
-		private readonly System.Threading.Thread поток = System.Threading.Thread.CurrentThread;
-		private readonly System.Threading.SynchronizationContext контекст;
-
 		public Log()
 		{
-			контекст = System.Threading.SynchronizationContext.Current;
 			список = new ListView
 			{
 				Dock = DockStyle.Fill,
@@ -138,16 +133,12 @@ namespace ВидеоКлиент.utils
 				BeginInvoke(new Action<Событие>(добавитьСобытие), событие);
 				return;
 			}
-			// Before the window has its handle (TimeSync's waits hidden in the tray) InvokeRequired is false on every thread:
-			// another thread's event goes to the window's thread through its context, so that no two threads fill the list at once.
-			if (System.Threading.Thread.CurrentThread != поток && контекст != null)
-			{
-				контекст.Post(_ => добавитьСобытие(событие), null);
-				return;
-			}
 			var значимое = событие.ТипСобытия >= ПорогЗначимостиСобытий || событие.ТипСобытия == ТипСобытияEnum.НетСобытия;
 			var показать = значимое || DebugVisible;
+			// Before the window has its handle (TimeSync's waits hidden in the tray) InvokeRequired is false on every thread, and
+			// the network threads' events came beside the start's own: one at a time, so that no two threads fill the list at once.
 			if (показать)
+			lock (список)
 			{
 				var источник = событие.МаркерИсточника == null ? string.Empty : событие.МаркерИсточника.Host + " " + событие.МаркерИсточника.Номер;
 				var текст = AppendHash ? событие.Описание + " #" + (событие.Описание ?? string.Empty).GetHashCode().ToString("X8") : событие.Описание;
