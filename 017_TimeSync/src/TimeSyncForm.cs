@@ -25,7 +25,7 @@ namespace TimeSync
         private IКонтроллёрСинхронизацииВремени контроллёрСинхронизацииВремени;
         bool спрашиватьЛогин = true;
         ВходDialog входDialog = null;
-        bool завершаемРаботу;
+        bool завершаемРаботу, вышли;
         Project project;
         private ContextMenu contextMenu_Иконки;
         private MenuItem menuItem_Свернуть;
@@ -247,6 +247,10 @@ namespace TimeSync
             if (!createdNew) return;
 
             Thread.CurrentThread.Name = "GUI Thread";
+            // The search for servers and the group time sync go to the address of the program's setting, as the client's do.
+            var адресПоиска = System.Configuration.ConfigurationManager.AppSettings["ServersSearchAddress"];
+            if (!string.IsNullOrEmpty(адресПоиска))
+                StartupSettings.Instance.ServersSearchAddress = адресПоиска;
 
             var управляемаяФорма = new УправляемаяФорма();
             var timeSyncForm = new TimeSyncForm(управляемаяФорма);
@@ -498,6 +502,10 @@ namespace TimeSync
             // cancelled and the window goes to the tray.
             if (управляемаяФорма.QueryEndSession || завершаемРаботу)
             {
+                // Application.Exit below asks this window again (Mono): the program stops and saves its profile once
+                if (вышли)
+                    return;
+                вышли = true;
                 base.главнаяФорма_Closing(sender, e);
                 notifyIcon.Visible = false;
                 Application.Exit();

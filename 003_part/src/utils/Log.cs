@@ -135,7 +135,10 @@ namespace ВидеоКлиент.utils
 			}
 			var значимое = событие.ТипСобытия >= ПорогЗначимостиСобытий || событие.ТипСобытия == ТипСобытияEnum.НетСобытия;
 			var показать = значимое || DebugVisible;
+			// Before the window has its handle (TimeSync's waits hidden in the tray) InvokeRequired is false on every thread, and
+			// the network threads' events came beside the start's own: one at a time, so that no two threads fill the list at once.
 			if (показать)
+			lock (список)
 			{
 				var источник = событие.МаркерИсточника == null ? string.Empty : событие.МаркерИсточника.Host + " " + событие.МаркерИсточника.Номер;
 				var текст = AppendHash ? событие.Описание + " #" + (событие.Описание ?? string.Empty).GetHashCode().ToString("X8") : событие.Описание;
