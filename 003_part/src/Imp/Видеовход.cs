@@ -367,6 +367,8 @@ namespace ВидеоКлиент.Imp
         public virtual int PanTiltTimeInterval { get { return получитьНастройкуInt("ptz.pantilt.interval", 200); } }
         public virtual int ZoomTimeInterval { get { return получитьНастройкуInt("ptz.zoom.interval", 200); } }
 
+        [Category("Поворотное устройство")]
+        [utils.Convertors.DisplayName("Использовать управляемую камеру")]
         public bool ИспользоватьУправляемуюPTZКамеру
         {
             get { return получитьНастройкуBool("ptz.slave"); }
@@ -823,6 +825,8 @@ namespace ВидеоКлиент.Imp
         private ПараметрыПоворотнойКамеры параметрыПоворотнойКамеры;
         private Логика.ДиспетчерПодчинённойКамеры диспетчерПодчинённойКамеры;
 
+        [Category("Поворотное устройство")]
+        [utils.Convertors.DisplayName("Протокол")]
         public PTZ.ProtocolType PTZ_Протокол
         {
             get { return (PTZ.ProtocolType)получитьНастройкуInt("protocol", (int)global::PTZ.ProtocolType._UNDEFINE); } // none set: undefined, as the inspector's PTZ rows read it
@@ -830,6 +834,10 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>The PTZ camera this camera steers ("ptz.control.camhost"/"ptz.control.camno"; Empty: none).</summary>
+        [Category("Поворотное устройство")]
+        [utils.Convertors.DisplayName("Управляемая камера")]
+        [TypeConverter(typeof(utils.Convertors.МаркерConverter))]
+        [Editor(typeof(utils.Editors.МаркерУправляемойPTZКамерыEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public МаркерИсточника УправляемаяPTZКамера
         {
             get

@@ -220,7 +220,7 @@ namespace ВидеоКлиент.utils.Editors
 			// Video inputs are added so cameras beneath them stay reachable, but only cameras can
 			// be chosen.
 			return можемВыбратьОбъект(объект) ||
-				m.Тип == ТипИсточникаEnum.Видеовход;
+				m.Тип == ТипИсточникаEnum.Видеовход || m.Тип == ТипИсточникаEnum.Сервер;
 		}
 	}
 
@@ -287,8 +287,9 @@ namespace ВидеоКлиент.utils.Editors
 				return false;
 			var o = объект as IОбъектСМаркером;
 			var m = o != null ? o.Маркер : МаркерИсточника.Empty;
+			// servers are added so their cameras can be reached
 			return	m.Тип == ТипИсточникаEnum.Видеокамера ||
-				m.Тип == ТипИсточникаEnum.Видеовход;
+				m.Тип == ТипИсточникаEnum.Видеовход || m.Тип == ТипИсточникаEnum.Сервер;
 		}
 		protected override bool добавлятьНичего { get { return true; } }
 
