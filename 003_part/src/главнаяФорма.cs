@@ -1085,6 +1085,8 @@ namespace ВидеоКлиент
 			cell.Caption = камера.ToString();
 			// the camera of the cell, as the snapshot, detectors, pins and privacy zones read it
 			cell.Tag = камера;
+			if (pinsPresenterLogic != null) // the icons of the pins shown on the camera, at once (not at their next state change)
+				cell.TitlesIcons.SetList(pinsPresenterLogic.GetIcons(камера.Маркер));
 			if (настройки != null && вид.вРеальномВремени)
 				камера.ПолучатьКадрыПоЗапросу = cell.ПолучаемКадрыПоЗапросу = настройки.ПолучатьКадрыПоЗапросу;
 			if (вид != null && !вид.вРеальномВремени && камера.ОбъектВПлеере is ВидеоВПлеере вПлеере)
