@@ -212,10 +212,8 @@ namespace Tests
                     ToolBarButton кнопка = null;
                     Assert.True(ClientStartTests.ЖдатьПока(() => (кнопка = тулбар.Buttons.Cast<ToolBarButton>()
                         .FirstOrDefault(b => (string)(b.Tag as vi.ВидType)?.имя == (string)вид.имя)) != null, 3000), "the view has no button");
-                    // the point the toolbox takes for the button: it lays its buttons out at ButtonSize (separators 4 wide)
-                    var слева = тулбар.Buttons.Cast<ToolBarButton>().TakeWhile(b => b != кнопка)
-                        .Sum(b => b.Style == ToolBarButtonStyle.Separator ? 4 : b.Style == ToolBarButtonStyle.DropDownButton ? тулбар.ButtonSize.Width + 5 : тулбар.ButtonSize.Width + 1);
-                    var x = тулбар.PointToScreen(new System.Drawing.Point(слева + 1, 0)).X;
+                    форма.УправляемаяФорма.Show(); // the button where the user sees it
+                    var x = тулбар.PointToScreen(new System.Drawing.Point(кнопка.Rectangle.X + 1, 0)).X;
                     var данные = new DataObject(new ВидеоКлиент.utils.DragNDropData(камера, null));
                     typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance)
                         .Invoke(тулбар, new object[] { new DragEventArgs(данные, 0, x, 0, DragDropEffects.Copy, DragDropEffects.Copy) });

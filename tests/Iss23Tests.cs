@@ -33,9 +33,9 @@ namespace Tests
         static void Вызвать(object o, Type тип, string метод, params object[] args) =>
             тип.GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
         static IEnumerable<TreeNode> Узлы(TreeNodeCollection узлы) => узлы.Cast<TreeNode>().SelectMany(у => new[] { у }.Concat(Узлы(у.Nodes)));
-        /// <summary>A point on the button, on the screen, as the views toolbar measures its buttons (ScrollableToolBox).</summary>
+        /// <summary>A point on the button, on the screen, where the user sees it (no button: past the last one).</summary>
         static System.Drawing.Point Точка(ToolBar тулбар, ToolBarButton кнопка) => тулбар.PointToScreen(new System.Drawing.Point(
-            тулбар.Buttons.Cast<ToolBarButton>().TakeWhile(b => b != кнопка).Sum(b => b.Style == ToolBarButtonStyle.Separator ? 4 : тулбар.ButtonSize.Width + 1) + 2, 2));
+            (кнопка?.Rectangle.X ?? тулбар.Buttons.Cast<ToolBarButton>().Max(b => b.Rectangle.Right)) + 2, 2));
         static TreeView Дерево(КлиентскаяФорма форма) => Все(Все(форма.УправляемаяФорма).OfType<ИнспекторОбъектов>().First()).OfType<TreeView>().First();
 
         /// <summary>Runs the job while a window of the type is open (a modal dialog): the answer is given to it there.</summary>

@@ -307,19 +307,16 @@ namespace MyMenu
 		}
 
 		/// <summary>
-		/// Sums widths from индексПервойКнопкиВТулбаре until they pass X; returns defaultValue when
-		/// X lies beyond the last button.
+		/// The first button from индексПервойКнопкиВТулбаре whose rectangle ends past X (the
+		/// buttons' own rectangles: Mono's ToolBar lays a button with text at its own width, not at
+		/// ButtonSize); returns defaultValue when X lies beyond the last button.
 		/// </summary>
 		private int найтиКнопкуПоКоординате(int X, int defaultValue = -1)
 		{
-			int ширина = 0;
-
 			// Сначала вычислим, какой кнопке принадлежала эта координата
 			for (int i = индексПервойКнопкиВТулбаре; i < toolBar.Buttons.Count; ++i)
 			{
-				ширина += ширинаToolBarButton(toolBar.Buttons[i]);
-
-				if (ширина > X)
+				if (toolBar.Buttons[i].Rectangle.Right > X)
 				{
 					return i;
 				}

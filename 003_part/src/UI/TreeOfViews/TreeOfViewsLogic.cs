@@ -160,8 +160,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
 		/// <summary>Favourites on the toolbar: live views, then the separator and the archive ones, then the timer button.</summary>
 		private static void FillToolBox()
 		{
-			var buttons = toolBox.Buttons;
-			buttons.Clear();
+			var buttons = new System.Collections.Generic.List<ToolBarButton>();
 			var views = favorites.Views;
 			foreach (var view in views.Where(v => v.вРеальномВремени))
 				buttons.Add(CreateButton(view));
@@ -173,6 +172,8 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			}
 			var index = Math.Min(Math.Max(favorites.ChangeViewOnTimerButtonIndex, 0), buttons.Count);
 			buttons.Insert(index, timerButton);
+			toolBox.Buttons.Clear();
+			toolBox.Buttons.AddRange(buttons.ToArray()); // added, not inserted: Mono's toolbar lays out no button given to it by Insert
 		}
 
 		/// <summary>A button moved on the toolbar: the favourites take the buttons' order and the timer button's place.</summary>
