@@ -437,10 +437,13 @@ namespace TimeSync
                 {
                     входDialog = new ВходDialog(this.настройки);
                     входDialog.Имя = Имя;
-                    входDialog.ИмяФиксировано = true;
+                    // With no stored login (a new install) the name is typed, and the name and password given become the program's login.
+                    входDialog.ИмяФиксировано = Имя != string.Empty;
 
                     if (входDialog.ShowDialog(this) == DialogResult.OK)
                     {
+                        if (Имя == string.Empty)
+                            relogin(входDialog.Имя, входDialog.Пароль);
                         if (входDialog.Имя == Имя && входDialog.Пароль == Пароль)
                             спрашиватьЛогин = false;
                     }
