@@ -21,6 +21,11 @@ namespace Alrelin.Auto
     [STAThread]
     private static void Main()
     {
+      // The LAN search of the embedded video control goes to the program's setting ServersSearchAddress, where it is
+      // given (as the client program hands on its own); otherwise to the control's default.
+      var адресПоиска = System.Configuration.ConfigurationManager.AppSettings["ServersSearchAddress"];
+      if (адресПоиска != null)
+        ВидеоКлиент.Логика.StartupSettings.Instance.ServersSearchAddress = адресПоиска;
       ApplicationBase.Run();
     }
 
