@@ -194,7 +194,7 @@ namespace ВидеоКлиент
 
 		/// <summary>Builders the ActiveX control hands in for parts that live outside this library.</summary>
 		protected Func<ExportPanel> CreateExportPanel;
-		/// <summary>The export panel beside the player's panel (the host's, or the plain one of the client).</summary>
+		/// <summary>The export panel in the player panel's place (the host's, or the plain one of the client).</summary>
 		protected ExportPanel панельЭкспорта;
 		protected Func<ISoundWrapper> InitSoundFunc;
 		protected Func<bool, string, uint, Delegate, Delegate, Логика.Интеграция.IOrionConnectionWrapper> InitOrionConnectionFunc;
@@ -2301,7 +2301,7 @@ namespace ВидеоКлиент
 				cell.Zoomed = !cell.Zoomed;
 		}
 
-		/// <summary>The export command of the player panel: the export panel is shown beside it, or hidden.</summary>
+		/// <summary>The export command of the player panel: the export panel is shown in its place, or hidden.</summary>
 		public void menuItem_Экспорт_Click(object sender, EventArgs e)
 		{
 			if (панельЭкспорта.ИдётЭкспорт)
@@ -2313,6 +2313,8 @@ namespace ВидеоКлиент
 			// The panel's own flag: Visible reads false while the window is hidden.
 			панельЭкспортаОткрыта = !панельЭкспортаОткрыта;
 			панельЭкспорта.Visible = панельЭкспортаОткрыта;
+			// it takes the player's place (its button "Плеер" brings the player back)
+			панельПроигрывателя.Visible = !панельЭкспортаОткрыта;
 			if (панельЭкспортаОткрыта)
 			{
 				инициализироватьПанельЭкспорта();
