@@ -30,11 +30,11 @@ namespace Tests
                 p.WaitForExit();
         }
 
-        static void Щёлкнуть(Point p) => Xdotool($"mousemove {p.X} {p.Y} click 1");
+        internal static void Щёлкнуть(Point p) => Xdotool($"mousemove {p.X} {p.Y} click 1");
 
         /// <summary>The steps run on a thread of their own (a click may open a modal loop on the UI thread, which
         /// pumps on); each waits for the state it needs, read on the UI thread.</summary>
-        static void Сценарий(Control окно, Action<Func<Func<bool>, bool>> шаги)
+        internal static void Сценарий(Control окно, Action<Func<Func<bool>, bool>> шаги)
         {
             Exception ошибка = null;
             var поток = new Thread(() =>
@@ -61,7 +61,7 @@ namespace Tests
                 throw new Exception("step failed", ошибка);
         }
 
-        static object Поле(object o, string имя) => o.GetType().GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        internal static object Поле(object o, string имя) => o.GetType().GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         /// <summary>The program's form in its managed window: a click on the bar's "Проект" opens its submenu, a click
         /// on its first item ("Предустановки") opens the project's presets dialog.</summary>
@@ -105,7 +105,7 @@ namespace Tests
             ПредустановкиИзМенюПроект(у => new ConfiguratorForm(у, false, null, null));
 
         /// <summary>The recognition server's database as SQLSetup's demo install makes it, root logged in (FormDAAuthorisation).</summary>
-        static void ВходВБазу()
+        internal static void ВходВБазу()
         {
             AlrelinSQLSetupTests.FreshDatabase();
             // the demo start (no key: ErrorCheckerSDK) puts the demo install's passwords into the settings

@@ -194,6 +194,8 @@ public abstract class ListViewBase : ListView, IMessageFilter
 		columns = new ColumnHeaderWToolTipCollection(base.Columns);
 		View = View.Details;
 		WatermarkTextColor = SystemColors.GrayText;
+		// Mono's list draws its rows itself and sends no OCM_DRAWITEM (WndProc): its owner-draw events hand them to DrawItem
+		OwnerDraw = Type.GetType("Mono.Runtime") != null;
 	}
 
 	protected override void Dispose(bool disposing)
@@ -366,6 +368,16 @@ public abstract class ListViewBase : ListView, IMessageFilter
 	protected virtual void DrawItem(Graphics g, ListViewItem lvi, Rectangle rcCel)
 	{
 		DrawItemInternal(g, lvi, rcCel, 0);
+	}
+
+	protected override void OnDrawItem(DrawListViewItemEventArgs e)
+	{
+		DrawItem(e.Graphics, e.Item, e.Bounds);
+	}
+
+	protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e)
+	{
+		e.DrawDefault = true;
 	}
 
 	/// <summary>
