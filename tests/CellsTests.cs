@@ -93,7 +93,6 @@ namespace Tests
                 var камера = (Видеовход)сервер.Видеоустройства[1];
                 камера.НастройкиИзображения.ЯркостьДекодера = 20;
                 форма.УправляемаяФорма.Show();
-                форма.УправляемаяФорма.Width -= 10; // the panel lays its cells out when it is resized
                 var ячейка = форма.VideoPanelsManager.Cells.Last();
                 Assert.True(ЖдатьПока(() => ячейка.GetCellBoundsInScreenCoords(false).Width > 0), "the cell was not laid out");
                 var r = ячейка.GetCellBoundsInScreenCoords(false);

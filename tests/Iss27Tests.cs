@@ -135,7 +135,6 @@ namespace Tests
 
                 var ячейка = форма.VideoPanelsManager.Cells.First(c => c.Tag == мастер);
                 var панель = (Control)форма.VideoPanelsManager.PrimaryVideoPanel;
-                форма.УправляемаяФорма.Width -= 10; // the panel lays its cells out when it is resized
                 Assert.True(ЖдатьПока(() => ячейка.GetCellBoundsInScreenCoords(false).Width > 0), "the cell was not laid out");
                 var r = ячейка.GetCellBoundsInScreenCoords(false);
                 Action<double, double> щёлкнуть = (fx, fy) =>

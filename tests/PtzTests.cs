@@ -32,7 +32,6 @@ namespace Tests
                 Assert.True(ЖдатьПока(() => сервер.Видеоустройства[0].IsPTZ), "the camera took no PTZ protocol");
                 var ячейка = форма.VideoPanelsManager.Cells.First(c => c.SourceNo == 0 && Equals(c.Host, адрес)); // (the profile's view may hold other servers' cameras)
                 var панель = (Control)форма.VideoPanelsManager.PrimaryVideoPanel;
-                форма.УправляемаяФорма.Width -= 10; // the panel lays its cells out when it is resized (not when its window is first shown)
                 Assert.True(ЖдатьПока(() => ячейка.GetCellBoundsInScreenCoords(false).Width > 0), "the cell was not laid out");
                 var r = ячейка.GetCellBoundsInScreenCoords(false);
                 var центр = панель.PointToClient(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));

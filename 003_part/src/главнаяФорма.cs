@@ -811,6 +811,11 @@ namespace ВидеоКлиент
 			ResumeLayout();
 
 			управляемаяФорма.Resize += (sender, e) => guiLogic.Process();
+			// the cells' places on the screen follow the window's (its place is known once it is shown)
+			EventHandler расставитьЯчейки = (sender, e) => videoPanel?.CalculateBounds();
+			управляемаяФорма.Move += расставитьЯчейки;
+			if (УправляемаяФорма != null)
+				УправляемаяФорма.Shown += расставитьЯчейки;
 			применитьПользовательскиеУстановки(установки);
 		}
 
