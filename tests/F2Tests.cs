@@ -26,34 +26,21 @@ namespace Tests
         static GridItem Строка(PropertyGrid сетка, string подпись) =>
             Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(сетка)).FirstOrDefault(g => g.Label == подпись);
 
-        /// <summary>The grid row's context and services; the drop-down's tree answered by choosing the object.</summary>
-        sealed class Выбор : ITypeDescriptorContext, IWindowsFormsEditorService
+        /// <summary>The editor's drop-down tree answered by choosing the object.</summary>
+        static void Выбрать(Control control, object объект)
         {
-            readonly ITypeDescriptorContext строка;
-            readonly object объект;
-            public Выбор(ITypeDescriptorContext строка, object объект) { this.строка = строка; this.объект = объект; }
-            public object Instance => строка.Instance;
-            public IContainer Container => строка.Container;
-            public PropertyDescriptor PropertyDescriptor => строка.PropertyDescriptor;
-            public bool OnComponentChanging() => строка.OnComponentChanging();
-            public void OnComponentChanged() => строка.OnComponentChanged();
-            public object GetService(Type тип) => тип == typeof(IWindowsFormsEditorService) ? this : строка.GetService(тип);
-            public void CloseDropDown() { }
-            public DialogResult ShowDialog(Form dialog) => DialogResult.Cancel;
-            public void DropDownControl(Control control)
+            var дерево = (TreeView)control;
+            using (var окно = new Form())
             {
-                var дерево = (TreeView)control;
-                using (var окно = new Form())
-                {
-                    окно.Controls.Add(дерево);
-                    окно.Show();
-                    дерево.SelectedNode = Узлы(дерево.Nodes).FirstOrDefault(у => у.Tag == объект);
-                    Application.DoEvents();
-                    окно.Controls.Remove(дерево);
-                }
+                окно.Controls.Add(дерево);
+                окно.Show();
+                дерево.SelectedNode = Узлы(дерево.Nodes).FirstOrDefault(у => у.Tag == объект);
+                Application.DoEvents();
+                окно.Controls.Remove(дерево);
             }
-            static System.Collections.Generic.IEnumerable<TreeNode> Узлы(TreeNodeCollection узлы) => узлы.Cast<TreeNode>().SelectMany(у => new[] { у }.Concat(Узлы(у.Nodes)));
         }
+
+        static System.Collections.Generic.IEnumerable<TreeNode> Узлы(TreeNodeCollection узлы) => узлы.Cast<TreeNode>().SelectMany(у => new[] { у }.Concat(Узлы(у.Nodes)));
 
         /// <summary>The slave camera's PTZ protocol is chosen in its row; the master camera's row "Управляемая камера" offers
         /// the server's cameras; then the row "Использовать управляемую камеру" turns the link on, and the calibration points'
@@ -79,7 +66,7 @@ namespace Tests
                 инспектор.отметитьВДереве(мастер);
                 Assert.True(ЖдатьПока(() => (строка = Строка(сетка, "Управляемая камера")) != null && ((ITypeDescriptorContext)строка).Instance == мастер), "no row of the slave camera");
                 var редактор = (System.Drawing.Design.UITypeEditor)строка.PropertyDescriptor.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
-                var выбор = new Выбор((ITypeDescriptorContext)строка, подчинённая);
+                var выбор = new Iss23Tests.Служба((ITypeDescriptorContext)строка, c => Выбрать(c, подчинённая));
                 строка.PropertyDescriptor.SetValue(мастер, редактор.EditValue(выбор, выбор, строка.Value));
                 Assert.True(ЖдатьПока(() => (строка = Строка(сетка, "Использовать управляемую камеру")) != null), "no row to use the slave camera");
                 строка.PropertyDescriptor.SetValue(мастер, true);

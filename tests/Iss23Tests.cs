@@ -258,7 +258,7 @@ namespace Tests
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
 
         /// <summary>The grid row's context and services, the drop-down answered by the test.</summary>
-        sealed class Служба : ITypeDescriptorContext, IWindowsFormsEditorService
+        internal sealed class Служба : ITypeDescriptorContext, IWindowsFormsEditorService
         {
             readonly ITypeDescriptorContext строка;
             readonly Action<Control> ответ;
