@@ -1163,7 +1163,14 @@ namespace ВидеоКлиент
 					if (панельЭкспорта.IsWavRecording && wav != null)
 						wav.PushWave(data, (uint)wave.size, time, (uint)wave.SamplesPerSecond);
 					if (панельЭкспорта.IsAviRecording && avi != null)
-						avi.PushWave(data, wave.size, time);
+					{
+						// the AVI's sound stream is 16000 Hz (008 AviWriter): a slower sound goes in with each sample repeated
+						var pcm = new short[wave.size / 2 * 16000 / wave.SamplesPerSecond];
+						for (int i = 0; i < pcm.Length; i++)
+							pcm[i] = ((short*)data)[i * wave.SamplesPerSecond / 16000];
+						fixed (short* p = pcm)
+							avi.PushWave(p, pcm.Length * 2, time);
+					}
 				}
 		}
 
@@ -2349,14 +2356,25 @@ namespace ВидеоКлиент
 			панельЭкспорта.AddService(usersActionsLogger);
 			var камеры = new System.Collections.ArrayList();
 			var звуки = new System.Collections.ArrayList();
+			// the streams the view has connected in the player (its cells' cameras, the cameras and sound chosen in the tree) stay subscribed when the panel hides
+			ужеПодключённыеКамеры.Clear();
+			ужеПодключённыеЗвуки.Clear();
 			foreach (var сервер in диспетчерСерверов.Подключённые.OfType<Сервер>())
 			{
 				foreach (Видеовход камера in сервер.Видеоустройства)
 					if (камера.ОбъектВПлеере is ВидеоВПлеере видео)
+					{
 						камеры.Add(видео);
+						if (сервер.Плеер.CameraSelected(камера.ПорядковыйНомер))
+							ужеПодключённыеКамеры.Add(видео);
+					}
 				foreach (var звук in сервер.Аудиоустройства.OfType<IАудиоустройство>())
 					if (звук.ОбъектВПлеере is ЗвукВПлеере вПлеере)
+					{
 						звуки.Add(вПлеере);
+						if (сервер.Плеер.SoundSelected(звук.AudioChannel))
+							ужеПодключённыеЗвуки.Add(вПлеере);
+					}
 			}
 			// MinValue: no day chosen in the player yet (the period would start in year 1).
 			var время = логикаПлеера?.ВремяПоследнейПросматриваемойЗаписи ?? DateTime.MinValue;
@@ -2367,7 +2385,7 @@ namespace ВидеоКлиент
 
 		private bool панельЭкспортаОткрыта;
 
-		/// <summary>The cameras and sounds the export panel has connected in the player.</summary>
+		/// <summary>The cameras and sounds the view had connected in the player when the export panel opened (the panel leaves them subscribed).</summary>
 		private readonly System.Collections.ArrayList ужеПодключённыеКамеры = new System.Collections.ArrayList();
 		private readonly System.Collections.ArrayList ужеПодключённыеЗвуки = new System.Collections.ArrayList();
 
