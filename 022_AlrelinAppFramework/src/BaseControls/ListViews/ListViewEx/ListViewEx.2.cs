@@ -428,10 +428,14 @@ namespace ListViewEx
 			/// <summary>
 			/// The drop-down button: the cell's editor runs with its control shown through the
 			/// browser service (right-aligned to the cell) instead of the list's editor service.
+			/// A change is reported to the list's collection here, as the list's editor path does.
 			/// </summary>
 			public bool processUITypeBrowser(IWindowsFormsBrowserService browser)
 			{
-				return this.processUITypeEditor(new BrowserEditorService(browser, this.Owner != null ? this.Owner.ListView : null), subItem => true);
+				bool changed = this.processUITypeEditor(new BrowserEditorService(browser, this.Owner != null ? this.Owner.ListView : null), subItem => true);
+				if (changed && this.Owner.ListView != null)
+					this.Owner.ListView.Items.OnItemChanged(this.Instance, this.PropertyName);
+				return changed;
 			}
 
 			private class BrowserEditorService : IServiceProvider, IWindowsFormsEditorService
