@@ -1045,6 +1045,11 @@ namespace ВидеоКлиент
 		private void открытьВид(ВидType новый)
 		{
 			var бывшие = закрытьВид();
+			var звукВида = рабочийПроект.GetSoundAttributes(новый.имя, out var хостЗвука, out var номерЗвука) && хостЗвука is NetAddress адресЗвука
+				? (диспетчерСерверов.найти(адресЗвука, СостоянияСерверов.Подключённый) as Сервер)?.Аудиоустройства[номерЗвука] : null;
+			// the view's sound replaces the one played, as its cameras replace the cells' (no view is open here: the views keep their sounds)
+			if (системныеОбъекты.SoundManager?.АктивныйАудиоКанал is IАудиоустройство бывшийЗвук && бывшийЗвук != звукВида)
+				комманда_Звук_Убрать(бывшийЗвук, EventArgs.Empty);
 			вид = новый;
 			фасадВида = новый.вРеальномВремени ? new Views.RealTimeViewFacade() : (Views.ViewFacadeBase)new Views.PlayerViewFacade(players, панельПроигрывателя);
 			открываетсяВид = true;
@@ -1055,10 +1060,7 @@ namespace ВидеоКлиент
 			VideoPanelsManager.UpdateCells(новый.Panels);
 			foreach (CellType cell in новый.Cells)
 				поставитьКамеруВЯчейку(cell.host, cell.source, VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no), cell);
-			// the view's sound is chosen again
-			if (рабочийПроект.GetSoundAttributes(новый.имя, out var хостЗвука, out var номерЗвука) && хостЗвука is NetAddress адресЗвука
-				&& (диспетчерСерверов.найти(адресЗвука, СостоянияСерверов.Подключённый) as Сервер)?.Аудиоустройства[номерЗвука] is IАудиоустройство звукВида
-				&& звукВида != системныеОбъекты.SoundManager?.АктивныйАудиоКанал)
+			if (звукВида != null && звукВида != системныеОбъекты.SoundManager?.АктивныйАудиоКанал)
 				комманда_Звук_Выводить(звукВида, EventArgs.Empty);
 			отключитьКамерыВнеВида(бывшие);
 			открываетсяВид = false;
