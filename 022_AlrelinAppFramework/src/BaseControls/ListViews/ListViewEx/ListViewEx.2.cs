@@ -433,7 +433,7 @@ namespace ListViewEx
 			public bool processUITypeBrowser(IWindowsFormsBrowserService browser)
 			{
 				bool changed = this.processUITypeEditor(new BrowserEditorService(browser, this.Owner != null ? this.Owner.ListView : null), subItem => true);
-				if (changed && this.Owner.ListView != null)
+				if (changed && this.Owner?.ListView != null)
 					this.Owner.ListView.Items.OnItemChanged(this.Instance, this.PropertyName);
 				return changed;
 			}
