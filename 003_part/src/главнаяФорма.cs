@@ -243,6 +243,8 @@ namespace ВидеоКлиент
 			button_ПодключитьВинт.Click += (s, e) => new Логика.ПодключениеВинта.ЛогикаПодключенияВинта(this, диспетчерХранилищ, рабочийПроект).вызвать(this);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьВинт);
 			panel_КнопокВИнспекторе.Controls.Add(button_ПодключитьЛокХранилище);
+			button_ПодключитьВинт.BringToFront(); // over the inspector's toolbar, which fills the panel
+			button_ПодключитьЛокХранилище.BringToFront();
 			кнопкаПереключенияВидовПоТаймеру = new ToolBarButton { Style = ToolBarButtonStyle.ToggleButton, ToolTipText = "Переключать виды по таймеру", ImageIndex = индексИконкиСтартТаймера };
 			тулБарВидов.ToolBar.ImageList = imageList_ДляВидов;
 			тулБарВидов.ToolBar.ButtonClick += тулБарВидов_ButtonClick;
@@ -589,8 +591,9 @@ namespace ВидеоКлиент
 			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
-			// goes on) to the cells showing that camera.
-			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
+			// goes on) to the cells showing that camera; a frame waits while the list holds the player's previous one
+			// (a storage is read as fast as its frames are taken).
+			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (!players.AddClientAsync(client, decoder) && !players.AddClient(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
 				var тип = client.OutBuffer_PacketType;
@@ -622,6 +625,7 @@ namespace ВидеоКлиент
 			панельПроигрывателя.КадрНазад += players.КадрНазад;
 			панельПроигрывателя.КадрВперёд += players.КадрВперёд;
 			панельПроигрывателя.ИзмененаСкорость += players.измененаСкорость;
+			players.Speed = панельПроигрывателя.СкоростьПроигрывателя; // x1 from the start (0 puts the frames out unpaced, as a read storage gives them)
 			панельПроигрывателя.ИзмененоЧислоСекунд += players.измененоЧислоСекунд;
 			панельПроигрывателя.menuItem_Экспорт_Click = menuItem_Экспорт_Click;
 			панельПроигрывателя.toolBarButton_Sound_Click = (sender, e) => звук();
@@ -1087,18 +1091,18 @@ namespace ВидеоКлиент
 
 		private Views.ViewFacadeBase фасадВида = new Views.EmptyViewFacade();
 
-		/// <summary>Puts the server's camera into the cell (a live view's cell settings go to the camera); an error code when it cannot.</summary>
+		/// <summary>Puts the camera of a server or a storage into the cell (a live view's cell settings go to the camera); an error code when it cannot.</summary>
 		private ErrorCodes поставитьКамеруВЯчейку(Host host, int номерКамеры, IVideoCell cell, CellType настройки = null)
 		{
 			if (cell == null)
 				return ErrorCodes.InvalidArgument;
 			var бывшая = камераЯчейки(cell);
-			var сервер = host is NetAddress na ? диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) as Сервер : null;
+			var сервер = источникЯчейки(host);
 			if (сервер == null)
 				return ErrorCodes.ServerDisconnect;
-			if (номерКамеры < 0 || номерКамеры >= сервер.Видеоустройства.Count)
+			var камера = сервер.Видеоустройства[номерКамеры]; // (a storage keeps its cameras' numbers, with gaps)
+			if (камера == null)
 				return ErrorCodes.InvalidSource;
-			var камера = сервер.Видеоустройства[номерКамеры];
 			cell.Host = host;
 			cell.SourceNo = номерКамеры;
 			cell.Caption = камера.ToString();
@@ -1121,14 +1125,14 @@ namespace ВидеоКлиент
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
 			}
-			else if (сервер.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
+			else if ((сервер as Сервер)?.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
 				клиент.Subscribe();
 			else
 				камера.подключиться(); // a live camera's stream: its video client subscribes once it has logged in
 			if (настройки != null && вид.вРеальномВремени)
 			{
 				if (настройки.timegap > 0 && !камера.ПолучатьКадрыПоЗапросу)
-					сервер.установитьСкоростьДляВидеоПотока(номерКамеры, настройки.timegap, -1); // the cell's own viewing speed (0: the camera's)
+					(сервер as Сервер)?.установитьСкоростьДляВидеоПотока(номерКамеры, настройки.timegap, -1); // the cell's own viewing speed (0: the camera's)
 				var картинка = камера.НастройкиИзображения; // the cell's picture settings go to the camera's decoder
 				картинка.ЯркостьДекодера = настройки.Яркость;
 				картинка.КонтрастДекодера = настройки.Контраст;
@@ -1196,8 +1200,12 @@ namespace ВидеоКлиент
 			=> VideoPanelsManager.Cells.Select(камераЯчейки).Where(к => к != null).ToList();
 
 		private IВидеовход камераЯчейки(IVideoCell cell)
-			=> !cell.IsEmpty && cell.Host is NetAddress na && диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) is Сервер сервер
-			   && cell.SourceNo >= 0 && cell.SourceNo < сервер.Видеоустройства.Count ? сервер.Видеоустройства[cell.SourceNo] : null;
+			=> !cell.IsEmpty && источникЯчейки(cell.Host) is IСервер сервер ? сервер.Видеоустройства[cell.SourceNo] : null;
+
+		/// <summary>The connected server, or the ready storage (a folder or disk), of the host.</summary>
+		private IСервер источникЯчейки(Host host)
+			=> host is NetAddress na ? диспетчерСерверов.найти(na, СостоянияСерверов.Подключённый) as Сервер
+			   : диспетчерХранилищ.Найти(host as FileSystemSource) is Хранилище хранилище && хранилище.Готов ? хранилище : null;
 
 		/// <summary>The user took the cell's camera out of the view.</summary>
 		private void убратьКамеру(IVideoCell cell)

@@ -237,6 +237,11 @@ namespace ВидеоКлиент.Imp
         /// </summary>
         public void обновитьИз(StorageRecInfo info)
         {
+            foreach (IОбъектВДереве прежний in this)
+            {
+                прежний.убратьСебяИзДерева();
+                прежний.ОбъектВПлеере?.убратьСебяИзДерева(); // (shown as that in an archive view)
+            }
             devicesInfo = info;
             var камеры = new List<IВидеовход>();
             foreach (ВидеоЗаглушка заглушка in DevicesInfo.Камеры)
@@ -265,6 +270,9 @@ namespace ВидеоКлиент.Imp
             ioDevices = новые;
             if (прежние != null)
                 прежние.Dispose();
+            // shown under the storage in the tree, as a server's are
+            foreach (IОбъектВДереве объект in this)
+                объект.добавитьСебяВДерево();
             Refresh();
         }
 

@@ -77,8 +77,11 @@ namespace ВидеоКлиент.UI
 		/// </summary>
 		void ВидеоКлиент.Imp.IФабрикаОтображений.добавитьОбъектВДерево(ВидеоКлиент.Imp.IОбъектВДереве parent, ВидеоКлиент.Imp.IОбъектВДереве объект)
 		{
-			// Only objects that already have a display are passed to the presenters.
-			if (объект.управлениеОтображением == null) return;
+			// Only objects that already have a display are passed to the presenters: the counterpart
+			// создатьОтображение gave it to in this mode, when the object itself has none.
+			if (объект.управлениеОтображением == null)
+				объект = ВключенАрхивныйВид ? объект.ОбъектВПлеере : объект.ОбъектВРеале;
+			if (объект?.управлениеОтображением == null) return;
 			presenters.ForEach(p => p.добавитьОбъектВДерево(parent, объект));
 		}
 	}

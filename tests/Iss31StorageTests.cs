@@ -1,0 +1,103 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Domination.Net;
+using Domination.VideoOutput;
+using packetParser;
+using vi;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils;
+using static Tests.ClientStartTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// Issue 31, item 2: an archive interval exported into a folder storage is attached by the inspector's button "L",
+    /// shows its cameras in the tree, and one of them put into an archive view's cell plays by the timeline.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class Iss31StorageTests
+    {
+        static T Поле<T>(object o, string имя) =>
+            (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+        static void Нажать(Control кнопка) =>
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(кнопка, new object[] { EventArgs.Empty });
+
+        [Fact]
+        public void AnExportedStorageAttachedByTheLButtonShowsItsCamerasAndOnePlaysInAnArchiveCell()
+        {
+            var папка = Path.Combine(Path.GetTempPath(), "iss31-storage-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(папка);
+            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
+                System.Threading.Thread.Sleep(100);
+            var сейчас = DateTime.Now;
+            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
+            try
+            {
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    форма.УправляемаяФорма.Show();
+                    ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 2));
+                    форма.ДиспетчерСерверов.подключить(адрес);
+                    var сервер = Готовый(форма, адрес);
+                    Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
+                    Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
+                    ЖдатьПока(() => false, 300);
+
+                    // "Экспорт" → "Хранилище", into one folder
+                    форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
+                    var экспорт = Все(форма).OfType<ПанельЭкспорта>().Single();
+                    Поле<ComboBox>(экспорт, "comboBox_Destination").SelectedIndex = 0;
+                    Поле<RadioButton>(экспорт, "radioButton_вОднуПапку").Checked = true;
+                    Поле<TextBox>(экспорт, "textBox_ПутьЭкспортаВида").Text = папка;
+                    Поле<Календарь>(экспорт, "НачалоДата").Дата = начало.Date;
+                    Поле<TimeControl>(экспорт, "НачалоВремя").Value = начало.TimeOfDay;
+                    Поле<Календарь>(экспорт, "КонецДата").Дата = начало.Date;
+                    Поле<TimeControl>(экспорт, "КонецВремя").Value = начало.AddSeconds(3).TimeOfDay;
+                    Нажать(Поле<Button>(экспорт, "button_Экспортировать"));
+                    Assert.True(ЖдатьПока(() => !экспорт.ИдётЭкспорт, 30000), "the export did not end");
+                    форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
+
+                    // the button "L" at its place in the inspector's buttons, its dialog given the folder
+                    var кнопка = Поле<Panel>(форма, "panel_КнопокВИнспекторе").GetChildAtPoint(new Point(110, 8));
+                    Assert.Equal("L", кнопка?.Text);
+                    Нажать(кнопка);
+                    var диалог = Все(форма).OfType<ПодключитьЛокХранилищеDialog>().Single();
+                    диалог.Путь.Text = папка;
+                    Нажать(Поле<Button>(диалог, "button_OK"));
+                    var хранилище = форма.ДиспетчерХранилищ.Найти(new PathString(папка));
+                    Assert.True(ЖдатьПока(() => хранилище?.Готов == true, 10000), "the storage did not open");
+
+                    // its camera under it in the tree, put into the cell and played by the timeline from before the interval
+                    var дерево = Все(форма).OfType<TreeView>().Single(t => t.Nodes.Cast<TreeNode>().Any(n => n.Tag == хранилище));
+                    var узел = дерево.Nodes.Cast<TreeNode>().Single(n => n.Tag == хранилище);
+                    Assert.True(ЖдатьПока(() => узел.Nodes.Count == 1), "the storage's camera is not in the tree");
+                    var камера = (IВидеовход)((IОбъектВДереве)узел.Nodes[0].Tag).ОбъектВРеале;
+                    Assert.Same(хранилище, камера.Сервер);
+                    // the frames the players' list puts out to the cell, in time with the played records
+                    int кадров = 0;
+                    Поле<PlayerEventListener>(форма, "players").OnImageOutputCallback += (decoder, client) => кадров += Equals(client.Host, хранилище.Host) ? 1 : 0;
+                    Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
+                    Assert.True(ЖдатьПока(() => хранилище.Плеер.DaysList.Count > 0), "the storage's player got no days");
+                    var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
+                    плеер.установитьДату(начало.AddMinutes(-1));
+                    var часы = System.Diagnostics.Stopwatch.StartNew();
+                    плеер.PerformButtonPlayClick();
+                    Assert.True(ЖдатьПока(() => кадров >= 10, 10000), "the storage's camera was not played: " + кадров + " frames");
+                    Assert.True(часы.ElapsedMilliseconds > 1000, "10 frames of 5 a second put out in " + часы.ElapsedMilliseconds + " ms"); // at the records' pace (x1)
+                });
+            }
+            finally
+            {
+                try { Directory.Delete(папка, true); } catch (IOException) { }
+            }
+        }
+    }
+}
