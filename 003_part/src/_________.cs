@@ -396,6 +396,10 @@ namespace ВидеоКлиент
 				try
 				{
 					СменаАктивногоЭлементаВПанелиСвойств = null;
+					// The grid lets go of its object first (it is shown again below): Mono's grid re-sorts the rows it
+					// holds, finds a category by the label of a row, and a camera in the player's row "Изображение"
+					// (category "Изображение") becomes its own parent, which ends in a stack overflow.
+					панельСвойств.SelectedObject = null;
 					if (ВключенАрхивныйВид)
 						панельСвойств.PropertySort = PropertySort.NoSort;
 					else
@@ -1333,33 +1337,46 @@ namespace ВидеоКлиент
         }
         void IPresenter.убратьОтображение(IОбъектВДереве объект)
         {
-            var node = (TreeNode)объект?.управлениеОтображением?.GetUIObject(this);
-            if (node != null)
-                удалитьNodeИзДерева(node);
+            удалитьNodeИзДерева(объект?.управлениеОтображением);
 
         }
-        private void удалитьNodeИзДерева(TreeNode node)
+        /// <summary>The display taken at the call and its node found on the tree's thread, after the calls posted before it (see создатьОтображение).</summary>
+        private void удалитьNodeИзДерева(УправлениеОтображением отображение)
         {
             if (InvokeRequired)
             {
-                BeginInvoke(new Action<TreeNode>(удалитьNodeИзДерева), node);
+                BeginInvoke(new Action<УправлениеОтображением>(удалитьNodeИзДерева), отображение);
                 return;
             }
+            var node = (TreeNode)отображение?.GetUIObject(this);
+            if (node == null)
+                return;
 
             try
             {
+                // As in удалитьСерверПоТэгу, the grid lets go of the removed selected node's object.
+                if (деревоОбъектов.SelectedNode == node)
+                    панельСвойств.SelectedObject = null;
                 node.Remove();
             }
             catch (Exception) { }
         }
         void IPresenter.создатьОтображение(IОбъектВДереве объект)
         {
+            создатьОтображение(объект, объект?.управлениеОтображением);
+        }
+        /// <summary>
+        /// The display is taken at the call, not when the call posted to the tree's thread runs: by
+        /// then a found server may have handed it to the server connecting it
+        /// (ДиспетчерСерверов.подключить), whose node it is.
+        /// </summary>
+        private void создатьОтображение(IОбъектВДереве объект, УправлениеОтображением obj)
+        {
             if (InvokeRequired)
             {
-                BeginInvoke((Action<IОбъектВДереве>)((IPresenter)this).создатьОтображение, объект);
+                BeginInvoke((Action<IОбъектВДереве, УправлениеОтображением>)создатьОтображение, объект, obj);
                 return;
             }
-            var obj = объект?.управлениеОтображением;
             if (obj == null)
                 return;
             // The tooltip shows the marker's host; objects without a marker use
@@ -1372,14 +1389,19 @@ namespace ВидеоКлиент
         }
         void IPresenter.добавитьОбъектВДерево(IОбъектВДереве parent, IОбъектВДереве объект)
         {
+            добавитьОбъектВДерево(parent, объект, объект.управлениеОтображением);
+        }
+        /// <summary>The display taken at the call, as for создатьОтображение.</summary>
+        private void добавитьОбъектВДерево(IОбъектВДереве parent, IОбъектВДереве объект, УправлениеОтображением отображение)
+        {
             if (InvokeRequired)
             {
-                BeginInvoke((Action<IОбъектВДереве, IОбъектВДереве>)((IPresenter)this).добавитьОбъектВДерево, parent, объект);
+                BeginInvoke((Action<IОбъектВДереве, IОбъектВДереве, УправлениеОтображением>)добавитьОбъектВДерево, parent, объект, отображение);
                 return;
             }
-            if (объект.управлениеОтображением == null)
+            if (отображение == null)
                 return;
-            var node = (TreeNode)объект.управлениеОтображением.GetUIObject(this);
+            var node = (TreeNode)отображение.GetUIObject(this);
             // A node already in the tree stays where it is (a rights setting re-adds its owner).
             if (node.TreeView != null || node.Parent != null)
                 return;
