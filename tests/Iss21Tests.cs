@@ -194,8 +194,9 @@ namespace Tests
                     форма.рабочийПроект.SetView(new ВидType(GridType.RowsByColumns, имя, true, 1, 1));
                     форма.рабочийПроект.SetCell(имя, new CellType(0, адрес, 0, 0, false) { FullFrame = true, soundHost = адрес, soundNo = 0 });
                     ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя);
-                    Assert.Equal(ВидеоКлиент.utils.ПолучатьКартинкуEnum.Кадрами, камера.ПолучатьКартинку);
-                    Assert.Equal(0, камера.ВыводимыйЗвук);
+                    // (the server's echo of the test's own setting above may come after the view's)
+                    Assert.True(ЖдатьПока(() => камера.ПолучатьКартинку == ВидеоКлиент.utils.ПолучатьКартинкуEnum.Кадрами && камера.ВыводимыйЗвук == 0),
+                        $"the cell's settings did not reach the camera: {камера.ПолучатьКартинку}, sound {камера.ВыводимыйЗвук}");
                 });
             });
         }
