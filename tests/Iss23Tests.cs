@@ -55,6 +55,27 @@ namespace Tests
             finally { таймер.Dispose(); }
         }
 
+        /// <summary>The action makes the program play the sound file, a FIFO: its opening by the winmm stand-in
+        /// (sndPlaySound reads the file's head) is seen here.</summary>
+        internal static void Звучит(string fifo, Action действие, string сообщение)
+        {
+            var услышан = Task.Run(() =>
+            {
+                using (var f = new FileStream(fifo, FileMode.Open, FileAccess.Write))
+                    f.Write(System.Text.Encoding.ASCII.GetBytes("RIFF\0\0\0\0WAVE"), 0, 12);
+            });
+            try
+            {
+                действие();
+                Assert.True(ЖдатьПока(() => услышан.IsCompleted), сообщение);
+            }
+            finally
+            {
+                if (!услышан.IsCompleted)
+                    using (new FileStream(fifo, FileMode.Open, FileAccess.Read)) { }
+            }
+        }
+
         /// <summary>A board contact closes: its alarm plays the sound chosen in the project's properties. The sound file is a
         /// FIFO, so its opening by the winmm stand-in (sndPlaySound reads the file's head) is seen here.</summary>
         [Fact]
@@ -76,21 +97,7 @@ namespace Tests
                     var сервер = Готовый(форма);
                     Assert.True(ЖдатьПока(() => сервер.IODevices?.Контакты.Count == 1 && ((Контакт)сервер.IODevices.Контакты[0]).State == false),
                         "the contacts' state did not come");
-                    var услышан = Task.Run(() =>
-                    {
-                        using (var f = new FileStream(звук, FileMode.Open, FileAccess.Write))
-                            f.Write(System.Text.Encoding.ASCII.GetBytes("RIFF\0\0\0\0WAVE"), 0, 12);
-                    });
-                    try
-                    {
-                        стенд.Контакты(1);
-                        Assert.True(ЖдатьПока(() => услышан.IsCompleted), "the alarm's sound was not played");
-                    }
-                    finally
-                    {
-                        if (!услышан.IsCompleted)
-                            using (new FileStream(звук, FileMode.Open, FileAccess.Read)) { }
-                    }
+                    Звучит(звук, () => стенд.Контакты(1), "the alarm's sound was not played");
                 });
             }
             finally

@@ -25,10 +25,10 @@ namespace Tests
     [Collection("packetConsts")]
     public class Iss31ExportTests
     {
-        static T Поле<T>(object o, string имя) =>
+        internal static T Поле<T>(object o, string имя) =>
             (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
-        static void Нажать(Control кнопка) =>
+        internal static void Нажать(Control кнопка) =>
             typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(кнопка, new object[] { EventArgs.Empty });
 
         /// <summary>An archive view with the stand-in's camera 0 in its cell, its player ready; the job gets the player's panel.</summary>

@@ -14,6 +14,7 @@ using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils;
 using static Tests.ClientStartTests;
+using static Tests.Iss31ExportTests;
 
 namespace Tests
 {
@@ -24,12 +25,6 @@ namespace Tests
     [Collection("packetConsts")]
     public class Iss31StorageTests
     {
-        static T Поле<T>(object o, string имя) =>
-            (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-
-        static void Нажать(Control кнопка) =>
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(кнопка, new object[] { EventArgs.Empty });
-
         [Fact]
         public void AnExportedStorageAttachedByTheLButtonShowsItsCamerasAndOnePlaysInAnArchiveCell()
         {

@@ -107,22 +107,7 @@ namespace Tests
                     таймер.Dispose();
                     диалог.Закрыть();
                     Assert.Contains("Sound=\"" + файл + "\"", форма.Project.GetNode(МенеджерЛокальныхСобытий.УзелПравил).OuterXml);
-
-                    var услышан = Task.Run(() =>
-                    {
-                        using (var f = new FileStream(файл, FileMode.Open, FileAccess.Write))
-                            f.Write(System.Text.Encoding.ASCII.GetBytes("RIFF\0\0\0\0WAVE"), 0, 12);
-                    });
-                    try
-                    {
-                        стенд.Детектор(0, 0x1, движение: true);
-                        Assert.True(ЖдатьПока(() => услышан.IsCompleted), "the rule's sound was not played");
-                    }
-                    finally
-                    {
-                        if (!услышан.IsCompleted)
-                            using (new FileStream(файл, FileMode.Open, FileAccess.Read)) { }
-                    }
+                    Iss23Tests.Звучит(файл, () => стенд.Детектор(0, 0x1, движение: true), "the rule's sound was not played");
                 });
             }
             finally
