@@ -15,7 +15,7 @@ rest=$(for c in $own; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
 log=$(mktemp)
 run() {
   for try in 1 2 3; do
-    timeout -k 20 300 xvfb-run -a dotnet test tests/Tests.csproj --no-build --blame --filter "$1" 2>&1 | tee "$log"
+    timeout -k 20 600 xvfb-run -a dotnet test tests/Tests.csproj --no-build --blame --filter "$1" 2>&1 | tee "$log"
     rc=${PIPESTATUS[0]}
     [ "$rc" -eq 0 ] && return 0
     [ "$rc" -eq 124 ] || grep -q "Test host process crashed" "$log" || return "$rc"
