@@ -71,7 +71,7 @@ namespace Tests
         }
 
         /// <summary>Sets the period and the destination tab and presses "export"; waits for the export to end by itself.</summary>
-        static void Экспортировать(ПанельЭкспорта панель, int назначение, DateTime начало, DateTime конец, Action настроить)
+        internal static void Экспортировать(ПанельЭкспорта панель, int назначение, DateTime начало, DateTime конец, Action настроить)
         {
             Поле<ComboBox>(панель, "comboBox_Destination").SelectedIndex = назначение;
             Поле<Календарь>(панель, "НачалоДата").Дата = начало.Date;

@@ -84,15 +84,7 @@ namespace Tests
                     ЖдатьПока(() => false, 300);
                     форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
                     var панель = Все(форма).OfType<ПанельЭкспорта>().Single();
-                    Поле<ComboBox>(панель, "comboBox_Destination").SelectedIndex = 1; // AVI
-                    Поле<TextBox>(панель, "textBox_Файл_AVI").Text = файл;
-                    Поле<Календарь>(панель, "НачалоДата").Дата = начало.Date;
-                    Поле<TimeControl>(панель, "НачалоВремя").Value = начало.TimeOfDay;
-                    Поле<Календарь>(панель, "КонецДата").Дата = начало.Date;
-                    Поле<TimeControl>(панель, "КонецВремя").Value = начало.AddSeconds(6).TimeOfDay;
-                    Нажать(Поле<Button>(панель, "button_Экспортировать"));
-                    Assert.True(панель.ИдётЭкспорт, "the export did not start");
-                    Assert.True(ЖдатьПока(() => !панель.ИдётЭкспорт, 30000), "the export did not end");
+                    ExportPanelTests.Экспортировать(панель, 1, начало, начало.AddSeconds(6), () => Поле<TextBox>(панель, "textBox_Файл_AVI").Text = файл); // AVI
                 });
 
                 var avi = File.ReadAllBytes(файл);

@@ -49,15 +49,11 @@ namespace Tests
                     // "Экспорт" → "Хранилище", into one folder
                     форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
                     var экспорт = Все(форма).OfType<ПанельЭкспорта>().Single();
-                    Поле<ComboBox>(экспорт, "comboBox_Destination").SelectedIndex = 0;
-                    Поле<RadioButton>(экспорт, "radioButton_вОднуПапку").Checked = true;
-                    Поле<TextBox>(экспорт, "textBox_ПутьЭкспортаВида").Text = папка;
-                    Поле<Календарь>(экспорт, "НачалоДата").Дата = начало.Date;
-                    Поле<TimeControl>(экспорт, "НачалоВремя").Value = начало.TimeOfDay;
-                    Поле<Календарь>(экспорт, "КонецДата").Дата = начало.Date;
-                    Поле<TimeControl>(экспорт, "КонецВремя").Value = начало.AddSeconds(3).TimeOfDay;
-                    Нажать(Поле<Button>(экспорт, "button_Экспортировать"));
-                    Assert.True(ЖдатьПока(() => !экспорт.ИдётЭкспорт, 30000), "the export did not end");
+                    ExportPanelTests.Экспортировать(экспорт, 0, начало, начало.AddSeconds(3), () =>
+                    {
+                        Поле<RadioButton>(экспорт, "radioButton_вОднуПапку").Checked = true;
+                        Поле<TextBox>(экспорт, "textBox_ПутьЭкспортаВида").Text = папка;
+                    });
                     форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
 
                     // the button "L" at its place in the inspector's buttons, its dialog given the folder
