@@ -625,7 +625,6 @@ namespace ВидеоКлиент
 			панельПроигрывателя.КадрНазад += players.КадрНазад;
 			панельПроигрывателя.КадрВперёд += players.КадрВперёд;
 			панельПроигрывателя.ИзмененаСкорость += players.измененаСкорость;
-			players.Speed = панельПроигрывателя.СкоростьПроигрывателя; // x1 from the start (0 puts the frames out unpaced, as a read storage gives them)
 			панельПроигрывателя.ИзмененоЧислоСекунд += players.измененоЧислоСекунд;
 			панельПроигрывателя.menuItem_Экспорт_Click = menuItem_Экспорт_Click;
 			панельПроигрывателя.toolBarButton_Sound_Click = (sender, e) => звук();
@@ -1121,6 +1120,7 @@ namespace ВидеоКлиент
 				сервер.включитьПросмотрЗаписи(false);
 				if (!players.Contains(сервер.Плеер))
 					players.Add(сервер.Плеер);
+				players.Speed = панельПроигрывателя.СкоростьПроигрывателя; // the panel's (x1 at first; 0 puts the frames out unpaced, as a read storage gives them)
 				сервер.ДобавилиФайлЗаписи -= файлЗаписиДобавлен; // one handler a server (each of its cameras comes here)
 				сервер.ДобавилиФайлЗаписи += файлЗаписиДобавлен;
 				вПлеере.ФильтрКамеры = utils.ФильтрКамерыEnum.Всё;
