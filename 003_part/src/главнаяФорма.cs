@@ -1120,7 +1120,8 @@ namespace ВидеоКлиент
 				сервер.включитьПросмотрЗаписи(false);
 				if (!players.Contains(сервер.Плеер))
 					players.Add(сервер.Плеер);
-				players.Speed = панельПроигрывателя.СкоростьПроигрывателя; // the panel's (x1 at first; 0 puts the frames out unpaced, as a read storage gives them)
+				if (сервер is Хранилище) // read as fast as its frames are taken: the list paces them at the panel's speed (x1 at first; 0 puts them out unpaced)
+					players.Speed = панельПроигрывателя.СкоростьПроигрывателя;
 				сервер.ДобавилиФайлЗаписи -= файлЗаписиДобавлен; // one handler a server (each of its cameras comes here)
 				сервер.ДобавилиФайлЗаписи += файлЗаписиДобавлен;
 				вПлеере.ФильтрКамеры = utils.ФильтрКамерыEnum.Всё;
