@@ -66,7 +66,9 @@ namespace Tests
                     var хранилище = форма.ДиспетчерХранилищ.Найти(new PathString(папка));
                     Assert.True(ЖдатьПока(() => хранилище?.Готов == true, 10000), "the storage did not open");
 
-                    // its camera under it in the tree, put into the cell and played by the timeline from before the interval
+                    // its camera under it in the tree, put into the cell and played by the timeline from the interval's start
+                    // (the list puts the players' frames out in time order: the server's camera in the other cell, played from
+                    // earlier, would hold the storage's frames back until its time reached them)
                     var дерево = Все(форма).OfType<TreeView>().Single(t => t.Nodes.Cast<TreeNode>().Any(n => n.Tag == хранилище));
                     var узел = дерево.Nodes.Cast<TreeNode>().Single(n => n.Tag == хранилище);
                     Assert.True(ЖдатьПока(() => узел.Nodes.Count == 1), "the storage's camera is not in the tree");
@@ -78,7 +80,7 @@ namespace Tests
                     Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
                     Assert.True(ЖдатьПока(() => хранилище.Плеер.DaysList.Count > 0), "the storage's player got no days");
                     var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
-                    плеер.установитьДату(начало.AddMinutes(-1));
+                    плеер.установитьДату(начало);
                     var часы = System.Diagnostics.Stopwatch.StartNew();
                     плеер.PerformButtonPlayClick();
                     Assert.True(ЖдатьПока(() => кадров >= 10, 10000), "the storage's camera was not played: " + кадров + " frames");
