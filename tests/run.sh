@@ -6,8 +6,8 @@
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
 # then the run is made again (three tries at most); a failed test fails at once. A whole program's start under Mono
 # now and then waits for ever for its main window's map event from X (the recognition server's start, in Mono's
-# MapWindow): the groups of their own hosts, each done in well under a minute, are cut off after two minutes and tried
-# up to six times.
+# MapWindow, when the window was mapped while the start's dialogs ran inside it): the groups of their own hosts, each
+# done in well under a minute, are cut off after a minute and a half and tried up to eight times.
 set -uo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
@@ -28,6 +28,6 @@ run() {  # filter, seconds a try may take, tries
 }
 status=0
 run "${rest#&}" 600 3 || status=1
-for c in $own; do run "FullyQualifiedName~Tests.$c" 120 6 || status=1; done
+for c in $own; do run "FullyQualifiedName~Tests.$c" 90 8 || status=1; done
 rm -f "$log"
 exit "$status"
