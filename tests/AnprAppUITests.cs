@@ -89,7 +89,9 @@ namespace Tests
                     return;
                 }
                 var main = forms.OfType<FormMainSDK>().SingleOrDefault();
-                if (loggedIn && main != null && forms.Count == 1)
+                // the start has run (the recognition control is made after the video servers' login): a tick of the
+                // login dialog's closing loop also sees the main window alone, and an exit there ends the start
+                if (loggedIn && main != null && forms.Count == 1 && Iss25.Field<object>(main, "_recognizerControl") != null)
                 {
                     timer.Stop();
                     mainTitle = main.Text;
