@@ -89,8 +89,7 @@ namespace Tests
                     return;
                 }
                 var main = forms.OfType<FormMainSDK>().SingleOrDefault();
-                // the start has run (the recognition control is made after the video servers' login): a tick of the
-                // login dialog's closing loop also sees the main window alone, and an exit there ends the start
+                // the start has run (see AnprSetupTests.Run): an exit in the login dialog's closing loop ends the start
                 if (loggedIn && main != null && forms.Count == 1 && Iss25.Field<object>(main, "_recognizerControl") != null)
                 {
                     timer.Stop();

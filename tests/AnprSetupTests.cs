@@ -67,7 +67,11 @@ namespace Tests
                     return;
                 }
                 var main = forms.OfType<FormMainSDK>().SingleOrDefault();
-                if (main == null || forms.Count != 1 || !steps[step](main) || ++step < steps.Length)
+                // the steps begin once the start has run (the recognition control is made after the video servers' login):
+                // a tick of the login dialog's closing loop also sees the main window alone, and a step's exception
+                // there ends the start inside Mono's MapWindow, which then waits for ever
+                if (main == null || forms.Count != 1 || Field<object>(main, "_recognizerControl", typeof(FormMainBase)) == null
+                    || !steps[step](main) || ++step < steps.Length)
                     return;
                 timer.Stop();
                 Field<MenuItem>(main, "menuItemExit").PerformClick();

@@ -208,7 +208,7 @@ namespace Tests
                     Iss25.Field<TextBox>(video, "textBoxPassword").Text = "secret";
                     Iss25.Field<Button>(video, "buttonOK").PerformClick();
                 }
-                else if (main != null && forms.Count == 1)
+                else if (main != null && forms.Count == 1 && Iss25.Field<object>(main, "_recognizerControl") != null) // the start has run (see AnprSetupTests.Run)
                 {
                     // the channel's cell of the recognition view (its frames' buffer)
                     var panel = Iss25.Field<VideoPanelBase>(Iss25.Field<object>(main, "_recognizerControl"), "_videoPanel");

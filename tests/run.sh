@@ -4,10 +4,8 @@
 # run a whole program's Main, the observer's WCF test that stalls after them and the archive-view test (it hung after
 # another control had run in the same host), each run in a test host of their own.
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
-# then the run is made again (three tries at most); a failed test fails at once. A whole program's start under Mono
-# now and then waits for ever for its main window's map event from X (the recognition server's start, in Mono's
-# MapWindow, when the window was mapped while the start's dialogs ran inside it): the groups of their own hosts, each
-# done in well under a minute, are cut off after a minute and a half and tried up to eight times.
+# then the run is made again (three tries at most); a failed test fails at once. The groups of their own hosts, each
+# done in well under a minute, are cut off after a minute and a half.
 set -uo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
@@ -16,8 +14,8 @@ dotnet build Surveillance.sln || exit 1
 own="AutoClientTests AnprAppUITests AnprChannelsTests AnprRecParamsTests ObserverClientTests ArchTests Iss25ClientTests Iss25AppUITests Iss25ArchTests Iss25AutoTests"
 rest=$(for c in $own; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
 log=$(mktemp)
-run() {  # filter, seconds a try may take, tries
-  for try in $(seq "$3"); do
+run() {  # filter, seconds a try may take
+  for try in 1 2 3; do
     timeout -k 20 "$2" xvfb-run -a dotnet test tests/Tests.csproj --no-build --blame --filter "$1" 2>&1 | tee "$log"
     rc=${PIPESTATUS[0]}
     [ "$rc" -eq 0 ] && return 0
@@ -27,7 +25,7 @@ run() {  # filter, seconds a try may take, tries
   return "$rc"
 }
 status=0
-run "${rest#&}" 600 3 || status=1
-for c in $own; do run "FullyQualifiedName~Tests.$c" 90 8 || status=1; done
+run "${rest#&}" 600 || status=1
+for c in $own; do run "FullyQualifiedName~Tests.$c" 90 || status=1; done
 rm -f "$log"
 exit "$status"
