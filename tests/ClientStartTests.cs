@@ -33,8 +33,8 @@ namespace Tests
 
         internal static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
 
-        /// <summary>The client as its program starts it (the managed window with the client form, logged in as admin/secret): runs the job, stops it.</summary>
-        internal static void СФормой(Action<КлиентскаяФорма> работа)
+        /// <summary>The client as its program starts it (the managed window with the client form, logged in as admin, with the password given or secret): runs the job, stops it.</summary>
+        internal static void СФормой(Action<КлиентскаяФорма> работа, string пароль = "secret")
         {
             var управляемаяФорма = new УправляемаяФорма();
             var форма = new КлиентскаяФорма(управляемаяФорма, false, null, null) { Dock = DockStyle.Fill };
@@ -42,7 +42,7 @@ namespace Tests
             управляемаяФорма.CreateControl();
             try
             {
-                форма.start("admin", "secret");
+                форма.start("admin", пароль);
                 работа(форма);
             }
             finally
