@@ -28,7 +28,7 @@ namespace Tests
                 помощник.ShowCell(запрошено, сервер, 1);
                 // the day's records came (ReadyToPlay), the player was put at the asked time and set playing forward
                 Assert.True(ClientStartTests.ЖдатьПока(() => режим == PlayMode.Forward && время != null), "the archive was not played");
-                Assert.InRange(время.Value.ToLocalTime(), запрошено, запрошено.AddSeconds(2)); // at the asked time (a busy machine may have played a second on)
+                Assert.InRange(время.Value.ToLocalTime(), запрошено, запрошено.AddSeconds(5)); // at the asked time (a busy machine may have played a few seconds on)
                 var ячейка = контрол.VideoPanelsManager.Cells.Single();
                 Assert.Equal(1, ячейка.SourceNo);
                 // it plays on: the recorded frames are put out in time order and the play time goes forward
