@@ -151,7 +151,9 @@ namespace ВидеоКлиент.UI.TreeOfViews
 			presenter.Init(new TreeOfViewsSerializer(project, LogSystem, false), null);
 			dialogManager.показатьДиалогСбоку(диалогДерева = new ДиалогДерева(treeUI), (d, m) =>
 			{
-				// The tree window edits its own copy; saved to the profile, it is read back here.
+				// The tree window edits its own copy; saved to the profile, it is read back here,
+				// with the favourites added or moved meanwhile (saved first, as on exit).
+				Сохранить(project);
 				presenter.Save();
 				relogin?.Invoke();
 			});
