@@ -826,6 +826,8 @@ namespace ВидеоКлиент
 				рабочийПроект.SetView(вид);
 			};
 			panel_Плеера.Controls.Add(панельЭкспорта);
+			if (вид != null)
+				настроитьПлеерДляВида(вид); // the archive view opened at login came before the export panel: its player's logic now
 			ResumeLayout();
 
 			управляемаяФорма.Resize += (sender, e) => guiLogic.Process();
@@ -2259,7 +2261,7 @@ namespace ВидеоКлиент
 		private void настроитьПлеерДляВида(ВидType новый)
 		{
 			var архив = новый != null && !новый.вРеальномВремени;
-			if (архив && логикаПлеера == null)
+			if (архив && логикаПлеера == null && панельЭкспорта != null) // (the logic shows the days in the export panel's pickers too)
 			{
 				логикаПлеера = new Логика.ЛогикаПлеера(players, панельПроигрывателя, ползунок, панельЭкспорта, this);
 				логикаПлеера.ВключенМеханизмПереходаКПоследнейЗаписи = включенМеханизмПереходаКПоследнейЗаписи;
