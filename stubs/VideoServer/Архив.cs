@@ -1,7 +1,8 @@
 // Stand-in of the video server (see Program.cs): its archive — one recorded hour (the hour before the server
 // started) of both cameras, 5 frames a second, and the player's commands on the archive port: the list of days
-// with records, the records of one day, the filter (which cameras and sound), rewind and play (direction 3 forward, -3 back,
-// ±2 four times faster, ±1 one frame, 0 stop). Forward play before the record goes on to its start; at the end of the
+// with records, the records of one day, the filter (which cameras and sound), rewind (the player holds at the new position,
+// its frames there sent, until it is told to play) and play (direction 3 forward, -3 back, ±2 four times faster, ±1 one
+// frame, 0 stop). Forward play before the record goes on to its start; at the end of the
 // record the position 0 tells the player to stop. Сервер.Записать: the server records on, a new segment after the
 // recorded time, announced as "signal addfile".
 using System;
@@ -101,8 +102,11 @@ namespace VideoServer
                         return;
                     lock (плеер.SyncRoot)
                     {
+                        // the player holds at the new position (its frames there sent) until it is told to play: the
+                        // client's stop (■) sends no stop, it drops what comes and rewinds to the time it shows
                         плеер.ПозицияМс = BitConverter.ToInt32(данные, 1) * 1000L;
-                        if (плеер.Направление == 0 && ВЗаписи(плеер.ПозицияМс))
+                        плеер.Направление = 0;
+                        if (ВЗаписи(плеер.ПозицияМс))
                             ПослатьКадры(сеанс, плеер);
                     }
                     break;

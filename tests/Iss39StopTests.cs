@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using Domination.VideoOutput;
+using packetParser;
+using vi;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Логика;
+using static Tests.ClientStartTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// Issue 39, item 1: an archive view with the video server stand-in's two cameras, played, stopped (■) for a few
+    /// seconds and played again (►) goes on from where it stopped, not as far ahead as the pause lasted.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class Iss39StopTests
+    {
+        [Fact]
+        public void PlayAfterAPauseGoesOnFromWhereThePlayerStopped()
+        {
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                форма.УправляемаяФорма.Show();
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 2));
+                форма.ДиспетчерСерверов.подключить(адрес);
+                var сервер = Готовый(форма, адрес);
+                Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
+                Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
+                Assert.True(ЖдатьПока(() => сервер.Плеер is Clients.IPlayer п && п.ReadyToPlay && п.DayList.Count > 0), "the player did not get its records");
+                var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
+                var сейчас = DateTime.Now;
+                плеер.установитьДату(new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 0, 0).AddMinutes(-30)); // the recorded hour
+                var плееры = Iss31ExportTests.Поле<Clients.TPlayerList>(форма, "players");
+
+                плеер.PerformButtonPlayClick(); // ►
+                var было = плееры.PlayTime;
+                Assert.True(ЖдатьПока(() => плееры.PlayTime > было + 2), "the archive did not play");
+                плеер.PerformButtonPlayClick(); // ■ (the list drops what comes for up to 2 s, then rewinds the player to the time it shows)
+                ЖдатьПока(() => false, 8000);
+                var остановлен = плееры.PlayTime;
+                плеер.PerformButtonPlayClick(); // ►
+                Assert.True(ЖдатьПока(() => плееры.PlayTime > остановлен), "the archive did not play again");
+                ЖдатьПока(() => false, 1000);
+                Assert.InRange(плееры.PlayTime, остановлен, остановлен + 3u); // on from where it stopped, not the pause's 8 s on
+            });
+        }
+    }
+}
