@@ -42,7 +42,7 @@ namespace Tests
             }
         }
 
-        private static TBuffer frame(int camera, uint time, byte[] data)
+        internal static TBuffer frame(int camera, uint time, byte[] data)
         {
             var buffer = new TBuffer("storage test");
             packetConsts.magic.CopyTo(buffer.pheader, 0);

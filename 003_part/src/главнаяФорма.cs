@@ -591,9 +591,9 @@ namespace ВидеоКлиент
 			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
-			// goes on) to the cells showing that camera; a storage's frame waits while the list holds the player's previous one
-			// (a storage is read as fast as its frames are taken).
-			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (!players.AddClientAsync(client, decoder) && !(((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is Clients.StoragePlayer && players.AddClient(client, decoder))) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
+			// goes on) to the cells showing that camera; a storage's frame waits on the storage's read thread while the list holds
+			// the player's previous one (a storage is read as fast as its frames are taken; a decode thread must not wait).
+			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is Clients.StoragePlayer хранилище) хранилище.ПотокЧтения.BeginInvoke((Action)(() => { if (!players.AddClientAsync(client, decoder) && !players.AddClient(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: play stopped"); }), null); else if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
 				var тип = client.OutBuffer_PacketType;

@@ -285,6 +285,9 @@ namespace Clients
 		private IStorageReader storageReader;
 		private commonUtils.TrackedThread ReadThread;
 
+		/// <summary>Calls queued here run on the read thread between two reads (one that waits holds the reading back).</summary>
+		public System.ComponentModel.ISynchronizeInvoke ПотокЧтения { get { return this.ReadThread.InvokationList; } }
+
 		bool Enabled;
 		private byte needStop;
 

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Clients;
+using Domination.Net;
+using Domination.VideoOutput;
+using packetParser;
+using vi;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using ВидеоКлиент.utils;
+using static Tests.ClientStartTests;
+using static Tests.Iss31ExportTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// Issue 37: an archive view with a server's camera and a folder storage's camera plays both by the timeline at
+    /// the records' pace (the storage's frames waiting for the players' list held the decode threads: the server's
+    /// frames stalled and the client ended with a lock timeout in the decode list).
+    /// </summary>
+    [Collection("packetConsts")]
+    public class Iss37Tests
+    {
+        [Fact]
+        public void AServersCameraAndAStoragesCameraPlayTogetherAtTheRecordsPaceAndStopTogether()
+        {
+            var папка = Path.Combine(Path.GetTempPath(), "iss37-storage-" + Guid.NewGuid().ToString("N"));
+            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
+                System.Threading.Thread.Sleep(100);
+            var сейчас = DateTime.Now;
+            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
+            try
+            {
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    форма.УправляемаяФорма.Show();
+                    ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 2));
+                    форма.ДиспетчерСерверов.подключить(адрес);
+                    var сервер = Готовый(форма, адрес);
+                    Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
+                    Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
+
+                    // a minute of the storage's camera 1 at 5 frames a second, as the export's writer writes it (the packet
+                    // header sizes came with the server's login); the folder attached as the button "L" attaches it
+                    var писатель = new StorageWriter(new PathString(папка), форма, 5);
+                    uint t0 = (uint)Utils.TimeConverter.time2timeIndex(начало);
+                    for (uint i = 0; i < 300; i++)
+                    {
+                        var кадр = RuntimeStorageTests.frame(1, t0 + i / 5, VideoServer.Картинка.Кадр(1, i, начало.AddMilliseconds(i * 200), true));
+                        кадр.pimageheader[6] = (byte)(i % 5 * 5); // its milliseconds in steps of 40
+                        Assert.True(писатель.Write(кадр));
+                    }
+                    писатель.Destroy();
+                    var описание = new StorageRecInfo(new PathString(папка)) { Начало = начало, Конец = начало.AddMinutes(1) };
+                    описание.добавитьКамеру(1);
+                    описание.сохранить(new PathString(папка));
+                    форма.ДиспетчерХранилищ.подключитьХранилище(new PathString(папка));
+                    var хранилище = форма.ДиспетчерХранилищ.Найти(new PathString(папка));
+                    Assert.True(ЖдатьПока(() => хранилище?.Готов == true, 10000), "the storage did not open");
+                    Assert.True(ЖдатьПока(() => хранилище.Видеоустройства.Count() == 1), "the storage's camera did not come");
+                    var камера = хранилище.Видеоустройства.Cast<IВидеовход>().Single();
+                    Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
+                    Assert.True(ЖдатьПока(() => хранилище.Плеер.DaysList.Count > 0), "the storage's player got no days");
+
+                    // the frames the players' list puts out to the cells, per camera
+                    var списокПлееров = Поле<PlayerEventListener>(форма, "players");
+                    int сервера = 0, хранилища = 0;
+                    списокПлееров.OnImageOutputCallback += (decoder, client) =>
+                    {
+                        if (Equals(client.Host, адрес)) System.Threading.Interlocked.Increment(ref сервера);
+                        else if (Equals(client.Host, хранилище.Host)) System.Threading.Interlocked.Increment(ref хранилища);
+                    };
+                    var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
+                    плеер.установитьДату(начало);
+                    плеер.PerformButtonPlayClick();
+                    Assert.True(ЖдатьПока(() => хранилища > 0 && сервера > 0, 10000), "the cameras were not played: " + сервера + " and " + хранилища + " frames");
+
+                    // 30 s of play: the timeline goes on at 1 s/s, each camera gets its 5 frames a second
+                    var часы = System.Diagnostics.Stopwatch.StartNew();
+                    uint с = списокПлееров.PlayTime;
+                    int сервераС = сервера, хранилищаС = хранилища;
+                    var время = new List<uint>();
+                    ЖдатьПока(() => { if (время.Count < часы.ElapsedMilliseconds / 1000) время.Add(списокПлееров.PlayTime); return false; }, 30000);
+                    string итог = "timeline " + string.Join(" ", время.Select(t => (int)(t - с))) + "; frames " + (сервера - сервераС) + " and " + (хранилища - хранилищаС);
+                    Assert.True(время.Zip(время.Skip(1), (a, b) => b >= a).All(x => x) && время.Last() - с >= 25 && время.Last() - с <= 35, итог);
+                    Assert.True(сервера - сервераС >= 105 && хранилища - хранилищаС >= 105, итог);
+
+                    // ■ stops both
+                    плеер.PerformButtonPlayClick();
+                    ЖдатьПока(() => false, 1500);
+                    сервераС = сервера; хранилищаС = хранилища;
+                    ЖдатьПока(() => false, 2000);
+                    Assert.True(сервера == сервераС && хранилища == хранилищаС, "frames after ■: " + (сервера - сервераС) + " and " + (хранилища - хранилищаС));
+                });
+            }
+            finally
+            {
+                try { Directory.Delete(папка, true); } catch (IOException) { }
+            }
+        }
+    }
+}
