@@ -407,8 +407,16 @@ namespace ListViewEx
                 ListViewExItem.ListViewExSubItem.acceptChangesHandler acceptChangesHandler = new ListViewExItem.ListViewExSubItem.acceptChangesHandler(getAcceptChanges);
                 // The collection is notified only when the editor reports a change to the bound
                 // property.
-                if (subItem.processUITypeEditor(this, acceptChangesHandler))
-                    items.OnItemChanged(subItem.Instance, subItem.PropertyName);
+                try
+                {
+                    if (subItem.processUITypeEditor(this, acceptChangesHandler))
+                        items.OnItemChanged(subItem.Instance, subItem.PropertyName);
+                }
+                catch (Alrelin.AppFramework.Core.Exeptions.EntryCorryptException)
+                {
+                    ListViewItems.RemoveAt(Item.Index);
+                    return;
+                }
             }
 
             // Follow-up actions are posted so that the current editor call unwinds completely
