@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Alrelin.Auto.Controls.Lists;
 using Alrelin.BL.BD.Requests;
+using Alrelin.AppFramework;
 using Mirivio.Extentions.Configuration.Implimentation;
 using Xunit;
 using static Tests.AnprChannelsTests;
@@ -24,6 +25,13 @@ namespace Tests
         {
             AlrelinSQLSetupTests.FreshDatabase();
             AnprAppUITests.NewServerRun();
+            // a channel stored (as AnprRecParamsTests does): else the main window opens in the channels' choice, its lists shut
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var conf = ConfigManager.Instance.Current;
+            DBRequester.SetOptions("127.0.0.1", conf.DbPort, "root", conf.NewRootPassword, conf.DatabaseName);
+            ChannelsRequester.SetChannels(Enumerable.Range(0, 4).Select(i => i == 0 ? new ChannelDescription("127.0.0.1", (ushort)стенд.Порт, 0, "Въезд", 0)
+                : new ChannelDescription(null, 0, i, "Канал " + (i + 1), ChannelDescription.NoCamera)).ToArray(), conf.ApplicationKey);
             var boxes = new List<string>();
             int step = 0, rows = -1, rowsAfter = -1, ticks = 0;
             var timer = new Timer { Interval = 200 };
@@ -106,20 +114,24 @@ namespace Tests
             {
                 Assert.Null(Run(main =>
                 {
+                    // Списки -> Автомобили…
+                    var cars = Field<MenuItem>(main, "menuItemCarsList");
+                    if (!cars.Enabled)
+                        return false;
                     timer.Start();
-                    Field<MenuItem>(main, "menuItemCarsList").PerformClick();
+                    cars.PerformClick();
                     return true;
                 }));
             }
             finally
             {
                 timer.Dispose();
+                стенд.Остановить();
             }
             Assert.Equal(new[] { "Номер некоректен" }, boxes);
             Assert.Equal(rows, rowsAfter);
             Assert.Equal(6, step);
             // the car as the server reads it back (the database keeps numbers in lower case)
-            var conf = ConfigManager.Instance.Current;
             DBRequester.SetOptions("127.0.0.1", conf.DbPort, "root", conf.NewRootPassword, conf.DatabaseName);
             Assert.Contains("А123ВС|77", CarOwnersRequester.GetAllDescriptions().Select(o => o.CarNo.ToUpper()));
         }
