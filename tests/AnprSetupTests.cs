@@ -159,18 +159,25 @@ namespace Tests
     [Collection("MariaDB")]
     public class AnprRecParamsTests
     {
-        [Fact]
-        public void ACellsRecognitionParametersChangedInSetupModeAreStored()
+        /// <summary>A fresh database and server run, with the channels as the channels' choice stores them: the first shows the started video-server stand-in's camera 1.</summary>
+        internal static VideoServer.Сервер СКаналом()
         {
             AlrelinSQLSetupTests.FreshDatabase();
             AnprAppUITests.NewServerRun();
             var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
             стенд.Запустить();
             var conf = ConfigManager.Instance.Current;
-            // the channels as the channels' choice stores them: the first shows the stand-in's camera 1
             DBRequester.SetOptions("127.0.0.1", conf.DbPort, "root", conf.NewRootPassword, conf.DatabaseName);
             ChannelsRequester.SetChannels(Enumerable.Range(0, 4).Select(i => i == 0 ? new ChannelDescription("127.0.0.1", (ushort)стенд.Порт, 0, "Въезд", 0)
                 : new ChannelDescription(null, 0, i, "Канал " + (i + 1), ChannelDescription.NoCamera)).ToArray(), conf.ApplicationKey);
+            return стенд;
+        }
+
+        [Fact]
+        public void ACellsRecognitionParametersChangedInSetupModeAreStored()
+        {
+            var стенд = СКаналом();
+            var conf = ConfigManager.Instance.Current;
             RecognizerControlBase распознавание = null;
             try
             {

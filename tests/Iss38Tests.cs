@@ -23,15 +23,9 @@ namespace Tests
         [Fact]
         public void ANewCarWithoutANumberGoesAndACorrectOneAddedAfterItIsSaved()
         {
-            AlrelinSQLSetupTests.FreshDatabase();
-            AnprAppUITests.NewServerRun();
-            // a channel stored (as AnprRecParamsTests does): else the main window opens in the channels' choice, its lists shut
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
-            стенд.Запустить();
+            // a channel stored: else the main window opens in the channels' choice, its lists shut
+            var стенд = AnprRecParamsTests.СКаналом();
             var conf = ConfigManager.Instance.Current;
-            DBRequester.SetOptions("127.0.0.1", conf.DbPort, "root", conf.NewRootPassword, conf.DatabaseName);
-            ChannelsRequester.SetChannels(Enumerable.Range(0, 4).Select(i => i == 0 ? new ChannelDescription("127.0.0.1", (ushort)стенд.Порт, 0, "Въезд", 0)
-                : new ChannelDescription(null, 0, i, "Канал " + (i + 1), ChannelDescription.NoCamera)).ToArray(), conf.ApplicationKey);
             var boxes = new List<string>();
             int step = 0, rows = -1, rowsAfter = -1, ticks = 0;
             var timer = new Timer { Interval = 200 };
