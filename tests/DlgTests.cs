@@ -339,8 +339,9 @@ namespace Tests
                     Assert.Equal(5, сервер.Пользователи.Single(u => u.Имя == "oper").Уровень_доступа);
                     список.Items.Cast<ListViewItem>().Single(i => i.Text == "oper").Selected = true;
                     Найти<Button>(dialog, c => c.Text == "Удалить").PerformClick();
-                    // the server's settings may still list the user (and the dialog show it) until the removal has gone round
-                    for (var часы = System.Diagnostics.Stopwatch.StartNew(); (имена().Contains("oper") || сервер.Пользователи.Any(u => u.Имя == "oper")) && часы.ElapsedMilliseconds < 5000; Application.DoEvents())
+                    // the server's settings may still list the user (and the dialog show it) until the removal has gone round; the
+                    // settings' echo of the addition may come after the local removal, so the wait takes a second at least
+                    for (var часы = System.Diagnostics.Stopwatch.StartNew(); (имена().Contains("oper") || сервер.Пользователи.Any(u => u.Имя == "oper") || часы.ElapsedMilliseconds < 1000) && часы.ElapsedMilliseconds < 5000; Application.DoEvents())
                         System.Threading.Thread.Sleep(20);
                     Assert.DoesNotContain("oper", имена());
                     Assert.DoesNotContain(сервер.Пользователи, u => u.Имя == "oper");
