@@ -90,6 +90,20 @@ namespace Tests
             return сервер;
         }
 
+        /// <summary>The form shown with an archive view of two cells, the stand-in at the address connected and ready, its cameras
+        /// (by number) put in the view, and the server's player with its days.</summary>
+        internal static Сервер САрхивнымВидом(КлиентскаяФорма форма, IPAddress адрес, params int[] камеры)
+        {
+            форма.УправляемаяФорма.Show();
+            ((IМенеджерВидов)форма).открытьВиртуальныйВид(new vi.ВидType(Domination.VideoOutput.GridType.RowsByColumns, "", false, 1, 2));
+            форма.ДиспетчерСерверов.подключить(адрес);
+            var сервер = Готовый(форма, адрес);
+            foreach (var камера in камеры)
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, камера));
+            Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
+            return сервер;
+        }
+
         [Fact]
         public void TheClientLogsInToTheServerAndShowsItsCameraLive()
         {

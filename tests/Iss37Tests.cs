@@ -37,12 +37,7 @@ namespace Tests
             {
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
-                    форма.УправляемаяФорма.Show();
-                    ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 2));
-                    форма.ДиспетчерСерверов.подключить(адрес);
-                    var сервер = Готовый(форма, адрес);
-                    Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
-                    Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
+                    САрхивнымВидом(форма, адрес, 1);
 
                     // a minute of the storage's camera 1 at 5 frames a second, as the export's writer writes it (the packet
                     // header sizes came with the server's login); the folder attached as the button "L" attaches it

@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using Domination.VideoOutput;
-using packetParser;
-using vi;
 using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Логика;
@@ -22,13 +19,7 @@ namespace Tests
         {
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                форма.УправляемаяФорма.Show();
-                ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 2));
-                форма.ДиспетчерСерверов.подключить(адрес);
-                var сервер = Готовый(форма, адрес);
-                Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
-                Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 1));
-                Assert.True(ЖдатьПока(() => сервер.Плеер is Clients.IPlayer п && п.ReadyToPlay && п.DayList.Count > 0), "the player did not get its records");
+                САрхивнымВидом(форма, адрес, 0, 1);
                 var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
                 var сейчас = DateTime.Now;
                 плеер.установитьДату(new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 0, 0).AddMinutes(-30)); // the recorded hour
