@@ -509,6 +509,12 @@ namespace ВидеоКлиент
         /// </summary>
         private void выставитьЗначениеВПрогрессе(long value)
         {
+            // called for each packet on the connection's receive thread: the bar and the label are changed on the panel's thread
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<long>(выставитьЗначениеВПрогрессе), value);
+                return;
+            }
             if (value < progressBar.Minimum)
                 value = progressBar.Minimum;
             else if (value > progressBar.Maximum)

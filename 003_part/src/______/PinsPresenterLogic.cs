@@ -392,7 +392,7 @@ namespace ВидеоКлиент.Логика
 		/// </summary>
 		public static IEnumerable<Tuple<int, МаркерИсточника>> GetFor(Сервер server)
 		{
-			var slitBy = server.получитьНастройку(PresentersSettingName);
+			var slitBy = server.получитьНастройку(PresentersSettingName, string.Empty); // a server without the setting (SetFor erases it) has no links
 			var presenters = slitBy.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 			foreach (var presenterString in presenters)
 			{
