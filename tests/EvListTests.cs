@@ -9,6 +9,7 @@ using Xunit;
 using static Tests.ClientStartTests;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
+using ВидеоКлиент.Imp.События;
 using ВидеоКлиент.utils.Dialogs;
 
 namespace Tests
@@ -77,24 +78,75 @@ namespace Tests
             return снова;
         }
 
+        /// <summary>Answers each question Yes and keeps its caption.</summary>
+        class Вопросы : CommonControls.Dialogs.IMessageBoxManager
+        {
+            public readonly List<string> Заданы = new List<string>();
+            public DialogResult Question(string message, string caption, MessageBoxButtons buttons) { Заданы.Add(caption); return DialogResult.Yes; }
+            public DialogResult Question(string message, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) => Question(message, caption, buttons);
+            public void QuestionAsync(string message, string caption, MessageBoxButtons buttons, Action<DialogResult> callback) => callback(Question(message, caption, buttons));
+        }
+
+        /// <summary>The server's "Список событий" opened and filled; gives the dialog.</summary>
+        static СписокСобытийДиалог СписокСобытий(КлиентскаяФорма форма, Сервер сервер)
+        {
+            ОткрытьРедактор(форма, сервер, "Список событий");
+            var диалог = Все(форма).OfType<СписокСобытийДиалог>().Single();
+            Assert.True(ЖдатьПока(() => ((ListViewEx.ListViewEx)Поле(диалог, "listView_списокТаймеров")).EmptyMessage == string.Empty), "the server's event list did not come");
+            return диалог;
+        }
+
+        /// <summary>A new row in the tab, as its "Новое событие" button adds it; gives the row's event.</summary>
+        static T Новое<T>(СписокСобытийДиалог диалог, string закладка, string список)
+        {
+            ((TabControl)Поле(диалог, "tabControl")).SelectedTab = (TabPage)Поле(диалог, закладка);
+            Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, "toolBarButton_New")));
+            return ((ListViewEx.ListViewEx)Поле(диалог, список)).Items.Cast<object>().OfType<T>().Last();
+        }
+
+        /// <summary>The texts of a tab's rows, cell by cell.</summary>
+        static string[] Строки(СписокСобытийДиалог диалог, string список) =>
+            ((ListViewEx.ListViewEx)Поле(диалог, список)).ListViewItems.Cast<ListViewItem>().Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
+
         [Fact]
-        public void AUserEventAddedInTheEventListDialogIsStoredOnTheServer()
+        public void EventsSavedInTheEventListDialogAreShownAgainAndAChangeThenIsAskedAboutAndStored()
         {
             СИнспектором((форма, адрес, сервер) =>
             {
-                ОткрытьРедактор(форма, сервер, "Список событий");
-                var диалог = Все(форма).OfType<СписокСобытийДиалог>().Single();
-                var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_списокПользовательских");
-                Assert.True(ЖдатьПока(() => список.EmptyMessage == string.Empty), "the server's event list did not come");
-                ((TabControl)Поле(диалог, "tabControl")).SelectedTab = (TabPage)Поле(диалог, "tabPage_Пользовательские");
-                Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, "toolBarButton_New")));
-                Assert.Equal(1, список.Items.Count);
+                var диалог = СписокСобытий(форма, сервер);
+                Новое<ПользовательскоеСобытие>(диалог, "tabPage_Пользовательские", "listView_списокПользовательских").Поведение = EEventBehaviour.ebQueue;
+                Новое<СобытиеПоТаймеру>(диалог, "tabPage_Таймеры", "listView_списокТаймеров").Период = 4;
                 Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, "toolBarButton_Save")));
+                Assert.True(диалог.Закрыть());
 
-                var снова = Снова(форма, адрес, сервер);
-                снова.получитьСписокСобытий();
-                Assert.True(ЖдатьПока(() => снова.СписокСобытий.Any()), "the event list did not come back");
-                Assert.Equal(EEventType.ДС_ТИП_ПОЛЬЗ, Assert.Single(снова.СписокСобытий).et);
+                диалог = СписокСобытий(форма, сервер); // the server holds no presenter links
+                Assert.Contains("Ставить в очередь", Assert.Single(Строки(диалог, "listView_списокПользовательских")));
+                Assert.Contains("раз в 4 дн.", Assert.Single(Строки(диалог, "listView_списокТаймеров")));
+                Assert.Equal(2, Строки(диалог, "listView_ОбщийСписок").Length); // "Все"
+                var сохранить = (ToolBarButton)Поле(диалог, "toolBarButton_Save");
+                Assert.False(сохранить.Enabled);
+                Новое<СобытиеПоТаймеру>(диалог, "tabPage_Таймеры", "listView_списокТаймеров").Период = 2;
+                Assert.True(сохранить.Enabled, "the new row is not flagged");
+                var вопросы = new Вопросы();
+                диалог.MessageBoxManager = вопросы;
+                Assert.True(диалог.Закрыть());
+                Assert.Equal(new[] { "Сохранить изменения?" }, вопросы.Заданы);
+
+                диалог = СписокСобытий(форма, Снова(форма, адрес, сервер));
+                Assert.Contains("Ставить в очередь", Assert.Single(Строки(диалог, "listView_списокПользовательских")));
+                Assert.Equal(3, Строки(диалог, "listView_ОбщийСписок").Length);
+                Assert.Collection(Строки(диалог, "listView_списокТаймеров"), с => Assert.Contains("раз в 4 дн.", с), с => Assert.Contains("раз в 2 дн.", с));
+            });
+        }
+
+        [Fact]
+        public void ACamerasContextMenuWithThePresentersExtenderOpensOnAServerWithoutPresenterLinks()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
+                new ВидеоКлиент.Логика.PresentersForServersEventsManager(форма.ДиспетчерСерверов, null).Attach(инспектор.AdditionalContextMenuCommandManager);
+                Assert.Contains(инспектор.ПолучитьКонтекстноеменю(new[] { (IОбъектВДереве)сервер.Видеоустройства[0] }).MenuItems.Cast<MenuItem>(), i => i.Text == "Добавить камеру в вид");
             });
         }
 

@@ -1069,8 +1069,10 @@ namespace ВидеоКлиент.utils.Dialogs
                         if (invalidEvent is ПользовательскоеСобытие && ((ПользовательскоеСобытие)invalidEvent).Права > ((ПользовательскоеСобытие)invalidEvent).Уровень_доступа)
                             events.Remove(invalidEvent);
                     foreach (Event евент in events)
+                    {
                         евент.EventChange += событие_EventChange;
-                    listView.Items.AddRange(events);
+                        listView.Items.Add(евент); // one by one: AddRange tells no one, and the common list shows the rows it is told of
+                    }
                 }
             }
 
