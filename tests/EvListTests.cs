@@ -140,12 +140,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ACamerasContextMenuWithThePresentersExtenderOpensOnAServerWithoutPresenterLinks()
+        public void ACamerasContextMenuOpensOnAServerWithoutPresenterLinks()
         {
             СИнспектором((форма, адрес, сервер) =>
             {
                 var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
-                new ВидеоКлиент.Логика.PresentersForServersEventsManager(форма.ДиспетчерСерверов, null).Attach(инспектор.AdditionalContextMenuCommandManager);
                 Assert.Contains(инспектор.ПолучитьКонтекстноеменю(new[] { (IОбъектВДереве)сервер.Видеоустройства[0] }).MenuItems.Cast<MenuItem>(), i => i.Text == "Добавить камеру в вид");
             });
         }

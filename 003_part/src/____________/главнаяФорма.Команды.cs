@@ -41,6 +41,8 @@ namespace ВидеоКлиент
 		private void запуститьКоманды()
 		{
 			инспекторОбъектов.AdditionalContextMenuCommandManager.SubscribeForContextMenuRequest(this);
+			// a source's context menu offers the macro events linked to it in the server's events list
+			new PresentersForServersEventsManager(диспетчерСерверов, this).Attach(инспекторОбъектов.AdditionalContextMenuCommandManager);
 			open1stViewLogic = new Open1stViewLogic(this, рабочийПроект, this, TimeSpan.FromMinutes(StartupSettings.Instance.PlayerViewHoldPeriodMinutes));
 			players.ChangePlayDirection += open1stViewLogic.ChangePlayDirection;
 			open1stViewLogic.Start();
