@@ -25,6 +25,30 @@ namespace Tests
     [Collection("packetConsts")]
     public class Iss37Tests
     {
+        /// <summary>A minute from the start of the storage's camera 1 at 5 frames a second, written into the folder as the export's
+        /// writer writes it (the packet header sizes came with the server's login), the folder attached as the button "L" attaches
+        /// it; the storage, open with its camera.</summary>
+        internal static Хранилище СХранилищем(КлиентскаяФорма форма, string папка, DateTime начало)
+        {
+            var писатель = new StorageWriter(new PathString(папка), форма, 5);
+            uint t0 = (uint)Utils.TimeConverter.time2timeIndex(начало);
+            for (uint i = 0; i < 300; i++)
+            {
+                var кадр = RuntimeStorageTests.frame(1, t0 + i / 5, VideoServer.Картинка.Кадр(1, i, начало.AddMilliseconds(i * 200), true));
+                кадр.pimageheader[6] = (byte)(i % 5 * 5); // its milliseconds in steps of 40
+                Assert.True(писатель.Write(кадр));
+            }
+            писатель.Destroy();
+            var описание = new StorageRecInfo(new PathString(папка)) { Начало = начало, Конец = начало.AddMinutes(1) };
+            описание.добавитьКамеру(1);
+            описание.сохранить(new PathString(папка));
+            форма.ДиспетчерХранилищ.подключитьХранилище(new PathString(папка));
+            var хранилище = форма.ДиспетчерХранилищ.Найти(new PathString(папка));
+            Assert.True(ЖдатьПока(() => хранилище?.Готов == true, 10000), "the storage did not open");
+            Assert.True(ЖдатьПока(() => хранилище.Видеоустройства.Count() == 1), "the storage's camera did not come");
+            return хранилище;
+        }
+
         [Fact]
         public void AServersCameraAndAStoragesCameraPlayTogetherAtTheRecordsPaceAndStopTogether()
         {
@@ -38,25 +62,7 @@ namespace Tests
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
                     САрхивнымВидом(форма, адрес, 1);
-
-                    // a minute of the storage's camera 1 at 5 frames a second, as the export's writer writes it (the packet
-                    // header sizes came with the server's login); the folder attached as the button "L" attaches it
-                    var писатель = new StorageWriter(new PathString(папка), форма, 5);
-                    uint t0 = (uint)Utils.TimeConverter.time2timeIndex(начало);
-                    for (uint i = 0; i < 300; i++)
-                    {
-                        var кадр = RuntimeStorageTests.frame(1, t0 + i / 5, VideoServer.Картинка.Кадр(1, i, начало.AddMilliseconds(i * 200), true));
-                        кадр.pimageheader[6] = (byte)(i % 5 * 5); // its milliseconds in steps of 40
-                        Assert.True(писатель.Write(кадр));
-                    }
-                    писатель.Destroy();
-                    var описание = new StorageRecInfo(new PathString(папка)) { Начало = начало, Конец = начало.AddMinutes(1) };
-                    описание.добавитьКамеру(1);
-                    описание.сохранить(new PathString(папка));
-                    форма.ДиспетчерХранилищ.подключитьХранилище(new PathString(папка));
-                    var хранилище = форма.ДиспетчерХранилищ.Найти(new PathString(папка));
-                    Assert.True(ЖдатьПока(() => хранилище?.Готов == true, 10000), "the storage did not open");
-                    Assert.True(ЖдатьПока(() => хранилище.Видеоустройства.Count() == 1), "the storage's camera did not come");
+                    var хранилище = СХранилищем(форма, папка, начало);
                     var камера = хранилище.Видеоустройства.Cast<IВидеовход>().Single();
                     Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
                     Assert.True(ЖдатьПока(() => хранилище.Плеер.DaysList.Count > 0), "the storage's player got no days");

@@ -1232,12 +1232,16 @@ namespace ВидеоКлиент
 			отключитьКамерыВнеВида(new[] { камера });
 		}
 
-		/// <summary>The cameras that left the cells close their live video connection unless a live cell still shows them.</summary>
+		/// <summary>The cameras that left the cells close their live video connection unless a live cell still shows them; their servers'
+		/// and storages' players leave the players' list unless an archive cell still shows a camera of theirs.</summary>
 		private void отключитьКамерыВнеВида(IEnumerable<IИсточникВидеоСигнала> бывшие)
 		{
 			var показываются = вид == null || вид.вРеальномВремени ? камерыВида() : Enumerable.Empty<IИсточникВидеоСигнала>();
 			foreach (var камера in бывшие.OfType<IВидеовход>().Except(показываются).Distinct().ToList())
 				камера.отключиться();
+			var вАрхиве = вид?.вРеальномВремени == false ? камерыВида().OfType<IВидеовход>().Select(к => к.Сервер).ToList() : new List<IСервер>();
+			foreach (var сервер in бывшие.OfType<IВидеовход>().Select(к => к.Сервер).Except(вАрхиве).Distinct().ToList())
+				players.Remove(сервер.Плеер);
 		}
 
 		ErrorCodes IМенеджерВидов.добавитьКамеруВВиртуальныйВид(string host, int source, OperationResultHandler resultCallback)

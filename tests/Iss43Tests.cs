@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using Domination.VideoOutput;
+using packetParser;
+using vi;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
+using static Tests.ClientStartTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// Issue 43: after an archive view with a storage's camera has played, a new archive view with the server's camera plays
+    /// from the time set, at 1 s/s on the records' day, and ■ stops it (the storage's player stayed in the players' list, whose
+    /// time went to 01.01.1970 and stayed); the storage's view opened again plays again.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class Iss43Tests
+    {
+        [Fact]
+        public void AServersArchiveViewAfterAStoragesViewPlaysFromTheSetTimeAndTheStoragesViewPlaysAgain()
+        {
+            var папка = Path.Combine(Path.GetTempPath(), "iss43-storage-" + Guid.NewGuid().ToString("N"));
+            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
+                System.Threading.Thread.Sleep(100);
+            var сейчас = DateTime.Now;
+            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
+            try
+            {
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    САрхивнымВидом(форма, адрес, 1);
+                    var камера = Iss37Tests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
+                    var плееры = Iss31ExportTests.Поле<PlayerEventListener>(форма, "players");
+                    int сервера = 0, хранилища = 0;
+                    плееры.OnImageOutputCallback += (decoder, client) =>
+                    {
+                        if (Equals(client.Host, адрес)) System.Threading.Interlocked.Increment(ref сервера);
+                        else if (Equals(client.Host, камера.Host)) System.Threading.Interlocked.Increment(ref хранилища);
+                    };
+                    var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
+                    // a new archive view with the camera alone, played from the time by ►
+                    void Играть(IВидеовход вВиде, DateTime время)
+                    {
+                        ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1));
+                        Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(вВиде.Host, вВиде.ПорядковыйНомер));
+                        Assert.True(ЖдатьПока(() => вВиде.Сервер.Плеер.ReadyToPlay && вВиде.Сервер.Плеер.DaysList.Count > 0), "the player got no days");
+                        плеер.установитьДату(время);
+                        плеер.PerformButtonPlayClick();
+                    }
+
+                    // the storage's view played and stopped
+                    Играть(камера, начало);
+                    Assert.True(ЖдатьПока(() => хранилища > 10, 10000), "the storage's camera was not played");
+                    плеер.PerformButtonPlayClick();
+
+                    // the server's view plays at 1 s/s from the time set, on its day; ■ stops the server's frames
+                    var время = начало.AddMinutes(20);
+                    Играть(Готовый(форма, адрес).Видеоустройства[1], время);
+                    ЖдатьПока(() => false, 3000);
+                    Assert.InRange(Utils.TimeConverter.timeIndex2time(плееры.PlayTime), время.AddSeconds(1), время.AddSeconds(5));
+                    Assert.Equal(время.Date, плеер.Календарь.Дата);
+                    плеер.PerformButtonPlayClick();
+                    ЖдатьПока(() => false, 2500);
+                    int было = сервера;
+                    ЖдатьПока(() => false, 2000);
+                    Assert.Equal(было, сервера);
+
+                    // the storage's view again
+                    было = хранилища;
+                    Играть(камера, начало);
+                    Assert.True(ЖдатьПока(() => хранилища > было + 10, 10000), "the storage's camera was not played again");
+                });
+            }
+            finally
+            {
+                try { Directory.Delete(папка, true); } catch (IOException) { }
+            }
+        }
+    }
+}
