@@ -15,7 +15,7 @@ namespace Tests
     /// <summary>
     /// Issue 43: after an archive view with a storage's camera has played, a new archive view with the server's camera plays
     /// from the time set, at 1 s/s on the records' day, and ■ stops it (the storage's player stayed in the players' list, whose
-    /// time went to 01.01.1970 and stayed); the storage's view opened again plays again.
+    /// time went to 01.01.1970 and stayed); the storage's view opened again (twice) plays again.
     /// </summary>
     [Collection("packetConsts")]
     public class Iss43Tests
@@ -43,10 +43,14 @@ namespace Tests
                     };
                     var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
                     // a new archive view with the camera alone, played from the time by ►
-                    void Играть(IВидеовход вВиде, DateTime время)
+                    void Играть(IВидеовход вВиде, DateTime время, bool дважды = false)
                     {
-                        ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(GridType.RowsByColumns, "", false, 1, 1));
+                        var вид = new ВидType(GridType.RowsByColumns, "", false, 1, 1);
+                        ((IМенеджерВидов)форма).открытьВиртуальныйВид(вид);
                         Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(вВиде.Host, вВиде.ПорядковыйНомер));
+                        вид.Cells.Add(new CellType(0, вВиде.Host, вВиде.ПорядковыйНомер, 0, false));
+                        if (дважды) // as a double click in the views tree opens it
+                            ((IМенеджерВидов)форма).открытьВиртуальныйВид(вид);
                         Assert.True(ЖдатьПока(() => вВиде.Сервер.Плеер.ReadyToPlay && вВиде.Сервер.Плеер.DaysList.Count > 0), "the player got no days");
                         плеер.установитьДату(время);
                         плеер.PerformButtonPlayClick();
@@ -69,9 +73,9 @@ namespace Tests
                     ЖдатьПока(() => false, 2000);
                     Assert.Equal(было, сервера);
 
-                    // the storage's view again
+                    // the storage's view again, opened twice
                     было = хранилища;
-                    Играть(камера, начало);
+                    Играть(камера, начало, true);
                     Assert.True(ЖдатьПока(() => хранилища > было + 10, 10000), "the storage's camera was not played again");
                 });
             }

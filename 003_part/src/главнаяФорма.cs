@@ -1236,7 +1236,8 @@ namespace ВидеоКлиент
 		/// and storages' players leave the players' list unless an archive cell still shows a camera of theirs.</summary>
 		private void отключитьКамерыВнеВида(IEnumerable<IИсточникВидеоСигнала> бывшие)
 		{
-			var показываются = вид == null || вид.вРеальномВремени ? камерыВида() : Enumerable.Empty<IИсточникВидеоСигнала>();
+			// (in an archive view a server's camera still shown keeps no live stream; a storage's keeps its link to the storage's player)
+			var показываются = вид == null || вид.вРеальномВремени ? камерыВида() : камерыВида().Where(к => к is ВидеоВХранилище);
 			foreach (var камера in бывшие.OfType<IВидеовход>().Except(показываются).Distinct().ToList())
 				камера.отключиться();
 			var вАрхиве = вид?.вРеальномВремени == false ? камерыВида().OfType<IВидеовход>().Select(к => к.Сервер).ToList() : new List<IСервер>();
