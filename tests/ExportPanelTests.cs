@@ -71,7 +71,7 @@ namespace Tests
         }
 
         /// <summary>Sets the period and the destination tab and presses "export"; waits for the export to end by itself.</summary>
-        internal static void Экспортировать(ПанельЭкспорта панель, int назначение, DateTime начало, DateTime конец, Action настроить)
+        internal static void Экспортировать(ПанельЭкспорта панель, int назначение, DateTime начало, DateTime конец, Action настроить, int мс = 30000)
         {
             Поле<ComboBox>(панель, "comboBox_Destination").SelectedIndex = назначение;
             Поле<Календарь>(панель, "НачалоДата").Дата = начало.Date;
@@ -83,7 +83,7 @@ namespace Tests
             typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(Поле<Button>(панель, "button_Экспортировать"), new object[] { EventArgs.Empty });
             Assert.True(панель.ИдётЭкспорт, "the export did not start: " + string.Join("; ", Журнал((Control)панель.LogSystem)));
-            Assert.True(ClientStartTests.ЖдатьПока(() => !панель.ИдётЭкспорт, 30000), "the export did not end: " + string.Join("; ", Журнал((Control)панель.LogSystem))
+            Assert.True(ClientStartTests.ЖдатьПока(() => !панель.ИдётЭкспорт, мс), "the export did not end: " + string.Join("; ", Журнал((Control)панель.LogSystem))
                 + " | players " + Состояние(Поле<PlayerEventListener>(панель, "playerListener")));
         }
 

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.utils.Convertors;
+using static Tests.ClientStartTests;
+using static Tests.Iss31ExportTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// Issue 44: a two-minute interval of an archive view with both cameras exported into one folder storage: the export
+    /// ends with its names file and segment, its progress bar and time label set on the panel's thread up to the end.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class Iss44Tests
+    {
+        [Fact]
+        public void ATwoMinuteExportIntoAFolderEndsWithItsFilesAndItsProgressAtTheEnd()
+        {
+            var папка = Path.Combine(Path.GetTempPath(), "iss44-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(папка);
+            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
+                System.Threading.Thread.Sleep(100);
+            var сейчас = DateTime.Now;
+            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
+            var конец = начало.AddMinutes(2);
+            try
+            {
+                СоСтендом("secret", (форма, адрес, стенд) =>
+                {
+                    САрхивнымВидом(форма, адрес, 0, 1);
+                    ЖдатьПока(() => false, 300);
+                    форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
+                    var экспорт = Все(форма).OfType<ПанельЭкспорта>().Single();
+                    var прогресс = Поле<ProgressBar>(экспорт, "progressBar");
+                    var метка = Поле<Label>(экспорт, "КонтрольПоВремени");
+                    int дошёл = 0, чужих = 0;
+                    var показано = TimeSpan.Zero;
+                    метка.TextChanged += (s, e) =>
+                    {
+                        чужих += метка.InvokeRequired ? 1 : 0;
+                        дошёл = Math.Max(дошёл, прогресс.Value);
+                        if (TimeSpan.TryParse(метка.Text, out var t) && t > показано)
+                            показано = t;
+                    };
+                    ExportPanelTests.Экспортировать(экспорт, 0, начало, конец, () =>
+                    {
+                        Поле<RadioButton>(экспорт, "radioButton_вОднуПапку").Checked = true;
+                        Поле<TextBox>(экспорт, "textBox_ПутьЭкспортаВида").Text = папка;
+                    }, 240000);
+                    Assert.True(чужих == 0, "the time label was set " + чужих + " times off the panel's thread");
+                    Assert.InRange(дошёл, ВремяConverter.time2timeIndex(конец) - 2, ВремяConverter.time2timeIndex(конец));
+                    Assert.InRange(показано, конец.TimeOfDay.Add(TimeSpan.FromSeconds(-2)), конец.TimeOfDay);
+                    Assert.True(File.Exists(Path.Combine(папка, "info.xml")), "no names file");
+                    // the segment closed in its day's folder, no file left half-written
+                    var сегменты = Directory.GetFiles(папка, "*", SearchOption.AllDirectories).Where(ф => Path.GetDirectoryName(ф) != папка).Select(Path.GetFileName).ToList();
+                    Assert.NotEmpty(сегменты);
+                    Assert.DoesNotContain(сегменты, ф => ф.StartsWith(".writing"));
+                    // the client goes on: back in the player, the archive plays
+                    Нажать(Поле<Button>(экспорт, "button_Плеер"));
+                    var плееры = Поле<Clients.TPlayerList>(форма, "players");
+                    Все(форма).OfType<ПанельПроигрывателя>().Single().PerformButtonPlayClick();
+                    var было = плееры.PlayTime;
+                    Assert.True(ЖдатьПока(() => плееры.PlayTime > было + 1), "the archive does not play after the export");
+                });
+            }
+            finally
+            {
+                try { Directory.Delete(папка, true); } catch (IOException) { }
+            }
+        }
+    }
+}
