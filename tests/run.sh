@@ -5,14 +5,15 @@
 # another control had run in the same host), each run in a test host of their own.
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
 # then the run is made again (three tries at most); a failed test fails at once. The groups of their own hosts, each
-# done in well under a minute, are cut off after a minute and a half.
+# done in well under a minute, are cut off after a minute and a half (the long export's after five minutes).
 set -uo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
 export XDG_CONFIG_HOME="$(mktemp -d)"  # the programs' profiles and settings: this run's own (servers named by earlier runs' views are not met)
 dotnet build Surveillance.sln || exit 1
 own="AutoClientTests AnprAppUITests AnprChannelsTests AnprRecParamsTests ObserverClientTests ArchTests Iss25ClientTests Iss25AppUITests Iss25ArchTests Iss25AutoTests Iss38Tests"
-rest=$(for c in $own; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
+long="Iss44Tests"  # a two-minute export, which the stand-in's archive sends in real time
+rest=$(for c in $own $long; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
 log=$(mktemp)
 run() {  # filter, seconds a try may take
   for try in 1 2 3; do
@@ -27,5 +28,6 @@ run() {  # filter, seconds a try may take
 status=0
 run "${rest#&}" 600 || status=1
 for c in $own; do run "FullyQualifiedName~Tests.$c" 90 || status=1; done
+for c in $long; do run "FullyQualifiedName~Tests.$c" 300 || status=1; done
 rm -f "$log"
 exit "$status"
