@@ -104,6 +104,25 @@ namespace Tests
             return сервер;
         }
 
+        /// <summary>A new temporary folder and a start ten minutes into the stand-in's recorded hour (the previous one, not taken
+        /// at the hour's turn); the folder is removed after the job.</summary>
+        internal static void ВПапкеВЗаписанномЧасе(string имя, Action<string, DateTime> работа)
+        {
+            var папка = System.IO.Path.Combine(System.IO.Path.GetTempPath(), имя + "-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(папка);
+            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
+                System.Threading.Thread.Sleep(100);
+            var сейчас = DateTime.Now;
+            try
+            {
+                работа(папка, new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1));
+            }
+            finally
+            {
+                try { System.IO.Directory.Delete(папка, true); } catch (System.IO.IOException) { }
+            }
+        }
+
         [Fact]
         public void TheClientLogsInToTheServerAndShowsItsCameraLive()
         {

@@ -28,13 +28,7 @@ namespace Tests
         [Fact]
         public void AnExportedStorageAttachedByTheLButtonShowsItsCamerasAndOnePlaysInAnArchiveCell()
         {
-            var папка = Path.Combine(Path.GetTempPath(), "iss31-storage-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(папка);
-            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
-                System.Threading.Thread.Sleep(100);
-            var сейчас = DateTime.Now;
-            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
-            try
+            ВПапкеВЗаписанномЧасе("iss31-storage", (папка, начало) =>
             {
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
@@ -81,11 +75,7 @@ namespace Tests
                     Assert.True(ЖдатьПока(() => кадров >= 10, 10000), "the storage's camera was not played: " + кадров + " frames");
                     Assert.True(часы.ElapsedMilliseconds > 1000, "10 frames of 5 a second put out in " + часы.ElapsedMilliseconds + " ms"); // at the records' pace (x1)
                 });
-            }
-            finally
-            {
-                try { Directory.Delete(папка, true); } catch (IOException) { }
-            }
+            });
         }
     }
 }

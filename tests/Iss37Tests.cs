@@ -52,12 +52,7 @@ namespace Tests
         [Fact]
         public void AServersCameraAndAStoragesCameraPlayTogetherAtTheRecordsPaceAndStopTogether()
         {
-            var папка = Path.Combine(Path.GetTempPath(), "iss37-storage-" + Guid.NewGuid().ToString("N"));
-            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
-                System.Threading.Thread.Sleep(100);
-            var сейчас = DateTime.Now;
-            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
-            try
+            ВПапкеВЗаписанномЧасе("iss37-storage", (папка, начало) =>
             {
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
@@ -97,11 +92,7 @@ namespace Tests
                     ЖдатьПока(() => false, 2000);
                     Assert.True(сервера == сервераС && хранилища == хранилищаС, "frames after ■: " + (сервера - сервераС) + " and " + (хранилища - хранилищаС));
                 });
-            }
-            finally
-            {
-                try { Directory.Delete(папка, true); } catch (IOException) { }
-            }
+            });
         }
     }
 }

@@ -23,12 +23,7 @@ namespace Tests
         [Fact]
         public void AServersArchiveViewAfterAStoragesViewPlaysFromTheSetTimeAndTheStoragesViewPlaysAgain()
         {
-            var папка = Path.Combine(Path.GetTempPath(), "iss43-storage-" + Guid.NewGuid().ToString("N"));
-            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
-                System.Threading.Thread.Sleep(100);
-            var сейчас = DateTime.Now;
-            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
-            try
+            ВПапкеВЗаписанномЧасе("iss43-storage", (папка, начало) =>
             {
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
@@ -78,11 +73,7 @@ namespace Tests
                     Играть(камера, начало, true);
                     Assert.True(ЖдатьПока(() => хранилища > было + 10, 10000), "the storage's camera was not played again");
                 });
-            }
-            finally
-            {
-                try { Directory.Delete(папка, true); } catch (IOException) { }
-            }
+            });
         }
     }
 }

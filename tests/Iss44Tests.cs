@@ -20,15 +20,9 @@ namespace Tests
         [Fact]
         public void ATwoMinuteExportIntoAFolderEndsWithItsFilesAndItsProgressAtTheEnd()
         {
-            var папка = Path.Combine(Path.GetTempPath(), "iss44-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(папка);
-            while (DateTime.Now.Minute == 59 && DateTime.Now.Second >= 50)
-                System.Threading.Thread.Sleep(100);
-            var сейчас = DateTime.Now;
-            var начало = new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 10, 0).AddHours(-1); // in the stand-in's recorded hour
-            var конец = начало.AddMinutes(2);
-            try
+            ВПапкеВЗаписанномЧасе("iss44", (папка, начало) =>
             {
+                var конец = начало.AddMinutes(2);
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
                     САрхивнымВидом(форма, адрес, 0, 1);
@@ -66,11 +60,7 @@ namespace Tests
                     var было = плееры.PlayTime;
                     Assert.True(ЖдатьПока(() => плееры.PlayTime > было + 1), "the archive does not play after the export");
                 });
-            }
-            finally
-            {
-                try { Directory.Delete(папка, true); } catch (IOException) { }
-            }
+            });
         }
     }
 }
