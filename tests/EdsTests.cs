@@ -30,7 +30,10 @@ namespace Tests
         private readonly List<string> открыто = new List<string>();
         public EdsTests(ITestOutputHelper вывод) { this.вывод = вывод; }
 
-        static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
+        /// <remarks>A Garnelio camera's parameters are not opened: their values are the camera's answers, asked at the first read
+        /// (the row can stand for a moment while the IP camera's model changes).</remarks>
+        static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.PropertyDescriptor?.Name == "ПараметрыGarnelio"
+            ? Enumerable.Empty<GridItem>() : g.GridItems.Cast<GridItem>().SelectMany(Строки));
         static string Путь(GridItem g) => g.Parent == null ? "" : Путь(g.Parent) + "/" + g.Label;
         static object Вызвать(object o, string метод, params object[] args) =>
             o.GetType().GetMethod(метод, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
