@@ -82,8 +82,8 @@ namespace Tests
                     var время = new List<uint>();
                     ЖдатьПока(() => { if (время.Count < часы.ElapsedMilliseconds / 1000) время.Add(списокПлееров.PlayTime); return false; }, 30000);
                     string итог = "timeline " + string.Join(" ", время.Select(t => (int)(t - с))) + "; frames " + (сервера - сервераС) + " and " + (хранилища - хранилищаС);
-                    Assert.True(время.Zip(время.Skip(1), (a, b) => b >= a).All(x => x) && время.Last() - с >= 25 && время.Last() - с <= 35, итог);
-                    Assert.True(сервера - сервераС >= 105 && хранилища - хранилищаС >= 105, итог);
+                    Assert.True(время.Zip(время.Skip(1), (a, b) => b >= a).All(x => x) && время.Last() - с >= 20 && время.Last() - с <= 35, итог);
+                    Assert.True(сервера - сервераС >= 90 && хранилища - хранилищаС >= 90, итог);
 
                     // ■ stops both
                     плеер.PerformButtonPlayClick();

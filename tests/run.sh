@@ -5,7 +5,8 @@
 # another control had run in the same host), each run in a test host of their own.
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
 # then the run is made again (three tries at most); a failed test fails at once. The groups of their own hosts, each
-# done in well under a minute, are cut off after a minute and a half (the long export's after five minutes).
+# done in well under a minute, are cut off after a minute and a half (the long export's after five minutes); the main group
+# (six to nine minutes here) after twenty.
 set -uo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
@@ -26,7 +27,7 @@ run() {  # filter, seconds a try may take
   return "$rc"
 }
 status=0
-run "${rest#&}" 600 || status=1
+run "${rest#&}" 1200 || status=1
 for c in $own; do run "FullyQualifiedName~Tests.$c" 90 || status=1; done
 for c in $long; do run "FullyQualifiedName~Tests.$c" 300 || status=1; done
 rm -f "$log"
