@@ -9,7 +9,8 @@ namespace Tests
 {
     /// <summary>
     /// Issue 39, item 1: an archive view with the video server stand-in's two cameras, played, stopped (■) for a few
-    /// seconds and played again (►) goes on from where it stopped, not as far ahead as the pause lasted.
+    /// seconds and played again (►) goes on from where it stopped, not as far ahead as the pause lasted; the player's panel
+    /// shows the time played.
     /// </summary>
     [Collection("packetConsts")]
     public class Iss39StopTests
@@ -28,6 +29,8 @@ namespace Tests
                 плеер.PerformButtonPlayClick(); // ►
                 var было = плееры.PlayTime;
                 Assert.True(ЖдатьПока(() => плееры.PlayTime > было + 2), "the archive did not play");
+                var время = Iss31ExportTests.Поле<System.Windows.Forms.Label>(плеер, "время"); // the panel's time, under its calendar
+                Assert.True(ЖдатьПока(() => время.Text == Utils.TimeConverter.timeIndex2time(плееры.PlayTime).ToString("HH:mm:ss"), 3000), "the panel's time stood at " + время.Text);
                 плеер.PerformButtonPlayClick(); // ■ (the list drops what comes for up to 2 s, then rewinds the player to the time it shows)
                 ЖдатьПока(() => false, 8000);
                 var остановлен = плееры.PlayTime;

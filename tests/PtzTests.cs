@@ -67,7 +67,7 @@ namespace Tests
                 ЖдатьПока(() => false, 300);
                 Assert.Null(стенд.PTZ(0).ПоследняяКоманда); // not steered by the mouse yet: the wheel does nothing
                 Raise(панель, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, центр.X, центр.Y, 0));
-                Assert.Equal(панель.PointToScreen(центр), Control.MousePosition); // the pointer is put on the cell's centre
+                Assert.True(ЖдатьПока(() => панель.PointToScreen(центр) == Control.MousePosition, 2000), "the pointer was not put on the cell's centre: " + Control.MousePosition);
                 Raise(панель, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, центр.X, центр.Y, 120));
                 // the focus lasts only until the next stop, which the form's timers send (the focus stop 100 ms later, the
                 // mouse PTZ's dead-zone stop): waited for without pumping the form's messages, so the short focus is not missed

@@ -305,22 +305,23 @@ int PathIsNetworkPath(const char *path) {
 	return !strcmp(best, "nfs") || !strcmp(best, "nfs4") || !strcmp(best, "cifs") || !strcmp(best, "smb3");
 }
 /* user32 SetCursorPos (003 PTZLogic centres the pointer on the steered cell): the pointer of the X display the
- * program draws on ($DISPLAY) is moved there, through libX11 (loaded when first asked; no display: fails). */
+ * program draws on ($DISPLAY) is moved there, through libX11 (loaded when first asked; no display: fails). As on Windows,
+ * the move is done when the call returns (XSync: the program's own connection may ask for the pointer at once). */
 int SetCursorPos(int x, int y) {
 	static void *x11, *dpy;
 	static void *(*open_display)(const char *);
 	static unsigned long (*root_window)(void *);
-	static int (*warp)(void *, unsigned long, unsigned long, int, int, unsigned, unsigned, int, int), (*flush)(void *);
+	static int (*warp)(void *, unsigned long, unsigned long, int, int, unsigned, unsigned, int, int), (*sync)(void *, int);
 	if (!dpy) {
 		if (!x11 && !(x11 = dlopen("libX11.so.6", RTLD_NOW))) return 0;
 		open_display = dlsym(x11, "XOpenDisplay");
 		root_window = dlsym(x11, "XDefaultRootWindow");
 		warp = dlsym(x11, "XWarpPointer");
-		flush = dlsym(x11, "XFlush");
-		if (!open_display || !root_window || !warp || !flush || !(dpy = open_display(NULL))) return 0;
+		sync = dlsym(x11, "XSync");
+		if (!open_display || !root_window || !warp || !sync || !(dpy = open_display(NULL))) return 0;
 	}
 	warp(dpy, 0, root_window(dpy), 0, 0, 0, 0, x, y);
-	flush(dpy);
+	sync(dpy, 0);
 	return 1;
 }
 /* kernel32 GetCurrentThreadId (026 MyMenu's thread mouse hook): the calling thread's id */
