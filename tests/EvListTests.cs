@@ -27,13 +27,15 @@ namespace Tests
             o.GetType().GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, аргументы);
 
         /// <summary>The client shown with its inspector and connected to the stand-in; the job gets the ready server.</summary>
-        static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер> работа) =>
+        static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер> работа) => СИнспектором((форма, адрес, сервер, стенд) => работа(форма, адрес, сервер));
+
+        static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер, VideoServer.Сервер> работа) =>
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 форма.УправляемаяФорма.Show();
                 форма.установитьВидимостьИнспектора(true);
                 форма.ДиспетчерСерверов.подключить(адрес);
-                работа(форма, адрес, Готовый(форма));
+                работа(форма, адрес, Готовый(форма), стенд);
             });
 
         /// <summary>Chooses the object's row with this label in the inspector's grid; gives the grid.</summary>
@@ -136,6 +138,63 @@ namespace Tests
                 Assert.Contains("Ставить в очередь", Assert.Single(Строки(диалог, "listView_списокПользовательских")));
                 Assert.Equal(3, Строки(диалог, "listView_ОбщийСписок").Length);
                 Assert.Collection(Строки(диалог, "listView_списокТаймеров"), с => Assert.Contains("раз в 4 дн.", с), с => Assert.Contains("раз в 2 дн.", с));
+            });
+        }
+
+        [Fact]
+        public void AUserEventLinkedToACameraIsInItsMenuAfterAReconnectAndItsClickRunsItOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер, стенд) =>
+            {
+                var диалог = СписокСобытий(форма, сервер);
+                var событие = Новое<ПользовательскоеСобытие>(диалог, "tabPage_Пользовательские", "listView_списокПользовательских");
+                событие.Presenter = сервер.Видеоустройства[0].Маркер;
+                событие.Права = 5; // under the admin's 11
+                Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, "toolBarButton_Save")));
+                Assert.True(диалог.Закрыть());
+
+                сервер = Снова(форма, адрес, сервер);
+                Assert.True(ЖдатьПока(() => сервер.СписокСобытий.Any()), "the server's event list did not come");
+                var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
+                Func<int, List<MenuItem>> меню = i => инспектор.ПолучитьКонтекстноеменю(new[] { (IОбъектВДереве)сервер.Видеоустройства[i] }).MenuItems.Cast<MenuItem>().ToList();
+                var пункты = меню(0);
+                Assert.Equal(new[] { "-", "Макрос №-1" }, пункты.Skip(пункты.Count - 2).Select(i => i.Text)); // the event has no macro
+                Assert.DoesNotContain(меню(1), i => i.Text == "Макрос №-1");
+                пункты.Last().PerformClick();
+                Assert.True(ЖдатьПока(() => { lock (стенд.ЗапущенныеСобытия) return стенд.ЗапущенныеСобытия.Contains("0"); }), "the server did not run the user event");
+                Assert.Contains("Video server.Камера 1", Assert.Single(Строки(СписокСобытий(форма, сервер), "listView_списокПользовательских")));
+            });
+        }
+
+        [Fact]
+        public void AUserEventsRightsChosenInItsCellAreStoredOnTheServer()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                var диалог = СписокСобытий(форма, сервер);
+                var событие = Новое<ПользовательскоеСобытие>(диалог, "tabPage_Пользовательские", "listView_списокПользовательских");
+                var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_списокПользовательских");
+                int колонка = список.Columns.Cast<ListViewEx.ColumnHeaderEx>().ToList().FindIndex(c => c.PropertyName == "Права");
+                // a click on the cell: its drop-down of levels, the fifth chosen, the edit ended as Enter ends it
+                var таймер = new Timer { Interval = 100 };
+                таймер.Tick += (s, e) =>
+                {
+                    var выбор = typeof(ListViewEx.ListViewEx).GetField("_editingControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(список) as ComboBox;
+                    if (выбор == null)
+                        return;
+                    таймер.Stop();
+                    выбор.SelectedIndex = 4;
+                    список.EndEditing(true);
+                };
+                таймер.Start();
+                список.OnSubItemClicked((ListViewEx.ListViewExItem)список.ListViewItems[0], колонка);
+                таймер.Dispose();
+                Assert.Equal(5, событие.Права);
+                Вызвать(диалог, "toolBar_ButtonClick", null, new ToolBarButtonClickEventArgs((ToolBarButton)Поле(диалог, "toolBarButton_Save")));
+                Assert.True(диалог.Закрыть());
+
+                диалог = СписокСобытий(форма, Снова(форма, адрес, сервер));
+                Assert.Equal("5", Assert.Single(Строки(диалог, "listView_списокПользовательских")).Split('|')[колонка]);
             });
         }
 

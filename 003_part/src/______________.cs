@@ -132,7 +132,7 @@ namespace ВидеоКлиент
                     XmlNode srv = FindNodeByNameAttrValue(tg, "server", "host", ct.host.ToString());
                     if (srv != null)
                     {
-                        XmlNode cam = FindNodeByNameAttrValue(srv, ТипИсточникаEnum.Камера.ToString(), "src", ct.source.ToString());
+                        XmlNode cam = FindNodeByNameAttrValue(srv, ТипИсточникаEnum.Камера.Имя(), "src", ct.source.ToString());
                         if (cam != null)
                             srv.RemoveChild(cam);
                         // A server node with no cameras left is dropped.
@@ -175,10 +175,10 @@ namespace ВидеоКлиент
                 FindOrMakeAttribute(srv, "host").Value = cell.host.ToString();
                 tg.AppendChild(srv);
             }
-            XmlNode cam = FindNodeByNameAttrValue(srv, ТипИсточникаEnum.Камера.ToString(), "src", cell.source.ToString());
+            XmlNode cam = FindNodeByNameAttrValue(srv, ТипИсточникаEnum.Камера.Имя(), "src", cell.source.ToString());
             if (cam == null)
             {
-                cam = Document.CreateElement(ТипИсточникаEnum.Камера.ToString());
+                cam = Document.CreateElement(ТипИсточникаEnum.Камера.Имя());
                 FindOrMakeAttribute(cam, "src").Value = cell.source.ToString();
                 srv.AppendChild(cam);
             }
@@ -228,7 +228,7 @@ namespace ВидеоКлиент
             XmlNode srv = FindNodeByNameAttrValue(tg, "server", "host", камера.Host.ToString());
             if (srv == null)
                 return;
-            XmlNode cam = FindNodeByNameAttrValue(srv, камера.Тип.ToString(), "src", камера.Номер.ToString());
+            XmlNode cam = FindNodeByNameAttrValue(srv, камера.Тип.Имя(), "src", камера.Номер.ToString());
             if (cam == null)
                 return;
             var xmlHelper = new XmlDeserializeHelper(cam);
@@ -246,7 +246,7 @@ namespace ВидеоКлиент
             XmlNode srv = FindNodeByNameAttrValue(tg, "server", "host", камера.Host.ToString());
             if (srv == null)
                 return;
-            XmlNode cam = FindNodeByNameAttrValue(srv, камера.Тип.ToString(), "src", камера.Номер.ToString());
+            XmlNode cam = FindNodeByNameAttrValue(srv, камера.Тип.Имя(), "src", камера.Номер.ToString());
             if (cam == null)
                 return;
             srv.RemoveChild(cam);

@@ -237,6 +237,11 @@ namespace VideoServer
                 сервер.КонтактыIPКамеры(значение);
                 return;
             }
+            if (имя == "signal user")
+            {
+                сервер.ЗапуститьСобытие(значение);
+                return;
+            }
             int число;
             if (имя == "timegap")
             {

@@ -259,6 +259,17 @@ namespace VideoServer
             Всем(событие);
         }
 
+        /// <summary>The user events clients ran ("signal user=N", as the client's hot key or a source's menu sends it): their
+        /// numbers, in order; each is printed.</summary>
+        public List<string> ЗапущенныеСобытия { get; } = new List<string>();
+
+        internal void ЗапуститьСобытие(string номер)
+        {
+            lock (ЗапущенныеСобытия)
+                ЗапущенныеСобытия.Add(номер);
+            Console.WriteLine("VideoServer: user event " + номер + " run");
+        }
+
         /// <summary>A setting the server changes by itself (its version after an update, its buffer size …): kept, and its
         /// new value sent to every session that reads settings.</summary>
         public void Задать(string имя, string значение)

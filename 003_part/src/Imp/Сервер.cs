@@ -318,6 +318,7 @@ namespace ВидеоКлиент.Imp
         {
             построитьОбъекты();
             готов = true;
+            получитьСписокСобытий(); // the sources' menus offer the user events linked to them
             Статистика.сделатьЗапрос();
             // A new connection announces the links' state anew, once the server has reported it.
             StateChecker.Reset();

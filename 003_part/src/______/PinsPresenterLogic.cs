@@ -354,8 +354,8 @@ namespace ВидеоКлиент.Логика
 			{
 				int id;
 				// Only macro events that the current access level of the server allows are
-				// offered.
-				if (@event.et != EEventType.EventTypeOfMacros || @event.access > server.Уровень_доступа)
+				// offered (the event keeps its level in the server's units).
+				if (@event.et != EEventType.EventTypeOfMacros || Access.server2app(@event.access, server.Версия) > server.Уровень_доступа)
 					continue;
 				// The id is declared inside the loop, so each menu lambda captures its own event
 				// id.
@@ -431,7 +431,7 @@ namespace ВидеоКлиент.Логика
 			var result = presenterAndEventPair.Aggregate(new StringBuilder(), (sb, tuple) =>
 			{
 				var маркер = tuple.Item2;
-				sb.Append("id=").Append(tuple.Item1).Append(" index=").Append(маркер.Номер).Append(" type=").Append(маркер.Тип);
+				sb.Append("id=").Append(tuple.Item1).Append(" index=").Append(маркер.Номер).Append(" type=").Append(маркер.Тип.Имя());
 				var расширенный = маркер as РасширенныйМаркерИсточника;
 				if (расширенный != null)
 				{

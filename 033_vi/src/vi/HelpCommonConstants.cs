@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 using packetParser;
 
@@ -85,6 +88,22 @@ namespace vi
         ConCondition = 49,
         ConMonitoring = 50,
         ConParameter = 51,
+    }
+
+    public static class ТипИсточникаHelper
+    {
+        static readonly Dictionary<ТипИсточникаEnum, string> имена = typeof(ТипИсточникаEnum).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .GroupBy(f => (ТипИсточникаEnum)f.GetValue(null)).ToDictionary(g => g.Key, g => g.First().Name);
+
+        /// <summary>
+        /// The value's first declared name (Server, video, audio …), as the server, the profile and other
+        /// programs keep and read it: ToString gives any name of a value (under Mono "Видеовход" for video).
+        /// </summary>
+        public static string Имя(this ТипИсточникаEnum тип)
+        {
+            string имя;
+            return имена.TryGetValue(тип, out имя) ? имя : тип.ToString();
+        }
     }
 
     /// <summary>

@@ -101,7 +101,7 @@ namespace vi
 
 		public override string ToString()
 		{
-			return Host + " [" + Номер + "] " + Тип;
+			return Host + " [" + Номер + "] " + Тип.Имя();
 		}
 
 		public static bool TryParse(string s, out МаркерИсточника marker)
@@ -161,7 +161,7 @@ namespace vi
 			attr.Value = Host.ToString();
 			node.Attributes.Append(attr);
 			attr = doc.CreateAttribute("Тип");
-			attr.Value = Тип.ToString();
+			attr.Value = Тип.Имя();
 			node.Attributes.Append(attr);
 			attr = doc.CreateAttribute("Номер");
 			attr.Value = Номер.ToString();

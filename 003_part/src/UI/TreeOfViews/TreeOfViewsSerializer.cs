@@ -176,7 +176,7 @@ namespace ВидеоКлиент.UI.TreeOfViews
             // The element name comes from the source type's enum name. DeserializeFilters parses
             // node.Name back with Enum.TryParse, so renaming an enum member breaks loading of
             // saved filters.
-            var node = project.Document.CreateElement(filter.Item1.Тип.ToString());
+            var node = project.Document.CreateElement(filter.Item1.Тип.Имя());
             var ser = new XmlSerializeHelper(node, project.Document);
             // A null handler is passed here, so any error reporting is left to XmlSerializeHelper.
             ser.serialize("src", filter.Item1.Номер, 0, null);

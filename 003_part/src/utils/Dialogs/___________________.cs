@@ -1020,7 +1020,12 @@ namespace ВидеоКлиент.utils.Dialogs
 
         private void сервер_ПолучилиСписокСобытий(Clients.TControlClient сервер, IEnumerable<SEvent> список)
         {
-            заполнитьСписок(список);
+            // The first list after the dialog asked fills it (the list is also asked for when the server
+            // gets ready); a copy, since the connection reads the next list into the same one.
+            var привязан = this.сервер;
+            if (привязан != null)
+                привязан.ПолучилиСписокСобытий -= сервер_ПолучилиСписокСобытий;
+            заполнитьСписок(список.ToList());
         }
 
         delegate void заполнитьСписокDelegate(IEnumerable<SEvent> список);
