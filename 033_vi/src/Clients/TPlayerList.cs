@@ -457,9 +457,12 @@ namespace Clients
 		}
 
 		/// <summary>
-		/// Shared play time follows the stopped players. The first nonzero time is taken, then the
-		/// latest one going forward or the earliest going backward. If no stopped player gives a
-		/// time, the client's last frame time divided by 1000 is used.
+		/// While the frame's own player is stopped too (a step, a stop), the shared play time
+		/// follows the stopped players. The first nonzero time is taken, then the latest one going
+		/// forward or the earliest going backward. A frame of a playing player, or no stopped
+		/// player giving a time, uses the client's last frame time divided by 1000: a player that
+		/// stopped during play (at its record's end, or with nothing after the time set) holds no
+		/// time for the others.
 		/// </summary>
 		private void рассчитатьСобственноеВремя( IStreamClient client, uint time )
 		{
@@ -485,6 +488,7 @@ namespace Clients
 			currentPlayer.PlayerListContext.time = time;
 
 			uint? new_собственноеВремя = null;
+			if (currentPlayer.СостояниеПлеера == СостояниеПлеераEnum.Stop)
 			using(ReadLock.Lock( players_SyncRoot ))
 			{
 				foreach (IPlayer player in _players)
