@@ -10,7 +10,8 @@ namespace Domination.Net
         private readonly string path;
 
         /// <summary>
-        /// Normalised to lower case without trailing separators, so "C:\Video\" becomes "c:\video".
+        /// Normalised to lower case without trailing separators, so "C:\Video\" becomes "c:\video"; the case stays
+        /// where the file system keeps it (not Windows: a lowered path names another folder there).
         /// A bare drive regains its separator, so "D:\" becomes "d:\". "\" trims to empty.
         /// </summary>
         public PathString(string path)
@@ -18,7 +19,7 @@ namespace Domination.Net
             if(path == string.Empty)
                 this.path = string.Empty;
             else
-                this.path = path.ToLowerInvariant().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                this.path = (Path.DirectorySeparatorChar == '\\' ? path.ToLowerInvariant() : path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             if(this.path.EndsWith(":", StringComparison.Ordinal))
                 this.path += Path.DirectorySeparatorChar;
         }
@@ -39,7 +40,7 @@ namespace Domination.Net
         }
 
         /// <summary>
-        /// Compares the normalised form, so case and trailing-slash differences compare equal.
+        /// Compares the normalised form, so trailing-slash differences (and on Windows case) compare equal.
         /// </summary>
         public bool Equals(PathString other)
         {
