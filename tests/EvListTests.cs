@@ -27,7 +27,7 @@ namespace Tests
             o.GetType().GetMethod(метод, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, аргументы);
 
         /// <summary>The client shown with its inspector and connected to the stand-in; the job gets the ready server.</summary>
-        static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер> работа) => СИнспектором((форма, адрес, сервер, стенд) => работа(форма, адрес, сервер));
+        internal static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер> работа) => СИнспектором((форма, адрес, сервер, стенд) => работа(форма, адрес, сервер));
 
         static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер, VideoServer.Сервер> работа) =>
             СоСтендом("secret", (форма, адрес, стенд) =>
@@ -39,7 +39,7 @@ namespace Tests
             });
 
         /// <summary>Chooses the object's row with this label in the inspector's grid; gives the grid.</summary>
-        static PropertyGrid ОткрытьСтроку(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
+        internal static PropertyGrid ОткрытьСтроку(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
         {
             var инспектор = (ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector;
             var сетка = Все(инспектор).OfType<PropertyGrid>().Single();

@@ -10,7 +10,7 @@ namespace ВидеоКлиент.Imp
 	public interface IШтукаСВинтами
 	{
         string ToLongNameString();
-        int Носители { get; }
+        object Носители { get; }
         bool SATA { get; }
 		IEnumerable<DiskInfo> DiskInfo { get; }
         /// <summary>

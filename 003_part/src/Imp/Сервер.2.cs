@@ -759,7 +759,7 @@ namespace ВидеоКлиент.Imp
         [Category("Носители")]
         [DisplayName("Список носителей")]
         [Editor(typeof(utils.Editors.ВинтыEditor), typeof(System.Drawing.Design.UITypeEditor))]
-        public int Носители
+        public object Носители // an object: Mono's grid gives a get-only row its modal editor's "..." only for a reference type
         {
             get { return получитьНастройкуInt("disks"); }
         }

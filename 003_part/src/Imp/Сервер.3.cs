@@ -260,8 +260,9 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>
-        /// Opens the server's disk list: the extended viewer where the server reports disk details,
-        /// the plain one otherwise (as the quality-check dialog chooses).
+        /// Opens the server's disk list at the side in the inspector's place: the extended viewer where the
+        /// server reports disk details, the plain one otherwise (as the quality-check dialog chooses, which
+        /// also holds it at the side); its details ("Дополнительно") come over the video and go back to it.
         /// </summary>
         public void ПоказатьДиалогНосителей()
         {
@@ -272,7 +273,7 @@ namespace ВидеоКлиент.Imp
                 viewer = new utils.Dialogs.ВинтыРасширенныйViewer(this, менеджер, so.synchronizeInvoke, so.настройки.ПоказыватьКомандыОТК);
             else
                 viewer = new utils.Dialogs.ВинтыViewer(this, менеджер, so.synchronizeInvoke);
-            менеджер.показатьДиалог(viewer, (sender, m) => m.закрытьДиалог());
+            менеджер.показатьДиалогСбоку(viewer, (sender, m) => m.закрытьДиалогСбоку());
         }
     }
 }

@@ -295,6 +295,9 @@ namespace ВидеоКлиент.utils.Dialogs
 				сервер.ПолучилиИнформациюОНосителях -= сервер_ПолучилиИнформациюОНосителях;
 				сервер.ПолучилиИнформациюОбAreca -= сервер_ПолучилиИнформациюОбAreca;
 			}
+			// the details go with the list: their continuation needs the list's server, which the close lets go
+			if (диалог != null)
+				диалогManager.закрытьДиалог();
 			return base.Закрыть();
 		}
 
