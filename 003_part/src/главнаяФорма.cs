@@ -685,7 +685,11 @@ namespace ВидеоКлиент
 					OnСерверОтключён?.Invoke(s);
 				}
 			};
-			диспетчерХранилищ = new ДиспетчерХранилищ(presentersManager, системныеОбъекты, хранилище => { });
+			диспетчерХранилищ = new ДиспетчерХранилищ(presentersManager, системныеОбъекты, хранилище => хранилище.СерверПодключён += s =>
+			{
+				if (IsHandleCreated) // a storage is read in the background, as a server connects: the view opened before it was ready gets its cameras
+					BeginInvoke((Action)(() => поставитьКамерыВПустыеЯчейки(хранилище.Host)));
+			});
 
 			// A live view with 25 fps PRO cameras opens through one MPEG decoder until each camera
 			// has shown a frame or 5 seconds have gone.
@@ -972,13 +976,11 @@ namespace ВидеоКлиент
 				менеджерЛокальныхСобытий?.выставитьЛокальныеСобытия(сервер);
 				foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>())
 					интеграцияСОрион?.действиеДляКаждойПодключённойКамеры(камера);
-				// the open view's empty cells on this server (it opened before the server was ready) get their cameras and the view its sound, as открытьВид puts them in
+				// the open view's empty cells on this server get their cameras and the view its sound, as открытьВид puts them in
 				if (IsHandleCreated)
 					BeginInvoke((Action)(() =>
 					{
-						foreach (CellType cell in вид?.Cells ?? new List<CellType>())
-							if (Equals(cell.host, сервер.Host) && VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no) is IVideoCell ячейка && ячейка.IsEmpty)
-								поставитьКамеруВЯчейку(cell.host, cell.source, ячейка, cell);
+						поставитьКамерыВПустыеЯчейки(сервер.Host);
 						if (вид != null && рабочийПроект.GetSoundAttributes(вид.имя, out var хостЗвука, out var номерЗвука) && Equals(хостЗвука, сервер.Host)
 							&& сервер.Аудиоустройства[номерЗвука] is IАудиоустройство звукВида && звукВида != системныеОбъекты.SoundManager?.АктивныйАудиоКанал)
 							комманда_Звук_Выводить(звукВида, EventArgs.Empty);
@@ -1159,6 +1161,14 @@ namespace ВидеоКлиент
 				usersActionsLogger?.AddCam(камера);
 			отключитьКамерыВнеВида(new[] { бывшая });
 			return ErrorCodes.Success;
+		}
+
+		/// <summary>The open view's empty cells on the server or storage (the view opened before it was ready) get their cameras, as открытьВид puts them in.</summary>
+		private void поставитьКамерыВПустыеЯчейки(Host host)
+		{
+			foreach (CellType cell in вид?.Cells ?? new List<CellType>())
+				if (Equals(cell.host, host) && VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no) is IVideoCell ячейка && ячейка.IsEmpty)
+					поставитьКамеруВЯчейку(cell.host, cell.source, ячейка, cell);
 		}
 
 		/// <summary>The archive's sound goes to the export panel's writer while a WAV or an AVI export runs.</summary>
