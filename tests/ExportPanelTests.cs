@@ -104,7 +104,7 @@ namespace Tests
                 + " clients " + поле(поле(список, "ClientList"), "Count");
         }
 
-        static List<string> Журнал(Control форма)
+        internal static List<string> Журнал(Control форма)
         {
             var список = Все(форма).OfType<ВидеоКлиент.utils.Log>().SelectMany(Все).OfType<ListView>().First();
             return список.Items.Cast<ListViewItem>().Select(i => i.SubItems[3].Text).ToList();

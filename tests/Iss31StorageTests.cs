@@ -28,26 +28,32 @@ namespace Tests
         [Fact]
         public void AnExportedStorageAttachedByTheLButtonShowsItsCamerasAndOnePlaysInAnArchiveCell()
         {
-            ВПапкеВЗаписанномЧасе("iss31-storage", ЭкспортИзАрхивногоВидаВПапкуИИгра);
+            ВПапкеВЗаписанномЧасе("iss31-storage", (папка, начало) => ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало));
         }
 
-        /// <summary>The stand-in's camera 1 in an archive view, three seconds from the start exported into the folder as a storage,
-        /// the folder attached by "L", its camera in the tree put into a cell and played.</summary>
-        internal static void ЭкспортИзАрхивногоВидаВПапкуИИгра(string папка, DateTime начало)
+        /// <summary>The stand-in's camera 1 in an archive view, three seconds (or those given) from the start exported into the folder
+        /// as a storage (in one folder, or as the job куда sets the panel and the server), the folder attached by "L", its camera
+        /// in the tree put into a cell and played.</summary>
+        internal static void ЭкспортИзАрхивногоВидаВПапкуИИгра(string папка, DateTime начало, int секунд = 3, Action<ПанельЭкспорта, Сервер> куда = null)
         {
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                САрхивнымВидом(форма, адрес, 1);
+                var сервер = САрхивнымВидом(форма, адрес, 1);
                 ЖдатьПока(() => false, 300);
 
-                // "Экспорт" → "Хранилище", into one folder
+                // "Экспорт" → "Хранилище", into one folder unless the job says where
                 форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
                 var экспорт = Все(форма).OfType<ПанельЭкспорта>().Single();
-                ExportPanelTests.Экспортировать(экспорт, 0, начало, начало.AddSeconds(3), () =>
+                ExportPanelTests.Экспортировать(экспорт, 0, начало, начало.AddSeconds(секунд), () =>
                 {
+                    if (куда != null)
+                    {
+                        куда(экспорт, сервер);
+                        return;
+                    }
                     Поле<RadioButton>(экспорт, "radioButton_вОднуПапку").Checked = true;
                     Поле<TextBox>(экспорт, "textBox_ПутьЭкспортаВида").Text = папка;
-                });
+                }, 30000 + секунд * 1000);
                 форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
 
                 // the button "L" at its place in the inspector's buttons, its dialog given the folder

@@ -5,7 +5,7 @@
 # another control had run in the same host), each run in a test host of their own.
 # Mono's test host now and then crashes (a native SIGSEGV, not a failed test) or does not end after the tests ran:
 # then the run is made again (three tries at most); a failed test fails at once. The groups of their own hosts, each
-# done in well under a minute, are cut off after a minute and a half (the long export's after five minutes); the main group
+# done in well under a minute, are cut off after a minute and a half (the long exports' after five minutes); the main group
 # (six to nine minutes here) after twenty.
 set -uo pipefail
 cd "$(dirname "$0")/.."
@@ -13,7 +13,7 @@ export MONO_IOMAP=all  # the code's backslash paths
 export XDG_CONFIG_HOME="$(mktemp -d)"  # the programs' profiles and settings: this run's own (servers named by earlier runs' views are not met)
 dotnet build Surveillance.sln || exit 1
 own="AutoClientTests AnprAppUITests AnprChannelsTests AnprRecParamsTests ObserverClientTests ArchTests Iss25ClientTests Iss25AppUITests Iss25ArchTests Iss25AutoTests Iss38Tests"
-long="Iss44Tests"  # a two-minute export, which the stand-in's archive sends in real time
+long="Iss44Tests Iss56ExportTests"  # a two-minute and a one-minute export, which the stand-in's archive sends in real time
 rest=$(for c in $own $long; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
 log=$(mktemp)
 run() {  # filter, seconds a try may take

@@ -589,7 +589,7 @@ namespace ВидеоКлиент
             string сообщение = "Прекращён экспорт с сервера " + сервер.Host;
             logSystem.log_добавитьСобытие(new Событие(сообщение, ТипСобытияEnum.Информационное, сервер.Маркер));
 
-            Clients.StorageWriter writer = (Clients.StorageWriter)хранилища[сервер.Host];
+            Clients.StorageWriter writer = (Clients.StorageWriter)хранилища[сервер.Host.ToString()];
             if (writer != null)
                 writer.LastFrameTime = 0;
 

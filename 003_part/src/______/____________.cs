@@ -325,8 +325,13 @@ namespace ВидеоКлиент.Логика
         Ползунок.ПозицияType позицию = Ползунок.ПозицияType.неИзменять;
         if (player != null && player.DayList.Count > 0)
         {
+          // From a day shown before (not a view's first list) the players go with the slider to the new day's
+          // records, so ► and ◄ play from the time shown.
+          bool деньБылПоказан = былПоследнийДень != DateTime.MaxValue;
           позицию = переставитьБегунокВСоответствииСБывшимПоследнимДнём(панельПроигрывателя.Календарь.Дата);
           ползунок.передвинуть(позицию);
+          if (деньБылПоказан && позицию != Ползунок.ПозицияType.неИзменять)
+            playerListener.Rewind(ВремяConverter.time2timeIndex(ползунок.Время));
         }
         // Moving to the latest record happens only when at the end, going backward, and before any
         // playback has started.
