@@ -89,6 +89,7 @@ namespace Tests
                     сервер.Видеоустройства[0].Яркость = яркость == 70 ? 30 : 70;
                     Команда(форма, сервер, "Импорт настроек");
                     var выбор = Диалог<ВыборФайлаДиалог>(форма);
+                    Assert.All(Все(выбор).OfType<Button>(), b => Assert.True(b.Bottom <= b.Parent.ClientSize.Height && b.Right <= b.Parent.ClientSize.Width, b.Text + " lies outside the side panel"));
                     Assert.NotEqual(IntPtr.Zero, Все(выбор).OfType<ListView>().First().Handle); // Mono's list keeps a selection only with its window
                     выбор.FileName = файл;
                     Assert.Equal(файл, выбор.FileName);
