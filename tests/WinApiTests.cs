@@ -24,7 +24,7 @@ namespace Tests
     [Collection("MariaDB")]
     public class WinApiTests
     {
-        static void Xdotool(string args)
+        internal static void Xdotool(string args)
         {
             using (var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
                 p.WaitForExit();

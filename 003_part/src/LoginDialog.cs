@@ -73,6 +73,9 @@ namespace ВидеоКлиент
         {
             this.настройки = настройки;
             InitializeComponent();
+            // Under Mono a press that finds the list empty shows none, even though its DropDown event
+            // then fills it: the list is filled once at the start too.
+            имя_DropDown(имя, EventArgs.Empty);
             // This must come after InitializeComponent, because the setter writes to the controls.
             Имя = настройки.ПоследнийЛогин;
         }

@@ -1501,8 +1501,8 @@ namespace ВидеоКлиент
 				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
 					return;
 				var файл = диалог.СохранятьВПользовательскуюПапку
-					? Path.Combine(Helpers.AppDataPath, диалог.Имя + StringConsts.xml_extension)
-					: диалог.ФайлВыбранныйПользователемДляСохранения;
+					? диалог.ФайлВыбранныйПользователемДляСохранения
+					: Path.Combine(Helpers.AppDataPath, диалог.Имя + StringConsts.xml_extension);
 				try
 				{
 					Project.Save();

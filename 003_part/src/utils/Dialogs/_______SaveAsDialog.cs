@@ -28,6 +28,9 @@ namespace ВидеоКлиент.utils.Dialogs
 		{
 			this.logSystem = logSystem;
 			InitializeComponent();
+			// Under Mono a press that finds the list empty shows none, even though its DropDown event
+			// then fills it: the list is filled once at the start too.
+			имя_DropDown( имя, EventArgs.Empty );
 		}
 
 		#region Component Designer generated code
