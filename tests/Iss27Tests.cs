@@ -35,20 +35,29 @@ namespace Tests
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 форма.ДиспетчерСерверов.подключить(адрес);
-                Готовый(форма, адрес);
+                var сервер = Готовый(форма, адрес);
                 var имя = "iss27-" + Guid.NewGuid().ToString("N");
                 форма.рабочийПроект.SetView(new ВидType(GridType.RowsByColumns, имя, true, 2, 2));
                 try
                 {
-                    форма.рабочийПроект.SetCell(имя, new CellType(0, адрес, 0, 0, false));
-                    форма.рабочийПроект.SetCell(имя, new CellType(1, адрес, 1, 0, false));
                     ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя);
+                    var дерево = Поле<ToolBarButton>(форма, "toolBarButton_ViewsTree");
+                    Нажать(дерево); // the views tree shown and closed: the views are read anew from the profile
+                    Нажать(дерево);
+                    foreach (IВидеовход камера in сервер.Видеоустройства.Take(2))
+                        камера.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Добавить камеру в вид")
+                            .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { камера }), new CancelEventArgs());
                     Assert.Equal(2, форма.VideoPanelsManager.Cells.Count(c => !c.IsEmpty));
                     var очистить = Поле<MenuItem>(форма, "menuItem_Вид_Очистить");
                     Assert.True(очистить.Enabled, "Вид → Очистить is disabled");
                     очистить.PerformClick();
                     Assert.All(форма.VideoPanelsManager.Cells, c => Assert.True(c.IsEmpty));
-                    Assert.Empty(форма.рабочийПроект.GetViewAttributes(имя).Cells);
+                    Поле<MenuItem>(форма, "menuItem_Сохранить").PerformClick();
+                    var сохранённый = форма.Project.Document.SelectSingleNode($"//view[@name='{имя}']");
+                    Assert.NotNull(сохранённый);
+                    Assert.Empty(сохранённый.SelectNodes("cell").Cast<System.Xml.XmlNode>());
+                    ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя); // opened again
+                    Assert.All(форма.VideoPanelsManager.Cells, c => Assert.True(c.IsEmpty));
                 }
                 finally
                 {

@@ -1574,7 +1574,8 @@ namespace ВидеоКлиент
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			отключитьКамерыВнеВида(бывшие);
-			foreach (CellType cell in вид.Cells.ToList())
+			// the project's view of that name, where the cells put in are kept: after the views tree window the views are read anew
+			foreach (CellType cell in рабочийПроект.GetViewAttributes(вид.имя).Cells.ToList())
 				рабочийПроект.RemoveCell(вид.имя, cell.cell_no);
 		}
 
