@@ -1513,8 +1513,8 @@ namespace ВидеоКлиент
 				if (диалог.dialogResult != DialogResult.OK || string.IsNullOrEmpty(диалог.Имя))
 					return;
 				var файл = диалог.СохранятьВПользовательскуюПапку
-					? Path.Combine(Helpers.AppDataPath, диалог.Имя + StringConsts.xml_extension)
-					: диалог.ФайлВыбранныйПользователемДляСохранения;
+					? диалог.ФайлВыбранныйПользователемДляСохранения
+					: Path.Combine(Helpers.AppDataPath, диалог.Имя + StringConsts.xml_extension);
 				try
 				{
 					Project.Save();
@@ -1586,7 +1586,8 @@ namespace ВидеоКлиент
 			foreach (var cell in VideoPanelsManager.Cells)
 				cell.Clear();
 			отключитьКамерыВнеВида(бывшие);
-			foreach (CellType cell in вид.Cells.ToList())
+			// the project's view of that name, where the cells put in are kept: after the views tree window the views are read anew
+			foreach (CellType cell in рабочийПроект.GetViewAttributes(вид.имя).Cells.ToList())
 				рабочийПроект.RemoveCell(вид.имя, cell.cell_no);
 		}
 
