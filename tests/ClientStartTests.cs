@@ -52,10 +52,10 @@ namespace Tests
             }
         }
 
-        /// <summary>Starts the video server stand-in (admin with the given password), then the client of СФормой; the job gets the stand-in's address.</summary>
-        internal static void СоСтендом(string парольСервера, Action<КлиентскаяФорма, IPAddress, VideoServer.Сервер> работа)
+        /// <summary>Starts the video server stand-in (admin with the given password; pro: its PRO mode), then the client of СФормой; the job gets the stand-in's address.</summary>
+        internal static void СоСтендом(string парольСервера, Action<КлиентскаяФорма, IPAddress, VideoServer.Сервер> работа, bool pro = false)
         {
-            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", парольСервера, 1);
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", парольСервера, 1, pro);
             стенд.Запустить();
             try
             {

@@ -16,9 +16,9 @@ namespace Tests
         const string H265 = "5gAAAAAAAAFAAQwB//8BYAAAAwCQAAADAAADAB66AkAAAAABQgEBAWAAAAMAkAAAAwAAAwAeoCCDFlukpMLmgIAAAAMAgAAADIQAAAABRAHAcYESAAABKAGsGeDskUP/CUX///LQ/yH0/wkBcv/d+g27pw8kx+b+4POCO0Lim1JUp+5zJmDtpaqW1jvzLs1Eq1wjcxGndc9HXYqndTH4d6/fPZpjYguEWc0NG3ooX4uLy2cEh/r4FLhtgSH/roP9aOJb27RsI92dv/kRzzg88oa6UhxNgEC6pqfwNI1qx1HNw7q61207YbfAEgAAAAAAAAECAdAJeIC3+ciq8bb74A==";
         /// <summary>A 32x16 JPEG with 4:2:2 chroma (made with libjpeg): red and blue above, green and white below.</summary>
         const string Jpeg422 = "/9j/4AAQSkZJRgABAQAAAQABAAD/2wBDAAIBAQEBAQIBAQECAgICAgQDAgICAgUEBAMEBgUGBgYFBgYGBwkIBgcJBwYGCAsICQoKCgoKBggLDAsKDAkKCgr/2wBDAQICAgICAgUDAwUKBwYHCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgoKCgr/wAARCAAQACADASEAAhEBAxEB/8QAFgABAQEAAAAAAAAAAAAAAAAAAAgJ/8QAFBABAAAAAAAAAAAAAAAAAAAAAP/EABYBAQEBAAAAAAAAAAAAAAAAAAkKCP/EABQRAQAAAAAAAAAAAAAAAAAAAAD/2gAMAwEAAhEDEQA/AIvGUz+JDFVCa9vIIsxTtpAqBrH/2Q==";
-        const int AV_CODEC_ID_MJPEG = 7, AV_CODEC_ID_H264 = 27, AV_CODEC_ID_HEVC = 173;
+        internal const int AV_CODEC_ID_MJPEG = 7, AV_CODEC_ID_H264 = 27, AV_CODEC_ID_HEVC = 173;
 
-        static readonly Lazy<Domination.CodecDll> Dll = new Lazy<Domination.CodecDll>(() =>
+        internal static readonly Lazy<Domination.CodecDll> Dll = new Lazy<Domination.CodecDll>(() =>
         {
             var dll = new Domination.CodecDll();
             dll.Link();
@@ -40,7 +40,7 @@ namespace Tests
             return packets;
         }
 
-        static unsafe Domination.Frame Decode(Domination.VideoDecoder decoder, byte[] packet)
+        internal static unsafe Domination.Frame Decode(Domination.VideoDecoder decoder, byte[] packet)
         {
             var frame = new Domination.Frame();
             fixed (byte* p = packet)

@@ -32,15 +32,15 @@ namespace Tests
 
         /// <remarks>A Garnelio camera's parameters are not opened: their values are the camera's answers, asked at the first read
         /// (the row can stand for a moment while the IP camera's model changes).</remarks>
-        static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.PropertyDescriptor?.Name == "ПараметрыGarnelio"
+        internal static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.PropertyDescriptor?.Name == "ПараметрыGarnelio"
             ? Enumerable.Empty<GridItem>() : g.GridItems.Cast<GridItem>().SelectMany(Строки));
         static string Путь(GridItem g) => g.Parent == null ? "" : Путь(g.Parent) + "/" + g.Label;
-        static object Вызвать(object o, string метод, params object[] args) =>
+        internal static object Вызвать(object o, string метод, params object[] args) =>
             o.GetType().GetMethod(метод, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
         /// <summary>The grid's row as the editor's context and its services (as Mono's GridEntry.EditValue gives them,
         /// its view's editor service in place): a service asked and not given is a fault of the row.</summary>
-        sealed class Службы : ITypeDescriptorContext, IWindowsFormsEditorService
+        internal sealed class Службы : ITypeDescriptorContext, IWindowsFormsEditorService
         {
             readonly ITypeDescriptorContext строка;
             readonly ServiceContainer службы;
@@ -106,6 +106,15 @@ namespace Tests
             public object GetService(Type тип) => службы.GetService(тип);
         }
 
+        /// <summary>The row's editor opened as the grid opens it, with those services; what it returns is set on the row at once.
+        /// The grid's error when it was not set, else null.</summary>
+        internal static string Редактировать(GridItem строка, UITypeEditor ред, Службы службы, out object значение)
+        {
+            var args = new object[] { ред.EditValue(службы, службы.Провайдер, строка.Value), null };
+            значение = args[0];
+            return (bool)Вызвать(строка, "SetValue", args) ? null : args[1]?.ToString();
+        }
+
         /// <summary>Opens the editor of each row of the object shown in the grid (its drop-down control and the dialogs it
         /// shows beside the video get the answer, then the dialogs are closed); the faults go to the list.</summary>
         void ОткрытьРедакторы(КлиентскаяФорма форма, PropertyGrid сетка, string имя, List<string> сбои, Action<Control> ответ)
@@ -139,15 +148,15 @@ namespace Tests
                 {
                     // as the grid does: what the editor returns is set on the row at once (a dialog beside the video answers later)
                     var было = строка.Value;
-                    var args = new object[] { ред.EditValue(службы, службы.Провайдер, было), null };
-                    if (!(bool)Вызвать(строка, "SetValue", args) && args[1] != null)
-                        сбои.Add(где + ": the value was not set: " + args[1]);
+                    var ошибка = Редактировать(строка, ред, службы, out var значение);
+                    if (ошибка != null)
+                        сбои.Add(где + ": the value was not set: " + ошибка);
                     Application.DoEvents();
                     var новые = Все(форма).OfType<CommonControls.Dialogs.IДиалог>().Except(диалоги).ToList();
                     службы.Показано.AddRange(новые.Select(d => d.GetType().Name));
                     новые.OfType<Control>().ToList().ForEach(ответ);
                     // showing nothing is the editor's own choice only when it had its object and kept the value
-                    if (службы.Показано.Count == 0 && !(Equals(args[0], было) && строка.PropertyDescriptor.ComponentType.IsInstanceOfType(службы.Instance)))
+                    if (службы.Показано.Count == 0 && !(Equals(значение, было) && строка.PropertyDescriptor.ComponentType.IsInstanceOfType(службы.Instance)))
                         сбои.Add(где + ": the editor showed nothing");
                     форма.закрытьДиалогСбоку();
                     форма.закрытьДиалог();

@@ -29,14 +29,14 @@ namespace Tests
         /// <summary>The client shown with its inspector and connected to the stand-in; the job gets the ready server.</summary>
         static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер> работа) => СИнспектором((форма, адрес, сервер, стенд) => работа(форма, адрес, сервер));
 
-        static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер, VideoServer.Сервер> работа) =>
+        internal static void СИнспектором(Action<КлиентскаяФорма, IPAddress, Сервер, VideoServer.Сервер> работа, bool pro = false) =>
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 форма.УправляемаяФорма.Show();
                 форма.установитьВидимостьИнспектора(true);
                 форма.ДиспетчерСерверов.подключить(адрес);
                 работа(форма, адрес, Готовый(форма), стенд);
-            });
+            }, pro);
 
         /// <summary>Chooses the object's row with this label in the inspector's grid; gives the grid.</summary>
         static PropertyGrid ОткрытьСтроку(КлиентскаяФорма форма, IОбъектВДереве объект, string подпись)
@@ -69,7 +69,7 @@ namespace Tests
         }
 
         /// <summary>The server again over a new connection.</summary>
-        static Сервер Снова(КлиентскаяФорма форма, IPAddress адрес, Сервер сервер)
+        internal static Сервер Снова(КлиентскаяФорма форма, IPAddress адрес, Сервер сервер)
         {
             ЖдатьПока(() => false, 1000); // what was sent goes out before the link is dropped
             форма.ДиспетчерСерверов.отключить(сервер);

@@ -70,6 +70,15 @@ namespace Tests
             });
         }
 
+        /// <summary>The form shown with an archive view of the stand-in's cameras (САрхивнымВидом) and its export panel.</summary>
+        internal static ПанельЭкспорта ПанельВида(КлиентскаяФорма форма, IPAddress адрес, params int[] камеры)
+        {
+            САрхивнымВидом(форма, адрес, камеры);
+            ЖдатьПока(() => false, 300);
+            форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
+            return Все(форма).OfType<ПанельЭкспорта>().Single();
+        }
+
         /// <summary>Sets the period and the destination tab and presses "export"; waits for the export to end by itself.</summary>
         internal static void Экспортировать(ПанельЭкспорта панель, int назначение, DateTime начало, DateTime конец, Action настроить, int мс = 30000)
         {
@@ -104,7 +113,7 @@ namespace Tests
                 + " clients " + поле(поле(список, "ClientList"), "Count");
         }
 
-        static List<string> Журнал(Control форма)
+        internal static List<string> Журнал(Control форма)
         {
             var список = Все(форма).OfType<ВидеоКлиент.utils.Log>().SelectMany(Все).OfType<ListView>().First();
             return список.Items.Cast<ListViewItem>().Select(i => i.SubItems[3].Text).ToList();

@@ -25,10 +25,7 @@ namespace Tests
                 var конец = начало.AddMinutes(2);
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
-                    САрхивнымВидом(форма, адрес, 0, 1);
-                    ЖдатьПока(() => false, 300);
-                    форма.menuItem_Экспорт_Click(форма, EventArgs.Empty);
-                    var экспорт = Все(форма).OfType<ПанельЭкспорта>().Single();
+                    var экспорт = ExportPanelTests.ПанельВида(форма, адрес, 0, 1);
                     var прогресс = Поле<ProgressBar>(экспорт, "progressBar");
                     var метка = Поле<Label>(экспорт, "КонтрольПоВремени");
                     int дошёл = 0, чужих = 0;

@@ -14,6 +14,7 @@ cc libgsmlib-stub.so gsmlib/gsmlib.c -ldl
 cc libhikplaym4-stub.so HikPlayM4/hikplay.c playm4/playm4.c -lavcodec -lavutil -lpthread
 cc libdhplay-stub.so dhplay/dhplay.c playm4/playm4.c -lavcodec -lavutil -lpthread
 cc libstorage-stub.so storage/storage.c storage/engine.c -ldl -lpthread
+cc libh264enc-stub.so h264enc/h264enc.c -lavcodec -lavutil
 if [ -w /usr/local/lib ]; then
   install -m 755 bin/*-stub.so /usr/local/lib/
   ldconfig

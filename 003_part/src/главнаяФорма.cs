@@ -293,6 +293,9 @@ namespace ВидеоКлиент
 			VideoPanelsManager?.Dispose();
 			ServerList?.Abort();
 			ClientList?.Abort();
+			// the decoders the cameras gave back to the pools: a PRO camera's decoder holds a port of the native player library,
+			// whose thread would keep the program from ending
+			decodersManager?.Dispose();
 		}
 
 		/// <summary>Logs in again under another name: the servers are dropped and the new profile opened.</summary>

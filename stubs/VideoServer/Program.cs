@@ -9,6 +9,7 @@
 //   mono bin/VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002]
 //                            [--protocol 1]        (protocol 1: digest login; 0: the older plain login)
 //                            [--onvif 127.255.255.255]  (where the ONVIF search's probes go, port 3702)
+//                            [--pro 0]             (1: a PRO server, its cameras' frames H.264: see PRO.cs)
 using System;
 using System.Net;
 using System.Threading;
@@ -20,7 +21,7 @@ namespace VideoServer
         static int Main(string[] args)
         {
             var адрес = IPAddress.Loopback;
-            int порт = 7000, портUdp = 7002, протокол = 1;
+            int порт = 7000, портUdp = 7002, протокол = 1, pro = 0;
             string пользователь = "admin", пароль = null;
             IPAddress поискOnvif = null;
             try
@@ -37,24 +38,25 @@ namespace VideoServer
                         case "--password": пароль = v; break;
                         case "--protocol": протокол = int.Parse(v); break;
                         case "--onvif": поискOnvif = IPAddress.Parse(v); break;
+                        case "--pro": pro = int.Parse(v); break;
                         default: throw new ArgumentException(args[i]);
                     }
                 }
-                if (пароль == null || args.Length % 2 != 0 || (протокол != 0 && протокол != 1))
+                if (пароль == null || args.Length % 2 != 0 || (протокол != 0 && протокол != 1) || (pro != 0 && pro != 1))
                     throw new ArgumentException("--password");
             }
             catch (Exception)
             {
-                Console.Error.WriteLine("usage: VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002 (0: none)] [--protocol 1|0] [--onvif 127.255.255.255]");
+                Console.Error.WriteLine("usage: VideoServer.exe --password PASSWORD [--user admin] [--address 127.0.0.1] [--port 7000] [--udp 7002 (0: none)] [--protocol 1|0] [--onvif 127.255.255.255] [--pro 0|1]");
                 return 2;
             }
 
-            var сервер = new Сервер(адрес, порт, портUdp, пользователь, пароль, протокол);
+            var сервер = new Сервер(адрес, порт, портUdp, пользователь, пароль, протокол, pro == 1);
             if (поискOnvif != null)
                 сервер.ПоискOnvif = new IPEndPoint(поискOnvif, 3702);
             сервер.Запустить();
-            Console.WriteLine("VideoServer: {0}:{1} (archive {2}, discovery udp {3}), user \"{4}\", protocol {5}, archive {6:yyyy-MM-dd HH:mm}-{7:HH:mm}",
-                адрес, сервер.Порт, сервер.Порт + 1, портUdp, пользователь, протокол, сервер.Архив.Начало, сервер.Архив.Конец);
+            Console.WriteLine("VideoServer: {0}:{1} (archive {2}, discovery udp {3}), user \"{4}\", protocol {5}, archive {6:yyyy-MM-dd HH:mm}-{7:HH:mm}{8}",
+                адрес, сервер.Порт, сервер.Порт + 1, портUdp, пользователь, протокол, сервер.Архив.Начало, сервер.Архив.Конец, сервер.PRO ? ", PRO (H.264)" : "");
             var стоп = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; стоп.Set(); };
             стоп.WaitOne();

@@ -12,7 +12,7 @@ using packetParser;
 
 namespace VideoServer
 {
-    class Воспроизведение
+    partial class Воспроизведение
     {
         public readonly object SyncRoot = new object();
         public uint Камеры;
@@ -110,6 +110,11 @@ namespace VideoServer
                             ПослатьКадры(сеанс, плеер);
                     }
                     break;
+                case commandConsts.COMMAND_PLAYER_ZOOMCAM:
+                    if (данные.Length >= 2)
+                        lock (плеер.SyncRoot)
+                            плеер.КамераСДельтами = (sbyte)данные[1];
+                    break;
                 case commandConsts.COMMAND_PLAYER_PLAY:
                     if (данные.Length < 2)
                         return;
@@ -170,7 +175,7 @@ namespace VideoServer
                 return;
             const int отсчётов = Картинка.ЧастотаЗвука / КадровВСекунду;
             long отсчёт = (плеер.ПозицияМс - НачалоИндекс * 1000L) * Картинка.ЧастотаЗвука / 1000;
-            сеанс.Послать(Протокол.Кадр(EPacketType.ptAxisAudio, 0, (uint)(отсчёт / отсчётов), (int)(плеер.ПозицияМс / 1000),
+            сеанс.Послать(Протокол.Кадр(сеанс.PRO != null ? EPacketType.ptPROAudioFrame : EPacketType.ptAxisAudio, 0, (uint)(отсчёт / отсчётов), (int)(плеер.ПозицияМс / 1000),
                 (int)(плеер.ПозицияМс % 1000), Картинка.Звук(отсчёт, отсчётов)));
         }
 
@@ -182,7 +187,8 @@ namespace VideoServer
             uint номер = (uint)((плеер.ПозицияМс - НачалоИндекс * 1000L) * КадровВСекунду / 1000);
             for (int камера = 0; камера < Сервер.ЧислоКамер; камера++)
                 if ((плеер.Камеры & (1u << камера)) != 0)
-                    сеанс.Послать(Протокол.Кадр(EPacketType.ptMSJpeg, камера, номер, секунда, мс, Картинка.Кадр(камера, номер, время, true)));
+                    сеанс.Послать(сеанс.PRO != null ? сеанс.PRO.Кадр(камера, номер, время, true, плеер.Дельты(камера))
+                        : Протокол.Кадр(EPacketType.ptMSJpeg, камера, номер, секунда, мс, Картинка.Кадр(камера, номер, время, true)));
         }
     }
 }

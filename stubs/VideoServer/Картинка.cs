@@ -1,6 +1,7 @@
 // Stand-in of the video server: what its cameras and microphone "see" and "hear" — a generated picture (camera name,
-// time, a moving frame counter) encoded as JPEG, which the client's JPEG decoder path takes (ptMSJpeg), and a tone
-// as G.711 u-law samples, which the client's camera-audio decoder takes by default (ptAxisAudio).
+// time, a moving frame counter) encoded as JPEG, which the client's JPEG decoder path takes (ptMSJpeg), or as H.264 in
+// the PRO mode (PRO.cs), and a tone as G.711 u-law samples, which the client's camera-audio decoder takes by default
+// (ptAxisAudio).
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -18,7 +19,8 @@ namespace VideoServer
         static readonly ImageCodecInfo jpeg = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
         static readonly Color[] фоны = { Color.FromArgb(30, 60, 110), Color.FromArgb(40, 100, 50), Color.FromArgb(110, 60, 30) };
 
-        public static byte[] Кадр(int камера, uint номер, DateTime время, bool изАрхива)
+        /// <summary>The picture, encoded as JPEG, or by the encoder given (the PRO mode's H.264).</summary>
+        public static byte[] Кадр(int камера, uint номер, DateTime время, bool изАрхива, Func<Bitmap, byte[]> сжать = null)
         {
             lock (syncRoot)
                 using (var bmp = new Bitmap(Ширина, Высота, PixelFormat.Format24bppRgb))
@@ -32,6 +34,8 @@ namespace VideoServer
                     g.DrawString("Камера " + (камера + 1) + (изАрхива ? " (архив)" : ""), шрифт, Brushes.White, 10, 10);
                     g.DrawString(время.ToString("dd.MM.yyyy HH:mm:ss.f"), шрифт, Brushes.White, 10, 40);
                     g.DrawString("кадр " + номер, шрифт, Brushes.White, 10, 70);
+                    if (сжать != null)
+                        return сжать(bmp);
                     var параметры = new EncoderParameters(1);
                     параметры.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 70L);
                     bmp.Save(поток, jpeg, параметры);

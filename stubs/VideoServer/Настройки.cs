@@ -12,9 +12,9 @@ namespace VideoServer
         readonly object syncRoot = new object();
         readonly SortedDictionary<string, string> значения = new SortedDictionary<string, string>(StringComparer.Ordinal);
 
-        /// <summary>Two cameras, one audio input, the I/O contacts and one user. Text goes on the wire in Windows-1251;
-        /// the client reads Cyrillic names from the "title1251" settings.</summary>
-        public Настройки(string версия, string инн, string название, string адрес, int порт, string пользователь)
+        /// <summary>Two cameras, one audio input (PRO: four, and the cameras on board type 1), the I/O contacts and one user.
+        /// Text goes on the wire in Windows-1251; the client reads Cyrillic names from the "title1251" settings.</summary>
+        public Настройки(string версия, string инн, string название, string адрес, int порт, string пользователь, bool pro)
         {
             Задать("server.video.version", "\"" + версия + "\"");
             Задать("server.inn", "\"" + инн + "\"");
@@ -41,6 +41,8 @@ namespace VideoServer
                 Задать(камера + "title1251", "\"Камера " + (i + 1) + "\"");
                 Задать(камера + "brightness", "128");
                 Задать(камера + "contrast", "128");
+                if (pro)
+                    Задать(камера + "type", "1"); // a PRO-25 board's input (PRO.cs)
                 Задать(камера + "saturation", "128");
                 foreach (var права in new[] { "read", "write", "play", "ptz" })
                     Задать(камера + "access." + права, "10");
@@ -48,14 +50,19 @@ namespace VideoServer
 
             Задать("audio.devices", "1");
             Задать("audio.device.[0].enabled", "1");
-            Задать("audio.inputs", "1");
-            Задать("audio.input.[0].enabled", "1");
-            Задать("audio.input.[0].device", "0");
-            Задать("audio.input.[0].caption.text", "\"Microphone 1\"");
-            Задать("audio.input.[0].title1251", "\"Микрофон 1\"");
-            Задать("audio.input.[0].volume", "100");
-            foreach (var права in new[] { "read", "write", "play" })
-                Задать("audio.input.[0].access." + права, "10");
+            int звуков = pro ? Сервер.ЗвуковPRO : 1;
+            Задать("audio.inputs", звуков.ToString());
+            for (int i = 0; i < звуков; i++)
+            {
+                string звук = "audio.input.[" + i + "].";
+                Задать(звук + "enabled", "1");
+                Задать(звук + "device", "0");
+                Задать(звук + "caption.text", "\"Microphone " + (i + 1) + "\"");
+                Задать(звук + "title1251", "\"Микрофон " + (i + 1) + "\"");
+                Задать(звук + "volume", "100");
+                foreach (var права in new[] { "read", "write", "play" })
+                    Задать(звук + "access." + права, "10");
+            }
 
             Задать("hw.contacts.enabled", "1");
             Задать("hw.contacts.numPins", "2");

@@ -47,12 +47,16 @@ namespace VideoServer
         long отсчётЗвука;
 
         internal readonly Воспроизведение Плеер = new Воспроизведение();
+        /// <summary>The PRO mode: the cameras' H.264 streams of this connection (live or recorded).</summary>
+        internal readonly ПотокиPRO PRO;
 
         public Сеанс(Сервер сервер, TcpClient клиент, bool архивный)
         {
             this.сервер = сервер;
             this.клиент = клиент;
             Архивный = архивный;
+            if (сервер.PRO)
+                PRO = new ПотокиPRO(архивный ? Архив.КадровВСекунду : 10);
             клиент.NoDelay = true;
             клиент.SendTimeout = 5000;
             поток = клиент.GetStream();
@@ -93,6 +97,7 @@ namespace VideoServer
         public void Закрыть()
         {
             закрыт = true;
+            PRO?.Dispose();
             сервер.Убрать(this);
             клиент.Close();
         }
@@ -100,7 +105,7 @@ namespace VideoServer
         /// <summary>A client that does not read for 5 s, or has gone, is dropped.</summary>
         public void Послать(byte[] пакет)
         {
-            if (закрыт)
+            if (закрыт || пакет == null)
                 return;
             try
             {
@@ -349,14 +354,15 @@ namespace VideoServer
                 if (интервал <= 0 || сейчас < следующийКадр[камера] || заморожены[камера])
                     continue;
                 следующийКадр[камера] = сейчас.AddMilliseconds(интервал);
-                Послать(сервер.ЖивойКадр(камера, сейчас));
+                Послать(PRO != null ? PRO.Кадр(камера, сервер.НомерЖивогоКадра(сейчас), сервер.Сейчас, false, true) : сервер.ЖивойКадр(камера, сейчас));
             }
-            if (ЗвукВключён() && сейчас >= следующийЗвук)
+            int канал = КаналЗвука();
+            if (канал >= 0 && сейчас >= следующийЗвук)
             {
                 const int отсчётов = Картинка.ЧастотаЗвука / 5;
                 следующийЗвук = (следующийЗвук == default(DateTime) ? сейчас : следующийЗвук).AddMilliseconds(200);
                 var время = сервер.Сейчас;
-                Послать(Протокол.Кадр(EPacketType.ptAxisAudio, 0, (uint)(отсчётЗвука / отсчётов), Utils.TimeConverter.time2timeIndex(время),
+                Послать(Протокол.Кадр(PRO != null ? EPacketType.ptPROAudioFrame : EPacketType.ptAxisAudio, канал, (uint)(отсчётЗвука / отсчётов), Utils.TimeConverter.time2timeIndex(время),
                     время.Millisecond, Картинка.Звук(отсчётЗвука, отсчётов)));
                 отсчётЗвука += отсчётов;
             }
@@ -380,10 +386,14 @@ namespace VideoServer
 
         internal bool ПоказываетКамеру(int камера) => Вошёл && !Архивный && ИнтервалВидео(камера) > 0;
 
-        bool ЗвукВключён()
+        /// <summary>The audio input whose sound this connection asked for: input 0 (PRO: any of the board's inputs); -1 none.</summary>
+        int КаналЗвука()
         {
             lock (состояние)
-                return сервер.ВерсияПротокола == 0 ? подписки.Contains(ПодпискаЗвука) : (режимы[0] & RealtimeFilterChannelMode.Audio) != 0;
+                for (int канал = 0; канал < (PRO != null ? Сервер.ЗвуковPRO : 1); канал++)
+                    if (сервер.ВерсияПротокола == 0 ? подписки.Contains(ПодпискаЗвука + канал) : (режимы[канал] & RealtimeFilterChannelMode.Audio) != 0)
+                        return канал;
+            return -1;
         }
     }
 }

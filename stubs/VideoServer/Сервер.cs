@@ -35,15 +35,16 @@ namespace VideoServer
         long смещениеЧасовМс;
         readonly DateTime запуск = DateTime.Now;
 
-        public Сервер(IPAddress адрес, int порт, int портUdp, string пользователь, string пароль, int версияПротокола)
+        public Сервер(IPAddress адрес, int порт, int портUdp, string пользователь, string пароль, int версияПротокола, bool pro = false)
         {
+            PRO = pro;
             Адрес = адрес;
             Порт = порт;
             ПортUdp = портUdp;
             Пользователь = пользователь;
             Пароль = пароль;
             ВерсияПротокола = версияПротокола;
-            Настройки = new Настройки(Версия, "000000000001", "Video server", адрес.ToString(), порт, пользователь);
+            Настройки = new Настройки(Версия, "000000000001", "Video server", адрес.ToString(), порт, пользователь, pro);
             Архив = new Архив(DateTime.Now);
         }
 

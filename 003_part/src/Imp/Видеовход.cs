@@ -104,7 +104,7 @@ namespace ВидеоКлиент.Imp
         public virtual bool IsIP { get { return false; } }
         /// <summary>The board type the server reports for the input ("type").</summary>
         public int ТипПлаты { get { return получитьНастройкуInt("type"); } }
-        public virtual bool IsPRO25 { get { return false; } }
+        public virtual bool IsPRO25 { get { return ТипПлаты == ПлатаPRO25; } }
         public virtual bool IsHLorD7 { get { return false; } }
         public virtual bool IsD7MJPEG { get { return false; } }
         public virtual bool IsD7H264 { get { return false; } }

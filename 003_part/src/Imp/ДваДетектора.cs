@@ -10,6 +10,7 @@ namespace ВидеоКлиент.Imp
     /// "Детекторы"). Subclasses choose the detectors of their board (создатьДетекторы) and how the
     /// cell's field is edited.
     /// </summary>
+    [TypeConverter(typeof(utils.Convertors.СложныйОбъектConverter))]
     public abstract class ДваДетектора : IДваДетектора
     {
         protected readonly Видеовход камера;

@@ -124,14 +124,15 @@ static void close_codec(port_t *p)
     av_packet_free(&p->packet);
 }
 
-/* the codec of the stream, told by the byte after its first start code */
+/* the codec of the stream, told by the byte after its first start code (H.264 may open with an SEI or an access unit
+ * delimiter, 06 or 09) */
 static int open_codec(port_t *p, const unsigned char *data, int size)
 {
     enum AVCodecID id = AV_CODEC_ID_H264;
     for (int i = 0; i + 3 < size; i++)
         if (data[i] == 0 && data[i + 1] == 0 && data[i + 2] == 1) {
             unsigned char b = data[i + 3];
-            if (b <= 0x2F || (b >= 0xB0 && b <= 0xB6))
+            if ((b <= 0x2F && b != 0x06 && b != 0x09) || (b >= 0xB0 && b <= 0xB6))
                 id = AV_CODEC_ID_MPEG4;
             else if (b == 0x40 || b == 0x42 || b == 0x44 || b == 0x26)
                 id = AV_CODEC_ID_HEVC;
