@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Domination.Net;
 using vi;
@@ -13,6 +14,8 @@ namespace Tests
     /// Issue 53: an archive view with a folder storage's camera, alone or beside the server's camera, the last view at the exit,
     /// shows the storage's day at the next login and plays from a time clicked on the timeline at 1 s/s (the login opened the view
     /// while the storage was still being read, and nothing put its camera into the cell once it was ready, as a server's is).
+    /// A camera that comes into the view while it plays (read late, or put in) plays with the others (its player joined stopped,
+    /// and the list held the others' frames for it).
     /// </summary>
     [Collection("packetConsts")]
     public class Iss53Tests
@@ -35,21 +38,47 @@ namespace Tests
                 }, (форма, адрес, стенд) =>
                 {
                     Iss39DaysTests.ПоказанДень(форма, начало.Date);
-                    var плееры = Iss31ExportTests.Поле<PlayerEventListener>(форма, "players");
-                    int хранилища = 0, сервера = 0;
-                    плееры.OnImageOutputCallback += (decoder, client) =>
+                    Играют(форма, панель =>
                     {
-                        if (Equals(client.Host, хранилище)) System.Threading.Interlocked.Increment(ref хранилища);
-                        else if (Equals(client.Host, адрес)) System.Threading.Interlocked.Increment(ref сервера);
-                    };
-                    Все(форма).OfType<ВидеоКлиент.utils.Ползунок>().Single().промотатьНаВремя(начало.AddSeconds(10).TimeOfDay); // a click inside the record
-                    Все(форма).OfType<ПанельПроигрывателя>().Single().PerformButtonPlayClick(); // ►
-                    Assert.True(ЖдатьПока(() => хранилища > 10 && (!сКамеройСервера || сервера > 10), 10000), $"not played: {хранилища} frames of the storage, {сервера} of the server");
-                    var было = плееры.PlayTime;
-                    ЖдатьПока(() => false, 5000);
-                    Assert.InRange(плееры.PlayTime, было + 3, было + 7); // 1 s a second
+                        Все(форма).OfType<ВидеоКлиент.utils.Ползунок>().Single().промотатьНаВремя(начало.AddSeconds(10).TimeOfDay); // a click inside the record
+                        панель.PerformButtonPlayClick(); // ►
+                    }, сКамеройСервера ? new Host[] { хранилище, адрес } : new Host[] { хранилище });
                 });
             });
+        }
+
+        [Fact]
+        public void AStoragesCameraPutIntoAPlayingArchiveViewPlaysWithTheServersCamera()
+        {
+            ВПапкеВЗаписанномЧасе("iss53-join", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                САрхивнымВидом(форма, адрес, 1);
+                Играют(форма, панель =>
+                {
+                    панель.установитьДату(начало.AddSeconds(10));
+                    панель.PerformButtonPlayClick(); // ►
+                    var камера = Iss37Tests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
+                    Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер)); // while the view plays
+                }, new PathString(папка), адрес);
+            }));
+        }
+
+        /// <summary>After the job on the player's panel (a time set, ►) the players' list puts out more than ten frames of each host
+        /// in 10 s, and its time goes on at 1 s a second.</summary>
+        static void Играют(КлиентскаяФорма форма, Action<ПанельПроигрывателя> работа, params Host[] хосты)
+        {
+            var плееры = Iss31ExportTests.Поле<PlayerEventListener>(форма, "players");
+            var кадров = new int[хосты.Length];
+            плееры.OnImageOutputCallback += (decoder, client) =>
+            {
+                int i = Array.IndexOf(хосты, client.Host);
+                if (i >= 0) System.Threading.Interlocked.Increment(ref кадров[i]);
+            };
+            работа(Все(форма).OfType<ПанельПроигрывателя>().Single());
+            Assert.True(ЖдатьПока(() => кадров.All(к => к > 10), 10000), "not played: frames " + string.Join(", ", хосты.Select((х, i) => кадров[i] + " of " + х)));
+            var было = плееры.PlayTime;
+            ЖдатьПока(() => false, 5000);
+            Assert.InRange(плееры.PlayTime, было + 3, было + 7); // 1 s a second
         }
     }
 }

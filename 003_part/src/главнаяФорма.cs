@@ -1124,7 +1124,8 @@ namespace ВидеоКлиент
 				// An archive view plays the camera's records: the server's player is made, listened to and asked for
 				// its days (a request made before the player's login is sent at login).
 				сервер.включитьПросмотрЗаписи(false);
-				if (!players.Contains(сервер.Плеер))
+				var новыйПлеер = !players.Contains(сервер.Плеер);
+				if (новыйПлеер)
 					players.Add(сервер.Плеер);
 				if (сервер is Хранилище) // read as fast as its frames are taken: the list paces them at the panel's speed (x1 at first; 0 puts them out unpaced)
 					players.Speed = панельПроигрывателя.СкоростьПроигрывателя;
@@ -1133,6 +1134,8 @@ namespace ВидеоКлиент
 				вПлеере.ФильтрКамеры = utils.ФильтрКамерыEnum.Всё;
 				вПлеере.подключиться();
 				сервер.Плеер.GetDaysList();
+				if (новыйПлеер && Math.Abs(players.Direction) == 3) // the view plays (its camera came late, or was put in): all go on from the time played, its player too (left stopped, the list held the others' frames for it)
+					players.перемотка(this, new ScrollEventArgs(ScrollEventType.EndScroll, (int)players.PlayTime));
 			}
 			else if ((сервер as Сервер)?.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
 				клиент.Subscribe();
