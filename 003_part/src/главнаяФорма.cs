@@ -636,7 +636,7 @@ namespace ВидеоКлиент
 			панельПроигрывателя.СбросМеханизмаПереходаКПоследнейЗаписи = () => ВключенМеханизмПереходаКПоследнейЗаписи = false;
 			ползунок.ПеремещениеБегунка += players.перемотка;
 			// the players' data ended (each stopped at its records' end, or start going back): the panel stops, not by the user
-			players.OnPos += (sender, e) => { if (e.NewValue == 0) BeginInvoke((Action)панельПроигрывателя.stop); };
+			players.OnPos += (sender, e) => { if (e.NewValue == 0 && IsHandleCreated) BeginInvoke((Action)панельПроигрывателя.stop); };
 			кнопкаВоспр = new utils.КнопкаВоспр(панельПроигрывателя, toolBarButton_Play);
 			кнопкаВоспрНазад = new utils.КнопкаВоспрНазад(панельПроигрывателя, toolBarButton_PlayBack);
 
