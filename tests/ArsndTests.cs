@@ -46,15 +46,16 @@ namespace Tests
                 DirectSoundBuffer устройство = null;
                 Assert.True(ClientStartTests.ЖдатьПока(() => (устройство = SoundTests.Устройство(сервер)) != null && устройство.Written >= 3200),
                     "no archive sound reached the sound output");
-                // the first 200 ms the output got are one recorded step of the played half hour on (u-law decoded)
-                var записано = устройство.Memory.Take(3200).ToArray();
+                // the first 200 ms the output got are one recorded step of the played half hour on (u-law decoded), where the
+                // output wrote them (a step that comes before the one written was played out drops it: the output does not lag)
+                var записано = устройство.Memory.Take((int)Math.Min(устройство.Written, устройство.Memory.Length)).ToArray();
                 long первый = 30 * 60 * VideoServer.Картинка.ЧастотаЗвука;
                 Assert.Contains(Enumerable.Range(0, 50), шаг =>
                 {
                     var pcm = new MemoryStream();
                     new G711_G72x_Decoder(G711_G72x_Decoder.BitStream._64kbps, null)
                         .decode(new MemoryStream(VideoServer.Картинка.Звук(первый + шаг * 1600, 1600)), pcm);
-                    return pcm.ToArray().SequenceEqual(записано);
+                    return Enumerable.Range(0, (записано.Length - 3200) / 2 + 1).Any(i => pcm.ToArray().SequenceEqual(записано.Skip(2 * i).Take(3200)));
                 });
             });
         }

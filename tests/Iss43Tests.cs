@@ -20,6 +20,19 @@ namespace Tests
     [Collection("packetConsts")]
     public class Iss43Tests
     {
+        /// <summary>A new archive view with the camera alone (opened twice, as a double click in the views tree opens it), its
+        /// player with its days.</summary>
+        internal static void ВидСКамерой(КлиентскаяФорма форма, IВидеовход камера, bool дважды = false)
+        {
+            var вид = new ВидType(GridType.RowsByColumns, "", false, 1, 1);
+            ((IМенеджерВидов)форма).открытьВиртуальныйВид(вид);
+            Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
+            вид.Cells.Add(new CellType(0, камера.Host, камера.ПорядковыйНомер, 0, false));
+            if (дважды)
+                ((IМенеджерВидов)форма).открытьВиртуальныйВид(вид);
+            Assert.True(ЖдатьПока(() => камера.Сервер.Плеер.ReadyToPlay && камера.Сервер.Плеер.DaysList.Count > 0), "the player got no days");
+        }
+
         [Fact]
         public void AServersArchiveViewAfterAStoragesViewPlaysFromTheSetTimeAndTheStoragesViewPlaysAgain()
         {
@@ -40,13 +53,7 @@ namespace Tests
                     // a new archive view with the camera alone, played from the time by ►
                     void Играть(IВидеовход вВиде, DateTime время, bool дважды = false)
                     {
-                        var вид = new ВидType(GridType.RowsByColumns, "", false, 1, 1);
-                        ((IМенеджерВидов)форма).открытьВиртуальныйВид(вид);
-                        Assert.Equal(ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(вВиде.Host, вВиде.ПорядковыйНомер));
-                        вид.Cells.Add(new CellType(0, вВиде.Host, вВиде.ПорядковыйНомер, 0, false));
-                        if (дважды) // as a double click in the views tree opens it
-                            ((IМенеджерВидов)форма).открытьВиртуальныйВид(вид);
-                        Assert.True(ЖдатьПока(() => вВиде.Сервер.Плеер.ReadyToPlay && вВиде.Сервер.Плеер.DaysList.Count > 0), "the player got no days");
+                        ВидСКамерой(форма, вВиде, дважды);
                         плеер.установитьДату(время);
                         плеер.PerformButtonPlayClick();
                     }

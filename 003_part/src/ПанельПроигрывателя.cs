@@ -164,11 +164,16 @@ namespace ВидеоКлиент
 		public void PerformButtonFrameBackClick() => шаг(КадрНазад);
 		public void PerformButtonFrameForwardClick() => шаг(КадрВперёд);
 
-		/// <summary>A step stops the playing first.</summary>
+		/// <summary>A step ends the playing: the players step from where they play and hold (a stop first would have the players'
+		/// list drop what comes for a while, the step too).</summary>
 		private void шаг(EventHandler событие)
 		{
 			if (IsPlaying || IsPlayingBack)
-				stop(true);
+			{
+				IsPlaying = IsPlayingBack = false;
+				StopForActiveX?.Invoke(this, EventArgs.Empty);
+				обновитьКнопки();
+			}
 			СбросМеханизмаПереходаКПоследнейЗаписи?.Invoke();
 			событие?.Invoke(this, EventArgs.Empty);
 		}

@@ -154,6 +154,8 @@ namespace ВидеоКлиент
 		protected Clients.TServerList ServerList;
 		protected Decoders.DecodersManager decodersManager;
 		protected PlayerEventListener players;
+		/// <summary>The servers' decoded archive frames on their way to the players' list, one after another.</summary>
+		private System.Threading.Tasks.Task кадрыСерверов = System.Threading.Tasks.Task.CompletedTask;
 		private utils.КнопкаВоспр кнопкаВоспр;
 		private utils.КнопкаВоспрНазад кнопкаВоспрНазад;
 		protected ФабрикаСерверов фабрикаСерверов;
@@ -586,17 +588,38 @@ namespace ВидеоКлиент
 			системныеОбъекты.DecodersManager = decodersManager;
 			var soundManager = new SoundManager(Handle, this, InitSoundFunc);
 			системныеОбъекты.SoundManager = soundManager;
-			// A player's sound goes to the players' list (put out in time order with the pictures), the live sound to the output.
-			decodersManager.SoundDecoded += (decoder, client, буфер) => { if (!(((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) && players.AddClientAsync(client, decoder))) soundManager.звукДекодирован(decoder, client, буфер); };
+			// A player's decoded picture or sound goes to the players' list, which puts them out in time order (so the play time
+			// goes on) to the cells showing that camera and to the sound output; while the list holds that source's previous one it
+			// waits off the decode threads (a decode thread must not wait), a storage's on the storage's read thread, a server's one
+			// after another with the player's acknowledgements held back, and is dropped once play stops: a storage is read, and a
+			// server sends, as fast as they are taken.
+			Func<Decoders.IDecoder, IStreamClient, bool> вСписокПлееров = (decoder, client) =>
+			{
+				var плеер = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) as IPlayer;
+				if (плеер == null)
+					return false;
+				плеер.SuspendACK();
+				Action взять = () =>
+				{
+					if (!players.AddClientAsync(client, decoder) && !players.AddClient(client, decoder))
+						client.OutDecodedBuffer.setReaded("главнаяФорма: play stopped");
+					плеер.ResumeACK();
+				};
+				if (плеер is Clients.StoragePlayer хранилище)
+					хранилище.ПотокЧтения.BeginInvoke(взять, null);
+				else
+					lock (players)
+						кадрыСерверов = кадрыСерверов.ContinueWith(t => взять());
+				return true;
+			};
+			// the live sound to the output
+			decodersManager.SoundDecoded += (decoder, client, буфер) => { if (!вСписокПлееров(decoder, client)) soundManager.звукДекодирован(decoder, client, буфер); };
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
 			// The players' day lists go to the player's logic on this thread (PlayerEventListener.Add binds these
 			// handlers as they are then: they must be there before a player is added).
 			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
-			// The players' decoded frames go to the players' list, which puts them out in time order (so the play time
-			// goes on) to the cells showing that camera; a storage's frame waits on the storage's read thread while the list holds
-			// the player's previous one (a storage is read as fast as its frames are taken; a decode thread must not wait).
-			decodersManager.ImageDecoded += (decoder, client, buffer) => { if ((client as Decoders.ClientDataMemento)?.OriginalClient is IPlayer || client is IPlayer) { if (((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) is Clients.StoragePlayer хранилище) хранилище.ПотокЧтения.BeginInvoke((Action)(() => { if (!players.AddClientAsync(client, decoder) && !players.AddClient(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: play stopped"); }), null); else if (!players.AddClientAsync(client, decoder)) client.OutDecodedBuffer.setReaded("главнаяФорма: a frame pending"); } else живойКадрДекодирован(decoder, client, buffer); };
+			decodersManager.ImageDecoded += (decoder, client, buffer) => { if (!вСписокПлееров(decoder, client)) живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
 				var тип = client.OutBuffer_PacketType;
@@ -1130,8 +1153,7 @@ namespace ВидеоКлиент
 				var новыйПлеер = !players.Contains(сервер.Плеер);
 				if (новыйПлеер)
 					players.Add(сервер.Плеер);
-				if (сервер is Хранилище) // read as fast as its frames are taken: the list paces them at the panel's speed (x1 at first; 0 puts them out unpaced)
-					players.Speed = панельПроигрывателя.СкоростьПроигрывателя;
+				players.Speed = панельПроигрывателя.СкоростьПроигрывателя; // frames come as fast as they are taken: the list paces them at the panel's speed (x1 at first; 0 puts them out unpaced)
 				сервер.ДобавилиФайлЗаписи -= файлЗаписиДобавлен; // one handler a server (each of its cameras comes here)
 				сервер.ДобавилиФайлЗаписи += файлЗаписиДобавлен;
 				вПлеере.ФильтрКамеры = utils.ФильтрКамерыEnum.Всё;

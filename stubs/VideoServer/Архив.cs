@@ -1,8 +1,11 @@
 // Stand-in of the video server (see Program.cs): its archive — one recorded hour (the hour before the server
 // started) of both cameras, 5 frames a second, and the player's commands on the archive port: the list of days
-// with records, the records of one day, the filter (which cameras and sound), rewind (the player holds at the new position,
-// its frames there sent, until it is told to play) and play (direction 3 forward, -3 back, ±2 four times faster, ±1 one
-// frame, 0 stop). Forward play before the record goes on to its start; at the end of the
+// with records, the records of one day, the filter (which cameras and sound, the seconds of a step), rewind (the player
+// holds at the new position, its frames there sent, until it is told to play) and play: direction 3 forward, -3 back
+// (the frames of each moment of the record, or with the filter's seconds set one moment that many seconds on), ±2 one
+// step of the filter's seconds (1 when none), ±1 one frame, each step sent once and held, 0 stop. Play sends as far as
+// the client's acknowledgements (COMMAND_PLAYER_ACK: a count of packets, the first at its login) let it: the client
+// paces the play itself. Forward play before the record goes on to its start; at the end of the
 // record the position 0 tells the player to stop. Сервер.Записать: the server records on, a new segment after the
 // recorded time, announced as "signal addfile".
 using System;
@@ -17,10 +20,10 @@ namespace VideoServer
         public readonly object SyncRoot = new object();
         public uint Камеры;
         public uint Звуки;
-        public long ПозицияМс;
+        public int Секунд; // the filter's skipsec
+        public long ПозицияМс; // of the frames sent last (or of the rewind)
         public sbyte Направление;
-        public DateTime Следующий;
-        public uint Номер;
+        public int Разрешено; // the packets the client's acknowledgements let the server send
     }
 
     public partial class Сервер
@@ -95,6 +98,7 @@ namespace VideoServer
                             плеер.Камеры = BitConverter.ToUInt32(данные, 1) & МаскаКамер;
                             // the 32 cameras' filter (PlayerFilter_32): ext_audio_mask at 24, the audio input 0 recorded
                             плеер.Звуки = данные.Length >= 29 ? BitConverter.ToUInt32(данные, 25) & 1 : 0;
+                            плеер.Секунд = данные.Length >= 25 ? BitConverter.ToInt32(данные, 21) : 0;
                         }
                     break;
                 case commandConsts.COMMAND_PLAYER_REWIND:
@@ -119,10 +123,15 @@ namespace VideoServer
                     if (данные.Length < 2)
                         return;
                     lock (плеер.SyncRoot)
-                    {
                         плеер.Направление = (sbyte)данные[1];
-                        плеер.Следующий = DateTime.MinValue;
-                    }
+                    Шаг(сеанс);
+                    break;
+                case commandConsts.COMMAND_PLAYER_ACK:
+                    if (данные.Length < 2)
+                        return;
+                    lock (плеер.SyncRoot)
+                        плеер.Разрешено += данные[1];
+                    Шаг(сеанс);
                     break;
             }
         }
@@ -141,31 +150,35 @@ namespace VideoServer
             return позицияМс >= НачалоИндекс * 1000L && позицияМс < (НачалоИндекс + записано) * 1000L;
         }
 
-        public void Шаг(Сеанс сеанс, DateTime сейчас)
+        /// <summary>Sends what the direction asks for: a step once (then holds), play while acknowledged; the end of the record
+        /// (position 0) whenever it is met.</summary>
+        public void Шаг(Сеанс сеанс)
         {
             var плеер = сеанс.Плеер;
             lock (плеер.SyncRoot)
-            {
-                int d = плеер.Направление;
-                if (d == 0 || сейчас < плеер.Следующий)
-                    return;
-                if (d > 0 && плеер.ПозицияМс < НачалоИндекс * 1000L)
-                    плеер.ПозицияМс = НачалоИндекс * 1000L; // forward through the time before the record: on to its start
-                if (!ВЗаписи(плеер.ПозицияМс))
+                while (плеер.Направление != 0)
                 {
-                    плеер.Направление = 0;
-                    сеанс.Послать(Протокол.Пакет(EPacketType.ptPlayerPos, new byte[4]));
-                    return;
+                    int d = плеер.Направление;
+                    // a frame; the filter's seconds (one at least) for a seconds' step, and for play with them set
+                    long шаг = Math.Abs(d) == 2 || Math.Abs(d) == 3 && плеер.Секунд > 0 ? Math.Max(плеер.Секунд, 1) * 1000L : 1000 / КадровВСекунду;
+                    long позиция = плеер.ПозицияМс + Math.Sign(d) * шаг;
+                    if (d > 0 && позиция < НачалоИндекс * 1000L)
+                        позиция = НачалоИндекс * 1000L; // forward through the time before the record: on to its start
+                    if (!ВЗаписи(позиция))
+                    {
+                        плеер.Направление = 0;
+                        сеанс.Послать(Протокол.Пакет(EPacketType.ptPlayerPos, new byte[4]));
+                        return;
+                    }
+                    if (Math.Abs(d) == 3 && плеер.Разрешено <= 0)
+                        return;
+                    плеер.ПозицияМс = позиция;
+                    ПослатьКадры(сеанс, плеер);
+                    if (Math.Abs(d) < 3)
+                        плеер.Направление = 0;
+                    if (d == 3)
+                        ПослатьЗвук(сеанс, плеер);
                 }
-                ПослатьКадры(сеанс, плеер);
-                if (d == 3)
-                    ПослатьЗвук(сеанс, плеер);
-                int шаг = 1000 / КадровВСекунду * (Math.Abs(d) == 2 ? 4 : 1);
-                плеер.ПозицияМс += Math.Sign(d) * шаг;
-                плеер.Следующий = сейчас.AddMilliseconds(1000 / КадровВСекунду);
-                if (Math.Abs(d) == 1)
-                    плеер.Направление = 0;
-            }
         }
 
         /// <summary>Forward play: the recorded sound of the audio input 0 of the frame's step (200 ms of G.711 u-law), when the filter asks for it.</summary>
@@ -175,6 +188,7 @@ namespace VideoServer
                 return;
             const int отсчётов = Картинка.ЧастотаЗвука / КадровВСекунду;
             long отсчёт = (плеер.ПозицияМс - НачалоИндекс * 1000L) * Картинка.ЧастотаЗвука / 1000;
+            плеер.Разрешено--;
             сеанс.Послать(Протокол.Кадр(сеанс.PRO != null ? EPacketType.ptPROAudioFrame : EPacketType.ptAxisAudio, 0, (uint)(отсчёт / отсчётов), (int)(плеер.ПозицияМс / 1000),
                 (int)(плеер.ПозицияМс % 1000), Картинка.Звук(отсчёт, отсчётов)));
         }
@@ -187,8 +201,13 @@ namespace VideoServer
             uint номер = (uint)((плеер.ПозицияМс - НачалоИндекс * 1000L) * КадровВСекунду / 1000);
             for (int камера = 0; камера < Сервер.ЧислоКамер; камера++)
                 if ((плеер.Камеры & (1u << камера)) != 0)
-                    сеанс.Послать(сеанс.PRO != null ? сеанс.PRO.Кадр(камера, номер, время, true, плеер.Дельты(камера))
-                        : Протокол.Кадр(EPacketType.ptMSJpeg, камера, номер, секунда, мс, Картинка.Кадр(камера, номер, время, true)));
+                {
+                    var кадр = сеанс.PRO != null ? сеанс.PRO.Кадр(камера, номер, время, true, плеер.Дельты(камера))
+                        : Протокол.Кадр(EPacketType.ptMSJpeg, камера, номер, секунда, мс, Картинка.Кадр(камера, номер, время, true));
+                    if (кадр != null) // a PRO delta frame not asked for is not sent
+                        плеер.Разрешено--;
+                    сеанс.Послать(кадр);
+                }
         }
     }
 }

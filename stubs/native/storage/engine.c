@@ -94,7 +94,7 @@ typedef struct {
     /* the cursor: the key of the frame given last; inclusive after a rewind */
     uint64_t ctms;
     uint32_t cseq;
-    int inclusive, rewind_pending;
+    int inclusive, rewind_pending, moment; /* moment: a step's moment has more frames to give */
     int32_t rewind_time;
     uint8_t *framebuf, *daysbuf, *daybuf;
     size_t framecap;
@@ -556,8 +556,9 @@ static int selected(const handle *h, const frame *f)
     return 0;
 }
 
-/* the frame after (forward) or before the cursor that the filter lets through; -1 at the end */
-static int next_frame(handle *h, int forward)
+/* the frame after (forward) or before the cursor that the filter lets through: the next one of the cursor's own moment,
+ * else the first of a moment at least skip ms on; -1 at the end */
+static int next_frame(handle *h, int forward, uint64_t skip)
 {
     frame key = { 0 };
     key.tms = h->ctms;
@@ -572,34 +573,44 @@ static int next_frame(handle *h, int forward)
     }
     int at_key = lo < h->nframes && frame_cmp(&h->frames[lo], &key) == 0;
     int from = forward ? (at_key && !h->inclusive ? lo + 1 : lo) : (at_key && h->inclusive ? lo : lo - 1);
-    uint64_t skip = h->filter.skipsec > 0 && !h->inclusive ? (uint64_t)h->filter.skipsec * 1000 : 0;
     if (forward) {
         for (int i = from; i < h->nframes; i++)
-            if (h->frames[i].tms >= h->ctms + skip && selected(h, &h->frames[i]))
+            if ((h->frames[i].tms == h->ctms || h->frames[i].tms >= h->ctms + skip) && selected(h, &h->frames[i]))
                 return i;
     } else {
         for (int i = from; i >= 0; i--)
-            if (h->frames[i].tms + skip <= h->ctms && selected(h, &h->frames[i]))
+            if ((h->frames[i].tms == h->ctms || h->frames[i].tms + skip <= h->ctms) && selected(h, &h->frames[i]))
                 return i;
     }
     return -1;
 }
 
+/* Direction 3 (-3 back) plays the frames in time order, or with the filter's skipsec set a moment that many seconds
+ * on each time; 2 (-2) steps skipsec seconds (1 when none), 1 (-1) one frame: a step gives the frames of one moment, the
+ * last with *stop set (the reader stops after it). After a rewind play starts at the time set, a step from it. */
 int storagePlayerGetNewFrame(handle *h, uint8_t *header, uint8_t **buffer, uint8_t *stop, int32_t *timepos)
 {
-    (void)stop;
     int phlen = 0, pihlen = 0;
     if (header && !managed_header_sizes(&phlen, &pihlen))
         return E_FAIL;
     pthread_mutex_lock(&h->lock);
-    int forward = h->direction >= 0, result;
+    int forward = h->direction >= 0, step = h->direction > -3 && h->direction < 3, result;
     if (h->rewind_pending) {
-        h->rewind_pending = 0;
-        h->inclusive = 1;
-        h->ctms = (uint64_t)(uint32_t)h->rewind_time * 1000 + (forward ? 0 : 999);
+        h->rewind_pending = h->moment = 0;
+        h->inclusive = !step;
+        h->ctms = (uint64_t)(uint32_t)h->rewind_time * 1000 + (forward || step ? 0 : 999);
         h->cseq = forward ? 0 : UINT32_MAX;
     }
-    int i = next_frame(h, forward);
+    if (step && !h->moment) /* a step starts past the cursor's moment */
+        h->cseq = forward ? UINT32_MAX : 0;
+    /* the seconds to the next moment: the filter's skipsec in play and in a seconds' step (there 1 at least), none a frame */
+    int32_t seconds = h->filter.skipsec > 0 ? h->filter.skipsec : 0;
+    if (h->direction == 2 || h->direction == -2)
+        seconds = seconds ? seconds : 1;
+    else if (step)
+        seconds = 0;
+    uint64_t skip = h->inclusive ? 0 : (uint64_t)seconds * 1000;
+    int i = next_frame(h, forward, skip);
     if (i < 0) { /* nothing more this way: the player stops */
         *timepos = 0;
         result = 0;
@@ -628,6 +639,11 @@ int storagePlayerGetNewFrame(handle *h, uint8_t *header, uint8_t **buffer, uint8
     h->cseq = f->seq;
     h->inclusive = 0;
     *timepos = (int32_t)(f->tms / 1000);
+    if (step) { /* the moment's last frame ends the step */
+        int next = next_frame(h, forward, 0);
+        h->moment = next >= 0 && h->frames[next].tms == f->tms;
+        *stop = !h->moment;
+    }
     if (header) { /* packet header and image header into the caller's buffer, the data stays here */
         memset(header, 0, (size_t)(phlen + pihlen));
         memcpy(header, h->framebuf, f->phlen < (uint32_t)phlen ? f->phlen : (size_t)phlen);
