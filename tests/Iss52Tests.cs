@@ -34,12 +34,17 @@ namespace Tests
                 Host источник = адрес;
                 var вывод = (кадров: 0, мс: 0L);
                 var замок = new object();
+                // read before the form's handler: once the cells have drawn the frame, its decoder takes the frame's holder for the next
+                var формы = (Action<Decoders.IDecoder, Connections.IStreamClient>)typeof(Clients.TPlayerList).GetField("OnImageOutputCallback",
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(плееры);
+                плееры.OnImageOutputCallback -= формы;
                 плееры.OnImageOutputCallback += (decoder, client) =>
                 {
                     var заголовок = client.OutBuffer_ImageHeaderCopy;
                     if (Equals(client.Host, источник) && client.OutBuffer_PacketType.IsVideo())
                         lock (замок) вывод = (вывод.кадров + 1, заголовок.time * 1000L + заголовок.speed * 40);
                 };
+                плееры.OnImageOutputCallback += формы;
                 foreach (var время in new[] { начало.AddMinutes(20), начало })
                 {
                     if (время == начало)
