@@ -25,21 +25,21 @@ namespace Tests
     [Collection("packetConsts")]
     public class Iss37Tests
     {
-        /// <summary>A minute from the start of the storage's camera 1 at 5 frames a second, written into the folder as the export's
+        /// <summary>A minute (or the minutes given) from the start of the storage's camera 1 at 5 frames a second, written into the folder as the export's
         /// writer writes it (the packet header sizes came with the server's login), the folder attached as the button "L" attaches
         /// it; the storage, open with its camera.</summary>
-        internal static Хранилище СХранилищем(КлиентскаяФорма форма, string папка, DateTime начало)
+        internal static Хранилище СХранилищем(КлиентскаяФорма форма, string папка, DateTime начало, int минут = 1)
         {
             var писатель = new StorageWriter(new PathString(папка), форма, 5);
             uint t0 = (uint)Utils.TimeConverter.time2timeIndex(начало);
-            for (uint i = 0; i < 300; i++)
+            for (uint i = 0; i < 300 * минут; i++)
             {
                 var кадр = RuntimeStorageTests.frame(1, t0 + i / 5, VideoServer.Картинка.Кадр(1, i, начало.AddMilliseconds(i * 200), true));
                 кадр.pimageheader[6] = (byte)(i % 5 * 5); // its milliseconds in steps of 40
                 Assert.True(писатель.Write(кадр));
             }
             писатель.Destroy();
-            var описание = new StorageRecInfo(new PathString(папка)) { Начало = начало, Конец = начало.AddMinutes(1) };
+            var описание = new StorageRecInfo(new PathString(папка)) { Начало = начало, Конец = начало.AddMinutes(минут) };
             описание.добавитьКамеру(1);
             описание.сохранить(new PathString(папка));
             форма.ДиспетчерХранилищ.подключитьХранилище(new PathString(папка));

@@ -22,13 +22,13 @@ namespace Tests
     public class Iss52Tests
     {
         /// <summary>The job on the stand-in's camera 1 in an archive view, then on a storage's camera (a minute of its own from
-        /// the start) in a view of its own, each rewound to its time: the panel, the players' list, the count of that camera's
+        /// the start, or the minutes given) in a view of its own, each rewound to its time: the panel, the players' list, the count of that camera's
         /// frames put out with the time of the last one (ms), and the time set.</summary>
-        static void НаОбеихКамерах(Action<ПанельПроигрывателя, PlayerEventListener, Func<(int кадров, long мс)>, DateTime> работа) =>
+        internal static void НаОбеихКамерах(Action<ПанельПроигрывателя, PlayerEventListener, Func<(int кадров, long мс)>, DateTime> работа, int минут = 1) =>
             ВПапкеВЗаписанномЧасе("iss52-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 САрхивнымВидом(форма, адрес, 1);
-                var хранилища = Iss37Tests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
+                var хранилища = Iss37Tests.СХранилищем(форма, папка, начало, минут).Видеоустройства.Cast<IВидеовход>().Single();
                 var плееры = Iss31ExportTests.Поле<PlayerEventListener>(форма, "players");
                 var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
                 Host источник = адрес;
@@ -58,10 +58,10 @@ namespace Tests
                 }
             }));
 
-        static void Секунд(ПанельПроигрывателя плеер, int секунд) => Все(плеер).OfType<NumericUpDown>().Single(n => n.Maximum == 3600).Value = секунд;
+        internal static void Секунд(ПанельПроигрывателя плеер, int секунд) => Все(плеер).OfType<NumericUpDown>().Single(n => n.Maximum == 3600).Value = секунд;
 
         /// <summary>Waits until nothing more comes for 1.5 s (false if frames still come after 15 s).</summary>
-        static bool Стоит(Func<(int кадров, long мс)> вывод)
+        internal static bool Стоит(Func<(int кадров, long мс)> вывод)
         {
             var было = вывод();
             var часы = System.Diagnostics.Stopwatch.StartNew();
@@ -82,8 +82,8 @@ namespace Tests
                     Assert.True(ЖдатьПока(() => вывод().мс == с + мс, 5000) && Стоит(вывод) && вывод().мс == с + мс, "a step to " + мс + " ms went to " + (вывод().мс - с));
                 }
 
-                // » while playing (by seconds of 1): the play stops, with a step on from where the player was (the frames it
-                // had taken come first), and holds there
+                // » while playing (by seconds of 1): the play stops, with a step on, and holds there (from the time shown:
+                // Iss61StepTests)
                 Секунд(плеер, 1);
                 плеер.PerformButtonPlayClick();
                 Assert.True(ЖдатьПока(() => вывод().мс >= с + 3000, 10000), "it did not play: " + (вывод().мс - с));

@@ -63,7 +63,7 @@ namespace ВидеоКлиент
 			var настройки = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30, WrapContents = false };
 			скорость = new NumericUpDown { Minimum = 1, Maximum = 16, Value = 1, Width = 45 };
 			скорость.ValueChanged += (s, e) => ИзмененаСкорость?.Invoke(this, EventArgs.Empty);
-			секундШага = new NumericUpDown { Minimum = 1, Maximum = 3600, Value = 1, Width = 55 };
+			секундШага = new NumericUpDown { Minimum = 0, Maximum = 3600, Value = 0, Width = 55 }; // 0: every frame (the players' skipsec at start)
 			секундШага.ValueChanged += (s, e) => ИзмененоЧислоСекунд?.Invoke((int)секундШага.Value);
 			button_Export = кнопка("Э", "Экспорт", (s, e) => menuItem_Экспорт_Click?.Invoke(this, e));
 			button_Sound = кнопка("З", "Звук", (s, e) => toolBarButton_Sound_Click?.Invoke(this, e));
@@ -164,7 +164,7 @@ namespace ВидеоКлиент
 		public void PerformButtonFrameBackClick() => шаг(КадрНазад);
 		public void PerformButtonFrameForwardClick() => шаг(КадрВперёд);
 
-		/// <summary>A step ends the playing: the players step from where they play and hold (a stop first would have the players'
+		/// <summary>A step ends the playing: the players step from the time shown and hold (a stop first would have the players'
 		/// list drop what comes for a while, the step too).</summary>
 		private void шаг(EventHandler событие)
 		{

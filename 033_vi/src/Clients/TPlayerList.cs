@@ -588,6 +588,9 @@ namespace Clients
 			}
 			else
 			{
+				// A step while playing goes from the time shown, as play after a stop does (the players have got ahead of it).
+				if (Math.Abs( direction ) < 3 && Math.Abs( FDirection ) == 3)
+					синхронизироватьПлеера();
 				IgnoreClients = false;
 				decodersManager.IgnoreClients = false;
 			}
