@@ -61,9 +61,9 @@ namespace ВидеоКлиент
 			кнопкиПлеера.Controls.AddRange(new Control[] { button_PlayBack, button_СекНазад, button_КадрНазад, button_КадрВперёд, button_СекВперёд, PlayButton });
 
 			var настройки = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30, WrapContents = false };
-			скорость = new NumericUpDown { Minimum = 1, Maximum = 16, Value = 1, Width = 45 };
+			скорость = new NumericUpDown { Minimum = 1, Maximum = 16, Value = 1, Width = 34 };
 			скорость.ValueChanged += (s, e) => ИзмененаСкорость?.Invoke(this, EventArgs.Empty);
-			секундШага = new NumericUpDown { Minimum = 1, Maximum = 3600, Value = 1, Width = 55 };
+			секундШага = new NumericUpDown { Minimum = 1, Maximum = 3600, Value = 1, Width = 44 };
 			секундШага.ValueChanged += (s, e) => ИзмененоЧислоСекунд?.Invoke((int)секундШага.Value);
 			button_Export = кнопка("Э", "Экспорт", (s, e) => menuItem_Экспорт_Click?.Invoke(this, e));
 			button_Sound = кнопка("З", "Звук", (s, e) => toolBarButton_Sound_Click?.Invoke(this, e));

@@ -697,6 +697,17 @@ namespace ВидеоКлиент
 						атрибуты.AutoSync = s.ВключенаСинхронизацияВремени;
 						рабочийПроект.SetServer(атрибуты);
 					};
+					// its archive's export folder is the profile's "export": given at the connect, kept and shown at each change
+					s.ПутьЭкспорта = рабочийПроект.GetServerAttributes(s.Host)?.Export ?? PathString.Empty;
+					s.ПутьЭкспортаИзменён += _ =>
+					{
+						инспекторОбъектов.Refresh(); // (its row is set by a side dialog, not by the grid)
+						var атрибуты = рабочийПроект.GetServerAttributes(s.Host);
+						if (атрибуты == null)
+							return;
+						атрибуты.Export = s.ПутьЭкспорта;
+						рабочийПроект.SetServer(атрибуты);
+					};
 					OnСерверПодключён?.Invoke(s);
 				}
 			};

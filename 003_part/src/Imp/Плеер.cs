@@ -20,8 +20,9 @@ namespace ВидеоКлиент.Imp
     /// <summary>
     /// A server as the archive view sees it, once playback is on: the player channel of its
     /// connection (033's TPlayer) carries the archive; the objects, rights and streams are the
-    /// server's. It keeps the archive's own settings: export folder and quotas, NVR and auto-export
-    /// modes, and the position the user moved to.
+    /// server's. It keeps the archive's own settings: quotas, NVR and auto-export modes, and the
+    /// position the user moved to; its export folder is the server's (a player is made anew each time
+    /// playback is turned on).
     /// </summary>
     public class Плеер : IПлеер, IОбъектВДереве, IComponent
     {
@@ -35,7 +36,6 @@ namespace ВидеоКлиент.Imp
         private readonly IPlayer player;
         private readonly NamedObject syncRoot = new NamedObject("Плеер.SyncRoot");
         private readonly Decorators decorators;
-        private PathString путьЭкспорта = PathString.Empty;
 
         public Плеер(Сервер сервер, Соединение соединение)
         {
@@ -221,17 +221,11 @@ namespace ВидеоКлиент.Imp
         [Editor(typeof(ВидеоКлиент.utils.Editors.ВыборПутиЭкспортаEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public PathString ПутьЭкспорта
         {
-            get { return путьЭкспорта; }
-            set
-            {
-                путьЭкспорта = value;
-                var h = ПутьЭкспортаИзменён;
-                if (h != null)
-                    h(this);
-            }
+            get { return сервер.ПутьЭкспорта; }
+            set { сервер.ПутьЭкспорта = value; }
         }
 
-        public event IОбъектСПутёмЭкспортаHandler ПутьЭкспортаИзменён;
+        public event IОбъектСПутёмЭкспортаHandler ПутьЭкспортаИзменён { add { сервер.ПутьЭкспортаИзменён += value; } remove { сервер.ПутьЭкспортаИзменён -= value; } }
 
         private ulong квота;
         public ulong Квота

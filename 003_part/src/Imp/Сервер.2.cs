@@ -561,17 +561,20 @@ namespace ВидеоКлиент.Imp
             set { плеер.РежимАвтоэкспорта = value; }
         }
 
+        private PathString путьЭкспорта = PathString.Empty;
+
+        /// <summary>The archive's export folder, shown and set in its player's row (the profile keeps it as the server's "export").</summary>
         public PathString ПутьЭкспорта
         {
-            get { return плеер.ПутьЭкспорта; }
-            set { плеер.ПутьЭкспорта = value; }
+            get { return путьЭкспорта; }
+            set
+            {
+                путьЭкспорта = value;
+                ПутьЭкспортаИзменён?.Invoke(this);
+            }
         }
 
-        public event IОбъектСПутёмЭкспортаHandler ПутьЭкспортаИзменён
-        {
-            add { плеер.ПутьЭкспортаИзменён += value; }
-            remove { плеер.ПутьЭкспортаИзменён -= value; }
-        }
+        public event IОбъектСПутёмЭкспортаHandler ПутьЭкспортаИзменён;
 
         public ulong Квота
         {
