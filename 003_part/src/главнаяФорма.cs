@@ -710,6 +710,7 @@ namespace ВидеоКлиент
 							аналитика.Dispose();
 							аналитикаСерверов.Remove(s);
 						}
+					общиеДействияПриВыключенииУдаленииСерверов(s.Host, false);
 					OnСерверОтключён?.Invoke(s);
 				}
 			};
@@ -1032,8 +1033,12 @@ namespace ВидеоКлиент
 		protected void общиеДействияПриВыключенииУдаленииСерверов(Host host, bool удалён)
 		{
 			if (VideoPanelsManager != null)
-				foreach (var cell in VideoPanelsManager.Cells.Where(c => Equals(c.Host, host)).ToList())
-					cell.Clear();
+			{
+				var ячейки = VideoPanelsManager.Cells.Where(c => Equals(c.Host, host)).ToList();
+				var бывшие = ячейки.Select(c => c.Tag).OfType<IИсточникВидеоСигнала>().ToList(); // (the server is no longer among the connected ones)
+				ячейки.ForEach(c => c.Clear());
+				отключитьКамерыВнеВида(бывшие); // their players leave the players' list
+			}
 			if (удалён && проект != null)
 				рабочийПроект.RemoveServer(host);
 		}
@@ -1150,17 +1155,14 @@ namespace ВидеоКлиент
 				// An archive view plays the camera's records: the server's player is made, listened to and asked for
 				// its days (a request made before the player's login is sent at login).
 				сервер.включитьПросмотрЗаписи(false);
-				var новыйПлеер = !players.Contains(сервер.Плеер);
-				if (новыйПлеер)
+				if (!players.Contains(сервер.Плеер))
 					players.Add(сервер.Плеер);
 				players.Speed = панельПроигрывателя.СкоростьПроигрывателя; // frames come as fast as they are taken: the list paces them at the panel's speed (x1 at first; 0 puts them out unpaced)
 				сервер.ДобавилиФайлЗаписи -= файлЗаписиДобавлен; // one handler a server (each of its cameras comes here)
 				сервер.ДобавилиФайлЗаписи += файлЗаписиДобавлен;
 				вПлеере.ФильтрКамеры = utils.ФильтрКамерыEnum.Всё;
 				вПлеере.подключиться();
-				сервер.Плеер.GetDaysList();
-				if (новыйПлеер && Math.Abs(players.Direction) == 3) // the view plays (its camera came late, or was put in): all go on from the time played, its player too (left stopped, the list held the others' frames for it)
-					players.перемотка(this, new ScrollEventArgs(ScrollEventType.EndScroll, (int)players.PlayTime));
+				сервер.Плеер.GetDaysList(); // (a player new to a playing view joins it when its days come: полученСписокДнейСЗаписями)
 			}
 			else if ((сервер as Сервер)?.найтиВидеоКлиента(номерКамеры) is Clients.TVideoClient клиент)
 				клиент.Subscribe();
@@ -2468,6 +2470,14 @@ namespace ВидеоКлиент
 		public void полученСписокДнейСЗаписями(IPlayer плеер)
 		{
 			логикаПлеера?.полученСписокДнейСЗаписями(плеер);
+			// A player that came into the playing view (late, or put in; a server's has logged in once its days come) goes on
+			// from the time played, alone (stopping and rewinding all, as a timeline click does, let a server's frames sent on
+			// meanwhile, minutes ahead, into the list after the rewind: beside them a storage's frames went out unpaced).
+			if (Math.Abs(players.Direction) == 3 && плеер != null && плеер.Direction != players.Direction)
+			{
+				плеер.Rewind((int)players.PlayTime);
+				плеер.Play(players.Direction, false);
+			}
 		}
 
 		/// <summary>
