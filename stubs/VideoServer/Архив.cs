@@ -38,6 +38,9 @@ namespace VideoServer
             return маска;
         }
 
+        /// <summary>Test look: the packets that the archive players' acknowledgements still let the server send, together.</summary>
+        public int РазрешеноАрхива() => Сеансы().Sum(с => { lock (с.Плеер.SyncRoot) return с.Плеер.Разрешено; });
+
         /// <summary>The end of the recorded time.</summary>
         public DateTime КонецАрхива => Архив.Конец;
 

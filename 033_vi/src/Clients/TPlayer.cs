@@ -708,7 +708,7 @@ namespace Clients
                 {
                 	this.ПозицияПлеера = buf.ImageHeader.time;
                     TControlClient.OnVideoAnalitics(buf, this, this.VideoAnalytics);
-            		FACKPacketCounter++;
+            		System.Threading.Interlocked.Increment(ref FACKPacketCounter);
                     break;
                 }
                 default:
@@ -762,7 +762,7 @@ namespace Clients
                         }
                             
                         base.OnPacketRead();
-                       	FACKPacketCounter++;
+                       	System.Threading.Interlocked.Increment(ref FACKPacketCounter);
                         break;
                     }
             }
@@ -780,8 +780,7 @@ namespace Clients
             	
 				if (FACKPacketCounter != 0)
 				{
-                	SendACK(FACKPacketCounter);
-            		FACKPacketCounter = 0;
+                	SendACK(System.Threading.Interlocked.Exchange(ref FACKPacketCounter, 0));
 				}
             	if (MaxACK != calculatedMaxACK)
             	{

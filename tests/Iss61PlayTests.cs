@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using Xunit;
+using ВидеоКлиент;
+using ВидеоКлиент.Imp;
+using static Tests.ClientStartTests;
+using static Tests.Iss31ExportTests;
+
+namespace Tests
+{
+    /// <summary>
+    /// Issue 61, item 1: an archive view of the stand-in's Камера 1 and Камера 2, which sends the record as far as the
+    /// player's acknowledgements let it. The player counted the packets it read on its receive thread while the chain of its
+    /// decoded frames sent and zeroed the count on another, so now and then a count was lost, and with the last one the server
+    /// stopped for good.
+    /// </summary>
+    [Collection("packetConsts")]
+    public class Iss61PlayTests
+    {
+        /// <summary>The job in the archive view: the player's panel, the players' list, the timeline, the server's player, the
+        /// stand-in and the start of its record.</summary>
+        static void ВАрхивномВиде(Action<ПанельПроигрывателя, PlayerEventListener, ВидеоКлиент.utils.Ползунок, Clients.TPlayer, VideoServer.Сервер, DateTime> работа) =>
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                var сервер = САрхивнымВидом(форма, адрес, 0, 1);
+                работа(Все(форма).OfType<ПанельПроигрывателя>().Single(), Поле<PlayerEventListener>(форма, "players"),
+                    Все(форма).OfType<ВидеоКлиент.utils.Ползунок>().Single(), (Clients.TPlayer)сервер.Плеер._Player, стенд, стенд.КонецАрхива.AddHours(-1));
+            });
+
+        /// <summary>Twenty plays, each from a click on the timeline and ended by ■, at x1, x4 and x16 (where the frames come
+        /// fastest, and a count was lost most often): each moves the time at about the speed set, and afterwards a rewind
+        /// gives the server back the window it had at the start (no acknowledgement lost).</summary>
+        [Fact]
+        public void TwentyPlaysAllMoveTheTimeAndTheServersWindowStaysWhole()
+        {
+            ВАрхивномВиде((панель, плееры, шкала, плеер, стенд, начало) =>
+            {
+                var случай = new Random();
+                Action щелчок = () => { шкала.промотатьНаВремя(начало.AddSeconds(случай.Next(60, 2400)).TimeOfDay); ЖдатьПока(() => false, 500); };
+                щелчок();
+                int окно = стенд.РазрешеноАрхива();
+                for (int раз = 0; раз < 20; раз++)
+                {
+                    int скорость = new[] { 1, 16, 4, 16, 16 }[раз % 5];
+                    панель.СкоростьПроигрывателя = скорость;
+                    щелчок();
+                    панель.PerformButtonPlayClick(); // ►
+                    ЖдатьПока(() => false, 1000);
+                    uint было = плееры.PlayTime;
+                    ЖдатьПока(() => false, 3000);
+                    long прошло = плееры.PlayTime - было;
+                    панель.PerformButtonPlayClick(); // ■
+                    Assert.True(скорость == 16 ? прошло >= 6 : прошло >= 2 * скорость && прошло <= 5 * скорость,
+                        "play " + (раз + 1) + " at x" + скорость + " went " + прошло + " s in 3 s");
+                    ЖдатьПока(() => false, 2300); // the stop's flush
+                }
+                щелчок();
+                Assert.True(ЖдатьПока(() => стенд.РазрешеноАрхива() == окно, 3000), "the server's window went from " + окно + " to " + стенд.РазрешеноАрхива());
+            });
+        }
+    }
+}
