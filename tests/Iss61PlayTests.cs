@@ -9,10 +9,11 @@ using static Tests.Iss31ExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 61, item 1: an archive view of the stand-in's Камера 1 and Камера 2, which sends the record as far as the
+    /// Issue 61, items 1 and 2: an archive view of the stand-in's Камера 1 and Камера 2, which sends the record as far as the
     /// player's acknowledgements let it. The player counted the packets it read on its receive thread while the chain of its
     /// decoded frames sent and zeroed the count on another, so now and then a count was lost, and with the last one the server
-    /// stopped for good.
+    /// stopped for good; after ■ the player acknowledged the frames that the players' list dropped until it rewound the server
+    /// (2 s later), so the server sent minutes of the record meanwhile.
     /// </summary>
     [Collection("packetConsts")]
     public class Iss61PlayTests
@@ -56,6 +57,35 @@ namespace Tests
                 }
                 щелчок();
                 Assert.True(ЖдатьПока(() => стенд.РазрешеноАрхива() == окно, 3000), "the server's window went from " + окно + " to " + стенд.РазрешеноАрхива());
+            });
+        }
+
+        /// <summary>A click on the timeline while the view plays (a stop, the list's flush, then play from there, as a camera
+        /// put into a playing view does) and ■: within 2 s the server sends under a megabyte, and then only the frames of the
+        /// time shown.</summary>
+        [Fact]
+        public void AfterStopTheServerSendsUnderAMegabyteAndIsQuietWithinTwoSeconds()
+        {
+            ВАрхивномВиде((панель, плееры, шкала, плеер, стенд, начало) =>
+            {
+                шкала.промотатьНаВремя(начало.AddMinutes(10).TimeOfDay);
+                панель.СкоростьПроигрывателя = 4;
+                панель.PerformButtonPlayClick(); // ►
+                ЖдатьПока(() => false, 3000);
+                плеер.GetTraffic();
+                шкала.промотатьНаВремя(начало.AddMinutes(30).TimeOfDay);
+                ЖдатьПока(() => false, 2000);
+                int приЩелчке = плеер.GetTraffic();
+                ЖдатьПока(() => false, 3000);
+                Assert.True(панель.IsPlaying && плееры.PlayTime > Utils.TimeConverter.time2timeIndex(начало.AddMinutes(30)), "it did not play on from the click");
+                плеер.GetTraffic();
+                панель.PerformButtonPlayClick(); // ■
+                ЖдатьПока(() => false, 2000);
+                int приСтопе = плеер.GetTraffic();
+                ЖдатьПока(() => false, 2000);
+                int потом = плеер.GetTraffic();
+                Assert.True(приЩелчке < 1 << 20 && приСтопе < 1 << 20 && потом < 100000,
+                    "bytes in 2 s after the click " + приЩелчке + ", after ■ " + приСтопе + ", then in 2 s " + потом);
             });
         }
     }

@@ -775,7 +775,9 @@ namespace Clients
         }
 		private void checkACK(string from)
 		{
-			if (FVersion.Minor >= 1 && FACKPacketCounter >= MaxACK && ACKSuspended == false)
+			// flushed while its server plays (the players' list drops what comes), the player holds its acknowledgements: the
+			// server stops at the end of its window, and gets them once the list has rewound it
+			if (FVersion.Minor >= 1 && FACKPacketCounter >= MaxACK && ACKSuspended == false && (состояниеПлеера != СостояниеПлеераEnum.ВыкачиваемМусор || FDirection == 0))
             {            	
             	
 				if (FACKPacketCounter != 0)

@@ -386,6 +386,11 @@ namespace Clients
 			bool всеПлеерыБезЗвука = true;
 			using (ReadLock.Lock( players_SyncRoot ))
 			{
+				// a playing player's server sends on until the flush's end rewinds it: what comes meanwhile is dropped, and not
+				// acknowledged (the server would send on as fast as it is dropped)
+				foreach (IPlayer player in _players)
+					if (player.СостояниеПлеера == СостояниеПлеераEnum.Play)
+						player.СостояниеПлеера = СостояниеПлеераEnum.ВыкачиваемМусор;
 				foreach (IPlayer player in _players)
 				{
 					// Channels 128 and 129 are built with the second AudioChannel flag set. All
