@@ -708,7 +708,7 @@ namespace Clients
                 {
                 	this.ПозицияПлеера = buf.ImageHeader.time;
                     TControlClient.OnVideoAnalitics(buf, this, this.VideoAnalytics);
-            		FACKPacketCounter++;
+            		System.Threading.Interlocked.Increment(ref FACKPacketCounter);
                     break;
                 }
                 default:
@@ -762,7 +762,7 @@ namespace Clients
                         }
                             
                         base.OnPacketRead();
-                       	FACKPacketCounter++;
+                       	System.Threading.Interlocked.Increment(ref FACKPacketCounter);
                         break;
                     }
             }
@@ -775,13 +775,14 @@ namespace Clients
         }
 		private void checkACK(string from)
 		{
-			if (FVersion.Minor >= 1 && FACKPacketCounter >= MaxACK && ACKSuspended == false)
+			// flushed while its server plays (the players' list drops what comes), the player holds its acknowledgements: the
+			// server stops at the end of its window, and gets them once the list has rewound it
+			if (FVersion.Minor >= 1 && FACKPacketCounter >= MaxACK && ACKSuspended == false && (состояниеПлеера != СостояниеПлеераEnum.ВыкачиваемМусор || FDirection == 0))
             {            	
             	
 				if (FACKPacketCounter != 0)
 				{
-                	SendACK(FACKPacketCounter);
-            		FACKPacketCounter = 0;
+                	SendACK(System.Threading.Interlocked.Exchange(ref FACKPacketCounter, 0));
 				}
             	if (MaxACK != calculatedMaxACK)
             	{
