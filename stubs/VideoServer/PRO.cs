@@ -8,7 +8,7 @@
 // An I frame (IDR with SPS and PPS, at each second's first frame) opens with the board's picture header, an SEI message
 // of registered user data (T.35) that ends with the picture's size where the writer reads it (bytes 21 and 22: the
 // width in 352-pixel steps, the height in 288-line rows times 32), which a decoder passes by; a sound frame holds
-// 200 ms of the tone as G.711 u-law (the HikPlayM4 stand-in gives no sound). Recorded frames: the
+// 200 ms of the tone as G.711 u-law (which the HikPlayM4 stand-in decodes). Recorded frames: the
 // player's zoom camera (COMMAND_PLAYER_ZOOMCAM: -2 every frame, -1 the I frames only, N camera N's delta frames too)
 // chooses the delta frames sent, in forward play only.
 using System;

@@ -51,12 +51,13 @@ namespace ВидеоКлиент.Imp
 
         /// <summary>
         /// Sound the decoders decoded (DecodersManager.SoundDecoded): the active audio input's live sound
-        /// goes to the output, in the format of its buffer; every decoded buffer is then given back.
+        /// goes to the output, in the format of its buffer; every decoded buffer is then given back. An asynchronous
+        /// decoder (PRO sound) hands on its own copy of the input's client.
         /// </summary>
         public void звукДекодирован(IDecoder decoder, IStreamClient client, TDecodedBuffer буфер)
         {
             var канал = АктивныйАудиоКанал;
-            вывести(decoder, client, буфер, канал != null && client is TAudioClient аудио
+            вывести(decoder, client, буфер, канал != null && ((client as ClientDataMemento)?.OriginalClient ?? client) is TAudioClient аудио
                 && аудио.Host == канал.Host && аудио.SourceNo == канал.ПорядковыйНомер);
         }
 

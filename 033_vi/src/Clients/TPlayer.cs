@@ -708,7 +708,7 @@ namespace Clients
                 {
                 	this.ПозицияПлеера = buf.ImageHeader.time;
                     TControlClient.OnVideoAnalitics(buf, this, this.VideoAnalytics);
-            		FACKPacketCounter++;
+            		using(TimedLock.Lock(ACK_SyncRoot)) FACKPacketCounter++;
                     break;
                 }
                 default:
@@ -762,7 +762,7 @@ namespace Clients
                         }
                             
                         base.OnPacketRead();
-                       	FACKPacketCounter++;
+                       	using(TimedLock.Lock(ACK_SyncRoot)) FACKPacketCounter++; // (checkACK sends and clears the count on other threads too)
                         break;
                     }
             }

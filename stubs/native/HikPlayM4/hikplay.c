@@ -1,6 +1,7 @@
 /* Stands in for HikPlayM4.dll, the playback library of the HikVision stream (033 Decoders.ProPlay4Lib, used by the
  * MPEG4* decoders): the exports they call, on the shared stream player (../playm4), which decodes the video with
- * ffmpeg and hands pictures on as YV12. The stream header given to OpenStream is not needed to decode. */
+ * ffmpeg and hands pictures on as YV12, and the audio port's G.711 sound as 16 kHz PCM. The stream header given to
+ * OpenStream is not needed to decode. */
 #include "../playm4/playm4.h"
 
 int Hik_PlayM4_OpenStream(unsigned port, unsigned char *header, int header_size, int buffer_size)

@@ -3,11 +3,16 @@
  * it was opened with; its own thread cuts the video elementary stream (H.264, H.265 or MPEG-4, told by the first
  * start code) into frames with ffmpeg's parser, decodes them with libavcodec and hands each picture to the decode
  * callback as one 4:2:0 block (YV12 or I420), then calls the source-buffer callback once the buffer has drained to
- * its threshold. Sound is not decoded: an audio port takes its bytes and gives no callback. */
+ * its threshold. A stream with no start code is sound, G.711 u-law at 8 kHz (HikPlayM4's audio port): it is handed on
+ * as 16-bit PCM at 16 kHz (T_AUDIO16), 40 ms a callback, played as it is handed on while no more waits. A callback's
+ * stamp is the stream's time since the port opened or was reset, by which a player's list paces: the pictures' by the
+ * stream's frame rate, the sound's by its length, moved on over a pause in the sound (as at a rewind, where the client
+ * takes the stream's time anew). An audio-only port (dhplay's) takes its bytes and gives no callback. */
 #include <pthread.h>
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
+#include <unistd.h>
 #include <libavcodec/avcodec.h>
 #include "playm4.h"
 
@@ -18,7 +23,9 @@ typedef struct {
     pthread_mutex_t lock;
     pthread_cond_t wake;
     pthread_t thread;
-    int open, running, stop, audio;
+    int open, running, stop, audio, ulaw;
+    long stamp; /* the stream's time (ms) handed on since the port opened or was reset: the next stamp */
+    long heard; /* when sound was handed on last (ms since the port opened), 0: not since the port opened or was reset */
     unsigned char *buf;
     int size, capacity;
     pm_decode_cb decoded;
@@ -79,7 +86,8 @@ int pm_open(unsigned n, int buffer_size)
     p->decoded = NULL;
     p->drained = NULL;
     p->drained_told = 0;
-    p->audio = 0;
+    p->audio = p->ulaw = 0;
+    p->stamp = p->heard = 0;
     clock_gettime(CLOCK_MONOTONIC, &p->started);
     pthread_mutex_unlock(&p->lock);
     return p->open;
@@ -125,12 +133,13 @@ static void close_codec(port_t *p)
 }
 
 /* the codec of the stream, told by the byte after its first start code (H.264 may open with an SEI or an access unit
- * delimiter, 06 or 09) */
+ * delimiter, 06 or 09); with none the stream is sound */
 static int open_codec(port_t *p, const unsigned char *data, int size)
 {
-    enum AVCodecID id = AV_CODEC_ID_H264;
+    enum AVCodecID id = AV_CODEC_ID_NONE;
     for (int i = 0; i + 3 < size; i++)
         if (data[i] == 0 && data[i + 1] == 0 && data[i + 2] == 1) {
+            id = AV_CODEC_ID_H264;
             unsigned char b = data[i + 3];
             if ((b <= 0x2F && b != 0x06 && b != 0x09) || (b >= 0xB0 && b <= 0xB6))
                 id = AV_CODEC_ID_MPEG4;
@@ -138,6 +147,8 @@ static int open_codec(port_t *p, const unsigned char *data, int size)
                 id = AV_CODEC_ID_HEVC;
             break;
         }
+    if (id == AV_CODEC_ID_NONE)
+        return p->ulaw = 1;
     const AVCodec *codec = avcodec_find_decoder(id);
     p->parser = av_parser_init(id);
     p->codec = avcodec_alloc_context3(codec);
@@ -174,20 +185,48 @@ static void deliver(port_t *p, unsigned n, int yv12)
         memcpy((yv12 ? second : first) + y * (w / 2), f->data[1] + y * f->linesize[1], w / 2);
         memcpy((yv12 ? first : second) + y * (w / 2), f->data[2] + y * f->linesize[2], w / 2);
     }
-    struct timespec now;
-    clock_gettime(CLOCK_MONOTONIC, &now);
-    pm_frame_info info = { w, h,
-                           (int)((now.tv_sec - p->started.tv_sec) * 1000 + (now.tv_nsec - p->started.tv_nsec) / 1000000),
-                           yv12 ? PM_T_YV12 : PM_T_IYUV, 25 };
+    AVRational rate = p->codec->framerate; /* the stream's (the SPS's timing), else 25 pictures a second */
+    pm_frame_info info = { w, h, (int)p->stamp, yv12 ? PM_T_YV12 : PM_T_IYUV, 25 };
+    p->stamp += rate.num > 0 ? 1000 * rate.den / rate.num : 40;
     pm_decode_cb cb = p->decoded;
     if (cb)
         cb(n, out, need, &info, 0, 0);
 }
 
+/* G.711 u-law into 16-bit PCM, each sample twice (16 kHz, the rate of the client's sound buffer), 640 samples a callback */
+static void decode_sound(port_t *p, unsigned n, const unsigned char *data, int size)
+{
+    short pcm[640];
+    for (int i = 0; i < size; i += 320) {
+        if (i && !p->size)
+            usleep(40000);
+        int k = 0;
+        for (int j = i; j < size && j < i + 320; j++, k += 2) {
+            int u = ~data[j], t = (((u & 0x0F) << 3) + 0x84) << ((u & 0x70) >> 4);
+            pcm[k] = pcm[k + 1] = u & 0x80 ? 0x84 - t : t - 0x84;
+        }
+        struct timespec now;
+        clock_gettime(CLOCK_MONOTONIC, &now);
+        long ms = (now.tv_sec - p->started.tv_sec) * 1000 + (now.tv_nsec - p->started.tv_nsec) / 1000000;
+        if (p->heard && ms - p->heard > 1500)
+            p->stamp += ms - p->heard;
+        p->heard = ms;
+        pm_frame_info info = { 0, 0, (int)p->stamp, PM_T_AUDIO16, 25 };
+        p->stamp += k / 16;
+        pm_decode_cb cb = p->decoded;
+        if (cb)
+            cb(n, (unsigned char *)pcm, k * 2, &info, 0, 0);
+    }
+}
+
 static void decode(port_t *p, unsigned n, const unsigned char *data, int size, int yv12)
 {
-    if (!p->parser && !open_codec(p, data, size)) {
+    if (!p->parser && !p->ulaw && !open_codec(p, data, size)) {
         p->error = ERR_DEC_VIDEO;
+        return;
+    }
+    if (p->ulaw) {
+        decode_sound(p, n, data, size);
         return;
     }
     /* the callers put whole frames in at a time, so the parser is told the end of each input (size 0) to hand
@@ -344,6 +383,7 @@ int pm_reset_buffer(unsigned n, int type)
     if (type == PM_BUF_VIDEO_SRC || type == PM_BUF_AUDIO_SRC) {
         pthread_mutex_lock(&p->lock);
         p->size = 0;
+        p->stamp = p->heard = 0;
         pthread_mutex_unlock(&p->lock);
     }
     return 1;

@@ -2,7 +2,7 @@
 typedef struct { int nWidth, nHeight, nStamp, nType, nFrameRate; } pm_frame_info;
 typedef void (*pm_decode_cb)(unsigned port, unsigned char *buf, int size, pm_frame_info *info, int reserved1, int reserved2);
 typedef void (*pm_source_cb)(unsigned port, unsigned size, unsigned user, int reserved);
-enum { PM_BUF_VIDEO_SRC = 1, PM_BUF_AUDIO_SRC = 2, PM_T_IYUV = 3, PM_T_YV12 = 3 }; /* frame types as the callers read them */
+enum { PM_BUF_VIDEO_SRC = 1, PM_BUF_AUDIO_SRC = 2, PM_T_IYUV = 3, PM_T_YV12 = 3, PM_T_AUDIO16 = 101 }; /* frame types as the callers read them */
 
 int pm_open(unsigned port, int buffer_size);
 int pm_close(unsigned port);
