@@ -26,6 +26,16 @@ namespace Tests
             => ((ИнспекторОбъектов)форма.СистемныеОбъекты.ObjectsInspector).ПолучитьКонтекстноеменю(new[] { (IОбъектВДереве)объект })
                 .MenuItems.Cast<MenuItem>().Single(i => i.Text == пункт).PerformClick();
 
+        /// <summary>The server switched off and on from its context menu: the new server object.</summary>
+        static Сервер ОтключитьИПодключить(КлиентскаяФорма форма, Сервер сервер, IPAddress адрес)
+        {
+            Меню(форма, сервер, "Отключить");
+            IНеподключённыйСервер найденный = null;
+            Assert.True(ЖдатьПока(() => (найденный = форма.ДиспетчерСерверов.Найденные.FirstOrDefault(н => Equals(н.Host, адрес))) != null), "the server was not switched off");
+            Меню(форма, найденный, "Подключить");
+            return Готовый(форма, адрес);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -43,11 +53,7 @@ namespace Tests
                     for (int i = 0; i < 2; i++)
                         форма.рабочийПроект.SetCell(имя, new CellType(i, адрес, i, 0, false));
                     ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя);
-                    Меню(форма, сервер, "Отключить");
-                    IНеподключённыйСервер найденный = null;
-                    Assert.True(ЖдатьПока(() => (найденный = форма.ДиспетчерСерверов.Найденные.FirstOrDefault(н => Equals(н.Host, адрес))) != null), "the server was not switched off");
-                    Меню(форма, найденный, "Подключить");
-                    сервер = Готовый(форма, адрес); // the new server object
+                    сервер = ОтключитьИПодключить(форма, сервер, адрес);
                     if (вРеальномВремени)
                     {
                         var кадров = new int[2];
@@ -76,6 +82,22 @@ namespace Tests
                     форма.рабочийПроект.RemoveView(имя, форма.рабочийПроект.ИндексКнопкиПереключенияВидов);
                     форма.Project.Save();
                 }
+            });
+        }
+
+        /// <summary>(Made while an archive view is open, the cameras and the microphone are shown as their player's objects, which the
+        /// switch-off left in the tree.)</summary>
+        [Fact]
+        public void AServersTreeNodeHoldsEachOfItsDevicesOnceAfterSwitchOffsWithAnArchiveViewOpen()
+        {
+            СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                var сервер = САрхивнымВидом(форма, адрес, 0, 1);
+                for (int раз = 0; раз < 2; раз++)
+                    сервер = ОтключитьИПодключить(форма, сервер, адрес);
+                ЖдатьПока(() => false, 1000);
+                var узел = (TreeNode)сервер.управлениеОтображением.GetUIObject(форма.СистемныеОбъекты.ObjectsInspector);
+                Assert.Equal(new[] { "Камера 1", "Камера 2", "Ввод/Вывод", "Микрофон 1" }, узел.Nodes.Cast<TreeNode>().Select(у => у.Text));
             });
         }
 

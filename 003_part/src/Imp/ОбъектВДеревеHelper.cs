@@ -20,8 +20,13 @@ namespace ВидеоКлиент.utils
             управление.фабрикаОтображений.добавитьОбъектВДерево(хозяин, объект);
         }
 
+        /// <summary>
+        /// An object made while an archive view was open is shown as its player's object (PresentersManager.создатьОтображение): that one leaves the tree.
+        /// </summary>
         public static void убратьСебяИзДерева(IОбъектВДереве объект)
         {
+            if (объект.управлениеОтображением == null && объект.ОбъектВПлеере != null)
+                объект = объект.ОбъектВПлеере;
             var управление = объект.управлениеОтображением;
             if (управление != null)
                 управление.фабрикаОтображений.убратьОтображение(объект);
