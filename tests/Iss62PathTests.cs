@@ -48,15 +48,7 @@ namespace Tests
                         профиль = (string)typeof(XMLProject).GetField("fileName", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(форма.рабочийПроект);
                         try
                         {
-                            форма.УправляемаяФорма.Show();
-                            форма.установитьВидимостьИнспектора(true);
-                            if (i == 0)
-                                форма.ДиспетчерСерверов.подключить(адрес); // (later the login connects it, as the profile keeps it)
-                            var сервер = Готовый(форма, адрес);
-                            ((ВидеоКлиент.Логика.IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(Domination.VideoOutput.GridType.RowsByColumns, "", false, 1, 1));
-                            Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
-                            Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
-                            ЖдатьПока(() => false, 1000); // (the player's news, each refreshing the grid, come in)
+                            var сервер = ВАрхивномВиде(форма, адрес, i == 0); // (later the login connects it, as the profile keeps it)
                             var сетка = EvListTests.ОткрытьСтроку(форма, сервер, "Путь экспорта");
                             var было = i == 0 ? "" : new PathString(пути[i - 1]).ToString();
                             Assert.True(ЖдатьПока(() => ВСтроке(сетка) == было, 5000), "the row shows \"" + ВСтроке(сетка) + "\", not \"" + было + "\"");
@@ -87,6 +79,68 @@ namespace Tests
                 стенд.Остановить();
                 foreach (var путь in пути)
                     Directory.Delete(путь, true);
+            }
+        }
+
+        /// <summary>The server's player in an archive view of its first camera, the inspector shown.</summary>
+        static Сервер ВАрхивномВиде(КлиентскаяФорма форма, IPAddress адрес, bool подключить)
+        {
+            форма.УправляемаяФорма.Show();
+            форма.установитьВидимостьИнспектора(true);
+            if (подключить)
+                форма.ДиспетчерСерверов.подключить(адрес);
+            var сервер = Готовый(форма, адрес);
+            ((ВидеоКлиент.Логика.IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(Domination.VideoOutput.GridType.RowsByColumns, "", false, 1, 1));
+            Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
+            Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
+            ЖдатьПока(() => false, 1000); // (the player's news, each refreshing the grid, come in)
+            return сервер;
+        }
+
+        [Fact]
+        public void ARowOfThePlayersGridClickedByTheMouseStaysChosenWhereItIsAlsoAfterItsFolderIsChosen()
+        {
+            var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
+            стенд.Запустить();
+            var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
+            try
+            {
+                СФормой(форма =>
+                {
+                    try
+                    {
+                        // the row under the pointer, chosen (and scrolled to) as the button's press chooses it
+                        var сетка = EvListTests.ОткрытьСтроку(форма, ВАрхивномВиде(форма, адрес, true), "Путь экспорта");
+                        var вид = Поле<Control>(сетка, "property_grid_view");
+                        var прокрутка = Поле<ScrollBar>(вид, "vbar").Value;
+                        // the button's release on the grid, as the program's message loop hands it to the inspector's filter
+                        сетка.ActiveControl = вид;
+                        var отпущена = Message.Create(вид.Handle, 0x0202, IntPtr.Zero, IntPtr.Zero);
+                        ((IMessageFilter)форма.СистемныеОбъекты.ObjectsInspector).PreFilterMessage(ref отпущена);
+                        Assert.Equal("Путь экспорта", сетка.SelectedGridItem.Label);
+                        Assert.Equal(прокрутка, Поле<ScrollBar>(вид, "vbar").Value);
+                        // its "..." → a folder: the grid, refreshed, keeps its own row chosen where it was
+                        вид.GetType().GetMethod("DialogButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(вид, new object[] { null, EventArgs.Empty });
+                        var выбор = Все(форма).OfType<ВыборПутиЭкспортаДиалог>().Single();
+                        выбор.Путь = Path.GetTempPath();
+                        Нажать(Все(выбор).OfType<Button>().Single(b => b.Text == "OK"));
+                        Assert.True(ЖдатьПока(() => ВСтроке(сетка) == new PathString(Path.GetTempPath()).ToString(), 3000), "the row shows \"" + ВСтроке(сетка) + "\"");
+                        var корень = сетка.SelectedGridItem;
+                        while (корень.Parent != null)
+                            корень = корень.Parent;
+                        Assert.Same(Поле<GridItem>(сетка, "root_grid_item"), корень);
+                        Assert.Equal("Путь экспорта", сетка.SelectedGridItem.Label);
+                        Assert.Equal(прокрутка, Поле<ScrollBar>(вид, "vbar").Value);
+                    }
+                    finally
+                    {
+                        форма.рабочийПроект.RemoveServer(адрес);
+                    }
+                });
+            }
+            finally
+            {
+                стенд.Остановить();
             }
         }
 

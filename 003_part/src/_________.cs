@@ -811,26 +811,20 @@ namespace ВидеоКлиент
 					}
 				}
 				catch (Exception) { }
-				// After Refresh the old GridItem may no longer belong to the grid, and assigning
-				// it throws. The fallback finds the item again by its label path from the root.
+				// After Refresh the old GridItem may no longer belong to the grid (Mono's grid makes its
+				// rows anew and takes an old one without an error: its edit box then stood past the
+				// rows, the grid scrolled to its end), so the item is found again by its label path
+				// from the root.
 				try
 				{
+					GridItem root = панельСвойств.SelectedGridItem;
+					while (root.Parent != null)
+						root = root.Parent;
+					выбранныйЭлемент = найтиПоПути(путь, root);
 					if (выбранныйЭлемент != null)
-						панельСвойств.SelectedGridItem = выбранныйЭлемент;
+						выбранныйЭлемент.Select();
 				}
-				catch (Exception)
-				{
-					try
-					{
-						GridItem root = панельСвойств.SelectedGridItem;
-						while (root.Parent != null)
-							root = root.Parent;
-						выбранныйЭлемент = найтиПоПути(путь, root);
-						if (выбранныйЭлемент != null)
-							выбранныйЭлемент.Select();
-					}
-					catch { }
-				}
+				catch { }
 				if (расширен && панельСвойств.SelectedGridItem.Expandable && !панельСвойств.SelectedGridItem.Expanded)
 					панельСвойств.SelectedGridItem.Expanded = true;
 				СменаАктивногоЭлементаВПанелиСвойств = _СменаАктивногоЭлементаВПанелиСвойств;
@@ -1130,7 +1124,9 @@ namespace ВидеоКлиент
 				закрытьЭлементыЭтогоУровня(панельСвойств.SelectedGridItem);
 				using (refresh.Capture())
 				{
-					панельСвойств.Refresh();
+					// a repaint (the rows read their values as they are drawn): Mono's grid takes Refresh for its objects
+					// set anew, which chose the default row and scrolled to it, so the clicked row was lost
+					панельСвойств.Invalidate(true);
 				}
 			}
 			catch { }
