@@ -23,11 +23,11 @@ namespace Tests
     [Collection("packetConsts")]
     public class Iss27Tests
     {
-        static T Поле<T>(object o, string имя) =>
+        internal static T Поле<T>(object o, string имя) =>
             (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
         /// <summary>A toolbar button pressed, as the toolbar reports its click.</summary>
-        static void Нажать(ToolBarButton кнопка) => PtzTests.Raise(кнопка.Parent, "OnButtonClick", new ToolBarButtonClickEventArgs(кнопка));
+        internal static void Нажать(ToolBarButton кнопка) => PtzTests.Raise(кнопка.Parent, "OnButtonClick", new ToolBarButtonClickEventArgs(кнопка));
 
         [Fact]
         public void ClearInTheViewMenuEmptiesTheViewAndItsSavedCells()

@@ -79,29 +79,51 @@ namespace Tests
             }, pro: true);
         }
 
-        [Fact]
-        public void AnArchiveViewPlaysAPROCamerasSound()
+        /// <summary>An archive view of the stand-in's PRO camera with its microphone's sound on ("Всё", before the camera is put into
+        /// the view or after it), played from the recorded hour's half hour: the sound the output got in three seconds, which is
+        /// three seconds of the record's sound from that time on (played at its pace); what the output's device is then.</summary>
+        static DirectSoundBuffer АрхивСоЗвуком(bool звукДоКамеры, Action<КлиентскаяФорма> доВоспроизведения = null)
         {
+            DirectSoundBuffer устройство = null;
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(Domination.VideoOutput.GridType.RowsByColumns, "Архив", false, 1, 1));
                 форма.ДиспетчерСерверов.подключить(адрес);
                 var сервер = Готовый(форма, адрес);
-                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
                 var звук = (ЗвукВПлеере)сервер.Аудиоустройства.OfType<IАудиоустройство>().First().ОбъектВПлеере;
-                звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Всё")
+                Action всё = () => звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Всё")
                     .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
+                if (звукДоКамеры)
+                    всё();
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
+                if (!звукДоКамеры)
+                    всё();
+                доВоспроизведения?.Invoke(форма);
                 var сейчас = DateTime.Now;
                 var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();
                 Assert.True(ЖдатьПока(() => сервер.Плеер is Clients.IPlayer п && п.ReadyToPlay), "the player did not get its records");
                 панель.установитьДату(new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 30, 0).AddHours(-1));
                 панель.PerformButtonPlayClick();
                 var pcm = Выход(сервер);
-                // three seconds of the record's sound from the time set on (played at its pace)
                 Assert.InRange(pcm.Length, 2 * 3 * 16000 * 8 / 10, 2 * 3 * 16000 * 12 / 10);
                 ТонОт(30 * 60 * VideoServer.Картинка.ЧастотаЗвука, pcm);
+                устройство = SoundTests.Устройство(сервер);
             }, pro: true);
+            return устройство;
         }
+
+        [Fact]
+        public void AnArchiveViewPlaysAPROCamerasSound() => АрхивСоЗвуком(false);
+
+        /// <summary>The sound chosen before the camera is put into the view (the server's player is made then) plays too.</summary>
+        [Fact]
+        public void AnArchiveViewPlaysTheSoundChosenBeforeItsCamera() => АрхивСоЗвуком(true);
+
+        /// <summary>The toolbar's sound button pressed before the first sound (the output is then made anew for its segments)
+        /// keeps it silent.</summary>
+        [Fact]
+        public void TheSoundMutedBeforePlayStaysSilent() => Assert.Equal(-10000, АрхивСоЗвуком(false,
+            форма => Iss27Tests.Нажать(Iss27Tests.Поле<System.Windows.Forms.ToolBarButton>(форма, "toolBarButton_Sound"))).Volume);
 
         [Fact]
         public void TwoWavExportsOfAPROCamerasSoundHoldTheirIntervalsOfTheTone()

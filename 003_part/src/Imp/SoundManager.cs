@@ -44,8 +44,12 @@ namespace ВидеоКлиент.Imp
             }
         }
 
+        // the volume set, given again to an output rebuilt for another segment size (a new buffer plays at full volume)
+        int громкость;
+
         public void установитьГромкость(int громкость)
         {
+            this.громкость = громкость;
             звук?.SetVolume(громкость);
         }
 
@@ -71,7 +75,10 @@ namespace ВидеоКлиент.Imp
             if (играть && звук != null && wave.size > 0)
             {
                 if (звук.GetSegmentSize() != wave.SegmentSize)
+                {
                     звук.ChangeSegmentSize(handle, wave.SegmentSize, wave.SamplesPerSecond, 1);
+                    звук.SetVolume(громкость);
+                }
                 fixed (byte* data = wave.data)
                     звук.WriteWave(data, wave.size, true);
             }

@@ -536,6 +536,9 @@ namespace ВидеоКлиент.Imp
             соединение.Player.OnDayListReadCallback += p => { var h = ПолучениеСпискаЗаписейДня; if (h != null) h(p); };
             соединение.Player.OnDaysListReadCallback += p => { var h = ПолучениеСпискаДнейСЗаписями; if (h != null) h(p); };
             плеер = new Плеер(this, соединение);
+            // the view's sound chosen before the player was made subscribed to none (NullPlayer): it is subscribed on this one
+            if (системныеОбъекты.SoundManager?.АктивныйАудиоКанал is ЗвукВПлеере звук && звук.Сервер == this)
+                звук.подключиться();
         }
 
         public void выключитьПросмотрЗаписи()
