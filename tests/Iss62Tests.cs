@@ -65,17 +65,7 @@ namespace Tests
                         Assert.True(ЖдатьПока(() => кадров.All(к => к > 3), 10000), "live frames after the reconnect: " + string.Join(", ", кадров));
                     }
                     else
-                    {
-                        Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
-                        var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();
-                        var плееры = Iss31ExportTests.Поле<Clients.TPlayerList>(форма, "players");
-                        Assert.Equal(new object[] { сервер.Плеер }, плееры.Players.Cast<object>()); // the switched-off server's player left the list
-                        var начало = стенд.КонецАрхива.AddMinutes(-30);
-                        панель.установитьДату(начало);
-                        панель.PerformButtonPlayClick(); // ►
-                        Assert.True(ЖдатьПока(() => Utils.TimeConverter.timeIndex2time(плееры.PlayTime) > начало.AddSeconds(2), 10000),
-                            "► moved nothing: " + Utils.TimeConverter.timeIndex2time(плееры.PlayTime));
-                    }
+                        ИграетПослеПодключения(форма, сервер, стенд);
                 }
                 finally
                 {
@@ -85,10 +75,24 @@ namespace Tests
             });
         }
 
+        /// <summary>The archive view's cameras are back on the switched-on server: its player alone in the list, and ► moves the time.</summary>
+        static void ИграетПослеПодключения(КлиентскаяФорма форма, Сервер сервер, VideoServer.Сервер стенд)
+        {
+            Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
+            var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();
+            var плееры = Iss31ExportTests.Поле<Clients.TPlayerList>(форма, "players");
+            Assert.Equal(new object[] { сервер.Плеер }, плееры.Players.Cast<object>()); // the switched-off server's player left the list
+            var начало = стенд.КонецАрхива.AddMinutes(-30);
+            панель.установитьДату(начало);
+            панель.PerformButtonPlayClick(); // ►
+            Assert.True(ЖдатьПока(() => Utils.TimeConverter.timeIndex2time(плееры.PlayTime) > начало.AddSeconds(2), 10000),
+                "► moved nothing: " + Utils.TimeConverter.timeIndex2time(плееры.PlayTime));
+        }
+
         /// <summary>(Made while an archive view is open, the cameras and the microphone are shown as their player's objects, which the
         /// switch-off left in the tree.)</summary>
         [Fact]
-        public void AServersTreeNodeHoldsEachOfItsDevicesOnceAfterSwitchOffsWithAnArchiveViewOpen()
+        public void AVirtualArchiveViewPlaysAgainAndItsServersTreeNodeHoldsEachOfItsDevicesOnceAfterSwitchOffs()
         {
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
@@ -98,6 +102,7 @@ namespace Tests
                 ЖдатьПока(() => false, 1000);
                 var узел = (TreeNode)сервер.управлениеОтображением.GetUIObject(форма.СистемныеОбъекты.ObjectsInspector);
                 Assert.Equal(new[] { "Камера 1", "Камера 2", "Ввод/Вывод", "Микрофон 1" }, узел.Nodes.Cast<TreeNode>().Select(у => у.Text));
+                ИграетПослеПодключения(форма, сервер, стенд); // the virtual view keeps no cells: its cameras were noted at the switch-off
             });
         }
 

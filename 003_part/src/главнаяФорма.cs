@@ -1047,6 +1047,11 @@ namespace ВидеоКлиент
 			{
 				var ячейки = VideoPanelsManager.Cells.Where(c => Equals(c.Host, host)).ToList();
 				var бывшие = ячейки.Select(c => c.Tag).OfType<IИсточникВидеоСигнала>().ToList(); // (the server is no longer among the connected ones)
+				// a virtual view keeps no cells of its own: the switched-off server's wait there for its connect (поставитьКамерыВПустыеЯчейки)
+				var все = VideoPanelsManager.Cells.ToList();
+				if (!удалён && вид != null && вид.Виртуальный)
+					foreach (var c in ячейки.Where(c => c.Tag is IВидеовход && !вид.Cells.Any(к => к.cell_no == все.IndexOf(c))))
+						вид.Cells.Add(свойстваЯчейки((IВидеовход)c.Tag, c));
 				ячейки.ForEach(c => c.Clear());
 				отключитьКамерыВнеВида(бывшие); // their players leave the players' list
 			}
