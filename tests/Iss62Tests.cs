@@ -36,10 +36,13 @@ namespace Tests
             return Готовый(форма, адрес);
         }
 
+        /// <summary>(Cameras put in from their context menu after the views tree's window was closed: the project's views were read
+        /// anew, and the connect put back only the cells of the view object opened before.)</summary>
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void AViewStreamsAgainAfterItsServerIsSwitchedOffAndOnFromItsContextMenu(bool вРеальномВремени)
+        [InlineData(true, false)]
+        [InlineData(false, false)]
+        [InlineData(true, true)]
+        public void AViewStreamsAgainAfterItsServerIsSwitchedOffAndOnFromItsContextMenu(bool вРеальномВремени, bool камерыПослеОткрытия)
         {
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
@@ -50,9 +53,16 @@ namespace Tests
                 форма.рабочийПроект.SetView(new ВидType(GridType.RowsByColumns, имя, вРеальномВремени, 1, 2));
                 try
                 {
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 2 && !камерыПослеОткрытия; i++)
                         форма.рабочийПроект.SetCell(имя, new CellType(i, адрес, i, 0, false));
                     ((IМенеджерВидов)форма).сменаВидаНезакрываяДиалоги(имя);
+                    if (камерыПослеОткрытия) // the views tree's window shown and closed (its button): the project reads its views anew
+                    {
+                        ВидеоКлиент.UI.TreeOfViews.TreeOfViewsLogic.ShowTree(форма, true);
+                        ВидеоКлиент.UI.TreeOfViews.TreeOfViewsLogic.ShowTree(форма, false);
+                        foreach (var камера in сервер.Видеоустройства.OfType<Видеовход>().Where(к => к.ПорядковыйНомер < 2).ToList())
+                            Меню(форма, камера, "Добавить камеру в вид");
+                    }
                     сервер = ОтключитьИПодключить(форма, сервер, адрес);
                     if (вРеальномВремени)
                     {

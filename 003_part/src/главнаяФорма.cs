@@ -1206,10 +1206,12 @@ namespace ВидеоКлиент
 			return ErrorCodes.Success;
 		}
 
-		/// <summary>The open view's empty cells on the server or storage (the view opened before it was ready) get their cameras, as открытьВид puts them in.</summary>
+		/// <summary>The open view's empty cells on the server or storage (the view opened before it was ready) get their cameras, as открытьВид puts them in
+		/// (a named view's cells as the project keeps them now: closing the views tree's window reads the views anew, and a camera put in afterwards goes into the new copy, not into the view object opened before).</summary>
 		private void поставитьКамерыВПустыеЯчейки(Host host)
 		{
-			foreach (CellType cell in вид?.Cells ?? new List<CellType>())
+			var ячейкиВида = вид == null ? null : вид.Виртуальный ? вид.Cells : (рабочийПроект.GetViewAttributes(вид.имя) ?? вид).Cells;
+			foreach (CellType cell in ячейкиВида ?? new List<CellType>())
 				if (Equals(cell.host, host) && VideoPanelsManager.Cells.ElementAtOrDefault(cell.cell_no) is IVideoCell ячейка && ячейка.IsEmpty)
 					поставитьКамеруВЯчейку(cell.host, cell.source, ячейка, cell);
 		}
