@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
+using Domination.VideoOutput;
+using vi;
 using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
+using ВидеоКлиент.Логика;
 using static Tests.ClientStartTests;
 using static Tests.Iss31ExportTests;
 
@@ -87,6 +90,29 @@ namespace Tests
                 Assert.True(приЩелчке < 1 << 20 && приСтопе < 1 << 20 && потом < 100000,
                     "bytes in 2 s after the click " + приЩелчке + ", after ■ " + приСтопе + ", then in 2 s " + потом);
             });
+        }
+
+        /// <summary>A storage's camera playing beside a server's in the archive view, ■: its player stays near the time shown through the
+        /// flush and after it (it read on to the record's end while the list dropped its frames).</summary>
+        [Fact]
+        public void AfterStopAStoragesPlayerStaysAtTheViewsTime()
+        {
+            ВПапкеВЗаписанномЧасе("iss61", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            {
+                САрхивнымВидом(форма, адрес, 1);
+                var хранилище = Iss37Tests.СХранилищем(форма, папка, начало, 5);
+                var камера = хранилище.Видеоустройства.Cast<IВидеовход>().Single();
+                Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
+                var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();
+                var плееры = Поле<PlayerEventListener>(форма, "players");
+                панель.установитьДату(начало.AddSeconds(10));
+                панель.PerformButtonPlayClick(); // ►
+                Assert.True(ЖдатьПока(() => плееры.PlayTime > Utils.TimeConverter.time2timeIndex(начало.AddSeconds(13)), 10000), "the view did not play");
+                панель.PerformButtonPlayClick(); // ■
+                double впереди = 0;
+                ЖдатьПока(() => { впереди = Math.Max(впереди, (хранилище.Now - Utils.TimeConverter.timeIndex2time(плееры.PlayTime)).TotalSeconds); return false; }, 4000);
+                Assert.True(впереди <= 3, "the storage's player went " + впереди + " s ahead of the time shown");
+            }));
         }
     }
 }

@@ -763,6 +763,13 @@ namespace Clients
 				this.storageReader.SetDirection(this.FDirection);
 			}
 
+			// flushed while it reads (the players' list drops what comes, and then rewinds it), it stops as at its record's end:
+			// read on, the frames dropped would not hold it back
+			if (this.состояниеПлеера == СостояниеПлеераEnum.ВыкачиваемМусор && this.FDirection != 0)
+			{
+				this.needStop = 1;
+			}
+
 			if (this.needStop == 1)
 			{
 				if (this.FDirection == this.FFutureDirection)
