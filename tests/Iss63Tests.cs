@@ -81,8 +81,10 @@ namespace Tests
 
         /// <summary>An archive view of the stand-in's PRO camera with its microphone's sound on ("Всё", before the camera is put into
         /// the view or after it), played from the recorded hour's half hour: the sound the output got in three seconds, which is
-        /// three seconds of the record's sound from that time on (played at its pace); what the output's device is then.</summary>
-        static DirectSoundBuffer АрхивСоЗвуком(bool звукДоКамеры, Action<КлиентскаяФорма> доВоспроизведения = null)
+        /// three seconds of the record's sound from that time on (played at its pace); what the output's device is then; then what
+        /// follows in the same client.</summary>
+        static DirectSoundBuffer АрхивСоЗвуком(bool звукДоКамеры, Action<КлиентскаяФорма> доВоспроизведения = null,
+            Action<КлиентскаяФорма, Domination.Net.IPAddress, Сервер, ПанельПроигрывателя> потом = null)
         {
             DirectSoundBuffer устройство = null;
             СоСтендом("secret", (форма, адрес, стенд) =>
@@ -108,6 +110,7 @@ namespace Tests
                 Assert.InRange(pcm.Length, 2 * 3 * 16000 * 8 / 10, 2 * 3 * 16000 * 12 / 10);
                 ТонОт(30 * 60 * VideoServer.Картинка.ЧастотаЗвука, pcm);
                 устройство = SoundTests.Устройство(сервер);
+                потом?.Invoke(форма, адрес, сервер, панель);
             }, pro: true);
             return устройство;
         }
@@ -124,6 +127,22 @@ namespace Tests
         [Fact]
         public void TheSoundMutedBeforePlayStaysSilent() => Assert.Equal(-10000, АрхивСоЗвуком(false,
             форма => Iss27Tests.Нажать(Iss27Tests.Поле<System.Windows.Forms.ToolBarButton>(форма, "toolBarButton_Sound"))).Volume);
+
+        /// <summary>After the archive view's sound has played (► then ■), a live view of the camera with its microphone's sound
+        /// gets the live tone on the output.</summary>
+        [Fact]
+        public void ALiveViewAfterAnArchiveViewsSoundPlaysTheLiveSound() => АрхивСоЗвуком(false, потом: (форма, адрес, сервер, панель) =>
+        {
+            панель.PerformButtonPlayClick();
+            ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(Domination.VideoOutput.GridType.RowsByColumns, "Живой", true, 1, 1));
+            Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
+            var звук = сервер.Аудиоустройства.OfType<IАудиоустройство>().First();
+            звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Добавить звук в вид")
+                .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
+            var pcm = Выход(сервер);
+            Assert.InRange(pcm.Length, 2 * 3 * 16000 * 8 / 10, 2 * 3 * 16000 * 12 / 10);
+            ТонОт(0, pcm);
+        });
 
         [Fact]
         public void TwoWavExportsOfAPROCamerasSoundHoldTheirIntervalsOfTheTone()

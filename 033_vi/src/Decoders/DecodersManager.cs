@@ -143,9 +143,9 @@ namespace Decoders
     /// </summary>
     public void Process(IStreamClient client)
     {
-      // Any of the three ignore flags is enough to discard the packet, and no statistics are
-      // touched.
-      bool _ignoreClients = ignoreClients || TestIgnoreClients || IgnoreClientsAX;
+      // IgnoreClients (set by the players' list while it stops and flushes) discards the players'
+      // packets only; either of the other two flags discards any packet. No statistics are touched.
+      bool _ignoreClients = ignoreClients && client is IPlayer || TestIgnoreClients || IgnoreClientsAX;
       if (_ignoreClients)
       {
         client.OutBuffer.Release("DecodersManager.Process((" + client + ") : ignoreClients = true");
