@@ -68,15 +68,20 @@ namespace Tests
             СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 ((IViewManager)форма).добавитьКамеруВВид(адрес, 0, null, true, null);
-                var сервер = Готовый(форма, адрес);
-                var звук = сервер.Аудиоустройства.OfType<IАудиоустройство>().First();
-                звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Добавить звук в вид")
-                    .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
-                var pcm = Выход(сервер);
-                // three seconds of 16 kHz 16-bit sound: the tone the stand-in sends from its first sample on
-                Assert.InRange(pcm.Length, 2 * 3 * 16000 * 8 / 10, 2 * 3 * 16000 * 12 / 10);
-                ТонОт(0, pcm);
+                ЖивойЗвукВВиде(Готовый(форма, адрес));
             }, pro: true);
+        }
+
+        /// <summary>The microphone's "Добавить звук в вид": three seconds of 16 kHz 16-bit sound on the output, the tone the stand-in
+        /// sends from its first sample on.</summary>
+        static void ЖивойЗвукВВиде(Сервер сервер)
+        {
+            var звук = сервер.Аудиоустройства.OfType<IАудиоустройство>().First();
+            звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Добавить звук в вид")
+                .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
+            var pcm = Выход(сервер);
+            Assert.InRange(pcm.Length, 2 * 3 * 16000 * 8 / 10, 2 * 3 * 16000 * 12 / 10);
+            ТонОт(0, pcm);
         }
 
         /// <summary>An archive view of the stand-in's PRO camera with its microphone's sound on ("Всё", before the camera is put into
@@ -136,12 +141,7 @@ namespace Tests
             панель.PerformButtonPlayClick();
             ((IМенеджерВидов)форма).открытьВиртуальныйВид(new ВидType(Domination.VideoOutput.GridType.RowsByColumns, "Живой", true, 1, 1));
             Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
-            var звук = сервер.Аудиоустройства.OfType<IАудиоустройство>().First();
-            звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Добавить звук в вид")
-                .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
-            var pcm = Выход(сервер);
-            Assert.InRange(pcm.Length, 2 * 3 * 16000 * 8 / 10, 2 * 3 * 16000 * 12 / 10);
-            ТонОт(0, pcm);
+            ЖивойЗвукВВиде(сервер);
         });
 
         [Fact]
