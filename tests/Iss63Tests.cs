@@ -144,16 +144,22 @@ namespace Tests
             ЖивойЗвукВВиде(сервер);
         });
 
+        /// <summary>The export panel of an archive view of camera 1 with the microphone's recorded sound chosen ("Всё").</summary>
+        internal static ПанельЭкспорта ПанельВидаСоЗвуком(КлиентскаяФорма форма, Domination.Net.IPAddress адрес)
+        {
+            var экспорт = ExportPanelTests.ПанельВида(форма, адрес, 0);
+            var звук = (ЗвукВПлеере)Готовый(форма, адрес).Аудиоустройства.OfType<IАудиоустройство>().First().ОбъектВПлеере;
+            звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Всё")
+                .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
+            return экспорт;
+        }
+
         [Fact]
         public void TwoWavExportsOfAPROCamerasSoundHoldTheirIntervalsOfTheTone()
         {
             ВПапкеВЗаписанномЧасе("iss63", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                var экспорт = ExportPanelTests.ПанельВида(форма, адрес, 0);
-                var сервер = Готовый(форма, адрес);
-                var звук = (ЗвукВПлеере)сервер.Аудиоустройства.OfType<IАудиоустройство>().First().ОбъектВПлеере;
-                звук.ПолучитьКомандыДляКонтекстногоМеню().Single(к => к.название == "Всё")
-                    .handler(new ReadOnlyCollection<IОбъектВДереве>(new IОбъектВДереве[] { звук }), new CancelEventArgs());
+                var экспорт = ПанельВидаСоЗвуком(форма, адрес);
                 foreach (var (с, секунд) in new[] { (начало, 6), (начало.AddMinutes(30), 10) })
                 {
                     ЖдатьПока(() => false, 3000); // (the player's flush after the export before)

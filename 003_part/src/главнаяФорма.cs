@@ -1230,7 +1230,21 @@ namespace ВидеоКлиент
 				fixed (byte* data = wave.data)
 				{
 					if (панельЭкспорта.IsWavRecording && wav != null)
-						wav.PushWave(data, (uint)wave.size, time, (uint)wave.SamplesPerSecond);
+						try
+						{
+							wav.PushWave(data, (uint)wave.size, time, (uint)wave.SamplesPerSecond);
+						}
+						catch (Exception ex)
+						{
+							// the writer opens its file at the first sound: its error ends the export as the panel's own catch at the writer's creation does
+							BeginInvoke((Action)(() =>
+							{
+								if (панельЭкспорта.записьWAV != wav)
+									return;
+								log_добавитьСобытие(new vi.Событие("Ошибка экспорта в wav-файл :" + ex.Message, vi.ТипСобытияEnum.Ошибка));
+								(панельЭкспорта as ПанельЭкспорта)?.stop();
+							}));
+						}
 					if (панельЭкспорта.IsAviRecording && avi != null)
 					{
 						// the AVI's sound stream is 16000 Hz (008 AviWriter): a slower sound goes in with each sample repeated
