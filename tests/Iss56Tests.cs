@@ -67,7 +67,8 @@ namespace Tests
                     Assert.True(плеер.IsPlayingBack);
                     Assert.True(ЖдатьПока(() => !плеер.IsPlayingBack, 10000), "the panel still plays back at " + Время(плееры));
                     Assert.Equal(new[] { "◄", "►" }, new[] { плеер.button_PlayBack.Text, плеер.PlayButton.Text });
-                    Assert.InRange(Время(плееры), начало, начало.AddSeconds(1)); // back at the record's start
+                    // back at the record's start (where the player stopped, once the stop's flush is over)
+                    Assert.True(ЖдатьПока(() => Время(плееры) >= начало && Время(плееры) <= начало.AddSeconds(1), 3000), "the players' list stands at " + Время(плееры));
                 }
             });
         }

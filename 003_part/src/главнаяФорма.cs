@@ -658,8 +658,21 @@ namespace ВидеоКлиент
 			панельПроигрывателя.toolBarButton_Sound_ImageIndex = () => toolBarButton_Sound.ImageIndex;
 			панельПроигрывателя.СбросМеханизмаПереходаКПоследнейЗаписи = () => ВключенМеханизмПереходаКПоследнейЗаписи = false;
 			ползунок.ПеремещениеБегунка += players.перемотка;
-			// the players' data ended (each stopped at its records' end, or start going back): the panel stops, not by the user
-			players.OnPos += (sender, e) => { if (e.NewValue == 0 && IsHandleCreated) BeginInvoke((Action)панельПроигрывателя.stop); };
+			// the players' data ended (each stopped at its records' end, or start going back): the panel stops, not by the user, and the
+			// players' list stands where the players stopped (their last frames may still be decoding when the end comes, and the stop drops them)
+			players.OnPos += (sender, e) =>
+			{
+				if (e.NewValue != 0 || !IsHandleCreated)
+					return;
+				var позиции = players.Players.Cast<IPlayer>().Select(p => p.ПозицияПлеера).Where(p => p > 0).ToList();
+				bool назад = players.Direction < 0;
+				BeginInvoke((Action)(() =>
+				{
+					панельПроигрывателя.stop();
+					if (позиции.Count > 0)
+						players.Rewind((int)(назад ? позиции.Min() : позиции.Max()));
+				}));
+			};
 			кнопкаВоспр = new utils.КнопкаВоспр(панельПроигрывателя, toolBarButton_Play);
 			кнопкаВоспрНазад = new utils.КнопкаВоспрНазад(панельПроигрывателя, toolBarButton_PlayBack);
 
