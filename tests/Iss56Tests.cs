@@ -17,14 +17,15 @@ namespace Tests
     [Collection("packetConsts")]
     public class Iss56Tests
     {
-        static void ВАрхивномВиде(Action<ПанельПроигрывателя, Clients.TPlayerList, DateTime> работа) => СоСтендом("secret", (форма, адрес, стенд) =>
+        /// <summary>An archive view of the stand-in's (pro: the PRO stand-in's) camera 1; the job gets the player's panel, the players' list and the record's start.</summary>
+        internal static void ВАрхивномВиде(Action<ПанельПроигрывателя, Clients.TPlayerList, DateTime> работа, bool pro = false) => СоСтендом("secret", (форма, адрес, стенд) =>
         {
             САрхивнымВидом(форма, адрес, 1);
             ЖдатьПока(() => false, 300);
             работа(Все(форма).OfType<ПанельПроигрывателя>().Single(), Поле<Clients.TPlayerList>(форма, "players"), стенд.КонецАрхива.AddHours(-1));
-        });
+        }, pro);
 
-        static DateTime Время(Clients.TPlayerList плееры) => Utils.TimeConverter.timeIndex2time(плееры.PlayTime);
+        internal static DateTime Время(Clients.TPlayerList плееры) => Utils.TimeConverter.timeIndex2time(плееры.PlayTime);
 
         /// <summary>The day chosen in the calendar's drop-down, as the user does; its records' list is awaited.</summary>
         static void ВыбратьДень(ПанельПроигрывателя плеер, DateTime день)

@@ -156,6 +156,10 @@ namespace ВидеоКлиент
 		protected PlayerEventListener players;
 		/// <summary>The servers' decoded archive frames on their way to the players' list, one after another.</summary>
 		private System.Threading.Tasks.Task кадрыСерверов = System.Threading.Tasks.Task.CompletedTask;
+		/// <summary>The frames of each player on their way to the players' list: its acknowledgements are held back while any waits.</summary>
+		private readonly Dictionary<IPlayer, int> ждущиеКадры = new Dictionary<IPlayer, int>();
+		/// <summary>The time (ms) of the frame or sound that the players' list put out last.</summary>
+		private long выведено;
 		private utils.КнопкаВоспр кнопкаВоспр;
 		private utils.КнопкаВоспрНазад кнопкаВоспрНазад;
 		protected ФабрикаСерверов фабрикаСерверов;
@@ -598,12 +602,18 @@ namespace ВидеоКлиент
 				var плеер = ((client as Decoders.ClientDataMemento)?.OriginalClient ?? client) as IPlayer;
 				if (плеер == null)
 					return false;
-				плеер.SuspendACK();
+				lock (ждущиеКадры)
+				{
+					ждущиеКадры[плеер] = ждущиеКадры.TryGetValue(плеер, out int ждут) ? ждут + 1 : 1;
+					плеер.SuspendACK();
+				}
 				Action взять = () =>
 				{
 					if (!players.AddClientAsync(client, decoder) && !players.AddClient(client, decoder))
 						client.OutDecodedBuffer.setReaded("главнаяФорма: play stopped");
-					плеер.ResumeACK();
+					lock (ждущиеКадры)
+						if (--ждущиеКадры[плеер] == 0)
+							плеер.ResumeACK();
 				};
 				if (плеер is Clients.StoragePlayer хранилище)
 					хранилище.ПотокЧтения.BeginInvoke(взять, null);
@@ -622,6 +632,7 @@ namespace ВидеоКлиент
 			decodersManager.ImageDecoded += (decoder, client, buffer) => { if (!вСписокПлееров(decoder, client)) живойКадрДекодирован(decoder, client, buffer); };
 			players.OnImageOutputCallback += (decoder, client) =>
 			{
+				выведено = client.OutDecodedBuffer.TimeStampMs;
 				var тип = client.OutBuffer_PacketType;
 				if (тип.IsSound())
 				{
@@ -658,20 +669,31 @@ namespace ВидеоКлиент
 			панельПроигрывателя.toolBarButton_Sound_ImageIndex = () => toolBarButton_Sound.ImageIndex;
 			панельПроигрывателя.СбросМеханизмаПереходаКПоследнейЗаписи = () => ВключенМеханизмПереходаКПоследнейЗаписи = false;
 			ползунок.ПеремещениеБегунка += players.перемотка;
-			// the players' data ended (each stopped at its records' end, or start going back): the panel stops, not by the user, and the
-			// players' list stands where the players stopped (their last frames may still be decoding when the end comes, and the stop drops them)
+			// the players' data ended (each stopped at its records' end, or start going back): the frames read before the end are put
+			// out first (the decoders and the list still hold some when it comes), until the list has put out where the players
+			// stopped or puts out nothing for 2 s; then the players' list stands there and the panel stops, not by the user
 			players.OnPos += (sender, e) =>
 			{
 				if (e.NewValue != 0 || !IsHandleCreated)
 					return;
 				var позиции = players.Players.Cast<IPlayer>().Select(p => p.ПозицияПлеера).Where(p => p > 0).ToList();
-				bool назад = players.Direction < 0;
-				BeginInvoke((Action)(() =>
+				uint до = позиции.Count == 0 ? 0 : players.Direction < 0 ? позиции.Min() : позиции.Max();
+				System.Threading.Tasks.Task.Run(() =>
 				{
-					панельПроигрывателя.stop();
-					if (позиции.Count > 0)
-						players.Rewind((int)(назад ? позиции.Min() : позиции.Max()));
-				}));
+					var стоит = DateTime.Now;
+					for (long было = выведено; до != 0 && выведено / 1000 != до && DateTime.Now - стоит < TimeSpan.FromSeconds(2); System.Threading.Thread.Sleep(100))
+						if (выведено != было)
+						{
+							было = выведено;
+							стоит = DateTime.Now;
+						}
+					BeginInvoke((Action)(() =>
+					{
+						if (до != 0)
+							players.Rewind((int)до);
+						панельПроигрывателя.stop();
+					}));
+				});
 			};
 			кнопкаВоспр = new utils.КнопкаВоспр(панельПроигрывателя, toolBarButton_Play);
 			кнопкаВоспрНазад = new utils.КнопкаВоспрНазад(панельПроигрывателя, toolBarButton_PlayBack);
