@@ -237,7 +237,8 @@ namespace DominationAnalytics
                 return tcs.Task;
             }
 
-            FromTime = DateTime.Now;
+            if (FromTime == default(DateTime))
+                FromTime = DateTime.Now;
             var addr = NetAddress.Create(_serverIp, _serverPort);
             _server = new TServer(addr, _decodersManager, _clientList, _logSystem, _memoryWatcher, null, _user, _pass, false);
            _server.Ready += client =>
@@ -333,7 +334,6 @@ namespace DominationAnalytics
         void CameraFrameDecoded(IDecoder decoder, IStreamClient client, DecodeArgs args)
         {
             _numberOfDecodedFrames++;
-            VerifyThatGettingStopped();
             try
             {
                 ProcessImage(client.OutDecodedBuffer.BmpBuf);
@@ -343,6 +343,7 @@ namespace DominationAnalytics
                 args.SetProcessed();
                 _receivedEvents.Clear();
                ReleaseClient(decoder, client);
+                VerifyThatGettingStopped();
             }
         }
 
