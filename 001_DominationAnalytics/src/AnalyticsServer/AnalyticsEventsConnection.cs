@@ -18,8 +18,8 @@ namespace DominationAnalytics.AnalyticsServer
 
         public void Start()
         {
-            // StartNew with an async lambda yields Task<Task>. Completion is the outer task, which
-            // finishes when the lambda first yields, not when the stream ends. If cancelled before
+            // StartNew with an async lambda yields Task<Task>. Completion is the unwrapped inner task,
+            // which finishes when the stream ends. If cancelled before
             // it runs, Disconnected is never raised.
             Completion = Task.Factory.StartNew(async () =>
             {
@@ -41,7 +41,7 @@ namespace DominationAnalytics.AnalyticsServer
                     // Raised on every exit: normal end, cancellation or error.
                     Disconnected?.Invoke(this, EventArgs.Empty);
                 }
-            }, _cts.Token);
+            }, _cts.Token).Unwrap();
         }
         public void Stop()
         {
