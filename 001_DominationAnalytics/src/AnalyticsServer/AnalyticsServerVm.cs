@@ -56,6 +56,8 @@ namespace DominationAnalytics.AnalyticsServer
             // it while null.
             _server = await _getServerFunc(ServerConnectionInfo).ConfigureAwait(false);
             IsServerOnline = _server.IsOnline;
+            OnPropertyChanged(nameof(Name));
+            OnPropertyChanged(nameof(AnalyticsServerChannelInfo));
             _server.ChangedOnlineStatus += (sender, args) =>
             {
                 IsServerOnline = ((ServerOnlineStatusChangedEventArgs)args).IsOnline;
