@@ -49,9 +49,9 @@ namespace DominationAnalytics
             }
 
             var rect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-            // Locks the pixels as 32bpp ARGB, but WPF reads them as premultiplied BGRA. Partly
-            // transparent pixels are therefore read differently.
-            BitmapData bitmapData = bitmap.LockBits(rect, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            // Locks the pixels as premultiplied 32bpp ARGB, matching the premultiplied BGRA
+            // format that WPF reads.
+            BitmapData bitmapData = bitmap.LockBits(rect, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
 
             try
             {
