@@ -19,6 +19,7 @@ namespace DominationAnalytics.Utils {
         public ObservableCollection<AnalyticsSourceType> AvailableAnalyticsSources { get; }
 
         private readonly Func<IAnalyticsServerConnectionInfo, Task<IAnalyticsServerDescription>> _getServerFunc;
+        private readonly object _updateLock = new object();
 
         public ObservableCollection<DominationSourceType> DominationSources { get; }
 
@@ -113,6 +114,7 @@ namespace DominationAnalytics.Utils {
                 if (fetched == null)
                     return;
 
+                lock (_updateLock) {
                 var availableList = fetched.ToList();
                 // Adding new items first and then removing stale ones updates the observable
                 // collections in place, so bound views receive single add and remove notifications
@@ -145,6 +147,7 @@ namespace DominationAnalytics.Utils {
                     if (!activeList.Contains(oldActiveSource)) {
                         ActiveAnalyticsSources.Remove(oldActiveSource);
                     }
+                }
                 }
             } catch (Exception e) {
                 Console.WriteLine(e);
