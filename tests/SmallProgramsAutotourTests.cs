@@ -98,6 +98,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AFailedControlRequestIsMadeAgainAndTheTourGoesOn()
+        {
+            int port = SmallProgramsTests.FreePort();
+            var cam = new Camera(port, "root", "pass") { QueueFailures = 1 };
+            cam.Presets.Add(new Preset { Number = 1, Name = "P1", Time = 1 });
+            cam.Presets.Add(new Preset { Number = 2, Name = "P2", Time = 1 });
+            cam.Start();
+            var errors = new List<string>();
+            var logic = new AutotourLogic(new AutotourSettings { new CamSetting("127.0.0.1:" + port, "root", "pass") });
+            logic.Error += m => { lock (errors) errors.Add(m); };
+            logic.Run();
+            try
+            {
+                Assert.True(SmallProgramsTests.WaitFor(() => gotos(cam).Length > 0, 15000), "the tour did not start after the failed request");
+                lock (errors)
+                    Assert.Contains(errors, e => e.StartsWith("Ошибка добавления в очередь на управление"));
+            }
+            finally
+            {
+                logic.Dispose();
+                cam.Stop();
+            }
+        }
+
+        [Fact]
         public void AxisServiceToursTheCameraAndItsWcfSwitchStopsAndRestartsIt()
         {
             int port = SmallProgramsTests.FreePort();

@@ -281,7 +281,7 @@ namespace AxisService
                     else
                     {
                         logError("Ошибка добавления в очередь на управление : " + e.Message);
-                        cam.PollTime = 0;
+                        Interlocked.Exchange(ref cam.PollTime, 1);
                         return;
                     }
                 }

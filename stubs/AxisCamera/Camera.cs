@@ -28,6 +28,8 @@ namespace AxisCamera
         public bool RandomEnabled;
         public int ControlSeconds = 60;
         public int QueryPeriod = 1;
+        /// <summary>So many control requests are answered with a server error before the queue answers again.</summary>
+        public int QueueFailures;
         public int CurrentPreset;
         public bool GuardTourRunning;
 
@@ -119,6 +121,12 @@ namespace AxisCamera
                 case "/axis-cgi/com/ptzqueue.cgi":
                     if (q["control"] == "request")
                     {
+                        if (QueueFailures > 0)
+                        {
+                            QueueFailures--;
+                            status = 500;
+                            return "";
+                        }
                         if (!queue.Contains(who))
                             queue.Add(who);
                         tell("request " + who);
