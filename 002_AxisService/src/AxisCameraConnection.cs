@@ -46,7 +46,7 @@ namespace AxisService
 		private readonly static int[] panValue = { 0, -1, 0, 1, -1, 0, 1, -1, 0, 1 };
 		private readonly static int[] tiltValue = { 0, -1, -1, -1, 0, 0, 0, 1, 1, 1 };
 
-		private const string PTZRequestPattern = @".+<a name=""(?<pos>\d+)""></a><a name=""(?<seconds>\d+)""></a><a name=""(?<period>\d+)""></a>.+";
+		private const string PTZRequestPattern = @"<a name=""(?<pos>\d+)""></a><a name=""(?<seconds>\d+)""></a><a name=""(?<period>\d+)""></a>";
 		private HttpWebRequest currRequest;
 		private CookieContainer cookieContainer;
 		private CredentialCache credentialCache;
@@ -441,7 +441,7 @@ namespace AxisService
 			// Only one request is tracked at a time: with AbortLateRequest set, a new command
 			// aborts the previous one still in flight, so a rapid series of moves leaves only the
 			// latest running. The reference is cleared in the response callback before the handler
-			// runs.
+			// runs, if it still points to that request.
 			using (TimedLock.Lock(currRequest_SyncRoot))
 			{
 				if (currRequest != null && AbortLateRequest)
@@ -459,7 +459,10 @@ namespace AxisService
 					log_Debug($"sendCommand( uri = {uri}) : response");
 					using (TimedLock.Lock(currRequest_SyncRoot))
 					{
-						currRequest = null;
+						if (ReferenceEquals(currRequest, request))
+						{
+							currRequest = null;
+						}
 					}
 					if (responseHandler != null)
 					{
