@@ -43,7 +43,19 @@ namespace ВидеоКлиент.Imp
         {
             // A single client is accepted. When the loop ends, that client is closed and the
             // listener stopped.
-            TcpClient client = _server.AcceptTcpClient();
+            TcpClient client;
+            try
+            {
+                client = _server.AcceptTcpClient();
+            }
+            catch (SocketException)
+            {
+                return;
+            }
+            catch (InvalidOperationException)
+            {
+                return;
+            }
             NetworkStream stream = client.GetStream();
             var data = new List<byte>();
 
@@ -84,13 +96,14 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>
-        /// Only signals cancellation; the listening thread closes the client and the listener once
+        /// Signals cancellation and stops the listener; the listening thread closes the client once
         /// it notices.
         /// </summary>
         public void Stop()
         {
             if (!Started) return;
             _cts.Cancel();
+            _server.Stop();
             Started = false;
         }
 
