@@ -955,11 +955,11 @@ namespace ВидеоКлиент.Imp
 
 		void удалитьИзDaysListаЗапись(DateTime время, ref bool invokeOnDaysListReady)
 		{
-			using (ReadLock.Lock(Server.Player.DaysList.Lock))
+			using (WriteLock.Lock(Server.Player.DaysList.Lock))
                 foreach (StorageItemRecord item in Server.Player.DaysList)
                     if (ВремяConverter.dayIndex2Date(item.Index) == время.Date)
                     {
-                        // The day is removed from the list while a read lock is held; the loop
+                        // The day is removed from the list while a write lock is held; the loop
                         // stops at once after the change.
                         Server.Player.DaysList.Remove(item);
                         invokeOnDaysListReady = true;
