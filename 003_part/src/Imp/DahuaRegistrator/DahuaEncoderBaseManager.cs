@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -52,8 +53,11 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator
 
 		public virtual void ReconnectRegistrator(int camno, string newIp)
 		{
-			// The work runs on a thread-pool task, so the caller returns before the encoder is
-			// disconnected or the setup dialog is built.
+			// The work is queued to the caller's synchronization context when there is one, so the
+			// caller returns before the encoder is disconnected or the setup dialog is built.
+			var scheduler = SynchronizationContext.Current != null
+				? TaskScheduler.FromCurrentSynchronizationContext()
+				: TaskScheduler.Default;
 			Task.Factory.StartNew(() =>
 			{
 				// The login, password and description are read before DisconnectCamera. That call
@@ -72,7 +76,7 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator
 				DisconnectCamera(camno);
 
 				ConnectDahuaEncoder(firstGroupCamNo, desc, ip, login, pass, false);
-			});
+			}, CancellationToken.None, TaskCreationOptions.None, scheduler);
 		}
 
 
@@ -148,12 +152,13 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator
 		{
 			gialog.Enabled = true;
 			gialog.resumeLabel.Text = "Подождите, идет настройка энкодера..";
-			// The first channel must already be an IP camera after the count change, or this cast
-			// throws outside the try block.
-			var registrator = new DahuaSdkManager((IPКамера) Channels[firstChannelNumber], LogSystem);
+			// The first channel must already be an IP camera after the count change, or the dialog
+			// reports that the channels could not be tuned.
+			DahuaSdkManager registrator;
 
 			try
 			{
+				registrator = new DahuaSdkManager((IPКамера) Channels[firstChannelNumber], LogSystem);
 				ChangeCamerasModels(camerasCountToTune, firstChannelNumber,
 					login, password, ipAddress);
 			}
@@ -163,9 +168,9 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator
 				return;
 			}
 
-			// Added only after the models are set. Dictionary.Add throws if this first channel is
-			// already registered.
-			Registrators.Add(firstChannelNumber, registrator);
+			// Added only after the models are set. An entry already stored for this first channel
+			// is replaced.
+			Registrators[firstChannelNumber] = registrator;
 			gialog.resumeLabel.Text = @"Энкодер успешно добавлен! Включение энкодера...";
 
 			LogCompleteMessage();
@@ -235,7 +240,8 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator
 						DisconnectCamera(channel.ПорядковыйНомер);
 						ChangeSettings(cam, chanelDesc, login, password, ipAddress);
 						ChangeModel(cam, chanelDesc, false, urlNumber, camerasCountToTune, login, password, urls, urls2);
-						cam.Аудиовход.Состояние = urls[urlNumber].Sound == true ? ВклВыклType.Вкл : ВклВыклType.Выкл;
+						if (urls.Count > urlNumber)
+							cam.Аудиовход.Состояние = urls[urlNumber].Sound == true ? ВклВыклType.Вкл : ВклВыклType.Выкл;
 						if (urls.Count > urlNumber)
 							cam.URL = urls[urlNumber].URL;
 						// An empty second URL is set when the description has no second list or no
