@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommonControls.Dialogs;
@@ -230,8 +231,11 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator
 
 		public override void ReconnectRegistrator(int camno, string newIp)
 		{
-			// Runs off the UI thread; the setup dialog opened by ConnectDahuaEncoder is then
-			// created from a pool thread.
+			// Runs on the caller's synchronization context when there is one, so the setup dialog
+			// opened by ConnectDahuaEncoder is created on the UI thread.
+			var scheduler = SynchronizationContext.Current != null
+				? TaskScheduler.FromCurrentSynchronizationContext()
+				: TaskScheduler.Default;
 			Task.Factory.StartNew(() =>
 			{
 				// Получаем номер регистратора.
@@ -243,7 +247,7 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator
 
 				DisconnectCamera(camno);
 				ConnectDahuaEncoder(reg_cam_no, regDesc, ip, login, pass, true);
-			});
+			}, CancellationToken.None, TaskCreationOptions.None, scheduler);
 		}
 
 		public override void FindRegistrators()
