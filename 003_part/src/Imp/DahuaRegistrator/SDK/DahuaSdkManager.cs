@@ -91,7 +91,7 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator.SDK
                 if (ea.InnerException != null)
                 {
                     var ex = ea.InnerException;
-                    throw ex;
+                    _logSystem.log_добавитьСобытие(new Событие("Ошибка сохранения настроек канала энкодера Dahua", ТипСобытияEnum.Важное));
                 }
             }
             catch (DahuaRegLoginException loginEx)
@@ -140,7 +140,7 @@ namespace ВидеоКлиент.Imp.DahuaRegistrator.SDK
                 if (ea.InnerException != null)
                 {
                     var ex = ea.InnerException;
-                    throw ex;
+                    _logSystem.log_добавитьСобытие(new Событие("Ошибка сохранения настроек канала энкодера Dahua", ТипСобытияEnum.Важное));
                 }
             }
             catch (DahuaRegLoginException loginEx)
