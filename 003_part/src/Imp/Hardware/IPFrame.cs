@@ -112,7 +112,7 @@ namespace ВидеоКлиент.Imp.Hardware
             using (TimedLock.Lock(SyncRoot))
             {
                 // There is nothing to remove when both groups are still empty.
-                if (!inPins.IsNull || !outPins.IsNull) удалитьГруппы();
+                if (!inPins.IsNull || !outPins.IsNull) удалитьСтарыеГруппы(inPins, outPins);
 
                 inPins = new InPins(this);
                 outPins = new OutPins(this);
@@ -171,6 +171,23 @@ namespace ВидеоКлиент.Imp.Hardware
                 убратьГруппыИзДерева();
                 if (!inPins.IsNull) inPins.Clear();
                 if (!outPins.IsNull) outPins.Clear();
+            }
+        }
+
+        private void удалитьСтарыеГруппы(InPins староеIn, OutPins староеOut)
+        {
+            var invoke = Сервер.СистемныеОбъекты.synchronizeInvoke;
+            if (invoke.InvokeRequired)
+            {
+                invoke.BeginInvoke((Action)(() => удалитьСтарыеГруппы(староеIn, староеOut)), null);
+                return;
+            }
+            using (TimedLock.Lock(SyncRoot))
+            {
+                староеIn.убратьСебяИзДерева();
+                староеOut.убратьСебяИзДерева();
+                if (!староеIn.IsNull) староеIn.Clear();
+                if (!староеOut.IsNull) староеOut.Clear();
             }
         }
 
