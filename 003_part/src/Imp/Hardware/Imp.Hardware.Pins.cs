@@ -26,7 +26,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		
 		#endregion инверсия
 		
-		public bool IsNull { get { return pins!=null && pins.Length!=0; } }
+		public bool IsNull { get { return pins==null || pins.Length==0; } }
 		
 		public Адам Адам { get { return адам; } }
 		
