@@ -235,7 +235,7 @@ namespace ВидеоКлиент.Imp.Hardware
         /// </summary>
         public void дежурствоШлейф(ArrayList шлейфы, bool поставить)
         {
-            if (IsLost && !МожемУправлять)
+            if (IsLost || !МожемУправлять)
                 return;
             int mask = поставить ? 16777216 : 0;
             foreach (int actuator in шлейфы)
@@ -245,7 +245,7 @@ namespace ВидеоКлиент.Imp.Hardware
         }
         public void дежурствоШлейф(int шлейф, bool поставить)
         {
-            if (IsLost && !МожемУправлять)
+            if (IsLost || !МожемУправлять)
                 return;
             int mask = поставить ? 16777216 : 0;
             mask |= (1 << шлейф);
@@ -257,7 +257,7 @@ namespace ВидеоКлиент.Imp.Hardware
         /// </summary>
         public void дежурствоГруппу(ArrayList группыШлейфов, bool поставить)
         {
-            if (IsLost && !МожемУправлять)
+            if (IsLost || !МожемУправлять)
                 return;
             int mask = поставить ? 16777216 : 0;
             foreach (int group in группыШлейфов)
@@ -268,7 +268,7 @@ namespace ВидеоКлиент.Imp.Hardware
         }
         public void дежурствоГруппу(ГруппаШлейфов шлейфы, bool поставить)
         {
-            if (IsLost && !МожемУправлять)
+            if (IsLost || !МожемУправлять)
                 return;
             int mask = поставить ? 16777216 : 0;
             foreach (Шлейф шлейф in шлейфы)
