@@ -24,7 +24,13 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public uint МаскаКонтактов
 		{
-			get { return (uint)Count; }
+			get
+			{
+				uint маска = 0;
+				foreach (НовыйКонтакт el in this)
+					маска |= (1u << el.ПорядковыйНомер);
+				return маска;
+			}
 		}
 
 		public void добавитьКонтакт(НовыйКонтакт контакт)
