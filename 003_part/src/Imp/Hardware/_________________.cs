@@ -61,11 +61,14 @@ namespace ВидеоКлиент.Imp.Hardware
 			настройка = настройка.Substring(строкаНастройки.Length);
 			//убираем у номера скобки "[" и "]" и извлекаем порядковый номер контроллёра.
 			//Например, в из "[00].type" получаем "00" и конвертируем в int.
-			string адрес = настройка.Substring(0, настройка.IndexOf('.')).Replace("[", "").Replace("]", "");
+			int точка = настройка.IndexOf('.');
+			if (точка < 0)
+				return false;
+			string адрес = настройка.Substring(0, точка).Replace("[", "").Replace("]", "");
 			int порядковыйНомер;// порядковый номер контроллёра.
 			try
 			{
-				// A name without '.' throws in Substring before this point; an unparsable address
+				// A name without '.' returns false before this point; an unparsable address
 				// is ignored by returning false.
 				порядковыйНомер = int.Parse(адрес);
 			}
