@@ -128,7 +128,7 @@ namespace ВидеоКлиент.Imp.Hardware
 	/// Walks the stored controllers, then those added during playback; any change to the group,
 	/// even an Add, makes the next MoveNext throw.
 	/// </summary>
-	public class ГруппаКонтролёровВПлеереEnumerator : IEnumerator
+	public class ГруппаКонтролёровВПлеереEnumerator : IEnumerator, IDisposable
 	{
 		private ГруппаКонтролёровВПлеере контролёры;
 		private Boolean коллекцияИзменена = false;
