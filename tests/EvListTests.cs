@@ -313,6 +313,19 @@ namespace Tests
         }
 
         [Fact]
+        public void APrivacyZoneStoredOnADahuaNewServerIsReadBackWhereItWasPut()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                Assert.True(сервер.Версия.Поддерживаем_DahuaNew, "the server does not take the DahuaNew zone");
+                var зона = new System.Drawing.Rectangle(40, 30, 100, 80);
+                ((Видеовход)сервер.Видеоустройства[0]).PrivacyZone.PrivacyRectangle = зона;
+                var снова = Снова(форма, адрес, сервер);
+                Assert.Equal(зона, ((Видеовход)снова.Видеоустройства[0]).PrivacyZone.PrivacyRectangle);
+            });
+        }
+
+        [Fact]
         public void ATimeZoneAddedInTheTimeZonesDialogIsStoredOnTheServer()
         {
             СИнспектором((форма, адрес, сервер) =>

@@ -37,13 +37,14 @@ namespace ВидеоКлиент.Imp
                 int h = камера.получитьНастройкуInt(privmaskH);
                 if (x < 0 || y < 0 || w < 0 || h < 0)
                     return Rectangle.Empty;
+                if (dahuaNew)
+                    x -= 8;
                 return new Rectangle(x, y, w, h);
             }
             set
             {
-                // For servers that support DahuaNew, X is stored 8 higher than given, while the
-                // getter gives the stored value back unchanged, so a read after a write shows X +
-                // 8.
+                // For servers that support DahuaNew, X is stored 8 higher than given, and the
+                // getter removes those 8 again, so a read after a write shows the same X.
                 if (dahuaNew)
                     value.X += 8;
 
