@@ -99,6 +99,7 @@ namespace ВидеоКлиент.Imp
             if (requests.TryRemove(responsePacket.seqno, out descriptor))
             {
                 descriptor.TaskCompletionSource.TrySetResult(responsePacket);
+                descriptor.Dispose();
             }
         }
 
