@@ -264,8 +264,8 @@ namespace ВидеоКлиент.Imp
 
             if (info != null)
             {
-                // ГруппыШлейфов is not among the copied lists, so loop groups read from the file
-                // do not carry over into this instance.
+                // ГруппыШлейфов is among the copied lists, so loop groups read from the file
+                // carry over into this instance.
                 Камеры.AddRange(info.Камеры);
                 Звуки.AddRange(info.Звуки);
                 Начало = info.Начало;
@@ -274,6 +274,7 @@ namespace ВидеоКлиент.Imp
                 Контролёры.AddRange(info.Контролёры);
                 Pins.AddRange(info.Pins);
                 Шлейфы.AddRange(info.Шлейфы);
+                ГруппыШлейфов.AddRange(info.ГруппыШлейфов);
             }
         }
 
