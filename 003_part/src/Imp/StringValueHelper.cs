@@ -74,7 +74,7 @@ namespace ВидеоКлиент.Imp
         public static byte[] hexStrToBytes(string str)
         {
             // An empty string yields one zero byte, so hexStrToInt returns 0 for it.
-            byte[] retVal = new byte[Math.Max(1, str.Length / 2)];
+            byte[] retVal = new byte[Math.Max(1, (str.Length + 1) / 2)];
             int index = 0;
             while (str.Length > 0)
             {
