@@ -134,15 +134,14 @@ namespace ВидеоКлиент.Imp
                     перчисляемыйОбъект = ТипИсточникаEnum.аудио;
                     return true;
                 case ТипИсточникаEnum.аудио:
-                    // A missing journal ends the enumeration here, so IO devices are never yielded
-                    // when the journal is null.
+                    // A missing journal skips straight to the IO stage check.
                     if (сервер.Журнал != null)
                     {
                         currentEnumerator = null;
                         перчисляемыйОбъект = ТипИсточникаEnum.журнал;
                         return true;
                     }
-                    break;
+                    goto case ТипИсточникаEnum.журнал;
                 case ТипИсточникаEnum.журнал:
                     if (сервер.IODevices != null)
                     {
