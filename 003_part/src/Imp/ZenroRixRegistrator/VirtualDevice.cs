@@ -71,9 +71,10 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
         }
         public void Stop()
         {
-            // Started stays true until the background close finishes, so a repeated Stop before
-            // then closes the connection again.
+            // Started is cleared before the background close begins, so a repeated Stop returns
+            // early and a later Start can restart the listener.
             if (!Started) return;
+            Started = false;
 
             Nlog.Trace("   TCP Listening Stop");
             _asynchronousSocketListener.Stop();
@@ -85,7 +86,6 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
                 _passThroughTheServerInteractionManager.CloseConnection(RealDeviceUrl);
                 Nlog.Trace("   Закрыто соединение pass through the server interaction manager");
                 Closed?.Invoke(null);
-                Started = false ;
             });
         }
         //Метод отсылает запрос на сервер и получает ответ от устройства
