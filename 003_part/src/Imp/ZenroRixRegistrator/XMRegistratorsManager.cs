@@ -67,9 +67,9 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
 
         public void ПереподключитьРегистратор(int cam, string newIP)
         {
-            // The reconnect runs on a worker thread, while ПодключитьРегистратор builds and shows
+            // The reconnect runs on the calling thread, since ПодключитьРегистратор builds and shows
             // a dialog.
-            Task.Factory.StartNew(() =>
+            Action reconnect = () =>
                 {
                     int registratorCam = GetRegistratorCamNoForGroup(cam);
                     if (registratorCam == -1)
@@ -88,7 +88,8 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
                     // resets the models and the group lookup would then fail.
                     ОтключитьРегистратор(cam);
                     ПодключитьРегистратор(registratorCam, desc, ip, login, pass);
-                });
+                };
+            reconnect();
         }
 
         public void UserChangedCamerasAccount(IPКамера[] cameras, string login, string pass, ref bool handled)
@@ -115,10 +116,12 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
                 }
 
                 var cam = (IPКамера)_видеоустройства[camno];
+                // The description is read before disconnecting, which resets the model.
+                var desc = cam.Description;
                 // handled is set only when at least one encoder group is found.
                 handled = true;
                 ОтключитьРегистратор(camno);
-                ПодключитьРегистратор(camno, null, cam.IP.ToString(), login, pass);
+                ПодключитьРегистратор(camno, desc, cam.IP.ToString(), login, pass);
             }
         }
 
@@ -246,11 +249,9 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
             _registrators.Add(firstChannelNumber, newReg);
 
             dlg.resumeLabel.Text = "Подождите, идет применение настроек энкодера..";
-            // StartNew with an async lambda yields a Task<Task>; this continuation runs once the
-            // outer task has started the settings call, not after
-            // SetDefaultSettingsToXMRegistratorAsync finishes, and it is not bound to the UI
-            // context.
-            Task.Factory.StartNew(
+            // Task.Run unwraps the async lambda; this continuation runs after
+            // SetDefaultSettingsToXMRegistratorAsync finishes, on the UI context.
+            Task.Run(
                 async () =>
                     {
                         await SetDefaultSettingsToXMRegistratorAsync(newReg);
@@ -260,7 +261,7 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
                                 dlg.resumeLabel.Text = "Энкодер успешно добавлен! Включение энкодера...";
                                 LogCompleteMessage();
                                 TurnOnAllRegistratorChannels(dlg, firstChannelNumber, camerasCountToTune);
-                            });
+                            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private async Task SetDefaultSettingsToXMRegistratorAsync(XMSDKRegistratorManager registrator)
@@ -350,7 +351,7 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistrator
                     ChangeModel(cam, desc, i == firstChannelNumber, urlNumber, camerasCountToTune, login, pass, urls, urls2);
 
                     // Set sound
-                    cam.Аудиовход.Состояние = urls[urlNumber].Sound ?? false ? ВклВыклType.Вкл : ВклВыклType.Выкл;
+                    cam.Аудиовход.Состояние = urls.Count > urlNumber && (urls[urlNumber].Sound ?? false) ? ВклВыклType.Вкл : ВклВыклType.Выкл;
 
                     urlNumber += 1;
                 }
