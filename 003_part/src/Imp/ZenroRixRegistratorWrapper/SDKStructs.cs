@@ -120,7 +120,7 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistratorWrapper
     [StructLayout(LayoutKind.Sequential)]
     public struct SDK_AllCameraParam
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 16)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public SDK_CameraParam[] vCameraParamAll;
     }
     #endregion
@@ -522,7 +522,7 @@ namespace ВидеоКлиент.Imp.ZenroRixRegistratorWrapper
     [StructLayout(LayoutKind.Sequential)]
     public struct SDK_CONFIG_VIDEOCOLOR 
     {
-	    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 2)]
+	    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
 	    public SDK_VIDEOCOLOR[] dstVideoColor;
     }
 
