@@ -1143,10 +1143,10 @@ namespace ВидеоКлиент.Imp.События
             {
                 // The record may not use this source yet, or it may already agree with this
                 // source's state bit.
-                if ((sevent.event_arg & _maskSrc(источник.ПорядковыйНомер)) == 0)
+                if ((sevent.event_arg & this.maskSrc) == 0)
                     return true;
 
-                if (((sevent.event_arg ^ this.SEvent.event_arg) & _maskState(источник.ПорядковыйНомер)) == 0)
+                if (((sevent.event_arg ^ this.SEvent.event_arg) & this.maskState) == 0)
                     return true;
             }
 
@@ -1161,9 +1161,9 @@ namespace ВидеоКлиент.Imp.События
         #region constructors
 
         protected СобытиеНаКонтактеBase(SEvent _event, IИсточникСигнала источник, Domination.Net.NetAddress netAddress)
-            : base(recreateSEvent(_event, источник.ПорядковыйНомер), источник, netAddress) { }
+            : base(recreateSEvent(_event, источник.ПорядковыйНомер, источник is IGPIOInPin), источник, netAddress) { }
 
-        private static SEvent recreateSEvent(SEvent value, int index)
+        private static SEvent recreateSEvent(SEvent value, int index, bool gpio)
         {
             return new SEvent
             {
@@ -1172,7 +1172,9 @@ namespace ВидеоКлиент.Imp.События
                 eb = value.eb,
                 et = value.et,
                 macros_id = value.macros_id,
-                event_arg = value.event_arg & _maskSrc(index) | value.event_arg & _maskState(index)
+                event_arg = gpio
+                    ? value.event_arg & СобытиеIPCamGPIO._maskSrc(index) | value.event_arg & СобытиеIPCamGPIO._maskState(index)
+                    : value.event_arg & _maskSrc(index) | value.event_arg & _maskState(index)
             };
         }
 
