@@ -480,7 +480,11 @@ namespace ВидеоКлиент.Imp
 			foreach (var desc in new List<ServerDescription>(отложенныеUDPпакеты))
 			{
 				отложенныеUDPпакеты.Remove(desc);
-				полученUDPпакет(desc);
+				var tunneled = desc as TunneledServerDescription;
+				if (tunneled != null)
+					AddTunneledServerInfo(tunneled);
+				else
+					полученUDPпакет(desc);
 			}
 		}
 
@@ -565,15 +569,16 @@ namespace ВидеоКлиент.Imp
 
 		public IСерверВДиспетчере подключить(NetAddress host)
 		{
+			IНеподключённыйСервер result;
 			using (TimedLock.Lock(SyncRoot))
 			{
 				проверкаЧтоСерверНеПодключёнИнеПодключается(host);
 
-				var result = (IНеподключённыйСервер)найтиНеподключённыйСервер(host)
+				result = (IНеподключённыйСервер)найтиНеподключённыйСервер(host)
 					?? (IНеподключённыйСервер)найтиНайденныйСервер(host, null)
 					?? создатьНеподключённыйСерверБезПроверок(host);
-				return подключить(result);
 			}
+			return подключить(result);
 		}
 
 		public IСерверВДиспетчере подключить(IНеподключённыйСервер подключаемый)
