@@ -427,6 +427,10 @@ namespace ВидеоКлиент
                         {
                         MessageBox.Show("Ошибка копирования файла: " + ex.Message);
                         }
+                    catch (UnauthorizedAccessException ex)
+                        {
+                        MessageBox.Show("Ошибка копирования файла: " + ex.Message);
+                        }
                     }
                 if (!succ)
                     {
