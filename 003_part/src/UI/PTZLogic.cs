@@ -223,6 +223,7 @@ namespace ВидеоКлиент.UI
 				(камера as IPКамера).УстановитьМаксимальноеРазрешениеПросмотра();
 			}
 			PTZКамераУправляемаяСМыши = камера;
+			ptzBehavior = null;
 			ЯчейкаPTZКамерыУправляемойСМыши = tVideoCell;
 
 			var r = tVideoCell.GetCellBoundsInScreenCoords(false);
@@ -330,9 +331,10 @@ namespace ВидеоКлиент.UI
 			// Any running focus repeat is disposed so only one timer drives the focus at a time.
 			focusTimer?.Dispose();
 			focusTimer = new Timer { Interval = ptzBehavior.FocusTimeInterval };
+			var behavior = ptzBehavior;
 			focusTimer.Tick += (sender, args) =>
 			{
-				камера.command_focus(direction ? 1 : 0, ptzBehavior.FocusSpeed);
+				камера.command_focus(direction ? 1 : 0, behavior.FocusSpeed);
 			};
 			focusTimer.Start();
 		}
@@ -441,7 +443,7 @@ namespace ВидеоКлиент.UI
 			var FocusOrInterval = ptzBehavior != null ? isZoom ? ptzBehavior.ZoomTimeInterval : ptzBehavior.PanTiltInterval : 300;
 			// A zero time marks the key as released by KeyUp, so the first press after a release
 			// always goes through.
-			if ((времяДляКлавиш[indexOfKeyPressed] > 0) && ((tickCount - времяДляКлавиш[indexOfKeyPressed]) < FocusOrInterval))
+			if ((времяДляКлавиш[indexOfKeyPressed] != 0) && ((tickCount - времяДляКлавиш[indexOfKeyPressed]) < FocusOrInterval))
 			{
 				return false;
 			}
