@@ -72,6 +72,46 @@ namespace Tests
 			снова.Deserialize(проект);
 			Assert.Equal(new[] { "Второй" }, снова.Views.Select(v => (string)v.имя));
 		}
+
+		/// <summary>Answers each question Yes; shows no dialog.</summary>
+		class Диалоги : CommonControls.Dialogs.IДиалогManager
+		{
+			public System.Windows.Forms.DialogResult Question(string message, string caption, System.Windows.Forms.MessageBoxButtons buttons) => System.Windows.Forms.DialogResult.Yes;
+			public System.Windows.Forms.DialogResult Question(string message, string caption, System.Windows.Forms.MessageBoxButtons buttons, System.Windows.Forms.MessageBoxIcon icon) => System.Windows.Forms.DialogResult.Yes;
+			public void QuestionAsync(string message, string caption, System.Windows.Forms.MessageBoxButtons buttons, Action<System.Windows.Forms.DialogResult> callback) => callback(System.Windows.Forms.DialogResult.Yes);
+			public bool показатьДиалогСбоку(CommonControls.Dialogs.IДиалог диалог, Action<CommonControls.Dialogs.IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение) => false;
+			public void закрытьДиалогСбоку() { }
+			public bool показатьДиалог(CommonControls.Dialogs.ДиалогBase диалог, Action<CommonControls.Dialogs.IДиалог, CommonControls.Dialogs.IДиалогManager> продолжение) => false;
+			public void закрытьДиалог() { }
+			public int PanelWidth => 0;
+			public IntPtr Handle => IntPtr.Zero;
+			public System.Drawing.Icon Icon => null;
+		}
+
+		[Fact]
+		public void УдалениеПапкиСОткрытымВидомОткрываетВидВнеЭтойПапки()
+		{
+			var проект = new XMLProject(файл, new Version(1, 0));
+			проект.Load("user");
+			var дерево = new TreeNode<object>("root");
+			var этаж1 = дерево.AddChild("Этаж 1");
+			этаж1.AddChild(Вид("Вход", true));
+			этаж1.AddChild(Вид("Выход", true));
+			дерево.AddChild("Этаж 2").AddChild(Вид("Двор", true));
+			new TreeOfViewsSerializer(проект, new Журнал(), false).Serialize(дерево);
+
+			ВидType текущий = null, открыт = null;
+			var презентер = new TreeOfViewsPresenter(new TreeOfViewsUI(), new System.Windows.Forms.ImageList(), v => 0,
+				new ViewCommands(v => открыт = v, v => { }, done => { }), () => текущий, new Журнал(), new Диалоги());
+			презентер.Init(new TreeOfViewsSerializer(проект, new Журнал(), false), null);
+			текущий = презентер.ObjectsTree.Root.AsEnumerable<ViewsTree.ViewObject>().Single(v => (string)v.View.имя == "Вход").View;
+
+			// The folder of the open view "Вход" is removed: the view opened instead is one that stays.
+			var папка = презентер.ObjectsTree.Root.Children.Single(n => n.Data is ViewsTree.FolderObject f && f.Title == "Этаж 1");
+			typeof(TreeOfViewsPresenter).GetMethod("UIOnRemoveItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(презентер, new object[] { папка.Data.UI });
+			Assert.Equal("Двор", (string)открыт.имя);
+		}
 	}
 }
 

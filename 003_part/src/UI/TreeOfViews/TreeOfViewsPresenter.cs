@@ -186,7 +186,8 @@ namespace ВидеоКлиент.UI.TreeOfViews
       {
         foreach (var parent in node.EnumerateParents())
         {
-          var correctView = parent.Item1.AsEnumerable<ViewsTree.ViewObject>().FirstOrDefault(view => view.View != currentView);
+          var correctView = parent.Item1.AsEnumerable<ViewsTree.ViewObject>().FirstOrDefault(view => view.View != currentView
+            && !node.AsEnumerable<ViewsTree.ViewObject>().Contains(view));
           if (correctView != null)
             viewCommands.Open(correctView.View);
         }
