@@ -148,15 +148,21 @@ namespace ВидеоКлиент.UI
 
             var tag = (TagInfo)node.Tag;
 
+            this.selectedObjects.Clear();
+
             // Selecting a folder does not refresh anything.
             if (tag.IsFolder) return;
 
+            this.selectedObjects.Add(tag.Obj);
             this.refreshObject(tag.Obj);
         }
 
         private void TreeViewOnAfterLabelEdit(object sender, NodeLabelEditEventArgs nodeLabelEditEventArgs)
         {
             // Editing is allowed only on folders, so the node here is always a folder.
+            if (nodeLabelEditEventArgs.Label == null)
+                return;
+
             var position = GetPosition(nodeLabelEditEventArgs.Node);
 
             objectsTree.RenameFolder(position, nodeLabelEditEventArgs.Label);
@@ -253,7 +259,7 @@ namespace ВидеоКлиент.UI
                 DragDropObject(obj, selectedNode, parentNode);
                 this.SaveTree();
             }
-            else if (tag != null)
+            else if (tag != null && tag.IsFolder)
             {
                 DragDropFolder(tag, parentNode);
                 this.SaveTree();
@@ -304,6 +310,7 @@ namespace ВидеоКлиент.UI
 
             // создаём новую ноду
             var newNode = NewObjectNode(obj);
+            obj.управлениеОтображением?.SetUIObject(this, newNode);
 
             // место вставки ноды
             if (selectedNode != null && !((TagInfo)selectedNode.Tag).IsFolder)
@@ -527,6 +534,7 @@ namespace ВидеоКлиент.UI
             // An existing node is reused and re-inserted, so repeated calls do not create
             // duplicates.
             TreeNode node = (TreeNode)объект.управлениеОтображением.GetUIObject(this) ?? CreateNode(объект);
+            node.Remove();
 
             var branch = this.FindOrCreateBranch(index.Parents);
 
