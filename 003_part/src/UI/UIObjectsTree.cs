@@ -111,9 +111,25 @@ namespace ВидеоКлиент.UI
         {
             // Throws when the marker is not in the tree, because FindPosition then returns null.
             ObjectPosition position = FindPosition(marker);
-            TreeNode<UIObjectNode> parentNode = FindNode(position.Parents);
+            TreeNode<UIObjectNode> parentNode = FindParentNode(marker, tree);
             TreeNode<UIObjectNode> child = parentNode.Children.ElementAt(position.Index);
             parentNode.RemoveChild(child.Data);
+        }
+
+        private static TreeNode<UIObjectNode> FindParentNode(МаркерИсточника marker, TreeNode<UIObjectNode> node)
+        {
+            foreach (TreeNode<UIObjectNode> child in node.Children)
+            {
+                if (marker.Equals(child.Data.Marker))
+                    return node;
+                if (child.HasChildren)
+                {
+                    TreeNode<UIObjectNode> found = FindParentNode(marker, child);
+                    if (found != null)
+                        return found;
+                }
+            }
+            return null;
         }
 
         public void RenameFolder(ObjectPosition position, string newTitle)
