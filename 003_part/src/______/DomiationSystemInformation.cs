@@ -77,12 +77,11 @@ namespace ВидеоКлиент.Логика
                 paramsList.Add(new Parameter(GRAPHICS, "DeviceId", info.DeviceIdentifier.DeviceId));
                 paramsList.Add(new Parameter(GRAPHICS, "VendorId", info.DeviceIdentifier.VendorId));
                 // The 64-bit driver version is split into four 16-bit fields in machine byte
-                // order; for example, the bytes 01 00 02 00 03 00 04 00 read on little-endian give
-                // 1.2.3.4.
+                // order, highest field first; for example, the bytes 01 00 02 00 03 00 04 00 read
+                // on little-endian give 4.3.2.1.
                 var driverVer = BitConverter.GetBytes(info.DeviceIdentifier.DriverVersion);
-                // The Version constructor throws on negative parts, so a field of 0x8000 or higher
-                // stops detect.
-                paramsList.Add(new Parameter(GRAPHICS, "DriverVersion", new Version(BitConverter.ToInt16(driverVer,0),BitConverter.ToInt16(driverVer,2),BitConverter.ToInt16(driverVer,4),BitConverter.ToInt16(driverVer,6))));
+                // Fields are read unsigned, so every part is non-negative for the Version constructor.
+                paramsList.Add(new Parameter(GRAPHICS, "DriverVersion", new Version(BitConverter.ToUInt16(driverVer,6),BitConverter.ToUInt16(driverVer,4),BitConverter.ToUInt16(driverVer,2),BitConverter.ToUInt16(driverVer,0))));
                 paramsList.Add(new Parameter(GRAPHICS, "Description", info.DeviceIdentifier.Description));
                 paramsList.Add(new Parameter(GRAPHICS, "Driver", info.DeviceIdentifier.Driver));
                 paramsList.Add(new Parameter(GRAPHICS, "DeviceIdentifier", info.DeviceIdentifier.Guid));
