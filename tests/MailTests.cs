@@ -162,6 +162,26 @@ namespace Tests
                 });
         }
 
+        sealed class Журнал : vi.ILogSystem
+        {
+            public readonly List<string> Записи = new List<string>();
+            public void log_добавитьСобытие(vi.Событие событие) { lock (Записи) Записи.Add(событие.Описание); }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        /// <summary>The settings' test mail with a code page number typed in that this machine does not know: logged, not thrown.</summary>
+        [Fact]
+        public void ATestMailWithAnUnknownCodePageIsLoggedNotThrown()
+        {
+            using (var почтовый = new ПочтовыйСервер())
+            {
+                var журнал = new Журнал();
+                var настройки = new EmailSettings { Host = "127.0.0.1", Port = почтовый.Порт, From = "client@localhost", Subject = "Тест", BodyCodePage = 1999 };
+                EmailSystem.SendMessage(настройки, "guard@localhost", "Тестовое сообщение", журнал);
+                Assert.Contains(журнал.Записи, з => з.StartsWith("Ошибка при отправке сообщения"));
+            }
+        }
+
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
 
         /// <summary>The client shown with its inspector: the row of the object chosen there.</summary>

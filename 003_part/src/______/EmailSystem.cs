@@ -202,8 +202,16 @@ namespace ВидеоКлиент.Логика
 				emailMessage.Body = message;
 				emailMessage.SubjectEncoding = Encoding.UTF8;
 				// The code page comes from settings, and 65001 is the default in serialization; an
-				// unknown code page throws here and is not caught in this method.
-				emailMessage.BodyEncoding = Encoding.GetEncoding(settings.BodyCodePage);
+				// unknown code page is logged and the message is not sent.
+				try
+				{
+					emailMessage.BodyEncoding = Encoding.GetEncoding(settings.BodyCodePage);
+				}
+				catch (Exception ex)
+				{
+					logSystem.log_добавитьСобытие(new Событие("Ошибка при отправке сообщения: " + ex.Message, ТипСобытияEnum.Error));
+					return;
+				}
 
 				try
 				{
