@@ -246,10 +246,20 @@ namespace ВидеоКлиент.Логика
 
 			// The lock name includes the presenter only to tell locks apart. One lock and one list
 			// are created per presenter, and later pins reuse them.
-			var bindedPins = bindingsMap.GetOrAdd(presenter, p => Tuple.Create(new NamedReaderWriterLock("PinsPresenterLogic." + p + ".SyncRoot"), new List<МаркерИсточника>()));
-			using (WriteLock.Lock(bindedPins.Item1))
+			Tuple<NamedReaderWriterLock, List<МаркерИсточника>> bindedPins;
+			while (true)
 			{
-				bindedPins.Item2.Add(pin.Маркер);
+				bindedPins = bindingsMap.GetOrAdd(presenter, p => Tuple.Create(new NamedReaderWriterLock("PinsPresenterLogic." + p + ".SyncRoot"), new List<МаркерИсточника>()));
+				using (WriteLock.Lock(bindedPins.Item1))
+				{
+					// Detach may have removed this list from the map; add only to the list still mapped.
+					Tuple<NamedReaderWriterLock, List<МаркерИсточника>> current;
+					if (bindingsMap.TryGetValue(presenter, out current) && ReferenceEquals(current, bindedPins))
+					{
+						bindedPins.Item2.Add(pin.Маркер);
+						break;
+					}
+				}
 			}
 			statesMap[pin.Маркер] = Tuple.Create(GetIconIndex(pin), pin.Title, pin.Маркер as object);
 			RefreshCells(bindedPins, presenter);
