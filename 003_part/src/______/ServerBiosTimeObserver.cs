@@ -175,7 +175,7 @@ namespace ВидеоКлиент.Логика
 					var textWarning = string.Format(warningMessage, сервер);
 					messageBoxManager.QuestionAsync(textWarning, "Игнорировать скачок времени на сервере " + сервер, MessageBoxButtons.YesNo, questionAction);
 				}
-				else
+				else if (prevTime - time <= MaxIntervalForChange)
 				{
 					timesTable[сервер.INN] = time;
 				}
