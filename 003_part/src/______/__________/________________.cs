@@ -107,6 +107,7 @@ namespace ВидеоКлиент.Логика.Интеграция
                 // tpCLIsOver is sent before Dispose, while the connection can still deliver it.
                 orionConnection.SendEvent((int)OrionEvents.tpCLIsOver, 0);
                 orionConnection.Dispose();
+                orionConnection = null;
                 // Clearing the holder drops this object's reference to the reply delegate that was
                 // handed to the connection.
                 OnReplyHandlerHolder = null;
@@ -118,6 +119,13 @@ namespace ВидеоКлиент.Логика.Интеграция
 
                 предыдущийВид = ВидType.Пустой;
             }
+            else
+                // Orion's own shutdown has already dropped the connection; its cameras are still released.
+                foreachCam((cam, отображение) =>
+                    {
+                        if (cam.ПодписанаДляOrion)
+                            cam.ОтпискаНаТревогиДляOrion();
+                    });
         }
         private НастройкиИнтеграции настройкиИнтеграции = НастройкиИнтеграции.Empty;
         private void прочитатьНастройки()
@@ -319,11 +327,12 @@ namespace ВидеоКлиент.Логика.Интеграция
                 string text = "Система \"Орион\" была закрыта.";
                 logSystem.log_добавитьСобытие(new Событие(text, ТипСобытияEnum.tpWarning));
 
-                // On an Orion shutdown, orionConnection stays non-null after Dispose, so later
-                // null checks still pass.
+                // On an Orion shutdown, orionConnection is cleared after Dispose, so later
+                // null checks stop further sends.
                 секундныйТаймер.Tick -= секундныйТаймер_Tick;
                 if (orionConnection != null)
                     orionConnection.Dispose();
+                orionConnection = null;
                 OnReplyHandlerHolder = null;
 
                 using (TimedLock.Lock(состояния_SyncRoot))
