@@ -313,6 +313,17 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
                 timer = new System.Windows.Forms.Timer {Interval = RequestsInterval, Enabled = false};
                 timer.Tick += (sender, args) =>
                                      {
+                                         // A handler left from an unanswered request is dropped,
+                                         // so at most one stays subscribed.
+                                         server.ПолучилиИнформациюОНосителях -= СерверOnПолучилиИнформациюОНосителях;
+                                         if (requestsCounter++ > MaxRequests)
+                                         {
+                                             // No matching reply in time: report the state as not
+                                             // reached.
+                                             Dispose();
+                                             completionSource.TrySetResult(!startEnabled);
+                                             return;
+                                         }
                                          // The subscription is made before the request so that a
                                          // reply raised synchronously inside the call is not
                                          // missed.
@@ -381,8 +392,9 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
 
             private void СерверOnПолучилиИнформациюОНосителях(Clients.TControlClient sender, List<DiskInfo> info)
             {
-                // Each tick subscribes before requesting, and each reply unsubscribes first. This
-                // keeps one handler per outstanding request, so a reply is never counted twice.
+                // Each tick drops any pending handler and subscribes before requesting, and each
+                // reply unsubscribes first. This keeps at most one handler, so a reply is never
+                // counted twice.
                 server.ПолучилиИнформациюОНосителях -= СерверOnПолучилиИнформациюОНосителях;
 
                 var currentDiskInfo = info.FirstOrDefault(disk => disk.Index == diskInfo.Index);
@@ -391,10 +403,10 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
                 bool currentEnabled = currentDiskInfo != null && currentDiskInfo.Enabled != 0;
                 if (currentEnabled != startEnabled)
                 {
-                    // The counter is tested before it is incremented, so mismatching replies are
-                    // ignored while it is 0..7. The ninth mismatching reply ends polling; at 2000
-                    // ms per tick that is roughly 18 seconds plus reply latency.
-                    if (requestsCounter++ < MaxRequests)
+                    // Each tick increments the counter, so mismatching replies are ignored while
+                    // it is 1..8. The ninth mismatching reply ends polling, as does a tenth tick
+                    // without a reply; at 2000 ms per tick that is roughly 18 seconds plus latency.
+                    if (requestsCounter <= MaxRequests)
                         return;
                 }
                 Dispose();
