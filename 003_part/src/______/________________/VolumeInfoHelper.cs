@@ -11,6 +11,7 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
     public class VolumeInfoHelper
     {
         private const uint GENERIC_READ = 0x80000000;
+        private const uint FILE_SHARE_READ = 0x00000001;
         private const uint FILE_SHARE_WRITE = 0x00000002;
         private const uint OPEN_EXISTING = 3;
         private const uint FILE_ATTRIBUTE_NORMAL = 0x80;
@@ -107,7 +108,7 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
             // The volume GUID path must lose its trailing backslash to open the volume device
             // itself rather than its root directory. Volumes that cannot be opened count as
             // non-matching.
-            IntPtr hVolume = CreateFile(volumeName.ToString().TrimEnd(new char[] { '\\' }), GENERIC_READ, FILE_SHARE_WRITE, IntPtr.Zero, OPEN_EXISTING, FILE_ATTRIBUTE_NORMAL, IntPtr.Zero);
+            IntPtr hVolume = CreateFile(volumeName.ToString().TrimEnd(new char[] { '\\' }), GENERIC_READ, FILE_SHARE_READ | FILE_SHARE_WRITE, IntPtr.Zero, OPEN_EXISTING, FILE_ATTRIBUTE_NORMAL, IntPtr.Zero);
             if (hVolume == INVALID_HANDLE)
                 return false;
 
