@@ -58,10 +58,12 @@ namespace ВидеоКлиент.Логика.ПодключениеВинта
             this.startTime = startTime;
             начальноеВремя = utils.Convertors.ВремяConverter.time2timeIndex(startTime);
             конечноеВремя = utils.Convertors.ВремяConverter.time2timeIndex(endTime);
-            // An empty or reversed range is only logged. The walk still runs, and progress then
-            // divides by zero or a negative span.
+            // An empty or reversed range is logged and no walk is run.
             if (начальноеВремя >= конечноеВремя)
+            {
                 logSystem.log_добавитьСобытие(new Событие("Задан некорректный временной интервал.", ТипСобытияEnum.Предупреждение));
+                return;
+            }
             диалогПрогресса = new ПрогрессОперацииСВинтом();
             настроитьДиалогПрогресса();
             диалогПрогресса.Отмена += диалогПрогресса_Отмена;
