@@ -64,6 +64,7 @@ namespace ВидеоКлиент.Логика
 			{
 				освободитьЯчейки();
 				this.privacyZone = privacyZone;
+				обновитьСостояниеКнопок();
 			}
 
 			// The zone may have no cell on screen; editing still goes on, but nothing is drawn.
@@ -206,6 +207,7 @@ namespace ВидеоКлиент.Логика
 		void button_Clear_Click(object sender, EventArgs e)
 		{
 			privacyZone.Clear();
+			newPrivacyZoneRectangleValid = false;
 			if (редактируемаяЯчейка != null)
 				редактируемаяЯчейка.ClearPrivacyRectangle();
 		}
