@@ -258,7 +258,7 @@ namespace ВидеоКлиент.Логика
                     return;
 
                 // If the user has moved away from the held view, or switching is turned off, the
-                // hold is just dropped and the view is not switched back.
+                // hold is dropped, the other mechanisms are unlocked and the view is not switched back.
                 if ((string)менеджерВидов.Вид.имя == удержаниеСейчас.имяВида && !ИгнорироватьОбращения)
                 {
                     var удержание = извлечьСамыйПриоритетныйИзОчередиУдержания();
@@ -271,11 +271,9 @@ namespace ВидеоКлиент.Логика
                     }
                     // Очередь пуста, возвращяемся, если есть повод.
                     if ((string)менеджерВидов.Вид.имя != видКоторыйВосстановим)
-                    {
                         менеджерВидов.сменаВидаНезакрываяДиалоги(видКоторыйВосстановим);
-                        разблокироватьДругиеМеханизмы();
-                    }
                 }
+                разблокироватьДругиеМеханизмы();
                 удержаниеСейчас = null;
             }
         }
