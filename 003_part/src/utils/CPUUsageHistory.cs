@@ -25,6 +25,7 @@ namespace ВидеоКлиент.utils
 			this.загрузкаПроцессора = загрузкаПроцессора;
 			this.секундныйТаймер = секундныйТаймер;
 			this.logSystem = logSystem;
+			subscribe();
 		}
 
 		public void Dispose()
