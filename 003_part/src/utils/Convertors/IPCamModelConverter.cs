@@ -59,8 +59,8 @@ namespace ВидеоКлиент.utils.Convertors
             }
             catch 
             {
-                // Returns the placeholder string instead of an enum value when parsing fails.
-                return "Неизвестная модель. Обновите ПО.";
+                // Passes the parse error on to the caller when the text matches no model.
+                throw;
             }
         }
     }
