@@ -332,7 +332,7 @@ namespace ВидеоКлиент.utils.Convertors
                             cam.MediaType != IPCamMediaType.SimpleJpegUrl;
 
                         OnvifDetector_visible_only = OnvifDetector_visible_only && IPCamModelHelper.IsOnvif(cam.Model) && item.Сервер.Версия.IsOnvifDetectorSupported;
-                        OnvifDetector_Changeable = OnvifDetector_Changeable && !cam.PTZ_Enabled;
+                        OnvifDetector_Changeable = OnvifDetector_Changeable && cam.Состояние == ВклВыклType.Выкл;
 
                         HTTP_visible = HTTP_visible && IPCamModelHelper.IsHTTPWithDetector(cam.Model, cam.Протокол, description) &&
                             !Detector_AXIS_visible && !Dynacolor_HTTP_visible && !Etrovision_HTTP_visible;
