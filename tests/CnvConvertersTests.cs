@@ -34,6 +34,14 @@ namespace Tests
         }
 
         [Fact]
+        public void AnyTemperatureChosenForATemperatureEventReadsBackAsItWasShown()
+        {
+            var converter = new ВидеоКлиент.utils.Convertors.События.AnalyticsEventTypeConvertor();
+            Assert.Equal(true, converter.ConvertFrom(null, null, "Любая температура"));
+            Assert.Equal(false, converter.ConvertFrom(null, null, "Высокая температура"));
+        }
+
+        [Fact]
         public void QuotaIsShownInSizesAndNoQuotaIsZero()
         {
             var quota = new КвотаConverter();

@@ -466,14 +466,14 @@ namespace ВидеоКлиент.utils.Convertors.События
         }
 
         /// <summary>
-        /// Only the exact text "Начало события" parses to true. Every other string, including
-        /// "Любая температура", parses to false.
+        /// Only the exact texts "Начало события" and "Любая температура" parse to true. Every
+        /// other string parses to false.
         /// </summary>
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
             var s = value as string;
             if (s != null)
-                return s == НачалоСобытия;
+                return s == НачалоСобытия || s == ЛюбаяТемпература;
             return base.ConvertFrom(context, culture, value);
         }
 
