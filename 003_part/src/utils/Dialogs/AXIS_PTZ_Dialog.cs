@@ -747,6 +747,21 @@ namespace ВидеоКлиент.utils.Dialogs
 
                 private void responseHandler(IAsyncResult ar)
                 {
+                        try
+                        {
+                                HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
+                                using (WebResponse response = request.EndGetResponse(ar))
+                                { }
+                        }
+                        catch (WebException e)
+                        {
+                                if (e.Response != null)
+                                {
+                                        e.Response.Close();
+                                }
+                        }
+                        catch
+                        { }
                 }
 
                 private void button_ZoomInc_Click(object sender, System.EventArgs e)
