@@ -180,7 +180,6 @@ namespace ВидеоКлиент.utils.Dialogs
                 {
                     int temp = min_bd_sensitivity % 5;
                     min_bd_sensitivity = min_bd_sensitivity - temp;
-                    min_bd_sensitivity = min_bd_sensitivity/5;
                 }
 
                 comboBox_threshold.SelectedItem = min_bd_sensitivity.ToString();
