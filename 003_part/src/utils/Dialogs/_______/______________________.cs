@@ -942,10 +942,9 @@ namespace ВидеоКлиент.utils.Dialogs.События
 			else if ( tabControl.SelectedTab == закладка_EmailEvents )
 			{
 				// The new e-mail event takes its recipients from the last row with a non-blank
-				// Адресаты, so the operator does not retype them for each event. The cast assumes
-				// every row in this list is an СобытиеТревогиEmail; a row of any other type makes
-				// the cast throw.
-				var событиеEmail = listViewEx_EmailEvents.Items.Cast<object>().LastOrDefault( item => !String.IsNullOrWhiteSpace( ( (СобытиеТревогиEmail)item ).Адресаты ) );
+				// Адресаты, so the operator does not retype them for each event. Only rows of type
+				// СобытиеТревогиEmail are considered; rows of any other type are skipped.
+				var событиеEmail = listViewEx_EmailEvents.Items.OfType<СобытиеТревогиEmail>().LastOrDefault( item => !String.IsNullOrWhiteSpace( item.Адресаты ) );
 				событие = СобытиеТревогиEmail.Новое( объектСОповещением, событиеEmail != null ? ( (СобытиеТревогиEmail)событиеEmail ).Адресаты : String.Empty );
 				активныйСписок = listViewEx_EmailEvents;
 			}
@@ -1083,9 +1082,9 @@ namespace ВидеоКлиент.utils.Dialogs.События
 
 		private void listView_Email_DragDrop( object sender, DragEventArgs e )
 		{
-			// Same recipient carry-over as in создатьНовоеСобытие, with the same assumption about
+			// Same recipient carry-over as in создатьНовоеСобытие, with the same handling of
 			// the row types in this list.
-			var событиеEmail = listViewEx_EmailEvents.Items.Cast<object>().LastOrDefault( item => !String.IsNullOrWhiteSpace( ( (СобытиеТревогиEmail)item ).Адресаты ) );
+			var событиеEmail = listViewEx_EmailEvents.Items.OfType<СобытиеТревогиEmail>().LastOrDefault( item => !String.IsNullOrWhiteSpace( item.Адресаты ) );
 			var событиеТревоги = СобытиеТревогиEmail.Новое( извлечьИсточникСигнала( e ), событиеEmail != null ? ( (СобытиеТревогиEmail)событиеEmail ).Адресаты : String.Empty );
 			if ( событиеТревоги != null )
 				listViewEx_EmailEvents.Items.Add( событиеТревоги );
