@@ -101,7 +101,7 @@ namespace ВидеоКлиент.utils.Dialogs
 				this.винтыViewer = new HddMdrViewer(сервер, диалогManager, this, показатьКоманды);
 			}
 			винтыViewer.Dock = DockStyle.Fill;
-			винтыViewer.ShowDialog(panel_ДляВинтов, dialogManager, null);
+			винтыViewer.ShowDialog(panel_ДляВинтов, диалогManager, null);
 		}
 
 		public override bool Закрыть()
