@@ -343,6 +343,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TimeZonesConfirmedUnchangedInTheTimeZonesDialogStayAsTheServerHadThem()
+        {
+            СИнспектором((форма, адрес, сервер) =>
+            {
+                var начала = new[] { TimeSpan.FromHours(6), TimeSpan.FromHours(12), TimeSpan.Zero, TimeSpan.FromHours(22) };
+                сервер.установитьВременныеЗоны(new ВременныеЗоныCollection(Enumerable.Range(0, 4).Select(i => (IВременнаяЗона)new ЛокальнаяВременнаяЗона(i, начала[i], i != 2))));
+                Assert.True(ЖдатьПока(() => сервер.Временные_зоны[1].Включена), "the time zones were not set");
+                ОткрытьРедактор(форма, сервер, "Временные зоны");
+                var диалог = Все(форма).OfType<ВременнаяЗонаDialog>().Single();
+                Все(диалог).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+
+                var снова = Снова(форма, адрес, сервер);
+                Assert.True(снова.Временные_зоны[0].Включена && снова.Временные_зоны[1].Включена, "a zone that was on is off");
+                Assert.Equal(TimeSpan.FromHours(12), снова.Временные_зоны[1].Начало);
+                Assert.Equal(TimeSpan.FromHours(22), снова.Временные_зоны[3].Начало);
+            });
+        }
+
+        [Fact]
         public void AUsersRightChangedInTheSecurityPolicyDialogIsStoredOnTheServer()
         {
             СИнспектором((форма, адрес, сервер) =>

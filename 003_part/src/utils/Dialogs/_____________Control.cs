@@ -100,7 +100,10 @@ namespace ВидеоКлиент.utils.Dialogs
                 int кол = 0;
                 foreach (IВременнаяЗона временнаяЗона in зоны)
                 {
-                    ((ITimeControl)времяНачало[временнаяЗона.ПорядковыйНомер]).Value = временнаяЗона.Начало;
+                    TimeControl поле = (TimeControl)времяНачало[временнаяЗона.ПорядковыйНомер];
+                    поле.ValueChanged -= new EventHandler(времяНачало0_ValueChanged);
+                    ((ITimeControl)поле).Value = временнаяЗона.Начало;
+                    поле.ValueChanged += new EventHandler(времяНачало0_ValueChanged);
                     if (временнаяЗона.Включена) кол++;
                 }
 
@@ -688,10 +691,17 @@ namespace ВидеоКлиент.utils.Dialogs
 
         void числоЗон_ValueChanged(object sender, EventArgs e)
         {
-            if (панели.Count - 1 < числоЗон.Value)
-                добавитьЗону(true);
-            else
-                удалитьЗону();
+            decimal цель = числоЗон.Value;
+            числоЗон.ValueChanged -= new EventHandler(числоЗон_ValueChanged);
+            while (панели.Count - 1 != цель)
+            {
+                числоЗон.Value = панели.Count - 1 + (панели.Count - 1 < цель ? 1 : -1);
+                if (панели.Count - 1 < числоЗон.Value)
+                    добавитьЗону(true);
+                else
+                    удалитьЗону();
+            }
+            числоЗон.ValueChanged += new EventHandler(числоЗон_ValueChanged);
             ОбновитьВид();
             OnЗоныИзменены();
         }
