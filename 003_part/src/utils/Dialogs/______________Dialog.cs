@@ -164,8 +164,8 @@ public class СкоростьЗаписиDialog : System.Windows.Forms.UserContr
 			ЗначениеComboBox.Visible = true;
 			ЗначениеUpDown.Visible = false;
 			// Takes the largest listed rate not above the counter, e.g. list 1, 5, 10, 25 and
-			// counter 7 gives 5. Below the first rate, "0" is used.
-			string new_item = "0";
+			// counter 7 gives 5. Below the first rate, the first rate is used.
+			string new_item = (string)ЗначениеComboBox.Items[0];
 			foreach (string item in ЗначениеComboBox.Items)
 			{
 				if ((int)ЗначениеUpDown.Value == int.Parse(item))
