@@ -39,7 +39,7 @@ namespace ВидеоКлиент.utils.Dialogs
 		/// <param name="objects"></param>
 		public void привязаться(ICollection<IDiagnosticObject> objects)
 		{
-			// The list box is not cleared here, so items from an earlier call stay listed.
+			// The list box is cleared by отвязаться, so items from an earlier call are removed.
 			отвязаться();
 			this.objects = objects;
 			foreach(IDiagnosticObject obj in objects)
@@ -58,6 +58,9 @@ namespace ВидеоКлиент.utils.Dialogs
 
 			objects = null;
 
+			listBox_objects.SelectedIndexChanged -= new System.EventHandler(this.listBox_objects_SelectedIndexChanged);
+			listBox_objects.Items.Clear();
+			listBox_objects.SelectedIndexChanged += new System.EventHandler(this.listBox_objects_SelectedIndexChanged);
 			propertyGrid.SelectedObject = null;
 			textBox_Info.ResetText();
 			flowLayoutPanel_Actions.Controls.Clear();
