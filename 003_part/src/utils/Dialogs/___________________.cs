@@ -1164,7 +1164,10 @@ namespace ВидеоКлиент.utils.Dialogs
                     string msg = "Некоторые события имели одинаковые аргументы. Дубли не были сохранены.";
                     LogSystem.log_добавитьСобытие(new Событие(msg, ТипСобытияEnum.Важное, null));
                     foreach (ListViewEx.ListViewEx listView in списокСписков)
+                    {
+                        listView.Items.ListChanged -= Items_ListChanged;
                         Items_Clear(listView);
+                    }
                     // Refills the lists from the deduplicated pEvents so the screen shows what was
                     // actually sent. This runs after the lists were cleared, and заполнитьСписок
                     // re-subscribes Items_ListChanged and resets the changed flag to false.
