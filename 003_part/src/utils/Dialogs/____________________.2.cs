@@ -315,9 +315,9 @@ namespace ВидеоКлиент.utils.Dialogs
 				logSystem.logException (ex, "Обращение к папке \"" + папка + "\"");
 				string сообщение2 = "Ошибка обращения к папке \"" + папка + "\" : " + ex.Message;
 				logSystem.log_добавитьСобытие (new Событие (сообщение2, ТипСобытияEnum.Сообщение_Об_Ошибке));
-				// If the root cannot be read, the error is logged but the partition is still
-				// treated as empty and formatting goes ahead.
-				return true;
+				// If the root cannot be read, the error is logged and the partition is treated
+				// as possibly holding data, so formatting does not go ahead.
+				return false;
 			}
 			if (содержитДанные)
 			{
