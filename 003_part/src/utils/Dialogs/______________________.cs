@@ -111,8 +111,7 @@ namespace ВидеоКлиент.utils.Dialogs
             }
             SetText(сервер);
 
-            // The address control's default range is 0 to 100, so if the first free address is
-            // above 100, setting Value throws.
+            // The address control's range is 0 to 255, matching the addresses that are scanned.
             подобратьАдрес();
         }
 
@@ -231,6 +230,7 @@ namespace ВидеоКлиент.utils.Dialogs
             this.numericUpDown_Адрес.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
             this.numericUpDown_Адрес.Location = new System.Drawing.Point(80, 64);
+            this.numericUpDown_Адрес.Maximum = new decimal(255);
             this.numericUpDown_Адрес.Name = "numericUpDown_Адрес";
             this.numericUpDown_Адрес.Size = new System.Drawing.Size(124, 20);
             this.numericUpDown_Адрес.TabIndex = 13;
@@ -288,7 +288,7 @@ namespace ВидеоКлиент.utils.Dialogs
         private void button_OK_Click(object sender, EventArgs e)
         {
             // The address is checked again on confirm, because it may have been edited by hand.
-            Контроллёр контроллёр = сервер.IODevices.Контроллёры[Адрес];
+            Контроллёр контроллёр = сервер.IODevices != null ? сервер.IODevices.Контроллёры[Адрес] : null;
             if(контроллёр != null)
             {
                 string s = "По этому адресу уже находится устройство \"" + контроллёр.ToString() + "\"";
