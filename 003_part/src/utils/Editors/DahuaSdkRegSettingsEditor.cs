@@ -70,7 +70,7 @@ namespace ВидеоКлиент.utils.Editors
             {
                 _dialog = new DahuaSDKSettingsEditorDialog(detectorContainer, sdk, cam, logSystemService);
                 // The dialog is shown non-modally beside the grid. This method therefore returns
-                // null at once rather than an edited value.
+                // the existing value at once rather than an edited value.
                 _dialogManager.показатьДиалогСбоку(_dialog, (_, __) => leaveDialog());
             }
             catch (Exception)
@@ -80,7 +80,7 @@ namespace ВидеоКлиент.utils.Editors
                 logSystemService.log_добавитьСобытие(new Событие("Библиотека энкодера не может быть инициализирована. Окно настроек не может быть отображено.", ТипСобытияEnum.Ошибка));
             }
 
-            return null;
+            return value;
         }
 
 
