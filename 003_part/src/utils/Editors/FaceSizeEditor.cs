@@ -31,7 +31,7 @@ namespace ВидеоКлиент.utils.Editors
 
             // The lower bound depends on the frame's short side. For example, a 1080-pixel side
             // gives 24000/1080 = 22, and a 240-pixel side gives 100.
-            if (cell != null)
+            if (cell != null && Math.Min(cell.FrameSize.Width, cell.FrameSize.Height) > 0)
                 Minimum = 24000 / Math.Min(cell.FrameSize.Width, cell.FrameSize.Height);
 
             var control = new Control
