@@ -26,6 +26,13 @@ namespace ВидеоКлиент.utils.Editors
 		string PrepareStreamURI(string fullUri, string rtspPort)
 		{
 			var firstCharIndex = fullUri.IndexOf(":" + rtspPort, StringComparison.Ordinal);
+			if (firstCharIndex < 0)
+			{
+				Uri parsedUri;
+				if (Uri.TryCreate(fullUri, UriKind.Absolute, out parsedUri))
+					return parsedUri.PathAndQuery.TrimStart('/');
+				return fullUri;
+			}
 			var resultString = fullUri.Remove(0, firstCharIndex + rtspPort.Length + 2);
 			return resultString;
 		}
