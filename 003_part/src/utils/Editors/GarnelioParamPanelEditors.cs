@@ -17,6 +17,11 @@ namespace ВидеоКлиент.utils.Editors
     /// </summary>
     public class КомандаIPCamGPIOАргументEditor : UITypeEditor
     {
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.DropDown;
+        }
+
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             var pair = value as Tuple<int, int>;
