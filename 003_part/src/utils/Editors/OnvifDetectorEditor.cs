@@ -46,6 +46,7 @@ namespace ВидеоКлиент.utils.Editors
             };
             // Stays null unless the user picks an item, in which case the current value is kept.
             bool? newValue = null;
+            bool dropDownClosed = false;
 
             var listBox = new ListBox
             {
@@ -81,6 +82,8 @@ namespace ВидеоКлиент.utils.Editors
                         {
                             // Replaces the waiting label with the on/off list only when the camera
                             // supports pull-point events.
+                            if (dropDownClosed)
+                                return;
                             edSvc.CloseDropDown();
                             edSvc.DropDownControl(listBox);
                         }));
@@ -97,6 +100,7 @@ namespace ВидеоКлиент.utils.Editors
             // Blocks until the drop-down closes, which may happen after the label has been swapped
             // for the list.
             edSvc.DropDownControl(messageLabel);
+            dropDownClosed = true;
 
             if (newValue != null)
                 return (newValue == true) ? ВклВыклType.Вкл : ВклВыклType.Выкл;
