@@ -61,7 +61,7 @@ namespace ВидеоКлиент.utils.Editors
             Action fillMotionConfig = () =>
             {
                 int channel = ipCam.Сервер.xmRegistratorsManager.GetChannelNumber(ipCam.ПорядковыйНомер);
-                currentRegistrator.FillMotionConfig(channel);
+                if (currentRegistrator != null) currentRegistrator.FillMotionConfig(channel);
             };
 
             // Reuses the existing editing mechanism if the wrapper had one, otherwise creates one,
@@ -93,29 +93,29 @@ namespace ВидеоКлиент.utils.Editors
 
             Action saveZones = () =>
             {
-                currentRegistrator.СохранитьЗоныДетектораРегистратораАйтек(детектор);
+                if (currentRegistrator != null) currentRegistrator.СохранитьЗоныДетектораРегистратораАйтек(детектор);
             };
 
             Action<int, bool> setSensitivity = (sensLevel, enabled) =>
             {
-                currentRegistrator.SetSensitivity(ipCam.ПорядковыйНомер, sensLevel, enabled);
+                if (currentRegistrator != null) currentRegistrator.SetSensitivity(ipCam.ПорядковыйНомер, sensLevel, enabled);
             };
 
             Action<int> login = port =>
             {
                 int channel = ipCam.Сервер.xmRegistratorsManager.GetChannelNumber(ipCam.ПорядковыйНомер);
-                currentRegistrator.Login(channel, port);
+                if (currentRegistrator != null) currentRegistrator.Login(channel, port);
             };
 
             Action fillAlarmServerConfig = () =>
             {
-                currentRegistrator.FillAlarmServerConfig();
+                if (currentRegistrator != null) currentRegistrator.FillAlarmServerConfig();
             };
 
             // Order matters: log out of the recorder, release the SDK, then leave mask editing.
             Action leaveDialog = () =>
             {
-                currentRegistrator.Logout();
+                if (currentRegistrator != null) currentRegistrator.Logout();
                 xmSDKManager.Dispose();
                 exitFromCellMaskEdit();
             };
@@ -124,7 +124,7 @@ namespace ВидеоКлиент.utils.Editors
 
             Action<bool, string, bool> setAlarmServerConfig = (enabled, serverName, alarm) =>
             {
-                currentRegistrator.SetAlarmServerConfig(enabled, serverName, alarm, null);
+                if (currentRegistrator != null) currentRegistrator.SetAlarmServerConfig(enabled, serverName, alarm, null);
             };
 
             try
@@ -142,7 +142,7 @@ namespace ВидеоКлиент.utils.Editors
             {
                 logSystem.log_добавитьСобытие(new Событие("Библиотека энкодера не может быть инициализирована. Окно настроек не может быть отображено.", ТипСобытияEnum.Ошибка, null, null));
             }
-            return null;
+            return value;
         }
 
         /// <summary>
