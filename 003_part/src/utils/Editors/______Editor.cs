@@ -36,6 +36,7 @@ namespace ВидеоКлиент.utils.Editors
 			imageList = objectsInspector.ImageList;
 			this.context = context;
 			string text = string.Empty;
+			result = null;
 			if (value != null)
 			{
 				// The current marker is resolved to a tree object so the drop-down can start from
@@ -126,6 +127,7 @@ namespace ВидеоКлиент.utils.Editors
 			if (service == null || diapatcher == null || objectsInspector == null)
 				return value;
 
+			result = null;
 			if (value != null)
 			{
 				// Passes true here, unlike МаркерEditor, which passes false.
