@@ -29,9 +29,9 @@ namespace commonUtils
 		{
 			get
 			{
-				// An interval whose start equals its end counts as empty, so a one-instant
-				// interval is empty too.
-				return начало >= конец;
+				// An interval is empty only when its start is after its end; a one-instant
+				// interval holds one second.
+				return начало > конец;
 			}
 		}
 
@@ -40,7 +40,8 @@ namespace commonUtils
 		/// </summary>
 		public TimeInterval()
 		{
-			начало = конец = DateTime.MinValue;
+			конец = DateTime.MinValue;
+			начало = DateTime.MinValue.Add(СЕКУНДА);
 		}
 
 		/// <summary>
