@@ -76,6 +76,9 @@ namespace ВидеоКлиент.utils
 		public void начать(string имяФайла, CodecInfo info)
 		{
 			this.имяФайла = имяФайла;
+			time = 0;
+			sum_time_gap = 0;
+			sum_frames = 0;
 
 			manager = new DominationFilter.FilterManager();
 
