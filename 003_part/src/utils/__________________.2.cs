@@ -108,7 +108,7 @@ namespace ВидеоКлиент.utils
             минимальноеСмещениеСлеваБезВыделения = конец - (максимальноеСмещениеСлева + 360);
             if (минимальноеСмещениеСлеваБезВыделения > 0)
             {
-                int BLACKSTRIP_START = (int)(максимальноеСмещениеСлева * scaleTime);
+                int BLACKSTRIP_START = (int)((максимальноеСмещениеСлева + 360) * scaleTime);
                 int BLACKSTRIP_END = (int)(минимальноеСмещениеСлеваБезВыделения * scaleTime);
                 e.Graphics.FillRectangle(Brushes.Black, BLACKSTRIP_START, 0, BLACKSTRIP_END, Height);
             }
@@ -129,8 +129,9 @@ namespace ВидеоКлиент.utils
         }
         public void очиститьВыделение()
         {
-            // Only the start is reset. The end keeps its value until the next mouse press.
+            // Both bounds are reset.
             началоВыделения = TimeSpan.Zero;
+            конецВыделения = TimeSpan.Zero;
             Refresh();
         }
         public event EventHandler Выделение;
@@ -162,15 +163,17 @@ namespace ВидеоКлиент.utils
                     // X is clamped to the panel and scaled to 86399, so dragging outside the panel
                     // stays within the day.
                     TimeSpan точка = TimeSpan.FromSeconds((int)(((float)Math.Max(Math.Min(Width, e.X), 0) / Width) * (24 * 3600 - 1)));
-                    // Only the side beyond the fixed bound moves. The other side keeps its last
-                    // value.
+                    // Only the side beyond the fixed bound moves. The other side returns to the
+                    // fixed bound.
                     if (точка > фиксированннаяГраница)
                     {
+                        началоВыделения = фиксированннаяГраница;
                         конецВыделения = точка;
                     }
                     else if (точка < фиксированннаяГраница)
                     {
                         началоВыделения = точка;
+                        конецВыделения = фиксированннаяГраница;
                     }
                     else
                     {
