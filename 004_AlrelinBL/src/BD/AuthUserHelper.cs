@@ -123,7 +123,8 @@ namespace Alrelin.BL.BD
 			set
 			{
 				_UR = value;
-				AfterChangeUR();
+				if (_UR != null)
+					AfterChangeUR();
 			}
 		}
 	}
