@@ -53,8 +53,7 @@ namespace Alrelin.BL.BD.Channels
         /// </summary>
         private static int maxChannelCount = _config.MaxChannelCount;
         /// <summary>
-        /// This single shared instance is handed out for every channel on load failure, so changing
-        /// one of those entries changes them all.
+        /// On load failure every channel gets its own copy of this status.
         /// </summary>
         public static readonly AlertStatus DefaultStatus = new AlertStatus(false, false, false);
 
@@ -106,7 +105,7 @@ namespace Alrelin.BL.BD.Channels
             {
                 for (int i = 0; i < maxChannelCount; i++)
                 {
-                    statuses[i] = DefaultStatus;
+                    statuses[i] = new AlertStatus(DefaultStatus.Storage);
                 }
             }
 
