@@ -100,7 +100,8 @@ namespace Alrelin.BL.BD
             }
 
             Bitmap bmp;
-            using (MemoryStream str = new MemoryStream(decoded2))
+            // The stream is left open for the lifetime of the bitmap, since GDI+ reads from it later.
+            MemoryStream str = new MemoryStream(decoded2);
             {
                 str.Position = 0;
                 bmp = (Bitmap)Bitmap.FromStream(str);
