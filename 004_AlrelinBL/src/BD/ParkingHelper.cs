@@ -63,8 +63,7 @@ namespace Alrelin.BL.BD
             int counter = 0;
             foreach (ChannelDescription channel in channels)
             {
-                // The setting is taken by position, so the n-th stored entry belongs to the n-th
-                // channel returned by GetAllChannels.
+                // The setting is taken by the stored channel id, so entry order does not matter.
                 ChannelDirection direction = GetDirection(channels, all, counter);
 
                 ParkingCar channelDirection = new ParkingCar(channel.ch_id, channel.channelIndex, direction, channel.appKey);
@@ -78,30 +77,30 @@ namespace Alrelin.BL.BD
         }
 
         /// <summary>
-        /// Any parse failure or out-of-range index yields None. The direction is used only if the
-        /// stored id is one of the known channels.
+        /// Entries that fail to parse are skipped; no matching entry yields None. The direction is
+        /// used only if the stored id is the id of the channel at counter.
         /// </summary>
         private ChannelDirection GetDirection(ChannelDescription[] channels, string[] settings, int counter)
         {
             ChannelDirection toReturn = ChannelDirection.None;
 
-            try
+            foreach (string setting in settings)
             {
-                string[] ch_direction = settings[counter].Split('-');
-
-                int id = Convert.ToInt32(ch_direction[0]);
-
-                ChannelDirection direction = (ChannelDirection)Convert.ToInt32(ch_direction[1]);
-
-                foreach (ChannelDescription channelDescription in channels)
+                try
                 {
-                    if (channelDescription.ch_id == id)
+                    string[] ch_direction = setting.Split('-');
+
+                    int id = Convert.ToInt32(ch_direction[0]);
+
+                    ChannelDirection direction = (ChannelDirection)Convert.ToInt32(ch_direction[1]);
+
+                    if (channels[counter].ch_id == id)
                     {
                         toReturn = direction;
                     }
                 }
+                catch (Exception) { }
             }
-            catch (Exception) { }
 
             return toReturn;
         }
