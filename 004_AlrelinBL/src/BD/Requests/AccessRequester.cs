@@ -49,6 +49,7 @@ namespace Alrelin.BL.BD.Requests
 			finally
 			{
                 reader.Close();
+                cmd.Connection.Close();
             }
             return channels;
         }
