@@ -26,7 +26,8 @@ namespace Alrelin.BL.BD.Requests
                 carBmp = new Bitmap(car.carImage);
             }
             CarId = Convert.ToInt32(car.carId);
-            CarBytes = ImageConverter.GetBytes(carBmp);
+            using (carBmp)
+                CarBytes = ImageConverter.GetBytes(carBmp);
             // The plate image may be absent; CarNumberBytes then stays null and is written as
             // such.
             if (car.carNoImage != null)
