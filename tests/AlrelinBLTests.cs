@@ -94,6 +94,10 @@ namespace Tests
             }
             // the helper put the working settings back
             Assert.Equal(DatabaseStatus.OK, CheckDatabase(7));
+
+            // a database without the schema's version table (SQLSetup not run) is reported, not thrown
+            ExecuteNonQueryCommand("DROP TABLE version_number");
+            Assert.Equal(DatabaseStatus.DamagedDB, CheckDatabase(7));
         }
 
         [Fact]

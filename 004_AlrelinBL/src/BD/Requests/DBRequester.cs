@@ -491,6 +491,11 @@ namespace Alrelin.BL.BD.Requests
                     }
                 }
 		    }
+		    catch (Exception ex)
+		    {
+		        Log.AddLog(ex);
+		        return DatabaseStatus.DamagedDB;
+		    }
 		    finally
 		    {
 		        cmd.Connection.Close();
