@@ -146,6 +146,16 @@ namespace Tests
         }
 
         [Fact]
+        public void TheOperatorsCorrectionNamesOnlyThePassageHeChose()
+        {
+            UseDatabase(0, Path.GetTempPath());
+            ExecuteNonQueryCommand("INSERT INTO driveway_events (carno_lost, first_time, lost_time, car_direction, channel_index, rec_weight, speed) VALUES ('|', NOW(), NOW(), 'unkn', 1, 0, 0), ('|', NOW(), NOW(), 'unkn', 1, 0, 0)");
+            // the first unknown passage is named; the other one stays unknown
+            DriveEventsRequester.UpdateCarNo(1, "А123ВС|77", 0);
+            Assert.Equal(new List<string> { "a123bc|77 1 U N", "| 1 U N" }, Stored());
+        }
+
+        [Fact]
         public void ACarStoredByTheServerReachesTheOperatorClientOverTheRealtimePort()
         {
             string images = TempDir();

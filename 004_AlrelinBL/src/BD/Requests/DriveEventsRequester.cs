@@ -146,7 +146,7 @@ namespace Alrelin.BL.BD.Requests
             string oldCar = GetNo(id);
             DBRequester.ExecuteNonQueryCommand("UPDATE driveway_events SET carno_lost = '" + DBRequester.StrToDataBaseStr(newCarno) + "', correction_time = " + correctionTime + ", "
                 + "correction_user_id = " + AuthUserHelper.Instance.UserRights.ID + ", alert = '" + "N" +"', "
-                + "car_direction = '" + carDirection + "' WHERE carno_lost = '" + DBRequester.StrToDataBaseStr(oldCar) + "'");
+                + "car_direction = '" + carDirection + "' WHERE id = " + id);
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace Alrelin.BL.BD.Requests
             string correctionTime = DBRequester.CreateTimeStrForDb(DateTime.Now);
             string oldCar = GetNo(id);
             DBRequester.ExecuteNonQueryCommand("UPDATE driveway_events SET carno_lost = '" + DBRequester.StrToDataBaseStr(newCarno) + "', correction_time = " + correctionTime + ", "
-                + "correction_user_id = " + AuthUserHelper.Instance.UserRights.ID + ", alert = '" + "N" + "' WHERE carno_lost = '" + DBRequester.StrToDataBaseStr(oldCar) + "'");
+                + "correction_user_id = " + AuthUserHelper.Instance.UserRights.ID + ", alert = '" + "N" + "' WHERE id = " + id);
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace Alrelin.BL.BD.Requests
 
                 try
                 {
-                    if (reader.Read() == true)
+                    if (reader.Read() == true && reader.IsDBNull(0) == false)
                     {
                         return reader.GetDateTime(0);
                     }
@@ -445,8 +445,8 @@ namespace Alrelin.BL.BD.Requests
         }
 
         /// <summary>
-        /// A failure anywhere in this method is logged and not rethrown, so the caller cannot tell
-        /// whether the save happened.
+        /// A failure anywhere in this method is logged and not rethrown; a failed save leaves
+        /// dsc.carId at 0, so the caller can tell.
         /// </summary>
         public static void SaveToDatabaseEx(ref CarDescription dsc, System.DateTime firstTime)
         {
@@ -459,9 +459,10 @@ namespace Alrelin.BL.BD.Requests
                 // connection, which is closed once at the end.
                 if (Exist(ref dsc, firstTime, command) == false)
                 {
+                    dsc.carId = 0;
                     SaveToDatabase(ref dsc, firstTime, command);
 
-                    if (dsc.IsUnidentified == false)
+                    if (dsc.IsUnidentified == false && dsc.carId != 0)
                     {
                         CheckUnknownCars(ref dsc, firstTime, command);
                     }
