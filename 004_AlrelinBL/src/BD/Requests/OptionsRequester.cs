@@ -225,7 +225,7 @@ namespace Alrelin.BL.BD.Requests
                 {
                     if (dr.Read())
                     {
-                        res.channelIndex = chId;
+                        res.channelIndex = channelIndex;
                         res.zone_thr = dr.GetInt32(0);
                         res.car_thr = dr.GetInt32(1);
                         res.horizont_thr = dr.GetInt32(2);
@@ -307,7 +307,10 @@ namespace Alrelin.BL.BD.Requests
                     }
                     ExecuteNonQueryCommand(commands);
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    Log.AddLog(ex);
+                }
             }
         }
 
