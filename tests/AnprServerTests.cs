@@ -156,6 +156,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AParkedCarWhoseDirectionIsCorrectedStaysOnTheLot()
+        {
+            UseDatabase(0, Path.GetTempPath());
+            ExecuteNonQueryCommand("INSERT INTO cars_inside_parking (id_drEv, carno, time, direction, channel_index) VALUES (1, 'a123bc|77', NOW(), 'up', 0)");
+            // corrected under its own number
+            ParkingRequester.Rename(1, "А123ВС|77", 1);
+            MySqlCommand cmd = GetSqlCommand();
+            try
+            {
+                cmd.CommandText = "SELECT carno, direction FROM cars_inside_parking";
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                {
+                    Assert.True(r.Read());
+                    Assert.Equal("a123bc|77 down", r.GetString(0) + " " + r.GetString(1));
+                }
+            }
+            finally
+            {
+                cmd.Connection.Close();
+            }
+        }
+
+        [Fact]
         public void ACarStoredByTheServerReachesTheOperatorClientOverTheRealtimePort()
         {
             string images = TempDir();

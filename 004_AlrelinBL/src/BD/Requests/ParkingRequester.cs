@@ -304,7 +304,7 @@ select d.id idDrEv, d.carno_lost carno, d.first_time time,
                 return null;
 
             cmd.CommandText = string.Format(
-                @"select  p.carno, c.channel_name, p.time, p.id, p.id_drEv, IFNULL(( select id from driveway_events where id = p.id_drEv), 0 ),IFNULL(( select id from auto_owners a where a.carno = p.carno), 0 ), p.correction_time, p.correction_user_id from cars_inside_parking p, channels c where  p.channel_index = c.id_ch and c.id_ch in ({0}) order by time",
+                @"select  p.carno, c.channel_name, p.time, p.id, p.id_drEv, IFNULL(( select id from driveway_events where id = p.id_drEv), 0 ),IFNULL(( select id from auto_owners a where a.carno = p.carno), 0 ), p.correction_time, p.correction_user_id from cars_inside_parking p, channels c where  p.channel_index = c.channel_index and c.id_ch in ({0}) order by time",
                     channelsDeviceStr);
             try
             {
@@ -1001,7 +1001,7 @@ from driveway_events d, channels c
             string fullCarNoMask = StrToDataBaseStr(filter.FullMask);
             if (!string.IsNullOrEmpty(fullCarNoMask))
                 req1trace.Append(string.Format(" AND d.carno_lost LIKE '{0}' ",fullCarNoMask));
-            else
+            else if (System.Diagnostics.Debugger.IsAttached)
                 System.Diagnostics.Debugger.Break();
 
             string req1FromClause = ParkingHelper.Instance.GetChannelsInReq();
@@ -1118,7 +1118,7 @@ order by time limit {2}",
 
             ExecuteNonQueryCommand(new string[]{
                     string.Format(
-                        @"delete from cars_inside_parking where carno = '{0}'", carNo),
+                        @"delete from cars_inside_parking where carno = '{0}' and id <> {1}", carNo, id),
                     string.Format(
                         @"update cars_inside_parking set carno = '{1}', correction_time = {2}, correction_user_id = {3}, direction = '{4}' where id = {0}",
                         id, carNo, carTimeCorrection, AuthUserHelper.Instance.UserRights.ID, sDirection)});
