@@ -46,6 +46,7 @@ namespace Alrelin.BL.BD.Requests
 			{
 				sql.Connection.Close();
 			}
+            FlushCache();
 		}
 
 		public static int LastUserId()
@@ -145,6 +146,7 @@ namespace Alrelin.BL.BD.Requests
 				return;//Нельзя удалить пользователя с = 0
 			}
 		    ExecuteNonQueryCommand(string.Format("DELETE FROM users WHERE id_user = {0}", userId));
+		    FlushCache();
 		}
 
 		public static string CryptedRootPsw()
