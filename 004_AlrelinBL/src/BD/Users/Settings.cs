@@ -15,8 +15,8 @@ using Alrelin.BL.BD.Users.EditorControls;
 namespace Alrelin.BL.BD.Users
 {
     /// <summary>
-    /// Per-channel permission flags, one uint per channel, with a list of printable rows. The
-    /// object is its own enumerator, so nested or concurrent enumerations share one cursor.
+    /// Per-channel permission flags, one uint per channel, with a list of printable rows. Each
+    /// enumeration gets its own cursor over the rows.
     /// </summary>
     public abstract class SettingsBase :  IEnumerator, IEnumerable
     {
@@ -63,7 +63,7 @@ namespace Alrelin.BL.BD.Users
         }
         public IEnumerator GetEnumerator()
         {
-            return (IEnumerator)this;
+            return _settings.GetEnumerator();
         }
         public void Reset()
         {
