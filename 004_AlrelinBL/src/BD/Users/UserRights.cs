@@ -600,6 +600,7 @@ namespace Alrelin.BL.BD.Users
         /// </summary>
         public UserRights()
         {
+            _config = ConfigManager.Instance.Current;
             _userId = 0;
             _flags = UserRights.DefaultFlags;
             _corrSettings = new CorrectionSettings();
