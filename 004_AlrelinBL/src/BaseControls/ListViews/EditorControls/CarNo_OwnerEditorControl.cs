@@ -280,6 +280,7 @@ namespace Alrelin.BL.BaseControls.ListViews.EditorControls
 			{
 				var carNoReg = _oldCarNo.Split( '|' );
 				textBoxCarNo.Text = carNoReg[ 0 ].ToUpper();
+				textBoxRegion.Text = String.Empty;
 				if( carNoReg.Length > 1 )
 				{
 					textBoxRegion.Text = carNoReg[ 1 ];
