@@ -149,9 +149,11 @@ namespace Alrelin.BL.BaseControls.ListViews.EditorControls
 					break;
 				case Keys.Escape:
 					// When the old text is not in the list, the index is -1 and the selection is
-					// cleared.
+					// cleared; an editable combo then gets its old free text back.
 					var findIndex = comboBox.FindStringExact( this._oldTxt );
 					comboBox.SelectedIndex = findIndex;
+					if( findIndex < 0 && comboBox.DropDownStyle == ComboBoxStyle.DropDown )
+						comboBox.Text = this._oldTxt;
 					this.ToSide( Direction.Stop );
 					break;
 			}
