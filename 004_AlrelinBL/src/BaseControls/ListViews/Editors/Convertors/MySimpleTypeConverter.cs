@@ -25,7 +25,7 @@ namespace Alrelin.BL.BaseControls.ListViews.Editors.Convertors
             // Each descriptor is wrapped twice: once into the list and again into the result, so
             // the returned items wrap a MyPropertyDescriptor.
             ArrayList al_md = new ArrayList();
-            foreach (PropertyDescriptor pd in baseCollection)
+            foreach (PropertyDescriptor pd in baseCollection ?? PropertyDescriptorCollection.Empty)
             {
                 al_md.Add(new MyPropertyDescriptor(pd));
             }
