@@ -874,8 +874,7 @@ namespace Alrelin.BL.BaseControls
             { this._filter.direction = 1; }
             else { this._filter.direction = -1; }
 
-            // Result is set to OK at this point, before the channel and Correct checks below.
-            this._result = DialogResult.OK;
+            // Result is set to OK only after the channel and Correct checks below have passed.
 
             if (this.radioButton5.Checked)
             {
@@ -942,7 +941,10 @@ namespace Alrelin.BL.BaseControls
             // The filter's Correct property decides whether the dialog closes. If not, the mask is
             // reset to "*" and selected so the operator can type over it.
             if (this._filter.Correct)
-            { this.Close(); }
+            {
+                this._result = DialogResult.OK;
+                this.Close();
+            }
             else
             {
                 MessageBox.Show("Необходимо указать маску поиска номеров автомобилей.",
