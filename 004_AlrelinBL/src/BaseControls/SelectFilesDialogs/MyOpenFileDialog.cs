@@ -135,7 +135,7 @@ namespace Alrelin.BL.BaseControls.SelectFilesDialogs
 			// "*.cen|*.mtz" becomes two patterns, each searched on its own, so a file matching
 			// both (for example "*.txt|*.*") is listed twice.
 			if (маска.IndexOf('|') != -1)
-				this.маска = маска.Split('|');
+				this.маска = Array.ConvertAll(маска.Split('|'), s => s.Trim());
 			else
 				this.маска = new[] { маска };
 
