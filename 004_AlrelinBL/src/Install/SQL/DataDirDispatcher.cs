@@ -21,9 +21,9 @@ namespace Alrelin.BL.Install.SQL
         {
             string oldPath = SQLInstallPathViewer.SQLDatabaseDirectoryPath;
 
-            // The parent folders are compared, not the full paths. So a target beside the current
-            // folder is treated as the same place.
-            if (Path.GetDirectoryName(path) == Path.GetDirectoryName(oldPath))
+            // The full paths are compared, so only the current folder itself is treated as the
+            // same place.
+            if (String.Equals(path, oldPath, StringComparison.OrdinalIgnoreCase))
             {
                 return;
             }
