@@ -114,6 +114,7 @@ namespace Alrelin.BL.Net
                     {
                         // в случае не нахождения порта
                         _type = ClientType.archiveOnly;
+                        type = ClientType.archiveOnly;
                         _rtClient = null;
                         Close?.Invoke(this, EventArgs.Empty);
                     }
@@ -121,6 +122,7 @@ namespace Alrelin.BL.Net
                     {
                         // в случае ошибки сети
                         _type = ClientType.archiveOnly;
+                        type = ClientType.archiveOnly;
                         _rtClient = null;
                         Close?.Invoke(this, EventArgs.Empty);
                     }
