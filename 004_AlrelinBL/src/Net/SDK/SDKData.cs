@@ -150,7 +150,8 @@ namespace Alrelin.BL.Net.SDK
 			}
 			catch (Exception)
 			{
-				Debugger.Break();
+				if (Debugger.IsAttached)
+					Debugger.Break();
 				// On a failed save the position is reset to 0. The caller reads the position as
 				// the byte count, so the image is recorded as 0 bytes.
 				stream.Position = 0;
