@@ -125,10 +125,10 @@ namespace Alrelin.BL.Net.SDK
 
 					//устанавливаем настройки для данного сокета
 					_channelsFlags = new int[_config.MaxChannelCount];
-					_channelsFlags[0] = packet.ConnectionRequest.Options1Flags;
-					_channelsFlags[1] = packet.ConnectionRequest.Options2Flags;
-					_channelsFlags[2] = packet.ConnectionRequest.Options3Flags;
-					_channelsFlags[3] = packet.ConnectionRequest.Options4Flags;
+					if (_channelsFlags.Length > 0) _channelsFlags[0] = packet.ConnectionRequest.Options1Flags;
+					if (_channelsFlags.Length > 1) _channelsFlags[1] = packet.ConnectionRequest.Options2Flags;
+					if (_channelsFlags.Length > 2) _channelsFlags[2] = packet.ConnectionRequest.Options3Flags;
+					if (_channelsFlags.Length > 3) _channelsFlags[3] = packet.ConnectionRequest.Options4Flags;
 
 					_globalOptions = packet.ConnectionRequest.GlobalConnectionOptions;
 				}
