@@ -234,6 +234,11 @@ namespace Alrelin.BL.Net
 					{
 						Thread.ResetAbort();
 					}
+					catch (Exception ex)
+					{
+						Log.AddLog(ex, "Исключение при очистке старых записей");
+						Thread.Sleep(_sleepTime);
+					}
 				}
 			}
 		}
@@ -316,7 +321,8 @@ namespace Alrelin.BL.Net
 			catch (Exception ex)
 			{
 				Log.AddLog(ex);
-				System.Diagnostics.Debugger.Break();
+				if (System.Diagnostics.Debugger.IsAttached)
+					System.Diagnostics.Debugger.Break();
 			}
 		}
 
