@@ -20,9 +20,6 @@ namespace Alrelin.BL.Utils
             var dataPath = PathHelper.GetCommonDataPathForThisApp();
             fileName = Path.GetFileName(fileName);
             _fileName = Path.Combine(dataPath, fileName);
-            // Overrides the combined data path, so the file opens relative to the current
-            // directory under its bare name.
-            _fileName = fileName;
             _fs = File.Open(_fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
             _sw = null;
             _sr = null;
@@ -53,13 +50,13 @@ namespace Alrelin.BL.Utils
         {
             using (var l = TimedLock.Lock(_syncRoot))
             {
-                // Closing the other wrapper also closes the shared stream, so switching from
-                // reading to writing, or back, leaves the new wrapper on a closed stream.
+                // Closing the other wrapper would also close the shared stream, so it is only
+                // dropped when switching from reading to writing, or back.
                 if (_sw == null)
                 {
                     if (_sr != null)
                     {
-                        _sr.Close();
+                        _sr = null;
                     }
                     _sw = new StreamWriter(_fs);
                 }
@@ -79,7 +76,8 @@ namespace Alrelin.BL.Utils
                 {
                     if (_sw != null)
                     {
-                        _sw.Close();
+                        _sw.Flush();
+                        _sw = null;
                     }
                     _sr = new StreamReader(_fs);
                 }
@@ -101,8 +99,9 @@ namespace Alrelin.BL.Utils
                 }
                 if (needOpen)
                 {
-                    // Leaves the writer and reader fields as they were, still pointing at closed
-                    // wrappers.
+                    // Clears the writer and reader fields so new wrappers are made on the new stream.
+                    _sw = null;
+                    _sr = null;
                     _fs = File.Open(_fileName, FileMode.OpenOrCreate);
                 }
             }
