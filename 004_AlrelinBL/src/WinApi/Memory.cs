@@ -123,7 +123,7 @@ namespace Alrelin.BL.WinApi
 
       string сообщение = Marshal.PtrToStringAnsi(lpMsgBuf);
       // With ALLOCATE_BUFFER the system allocates the text and it must be freed after copying.
-      Marshal.FreeCoTaskMem(lpMsgBuf);
+      Marshal.FreeHGlobal(lpMsgBuf);
 
       return (string)сообщение;
     }
