@@ -206,10 +206,10 @@ static char mutex_names[16][260];
 static int nmutexes;
 /* a named mutex of this process: a second CreateMutex of the same name reports ERROR_ALREADY_EXISTS */
 int CreateMutex(void *attributes, int initialOwner, const char *name) {
-	last_error = 0;
+	last_error = 0; errno = 0;
 	if (!name) return 1;
 	for (int i = 0; i < nmutexes; i++)
-		if (!strcmp(mutex_names[i], name)) { last_error = ERROR_ALREADY_EXISTS; return i + 1; }
+		if (!strcmp(mutex_names[i], name)) { last_error = errno = ERROR_ALREADY_EXISTS; return i + 1; }
 	if (nmutexes < 16) snprintf(mutex_names[nmutexes++], 260, "%s", name);
 	return nmutexes;
 }

@@ -10,7 +10,7 @@ namespace Alrelin.BL.WinApi
       ERROR_ALREADY_EXISTS = 183
   };
 
-  [DllImport("Kernel32.dll")]
+  [DllImport("Kernel32.dll", SetLastError = true)]
   public static extern int CreateMutex(IntPtr lpMutexAttributes, bool bInitialOwner, string lpName);
 
   [DllImport("Kernel32.dll")]
@@ -26,7 +26,7 @@ namespace Alrelin.BL.WinApi
     // Handle is deliberately not closed, so the name stays taken while the process runs.
     CreateMutex(IntPtr.Zero, false, mutexName);
     // Existing name is only detected when another process still holds the mutex.
-    if (GetLastError() == (int)WinError.ERROR_ALREADY_EXISTS)
+    if (Marshal.GetLastWin32Error() == (int)WinError.ERROR_ALREADY_EXISTS)
     {
       return true;
     }
