@@ -75,9 +75,9 @@ string lpLoadOrderGroup, int lpdwTagId, string lpDependencies, string lpServiceS
             // Requests create and connect rights plus generic write so that the same handle can
             // both create new services and open existing ones.
             _sc_handle = OpenSCManager(null, null, SC_MANAGER_CREATE_SERVICE| SC_MANAGER_CONNECT|GENERIC_WRITE);
-            // ToInt32 on a zero handle is safe on both 32-bit and 64-bit processes; a non-zero
-            // 64-bit handle above the int range would throw here instead.
-            if (_sc_handle.ToInt32() == 0)
+            // Comparing with IntPtr.Zero works for any handle value on both 32-bit and 64-bit
+            // processes.
+            if (_sc_handle == IntPtr.Zero)
             {
                 InstallLog.AddLog("Диспечер служб не открыт: " + ErrorMessage);
                 // ErrorMessage is read a second time after the log write, so the exception text
@@ -106,7 +106,7 @@ string lpLoadOrderGroup, int lpdwTagId, string lpDependencies, string lpServiceS
         public Win32Service.SERVICE_STATE GetStatus(string svcName)
         {/// получаем статус состояния службы
             var schService = Win32Service.OpenService(_sc_handle, svcName, Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS);
-            if (schService.ToInt32() == 0)
+            if (schService == IntPtr.Zero)
             {
                 InstallLog.AddLog("Не удалось открыть службу: " + ErrorMessage);
                 return Win32Service.SERVICE_STATE.MY_SERVICE_NOT_EXISTS;
@@ -141,7 +141,7 @@ string lpLoadOrderGroup, int lpdwTagId, string lpDependencies, string lpServiceS
 
             schService = Win32Service.OpenService(_sc_handle, svcName, Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS | Win32Service.SERVICE_ACCESS.SERVICE_START);
 
-            if (schService.ToInt32() == 0)
+            if (schService == IntPtr.Zero)
             {
                 InstallLog.AddLog("Не удалось открыть службу: " + ErrorMessage);
                 return false;
@@ -232,7 +232,7 @@ string lpLoadOrderGroup, int lpdwTagId, string lpDependencies, string lpServiceS
 
             schService = Win32Service.OpenService(_sc_handle, svcName, Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS | Win32Service.SERVICE_ACCESS.SERVICE_STOP);
 
-            if (schService.ToInt32() == 0)
+            if (schService == IntPtr.Zero)
             {
                 InstallLog.AddLog("Не удалось получить доступ к службе: " + ErrorMessage);
                 return false;
@@ -319,7 +319,7 @@ string lpLoadOrderGroup, int lpdwTagId, string lpDependencies, string lpServiceS
             IntPtr sh = CreateService(_sc_handle, svcName, svcDispName,
             SERVICE_ALL_ACCESS, SERVICE_WIN32_OWN_PROCESS, SERVICE_AUTO_START,
             SERVICE_ERROR_NORMAL, svcPath, null, 0, null, null, null);
-            if (sh.ToInt32() != 0)
+            if (sh != IntPtr.Zero)
             {
                 InstallLog.AddLog("Служба установлена");
                 CloseServiceHandle(sh);
@@ -344,7 +344,7 @@ string lpLoadOrderGroup, int lpdwTagId, string lpDependencies, string lpServiceS
 
             schService = Win32Service.OpenService(_sc_handle, svcName, Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS | Win32Service.SERVICE_ACCESS.DELETE);
 
-            if (schService.ToInt32() == 0)
+            if (schService == IntPtr.Zero)
             {
                 InstallLog.AddLog("Не удалось получить доступ к службе: " + ErrorMessage);
                 return false;
@@ -369,7 +369,7 @@ string lpLoadOrderGroup, int lpdwTagId, string lpDependencies, string lpServiceS
         /// </summary>
         public void Dispose() {
             // Закрытие менеджера служб
-            if (_sc_handle.ToInt32() != 0)
+            if (_sc_handle != IntPtr.Zero)
             {
                 CloseServiceHandle(_sc_handle);
                 _sc_handle = IntPtr.Zero;
