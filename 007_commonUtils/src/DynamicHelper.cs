@@ -20,11 +20,11 @@ namespace commonUtils
 
 		/// <summary>
 		/// Contains compares exact types, so a concrete enum type does not match typeof(Enum) and
-		/// goes through the nested ToXml path.
+		/// is recognised through IsEnum instead.
 		/// </summary>
 		public static bool IsSimpleType(this Type type)
 		{
-			return type.IsPrimitive || _writeTypes.Contains(type);
+			return type.IsPrimitive || type.IsEnum || _writeTypes.Contains(type);
 		}
 
 		public static XElement ToXml(this object input)
@@ -52,6 +52,7 @@ namespace commonUtils
 			if (input != null)
 			{
 				var items = from prop in input.GetType().GetProperties()
+							where prop.GetIndexParameters().Length == 0
 							let info = new { prop, name = XmlConvert.EncodeName(prop.Name) }
 							let val = new { info, val = info.prop.PropertyType.IsArray ? "array" : info.prop.GetValue(input, null) }
 							let member = new
@@ -74,6 +75,8 @@ namespace commonUtils
 
 		private static XElement GetArrayElement(PropertyInfo info, Array input)
 		{
+			if (input == null)
+				return null;
 			string name = XmlConvert.EncodeName(info.Name);
 			XElement root = new XElement(name);
 
@@ -82,8 +85,8 @@ namespace commonUtils
 			for (int i = 0; i < count; i++)
 			{
 				var element = input.GetValue(i);
-				// A null array element would throw here on GetType.
-				XElement member = element.GetType().IsSimpleType()
+				// A null array element becomes an empty child element.
+				XElement member = element == null || element.GetType().IsSimpleType()
 					? new XElement(name + "Child", element)
 					: ToXml(element);
 				root.Add(member);
