@@ -93,8 +93,8 @@ namespace DominationFilter {
         public virtual void Dispose ()
         {
             if (imp != null) {
-                // Only the pointer is cleared; the native object is not deleted or stopped, so
-                // stop should be called first.
+                // The native object is deleted but not stopped, so stop should be called first.
+                Module1.delete (imp);
                 imp = null;
             }
         }
