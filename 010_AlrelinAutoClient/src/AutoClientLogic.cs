@@ -193,10 +193,9 @@ namespace Alrelin.AutoClient
                         {
                             _clientConfig.RecognitionServers.Remove(x);
                         }
-                        // Servers are matched on the inner address or the outer address. Two
-                        // servers that both have an empty outer address also match each other
-                        // here.
-                        foreach (var remoteServer in _servers.Where(s => s.Ip == server.Ip || s.OuterIp == server.OuterIp).ToList())
+                        // Servers are matched on the inner address or, when it is set, the outer
+                        // address.
+                        foreach (var remoteServer in _servers.Where(s => s.Ip == server.Ip || (!String.IsNullOrEmpty(server.OuterIp) && s.OuterIp == server.OuterIp)).ToList())
                         {
                             _servers.Remove(remoteServer);
                         }
@@ -968,13 +967,13 @@ namespace Alrelin.AutoClient
             }
         }
         /// <summary>
-        /// Calls RemoveFromBuffer only on the clients whose memory does not hold the car.
+        /// Calls RemoveFromBuffer only on the clients whose memory holds the car.
         /// </summary>
         void _carsList_DescriptionRemoved(ulong carId)
         {
             foreach (var item in _netClients)
             {
-                if (!item.IsThisCarInMemory(carId))
+                if (item.IsThisCarInMemory(carId))
                 {
                     item.RemoveFromBuffer(carId);
                 }
@@ -1101,6 +1100,13 @@ namespace Alrelin.AutoClient
 
         private void _netClient_CarRequestReaded(ref CarDescription description)
         {
+            // A screenshot waits for this reply when _carsList_EventPrinted found the
+            // image missing in memory and stored its id.
+            if (_screenshotImageId != 0 && _screenshotImageId == description.carId)
+            {
+                _screenshotImageId = 0;
+                SaveScreenshot(description);
+            }
             if (_lastAutoEvent == null)
                 return;
             // A reply is accepted only when both plate number and time match the last requested
@@ -1109,14 +1115,6 @@ namespace Alrelin.AutoClient
             {
                 try
                 {
-
-                    // A screenshot waits for this reply when _carsList_EventPrinted found the
-                    // image missing in memory and stored its id.
-                    if (_screenshotImageId != 0 && _screenshotImageId == description.carId)
-                    {
-                        _screenshotImageId = 0;
-                        SaveScreenshot(description);
-                    }
                     if (NewImages != null)
                         NewImages(description);
                     _resetEvent.Reset();
