@@ -195,7 +195,8 @@ namespace Alrelin.AutoClient.Controls.ClientListView
 				}
 				catch
 				{
-					System.Diagnostics.Debugger.Break();
+					if (System.Diagnostics.Debugger.IsAttached)
+						System.Diagnostics.Debugger.Break();
 					returnVal = 0;
 				}
 
@@ -270,7 +271,7 @@ namespace Alrelin.AutoClient.Controls.ClientListView
 						if (yStart == "-" || yEnd == "-")
 							returnVal = 0;
 						else
-							returnVal = -1;
+							return -1;
 					}
 					else
 					{
