@@ -617,7 +617,7 @@ namespace Alrelin.AutoClient.Controls {
                 // Skips saving only when the checked host is already connected in the saved config
                 // and no more servers are saved than are checked. Otherwise the current selection
                 // is saved once and the loop stops.
-                if (servers.Where(server => server.IsConnected && server.Host == box).Any() && servers.Count <= checkedItem.Count) continue;
+                if (servers != null && servers.Where(server => server.IsConnected && server.Host == box).Any() && servers.Count <= checkedItem.Count) continue;
                 ConnectionChanged();
                 break;
             }
