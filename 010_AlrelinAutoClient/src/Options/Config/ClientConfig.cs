@@ -254,6 +254,13 @@ namespace Alrelin.AutoClient.Options.Config
             // Укажем новый вид
             lock (_syncTable)
             {
+                for (int i = _viewsTable.Rows.Count - 1; i >= 0; --i)
+                {
+                    if ((int)_viewsTable.Rows[i][TEXT_CHANNEL] == channelIndex && (string)_viewsTable.Rows[i][TEXT_USER] == userName)
+                    {
+                        _viewsTable.Rows.RemoveAt(i);
+                    }
+                }
                 // Values follow the column order channel, view, user.
                 _viewsTable.Rows.Add(new object[] { channelIndex, viewName, userName });
             }
