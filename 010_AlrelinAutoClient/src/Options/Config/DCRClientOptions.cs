@@ -129,7 +129,7 @@ namespace Alrelin.AutoClient.Options.Config
 
             try
             {
-                FileStream stream = new FileStream(fileName, FileMode.Open);
+                FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ClientConfig));
