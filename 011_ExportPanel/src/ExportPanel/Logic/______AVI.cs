@@ -160,6 +160,12 @@ namespace ExportPanel.ExportPanel.Logic
         {
             this.имяФайла = имяФайла;
 
+            prevTime = 0;
+            sum_frames = 0;
+            sum_time_gap = 0;
+            time_gap_counter = 0;
+            _sumWritableFrames = 0;
+
             manager = new FilterManager();
 
             videopanel.EnableWaiting = false;
@@ -323,7 +329,7 @@ namespace ExportPanel.ExportPanel.Logic
 
             for (int evenFrameNumber = 0; evenFrameNumber < 1 + outputFramesCount; evenFrameNumber++)
             {
-                int rc = manager.pushImage(data, pitch, (uint)deltaTimeChecked);
+                int rc = manager.pushImage(data, pitch, usedTimeGap);
                 // Counted even when the push fails, so the total reflects attempts.
                 _sumWritableFrames++;
 
