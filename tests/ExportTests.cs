@@ -124,6 +124,31 @@ namespace Tests
             Assert.Single(log.События);
         }
 
+        [Fact]
+        public void H264ExportOfADahuaCameraWhoseSizeChangesGoesOnInTheNextFile()
+        {
+            string file = Temp(".264"), next = Path.Combine(Path.GetDirectoryName(file), Path.GetFileNameWithoutExtension(file) + "_2.264");
+            Func<packetParser.EPacketType, byte, byte, Buffers.TBuffer> кадр = (тип, ширина, высота) =>
+            {
+                var b = new Buffers.TBuffer(8, "test") { PacketType = тип };
+                b.buffer[6] = ширина; // the size in units of 8 pixels
+                b.buffer[7] = высота;
+                return b;
+            };
+            var h264 = new ЗаписьH264(file, new Log());
+            Assert.True(h264.начать());
+            h264.записать(кадр(packetParser.EPacketType.ptDahuaIFrame, 88, 72));   // 704x576
+            h264.записать(кадр(packetParser.EPacketType.ptDahuaIFrame, 44, 36));   // 352x288: a new file
+            h264.записать(кадр(packetParser.EPacketType.ptDahuaDeltaFrame, 0, 0));
+            Assert.True(h264.закончить());
+            byte[] первый = File.ReadAllBytes(file), второй = File.ReadAllBytes(next);
+            File.Delete(file);
+            File.Delete(next);
+            Assert.Equal(8, первый.Length);
+            Assert.Equal(16, второй.Length); // the I-frame that changed the size and the frame after it
+            Assert.Equal(44, второй[6]);
+        }
+
         static int Find(byte[] b, string id)
         {
             byte[] f = Encoding.ASCII.GetBytes(id);

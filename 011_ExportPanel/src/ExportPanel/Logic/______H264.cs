@@ -164,7 +164,15 @@ namespace ExportPanel.ExportPanel.Logic
                         }
                         else if (prevIFrameHeight != height || prevIFrameWidth != width)
                         {
-                            переходНаНовыйФайл();
+                            if (!переходНаНовыйФайл() || !записатьЗаголовокDahua())
+                            {
+                                return;
+                            }
+
+                            prevIFrameHeight = height;
+                            prevIFrameWidth = width;
+
+                            заголовокЗаписан = true;
                         }
                     }
                     else
