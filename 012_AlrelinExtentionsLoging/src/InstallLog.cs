@@ -25,6 +25,10 @@ namespace Alrelin.Extentions.Loging {
                 }
             }
 
+            if (_sw != null)
+                _sw.Close();
+            if (_fs != null)
+                _fs.Close();
             _fs = File.Open(str, FileMode.Append, FileAccess.Write);
             _sw = new StreamWriter(_fs);
         }
