@@ -260,9 +260,9 @@ namespace Alrelin.Common.Video.DirectX
 
 		public void DrawFast(int x, int y, Surface sourceSurface)
 		{
-			// The source is clipped to the smaller of the two sizes, e.g. a 800x600 source onto a
-			// 640x480 target copies 640x480 from the origin; x and y are not taken into account.
-			RECT rcSrc = new RECT(0, 0, Math.Min(this.Width, sourceSurface.Width), Math.Min(this.Height, sourceSurface.Height));
+			// The source is clipped to the target area left from x and y, e.g. a 800x600 source at
+			// 0,0 onto a 640x480 target copies 640x480 from the origin.
+			RECT rcSrc = new RECT(0, 0, Math.Min(this.Width - x, sourceSurface.Width), Math.Min(this.Height - y, sourceSurface.Height));
 			HResultHelper.CheckHresult(surface.BltFast(x, y, sourceSurface.surface, ref rcSrc, BltFastFlags.WAIT));
 		}
 
