@@ -479,7 +479,7 @@ namespace Alrelin.Common.Video
         private Rectangle[] GetCellsBounds()
         {
             // Get out of the main window on the screen;
-            Rectangle clientBounds = RectangleToScreen(Bounds);
+            Rectangle clientBounds = RectangleToScreen(ClientRectangle);
 
             Rectangle[] cellsBounds;
             switch (_videoPanelType)
@@ -723,7 +723,7 @@ namespace Alrelin.Common.Video
                                 _infoControls[_cellOnFocusNumber].inFocus = false;
                                 this[_cellOnFocusNumber].Focus = false;
                             }
-                            if (this[cellOnPoint].Focusable)
+                            if (this[cellOnPoint] != null && this[cellOnPoint].Focusable)
                             {
                                 _cellOnFocusNumber = cellOnPoint;
                                 this[_cellOnFocusNumber].Focus = true;
@@ -796,7 +796,7 @@ namespace Alrelin.Common.Video
                         y = xy >> 16;
 
                         int cellOnPoint = SolveCellAndCorrectCoordinats(ref x, ref y);
-                        if (!_workingMode || !this[cellOnPoint].Alert || EditChannelAlert == null)
+                        if (!_workingMode || this[cellOnPoint] == null || !this[cellOnPoint].Alert || EditChannelAlert == null)
                             break;
 
                         EditChannelAlert(this[cellOnPoint].ChannelIndex);
