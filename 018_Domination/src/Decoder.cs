@@ -240,10 +240,10 @@ namespace Domination
 
       public void DestroyDecoders(string host)
       {
-         // A null host disposes the whole factory but leaves the dictionaries untouched.
+         // A null host disposes the whole decoder, factory included, but leaves the dictionaries untouched.
          if (host == null)
          {
-            decodersFactory.Dispose();
+            Dispose();
             return;
          }
 
