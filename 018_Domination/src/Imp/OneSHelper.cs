@@ -32,6 +32,11 @@ namespace Domination.Imp
             // Playback handlers left from an earlier request are detached before its fields are
             // overwritten.
             unsubscribe();
+            if (ожидающийСервер != null)
+            {
+                ожидающийСервер.СерверПодключён -= new IСерверПлеераHandler(сервер_СерверПодключён);
+                ожидающийСервер = null;
+            }
             host = Host.TryParse(ip + ":" + port) as NetAddress;
             if (host == null)
             {
@@ -67,6 +72,7 @@ namespace Domination.Imp
                 // When the server is not yet connected, Success means only that the request is
                 // queued. The view opens from the connect event.
                 сервер.СерверПодключён += new IСерверПлеераHandler(сервер_СерверПодключён);
+                ожидающийСервер = сервер;
             }
             return ErrorCodes.Success;
         }
@@ -75,6 +81,7 @@ namespace Domination.Imp
         {
             // The handler detaches itself so one connection opens the archive only once.
             sender.СерверПодключён -= new IСерверПлеераHandler(сервер_СерверПодключён);
+            ожидающийСервер = null;
             шаг2(sender as Сервер);
         }
         private ErrorCodes шаг2(Сервер сервер)
@@ -146,5 +153,6 @@ namespace Domination.Imp
 
         private NetAddress host;
         private int camIndex;
+        private Сервер ожидающийСервер;
     }
 }
