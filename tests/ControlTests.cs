@@ -76,6 +76,29 @@ namespace Tests
             });
         }
 
+        /// <summary>The frames of two cameras of one server are subscribed; giving one up keeps the other's frames coming.</summary>
+        [Fact]
+        public void GivingUpOneCamerasFramesKeepsTheOtherCameraOfItsServerComing()
+        {
+            СКонтролом((контрол, сервер) =>
+            {
+                bool подключён = false;
+                контрол.ServerStateChanged += (состояние, действие) => { if (состояние.State == ConnectionState.Connected) подключён = true; };
+                Assert.NotNull(контрол.addServer2(сервер));
+                Assert.True(ClientStartTests.ЖдатьПока(() => подключён), "the server did not become connected");
+                var кадров = new int[2];
+                var картинки = (IImageDispatcher6)контрол.ImageDispatcher;
+                картинки.VideoDataRecieved += (ref VideoDataInfo кадр) => { if (кадр.camIndex < 2) System.Threading.Interlocked.Increment(ref кадров[кадр.camIndex]); };
+                Assert.Equal(ErrorCodes.Success, картинки.subscribeImage(сервер, 0, true, true));
+                Assert.Equal(ErrorCodes.Success, картинки.subscribeImage(сервер, 1, true, true));
+                Assert.True(ClientStartTests.ЖдатьПока(() => кадров[0] > 0 && кадров[1] > 0), "no frames of the two cameras came");
+                Assert.Equal(ErrorCodes.Success, картинки.subscribeImage(сервер, 1, false, true));
+                System.Threading.Thread.Sleep(1000);
+                int было = кадров[0];
+                Assert.True(ClientStartTests.ЖдатьПока(() => кадров[0] > было + 2, 5000), "the other camera's frames stopped");
+            });
+        }
+
         /// <summary>
         /// The COM decoder (ProgId Domination.Decoder) that hosts feed with the compressed frames the control hands
         /// out: a camera's JPEG frame comes back as a picture of the frame's size. Made directly (no COM here).

@@ -332,13 +332,16 @@ namespace Domination
 				{
 					return ErrorCodes.Success;
 				}
-				subscribedCameras.Add(keyTuple, true);
+				lock (subscribedCameras)
+				{
+					subscribedCameras.Add(keyTuple, true);
+				}
 
-				// The listener is registered once per host string, and the count tracks further
+				// The listener is registered once per host string, and the count tracks the
 				// cameras on that host.
 				if (!subscribedServers.Contains(camHost.ToString()))
 				{
-					subscribedServers.Add(camHost.ToString(), 0);
+					subscribedServers.Add(camHost.ToString(), 1);
 					сервер.setOnImageListener(this);
 				}
 				else
@@ -366,7 +369,10 @@ namespace Domination
 						subscribedServers[camHost.ToString()] = remaining;
 					}
 				}
-				subscribedCameras.Remove(keyTuple);
+				lock (subscribedCameras)
+				{
+					subscribedCameras.Remove(keyTuple);
+				}
 			}
 
 			// For recorded playback, only the bookkeeping above changes. No camera lookup or
