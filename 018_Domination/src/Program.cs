@@ -88,9 +88,9 @@ namespace Domination
             // Needs an exact full-name match, including version, culture and public key token.
             if (res.ToString() == args.Name)
             {
-               // Points the load at this assembly's own folder. The file name is the bare assembly
-               // name with no extension added.
-               res.CodeBase = System.IO.Path.GetDirectoryName(myassembly.Location) + System.IO.Path.DirectorySeparatorChar + res.Name;
+               // Points the load at this assembly's own folder. The file name is the assembly
+               // name with the .dll extension added.
+               res.CodeBase = System.IO.Path.GetDirectoryName(myassembly.Location) + System.IO.Path.DirectorySeparatorChar + res.Name + ".dll";
                return System.AppDomain.CurrentDomain.Load(res);
             }
          }
