@@ -23,8 +23,8 @@ namespace Domination.View
         }
 
         /// <summary>
-        /// This property reads and writes the toolbar directly on the calling thread, unlike the
-        /// clipping members below.
+        /// This property reads the toolbar directly on the calling thread; writes are marshalled to
+        /// the toolbar's thread like the clipping members below.
         /// </summary>
         bool ICellToolBar.Transparent
         {
@@ -34,7 +34,7 @@ namespace Domination.View
             }
             set
             {
-                cell.ToolBar.Transparent = value;
+                setICellToolBar_Transparent(value);
             }
         }
         private delegate void setICellToolBar_TransparentInvoke(bool value);
