@@ -105,7 +105,8 @@ namespace Alrelin.DominationWrapper
         {
             // Matches on ip only, so a connect event from another port on the same address also
             // completes the pending request.
-            if (m_waitConnection && m_waitConnHost.ip == server.Server.ip)
+            if (m_waitConnection && m_waitConnHost.ip == server.Server.ip &&
+                server.State == ConnectionState.Connected)
             {
                 m_waitConnection = false;
 
