@@ -162,11 +162,12 @@ namespace Alrelin.DominationWrapper
         {
             // A pending RaiseEvent for this server is completed from the new list; a name not in
             // the list gives index -1, which is still passed to raiseEvent.
+            MacrosDescription descr = null;
             if (_need_RaiseEventServer.ip == server.ip && _need_RaiseEventServer.port == server.port)
             {
                 using (TimedLock.Lock(_syncMacrosDescr))
                 {
-                    _currentDescription = new MacrosDescription(server, enumerator);
+                    descr = _currentDescription = new MacrosDescription(server, enumerator);
                     int index = _currentDescription.GetMacrosIndex(_need_RaiseEventName);
 
                     _miscUtils.raiseEvent(server, index);
@@ -176,7 +177,7 @@ namespace Alrelin.DominationWrapper
             }
             if (_waitingMacrosHost.ip == server.ip && _waitingMacrosHost.port == server.port && MacrosCame != null)
             {
-                MacrosCame(new MacrosDescription(server, enumerator));
+                MacrosCame(descr ?? new MacrosDescription(server, enumerator));
                 // An empty ip also clears the wait, the same as null, because a real server ip is
                 // never empty.
                 _waitingMacrosHost.ip = "";
