@@ -65,19 +65,21 @@ namespace Alrelin.DominationWrapper
                                 // camera list.
                                 serv = _serverManager.addServer2(server.Server);
                                 // No null check, unlike ServerStateChanged, so this throws if
-                                // nobody subscribes; the same applies to ServerConnecting below.
+                                // nobody subscribes.
                                 ServerConnected(new CamerasDescription(serv));
                                 break;
                             case ConnectionState.Connecting: // В процессе подключения.
                                 _waitingServer = true;
                                 _waitingHost = server.Server;
-                                ServerConnecting();
+                                if (ServerConnecting != null)
+                                    ServerConnecting();
                                 break;
                             default: // Начинает подключаться сейчас (в поток из очереди)
                                 _waitingServer = true;
                                 _waitingHost = server.Server;
                                 _serverManager.addServer(server.Server);
-                                ServerConnecting();
+                                if (ServerConnecting != null)
+                                    ServerConnecting();
                                 break;
                         }
                     }
