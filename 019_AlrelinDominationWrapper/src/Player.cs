@@ -69,6 +69,10 @@ namespace Alrelin.DominationWrapper
         /// </summary>
         private System.DateTime _previousStopTime;
         /// <summary>
+        /// Время, на которое плеер был переведён при последнем переходе на другой день.
+        /// </summary>
+        private System.DateTime _previousJumpTime;
+        /// <summary>
         /// Признак того что нужно остановить плеер. Остаётся true, начиная с того момента как событие TimeChangedHandler
         /// определило необходимость остановки, и до вызова метода StartPlay(...).
         /// </summary>
@@ -186,6 +190,7 @@ namespace Alrelin.DominationWrapper
                 // MinValue never matches a real stop time, so the first stop in the new period
                 // cannot count as a repeated one.
                 _previousStopTime = System.DateTime.MinValue;
+                _previousJumpTime = System.DateTime.MinValue;
                 _needPlayStop = false;
                 _connectionLost = false;
                 PlayerTime = startTime;
@@ -351,6 +356,7 @@ namespace Alrelin.DominationWrapper
                     // so playback is ended here and not restarted in a loop.
                     if (_previousStopTime == nowTime) // Если два раза подряд обработчику переданы одни и те же данные.
                     {
+                        StopPlayInternal(false);
                         OnAutomaticStop(nowTime);
                         return;
                     }
@@ -371,7 +377,7 @@ namespace Alrelin.DominationWrapper
                     {
                         // If the last jump already landed on this midnight and the player stopped
                         // there again, it moves to the next day so it does not stay stuck.
-                        if (_previousStopTime == nowTime.Date)
+                        if (_previousJumpTime == nowTime.Date)
                         {
                             newTime = nowTime.Date.AddDays(1);
                         }
@@ -379,12 +385,12 @@ namespace Alrelin.DominationWrapper
                         {
                             newTime = nowTime.Date;
                             // The target is earlier than the previous stop, so playback would go
-                            // back in time; AutomaticStop is raised here, and the code below still
-                            // runs.
+                            // back in time; AutomaticStop is raised here and playback ends.
                             if (newTime < _previousStopTime)
                             {
                                 StopPlayInternal(false);
                                 OnAutomaticStop(_previousStopTime);
+                                return;
                             }
                         }
                     }
@@ -402,6 +408,7 @@ namespace Alrelin.DominationWrapper
                         // The time the player stopped at is saved, not newTime, so the checks
                         // above can spot a repeated stop at the same point.
                         _previousStopTime = nowTime;
+                        _previousJumpTime = newTime;
                     }
                     else
                     {
