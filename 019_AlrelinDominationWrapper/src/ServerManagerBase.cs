@@ -375,7 +375,7 @@ namespace Alrelin.DominationWrapper
                     {
                         if (((IHasHost)_subscrList[i]).IsHostEqual(val))
                         {
-                            OnValRefused(val);
+                            OnValRefused((IHasHost)_subscrList[i]);
                             _subscrList.RemoveAt(i);
                         }
                     }
