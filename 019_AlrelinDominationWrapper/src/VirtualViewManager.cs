@@ -186,7 +186,7 @@ namespace Alrelin.DominationWrapper
             public bool IsFullEqual(IHasHost val)
             {
                 Cell cell = val as Cell;
-                if (cell == null || !cell.IsHostEqual(val))
+                if (cell == null || !IsHostEqual(val))
                 {
                      return false;
                 }
