@@ -532,7 +532,8 @@ namespace Alrelin.AppFramework.BaseControls.ListViews.ListViewEx
 			Application.RemoveMessageFilter(this);
 			try
 			{
-				Items.Clear();
+				if (!RecreatingHandle)
+					Items.Clear();
 				base.OnHandleDestroyed(e);
 			}
 			catch
