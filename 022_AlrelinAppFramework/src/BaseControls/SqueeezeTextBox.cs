@@ -3,6 +3,10 @@ using System.Drawing;
 
 namespace Alrelin.AppFramework.BaseControls {
 	public class SqueeezeTextBox : TextBox {
+		public SqueeezeTextBox() {
+			SetStyle(ControlStyles.UserPaint, true);
+		}
+
 		protected override void OnPaint(PaintEventArgs e) {
 			if (Text == "") {
 				base.OnPaint(e);
@@ -13,6 +17,8 @@ namespace Alrelin.AppFramework.BaseControls {
 			// Without a scaled font, paint normally.
 			if (sFont == null) {
 				base.OnPaint(e);
+				using (SolidBrush br = new SolidBrush(ForeColor))
+					e.Graphics.DrawString(Text, Font, br, 0, 0);
 				return;
 			}
 
