@@ -117,13 +117,19 @@ namespace Alrelin.AppFramework.Core.Lock
             {
                 while (invokationList.Count > 0)
                 {
-                    // The entry stays at the head until its call returns.
+                    // The entry stays at the head until its call returns or throws.
                     InvokeData data = (InvokeData)invokationList[0];
                     // Result is stored before IsCompleted is set so a waiting caller never reads
                     // it early.
-                    data.result.Result = data.d.DynamicInvoke(data.args);
-                    data.result.IsCompleted = true;
-                    invokationList.RemoveAt(0);
+                    try
+                    {
+                        data.result.Result = data.d.DynamicInvoke(data.args);
+                    }
+                    finally
+                    {
+                        data.result.IsCompleted = true;
+                        invokationList.RemoveAt(0);
+                    }
                 }
             }
         }
