@@ -29,6 +29,8 @@ namespace Alrelin.AppFramework.Core
                     _nextState = state;
                     return;
                 }
+                if (state == null)
+                    return;
                 _onWaiting = ThreadPool.QueueUserWorkItem(DoEventInternal, state);
             }
         }
