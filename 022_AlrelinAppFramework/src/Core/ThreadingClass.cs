@@ -22,11 +22,14 @@ namespace Alrelin.AppFramework.Core
                     if (_sleepTime != 0)
                         Thread.Sleep(_sleepTime);
                 }
-                AfterExit();
             }
             catch (ThreadAbortException)
             {
                 Thread.ResetAbort();
+            }
+            finally
+            {
+                AfterExit();
             }
         }
         
