@@ -31,7 +31,7 @@ namespace Alrelin.AppFramework.Core.XML
         /// Only the file-name part of fileName is kept, and the file always lives in this
         /// application's common data folder. If the file is missing or fails to load, a fresh
         /// document with an Options root is used. The section node is then found or made under the
-        /// document's first child.
+        /// document's root element.
         /// </summary>
         public  XMLProjectBase(Version version, string fileName, string rootNodeName)
         {
@@ -50,7 +50,7 @@ namespace Alrelin.AppFramework.Core.XML
                 XmlNode rootNode = _doc.CreateElement(TEXT_ROOT_ENTRY_NAME);
                 _doc.AppendChild(rootNode);
             }
-            XmlNode parent = _doc.FirstChild;
+            XmlNode parent = _doc.DocumentElement;
             _rootNode = XMLHelper.FindOrMakeNode(_doc, parent, rootNodeName);
         }
 
@@ -80,13 +80,13 @@ namespace Alrelin.AppFramework.Core.XML
         }
 
         /// <summary>
-        /// Stamps the version onto the first child on every save. If the direct write throws,
+        /// Stamps the version onto the root element on every save. If the direct write throws,
         /// PathHelper.UndirectSaveFile retries through SaveInternal. The first exception is logged
         /// and false returned only when that retry also fails.
         /// </summary>
         public bool Save()
         {
-            XMLHelper.FindOrMakeAttribute(_doc, _doc.FirstChild, TEXT_VERSION_ATTRIBUTE).Value = _version.ToString();
+            XMLHelper.FindOrMakeAttribute(_doc, _doc.DocumentElement, TEXT_VERSION_ATTRIBUTE).Value = _version.ToString();
             try
             {
                 SaveInternal(_fileName);
