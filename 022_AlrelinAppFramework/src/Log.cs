@@ -155,7 +155,14 @@ namespace Alrelin.AppFramework
                 // The separator marks where one multi-line entry ends.
                 sb.Append("\r\n----------------------");
 
-                _log.AddMessage(sb.ToString());
+                lock (_s_lockObj)
+                {
+                    if (_log == null)
+                    {
+                        _log = new Log();
+                    }
+                    _log.AddMessage(sb.ToString());
+                }
                 // Also sends the entry to trace listeners, such as an attached debugger.
                 Trace.WriteLine(sb);
             }
