@@ -96,7 +96,7 @@ namespace Alrelin.AppFramework.Net
       // including TypeCheckAnswer and TypeCheckAck, goes to ReadData.
       if ((_type == TypeConnect) && (!CheckConnectData(br)))
         throw new Exception("Пришел не верный запрос на подключение");
-      else
+      else if (_type != TypeConnect)
         ReadData(br);
     }
 
