@@ -30,16 +30,23 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void PacketsAreFramedByTheirLengthAndPingIsAnsweredOnTheWay()
+        /// <summary>Two sockets connected to each other over the loopback.</summary>
+        static void Connected(out TestSocket a, out TestSocket b)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-            var a = new TestSocket(client);
-            var b = new TestSocket(listener.AcceptSocket());
+            a = new TestSocket(client);
+            b = new TestSocket(listener.AcceptSocket());
             listener.Stop();
+        }
+
+        [Fact]
+        public void PacketsAreFramedByTheirLengthAndPingIsAnsweredOnTheWay()
+        {
+            TestSocket a, b;
+            Connected(out a, out b);
             try
             {
                 string received = null;
@@ -62,6 +69,35 @@ namespace Tests
 
                 a.ReadPacket(NetSocket.ALL_PACKETS_NEED_READ, 2);
                 Assert.Equal(NetPacketBase.TypeCheckAck, a.LastType);
+            }
+            finally
+            {
+                a.Close();
+                b.Close();
+            }
+        }
+
+        [Fact]
+        public void AnAnswerThatComesWithinTheWaitIsRead()
+        {
+            TestSocket a, b;
+            Connected(out a, out b);
+            try
+            {
+                string received = null;
+                b.PacketParsed += (s, p) => { received = ((TextPacket)p).Text; };
+                // the answer comes half a second later, well within the two seconds waited for it
+                var writer = new System.Threading.Thread(() =>
+                {
+                    System.Threading.Thread.Sleep(500);
+                    var packet = new TextPacket("ответ");
+                    a.WritePacket(packet);
+                    packet.Release();
+                });
+                writer.Start();
+                b.ReadPacket(TextPacket.TypeText, 2);
+                writer.Join();
+                Assert.Equal("ответ", received);
             }
             finally
             {

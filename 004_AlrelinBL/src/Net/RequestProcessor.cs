@@ -23,7 +23,7 @@ namespace Alrelin.BL.Net
 			sock.PacketParsed += sock_PacketParsed;
 			try
 			{
-				sock.ReadPacket(99999, DefaultReadTime); //функция уснет на 10 милисекунд, если не дождется события
+				sock.ReadPacket(99999, DefaultReadTime); //функция ждёт события до 10 секунд
 			}
 			catch (Exception exc)
 			{

@@ -261,7 +261,7 @@ namespace Alrelin.AppFramework.Net
             if (IsAlive)
                 throw new NetSocketException(NetSocketExceptionErrorCode.AliveSocketUse);
             long expectedPacketSize;
-            int selectReadTime = waitSec*30303;
+            int selectReadTime = waitSec*1000000;
             DateTime maxTimeWaitDT = DateTime.Now.AddSeconds(waitSec);
             DateTime timeToCriticalWaitDT = DateTime.Now.AddSeconds(waitSec*3);
 
