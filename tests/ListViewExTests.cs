@@ -51,15 +51,22 @@ namespace Tests
             protected override void OnNewItem() { Items.Add(new Row()); }
         }
 
+        /// <summary>A list of one column, "Имя", shown on the form given.</summary>
+        static NewRowList Shown(Form form)
+        {
+            var list = new NewRowList { Dock = DockStyle.Fill, View = View.Details };
+            list.Columns.Add(new ColumnHeaderEx { Text = "Имя", PropertyName = "Name", Width = 100 });
+            form.Controls.Add(list);
+            form.Show();
+            return list;
+        }
+
         [Fact]
         public void ClickOnACellEditsItAndMovingDownFromTheLastRowAddsARow()
         {
             using (var form = new Form())
             {
-                var list = new NewRowList { Dock = DockStyle.Fill, View = View.Details };
-                list.Columns.Add(new ColumnHeaderEx { Text = "Имя", PropertyName = "Name", Width = 100 });
-                form.Controls.Add(list);
-                form.Show();
+                var list = Shown(form);
                 var row = new Row { Name = "old" };
                 list.Items.Add(row);
 
@@ -70,6 +77,23 @@ namespace Tests
                 Assert.Equal("edited", row.Name);
                 Assert.Equal("edited", ((ListViewExItem)list.ListViewItems[0]).SubItems[0].Text);
                 Assert.Equal(2, list.ListViewItems.Count);
+            }
+        }
+
+        [Fact]
+        public void RowsStayWhenTheWindowIsMadeAnew()
+        {
+            using (var form = new Form())
+            {
+                var list = Shown(form);
+                list.Items.Add(new Row { Name = "old" });
+
+                // the form makes its window anew, and the list's with it
+                form.ShowInTaskbar = false;
+                Application.DoEvents();
+
+                Assert.True(list.IsHandleCreated);
+                Assert.Equal(1, list.ListViewItems.Count);
             }
         }
     }

@@ -413,14 +413,16 @@ public abstract class ListViewBase : ListView, IMessageFilter
 			// Only the first column gives up the indent width.
 			if(columnIndex==0)
 				w-=indentWidth;
+			rcCel.Width=w;
 			//Определяем, видна ли ячейка
 			if(rcCel.Right <= g.ClipBounds.Left)
+			{
+				rcCel.X += w;
 				continue;
+			}
 			if(rcCel.Left >= g.ClipBounds.Right)
 				break;
-			// The position only advances for cells that are drawn, so skipped cells leave rcCel.X
-			// unchanged.
-			rcCel.Width=w;
+			// The position advances for every cell, drawn or skipped.
 			eraseSubItem(lvi, columnIndex, g, rcCel);
 			drawSubItem(lvi, columnIndex, g, rcCel);
 			rcCel.X += w;
@@ -746,8 +748,9 @@ public abstract class ListViewBase : ListView, IMessageFilter
 		Application.RemoveMessageFilter(this);
 		try
 		{
-			// Items are cleared before the base handler runs; any exception there is swallowed.
-			Items.Clear();	//	@WORKAROUND: this prevents WinForms from making call to FastListView's WndProc	
+			// Items are cleared before the base handler runs, unless the handle is being recreated; any exception there is swallowed.
+			if(!RecreatingHandle)
+				Items.Clear();	//	@WORKAROUND: this prevents WinForms from making call to FastListView's WndProc	
 			base.OnHandleDestroyed(e);
 		}
 		catch
