@@ -21,8 +21,8 @@ namespace ListViewEx
 		public ListViewExItemCollectionComposite(ListViewEx listView, IListViewExItemCollection[] collections, ListView.ListViewItemCollection itemCollection)
 		{
 			this.listView = listView;
-			AddRange(collections);
 			this.itemCollection = itemCollection;
+			AddRange(collections);
 		}
 
 		ListViewEx IListViewExItemCollection.ListView
