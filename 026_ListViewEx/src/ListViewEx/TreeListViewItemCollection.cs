@@ -141,7 +141,8 @@ namespace ListViewEx
 				}
 
 				TreeListViewItem newItem = (TreeListViewItem)createListViewItemForObject(treeListView, value);
-				base_Items.Insert(index0, newItem);
+				if (index0 >= 0)
+					base_Items.Insert(index0, newItem);
 				list[index] = newItem;
 				newItem.Update();
 				markLastInBranch();
@@ -167,7 +168,8 @@ namespace ListViewEx
 			int index0 = base_Items.IndexOf(item);
 
 			TreeListViewItem newItem = (TreeListViewItem)createListViewItemForObject(treeListView, value);
-			base_Items.Insert(index0, newItem);
+			if (index0 >= 0)
+				base_Items.Insert(index0, newItem);
 			list.Insert(index, newItem);
 
 			newItem.Update();
@@ -225,10 +227,14 @@ namespace ListViewEx
 			// Reset is raised before anything is cleared; exceptions from the list view clear are
 			// swallowed.
 			OnListChanged(new ListViewExItemCollectionChangedArgs(ListChangedType.Reset, null, null));
+			if (parentItem != null)
+				foreach (TreeListViewItem item in list.ToArray())
+					item.RemoveFromList();
 			list.Clear();	
 			try
 			{
-				base_Items.Clear();
+				if (parentItem == null)
+					base_Items.Clear();
 			}
 			catch{}
 		}
@@ -256,12 +262,12 @@ namespace ListViewEx
 				{
 					// Offset is one for the parent row plus all visible rows before the item,
 					// counting expanded descendants.
-					int index2 = parent.Index + calcVisibleNodes(parent.Nodes, item);
+					int index2 = parent.Index + 1 + calcVisibleNodes(parent.Nodes, item);
 					base_Items.Insert(index2, item);
 				}
 			}
 			else
-				base_Items.Insert(index, item);
+				base_Items.Insert(calcVisibleNodes(this, item), item);
 
 			item.Update();
 			markLastInBranch();
@@ -282,7 +288,8 @@ namespace ListViewEx
 			{
 				if (item == wandetItem)
 					return index;
-				index++;
+				if (item.Index >= 0)
+					index++;
 				if (item.Expanded)
 					index += calcVisibleNodes(item.Nodes, null);
 			}
