@@ -288,10 +288,12 @@ namespace MyMenu
                     else if (needBiggerFont)
                         fontSizeIncrement = +0.25f;
                 }
-                // Once the text crosses the fit boundary the last step is undone and the loop does
-                // one more measure, then stops, e.g. 10.0 to 10.25 overflows, so it goes back to
-                // 10.0.
-                fontSizeChanged = (needBiggerFont && fontSizeIncrement < 0) || (needSmallerFont && fontSizeIncrement > 0);
+                // Shrinking stops at the first size that fits. When growing text overflows, the last
+                // step is undone and the loop does one more measure, then stops, e.g. 10.0 to 10.25
+                // overflows, so it goes back to 10.0.
+                if (needBiggerFont && fontSizeIncrement < 0)
+                    break;
+                fontSizeChanged = needSmallerFont && fontSizeIncrement > 0;
                 if (fontSizeChanged)
                     fontSize -= fontSizeIncrement;
                 else
