@@ -251,7 +251,7 @@ namespace MyMenu
 
 			[PreserveSig]    
 			void Clone(
-				IEnumIDList pEnum);
+				out IEnumIDList pEnum);
     
 		}
         #endregion
@@ -616,7 +616,7 @@ namespace MyMenu
 
     
         // ReSharper disable InconsistentNaming
-        [DllImport("Shell32.Dll")]
+        [DllImport("Shell32.Dll", CharSet = CharSet.Unicode)]
         public static extern bool SHGetPathFromIDList(
             IntPtr pidl,
             StringBuilder Path
