@@ -172,14 +172,20 @@ namespace Onvif.Imp
         public Task RelativeMoveAsync(float velocityPerCent)
         {
             // пересчитываем процент фокусировки в диапазоне допустимых значений
-            float val = MoveOptions.Relative.Speed.Max * velocityPerCent / 100;
+            if ((MoveOptions == null) ||
+                (MoveOptions.Relative == null) ||
+                (MoveOptions.Relative.Distance == null))
+            {
+                throw new OnvifCameraException("Недостаточно информации по камере для управления фокусом");
+            }
+            float val = MoveOptions.Relative.Distance.Max * velocityPerCent / 100;
 
             // формируем параметры фокусировки, скорости и направления
             var focusMove = new FocusMove
                 {
                     Relative = new RelativeFocus
                         {
-                            Speed = val
+                            Distance = val
                         }
                 };
 
