@@ -80,12 +80,12 @@ namespace Onvif.Imp
 
             if (Node.SupportedPTZSpaces.RelativeZoomTranslationSpace != null)
             {
-                // Relative zoom step is a percentage of the range minimum, not the maximum, so its
-                // sign follows that of XRange.Min. Node must already be filled or this throws.
-                zoom.x = (float)(zoomVelocityPerCent*Node.SupportedPTZSpaces.RelativeZoomTranslationSpace.First().XRange.Min/100);
+                // Relative zoom step is a percentage of the range maximum, as with continuous
+                // moves. Node must already be filled or this throws.
+                zoom.x = (float)(zoomVelocityPerCent*Node.SupportedPTZSpaces.RelativeZoomTranslationSpace.First().XRange.Max/100);
             }
 
-            var speed = new Onvif.Services.PTZSpeed
+            var translation = new Onvif.Services.PTZVector
             {
                 PanTilt = panTilt,
                 Zoom = zoom
@@ -94,8 +94,17 @@ namespace Onvif.Imp
             var request = new Onvif.Services.RelativeMoveRequest
             {
                 ProfileToken = _profileToken,
-                Speed = speed
+                Translation = translation
             };
+
+            if (Node.SupportedPTZSpaces.PanTiltSpeedSpace != null && Node.SupportedPTZSpaces.PanTiltSpeedSpace.Any())
+            {
+                var speedMax = Node.SupportedPTZSpaces.PanTiltSpeedSpace.First().XRange.Max;
+                request.Speed = new Onvif.Services.PTZSpeed
+                {
+                    PanTilt = new Onvif.Services.Vector2D { x = (float)(panTiltVelocity * speedMax / 100), y = (float)(panTiltVelocity * speedMax / 100) }
+                };
+            }
 
             return ptzProxy.RelativeMoveAsync(request);
         }
