@@ -22,14 +22,14 @@ namespace Onvif.OnvifInterfaces
 
         /// <summary>
         /// The GOP length is set to the maximum frame rate, which gives one keyframe per second at
-        /// full rate. If the camera cannot make the GOP that long, the minimum GOP is used instead.
+        /// full rate. If the camera cannot make the GOP that long, the maximum GOP is used instead.
         /// </summary>
         public void SetGOPTo1Second()
         {
             var h264Options = VideoEncoderConfigurationOptions.H264;
 
             if (h264Options.GovLengthRange.Max < h264Options.FrameRateRange.Max)
-                VideoEncoderConfiguration.H264.GovLength = h264Options.GovLengthRange.Min;
+                VideoEncoderConfiguration.H264.GovLength = h264Options.GovLengthRange.Max;
             else
                 VideoEncoderConfiguration.H264.GovLength = h264Options.FrameRateRange.Max;
         }
