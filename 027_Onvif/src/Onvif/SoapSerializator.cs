@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -12,6 +13,14 @@ namespace Onvif
 {
     public static class SoapSerializator
     {
+        private static readonly ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer> SerializerCache =
+            new ConcurrentDictionary<Tuple<Type, string, string>, XmlSerializer>();
+
+        private static XmlSerializer GetSerializer(Type type, string elementName, string ns)
+        {
+            return SerializerCache.GetOrAdd(Tuple.Create(type, elementName, ns),
+                key => new XmlSerializer(key.Item1, new XmlRootAttribute { ElementName = key.Item2, Namespace = key.Item3 }));
+        }
         /// <summary>
         /// Parses a SOAP reply and returns the first element inside Body as T. A SOAP Fault in the
         /// body is turned into a typed exception instead of a result.
@@ -54,7 +63,7 @@ namespace Onvif
             // The root name and namespace come from the reply itself, so T must not depend on a
             // fixed root name.
             var xAttributes = new XmlRootAttribute { ElementName = xNav.LocalName, Namespace = xNav.NamespaceURI };
-            var xSerializer = new XmlSerializer(typeof(T), xAttributes);
+            var xSerializer = GetSerializer(typeof(T), xAttributes.ElementName, xAttributes.Namespace);
             try
             {
                 return (T)xSerializer.Deserialize(xNav.ReadSubtree());
@@ -73,7 +82,7 @@ namespace Onvif
         private static Exception DeserializeFault(XPathNavigator xNav)
         {
             var xAttributes = new XmlRootAttribute { ElementName = xNav.LocalName, Namespace = xNav.NamespaceURI };
-            var xSerializer = new XmlSerializer(typeof(ResponseFault), xAttributes);
+            var xSerializer = GetSerializer(typeof(ResponseFault), xAttributes.ElementName, xAttributes.Namespace);
 
             ResponseFault fault;
             try
