@@ -207,13 +207,15 @@ namespace Plans.Model.Types.PlanElement
             // A null or empty result leaves the previous snapshot in place.
             if (image != null && image.Length != 0)
             {
-                ScreenShortImage.BeginInit();
+                var bitmap = new BitmapImage();
+                bitmap.BeginInit();
                 // CacheOption and StreamSource take effect only between BeginInit and EndInit.
                 // OnLoad decodes the whole stream at EndInit, so the MemoryStream is not needed
                 // afterwards.
-                ScreenShortImage.CacheOption = BitmapCacheOption.OnLoad;
-                ScreenShortImage.StreamSource = new System.IO.MemoryStream(image);
-                ScreenShortImage.EndInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.StreamSource = new System.IO.MemoryStream(image);
+                bitmap.EndInit();
+                ScreenShortImage = bitmap;
             }
         }
 
