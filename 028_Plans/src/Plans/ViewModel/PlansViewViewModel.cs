@@ -125,7 +125,12 @@ namespace Plans.ViewModel
 
                     // This handler is async void. It returns to its caller here, and the pin, host
                     // and subscription steps below run later on the dispatcher thread.
+                    var plan = SelectedPlan;
                     await Provider.GetSourceDataAsync();
+                    if (!ReferenceEquals(plan, SelectedPlan))
+                    {
+                        return;
+                    }
 
                     foreach (var pin in GetAllPins(SelectedPlan))
                     {
@@ -138,11 +143,14 @@ namespace Plans.ViewModel
                         pin.SkipStateChanged = false;
                     }
 
-                    foreach (var item in SelectedPlan.Elements)
+                    if (SelectedPlan.Elements != null)
                     {
-                        // One host is stored per element, so the list can hold duplicates. It is
-                        // only used for Contains checks.
-                        _actualServerHosts.Add(PlanUriParser.GetHost(item.Uri));
+                        foreach (var item in SelectedPlan.Elements)
+                        {
+                            // One host is stored per element, so the list can hold duplicates. It is
+                            // only used for Contains checks.
+                            _actualServerHosts.Add(PlanUriParser.GetHost(item.Uri));
+                        }
                     }
 
                     var inputPins = GetInputPins(SelectedPlan);
@@ -163,9 +171,12 @@ namespace Plans.ViewModel
                         Provider.SubscribeCameras(cameras.Select(p => p.Uri).ToArray());
                     }
 
-                    foreach (var el in SelectedPlan.Elements)
+                    if (SelectedPlan.Elements != null)
                     {
-                        SetUpPermission(el);
+                        foreach (var el in SelectedPlan.Elements)
+                        {
+                            SetUpPermission(el);
+                        }
                     }
                 }
 
