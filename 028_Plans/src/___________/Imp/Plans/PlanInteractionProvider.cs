@@ -460,7 +460,7 @@ namespace ВидеоКлиент.Imp.Plans
         {
             // Each call replaces the whole previous input subscription rather than adding to it.
             // Clearing first detaches the old handlers.
-            ObservableInputPins.Clear();
+            RemoveAllItems(ObservableInputPins);
             // Only pins of connected servers and of cameras with МожемПодключиться can be matched.
             // Addresses for anything else are silently dropped.
             GPIOInPin[] dominationInPins = GetAllInputPinsDomination();
@@ -484,7 +484,7 @@ namespace ВидеоКлиент.Imp.Plans
         {
             // Replaces the previous output subscription. The same matching rules as for inputs
             // apply.
-            ObservableOutputPins.Clear();
+            RemoveAllItems(ObservableOutputPins);
             GPIOOutPin[] dominationOutPins = GetAllOutputPinsDomination();
             foreach (Uri uri in ouputPins)
             {
@@ -506,7 +506,7 @@ namespace ВидеоКлиент.Imp.Plans
         {
             // Replaces the previous camera subscription. Only cameras of connected servers with
             // МожемПодключиться are candidates.
-            ObservableCameras.Clear();
+            RemoveAllItems(ObservableCameras);
             Видеовход[] allCameras = GetAllCameras();
             foreach (Uri uri in cameras)
             {
@@ -634,9 +634,18 @@ namespace ВидеоКлиент.Imp.Plans
         /// </summary>
         public void UnsubscribeAll()
         {
-            ObservableInputPins.Clear();
-            ObservableOutputPins.Clear();
-            ObservableCameras.Clear();
+            RemoveAllItems(ObservableInputPins);
+            RemoveAllItems(ObservableOutputPins);
+            RemoveAllItems(ObservableCameras);
+        }
+
+        /// <summary>
+        /// Removes items one by one so that each removal raises Remove with the old item.
+        /// </summary>
+        private static void RemoveAllItems<T>(ObservableCollection<T> collection)
+        {
+            while (collection.Count > 0)
+                collection.RemoveAt(collection.Count - 1);
         }
 
         /// <summary>
