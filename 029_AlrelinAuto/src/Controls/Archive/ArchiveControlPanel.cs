@@ -479,8 +479,13 @@ namespace Alrelin.Auto.Controls.Archive
             DateTime t0 = updateState.Time;
             DateTime tk = t0 + DetectedEventsBar.FullDay;
 
-            BitArray chs = GetChoosenChannels();
-            bool timeIsOK = T0.GetTime() < Tk.GetTime();
+            BitArray chs = null;
+            bool timeIsOK = false;
+            Invoke((MethodInvoker)delegate
+            {
+                chs = GetChoosenChannels();
+                timeIsOK = T0.GetTime() < Tk.GetTime();
+            });
             bool channelsIsSelected = false;
             foreach (bool b in chs)
                 if (b)
@@ -491,11 +496,11 @@ namespace Alrelin.Auto.Controls.Archive
 
             // Start stays disabled until at least one channel is selected. An empty BitArray
             // counts as none selected.
-            buttonStart.Enabled = channelsIsSelected;
+            BeginInvoke((MethodInvoker)delegate { buttonStart.Enabled = channelsIsSelected; });
 
             DriveEventsRequester.Event[] events = DriveEventsRequester.GetEvents(t0, tk, chs);
 
-            _eventsBar.SetEvents(t0, events);
+            BeginInvoke((MethodInvoker)delegate { _eventsBar.SetEvents(t0, events); });
 
             // Only a channel change re-queries the highlighted dates. A date change reuses the
             // existing ones.
