@@ -28,7 +28,8 @@ namespace Alrelin.BL.Net
                 }
                 catch (Exception ex)
                 {
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                        System.Diagnostics.Debugger.Break();
                     ct1 = 0;
                 }
             }
@@ -50,7 +51,8 @@ namespace Alrelin.BL.Net
                 }
                 catch (Exception ex)
                 {
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                        System.Diagnostics.Debugger.Break();
                     ct2 = 0;
                 }
             }
