@@ -89,9 +89,9 @@ namespace Alrelin.SQLSetup.Services
 
 			_sc_handle = OpenSCManager(null, null, SC_MANAGER_CREATE_SERVICE | SC_MANAGER_CONNECT | GENERIC_WRITE);
 
-			// ToInt32 on a 64-bit process throws for handle values above the 32-bit range.
-			// Comparing with IntPtr.Zero avoids this.
-			if (_sc_handle.ToInt32() == 0)
+			// Comparing with IntPtr.Zero works for any handle value on both 32-bit and 64-bit
+			// processes.
+			if (_sc_handle == IntPtr.Zero)
 			{
 				InstallLog.AddLog("Диспечер служб не открыт: " + ErrorMessage);
 				// ErrorMessage is read twice, and each time the last error is re-read after
@@ -130,7 +130,7 @@ namespace Alrelin.SQLSetup.Services
 			IntPtr sc_handle = CreateService(_sc_handle, svcName, svcDispName, SERVICE_ALL_ACCESS,
 				SERVICE_WIN32_OWN_PROCESS, SERVICE_AUTO_START, SERVICE_ERROR_NORMAL, svcPath, null, 0, null, null, null);
 
-			if (sc_handle.ToInt32() != 0)
+			if (sc_handle != IntPtr.Zero)
 			{
 				InstallLog.AddLog("Служба установлена");
 				CloseServiceHandle(sc_handle);
@@ -150,7 +150,7 @@ namespace Alrelin.SQLSetup.Services
 														Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS |
 														Win32Service.SERVICE_ACCESS.DELETE);
 
-			if (svcHndle.ToInt32() == 0)
+			if (svcHndle == IntPtr.Zero)
 			{
 				InstallLog.AddLog("Не удалось получить доступ к службе: " + ErrorMessage);
 				return false;
@@ -176,7 +176,7 @@ namespace Alrelin.SQLSetup.Services
 		public Win32Service.SERVICE_STATE GetStatus(string svcName)
 		{
 			IntPtr svcHndle = Win32Service.OpenService(_sc_handle, svcName, Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS);
-			if (svcHndle.ToInt32() == 0)
+			if (svcHndle == IntPtr.Zero)
 			{
 				InstallLog.AddLog("Не удалось открыть службу: " + ErrorMessage);
 				// Any failure to open, including access denied, is reported as the service not
@@ -211,7 +211,7 @@ namespace Alrelin.SQLSetup.Services
 			uint dwStartTickCount = (uint)Environment.TickCount;
 
 			svcHndle = Win32Service.OpenService(_sc_handle, svcName, Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS | Win32Service.SERVICE_ACCESS.SERVICE_START);
-			if (svcHndle.ToInt32() == 0)
+			if (svcHndle == IntPtr.Zero)
 			{
 				InstallLog.AddLog("Не удалось открыть службу: " + ErrorMessage);
 				return false;
@@ -286,7 +286,7 @@ namespace Alrelin.SQLSetup.Services
 			InstallLog.AddLog(String.Format("Остановка службы {0}", svcName));
 
 			svcHndle = Win32Service.OpenService(_sc_handle, svcName, Win32Service.SERVICE_ACCESS.SERVICE_QUERY_STATUS | Win32Service.SERVICE_ACCESS.SERVICE_STOP);
-			if (svcHndle.ToInt32() == 0)
+			if (svcHndle == IntPtr.Zero)
 			{
 				InstallLog.AddLog("Не удалось получить доступ к службе: " + ErrorMessage);
 				return false;
@@ -350,7 +350,7 @@ namespace Alrelin.SQLSetup.Services
 		public void Dispose()
 		{
 			// Makes Dispose safe to call more than once.
-			if (_sc_handle.ToInt32() != 0)
+			if (_sc_handle != IntPtr.Zero)
 			{
 				CloseServiceHandle(_sc_handle);
 				_sc_handle = IntPtr.Zero;
