@@ -42,9 +42,9 @@ namespace Alrelin.Auto.Core.Options
         #region IXMLFormatable Members
         public void LoadFromXML(XmlDocument document, XmlNode parent)
         {
-            // The Common node always hangs under the document's first child, whatever parent is
+            // The Common node always hangs under the document's root element, whatever parent is
             // passed.
-            var root = document.FirstChild;
+            var root = document.DocumentElement;
             var common = XMLHelper.FindOrMakeNode(document, root, TEXT_ROOT_NODE_COMMON);
 
             var eventForm = XMLHelper.FindOrMakeNode(document, common, TEXT_EVENTEDITFORMVIEW_NODE_NAME);
