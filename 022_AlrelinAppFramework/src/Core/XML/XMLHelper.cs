@@ -91,12 +91,12 @@ namespace Alrelin.AppFramework.Core.XML
         }
 
         /// <summary>
-        /// Looks only under the document's first child and returns null, not an empty list, when
+        /// Looks only under the document's root element and returns null, not an empty list, when
         /// the node is absent.
         /// </summary>
         public static XmlNodeList GetRootNodeList(XmlDocument doc, string rootNodeName)
         {
-            XmlNode rootNode = doc.FirstChild.SelectSingleNode(rootNodeName);
+            XmlNode rootNode = doc.DocumentElement.SelectSingleNode(rootNodeName);
             if(rootNode != null) 
                 return rootNode.ChildNodes;
 
