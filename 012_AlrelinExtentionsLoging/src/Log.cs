@@ -104,7 +104,7 @@ namespace Alrelin.Extentions.Loging {
 
         /// <summary>
         /// Double-checked locking on a volatile field creates the writer only once; the write
-        /// itself is not under the lock.
+        /// itself is under the lock too, and reopens the writer if it was closed meanwhile.
         /// </summary>
         private static void AddInternal(string message, bool withStackTrace) {
             try {
@@ -124,7 +124,11 @@ namespace Alrelin.Extentions.Loging {
                 }
                 sb.Append("\r\n----------------------");
 
-                _log.AddMessage(sb.ToString());
+                lock (_s_lockObj) {
+                    if (_log == null)
+                        _log = new Log();
+                    _log.AddMessage(sb.ToString());
+                }
                 // The same text also goes to trace listeners.
                 Trace.WriteLine(sb);
             } catch
