@@ -311,7 +311,7 @@ namespace DirectDrawUtils
         public void DrawFast(int x, int y, Surface sourceSurface)
         {
             RECT sourceRect = new RECT(0, 0,
-                Math.Min(Width, sourceSurface.Width), Math.Min(Height, sourceSurface.Height));
+                Math.Min(Width - x, sourceSurface.Width), Math.Min(Height - y, sourceSurface.Height));
 
             surface.BltFast(x, y, sourceSurface.surface, ref sourceRect, BltFastFlags.WAIT);
         }
