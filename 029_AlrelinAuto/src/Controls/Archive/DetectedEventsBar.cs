@@ -142,6 +142,7 @@ namespace Alrelin.Auto.Controls.Archive
 		{
 			if(disposing)
 			{
+				AlertDispather.Instance.CarSavedToHardDrive -= new AlertDispather.CarLostMessageHandler(Instance_CarSavedToHardDrive);
 				if(components != null)
 				{
 					components.Dispose();
