@@ -330,7 +330,7 @@ namespace Alrelin.Auto.Controls
 				return;
 			}
 			Image picBitmap = pictureBox1.Image;
-			if (_loadedDsc == null || _loadedDsc.ImageBytes == null) {
+			if (_loadedDsc == null || _loadedDsc.ImageBytes == null || _loadedDsc.ImageBytes.Length == 0) {
 				return;
 			}
 
