@@ -463,10 +463,10 @@ namespace Alrelin.Auto.Controls
             if (DCRServerOptions.HideToTrey)
             {
                 // This flag lets the startup hide skip the rights check and dialog in
-                // MayHideToTray. Nothing shown here clears it, so it stays true for the rest of
-                // the session.
+                // MayHideToTray. It is cleared once the startup hide is done.
                 _onHideOnStart = true;
                 Close();
+                _onHideOnStart = false;
             }
         }
 
