@@ -280,8 +280,8 @@ namespace Alrelin.Auto.Controls
 
         /// <summary>
         /// Requires a Domination user (see AuthorizeDomination). Any failure inside is logged and
-        /// swallowed, so the form can continue with some controls or the image server unset;
-        /// members using them guard with ?. only in some places.
+        /// rethrown; the image server may still be unset after a socket failure, and members
+        /// using it guard with ?. only in some places.
         /// </summary>
         protected override void StartDomination()
         {
@@ -323,13 +323,14 @@ namespace Alrelin.Auto.Controls
                 ImageServerInitialization(dominationControl);
 
                 // The SDK server is started through _imageServer, which is still null if
-                // image-server creation failed above.
-                if (DCRServerOptions.SDK.GetEnable())
+                // image-server creation failed above; then it is started after a later retry.
+                if (DCRServerOptions.SDK.GetEnable() && _imageServer != null)
                     StartSDKServer();
             }
             catch (Exception ex)
             {
                 Log.AddLog(ex);
+                throw;
             }
             finally
             {
@@ -371,6 +372,8 @@ namespace Alrelin.Auto.Controls
                 // ImageServerInitialization; a success replaces _imageServer, so the SDK and stop
                 // calls that read it see the new instance.
                 _imageServer = Server.Instance(new MacrosManager(dominationControl));
+                if (DCRServerOptions.SDK.GetEnable() && !IsSDKServerStarted())
+                    Invoke(new Func<bool>(StartSDKServer));
             }
             catch (System.Net.Sockets.SocketException)
             {
