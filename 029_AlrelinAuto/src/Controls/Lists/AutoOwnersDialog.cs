@@ -272,6 +272,7 @@ namespace Alrelin.Auto.Controls.Lists {
         void RefreshAutoOwners()
 	    {
             _needNotSave = false;
+            deleteList.Clear();
 			listView.Items.Clear();
             _autoOwners = CarOwnersRequester.GetAllDescriptions();
             if (_autoOwners == null || _autoOwners.Length == 0)
@@ -413,12 +414,6 @@ namespace Alrelin.Auto.Controls.Lists {
 		/// </summary>
 		void buttonSave_Click(object sender, EventArgs e)
 		{
-			for (int i = 0; i < deleteList.Count; i++)
-			{
-				CarOwnersRequester.DeleteCar((string)deleteList[i]);
-			}
-			deleteList.Clear();
-
 			// This branch runs for the Save button only. From BeforeClose, duplicates were already
 			// confirmed, and incomplete rows were already listed in the prompt.
 			if (!_checkedAlready)
@@ -430,6 +425,16 @@ namespace Alrelin.Auto.Controls.Lists {
 						"Дублирующиеся номера", MessageBoxButtons.YesNo, MessageBoxIcon.Warning,
 						MessageBoxDefaultButton.Button1))
 						return;
+			}
+
+			for (int i = 0; i < deleteList.Count; i++)
+			{
+				CarOwnersRequester.DeleteCar((string)deleteList[i]);
+			}
+			deleteList.Clear();
+
+			if (!_checkedAlready)
+			{
 
 
 				// Removes every duplicated number from the database before the adds. Of the rows
