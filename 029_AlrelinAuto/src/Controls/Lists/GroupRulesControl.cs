@@ -297,19 +297,33 @@ namespace Alrelin.Auto.Controls.Lists
 						MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1))
 				{
 					int n = listView.SelectedItems.Count;
+					GroupDescription defaultGroup = null;
 					for (int i = 0; i < n; ++i)
 					{
 						// Each pass removes the current selection, so SelectedObject moves to the
 						// next selected group; the count is taken once beforehand because the
-						// collection shrinks. This branch does not check IsDefaultGroup.
+						// collection shrinks. The default group is set aside and put back afterwards.
 						GroupDescription gd = (GroupDescription)listView.SelectedObject;
 						listView.Items.Remove(gd);
+						if (gd.IsDefaultGroup)
+						{
+							defaultGroup = gd;
+							continue;
+						}
 						// A zero ID marks a group added in this session and never stored, so only
 						// its list entry needs removing.
 						if (gd.ID != 0)
 						{
 							deleteListNames.Add(gd.Name);
 						}
+					}
+					if (defaultGroup != null)
+					{
+						listView.Items.Add(defaultGroup);
+						MessageBox.Show(ParentForm, "Нельзя удалить группу, задающую политику по умолчанию",
+							"Удаление политики по-умолчанию",
+							MessageBoxButtons.OK,
+							MessageBoxIcon.Information);
 					}
 					buttonSave.Enabled = true;
 				}
