@@ -977,7 +977,11 @@ namespace Alrelin.Auto.Controls.Lists
             }
             else
             {
-                menuItemEdit_Click(null, null);
+                contextMenuListView_Popup(null, null);
+                if (menuItemEdit.Enabled)
+                {
+                    menuItemEdit_Click(null, null);
+                }
             }
         }
     }
