@@ -1027,7 +1027,11 @@ namespace Alrelin.Auto.Controls.Lists
 			}
 			else
 			{
-				menuItemEdit_Click(null, null);
+				int chanellIndex = ChannelsRequester.GetChannelIndex(this.listView.SelectedItems[0].SubItems[indexChannelName].Text);
+				if(AuthUserHelper.Instance.UserRights.ParkingEditEnabled(chanellIndex))
+				{
+					menuItemEdit_Click(null, null);
+				}
 			}
 		}
 
