@@ -809,15 +809,9 @@ namespace Alrelin.Auto.Controls.Lists
 						carDirection = f.CarDirection;
 						AlertDispather.Instance.UpdateCarNo(detectionID, newCarNo, carDirection, true);
 						
-						// Every row showing the old number is renamed in the list, but the
-						// database update above covers only this one detection id.
-						foreach (ListViewItem v in listView.Items)
-						{
-							if (v.Text == carNo)
-							{
-								v.Text = newCarNo;
-							}
-						}
+						// Only the edited row is renamed in the list, matching the database
+						// update above, which covers only this one detection id.
+						i.Text = newCarNo;
 						i.SubItems[indexCorrectionTime].Text = DateTime.Now.ToString();
 
 					// Цвет зависит от того, зарегистрирован ли новый номер
@@ -993,10 +987,12 @@ namespace Alrelin.Auto.Controls.Lists
 			{
 				carPic = (Bitmap)pictureBoxCar.Image;
 			}
+			bool registered = false;
 			using (CarNoCorrectForm f = new CarNoCorrectForm(owner, carPic))
 			{
 				if (DialogResult.OK == f.ShowDialog())
 				{
+					registered = true;
 					item.BackColor = (leaveClor ? ColorsRequester.GetColor(ColorEnum.UserAddColor) 
 						: ColorsRequester.GetColor(ColorEnum.StandartColor));
 
@@ -1008,7 +1004,7 @@ namespace Alrelin.Auto.Controls.Lists
 			// Перекрашиваем остальные автомобили с тем же номером
 			foreach (ListViewItem i in listView.Items)
 			{
-				if ((i != item) && (i.SubItems[0].Text == carNo))
+				if (registered && (i != item) && (i.SubItems[0].Text == carNo))
 				{
 					if (i.BackColor == ColorsRequester.GetColor(ColorEnum.UserAddRegCarColor))
 					{
@@ -1061,7 +1057,8 @@ namespace Alrelin.Auto.Controls.Lists
 					menuItemReg_Click(null, null);
 				}
 			}
-			else
+			else if (AuthUserHelper.Instance.UserRights.RequestEditEnabld(
+				ChannelsRequester.GetChannelIndex(listView.SelectedItems[0].SubItems[indexChannelName].Text)))
 			{
 				menuItemEdit_Click(null, null);
 			}
