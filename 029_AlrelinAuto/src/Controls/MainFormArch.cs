@@ -337,6 +337,7 @@ namespace Alrelin.Auto.Controls
             // Saved so this branch leaves _onStop as it found it whatever StopPlay does to it,
             // including when StopPlay throws.
             bool oldOnStop = _onStop;
+            _onStop = true;
             try
             {
               _player.StopPlay();
@@ -344,7 +345,7 @@ namespace Alrelin.Auto.Controls
             finally
             {
               // Restores the flag captured before StopPlay, so a stop raised by the player inside
-              // StopPlay is filtered by the caller's state rather than left set; when called from
+              // StopPlay is ignored and the caller's state is not left set; when called from
               // _player_PlayStoped the flag stays true until that handler's finally clears it.
               _onStop = oldOnStop;
             }
