@@ -45,14 +45,15 @@ namespace Alrelin.Auto.Controls.OptionControls
 
 			_currectConnectSettings = currectConnectionDominationUser;
 
-			USER[] users = UserRequester.UsersNames();
+			USER[] users = UserRequester.UsersNames() ?? new USER[0];
 			_usersTable = new Hashtable();
 			for (int i = 0; i < users.Length; i++)
 			{
 				comboBoxUsers.Items.Add(users[i].name);
 				_usersTable.Add(users[i].name,users[i].id);
 			}
-			comboBoxUsers.SelectedIndex = 0;
+			if (comboBoxUsers.Items.Count > 0)
+				comboBoxUsers.SelectedIndex = 0;
 		}
 
 		/// <summary>
