@@ -471,8 +471,18 @@ namespace Alrelin.Auto.Controls {
             // code does not raise Scroll. The checkbox changes, however, do call
             // SetCellRecognParams.
             var pr = Recognizer.ConvertParam(rp);
-            hScrollBarrZonethreshold.Value = (int)pr.ZoneThreshold;
-            hScrollBarObjectthreshold.Value = (int)pr.CarThreshold;
+            try {
+                hScrollBarrZonethreshold.Value = (int)pr.ZoneThreshold;
+            }
+            catch (ArgumentOutOfRangeException) {
+                hScrollBarrZonethreshold.Value = hScrollBarrZonethreshold.Minimum;
+            }
+            try {
+                hScrollBarObjectthreshold.Value = (int)pr.CarThreshold;
+            }
+            catch (ArgumentOutOfRangeException) {
+                hScrollBarObjectthreshold.Value = hScrollBarObjectthreshold.Minimum;
+            }
             hScrollBarHorizontthreshold.Value = (int)pr.Thhorx;
             hScrollBarVerticalthreshold.Value = (int)pr.Thhory;
             hScrollBarBinarizationlevel.Value = (int)pr.Thbin;
