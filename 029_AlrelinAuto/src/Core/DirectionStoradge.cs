@@ -17,7 +17,7 @@ namespace Alrelin.Auto.Core
         /// </summary>
         private const int Interval = 20000;
         /// <summary>
-        /// Plain list shared by callers and the cleaner thread without a lock.
+        /// Plain list shared by callers and the cleaner thread; access is guarded by locking the list.
         /// </summary>
         private readonly IList<DirectionInfo> Storadge = new List<DirectionInfo>();
         private class DirectionInfo
@@ -45,7 +45,10 @@ namespace Alrelin.Auto.Core
         internal void AddDirection(string number, int direction, int topPosition, DateTime date)
         {
             var info = new DirectionInfo(number, direction, topPosition, date);
-            this.Storadge.Add(info);
+            lock (this.Storadge)
+            {
+                this.Storadge.Add(info);
+            }
         }
 
         private const int DownDirection = 1;
@@ -57,22 +60,28 @@ namespace Alrelin.Auto.Core
         /// </summary>
         internal int GetResultDirection(string number)
         {
-            int dir = this.GetDirectionBySoredDirections(number);
-            if (dir == UnknownDirection)
+            lock (this.Storadge)
             {
-                return GetDirectionByCoords(number);
-            }
+                int dir = this.GetDirectionBySoredDirections(number);
+                if (dir == UnknownDirection)
+                {
+                    return GetDirectionByCoords(number);
+                }
 
-            return dir;
+                return dir;
+            }
         }
 
         internal void ClearDirection(string number)
         {
-            foreach (DirectionInfo info in this.Storadge.ToArray())
+            lock (this.Storadge)
             {
-                if (info.Number == number)
+                foreach (DirectionInfo info in this.Storadge.ToArray())
                 {
-                    this.Storadge.Remove(info);
+                    if (info.Number == number)
+                    {
+                        this.Storadge.Remove(info);
+                    }
                 }
             }
         }
@@ -167,11 +176,14 @@ namespace Alrelin.Auto.Core
         private void CleanOldRecords(DateTime currentDate)
         {
             // Iterates a copy so items can be removed from the list during the loop.
-            foreach (DirectionInfo info in this.Storadge.ToArray())
+            lock (this.Storadge)
             {
-                if (info.Date < currentDate)
+                foreach (DirectionInfo info in this.Storadge.ToArray())
                 {
-                    this.Storadge.Remove(info);
+                    if (info.Date < currentDate)
+                    {
+                        this.Storadge.Remove(info);
+                    }
                 }
             }
         }
