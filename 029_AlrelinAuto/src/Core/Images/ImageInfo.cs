@@ -280,6 +280,7 @@ namespace Alrelin.Auto.Core.Images
                     {
                         bmp.Save(newInfo.stream, StoreImagesDispatcher.ParamCarCodec,
                                      StoreImagesDispatcher.ParamCarEncoder);
+                        newInfo.stream.Position = 0;
                         // Decodes back from the stream and clones, so the returned bitmap does not
                         // depend on the buffered stream.
                         using (var newBitmap = (Bitmap)Image.FromStream(newInfo.stream))
@@ -314,6 +315,7 @@ namespace Alrelin.Auto.Core.Images
                     {
                         if (current.key == key)
                         {
+                            current.stream.Position = 0;
                             using (Bitmap temp = new Bitmap(current.stream))
                             {
                                 return (Bitmap)temp.Clone();
