@@ -1021,8 +1021,8 @@ namespace Alrelin.Auto.Core
             }
             else
             {
-                //Назначение callback'a не отелживается
-                if (_callbackNeeded)
+                //Вызывается только при назначенном callback'е
+                if (_callbackNeeded && BitmapCallback != null)
                 {
                     BitmapCallback(null, 0, 0);
                 }
