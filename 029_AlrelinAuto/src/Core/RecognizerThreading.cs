@@ -24,6 +24,11 @@ namespace Alrelin.Auto.Core
         /// </summary>
         private static NamedObject _syncWorkingBuffer = new NamedObject("синхронизация рабочего буфера");
         private static NamedObject _syncBuffer = new NamedObject("синхронизация дополнительного буфера");
+        /// <summary>
+        /// Held for this channel's recognition, outside _syncBuffer, so a frame's copy does not wait
+        /// for it; SetupChannel waits for it, as it replaces the buffers and sizes the recognition reads.
+        /// </summary>
+        private readonly NamedObject _syncRecognition = new NamedObject("синхронизация распознавания");
 
         /// <summary>
         /// Two buffers are swapped: one holds the image being recognized, the other receives the
@@ -94,6 +99,7 @@ namespace Alrelin.Auto.Core
         /// </summary>
         protected override void SetupChannel(uint sizeX, uint sizeY, ref ImageInfo2 imageInfo)
         {
+            lock (_syncRecognition)
             lock (_syncBuffer)
             {
                 base.SetupChannel(sizeX, sizeY, ref imageInfo);
@@ -163,6 +169,7 @@ namespace Alrelin.Auto.Core
                     {
                         Grabbed.WaitOne();
                     }
+                    bool recognize;
                     lock (_syncBuffer)
                     {
                         // A wake-up with nothing pending, such as one left over from an earlier
@@ -178,14 +185,21 @@ namespace Alrelin.Auto.Core
                         // With rec_interval 2, frames counted 0, 1 and 2 are skipped and the
                         // fourth is recognized, so one frame in every rec_interval + 2 is
                         // processed.
-                        if (_count > _recognitionParams.rec_interval)
+                        recognize = _count > _recognitionParams.rec_interval;
+                        if (recognize)
                         {
-                            RecognizeImageInternal(ref _workingImage, isNeedSaveToDisc);
                             _count = 0;
                         }
                         else
                         {
                             _count++;
+                        }
+                    }
+                    if (recognize)
+                    {
+                        lock (_syncRecognition)
+                        {
+                            RecognizeImageInternal(ref _workingImage, isNeedSaveToDisc);
                         }
                     }
                 }
