@@ -72,7 +72,7 @@ namespace Alrelin.Auto.MyVideo
 			var dt = DateTime.Now;
 			// Seconds-precision name: two screenshots of one channel within the same second write
 			// to the same file.
-			var file = String.Format("{0}\\{1} {2} {3}_{4}_{5}.jpg", folder, _recognizer.ChannelName, dt.ToShortDateString(), dt.Hour, dt.Minute, dt.Second);
+			var file = String.Format("{0}\\{1} {2} {3}_{4}_{5}.jpg", folder, _recognizer.ChannelName, dt.ToShortDateString().Replace('/', '.'), dt.Hour, dt.Minute, dt.Second);
 			using (Bitmap bmp = BitmapCreator.CreateBitmapUncompressed(ref image))
 			{
 				// Исправление бага #001449, старый QueryEx 2.01 обрабатывает через 1 строку
