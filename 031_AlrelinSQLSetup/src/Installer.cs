@@ -126,14 +126,17 @@ namespace Alrelin.SQLSetup
 
                             var oldDataFolderPath = internalInstallPath + "\\data\\";
 
-                            manager.CreateDataDir(newDataFolderPath);
-                            // The freshly unpacked data is moved out of the install path, and the
-                            // now-empty temporary folder is deleted afterwards.
-                            manager.MoveDataToNewFolder(newDataFolderPath, oldDataFolderPath);
+                            if (!string.Equals(Path.GetFullPath(newDataFolderPath), Path.GetFullPath(oldDataFolderPath), StringComparison.OrdinalIgnoreCase))
+                            {
+                                manager.CreateDataDir(newDataFolderPath);
+                                // The freshly unpacked data is moved out of the install path, and the
+                                // now-empty temporary folder is deleted afterwards.
+                                manager.MoveDataToNewFolder(newDataFolderPath, oldDataFolderPath);
 
-                            InstallLog.AddLog(string.Format("Удаление временного каталога {0}", oldDataFolderPath));
-                            Directory.Delete(oldDataFolderPath, true);
-                            manager.OldDatabaseDirectoryToDelete = oldDataFolderPath;
+                                InstallLog.AddLog(string.Format("Удаление временного каталога {0}", oldDataFolderPath));
+                                Directory.Delete(oldDataFolderPath, true);
+                                manager.OldDatabaseDirectoryToDelete = oldDataFolderPath;
+                            }
                         }
                         else
                         {
