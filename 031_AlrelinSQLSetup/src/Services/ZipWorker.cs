@@ -30,7 +30,9 @@ namespace Alrelin.SQLSetup.Services
                 var buffer = new byte[fileEntry.Size];
                 try
                 {
-                    unzippingStream.Read(buffer, 0, (int)fileEntry.Size);
+                    int offset = 0, read;
+                    while (offset < buffer.Length && (read = unzippingStream.Read(buffer, offset, buffer.Length - offset)) > 0)
+                        offset += read;
                 }
                 finally { unzippingStream.Close(); }
                 // A trailing '/' marks a directory entry in the archive.
