@@ -20,6 +20,8 @@ namespace Alrelin.SQLSetup.Sql
 
         private int _defaultQuality = 40;
 
+        private bool _allImagesMoved = true;
+
         private byte _codeOffset = 48;
 
 		public ImprotCarImages(bool demoMode)
@@ -51,13 +53,15 @@ namespace Alrelin.SQLSetup.Sql
             progressBar.Value = 0;
             progressBar.Step = 1;
 		 
+            _allImagesMoved = true;
             foreach (var id in carIds)
             {
                 TryMoveImages(id,demoMode);
                 
                 progressBar.PerformStep();
             }
-            DeleteDirectories();
+            if (_allImagesMoved)
+                DeleteDirectories();
             progressBarForm.Hide();
             InstallLog.AddLog("Перемещение изображений закончено");
             MessageBox.Show("Перенос данных успешно завершен");
@@ -84,6 +88,7 @@ namespace Alrelin.SQLSetup.Sql
                 {
                     Log.AddString("=========================================== Не удалось освободить память ==============================");
                     InstallLog.AddLog(retryEx);
+                    _allImagesMoved = false;
                 }
 	        }
         }
@@ -106,17 +111,30 @@ namespace Alrelin.SQLSetup.Sql
         private void MoveImages(ulong id,bool demoMode)
         {
             DateTime lostTime = requester.GetLostTime(id);
+            // the car's time was not read: its images' folder is not known
+            if (lostTime == DateTime.MinValue)
+            {
+                _allImagesMoved = false;
+                return;
+            }
 
             string carImgFileName = GetCarImageFileName(id, lostTime);
             string carNoImgFileName = GetCarNoImageFileName(id, lostTime);
             if (!File.Exists(carImgFileName) || !File.Exists(carNoImgFileName))
+            {
+                if (File.Exists(carImgFileName) || File.Exists(carNoImgFileName))
+                    _allImagesMoved = false;
                 return;
+            }
 
             Bitmap carImgBmp = GetCarImg(carImgFileName);
             Bitmap carNoImgBmp = GetCarImg(carNoImgFileName);
 
             if (carImgBmp == null || carNoImgBmp == null)
+            {
+                _allImagesMoved = false;
                 return;
+            }
 
             
             byte[] carImgBytes = GetBytes(carImgBmp);
@@ -191,6 +209,7 @@ namespace Alrelin.SQLSetup.Sql
             {
                 Log.AddString("GetBytes");
                 InstallLog.AddLog(ex);
+                throw;
             }
             return ConvertBytes(result);
         }
