@@ -77,6 +77,11 @@ namespace Devart.Data.MySql
             Inner.ConnectionString = b.ConnectionString;
         }
 
+        public ConnectionState State
+        {
+            get { return Inner.State; }
+        }
+
         /// <summary>Opening an open connection does nothing, as the callers expect.</summary>
         public void Open()
         {

@@ -89,7 +89,8 @@ namespace Alrelin.SQLSetup.Sql
             MySqlCommand cmd = new MySqlCommand { Connection = _conn };
             try
             {
-                cmd.Connection.Open();
+                if (cmd.Connection.State != System.Data.ConnectionState.Open)
+                    cmd.Connection.Open();
             }
             catch (MySqlException e)
             {
