@@ -16,7 +16,6 @@ namespace Cells
 	public class Stretcher : IStretcher
 	{
 		private readonly TVideoPanel videoPanel;
-		private readonly AutoResetEvent completeEvent;
 
 		private Surface baseSurface;
 		private Surface middleSurface;
@@ -27,7 +26,6 @@ namespace Cells
 		public Stretcher(TVideoPanel videoPanel)
 		{
 			this.videoPanel = videoPanel;
-			completeEvent = new AutoResetEvent(false);
 		}
 
 		public bool Stretch(int width, int height, int sourcePitch, J_COLOR_SPACE colorSpace, byte[] sourceData,
@@ -40,12 +38,30 @@ namespace Cells
 				{
 					return false;
 				}
+				var tempBuffer = new byte[destBuffer.Length];
+				var done = new ManualResetEvent(false);
+				var result = false;
 				videoPanel.beginInvokeFromDrawThread(
-					new StretchHadler(Stretch),
-					new object[] { width, height, sourcePitch, colorSpace, sourceData, newWidth, newHeigth, destBuffer });
-				// Waits at most 500 ms; on timeout false is returned while the queued call may
-				// still write destBuffer later.
-				return completeEvent.WaitOne(500);
+					new StretchHadler((w, h, p, c, s, nw, nh, d) =>
+					{
+						try
+						{
+							return result = Stretch(w, h, p, c, s, nw, nh, d);
+						}
+						finally
+						{
+							done.Set();
+						}
+					}),
+					new object[] { width, height, sourcePitch, colorSpace, sourceData, newWidth, newHeigth, tempBuffer });
+				// Waits at most 500 ms; on timeout or failure false is returned and destBuffer
+				// is left untouched.
+				if (!done.WaitOne(500) || !result)
+				{
+					return false;
+				}
+				Buffer.BlockCopy(tempBuffer, 0, destBuffer, 0, destBuffer.Length);
+				return true;
 			}
 
 			try
@@ -55,12 +71,6 @@ namespace Cells
 			catch(Exception)
 			{
 				return false;
-			}
-			finally
-			{
-				// Set also on failure so the waiting caller is released; one event serves all
-				// calls.
-				completeEvent.Set();
 			}
 		}
 
