@@ -1646,7 +1646,7 @@ namespace Cells
 				}
 				// The source array stays pinned while native code reads from its address. The
 				// handle is freed when the using block ends.
-				using (GCHandle.Alloc(localimg.BmpBuf.data, GCHandleType.Pinned).WhenOutOfScope(h => h.Free()))
+				using (GCHandle.Alloc(tmp.data, GCHandleType.Pinned).WhenOutOfScope(h => h.Free()))
 				{
 					var data = Marshal.UnsafeAddrOfPinnedArrayElement(tmp.data, 0);
 					var bmpData = new LockedData(data, tmp.Pitch, tmp.Width, tmp.Height);
@@ -1909,8 +1909,7 @@ namespace Cells
 		}
 
 		/// <summary>
-		/// Locks cell1 and then cell2 and discards both pending frames. The buffers are not marked
-		/// read here.
+		/// Locks cell1 and then cell2 and exchanges their pending frames.
 		/// </summary>
 		public static void SwapImg(TVideoCell cell1, TVideoCell cell2)
 		{
@@ -1918,8 +1917,9 @@ namespace Cells
 			{
 				using (TimedLock.Lock(cell2.Img_SyncRoot))
 				{
-					cell1.Img = null;
-					cell2.Img = null;
+					var tmpImg = cell1.Img;
+					cell1.Img = cell2.Img;
+					cell2.Img = tmpImg;
 				}
 			}
 		}
