@@ -665,7 +665,7 @@ namespace Cells
                 else
                 {
                     var cell = new TVideoCell(this, DirectDraw, logSystem);
-                    cell.setCaptionColorKey(titlesSettings.TitleColor);
+                    cell.setCaptionColorKey(TitlesLogicContext.TextColorKey);
                     cell.RedrawIconsSurface();
                     cell.RedrawCaptionSurface();
                     cell.RedrawTimeSurface();
@@ -1494,6 +1494,8 @@ namespace Cells
             }
             using (TimedLock.Lock(this.VirtualSurface_SyncRoot))
             {
+                this.virtualSurfaceSize = Size.Empty;
+
                 if (this.VirtualSurface == null)
                     return;
 
