@@ -120,7 +120,7 @@ namespace Cells {
                     context.MaxCaptionSurfaceRect.Width,
                     context.MaxCaptionSurfaceRect.Height,
                     ref useYUV, false);
-                setColorKey(CaptionSurface, context.TextColorKey);
+                setColorKey(IconsSurface, context.TextColorKey);
                 RedrawIconsSurface = true;
             }
             catch {
