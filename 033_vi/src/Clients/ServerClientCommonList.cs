@@ -112,16 +112,18 @@ namespace Clients
 				if (ts.TotalMilliseconds < client.Timegap)
 					return false;
 				send_packet = NewestPacket;
+				send_packet.Capture();
 				send_packet_time = NewestPacketTime;
 			}
 			using (TimedLock l = TimedLock.Lock(client.SendPacket_SyncRoot))
 			{
 				// A send is still in progress; this frame is skipped rather than queued.
 				if (client.SendPacket != null)
+				{
+					send_packet.Release();
 					return false;
-				// This extra capture is the reference handed to the send; it is taken under the
-				// client's send lock, after the SendPacket check.
-				send_packet.Capture();
+				}
+				// The extra capture taken under the read lock is the reference handed to the send.
 				client.PrevPacketTime = send_packet_time;
 				client.SendImageThreadUnsafe(send_packet);
 			}
