@@ -1,7 +1,7 @@
 namespace Clients
 {
     /// <summary>
-    /// The path is stored in lowercase, so the index name built from it is lowercase as well.
+    /// The path is stored as given, so the index name built from it keeps the same case.
     /// </summary>
     public sealed class StorageDataFileName
     {
@@ -9,7 +9,7 @@ namespace Clients
 
         public StorageDataFileName(string file)
         {
-            this.file = file.ToLower();
+            this.file = file;
         }
 
         public override string ToString()
