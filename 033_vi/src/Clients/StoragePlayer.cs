@@ -373,7 +373,7 @@ namespace Clients
 
 		public bool CameraSelected(int camno)
 		{
-			return (camno >= 0) && (camno < 16) && ((this.Filter.cammask & (1 << camno)) != 0);
+			return (camno >= 0) && (camno < 32) && ((this.Filter.cammask & (uint)(1 << camno)) != 0);
 		}
 
 		public bool HWSelected()
