@@ -122,11 +122,12 @@ namespace Clients
 
         protected bool AddSegmentToList(StorageIndexFileName indexFile)
         {
-            int Result;
+            int Result = 0;
             // Every native list change goes under the write lock on syncRoot so that adds and
             // removes from folder events do not interleave.
             using (WriteLock.Lock(syncRoot))
-                Result = Imp.StorageAddSegmentToList(Stream, indexFile.ToString(), indexFile.FileName, indexFile.Version);
+                if (Stream != IntPtr.Zero)
+                    Result = Imp.StorageAddSegmentToList(Stream, indexFile.ToString(), indexFile.FileName, indexFile.Version);
 
             if (Result == -2147024882)
                 throw new OutOfMemoryException("Недостаточно памяти чтобы прочитать элемент хранилища");
@@ -158,7 +159,8 @@ namespace Clients
         protected void onRemoveFile(StorageIndexFileName fullFileName, PathString storagePath)
         {
             using (WriteLock.Lock(syncRoot))
-                Imp.StorageRemoveSegmentFromList(Stream, fullFileName.ToString());
+                if (Stream != IntPtr.Zero)
+                    Imp.StorageRemoveSegmentFromList(Stream, fullFileName.ToString());
         }
 
         #endregion
@@ -172,7 +174,11 @@ namespace Clients
         public void Destroy()
         {
             using (WriteLock.Lock(syncRoot))
-                Imp.StorageDestroy(Stream);
+            {
+                if (Stream != IntPtr.Zero)
+                    Imp.StorageDestroy(Stream);
+                Stream = IntPtr.Zero;
+            }
 
             if (storageFolder != null)
             {
