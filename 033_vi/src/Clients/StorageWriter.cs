@@ -72,9 +72,14 @@ namespace Clients
                 {
                     // The callback is set again on every add; only the first add changes native
                     // state.
-                    FileCreatedCopyToProtectFromGC = OnFileCreated;
                     using (TimedLock.Lock(SyncRoot))
+                    {
+                        if (disposed)
+                            return;
+
+                        FileCreatedCopyToProtectFromGC = OnFileCreated;
                         imp.SetFileCreatedCallback(Stream, FileCreatedCopyToProtectFromGC);
+                    }
                 }
             }
             remove
