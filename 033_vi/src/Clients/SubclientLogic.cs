@@ -51,7 +51,7 @@ namespace Clients
                 // Many-delta mode is only taken when the owner uses protocol version zero; any
                 // other version forces the request to false.
                 value &= owner.ProtocolVersion == 0;
-                if (manyDelta == value)
+                if (manyDelta == value && manyDeltaRequired == value)
                     return;
                 manyDeltaRequired = value;
                 CheckState();
