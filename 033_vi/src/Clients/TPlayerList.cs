@@ -62,15 +62,14 @@ namespace Clients
 				else
 				{
 					отложеннаяУстановкаСкоростиВоспроизведения_active = false;
+					FSpeed = value;
 				}
-
-				FSpeed = value;
 
 				using (ReadLock.Lock( players_SyncRoot ))
 				{
 					foreach (IPlayer player in _players)
 					{
-						player.PlaySpeed = FSpeed;
+						player.PlaySpeed = value;
 					}
 				}
 
