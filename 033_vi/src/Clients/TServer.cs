@@ -299,7 +299,8 @@ namespace Clients
 			Player.Enabled = true;
 			using (WriteLock l = WriteLock.Lock(FServerClientList_SyncRoot))
 			{
-				FServerClientList.Add(Player);
+				if (!FServerClientList.Contains(Player))
+					FServerClientList.Add(Player);
 			}
 		}
 
