@@ -157,7 +157,9 @@ namespace Clients
                         {
                             string s = packetParser.TPacket.GetString(buffer.buffer, 1, buffer.DataSize); 
                             string[] sa = s.Split(new char[] { '=', ' ', '"', ',', (char)0 }, 10);
-                            command_subscribe(int.Parse(sa[0]));
+                            int asource;
+                            if (int.TryParse(sa[0], out asource))
+                                command_subscribe(asource);
 							break;
 						}
 						case packetParser.TCommands.Unsubscribe:
@@ -190,6 +192,9 @@ namespace Clients
         unsafe private void command_play(ref byte[] buffer)
         {
             if (UserLevel == 0)
+                return;
+
+            if (ServerModel.AccessPlay > UserLevel)
                 return;
 
             if (Storage == null)
