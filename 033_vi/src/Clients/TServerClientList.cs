@@ -68,7 +68,10 @@ namespace Clients
                     if (client.isPlayer)
                     {
                         if (client.Storage != null)
+                        {
                             client.Storage.Destroy();
+                            client.Storage = null;
+                        }
                     }
                     else
                     {
@@ -143,15 +146,16 @@ namespace Clients
 
                 packet = NewestPacket;
                 packetTime = NewestPacketTime;
+                packet.Capture();
             }
 
             using (TimedLock l = TimedLock.Lock(client.SendPacket_SyncRoot))
             {
                 if (client.SendPacket != null)
                 {
+                    packet.Release();
                     return false;
                 }
-                packet.Capture();
                 client.PrevPacketTime = packetTime;
 
                 client.SendImageThreadUnsafe(packet);
