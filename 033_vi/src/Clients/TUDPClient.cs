@@ -58,6 +58,7 @@ namespace Clients
 
 		public void Dispose()
 		{
+			socket.Close();
 			Icmp.Dispose();
 		}
 
