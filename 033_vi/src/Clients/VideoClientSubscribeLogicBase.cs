@@ -71,8 +71,10 @@ namespace Clients {
     protected void subscriber_OnClientLogin(Connections.TTCPClient sender) {
       // Clear first, so the new session starts from an unsubscribed state and SubscribeInternal
       // sends everything again.
-      Clear();
-      SubscribeInternal();
+      using (TimedLock.Lock(SyncRoot)) {
+        Clear();
+        SubscribeInternal();
+      }
     }
 
     protected void subscriber_OnAccessDeniedCallback(Connections.TTCPClient sender) {
