@@ -120,17 +120,12 @@ namespace Codecs
 		/// </summary>
 		public unsafe void Decode(byte[] data, int datasize, TBitmapBuffer InBmp, ICodecSetting codecSetting)
 			{
+            byte[] motionGraphData;
             using(TimedLock.Lock(codecSetting.MotionGraph_SyncRoot))
             {
-				if (codecSetting.MotionGraph != null)
+				motionGraphData = codecSetting.MotionGraph;
+				if (motionGraphData != null)
 				{
-					// The motion graph is pinned only for the duration of j_motionGraph, so the
-					// native side must finish using the pointer within that call.
-					fixed (byte* motionGraph = codecSetting.MotionGraph)
-					{
-						my_info.motionGraph = motionGraph;
-						j_motionGraph(ref my_info);
-					}
 					// Clearing the graph makes it apply once: later frames skip the call until a
 					// new graph is set.
 					codecSetting.MotionGraph = null;
@@ -139,6 +134,16 @@ namespace Codecs
 
 			using(TimedLock.Lock(SyncRoot))
 			{
+				if (motionGraphData != null)
+				{
+					// The motion graph is pinned only for the duration of j_motionGraph, so the
+					// native side must finish using the pointer within that call.
+					fixed (byte* motionGraph = motionGraphData)
+					{
+						my_info.motionGraph = motionGraph;
+						j_motionGraph(ref my_info);
+					}
+				}
 
 			int width, height;
 
@@ -164,12 +169,11 @@ namespace Codecs
 							|| rect.Height != height
 						)
 						{
-							rect.Width = width;
-							rect.Height = height;
-							
 							try
 							{
 								InBmp.SetResolution(width, height, my_info.jpeg_color_space);
+								rect.Width = width;
+								rect.Height = height;
 							} catch(OutOfMemoryException)
 							{
                                 memoryWatcher.OnOutOfMemoryException();
@@ -359,13 +363,12 @@ namespace Codecs
 
 		/// <summary>
 		/// In H2V1 the chroma is halved only horizontally, so the chroma row index is y itself, not
-		/// y/2. The plane offsets are still computed with height*pitch/4, as in the 4:2:0
-		/// converters.
+		/// y/2. Each chroma plane therefore holds height*pitch/2 bytes.
 		/// </summary>
 		public static void ConvertH2V1Safe(IntPtr data, int width, int height, int inpitch, IntPtr outptr, int outpitch)
 		{
 			IntPtr inU = data + height * inpitch;
-			IntPtr inV = inU + height * inpitch / 4;
+			IntPtr inV = inU + height * inpitch / 2;
 			for (int y = 0; y < height; y++)
 			{
 				int out_offset = y * outpitch;
