@@ -128,6 +128,8 @@ namespace Decoders
         /// </summary>
         public TDecodedBuffer SwapDecodedBuffers()
         {
+            if (decodedBuffers_SyncRoot == null)
+                return client.SwapDecodedBuffers();
             using (ImmediatelyWriteLock.Lock(decodedBuffers_SyncRoot))
             {
                 TDecodedBuffer tmp = inDecodedBuffer;
