@@ -4,6 +4,7 @@ namespace Decoders
     {
         private int IFrameTimegap;
         private int prevFrameCounter;
+        private int framesBetweenIFrames;
         private int timegap;
         private int time;
         private long prevLastFrameTime;
@@ -28,20 +29,20 @@ namespace Decoders
                     // becomes 2000 / 50 = 40 ms per frame.
                     IFrameTimegap = (int)(lastFrameTime - prevLastFrameTime);
                     prevLastFrameTime = lastFrameTime;
+                    framesBetweenIFrames = frameCounter - prevFrameCounter;
+                    prevFrameCounter = frameCounter;
                     іFrameRequired = false;
                 }
                 else if (workAsync)
                 {
-                    int currentFrameCounter = frameCounter;
-                    int framesCount = currentFrameCounter - prevFrameCounter;
-                    // Needs a previous I-frame gap and at least one new frame; otherwise the stamp
+                    int framesCount = framesBetweenIFrames;
+                    // Needs a previous I-frame gap and at least one frame within it; otherwise the stamp
                     // falls back to zero.
                     if (IFrameTimegap > 0 && framesCount > 0)
                     {
                         timegap = framesCount != 0 ? IFrameTimegap / framesCount : 0;
                         іFrameRequired = false;
                     }
-                    prevFrameCounter = currentFrameCounter;
                 }
             }
             if (іFrameRequired)
