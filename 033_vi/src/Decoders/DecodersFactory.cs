@@ -50,10 +50,14 @@ namespace Decoders
 					{
 						// When FFmpeg cannot be loaded this returns null and caches nothing, so a
 						// later call tries again.
-						if(FfmpegDll == null)
-							return null;
+						using(TimedLock.Lock(FFMPEG_Dll_SyncRoot))
+						{
+							var ffmpegDll = FfmpegDll;
+							if(ffmpegDll == null)
+								return null;
 
-						_ffmjpegDecodeList = new MJPEGDecodeList(logSystem, memoryWatcher, FfmpegDll, numberOfProcessors);
+							_ffmjpegDecodeList = new MJPEGDecodeList(logSystem, memoryWatcher, ffmpegDll, numberOfProcessors);
+						}
 						_ffmjpegDecodeList.OnPacketDecodeCallback += кадрВывести;
 					}
 					return _ffmjpegDecodeList;
