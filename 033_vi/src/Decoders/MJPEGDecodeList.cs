@@ -50,10 +50,18 @@ namespace Decoders
 
         protected override bool Decode(DecodeData decodeData, ICodecSetting codecSetting, IStreamClient client, int processorNo, DecodeContext decodeContext, DecodeStatistic decodeStatistic)
         {
-            // Past 16 errors on this slot, every slot's decoder is restarted and all counters are
-            // cleared, not just this one.
+            // Past 16 errors on this slot, only this slot's decoder is restarted and only its
+            // counter is cleared.
             if (errorCounters[processorNo] > NUM_ERRORS_TO_RESET)
-                this.Reset();
+            {
+                errorCounters[processorNo] = 0;
+                try
+                {
+                    decoders[processorNo].Restart();
+                }
+                catch
+                { }
+            }
 
             var data = decodeData.Buffer;
             var dataSize = decodeData.DataSize;
