@@ -95,6 +95,7 @@ namespace Decoders
 				{
 					memoryWatcher.OnOutOfMemoryException();
 					wrapper.OutDecodedBuffer.setReaded("TBitmapBuffer.SetResolution() OutOfMemoryException");
+					wrapper.OutDecodedBuffer.ReleaseLock();
 					string message = "Ошибка декодирования MPEG4-потока : недостаточно памяти для создания буфера.";
 					logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме, null, null));
 					if (decodeStatistic != null)
