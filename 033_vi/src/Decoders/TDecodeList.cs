@@ -506,7 +506,10 @@ namespace Decoders
 						}
 					}
 					else
+					{
 					  	decodedClient.DecodeContext.FreeOutputOrder(decodedClient.ProcessorNo);
+						((OneBufferWrapper)decodedClient.DecodedDataClient).BackToPool();
+					}
 				}
 				decodedClients.Clear();
 			}
