@@ -263,7 +263,7 @@ namespace DirectDrawUtils
             DDBLTFX surfaceFxStruct = new DDBLTFX();
             surfaceFxStruct.dwSize = Marshal.SizeOf(surfaceFxStruct);
             // Raw DDBLTFX effect flag sent to the driver with the blit.
-            surfaceFxStruct.dwDDFX = 4;
+            surfaceFxStruct.dwDDFX = 0x40;
 
             // The effect struct is copied to unmanaged memory and freed in finally even if Blt
             // throws.
@@ -324,8 +324,8 @@ namespace DirectDrawUtils
         {
             DDSURFACEDESC2 surfaceDescription = new DDSURFACEDESC2();
             surfaceDescription.dwSize = Marshal.SizeOf(surfaceDescription);
-            surface.Lock(IntPtr.Zero, ref surfaceDescription,
-                LockFlags.NOSYSLOCK, IntPtr.Zero);
+            Marshal.ThrowExceptionForHR((int)surface.Lock(IntPtr.Zero, ref surfaceDescription,
+                LockFlags.NOSYSLOCK, IntPtr.Zero));
 
             return new LockedData(surfaceDescription.lpSurface, surfaceDescription.lPitch, 
                 surfaceDescription.dwWidth, surfaceDescription.dwHeight);
@@ -335,8 +335,8 @@ namespace DirectDrawUtils
         {
             DDSURFACEDESC2 surfaceDescription = new DDSURFACEDESC2();
             surfaceDescription.dwSize = Marshal.SizeOf(surfaceDescription);
-            surface.Lock(IntPtr.Zero, ref surfaceDescription,
-                LockFlags.READONLY | LockFlags.NOSYSLOCK, IntPtr.Zero);
+            Marshal.ThrowExceptionForHR((int)surface.Lock(IntPtr.Zero, ref surfaceDescription,
+                LockFlags.READONLY | LockFlags.NOSYSLOCK, IntPtr.Zero));
 
             return new LockedData(surfaceDescription.lpSurface, surfaceDescription.lPitch,
                 surfaceDescription.dwWidth, surfaceDescription.dwHeight);
@@ -346,8 +346,8 @@ namespace DirectDrawUtils
         {
             DDSURFACEDESC2 surfaceDescription = new DDSURFACEDESC2();
             surfaceDescription.dwSize = Marshal.SizeOf(surfaceDescription);
-            surface.Lock(IntPtr.Zero, ref surfaceDescription,
-                LockFlags.WRITEONLY | LockFlags.NOSYSLOCK, IntPtr.Zero);
+            Marshal.ThrowExceptionForHR((int)surface.Lock(IntPtr.Zero, ref surfaceDescription,
+                LockFlags.WRITEONLY | LockFlags.NOSYSLOCK, IntPtr.Zero));
 
             return new LockedData(surfaceDescription.lpSurface, surfaceDescription.lPitch,
                 surfaceDescription.dwWidth, surfaceDescription.dwHeight);
