@@ -272,8 +272,10 @@ namespace HWControllers {
                         }
                         RemoveController(addr);
                         Controller=AddController(addr,type);
-                        Controller.DecodeState(Buf);
-                        updated=true;
+                        if(Controller!=null){
+                            Controller.DecodeState(Buf);
+                            updated=true;
+                        }
                     }
                 }
             }  
