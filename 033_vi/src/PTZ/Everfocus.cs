@@ -128,7 +128,10 @@ namespace PTZ
 			try
 			{
 				// Characters 4..9 are the address bytes and the data byte. The command byte at
-				// characters 2..3 is not checked, so any frame starting with fa is parsed.
+				// characters 2..3 must be a preset store or recall command.
+				byte cmd = byte.Parse(value.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+				if(cmd != 0x75 && cmd != 0x76)
+					return false;
 				byte n1 = byte.Parse(value.Substring(4, 2), System.Globalization.NumberStyles.HexNumber); 
 				byte n2 = byte.Parse(value.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
 				address = n1 * 32 + n2;
