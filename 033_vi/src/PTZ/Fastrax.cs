@@ -367,9 +367,9 @@ namespace PTZ
             int optical_scale = 18;
             int max_zoom = 16384;
         
-            // Pan is truncated to whole degrees before conversion, so fractions of a degree are
-            // lost. A negative pan gives a negative code.
-            int pan_code  = (int)Math.Floor(((int)pan % 360) * 320.0 / 3.0);
+            // Pan is wrapped into 0..360 degrees before conversion, so a negative pan gives the
+            // matching positive code.
+            int pan_code  = (int)Math.Floor((((pan % 360) + 360) % 360) * 320.0 / 3.0);
             int tilt_code = (int)Math.Floor(tilt * 320.0 / 3.0);
             // Negative tilt is sent as 16-bit two's complement, which mirrors how
             // TiltPositionToDegree reads it.
