@@ -130,18 +130,18 @@ namespace ptz {
         int dec2 = Int32.Parse(value.Substring(4, 2), NumberStyles.AllowHexSpecifier);
         // Turns each ASCII digit code back into its value, e.g. 0x43 ('C') gives 12. Parsing uses
         // hex, so "41" is read as 0x41.
-        if (dec1 > 0x37) dec1 -= 0x37;
+        if (dec1 > 0x39) dec1 -= 0x37;
         else dec1 -= 0x30;
-        if (dec2 > 0x37) dec2 -= 0x37;
+        if (dec2 > 0x39) dec2 -= 0x37;
         else dec2 -= 0x30;
         // The two digits rebuild the byte, e.g. "3341" gives 3*16 + 10 = 0x3A.
         address = dec1 * 0x10 + dec2;
 
         dec1 = Int32.Parse(value.Substring(10, 2), NumberStyles.AllowHexSpecifier);
         dec2 = Int32.Parse(value.Substring(12, 2), NumberStyles.AllowHexSpecifier);
-        if (dec1 > 0x37) dec1 -= 0x37;
+        if (dec1 > 0x39) dec1 -= 0x37;
         else dec1 -= 0x30;
-        if (dec2 > 0x37) dec2 -= 0x37;
+        if (dec2 > 0x39) dec2 -= 0x37;
         else dec2 -= 0x30;
         preset_no = dec1 * 0x10 + dec2;
 
