@@ -217,9 +217,10 @@ namespace ptz {
       int zoomMax = 18;
       int zoomMaxCode = 16384; // 0x4000 - 16384
 
-      // Pan is truncated to whole degrees and wrapped into (-360, 360). A negative pan stays
-      // negative and gives a negative code.
+      // Pan is truncated to whole degrees and wrapped into [0, 360). A negative pan is
+      // shifted by 360 so the code is never negative.
       int p = ((int) pan)%360;
+      if(p < 0) p += 360;
       
       int cmd_pan = (int) Math.Floor( ((double) p * 320.0/3.0) );
       int cmd_tilt = (int) Math.Floor((tilt)*320.0/3.0);
