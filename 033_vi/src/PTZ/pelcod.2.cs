@@ -106,7 +106,7 @@ namespace ptz {
     // Autopan
     public string command_autopan(bool on) {
       if (on) return GetMessage((byte)address, 0x90, 0x00, 0, 0);
-      return GetMessage((byte)address, 0x80, 0x00, 0, 0);
+      return GetMessage((byte)address, 0x10, 0x00, 0, 0);
     }
 
     // Sends the camera to its preprogrammed home position
