@@ -52,7 +52,7 @@ namespace Utils {
             if(string.IsNullOrEmpty(value)){
                 return string.Empty;
             }
-            SymmetricAlgorithm des=DES.Create();
+            SymmetricAlgorithm des=Aes.Create();
             using(var memoryStream=new MemoryStream()){
                 using(var cryptoStream=new CryptoStream(memoryStream,des.CreateEncryptor(key,iv),CryptoStreamMode.Write)){
                     byte[] plain=Encoding.UTF8.GetBytes(value);
@@ -66,7 +66,7 @@ namespace Utils {
             if(string.IsNullOrEmpty(value)){
                 return string.Empty;
             }
-            SymmetricAlgorithm des=DES.Create();
+            SymmetricAlgorithm des=Aes.Create();
             using(var memoryStream=new MemoryStream(Convert.FromBase64String(value))){
                 using(var cryptoStream=new CryptoStream(memoryStream,des.CreateDecryptor(key,iv),CryptoStreamMode.Read)){
                     using(var reader=new StreamReader(cryptoStream,Encoding.UTF8)){
