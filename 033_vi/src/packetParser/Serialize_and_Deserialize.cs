@@ -705,8 +705,8 @@ namespace packetParser
                 record.RecordMask = UInt16.MaxValue;//16 cameras
                 record.MiscMask = 0x03;//for backward capability
             }
-            // AudioMask is read under the same size check as RecordMask.
-            if (recordSize >= ProtectedConsts.DayListRecordSizeV2)
+            // AudioMask is read only from records of at least the version-3 size.
+            if (recordSize >= ProtectedConsts.DayListRecordSizeV3)
             {
                 record.AudioMask = BitConverter.ToUInt16(data, curpos);
             }
