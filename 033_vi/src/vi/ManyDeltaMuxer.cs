@@ -102,6 +102,7 @@ namespace vi
                 if (deltaPeekedKeyFrameIndex < currKeyFrameIndex)
                 {
                     deltaFrames.TryDequeue(out deltaPeeked);
+                    deltaPeeked.Release("ManyDeltaMuxer.ProcessQueues(" + client + "), old delta");
                     return true;
                 }
 
@@ -157,6 +158,12 @@ namespace vi
 
         public void Clear()
         {
+            TBuffer queued;
+            while (iFrames.TryDequeue(out queued))
+                queued.Release("ManyDeltaMuxer.Clear()");
+            while (deltaFrames.TryDequeue(out queued))
+                queued.Release("ManyDeltaMuxer.Clear()");
+            inited = false;
             nextDispatcher.Clear();
         }
 
