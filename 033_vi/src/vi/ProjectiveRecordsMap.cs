@@ -160,7 +160,10 @@ namespace vi
                 //уже и так имеем сигнал НУ или тревогу
                 return;
             }
-            this.маркеры[i] = марк;
+            if (commonUtils.Utils.InRange(i, this.маркеры))
+            {
+                this.маркеры[i] = марк;
+            }
         }
 
         /// <summary>
