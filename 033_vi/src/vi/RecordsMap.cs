@@ -61,7 +61,7 @@ namespace vi
                     break;
 
                 // Left means the piece starts inside the removed range and right means it ends
-                // inside it. A piece that spans the whole range on both sides is left untouched.
+                // inside it. A piece that spans the whole range on both sides is split in two.
                 var left = item.Start >= record.Start;
                 var right = item.End <= record.End;
 
@@ -72,6 +72,12 @@ namespace vi
                     item.ShiftStart(record.End);
                 else if (right)
                     item.End = record.Start;
+                else
+                {
+                    var tail = new RecordPiece { Start = record.End, End = item.End, Priority = item.Priority };
+                    item.End = record.Start;
+                    list.AddAfter(current, tail);
+                }
             }
             if (shoudBeRemoved.IsValueCreated)
                 foreach (var node in shoudBeRemoved.Value)
@@ -268,9 +274,12 @@ namespace vi
             var result = new List<RecordPiece>();
             if (left == null)
             {
-                left = list.First;
-                result.Add(left.Value);
-                list.Remove(left);
+                while (list.First != null && list.First != right)
+                {
+                    result.Add(list.First.Value);
+                    list.Remove(list.First);
+                }
+                return result;
             }
             while (left.Next != null && left.Next != right)
             {
