@@ -15,8 +15,8 @@ namespace vi
 			var newText = text;
 			// Matches a self-closing tag written as name=value; the value is either an optionally
 			// negative integer or any run of non-quote characters, with optional surrounding
-			// quotes.
-			var regex = new Regex(@"<\s*(\S+?)\s*=\s*""?(-?\d+|[^""]*)""?\s*\/>");
+			// quotes. An unquoted run ends at the first tag end, a quoted one at its closing quote.
+			var regex = new Regex(@"<\s*(\S+?)\s*=\s*""?(-?\d+|(?<="")[^""]*|[^""]*?)""?\s*\/>");
 			newText = regex.Replace(newText, m =>
 			{
 				string tagName = m.Groups[1].Value;
@@ -49,16 +49,17 @@ namespace vi
 				return false;
 			// A bracketed name like [3] is checked by its inner part, so digits are allowed as the
 			// first character.
-			if (tagName[0] == '[')
+			bool isArrayElement = tagName[0] == '[';
+			if (isArrayElement)
 			{
 				if (tagName.Last() != ']')
 					return false;
 				tagName = tagName.Substring(1, tagName.Length - 2); // array element
 			}
 
-			// The name must start with a letter, digit or underscore, then contain only letters,
+			// The name must start with a letter or underscore (or a digit inside brackets), then contain only letters,
 			// digits, '-', '_' or '.', and must not start with "xml" in any case.
-			return !(!char.IsLetterOrDigit(tagName[0]) && tagName[0] != '_' || !tagName.Skip(1).All(ch => char.IsLetterOrDigit(ch) || ch == '-' || ch == '_' || ch == '.') || tagName.StartsWith("xml", StringComparison.OrdinalIgnoreCase));
+			return !((isArrayElement ? !char.IsLetterOrDigit(tagName[0]) : !char.IsLetter(tagName[0])) && tagName[0] != '_' || !tagName.Skip(1).All(ch => char.IsLetterOrDigit(ch) || ch == '-' || ch == '_' || ch == '.') || tagName.StartsWith("xml", StringComparison.OrdinalIgnoreCase));
 		}
 
 		const string RootTag = "nv_root";
