@@ -41,7 +41,13 @@ namespace vi.Storage
                 index = new StorageIndex(path);
             }
 
-            foreach (var segment in this.EnumerateFiles(path).Segments)
+            var filesNode = this.EnumerateFiles(path);
+            if (filesNode == null)
+            {
+                return;
+            }
+
+            foreach (var segment in filesNode.Segments)
             {
                 index.Root.AddSegment(segment);
             }
@@ -156,6 +162,10 @@ namespace vi.Storage
 
             // Nothing below had data, so no index is saved and the caller deletes this folder.
             if (!node.HasChildren)
+                return null;
+
+            // A cancelled walk may have missed subfolders, so its index is not saved.
+            if (cancellationToken.IsCancellationRequested)
                 return null;
 
             SaveIndex(node.CreateIndex());
@@ -308,10 +318,9 @@ namespace vi.Storage
 
         public bool CheckMonth(int month)
         {
-            // A month passes only if its first day at midnight is not earlier than the minimum
-            // time.
+            // A month passes only if it ends after the minimum time.
             var time = new DateTime(this.currentYear, month, 1);
-            if (time < this.minimumTime)
+            if (time.AddMonths(1) <= this.minimumTime)
             {
                 return false;
             }
@@ -324,8 +333,8 @@ namespace vi.Storage
         {
             var time = new DateTime(this.currentYear, this.currentMonth, day);
 
-            // A day passes only if its midnight is at or after the minimum time.
-            return time >= this.minimumTime;
+            // A day passes only if it ends after the minimum time.
+            return time.AddDays(1) > this.minimumTime;
         }
     }
 }
