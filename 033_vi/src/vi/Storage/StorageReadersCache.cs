@@ -30,9 +30,10 @@ namespace vi.Storage
             public void Dispose()
             {
                 // Returning the accessor puts the reader back, stamped with the current time. If
-                // an entry for the same path is already cached, TryAdd keeps that entry and does
-                // not add this reader.
-                cache.cache.TryAdd(path, new CacheItem {Reader = Reader, TimeStamp = DateTime.Now});
+                // an entry for the same path is already cached, TryAdd keeps that entry and this
+                // reader is destroyed.
+                if(!cache.cache.TryAdd(path, new CacheItem {Reader = Reader, TimeStamp = DateTime.Now}))
+                    Reader.Destroy();
             }
 
             private readonly PathString path;
@@ -58,8 +59,8 @@ namespace vi.Storage
                 if(now.Subtract(cacheItem.Value.TimeStamp).Duration() > Timeout)
                 {
                     CacheItem removed;
-                    cache.TryRemove(cacheItem.Key, out removed);
-                    removed.Reader.Destroy();
+                    if(cache.TryRemove(cacheItem.Key, out removed))
+                        removed.Reader.Destroy();
                 }
             }
         }
