@@ -141,7 +141,7 @@ namespace vi
 
 		private TunneledServerDescription ParseUplinkInfo(string s)
 		{
-			var pattern = new Regex(@"(?<name>\S+)=(?<quoted>"")?(?(quoted)(?<value>.*?)\k<quoted>|(?<value>\w*))");
+			var pattern = new Regex(@"(?<name>\S+)=(?<quoted>"")?(?(quoted)(?<value>.*?)\k<quoted>|(?<value>[\w.]*))");
 			var match = pattern.Match(s);
 
 			String host = null, inn = null;
