@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Alrelin.Auto.Controls.Lists;
 using Alrelin.BL.BD.AutoOwners;
@@ -11,7 +13,8 @@ namespace Tests
 {
     /// <summary>
     /// The recognition server's owners window (029): its cars are exported to a file and imported
-    /// back into the owners' table, against the MariaDB account of the Alrelin.BL tests.
+    /// back into the owners' table, its deletions and renames are stored only as the user saves them;
+    /// against the MariaDB account of the Alrelin.BL tests.
     /// </summary>
     [Collection("AlrelinBL")]
     public class AnprTests : DBRequester
@@ -40,6 +43,98 @@ namespace Tests
             Application.DoEvents();
             ((Button)dialog.AcceptButton).PerformClick();
             Application.DoEvents();
+        }
+
+        /// <summary>Runs a step while the owners window's boxes are answered as the user does: Yes to the box whose
+        /// caption is <paramref name="yes"/>, No to the others (a CarImportDialog takes <paramref name="import"/>).
+        /// Returns the captions of the boxes met.</summary>
+        private static List<string> Answering(string yes, string import, Action step)
+        {
+            var captions = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var box in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    captions.Add(box.Text);
+                    box.DialogResult = box.Text == yes ? DialogResult.Yes : DialogResult.No;
+                }
+                foreach (var dialog in Application.OpenForms.OfType<CarImportDialog>().Where(f => f.Visible && f.FileName != import).ToList())
+                {
+                    dialog.FileName = import;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                }
+            };
+            timer.Start();
+            try { step(); }
+            finally { timer.Dispose(); }
+            return captions;
+        }
+
+        private static void Click(Control control, string button) =>
+            ((Button)control.GetType().GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control)).PerformClick();
+
+        /// <summary>The owners window over two stored cars; the step works on it shown in a form.</summary>
+        private static void InOwnersWindow(Action<AutoOwnersDialog> step)
+        {
+            UseDatabase();
+            CarOwnersRequester.AddCar(new AutoOwner(0, "а123вс|77", "Иванов", "Focus", "Ford", "Сотрудники", new byte[0], "синий"));
+            CarOwnersRequester.AddCar(new AutoOwner(0, "в456ор|99", "Петров", "Logan", "Renault", "Сотрудники", new byte[0], "белый"));
+            using (var form = new Form())
+            {
+                var dialog = new AutoOwnersDialog();
+                form.Controls.Add(dialog);
+                form.Show();
+                Application.DoEvents();
+                step(dialog);
+            }
+        }
+
+        private static AutoOwner Row(AutoOwnersDialog dialog, string carNo) =>
+            dialog.ListView.Items.Cast<object>().OfType<AutoOwner>().Single(o => o.CarNo == carNo);
+
+        [Fact]
+        public void ACarRenamedOntoAnotherCarsNumberStaysStoredWhenTheUserDeclinesToSaveTheDuplicate()
+        {
+            InOwnersWindow(dialog =>
+            {
+                // the number edited in its cell: the row takes the changed car
+                var row = Row(dialog, "в456ор|99");
+                row.CarNo = "а123вс|77";
+                dialog.ListView.Items[dialog.ListView.Items.IndexOf(row)] = row;
+                var boxes = Answering(null, null, () => Click(dialog, "buttonSave"));
+                Assert.Equal(new[] { "Дублирующиеся номера" }, boxes);
+            });
+            Assert.Equal("Петров", CarOwnersRequester.GetOwner("в456ор|99").OwnerName);
+            Assert.Equal("Иванов", CarOwnersRequester.GetOwner("а123вс|77").OwnerName);
+        }
+
+        [Fact]
+        public void ACarDeletedBeforeAnImportStaysStoredAsTheReloadedListShowsIt()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "anpr-cars-" + Guid.NewGuid().ToString("N") + ".json");
+            try
+            {
+                InOwnersWindow(dialog =>
+                {
+                    using (var export = new CarExportDialog(new[] { new AutoOwner(0, "с789тт|50", "Сидоров", "Lada", "Vesta", "Сотрудники", new byte[0], "серый") }))
+                        Accept(export, file);
+                    dialog.ListView.SelectedObject = Row(dialog, "в456ор|99");
+                    Answering("Удаление автомобиля", file, () =>
+                    {
+                        Click(dialog, "buttonDeleteGroup");
+                        Click(dialog, "importButton");
+                    });
+                    Assert.Equal("Петров", Row(dialog, "в456ор|99").OwnerName);
+                    Click(dialog, "buttonSave");
+                });
+                Assert.Equal("Петров", CarOwnersRequester.GetOwner("в456ор|99").OwnerName);
+                Assert.Equal("Сидоров", CarOwnersRequester.GetOwner("с789тт|50").OwnerName);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]
