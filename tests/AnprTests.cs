@@ -14,7 +14,7 @@ namespace Tests
     /// <summary>
     /// The recognition server's owners window (029): its cars are exported to a file and imported
     /// back into the owners' table, its deletions and renames are stored only as the user saves them;
-    /// against the MariaDB account of the Alrelin.BL tests.
+    /// the groups window keeps the default policy; against the MariaDB account of the Alrelin.BL tests.
     /// </summary>
     [Collection("AlrelinBL")]
     public class AnprTests : DBRequester
@@ -135,6 +135,37 @@ namespace Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void TheDefaultPolicyGroupDeletedWithOtherGroupsStaysStored()
+        {
+            UseDatabase();
+            List<string> boxes = null;
+            ControlTests.СКонтролом((контрол, сервер) =>
+            {
+                // the main form hands its video control to the lists (the groups' macro editor)
+                Alrelin.BL.Global.Global.IDominationControl = контрол;
+                using (var form = new GroupEditForm())
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    var control = (Control)form.GetType().GetField("_regCarsControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    var list = (ListViewEx.ListViewEx)control.GetType().GetField("listView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
+                    // the groups sorted by name (a click on the column's header) until the default policy is not the first
+                    // row, as the delete button is offered for a selection that starts with another group
+                    for (int k = 0; k < 2 && ((Alrelin.BL.BD.Groups.GroupDescription)list.ListViewItems[0].Tag).IsDefaultGroup; k++)
+                        typeof(ListView).GetMethod("OnColumnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new ColumnClickEventArgs(0) });
+                    foreach (ListViewItem item in list.ListViewItems)
+                        item.Selected = true;
+                    Application.DoEvents();
+                    boxes = Answering("Удаление групп", null, () => Click(control, "buttonDeleteGroup"));
+                    Click(control, "buttonSave");
+                }
+            });
+            Assert.True(GroupsRequestor.IsGroupExist("default_policy"));
+            Assert.False(GroupsRequestor.IsGroupExist("Сотрудники"));
+            Assert.Equal(new[] { "Удаление групп", "Удаление политики по-умолчанию" }, boxes);
         }
 
         [Fact]
