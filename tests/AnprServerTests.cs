@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using Alrelin.AppFramework;
@@ -153,6 +154,39 @@ namespace Tests
             // the first unknown passage is named; the other one stays unknown
             DriveEventsRequester.UpdateCarNo(1, "А123ВС|77", 0);
             Assert.Equal(new List<string> { "a123bc|77 1 U N", "| 1 U N" }, Stored());
+        }
+
+        [Fact]
+        public void AnOperatorWithoutTheEditRightGetsNoCorrectionOfAnUnknownPassageByADoubleClickInTheReport()
+        {
+            UseDatabase(0, Path.GetTempPath());
+            ExecuteNonQueryCommand("INSERT INTO driveway_events (carno_lost, first_time, lost_time, car_direction, channel_index, rec_weight, speed) VALUES ('|', NOW(), NOW(), 'unkn', 1, 0, 0)");
+            // the operator's report rights on the channel are the default ones: search, no editing
+            Assert.False(AuthUserHelper.Instance.UserRights.RequestEditEnabld(0));
+            var filter = new RequestFilter { filterType = RequestFilter.FilterType.UnknCar, time_0 = DateTime.Now.AddHours(-1), time_k = DateTime.Now.AddHours(1) };
+            var opened = new List<string>();
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            using (var report = new Alrelin.Auto.Controls.Lists.ReportForm(ref filter))
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Visible && f != report).ToList())
+                    {
+                        opened.Add(f.GetType().Name);
+                        f.Close();
+                    }
+                };
+                report.Show();
+                System.Windows.Forms.Application.DoEvents();
+                var list = (System.Windows.Forms.ListView)typeof(Alrelin.Auto.Controls.Lists.ReportForm).GetField("listView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(report);
+                Assert.Equal(1, list.Items.Count);
+                list.Items[0].Selected = true;
+                timer.Start();
+                typeof(System.Windows.Forms.Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+                System.Windows.Forms.Application.DoEvents();
+            }
+            Assert.Empty(opened);
+            Assert.Equal(new List<string> { "| 1 U N" }, Stored());
         }
 
         [Fact]
