@@ -190,6 +190,36 @@ namespace Tests
         }
 
         [Fact]
+        public void ADoubleClickOnThePlaceholderOfAnOwnerStoredWithoutAPhotoOpensNothing()
+        {
+            UseDatabase(0, Path.GetTempPath());
+            var opened = new List<string>();
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            using (var form = new System.Windows.Forms.Form())
+            {
+                // the registration panel of the report and parking lists, showing Иванов's card (stored with no photo)
+                var panel = new Alrelin.Auto.Controls.CarNoRegControl();
+                form.Controls.Add(panel);
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Visible && f != form).ToList())
+                    {
+                        opened.Add(f.GetType().Name);
+                        f.Close();
+                    }
+                };
+                form.Show();
+                panel.SetDescription(RegCarsRequester.GetCarDescriptionEx("А123ВС|77"));
+                System.Windows.Forms.Application.DoEvents();
+                timer.Start();
+                var photo = panel.GetType().GetField("pictureBox1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+                typeof(System.Windows.Forms.Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(photo, new object[] { EventArgs.Empty });
+                System.Windows.Forms.Application.DoEvents();
+            }
+            Assert.Empty(opened);
+        }
+
+        [Fact]
         public void AParkedCarWhoseDirectionIsCorrectedStaysOnTheLot()
         {
             UseDatabase(0, Path.GetTempPath());
