@@ -942,7 +942,7 @@ namespace Alrelin.AutoClient
             // The file name is the folder, the plate without "|" characters, the short date and
             // the time with hours, minutes and seconds joined by "_"; any "*" becomes "_".
             var fullFileName = String.Format("{0}\\{1} {2} {3}_{4}_{5}.jpg", sFilePath,
-                name.Replace("|", ""), time.ToShortDateString(), time.Hour,
+                name.Replace("|", ""), time.ToShortDateString().Replace('/', '.'), time.Hour,
                 time.Minute, time.Second);
             fullFileName = fullFileName.Replace("*", "_");
             var img = dsc.carImage;
