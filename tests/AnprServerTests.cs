@@ -300,5 +300,55 @@ namespace Tests
                 Directory.Delete(images, true);
             }
         }
+
+        /// <summary>
+        /// Two channels of the server (029's MyCell gives each a RecognizerThreading): while the first recognises a
+        /// frame (its result handler still at work), a frame of the second channel is taken at once, not after it.
+        /// </summary>
+        [Fact]
+        public void AChannelsFrameIsTakenWhileAnotherChannelRecognises()
+        {
+            UseDatabase(0, Path.GetTempPath());
+            // the buffer sizes come from the video control's image dispatcher (FormDominationBase sets it)
+            var dispatcher = typeof(Alrelin.DominationWrapper.Codec).GetField("_imageDisp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            object given = dispatcher.GetValue(null);
+            dispatcher.SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Domination.MiscUtils)));
+            var first = new Alrelin.Auto.Core.RecognizerThreading(new RecParams { channelIndex = 0 });
+            var second = new Alrelin.Auto.Core.RecognizerThreading(new RecParams { channelIndex = 1 });
+            var recognising = new ManualResetEvent(false);
+            var release = new ManualResetEvent(false);
+            first.ResultCame += (ref Domination.ImageInfo2 image, Alrelin.Common.Core.RecogResultBase result) =>
+            {
+                recognising.Set();
+                release.WaitOne();
+            };
+            Domination.ImageInfo2 Frame() => new Domination.ImageInfo2 { width = 64, height = 48, pitch = 64, colorModel = Domination.ColorModel.YUV_H2V2, data = new byte[64 * 48 * 3 / 2] };
+            try
+            {
+                // the first channel's camera sends its frames until one is recognised
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    while (!recognising.WaitOne(20))
+                    {
+                        var frame = Frame();
+                        first.AddImage(ref frame);
+                    }
+                });
+                Assert.True(recognising.WaitOne(5000));
+                var taken = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var frame = Frame();
+                    second.AddImage(ref frame);
+                });
+                Assert.True(taken.Wait(5000), "the second channel's frame waited for the first channel's recognition");
+            }
+            finally
+            {
+                release.Set();
+                first.Stop();
+                second.Stop();
+                dispatcher.SetValue(null, given);
+            }
+        }
     }
 }
