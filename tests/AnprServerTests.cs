@@ -350,5 +350,15 @@ namespace Tests
                 dispatcher.SetValue(null, given);
             }
         }
+
+        /// <summary>The server's options (Программа → Настройки) on a database where no user is defined yet: the auto-login page opens with an empty user list.</summary>
+        [Fact]
+        public void TheAutoLoginOptionsOpenWhenNoUserIsDefined()
+        {
+            UseDatabase(0, Path.GetTempPath());
+            ExecuteNonQueryCommand("DELETE FROM users");
+            using (var page = new Alrelin.Auto.Controls.OptionControls.AutoEnterOptionsControl(new User("admin", "secret")))
+                Assert.Equal(0, AnprChannelsTests.Field<System.Windows.Forms.ComboBox>(page, "comboBoxUsers").Items.Count);
+        }
     }
 }
