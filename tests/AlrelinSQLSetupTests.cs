@@ -156,6 +156,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ImportKeepsTheImageOfACarWhoseOtherImageIsMissing()
+        {
+            FreshDatabase();
+            string root = Path.Combine(Path.GetTempPath(), "alrelin-images-" + Guid.NewGuid().ToString("N"));
+            var lost = new DateTime(2026, 12, 13, 10, 20, 30);
+            Execute("INSERT INTO driveway_events (id, carno_lost, first_time, lost_time, car_direction, channel_index, rec_weight, speed) VALUES (8, 'b456cd|77', '2026-12-13 10:20:00', '2026-12-13 10:20:30', 'up', 1, 90, 0)");
+            Execute("INSERT INTO options (name, value) VALUES ('ImagesRootPath', '" + root + "')");
+            // the car's picture is there, the picture of its plate is not
+            string dir = Path.Combine(Path.Combine(Path.Combine(root, "img"), "car"), lost.ToShortDateString().Replace('.', '_'));
+            Directory.CreateDirectory(dir);
+            string kept = Path.Combine(dir, "8.jpg");
+            using (var bmp = new Bitmap(32, 24))
+                bmp.Save(kept, ImageFormat.Jpeg);
+
+            var timer = CloseMessageBoxes();
+            try { new ImprotCarImages(true).Start(true); }
+            finally { timer.Stop(); }
+
+            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT count(*) FROM car_images")));
+            Assert.True(File.Exists(kept));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public void CreatesAndUpgradesDatabaseAndRefusesWrongRootPassword()
         {
             NewRun();
