@@ -29,5 +29,20 @@ namespace Tests
             Assert.Equal(segment.Miscmask, back.Miscmask);
             Assert.Equal(segment.Audiomask, back.Audiomask);
         }
+
+        [Fact]
+        public void DataFileOfASegmentKeepsTheIndexFilesCase()
+        {
+            var segment = new vi.StorageSegmentDescriptor
+            {
+                Index = 123456, Timeoffset = 86400 * 40 + 300, Duration = 3600,
+                Recordmask = 0x80000005, Alarmmask = 4, Miscmask = 9, Audiomask = 3
+            };
+            var indexFile = new Clients.StorageIndexFileName("/Archive/" + segment.ToFileName() + "_");
+            var dataFile = indexFile.GetDataFileName();
+            Assert.Equal("/Archive/" + segment.ToFileName(), dataFile.ToString());
+            Assert.Equal(indexFile, dataFile.GetIndexFileName());
+            Assert.Equal(123456u, dataFile.GetIndexFileName().TimeIndex);
+        }
     }
 }
