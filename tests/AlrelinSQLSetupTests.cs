@@ -180,6 +180,38 @@ namespace Tests
         }
 
         [Fact]
+        public void ImportStoresOrKeepsTheImagesOfEveryCar()
+        {
+            FreshDatabase();
+            string root = Path.Combine(Path.GetTempPath(), "alrelin-images-" + Guid.NewGuid().ToString("N"));
+            var lost = new DateTime(2026, 12, 13, 10, 20, 30);
+            Execute("INSERT INTO options (name, value) VALUES ('ImagesRootPath', '" + root + "')");
+            foreach (var id in new[] { 7, 8 })
+            {
+                Execute("INSERT INTO driveway_events (id, carno_lost, first_time, lost_time, car_direction, channel_index, rec_weight, speed) VALUES (" + id + ", 'a123bc|77', '2026-12-13 10:20:00', '2026-12-13 10:20:30', 'up', 1, 90, 0)");
+                foreach (var kind in new[] { "car", "carno" })
+                {
+                    string dir = Path.Combine(Path.Combine(Path.Combine(root, "img"), kind), lost.ToShortDateString().Replace('.', '_'));
+                    Directory.CreateDirectory(dir);
+                    using (var bmp = new Bitmap(32, 24))
+                        bmp.Save(Path.Combine(dir, id + ".jpg"), ImageFormat.Jpeg);
+                }
+            }
+
+            // the run that created the database (and set root's password) goes on to the import, as DBCreator does
+            var timer = CloseMessageBoxes();
+            try { new ImprotCarImages(true).Start(true); }
+            finally { timer.Stop(); }
+
+            foreach (var id in new[] { 7, 8 })
+            {
+                string file = Path.Combine(Path.Combine(Path.Combine(Path.Combine(root, "img"), "car"), lost.ToShortDateString().Replace('.', '_')), id + ".jpg");
+                Assert.True(Convert.ToInt64(Scalar("SELECT count(*) FROM car_images WHERE car_id = " + id)) == 1 || File.Exists(file), "car " + id);
+            }
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public void CreatesAndUpgradesDatabaseAndRefusesWrongRootPassword()
         {
             NewRun();
