@@ -122,6 +122,7 @@ namespace Decoders
 					// On failure the buffer goes back to read and the wrapper is not released, so
 					// the next frame can still capture it.
 					client.OutDecodedBuffer.setReaded("TBitmapBuffer.SetResolution() OutOfMemoryException");
+					client.OutDecodedBuffer.ReleaseLock();
 					string message = string.Format("Ошибка декодирования MPEG4-потока : недостаточно памяти для создания буфера.");
 					logSystem.log_добавитьСобытие(new Событие(message, ТипСобытияEnum.ОшибкаВСистеме));
 
