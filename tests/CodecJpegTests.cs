@@ -85,5 +85,28 @@ namespace Tests
                 j_free(ref info);
             }
         }
+
+        /// <summary>
+        /// A 4:2:2 (H2V1) frame as the cells convert it without the native helper: the Y plane, then two
+        /// chroma planes of half the Y plane each (Cr, then Cb); a red frame stays red on every row.
+        /// </summary>
+        [Fact]
+        public unsafe void H2V1FrameConvertsWithBothChromaPlanes()
+        {
+            const int width = 16, height = 8;
+            var yuv = new byte[width * height * 2];
+            for (int i = 0; i < yuv.Length; i++)
+                yuv[i] = i < width * height ? (byte)128 : i < width * height * 3 / 2 ? (byte)240 : (byte)16;
+            var rgb = new byte[width * height * 4];
+            fixed (byte* input = yuv)
+            fixed (byte* output = rgb)
+                YUV2ColorConverter.ConvertH2V1Safe((IntPtr)input, width, height, width, (IntPtr)output, width * 4);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    int b = rgb[(y * width + x) * 4], r = rgb[(y * width + x) * 4 + 2];
+                    Assert.True(r > 220 && b < 40, "pixel " + x + "," + y + ": R " + r + ", B " + b);
+                }
+        }
     }
 }
