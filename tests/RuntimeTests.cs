@@ -208,6 +208,56 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A decode list working asynchronously is cleared (as on a mode switch) while a decoded frame
+        /// still waits for delivery; the client's next frames are decoded again.
+        /// </summary>
+        [Fact]
+        public void AsyncDecodeListDecodesAgainAfterClear()
+        {
+            var list = new TestDecodeList(new NullLog(), new MemoryWatcher());
+            try
+            {
+                int delivered = 0;
+                list.OnPacketDecodeCallback += (decoder, decodedClient, args) => System.Threading.Interlocked.Increment(ref delivered);
+                list.Syncronize = false;
+                System.Threading.Thread.Sleep(1500); // the worker leaves its synchronous pass
+                var client = new DecodedClient();
+                for (int round = 0; round < 3; round++)
+                {
+                    System.Threading.Volatile.Write(ref delivered, 0);
+                    client.OutBuffer.Capture("test");
+                    Assert.True(list.AddClient(client));
+                    for (int i = 0; i < 100 && System.Threading.Volatile.Read(ref delivered) == 0; i++)
+                        System.Threading.Thread.Sleep(20);
+                    Assert.True(System.Threading.Volatile.Read(ref delivered) > 0, "frame " + round + " was not decoded");
+                    list.Clear();
+                }
+            }
+            finally
+            {
+                list.Dispose();
+            }
+        }
+
+        private class DecodedClient : Connections.TClient
+        {
+            private readonly DecodeStatistic statistic = new DecodeStatisticRT();
+
+            public DecodedClient() : base(null)
+            {
+                OutBuffer = new Buffers.TBuffer("decode test") { PacketType = EPacketType.ptJpeg };
+                OutBuffer.DataSize = 16;
+                decodeContext = new DecodeContext("decode test");
+                InDecodedBuffer = new Buffers.TDecodedBuffer(this, 1);
+                OutDecodedBuffer = new Buffers.TDecodedBuffer(this, 2);
+            }
+
+            public override bool IsDecodeBuffersSharedBetweenChanels { get { return false; } }
+
+            public override DecodeStatistic GetDecodeStatistic(int camIndex) { return statistic; }
+        }
+
         private class NullLog : ILogSystem
         {
             public void log_добавитьСобытие(Событие событие) { }
