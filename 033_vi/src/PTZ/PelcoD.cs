@@ -143,7 +143,7 @@ namespace PTZ
 		public string command_autopan(bool on)
 		{
 			if(on) return GetMessage((byte)address,0x90,0x00,0x00,0x00);
-			return GetMessage((byte)address,0x80,0x00,0x00,0x00);
+			return GetMessage((byte)address,0x10,0x00,0x00,0x00);
 		}
 
 		public string command_home()
