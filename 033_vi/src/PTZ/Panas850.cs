@@ -369,7 +369,7 @@ namespace PTZ
 
 		private byte[] SetPan(int address, double pan)
 		{
-			return Encoding.ASCII.GetBytes(Get_SetCrdCmd(address,pan,'C','0'));
+			return Encoding.ASCII.GetBytes(Get_SetCrdCmd(address,(pan%360+360)%360,'C','0'));
 		}
 		private byte[] SetTilt(int address, double tilt)
 		{
