@@ -511,7 +511,7 @@ namespace ptz
 		private byte[] SetPan(int address, double pan)
 		{
 			return Encoding.ASCII.GetBytes(
-				Get_SetCrdCmd(address, pan, 'C', '0')
+				Get_SetCrdCmd(address, (pan % 360 + 360) % 360, 'C', '0')
 			);
 		} // SetPan
 
