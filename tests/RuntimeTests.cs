@@ -150,6 +150,33 @@ namespace Tests
         }
 
         [Fact]
+        public void PelcoDAutopanOffSendsTheScanBitWithoutTheSense()
+        {
+            Assert.Equal("ff019000000091", new PelcoD(1).command_autopan(true));
+            Assert.Equal("ff011000000011", new PelcoD(1).command_autopan(false));
+            Assert.Equal("ff011000000011", new ptz.PelcoD(1).command_autopan(false));
+        }
+
+        [Fact]
+        public void SlavePtzTurnsToANegativePanAsTheSameAngleBelowFullCircle()
+        {
+            // Fastrax: pan in units of 3/320 degree, high byte first; -90 is 270 degrees (28800)
+            byte[] fastrax = ((IPTZ)new Fastrax(1)).SetPTZ(-90, 0, 1)[0].Cmd;
+            Assert.Equal(new byte[] { 0x70, 0x80 }, new[] { fastrax[3], fastrax[4] });
+            fastrax = ((IPTZ)new Fastrax(1)).SetPTZ(10.5, 0, 1)[0].Cmd;
+            Assert.Equal(new byte[] { 0x04, 0x60 }, new[] { fastrax[3], fastrax[4] });
+            fastrax = ((ptz.IPTZ)new ptz.Fastrax(1)).SetPTZ(-90, 0, 1)[0].Cmd;
+            Assert.Equal(new byte[] { 0x70, 0x80 }, new[] { fastrax[3], fastrax[4] });
+
+            // Panasonic: pan in tenths of a degree as four digits of its absolute pan move
+            foreach (var panasonic in new[] { ((IPTZ)new Panas850(1)).SetPTZ(-90, 0), ((ptz.IPTZ)new ptz.Panas850(1)).SetPTZ(-90, 0) })
+            {
+                string pan = panasonic.Select(c => Encoding.ASCII.GetString(c.Cmd)).Single(c => c.Substring(6, 11) == "GCN:20214C0");
+                Assert.Equal("2700", "" + pan[22] + pan[23] + pan[30] + pan[31]);
+            }
+        }
+
+        [Fact]
         public void CameraSoundIsDecodedToLittleEndianPcm()
         {
             var output = new MemoryStream();
@@ -477,6 +504,27 @@ namespace Tests
                     segment.ToBytes32Cams(ProtectedConsts.Cams32DaySegmentRecordSize), 0, ProtectedConsts.Cams32DaySegmentRecordSize));
                 Assert.Equal(0, StorageItemRecord.FromBytes32Cams(
                     segment.ToBytes32Cams(ProtectedConsts.Cams32DaysListRecordSize), 0, ProtectedConsts.Cams32DaysListRecordSize).Duration);
+            }
+            finally
+            {
+                ProtectedConsts.Deserialize(saved);
+            }
+        }
+
+        [Fact]
+        public void DayListRecordOfVersionTwoEndsBeforeAnAudioMask()
+        {
+            byte[] saved = ProtectedConsts.Serialize();
+            try
+            {
+                // record sizes of the 16-camera day list, versions 1 to 3 (test values)
+                ProtectedConsts.Deserialize(new byte[] { 0, 0, 0, 0, 0, 0, 0, 8, 11, 13, 0, 0 });
+                var record = new StorageItemRecord(1000, 300, 3, 1, 0xFF, 1, 2).ToBytes16Cams();
+                var next = new StorageItemRecord(1300, 300, 5, 0, 0xFF, 1, 0).ToBytes16Cams();
+                // two version 2 records (11 bytes each): no audio mask
+                var list = record.Take(11).Concat(next.Take(11)).ToArray();
+                Assert.Equal(new StorageItemRecord(1000, 300, 3, 1, 0xFF, 1, 0), StorageItemRecord.FromBytes16Cams(list, 0, 11));
+                Assert.Equal(new StorageItemRecord(1300, 300, 5, 0, 0xFF, 1, 0), StorageItemRecord.FromBytes16Cams(list, 11, 11));
             }
             finally
             {
