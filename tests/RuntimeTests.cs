@@ -140,6 +140,36 @@ namespace Tests
         }
 
         [Fact]
+        public void UnquotedSettingsStayApartAndADigitNameIsDropped()
+        {
+            const string text = "<server.mode=auto/>\r\n<server.codec=mjpeg/>\r\n<1wire.enabled=1/>\r\n<timegap=40/>";
+            var pairs = (KeyValuePair<string, string>[])invokeInternal("vi.SettingsParser", "ParseSettings", null, text);
+            var settings = pairs.ToDictionary(p => p.Key, p => p.Value);
+
+            Assert.Equal("auto", settings["server.mode"]);
+            Assert.Equal("mjpeg", settings["server.codec"]);
+            Assert.Equal("40", settings["timegap"]);
+            Assert.False(settings.ContainsKey("1wire.enabled"));
+        }
+
+        [Fact]
+        public void RecordsMapSplitsAPieceAroundARemovedRangeAndCutsEveryPieceARecordCovers()
+        {
+            var map = new RecordsMap();
+            map.Add(new RecordPiece { Start = 0, Duration = 100, Priority = 0 });
+            map.Remove(40, 20);
+            Assert.Equal(new[] { Tuple.Create(0, 40, 0u), Tuple.Create(60, 100, 0u) },
+                map.Select(p => Tuple.Create(p.Start, p.End, p.Priority)).ToArray());
+
+            map = new RecordsMap();
+            map.Add(new RecordPiece { Start = 10, Duration = 40, Priority = 0 });
+            map.Add(new RecordPiece { Start = 60, Duration = 40, Priority = 0 });
+            map.Add(new RecordPiece { Start = 0, Duration = 110, Priority = RecordingPriority.Alarm });
+            Assert.Equal(new[] { Tuple.Create(0, 110, RecordingPriority.Alarm) },
+                map.Select(p => Tuple.Create(p.Start, p.End, p.Priority)).ToArray());
+        }
+
+        [Fact]
         public void PelcoDFramesCarryAddressCommandSpeedAndChecksum()
         {
             var pelco = new PelcoD(1);
