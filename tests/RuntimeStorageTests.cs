@@ -177,6 +177,18 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void WalkFromAStartWithinADayTakesThatMonthAndDay()
+        {
+            // the date check of a disk's delete or move from 10 o'clock on the 14th
+            var checker = new vi.Storage.DateChecker(new DateTime(2026, 3, 14, 10, 0, 0));
+            Assert.True(checker.CheckYear(2026));
+            Assert.True(checker.CheckMonth(3));
+            Assert.False(checker.CheckDay(13));
+            Assert.True(checker.CheckDay(14));
+            Assert.True(checker.CheckDay(15));
+        }
+
         private class Журнал : ILogSystem
         {
             private readonly List<string> messages;
