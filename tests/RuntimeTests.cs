@@ -170,6 +170,15 @@ namespace Tests
         }
 
         [Fact]
+        public void UplinkWithAPlainDottedHostConnectsToThatAddress()
+        {
+            var tunnels = new TunnelsCollection(Domination.Net.IPAddress.TryParse("127.0.0.1:7000"));
+            var tunnel = tunnels.OnConnect("host=192.168.0.5 port=7010 inn=77012");
+            Assert.Equal(Domination.Net.IPAddress.TryParse("192.168.0.5:7010"), tunnel.ConnectedAddress);
+            Assert.Equal("77012", tunnel.Inn);
+        }
+
+        [Fact]
         public void PelcoDFramesCarryAddressCommandSpeedAndChecksum()
         {
             var pelco = new PelcoD(1);
