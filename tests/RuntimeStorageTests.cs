@@ -189,6 +189,34 @@ namespace Tests
             Assert.True(checker.CheckDay(15));
         }
 
+        [Fact]
+        public void AStoragePlayerTellsACameraAbove15AsSelected()
+        {
+            packetConsts.Deserialize(Block);
+            var folder = Path.Combine(Path.GetTempPath(), "storage-test-" + Guid.NewGuid().ToString("N"));
+            var журнал = new Журнал(new List<string>());
+            StoragePlayer player = null;
+            try
+            {
+                // a storage of a server's camera 20 (the player selects cameras 0..31)
+                var writer = new StorageWriter(new PathString(folder), журнал);
+                Assert.True(writer.Write(frame(20, 1773482400, new byte[] { 20 })));
+                writer.Destroy();
+
+                var storageFolder = new StorageFolderManager(журнал).Acquire(new PathString(folder)).Result;
+                player = new StoragePlayer(new PathString(folder), new FolderStorageReader(new PathString(folder), storageFolder, журнал), null, журнал);
+                player.SelectCamera(20, true, false, false, false);
+                Assert.True(player.CameraSelected(20));
+                Assert.False(player.CameraSelected(19));
+            }
+            finally
+            {
+                if (player != null)
+                    player.Destroy();
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
         private class Журнал : ILogSystem
         {
             private readonly List<string> messages;
