@@ -36,6 +36,20 @@ namespace Tests
                 стенд.Остановить();
             }
         }
+
+        [Fact]
+        public void AUdpClientLetsItsPortGoWhenDisposed()
+        {
+            // the sockets bound on the search's port (7002, "1B5A" in the kernel's table)
+            System.Func<int> насПорту = () => System.IO.File.ReadAllLines("/proc/net/udp").Skip(1)
+                .Count(l => l.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)[1].EndsWith(":1B5A"));
+            int было = насПорту();
+            var udp = new Clients.TUDPClient(System.Net.IPAddress.Loopback, "255.0.0.0", new Clients.TICMP(), null);
+            Assert.Equal(было + 1, насПорту());
+            udp.Dispose();
+            Assert.Equal(было, насПорту());
+            System.GC.KeepAlive(udp);
+        }
     }
 }
 
