@@ -1,8 +1,8 @@
 #!/usr/bin/env bash
 # Builds the native stand-ins in stubs/native/ (one shared library each) into stubs/native/bin/. The video-client
-# library's build copies them beside VideoClient.dll (005_Domination/005_Domination.props), and they are also
+# library's build copies them beside VideoClient.dll (VideoClient/VideoClient.csproj), and they are also
 # installed into /usr/local/lib, where the loader finds them from anywhere (the test runner runs shadow copies of
-# the assemblies from a temporary folder). 003_part/VideoClient.dll.config maps the DllImports' names onto them.
+# the assemblies from a temporary folder). VideoClient/VideoClient.dll.config maps the DllImports' names onto them.
 set -euo pipefail
 cd "$(dirname "$0")/../../stubs/native"
 mkdir -p bin
