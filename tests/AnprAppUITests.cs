@@ -90,7 +90,7 @@ namespace Tests
                 }
                 var main = forms.OfType<FormMainSDK>().SingleOrDefault();
                 // the start has run (see AnprSetupTests.Run): an exit in the login dialog's closing loop ends the start
-                if (loggedIn && main != null && forms.Count == 1 && Iss25.Field<object>(main, "_recognizerControl") != null)
+                if (loggedIn && main != null && forms.Count == 1 && AnprPrograms.Field<object>(main, "_recognizerControl") != null)
                 {
                     timer.Stop();
                     mainTitle = main.Text;

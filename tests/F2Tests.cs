@@ -66,7 +66,7 @@ namespace Tests
                 инспектор.отметитьВДереве(мастер);
                 Assert.True(ЖдатьПока(() => (строка = Строка(сетка, "Управляемая камера")) != null && ((ITypeDescriptorContext)строка).Instance == мастер), "no row of the slave camera");
                 var редактор = (System.Drawing.Design.UITypeEditor)строка.PropertyDescriptor.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
-                var выбор = new Iss23Tests.Служба((ITypeDescriptorContext)строка, c => Выбрать(c, подчинённая));
+                var выбор = new ClientAlarmsAndViewsTests.Служба((ITypeDescriptorContext)строка, c => Выбрать(c, подчинённая));
                 строка.PropertyDescriptor.SetValue(мастер, редактор.EditValue(выбор, выбор, строка.Value));
                 Assert.True(ЖдатьПока(() => (строка = Строка(сетка, "Использовать управляемую камеру")) != null), "no row to use the slave camera");
                 строка.PropertyDescriptor.SetValue(мастер, true);

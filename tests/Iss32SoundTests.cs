@@ -107,7 +107,7 @@ namespace Tests
                     таймер.Dispose();
                     диалог.Закрыть();
                     Assert.Contains("Sound=\"" + файл + "\"", форма.Project.GetNode(МенеджерЛокальныхСобытий.УзелПравил).OuterXml);
-                    Iss23Tests.Звучит(файл, () => стенд.Детектор(0, 0x1, движение: true), "the rule's sound was not played");
+                    ClientAlarmsAndViewsTests.Звучит(файл, () => стенд.Детектор(0, 0x1, движение: true), "the rule's sound was not played");
                 });
             }
             finally

@@ -44,7 +44,7 @@ namespace Tests
                 var box = forms.FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
                 if (box != null)
                 {
-                    boxes.Add(Iss25.Field<string>(box, "msgbox_text"));
+                    boxes.Add(AnprPrograms.Field<string>(box, "msgbox_text"));
                     box.Close();
                     return;
                 }

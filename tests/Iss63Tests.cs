@@ -131,7 +131,7 @@ namespace Tests
         /// keeps it silent.</summary>
         [Fact]
         public void TheSoundMutedBeforePlayStaysSilent() => Assert.Equal(-10000, АрхивСоЗвуком(false,
-            форма => Iss27Tests.Нажать(Iss27Tests.Поле<System.Windows.Forms.ToolBarButton>(форма, "toolBarButton_Sound"))).Volume);
+            форма => MainFormControlsTests.Нажать(MainFormControlsTests.Поле<System.Windows.Forms.ToolBarButton>(форма, "toolBarButton_Sound"))).Volume);
 
         /// <summary>After the archive view's sound has played (► then ■), a live view of the camera with its microphone's sound
         /// gets the live tone on the output.</summary>

@@ -27,7 +27,7 @@ namespace Tests
     /// contacts in the object tree, a relay shown on a cell, an e-mail rule's recipients typed into its cell.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss23Tests
+    public class ClientAlarmsAndViewsTests
     {
         static object Поле(object o, string имя) => typeof(главнаяФорма).GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         static void Вызвать(object o, Type тип, string метод, params object[] args) =>

@@ -27,7 +27,7 @@ namespace Tests
     /// device column; each from the client's start against the video server stand-in.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss24Tests
+    public class WavExportSdkAndSecurityTests
     {
         static T Поле<T>(object o, string имя) =>
             (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);

@@ -11,7 +11,7 @@ namespace Tests
 {
     /// <summary>Issue 26: the stand-ins as the programs meet them: the ONVIF search on this machine, TimeSync's group time sync.</summary>
     [Collection("packetConsts")]
-    public class Iss26Tests
+    public class OnvifSearchAndGroupSyncTests
     {
         static bool ЖдатьПока(Func<bool> условие, int мс = 15000) => ClientStartTests.ЖдатьПока(условие, мс);
 

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Tests
 {
-    static class Iss25
+    static class AnprPrograms
     {
         internal static T Field<T>(object o, string name)
         {
@@ -83,12 +83,12 @@ namespace Tests
     /// server keeps its archive: the "Архив" tab stays, and its search finds the passages stored today.
     /// </summary>
     [Collection("MariaDB")]
-    public class Iss25ClientTests
+    public class AutoClientArchiveTests
     {
         [Fact]
         public void TheClientConnectedToTheDatabaseAndTheServerKeepsItsArchiveAndFindsThePassages()
         {
-            Iss25.Channels("127.0.0.1", 7000);
+            AnprPrograms.Channels("127.0.0.1", 7000);
             var conf = ConfigManager.Instance.Current;
             DBRequester.ExecuteNonQueryCommand(new List<string>
             {
@@ -114,19 +114,19 @@ namespace Tests
             {
                 foreach (var box in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
                 {
-                    boxes.Add(Iss25.Field<string>(box, "msgbox_text"));
+                    boxes.Add(AnprPrograms.Field<string>(box, "msgbox_text"));
                     box.Close();
                 }
                 var filter = Application.OpenForms.OfType<RequestFilterForm>().FirstOrDefault(f => f.Visible);
                 if (filter != null)
                 {
-                    Iss25.Field<Button>(filter, "buttonOK").PerformClick();
+                    AnprPrograms.Field<Button>(filter, "buttonOK").PerformClick();
                     return;
                 }
                 var main = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.GetType() == formType);
                 if (main == null || found != null)
                     return;
-                var logic = Iss25.Field<Alrelin.AutoClient.AutoClientLogic>(main, "_logic");
+                var logic = AnprPrograms.Field<Alrelin.AutoClient.AutoClientLogic>(main, "_logic");
                 if (searched)
                 {
                     // the search is over: the archive list holds what it found
@@ -145,13 +145,13 @@ namespace Tests
                 if ((logic?.CnState != Alrelin.BL.ConnectingState.serverConnected || joined.Count == 0) && clock.ElapsedMilliseconds < 40000)
                     return;
                 searched = true;
-                archive = Iss25.Field<TabControl>(main, "tabControl1").TabPages.Contains(Iss25.Field<TabPage>(main, "tabPageArch"));
-                pictures = Iss25.Field<Panel>(main, "panelPics").Visible;
+                archive = AnprPrograms.Field<TabControl>(main, "tabControl1").TabPages.Contains(AnprPrograms.Field<TabPage>(main, "tabPageArch"));
+                pictures = AnprPrograms.Field<Panel>(main, "panelPics").Visible;
                 // Архив -> поиск автомобилей: the filter of today on all channels, answered with OK
                 if (archive)
                 {
-                    Iss25.Field<TabControl>(main, "tabControl1").SelectedTab = Iss25.Field<TabPage>(main, "tabPageArch");
-                    main.BeginInvoke((Action)(() => { Iss25.Field<Button>(main, "buttonCarByMask").PerformClick(); done = true; }));
+                    AnprPrograms.Field<TabControl>(main, "tabControl1").SelectedTab = AnprPrograms.Field<TabPage>(main, "tabPageArch");
+                    main.BeginInvoke((Action)(() => { AnprPrograms.Field<Button>(main, "buttonCarByMask").PerformClick(); done = true; }));
                 }
                 else
                     formType.GetMethod("ExitApplication").Invoke(null, new object[] { null });
@@ -179,14 +179,14 @@ namespace Tests
     /// camera takes the camera's frames into the channel's cell, each with its picture's size.
     /// </summary>
     [Collection("MariaDB")]
-    public class Iss25AppUITests
+    public class AnprAppUIFramesTests
     {
         [Fact]
         public void TheServerTakesItsChannelsFramesIntoItsCell()
         {
             var stand = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
             stand.Запустить();
-            Iss25.Channels("127.0.0.1", stand.Порт);
+            AnprPrograms.Channels("127.0.0.1", stand.Порт);
             ImageBufferParam size = default(ImageBufferParam);
             string stuck = null;
             int ticks = 0;
@@ -204,20 +204,20 @@ namespace Tests
                 }
                 else if (video != null)
                 {
-                    Iss25.Field<TextBox>(video, "textBoxLogin").Text = "admin";
-                    Iss25.Field<TextBox>(video, "textBoxPassword").Text = "secret";
-                    Iss25.Field<Button>(video, "buttonOK").PerformClick();
+                    AnprPrograms.Field<TextBox>(video, "textBoxLogin").Text = "admin";
+                    AnprPrograms.Field<TextBox>(video, "textBoxPassword").Text = "secret";
+                    AnprPrograms.Field<Button>(video, "buttonOK").PerformClick();
                 }
-                else if (main != null && forms.Count == 1 && Iss25.Field<object>(main, "_recognizerControl") != null) // the start has run (see AnprSetupTests.Run)
+                else if (main != null && forms.Count == 1 && AnprPrograms.Field<object>(main, "_recognizerControl") != null) // the start has run (see AnprSetupTests.Run)
                 {
                     // the channel's cell of the recognition view (its frames' buffer)
-                    var panel = Iss25.Field<VideoPanelBase>(Iss25.Field<object>(main, "_recognizerControl"), "_videoPanel");
-                    size = Iss25.Field<ImageBuffer>(Iss25.Field<CellBase[]>(panel, "_cells")[0], "_imageBuffer").GetInicParam();
+                    var panel = AnprPrograms.Field<VideoPanelBase>(AnprPrograms.Field<object>(main, "_recognizerControl"), "_videoPanel");
+                    size = AnprPrograms.Field<ImageBuffer>(AnprPrograms.Field<CellBase[]>(panel, "_cells")[0], "_imageBuffer").GetInicParam();
                     if (size.BuffIsInic() || ++ticks > 150)
                     {
                         timer.Stop();
                         stuck = size.BuffIsInic() ? null : "no frame reached the cell";
-                        Iss25.Field<MenuItem>(main, "menuItemExit").PerformClick();
+                        AnprPrograms.Field<MenuItem>(main, "menuItemExit").PerformClick();
                     }
                 }
             };
@@ -244,12 +244,12 @@ namespace Tests
     /// Архив"; with no protection key its key check refuses the work with the code's own message and the program ends.
     /// </summary>
     [Collection("MariaDB")]
-    public class Iss25ArchTests
+    public class AnprArchiveProgramTests
     {
         [Fact]
         public void TheArchiveProgramOpensItsWindowWhoseKeyCheckRefusesWithoutAKey()
         {
-            Iss25.WithoutKey(typeof(AppArch).Assembly, out Form main, out bool haspChecked, out string refusal);
+            AnprPrograms.WithoutKey(typeof(AppArch).Assembly, out Form main, out bool haspChecked, out string refusal);
             Assert.IsType<MainFormArch>(main);
             Assert.Equal("Domination АВТО Архив", main.Text);
             Assert.True(haspChecked, "the key was not checked");
@@ -263,12 +263,12 @@ namespace Tests
     /// key its key check refuses the work with the code's own message and the program ends.
     /// </summary>
     [Collection("MariaDB")]
-    public class Iss25AutoTests
+    public class AnprAutoProgramTests
     {
         [Fact]
         public void TheAutoProgramOpensItsFormMainWhoseKeyCheckRefusesWithoutAKey()
         {
-            Iss25.WithoutKey(typeof(AppAuto).Assembly, out Form main, out bool haspChecked, out string refusal);
+            AnprPrograms.WithoutKey(typeof(AppAuto).Assembly, out Form main, out bool haspChecked, out string refusal);
             Assert.IsType<Alrelin.Auto.Controls.FormMain>(main);
             Assert.True(haspChecked, "the key was not checked");
             Assert.Equal("Работа программы невозможна. Ошибка при обращении к ключу Hasp.\nКлюч защиты HASP не найден", refusal);

@@ -15,7 +15,7 @@ namespace Tests
 {
     /// <summary>Issue 22: TimeSync's kept clock sync, the analytics plug-in's version check.</summary>
     [Collection("packetConsts")]
-    public class Iss22Tests
+    public class TimeSyncAndPluginVersionTests
     {
         /// <summary>TimeSync's form started as its Main starts it (with the login given, or from its profile); stopped after the work.</summary>
         static void СTimeSync(string логин, Action<главнаяФорма> работа)
@@ -108,7 +108,7 @@ namespace Tests
 {
     /// <summary>Issue 22: the operator client's "локальный компьютер" reaches the suite's database.</summary>
     [Collection("MariaDB")]
-    public class Iss22DbTests
+    public class AutoClientLocalDatabaseTests
     {
         static T Поле<T>(object o, string имя) => (T)o.GetType().GetField(имя, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
 

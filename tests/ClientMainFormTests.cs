@@ -21,7 +21,7 @@ namespace Tests
     /// the login beside AxisService.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss21Tests
+    public class ClientMainFormTests
     {
         static T Поле<T>(object o, string имя) => (T)o.GetType().BaseTypeChain().Select(t => t.GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance))
             .First(f => f != null).GetValue(o);

@@ -21,7 +21,7 @@ namespace Tests
     /// (The main menu bar is reached through its items' handlers: its click fails under Mono for now.)
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss27Tests
+    public class MainFormControlsTests
     {
         internal static T Поле<T>(object o, string имя) =>
             (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
