@@ -61,7 +61,7 @@ namespace Tests
                     "the player did not stop at the end of the record");
                 // the view played to it (the frames the player had taken before the seek are put out after it)
                 ClientStartTests.ЖдатьПока(() => false, 2000);
-                Assert.True(ClientStartTests.ЖдатьПока(() => Iss31ExportTests.Поле<PlayerEventListener>(форма, "players").PlayTime >= конецМс / 1000 - 1),
+                Assert.True(ClientStartTests.ЖдатьПока(() => ArchiveExportTests.Поле<PlayerEventListener>(форма, "players").PlayTime >= конецМс / 1000 - 1),
                     "the view's time did not come to the end of the record");
 
                 стенд.Записать(5);

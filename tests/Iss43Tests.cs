@@ -41,8 +41,8 @@ namespace Tests
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {
                     САрхивнымВидом(форма, адрес, 1);
-                    var камера = Iss37Tests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
-                    var плееры = Iss31ExportTests.Поле<PlayerEventListener>(форма, "players");
+                    var камера = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
+                    var плееры = ArchiveExportTests.Поле<PlayerEventListener>(форма, "players");
                     int сервера = 0, хранилища = 0;
                     плееры.OnImageOutputCallback += (decoder, client) =>
                     {

@@ -6,7 +6,7 @@ using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.utils.Convertors;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {

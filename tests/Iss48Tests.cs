@@ -24,10 +24,10 @@ namespace Tests
             ВПапкеВЗаписанномЧасе("iss48-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 var сервер = САрхивнымВидом(форма, адрес, 1);
-                var камера = Iss37Tests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
+                var камера = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
                 Assert.True(ЖдатьПока(() => камера.Сервер.Плеер.DaysList.Count > 0), "the storage's player got no days");
-                работа(сервер, Iss31ExportTests.Поле<PlayerEventListener>(форма, "players"), Все(форма).OfType<ПанельПроигрывателя>().Single(), начало);
+                работа(сервер, ArchiveExportTests.Поле<PlayerEventListener>(форма, "players"), Все(форма).OfType<ПанельПроигрывателя>().Single(), начало);
             }));
 
         static DateTime Время(PlayerEventListener плееры) => Utils.TimeConverter.timeIndex2time(плееры.PlayTime);

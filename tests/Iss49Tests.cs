@@ -27,7 +27,7 @@ namespace Tests
                         окно.DialogResult = DialogResult.Yes;
                 };
                 да.Start();
-                try { Iss31StorageTests.ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало); }
+                try { ExportedStorageTests.ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало); }
                 finally { да.Dispose(); }
                 Assert.True(File.Exists(Path.Combine(папка, "info.xml")), "no names file in the folder");
                 var файлы = Directory.GetFiles(корень, "*", SearchOption.AllDirectories);

@@ -28,8 +28,8 @@ namespace Tests
             ВПапкеВЗаписанномЧасе("iss52-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 САрхивнымВидом(форма, адрес, 1);
-                var хранилища = Iss37Tests.СХранилищем(форма, папка, начало, минут).Видеоустройства.Cast<IВидеовход>().Single();
-                var плееры = Iss31ExportTests.Поле<PlayerEventListener>(форма, "players");
+                var хранилища = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало, минут).Видеоустройства.Cast<IВидеовход>().Single();
+                var плееры = ArchiveExportTests.Поле<PlayerEventListener>(форма, "players");
                 var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
                 Host источник = адрес;
                 var вывод = (кадров: 0, мс: 0L);

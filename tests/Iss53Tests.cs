@@ -28,16 +28,16 @@ namespace Tests
             ВПапкеВЗаписанномЧасе("iss53", (папка, начало) =>
             {
                 var хранилище = new PathString(папка);
-                Iss39DaysTests.ВидПоследнимПриВыходе((форма, адрес, имя) =>
+                LastArchiveViewTests.ВидПоследнимПриВыходе((форма, адрес, имя) =>
                 {
-                    var камера = Iss37Tests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
+                    var камера = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
                     форма.рабочийПроект.SetServer(new ServerAttributes(хранилище, true, PathString.Empty, false)); // as "L" keeps it
                     форма.рабочийПроект.SetCell(имя, new CellType(0, хранилище, камера.ПорядковыйНомер, 0, false));
                     if (сКамеройСервера)
                         форма.рабочийПроект.SetCell(имя, new CellType(1, адрес, 1, 0, false));
                 }, (форма, адрес, стенд) =>
                 {
-                    Iss39DaysTests.ПоказанДень(форма, начало.Date);
+                    LastArchiveViewTests.ПоказанДень(форма, начало.Date);
                     Играют(форма, панель =>
                     {
                         Все(форма).OfType<ВидеоКлиент.utils.Ползунок>().Single().промотатьНаВремя(начало.AddSeconds(10).TimeOfDay); // a click inside the record
@@ -57,7 +57,7 @@ namespace Tests
                 {
                     панель.установитьДату(начало.AddSeconds(10));
                     панель.PerformButtonPlayClick(); // ►
-                    var камера = Iss37Tests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
+                    var камера = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();
                     Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер)); // while the view plays
                 }, new PathString(папка), адрес);
             }));
@@ -67,7 +67,7 @@ namespace Tests
         /// in 10 s, and its time goes on at 1 s a second.</summary>
         static void Играют(КлиентскаяФорма форма, Action<ПанельПроигрывателя> работа, params Host[] хосты)
         {
-            var плееры = Iss31ExportTests.Поле<PlayerEventListener>(форма, "players");
+            var плееры = ArchiveExportTests.Поле<PlayerEventListener>(форма, "players");
             var кадров = new int[хосты.Length];
             плееры.OnImageOutputCallback += (decoder, client) =>
             {

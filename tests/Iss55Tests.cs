@@ -8,7 +8,7 @@ using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {

@@ -6,7 +6,7 @@ using Xunit;
 using ВидеоКлиент;
 using ВидеоКлиент.utils.Convertors;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {
@@ -23,7 +23,7 @@ namespace Tests
         {
             ВПапкеВЗаписанномЧасе("iss56", (папка, начало) =>
             {
-                Iss31StorageTests.ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало, 60, (экспорт, сервер) =>
+                ExportedStorageTests.ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало, 60, (экспорт, сервер) =>
                 {
                     Assert.True(Поле<RadioButton>(экспорт, "radioButton_разбивкаПоСерверам").Checked);
                     Нажать(Поле<Button>(экспорт, "button_Экспортировать"));

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Xunit;
 using ВидеоКлиент;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {

@@ -7,7 +7,7 @@ using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {
@@ -100,7 +100,7 @@ namespace Tests
             ВПапкеВЗаписанномЧасе("iss61", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 САрхивнымВидом(форма, адрес, 1);
-                var хранилище = Iss37Tests.СХранилищем(форма, папка, начало, 5);
+                var хранилище = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало, 5);
                 var камера = хранилище.Видеоустройства.Cast<IВидеовход>().Single();
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(камера.Host, камера.ПорядковыйНомер));
                 var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();

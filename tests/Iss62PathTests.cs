@@ -10,7 +10,7 @@ using ВидеоКлиент;
 using ВидеоКлиент.Imp;
 using ВидеоКлиент.utils.Dialogs;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {
@@ -147,7 +147,7 @@ namespace Tests
         [Fact]
         public void ThePlayerPanelsButtonsLieInsideTheWindowAfterARestart()
         {
-            Iss39DaysTests.ВидПоследнимПриВыходе((форма, адрес, имя) => { }, (форма, адрес, стенд) =>
+            LastArchiveViewTests.ВидПоследнимПриВыходе((форма, адрес, имя) => { }, (форма, адрес, стенд) =>
             {
                 var окно = форма.УправляемаяФорма;
                 окно.Show();

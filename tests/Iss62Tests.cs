@@ -90,7 +90,7 @@ namespace Tests
         {
             Assert.True(ЖдатьПока(() => сервер.Плеер.ReadyToPlay && сервер.Плеер.DayList.Count > 0), "the player got no day list");
             var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();
-            var плееры = Iss31ExportTests.Поле<Clients.TPlayerList>(форма, "players");
+            var плееры = ArchiveExportTests.Поле<Clients.TPlayerList>(форма, "players");
             Assert.Equal(new object[] { сервер.Плеер }, плееры.Players.Cast<object>()); // the switched-off server's player left the list
             var начало = стенд.КонецАрхива.AddMinutes(-30);
             панель.установитьДату(начало);
@@ -124,10 +124,10 @@ namespace Tests
             ВПапкеВЗаписанномЧасе("iss62", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 var сервер = САрхивнымВидом(форма, адрес, 1);
-                var хранилище = Iss37Tests.СХранилищем(форма, папка, начало);
+                var хранилище = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало);
                 var камера = хранилище.Видеоустройства.Cast<IВидеовход>().Single();
                 var панель = Все(форма).OfType<ПанельПроигрывателя>().Single();
-                var плееры = Iss31ExportTests.Поле<Clients.TPlayerList>(форма, "players");
+                var плееры = ArchiveExportTests.Поле<Clients.TPlayerList>(форма, "players");
                 for (int раз = 0; раз < 3; раз++)
                 {
                     панель.установитьДату(начало.AddSeconds(10));

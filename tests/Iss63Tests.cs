@@ -165,7 +165,7 @@ namespace Tests
                     ЖдатьПока(() => false, 3000); // (the player's flush after the export before)
                     var файл = Path.Combine(папка, с.ToString("HHmmss") + ".wav");
                     ExportPanelTests.Экспортировать(экспорт, 2, с, с.AddSeconds(секунд),
-                        () => Iss31ExportTests.Поле<System.Windows.Forms.TextBox>(экспорт, "textBox_File_WAV").Text = файл, 60000);
+                        () => ArchiveExportTests.Поле<System.Windows.Forms.TextBox>(экспорт, "textBox_File_WAV").Text = файл, 60000);
                     var wav = File.ReadAllBytes(файл);
                     int вСекунду = BitConverter.ToInt32(wav, 24);
                     Assert.Equal(16000, вСекунду);

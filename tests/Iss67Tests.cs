@@ -23,14 +23,14 @@ namespace Tests
                 var экспорт = Iss63Tests.ПанельВидаСоЗвуком(форма, адрес);
                 var нет = Path.Combine(папка, "nodir");
                 ExportPanelTests.Экспортировать(экспорт, 2, начало, начало.AddSeconds(5),
-                    () => Iss31ExportTests.Поле<TextBox>(экспорт, "textBox_File_WAV").Text = Path.Combine(нет, "x.wav"));
+                    () => ArchiveExportTests.Поле<TextBox>(экспорт, "textBox_File_WAV").Text = Path.Combine(нет, "x.wav"));
                 Assert.Contains(ExportPanelTests.Журнал(форма), с => с.StartsWith("Ошибка экспорта в wav-файл :Ошибка открытия файла"));
                 Assert.False(Directory.Exists(нет));
 
                 ЖдатьПока(() => false, 3000); // (the player's flush after the export before)
                 var файл = Path.Combine(папка, "x.wav");
                 ExportPanelTests.Экспортировать(экспорт, 2, начало, начало.AddSeconds(5),
-                    () => Iss31ExportTests.Поле<TextBox>(экспорт, "textBox_File_WAV").Text = файл);
+                    () => ArchiveExportTests.Поле<TextBox>(экспорт, "textBox_File_WAV").Text = файл);
                 var wav = File.ReadAllBytes(файл);
                 Assert.InRange(BitConverter.ToInt32(wav, 40), 2 * BitConverter.ToInt32(wav, 24) * 4, 2 * BitConverter.ToInt32(wav, 24) * 7);
             }));

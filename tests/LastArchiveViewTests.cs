@@ -12,7 +12,7 @@ namespace Tests
 {
     /// <summary>Issue 39: an archive view saved as the last one, opened at the next start before its server is ready, shows the server's records.</summary>
     [Collection("packetConsts")]
-    public class Iss39DaysTests
+    public class LastArchiveViewTests
     {
         [Fact]
         public void AnArchiveViewOpenedAtTheNextStartShowsItsRecordsOnceItsServerIsReady()

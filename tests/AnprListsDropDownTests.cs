@@ -15,7 +15,7 @@ namespace Tests
     /// Save is enabled and stores it (real clicks with xdotool, the database of SQLSetup's demo install).
     /// </summary>
     [Collection("MariaDB")]
-    public class Iss33Tests
+    public class AnprListsDropDownTests
     {
         /// <summary>The » of the first row's cell clicked, the second line of its drop-down chosen, then Save clicked
         /// (the first click ends the edit).</summary>

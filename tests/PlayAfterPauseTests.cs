@@ -13,7 +13,7 @@ namespace Tests
     /// shows the time played.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss39StopTests
+    public class PlayAfterPauseTests
     {
         [Fact]
         public void PlayAfterAPauseGoesOnFromWhereThePlayerStopped()
@@ -24,12 +24,12 @@ namespace Tests
                 var плеер = Все(форма).OfType<ПанельПроигрывателя>().Single();
                 var сейчас = DateTime.Now;
                 плеер.установитьДату(new DateTime(сейчас.Year, сейчас.Month, сейчас.Day, сейчас.Hour, 0, 0).AddMinutes(-30)); // the recorded hour
-                var плееры = Iss31ExportTests.Поле<Clients.TPlayerList>(форма, "players");
+                var плееры = ArchiveExportTests.Поле<Clients.TPlayerList>(форма, "players");
 
                 плеер.PerformButtonPlayClick(); // ►
                 var было = плееры.PlayTime;
                 Assert.True(ЖдатьПока(() => плееры.PlayTime > было + 2), "the archive did not play");
-                var время = Iss31ExportTests.Поле<System.Windows.Forms.Label>(плеер, "время"); // the panel's time, under its calendar
+                var время = ArchiveExportTests.Поле<System.Windows.Forms.Label>(плеер, "время"); // the panel's time, under its calendar
                 Assert.True(ЖдатьПока(() => время.Text == Utils.TimeConverter.timeIndex2time(плееры.PlayTime).ToString("HH:mm:ss"), 3000), "the panel's time stood at " + время.Text);
                 плеер.PerformButtonPlayClick(); // ■ (the list drops what comes for up to 2 s, then rewinds the player to the time it shows)
                 ЖдатьПока(() => false, 8000);

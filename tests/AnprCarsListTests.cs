@@ -18,7 +18,7 @@ namespace Tests
     /// and a correct car added after it is saved.
     /// </summary>
     [Collection("MariaDB")]
-    public class Iss38Tests
+    public class AnprCarsListTests
     {
         [Fact]
         public void ANewCarWithoutANumberGoesAndACorrectOneAddedAfterItIsSaved()

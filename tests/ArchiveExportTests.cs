@@ -23,7 +23,7 @@ namespace Tests
     /// rate; from the client's start against the video server stand-in.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss31ExportTests
+    public class ArchiveExportTests
     {
         internal static T Поле<T>(object o, string имя) =>
             (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);

@@ -14,7 +14,7 @@ using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {
@@ -23,7 +23,7 @@ namespace Tests
     /// shows its cameras in the tree, and one of them put into an archive view's cell plays by the timeline.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss31StorageTests
+    public class ExportedStorageTests
     {
         [Fact]
         public void AnExportedStorageAttachedByTheLButtonShowsItsCamerasAndOnePlaysInAnArchiveCell()

@@ -12,7 +12,7 @@ namespace Tests
 {
     /// <summary>Issue 32: logging in again after a server refused the password.</summary>
     [Collection("packetConsts")]
-    public class Iss32LoginTests
+    public class LoginAfterRefusalTests
     {
         [Fact]
         public void ACorrectedPasswordAfterARefusalShowsTheServerAndItsCamerasInTheTree()

@@ -21,7 +21,7 @@ namespace Tests
 {
     /// <summary>The client's sounds (issue 32): a view's sound goes with the view; a local sound rule's file is kept and played.</summary>
     [Collection("packetConsts")]
-    public class Iss32SoundTests
+    public class ClientSoundTests
     {
         [Fact]
         public void OpeningAViewWithoutSoundStopsThePreviousViewsSoundAndTurnsTheSoundButtonOff()

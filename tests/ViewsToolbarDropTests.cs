@@ -12,7 +12,7 @@ namespace Tests
 {
 	/// <summary>A view dropped on the views toolbar while the views tree is open (issue 39).</summary>
 	[Collection("packetConsts")]
-	public class Iss39FavTests
+	public class ViewsToolbarDropTests
 	{
 		static object Поле(object o, string имя) => typeof(главнаяФорма).GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 

@@ -13,7 +13,7 @@ using ВидеоКлиент.Imp;
 using ВидеоКлиент.Логика;
 using ВидеоКлиент.utils;
 using static Tests.ClientStartTests;
-using static Tests.Iss31ExportTests;
+using static Tests.ArchiveExportTests;
 
 namespace Tests
 {
@@ -23,7 +23,7 @@ namespace Tests
     /// frames stalled and the client ended with a lock timeout in the decode list).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss37Tests
+    public class ServerAndStoragePlayTests
     {
         /// <summary>A minute (or the minutes given) from the start of the storage's camera 1 at 5 frames a second, written into the folder as the export's
         /// writer writes it (the packet header sizes came with the server's login), the folder attached as the button "L" attaches
