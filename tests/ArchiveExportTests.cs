@@ -19,7 +19,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 31: the archive view's player after the export panel was shown and hidden, and the AVI export's sound
+    /// The archive view's player after the export panel was shown and hidden, and the AVI export's sound
     /// rate; from the client's start against the video server stand-in.
     /// </summary>
     [Collection("packetConsts")]

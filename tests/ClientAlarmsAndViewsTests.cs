@@ -22,7 +22,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// The client's alarms, view carousel, view buttons and I/O contacts (issue 23), through the client's form and the
+    /// The client's alarms, view carousel, view buttons and I/O contacts, through the client's form and the
     /// video server stand-in: the alarm's sound, the timer button's place, a camera dropped on a view button, the board's
     /// contacts in the object tree, a relay shown on a cell, an e-mail rule's recipients typed into its cell.
     /// </summary>
@@ -81,7 +81,7 @@ namespace Tests
         [Fact]
         public void AContactsAlarmPlaysTheSoundChosenInTheProjectsProperties()
         {
-            var звук = Path.Combine(Path.GetTempPath(), "i23-alarm-" + Guid.NewGuid().ToString("N") + ".wav");
+            var звук = Path.Combine(Path.GetTempPath(), "alarm-" + Guid.NewGuid().ToString("N") + ".wav");
             Process.Start("mkfifo", звук).WaitForExit();
             try
             {

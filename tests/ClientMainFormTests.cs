@@ -52,7 +52,7 @@ namespace Tests
         {
             var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
             стенд.Запустить();
-            var имя = "iss21-" + Guid.NewGuid().ToString("N");
+            var имя = "main-form-" + Guid.NewGuid().ToString("N");
             var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
             try { работа(адрес, имя); }
             finally
@@ -204,7 +204,7 @@ namespace Tests
         [Fact]
         public void TheClientLogsInWhileAxisServiceRuns()
         {
-            var home = Path.Combine(Path.GetTempPath(), "iss21-axis-" + Guid.NewGuid().ToString("N"));
+            var home = Path.Combine(Path.GetTempPath(), "axis-home-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             // AxisService as it ships, its WCF switch on its own port
             var axis = SmallProgramsTests.Start("AxisService.exe", "", home);

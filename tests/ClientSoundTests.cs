@@ -19,7 +19,7 @@ using static Tests.ClientStartTests;
 
 namespace Tests
 {
-    /// <summary>The client's sounds (issue 32): a view's sound goes with the view; a local sound rule's file is kept and played.</summary>
+    /// <summary>The client's sounds: a view's sound goes with the view; a local sound rule's file is kept and played.</summary>
     [Collection("packetConsts")]
     public class ClientSoundTests
     {
@@ -61,7 +61,7 @@ namespace Tests
         [Fact]
         public void ALocalSoundRulesFileIsKeptInTheProfileAndPlayedAtTheRulesEvent()
         {
-            var файл = Path.Combine(Path.GetTempPath(), "i32-rule-" + Guid.NewGuid().ToString("N") + ".wav");
+            var файл = Path.Combine(Path.GetTempPath(), "sound-rule-" + Guid.NewGuid().ToString("N") + ".wav");
             Process.Start("mkfifo", файл).WaitForExit();
             try
             {

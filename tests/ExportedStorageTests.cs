@@ -19,7 +19,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 31, item 2: an archive interval exported into a folder storage is attached by the inspector's button "L",
+    /// An archive interval exported into a folder storage is attached by the inspector's button "L",
     /// shows its cameras in the tree, and one of them put into an archive view's cell plays by the timeline.
     /// </summary>
     [Collection("packetConsts")]
@@ -28,7 +28,7 @@ namespace Tests
         [Fact]
         public void AnExportedStorageAttachedByTheLButtonShowsItsCamerasAndOnePlaysInAnArchiveCell()
         {
-            ВПапкеВЗаписанномЧасе("iss31-storage", (папка, начало) => ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало));
+            ВПапкеВЗаписанномЧасе("exported-storage", (папка, начало) => ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало));
         }
 
         /// <summary>The stand-in's camera 1 in an archive view, three seconds (or those given) from the start exported into the folder

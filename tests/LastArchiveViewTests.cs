@@ -10,7 +10,7 @@ using static Tests.ClientStartTests;
 
 namespace Tests
 {
-    /// <summary>Issue 39: an archive view saved as the last one, opened at the next start before its server is ready, shows the server's records.</summary>
+    /// <summary>An archive view saved as the last one, opened at the next start before its server is ready, shows the server's records.</summary>
     [Collection("packetConsts")]
     public class LastArchiveViewTests
     {

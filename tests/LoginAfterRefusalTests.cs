@@ -10,7 +10,7 @@ using static Tests.ClientStartTests;
 
 namespace Tests
 {
-    /// <summary>Issue 32: logging in again after a server refused the password.</summary>
+    /// <summary>Logging in again after a server refused the password.</summary>
     [Collection("packetConsts")]
     public class LoginAfterRefusalTests
     {

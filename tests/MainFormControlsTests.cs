@@ -36,7 +36,7 @@ namespace Tests
             {
                 форма.ДиспетчерСерверов.подключить(адрес);
                 var сервер = Готовый(форма, адрес);
-                var имя = "iss27-" + Guid.NewGuid().ToString("N");
+                var имя = "cleared-view-" + Guid.NewGuid().ToString("N");
                 форма.рабочийПроект.SetView(new ВидType(GridType.RowsByColumns, имя, true, 2, 2));
                 try
                 {

@@ -9,7 +9,7 @@ using ВидеоКлиент.Логика;
 
 namespace Tests
 {
-    /// <summary>Issue 26: the stand-ins as the programs meet them: the ONVIF search on this machine, TimeSync's group time sync.</summary>
+    /// <summary>The stand-ins as the programs meet them: the ONVIF search on this machine, TimeSync's group time sync.</summary>
     [Collection("packetConsts")]
     public class OnvifSearchAndGroupSyncTests
     {

@@ -8,7 +8,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 39, item 1: an archive view with the video server stand-in's two cameras, played, stopped (■) for a few
+    /// An archive view with the video server stand-in's two cameras, played, stopped (■) for a few
     /// seconds and played again (►) goes on from where it stopped, not as far ahead as the pause lasted; the player's panel
     /// shows the time played.
     /// </summary>

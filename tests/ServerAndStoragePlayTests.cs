@@ -18,7 +18,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 37: an archive view with a server's camera and a folder storage's camera plays both by the timeline at
+    /// An archive view with a server's camera and a folder storage's camera plays both by the timeline at
     /// the records' pace (the storage's frames waiting for the players' list held the decode threads: the server's
     /// frames stalled and the client ended with a lock timeout in the decode list).
     /// </summary>
@@ -52,7 +52,7 @@ namespace Tests
         [Fact]
         public void AServersCameraAndAStoragesCameraPlayTogetherAtTheRecordsPaceAndStopTogether()
         {
-            ВПапкеВЗаписанномЧасе("iss37-storage", (папка, начало) =>
+            ВПапкеВЗаписанномЧасе("server-and-storage", (папка, начало) =>
             {
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {

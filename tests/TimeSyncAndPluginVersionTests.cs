@@ -13,7 +13,7 @@ using ВидеоКлиент.Логика;
 
 namespace Tests
 {
-    /// <summary>Issue 22: TimeSync's kept clock sync, the analytics plug-in's version check.</summary>
+    /// <summary>TimeSync's kept clock sync, the analytics plug-in's version check.</summary>
     [Collection("packetConsts")]
     public class TimeSyncAndPluginVersionTests
     {
@@ -106,7 +106,7 @@ namespace Tests
 
 namespace Tests
 {
-    /// <summary>Issue 22: the operator client's "локальный компьютер" reaches the suite's database.</summary>
+    /// <summary>The operator client's "локальный компьютер" reaches the suite's database.</summary>
     [Collection("MariaDB")]
     public class AutoClientLocalDatabaseTests
     {

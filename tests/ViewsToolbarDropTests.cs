@@ -10,7 +10,7 @@ using static Tests.ClientStartTests;
 
 namespace Tests
 {
-	/// <summary>A view dropped on the views toolbar while the views tree is open (issue 39).</summary>
+	/// <summary>A view dropped on the views toolbar while the views tree is open.</summary>
 	[Collection("packetConsts")]
 	public class ViewsToolbarDropTests
 	{

@@ -23,7 +23,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 24: the WAV export of an archive interval, one answer to an SDK command, the security-policy dialog's
+    /// The WAV export of an archive interval, one answer to an SDK command, the security-policy dialog's
     /// device column; each from the client's start against the video server stand-in.
     /// </summary>
     [Collection("packetConsts")]
