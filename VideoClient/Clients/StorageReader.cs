@@ -321,7 +321,7 @@ namespace Clients
                     var last = (uint)*(DWORD*)(pStart + 12);
                     var index = (uint)*(DWORD*)(pStart + 16);
                     var tickCount = (uint)*(DWORD*)(pStart + 20);
-                    var type = (BYTE)(*(pStart + 24));
+                    var type = *(pStart + 24);
 
                     // A source of 0 in a record is reported as 300, the same value GetDaysList
                     // gives every day record.

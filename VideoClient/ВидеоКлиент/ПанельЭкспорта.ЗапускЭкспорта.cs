@@ -521,7 +521,7 @@ namespace ВидеоКлиент
 						{						
 							// Storages are keyed by host, so two players with the same host throw
 							// and roll back every storage already created.
-							хранилища.Add(((IPlayer)плеер).Host.ToString(), new StorageWriter(((IОбъектСПутёмЭкспорта)плеер).ПутьЭкспорта, logSystem));
+							хранилища.Add(((IPlayer)плеер).Host.ToString(), new StorageWriter(плеер.ПутьЭкспорта, logSystem));
 						}
 						catch(Exception ex)
 						{

@@ -420,7 +420,7 @@ namespace ВидеоКлиент
 		/// </summary>
 		protected virtual void открытьПрофиль(string userName)
 		{
-			((TProject)Project).Load(вошлиАнонимно ? StringConsts.ЛОКАЛЬНЫЙ_ПОЛЬЗОВАТЕЛЬ : userName);
+			Project.Load(вошлиАнонимно ? StringConsts.ЛОКАЛЬНЫЙ_ПОЛЬЗОВАТЕЛЬ : userName);
 
 			TreeOfViewsLogic.OnLogin(Project,
 			                         viewsTreeProject,
@@ -510,10 +510,10 @@ namespace ВидеоКлиент
 		protected void ConnectServers()
 		{
 			var hosts = new List<Host>();
-			((TProject)Project).GetServerList(ref hosts);
+			Project.GetServerList(ref hosts);
 			foreach (var host in hosts)
 			{
-				var attributes = ((TProject)Project).GetServerAttributes(host);
+				var attributes = Project.GetServerAttributes(host);
 				if (attributes != null && !attributes.Checked)
 				{
 					if (host is NetAddress address && диспетчерСерверов.найти(address, СостоянияСерверов.Все) == null)
@@ -574,7 +574,7 @@ namespace ВидеоКлиент
 			{
 				logSystem = this,
 				диалогManager = this,
-				рабочийПроект = (TProject)проект,
+				рабочийПроект = проект,
 				менеджерВидов = this,
 				synchronizeInvoke = this,
 				настройки = настройки,
@@ -781,7 +781,7 @@ namespace ВидеоКлиент
 			videoWatchdog = new VideoWatchdog(this);
 			секундныйТаймер.Tick += (sender, e) => ПереподписатьсяЕслиЗависли(секундныйТаймер.Interval);
 
-			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, (TProject)проект,
+			autoSearchServersLogic = new AutoSearchServersLogic(диспетчерСерверов, проект,
 				общиеДействияПриВыключенииУдаленииСерверов, this, ClientList, () => вошлиАнонимно, ServerList);
 
 			var forcedStretch = настройки.ForcedStretchDevices
@@ -875,7 +875,7 @@ namespace ВидеоКлиент
 			myMenu2.Меню = mainMenu;
 			myMenu2.Хозяин = this;
 
-			var установки = ((TProject)Project).GetПользовательскиеУстановки();
+			var установки = Project.GetПользовательскиеУстановки();
 			var panel = VideoPanelsManager.CreatePrimaryPanel(установки.Monitor, установки.ГрафУскорение);
 			if (вид != null)
 				VideoPanelsManager.UpdateCells(вид.Panels); // the view opened at login came before its panel: its cells now
@@ -887,8 +887,8 @@ namespace ВидеоКлиент
 			}
 
 			guiLogic = new GUILogic(управляемаяФорма, this, panel_ДиалогаИИнспектора, разделительРабочегоПространства,
-				log, разделительНижний, panel_менюИТулбаров, panel as IVideoPanelControl, ползунок,
-				(TProject)Project, this, button_KeepRatio, log.button_KeepRatio);
+				log, разделительНижний, panel_менюИТулбаров, panel, ползунок,
+				Project, this, button_KeepRatio, log.button_KeepRatio);
 
 			// A camera dropped on a view button goes into a free cell of that view.
 			new МеханизмНатягиванияКамерыВЗначокВида(тулБарВидов, рабочийПроект, () => вид, перетаскиваемаяКамера, добавитьВСвободнуюЯчейку);
@@ -945,8 +945,8 @@ namespace ВидеоКлиент
 		#region properties the derived forms and the model use
 
 		public XMLProject Project => проект;
-		public TProject рабочийПроект => (TProject)проект;
-		public TProject активныйПроект => (TProject)проект;
+		public TProject рабочийПроект => проект;
+		public TProject активныйПроект => проект;
 		/// <summary>The open view; the empty live view while none is open (the views' users read it without a check).</summary>
 		public ВидType Вид => вид ?? ВидType.Пустой;
 		public VideoPanelsManager VideoPanelsManager { get; private set; }
@@ -2101,7 +2101,7 @@ namespace ВидеоКлиент
 
 		void IУправление.вызватьДиалогНовогоУстройства(Imp.Hardware.IODevices ioDevices)
 		{
-			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер as Сервер, this), (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
+			показатьДиалогСбоку(new utils.Dialogs.ДиалогНовогоУстройства(ioDevices.Сервер, this), (Action<IДиалог, CommonControls.Dialogs.IДиалогManager>)null);
 		}
 
 		/// <summary>The notifier's alarms reach the form (once per notifier).</summary>

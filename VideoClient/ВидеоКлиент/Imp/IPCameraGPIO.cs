@@ -98,7 +98,7 @@ namespace ВидеоКлиент.Imp
             inPins.Clear();
             outPins.Clear();
             // the factory tells the pins' presenter logic (a contact's state in a cell's titles)
-            var фабрика = (camera.Сервер as Сервер)?.СистемныеОбъекты?.ObjectsFactory ?? new ObjectsFactory();
+            var фабрика = camera.Сервер?.СистемныеОбъекты?.ObjectsFactory ?? new ObjectsFactory();
             for (int i = 0; i < NumInPins; i++)
                 inPins.Add(фабрика.CreateGPIOInPin(this, i));
             for (int i = 0; i < NumOutPins; i++)
@@ -177,7 +177,7 @@ namespace ВидеоКлиент.Imp
                 OutputsState = state ? mask : 0,
                 OutputsChangeMask = mask
             };
-            ((Сервер)camera.Сервер).послатьКомманду(1, SignalPrefix + команда);
+            camera.Сервер.послатьКомманду(1, SignalPrefix + команда);
         }
 
         /// <summary>

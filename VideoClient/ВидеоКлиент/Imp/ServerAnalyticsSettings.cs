@@ -99,7 +99,7 @@ namespace ВидеоКлиент.Imp
             {
                 // Builds a fresh marker on every read from the server host and the stored source
                 // number; it is never cached.
-                return new МаркерИсточника((Domination.Net.Host)server.Host, получитьНастройкуInt("source"), ТипИсточникаEnum.Камера);
+                return new МаркерИсточника(server.Host, получитьНастройкуInt("source"), ТипИсточникаEnum.Камера);
             }
             set
             {

@@ -35,7 +35,7 @@ namespace ВидеоКлиент.Imp
 
         protected virtual void создатьВнутренниеОбъекты()
         {
-            decorators = DecoratorsFactory.createDecorators((IВидеовход)this);
+            decorators = DecoratorsFactory.createDecorators(this);
             видеоВПлеере = new ВидеоВПлеере(this);
         }
 

@@ -27,7 +27,7 @@ namespace ВидеоКлиент.Imp
         {
             this.сервер = сервер;
             журналВПлеере = new ЖурналВПлеере(this);
-            decorators = DecoratorsFactory.createDecorators((IЖурнал)this);
+            decorators = DecoratorsFactory.createDecorators(this);
             сервер.OnLogEventCallback += сервер_OnLogEventCallback;
         }
 

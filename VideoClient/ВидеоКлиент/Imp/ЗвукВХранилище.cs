@@ -26,7 +26,7 @@ namespace ВидеоКлиент.Imp
             this.сервер = сервер;
             this.порядковыйНомер = порядковыйНомер;
             this.audioChannel = audioChannel;
-            decorators = DecoratorsFactory.createDecorators((IАудиоустройство)this);
+            decorators = DecoratorsFactory.createDecorators(this);
             создатьЗвукВПлеере();
         }
 

@@ -126,7 +126,7 @@ namespace ВидеоКлиент.Imp
             get
             {
                 return passThroughManager ?? (passThroughManager = new PassThroughTheServer.PassThroughTheServerInteractionManager(
-                    new ServerBridge((Clients.TControlClient)соединение.Server)));
+                    new ServerBridge(соединение.Server)));
             }
         }
 
@@ -267,7 +267,7 @@ namespace ВидеоКлиент.Imp
         public void ПоказатьДиалогНосителей()
         {
             var so = СистемныеОбъекты;
-            var менеджер = (ВидеоКлиент.IДиалогManager)so.диалогManager;
+            var менеджер = so.диалогManager;
             CommonControls.Dialogs.ДиалогBase viewer;
             if (Версия.ПоддерживаемРасширеннуюИнформациюОНосителях)
                 viewer = new utils.Dialogs.ВинтыРасширенныйViewer(this, менеджер, so.synchronizeInvoke, so.настройки.ПоказыватьКомандыОТК);

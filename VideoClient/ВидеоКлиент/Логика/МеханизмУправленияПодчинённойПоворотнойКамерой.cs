@@ -108,7 +108,7 @@ namespace ВидеоКлиент.Логика
             {
                 cmdPackage.RepeatCount = CMD_REPEAT_COUNT;
             }
-            управляемаяКамера.Сервер.послатьПакетPTZКоманд( управляемаяКамера.ПорядковыйНомер, (int) delay, 0, cmdPackage.GetBytes());
+            управляемаяКамера.Сервер.послатьПакетPTZКоманд( управляемаяКамера.ПорядковыйНомер, delay, 0, cmdPackage.GetBytes());
             return true;
         }
 

@@ -35,7 +35,7 @@ namespace ВидеоКлиент.Imp.Hardware
             контакты = new ГруппаКонтактов(this);
             контроллёры = new ГруппаКонтроллёров(this);
             ioDevicesВПлеере = new IODevicesВПлеере(this, сервер);
-            decorators = DecoratorsFactory.createDecorators((IIODevices)this);
+            decorators = DecoratorsFactory.createDecorators(this);
             // The settings have arrived before the server builds its objects: the devices they
             // hold are made now; later changes come through опознатьНастройку.
             контакты.найтиКонтакты();

@@ -425,7 +425,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		{
 			if (controller==null) return;
 			int hash = controller.StateHash;
-			Clients.IPlayer плеер = ((IСерверПлеера)IODevicesВПлеере.Сервер).Плеер;
+			Clients.IPlayer плеер = IODevicesВПлеере.Сервер.Плеер;
 			// A lost controller raises only Lost. Contact states are not touched, because values
 			// read from a lost module would be stale.
 			if (controller.isLost) {

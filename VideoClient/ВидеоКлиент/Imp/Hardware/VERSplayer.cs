@@ -24,7 +24,7 @@ namespace ВидеоКлиент.Imp.Hardware
         IШлейф IВэрс.this[int index]
         {
             // A missing loop gives null from the live indexer, so ОбъектВПлеере would throw here.
-            get { return (IШлейф)((IОбъектВДереве)вэрс[index]).ОбъектВПлеере; }
+            get { return (IШлейф)вэрс[index].ОбъектВПлеере; }
         }
 
         public override string ToString()
@@ -142,7 +142,7 @@ namespace ВидеоКлиент.Imp.Hardware
             {
                 var result = new ГруппаШлейфовВПлеере[вэрс.ГруппаШлейфов.Length];
                 for (int i = 0; i < вэрс.ГруппаШлейфов.Length; i++)
-                    result[i] = (ГруппаШлейфовВПлеере)((IОбъектВДереве)вэрс.ГруппаШлейфов[i]).ОбъектВПлеере;
+                    result[i] = (ГруппаШлейфовВПлеере)вэрс.ГруппаШлейфов[i].ОбъектВПлеере;
                 return result;
             }
         }

@@ -113,7 +113,7 @@ namespace ВидеоКлиент.Imp.Hardware
         }
 
         public IОбъектВДереве ОбъектВПлеере { get { return this; } }
-        public IОбъектВДереве ОбъектВРеале { get { return группа as IОбъектВДереве; } }
+        public IОбъектВДереве ОбъектВРеале { get { return группа; } }
 
         public void добавитьСебяВДерево()
         {

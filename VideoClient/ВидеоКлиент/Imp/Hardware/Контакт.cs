@@ -45,7 +45,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		{
 			this.группаКонтактов = группаКонтактов;
 			контактВПлеере = new КонтактВПлеере(this);
-			decorators = DecoratorsFactory.createDecorators((IЛюбойКонтакт)this);
+			decorators = DecoratorsFactory.createDecorators(this);
 		}
 
 		protected override string строкаНастройки
@@ -80,7 +80,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public override МаркерИсточника Маркер
 		{
-			get { return new МаркерИсточника((Domination.Net.Host)Host, порядковыйНомер, Категория); }
+			get { return new МаркерИсточника(Host, порядковыйНомер, Категория); }
 		}
 
 		/// <summary>

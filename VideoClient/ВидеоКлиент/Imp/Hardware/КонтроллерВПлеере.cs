@@ -162,7 +162,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
         #region дерево
 
-        public virtual int Отображение { get { return ((IОбъектВДереве)контроллёр).Отображение; } }
+        public virtual int Отображение { get { return контроллёр.Отображение; } }
         Decorators IОбъектВДереве.Декораторы { get { return decorators; } }
 
         public IEnumerable<КоммандаКонтекстногоМеню> ПолучитьКомандыДляКонтекстногоМеню()
@@ -190,7 +190,7 @@ namespace ВидеоКлиент.Imp.Hardware
         }
 
         public IОбъектВДереве ОбъектВПлеере { get { return this; } }
-        public IОбъектВДереве ОбъектВРеале { get { return контроллёр as IОбъектВДереве; } }
+        public IОбъектВДереве ОбъектВРеале { get { return контроллёр; } }
 
         public void добавитьСебяВДерево()
         {

@@ -234,7 +234,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
         Decorators IОбъектВДереве.Декораторы
         {
-            get { return decorators ?? (decorators = DecoratorsFactory.createDecorators((IКонтроллёр)this)); }
+            get { return decorators ?? (decorators = DecoratorsFactory.createDecorators(this)); }
         }
 
         public virtual IEnumerable<КоммандаКонтекстногоМеню> ПолучитьКомандыДляКонтекстногоМеню()

@@ -126,7 +126,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public Decorators Декораторы
 		{
-			get { return decorators ?? (decorators = DecoratorsFactory.createDecorators((IPins)this)); }
+			get { return decorators ?? (decorators = DecoratorsFactory.createDecorators(this)); }
 		}
 
 		public int Отображение

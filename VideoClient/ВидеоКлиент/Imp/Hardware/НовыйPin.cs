@@ -172,7 +172,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public Decorators Декораторы
 		{
-			get { return decorators ?? (decorators = DecoratorsFactory.createDecorators((IЛюбойКонтакт)this)); }
+			get { return decorators ?? (decorators = DecoratorsFactory.createDecorators(this)); }
 		}
 
 		public int Отображение

@@ -127,7 +127,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public Decorators Декораторы
 		{
-			get { return decorators ?? (decorators = DecoratorsFactory.createDecorators((IКонтроллёр)this)); }
+			get { return decorators ?? (decorators = DecoratorsFactory.createDecorators(this)); }
 		}
 
 		public virtual int Отображение

@@ -44,7 +44,7 @@ namespace ВидеоКлиент.Imp.Hardware
 		{
 			this.группаШлейфов = группаШлейфов;
 			шлейфВПлеере = new ШлейфВПлеере(this);
-			decorators = DecoratorsFactory.createDecorators((IШлейф)this);
+			decorators = DecoratorsFactory.createDecorators(this);
 		}
 
 		protected override string строкаНастройки
@@ -89,7 +89,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public override МаркерИсточника Маркер
 		{
-			get { return new РасширенныйМаркерИсточника((Domination.Net.Host)Host, порядковыйНомер, Категория, Адрес); }
+			get { return new РасширенныйМаркерИсточника(Host, порядковыйНомер, Категория, Адрес); }
 		}
 
 		/// <summary>
@@ -309,7 +309,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
 		public ШлейфЗаглушка создатьЗаглушку()
 		{
-			return new ШлейфЗаглушка((Domination.Net.Host)Host, Адрес, порядковыйНомер) { Имя = ToString() };
+			return new ШлейфЗаглушка(Host, Адрес, порядковыйНомер) { Имя = ToString() };
 		}
 
 		public void Dispose()

@@ -437,7 +437,7 @@ namespace ВидеоКлиент.utils.Dialogs
             _dialogManager.показатьДиалогСбоку(onvifCameraSettingsEditorViewWrapper, (s, m) =>
                 {
                     m.закрытьДиалогСбоку();
-                    var fsd = new OnvifCamerasFinderView(_onvifServerInteraction, _camera, _logSystem, (IДиалогManager)m, _onCameraSelect, _account, _camNo);
+                    var fsd = new OnvifCamerasFinderView(_onvifServerInteraction, _camera, _logSystem, m, _onCameraSelect, _account, _camNo);
                     fsd.AccountLogin();
                     fsd.FindDevices();
                     m.показатьДиалогСбоку(fsd, (диалог, manager) =>
@@ -519,7 +519,7 @@ namespace ВидеоКлиент.utils.Dialogs
             {
                 m.закрытьДиалогСбоку();
                 var fsd = 
-                    new OnvifCamerasFinderView(_onvifServerInteraction, _camera, _logSystem, (IДиалогManager)m, _onCameraSelect, _account, _camNo);
+                    new OnvifCamerasFinderView(_onvifServerInteraction, _camera, _logSystem, m, _onCameraSelect, _account, _camNo);
 
                 // The settings editor may have changed the address, so the new dialog is filled
                 // with the manager's current host and port and rechecks it.
