@@ -115,7 +115,7 @@ namespace VideoServer
                         var д = ((int)Math.Round((первая == 'A' ? с.ПоложениеПан : с.ПоложениеТилт) * 10)).ToString("0000");
                         var ответ = "\u0006\u0002AD" + т.Substring(3, 2) + ";GC7:2023" + первая + д.Substring(0, 2) + "\u0003\u0002AD" + т.Substring(3, 2)
                             + ";GC7:2023" + (char)(первая + 1) + д.Substring(2, 2) + "\u0003";
-                        ответы.AddCommand(new global::ptz.Command(команда, System.Text.Encoding.ASCII.GetBytes(ответ), 250000, 1));
+                        ответы.AddCommand(new global::ptz.Command(команда, System.Text.Encoding.ASCII.GetBytes(ответ), global::PTZ.PTZHelper.waitingAfterCommandTime, 1));
                     }
                 }
             }

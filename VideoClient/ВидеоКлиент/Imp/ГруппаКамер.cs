@@ -180,7 +180,7 @@ namespace ВидеоКлиент.Imp
                 }
                 for (int i = звуки.Count; i < число; i++)
                 {
-                    var звук = new Аудиовход(сервер, передатчик, i, new AudioChannel(i, i >= 128));
+                    var звук = new Аудиовход(сервер, передатчик, i, new AudioChannel(i, i >= Clients.TServer.MaxVideoChannel));
                     звуки.Add(звук);
                     добавленные.Add(звук);
                 }
