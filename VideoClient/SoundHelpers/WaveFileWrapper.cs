@@ -53,17 +53,15 @@ namespace SoundHelpers {
     }
 
     public unsafe uint GetSize() {
-      uint __ret = imp->GetSize();
-      return __ret;
+      return imp->GetSize();
     }
 
     public unsafe void ResetFile() {
-      int __ret = imp->ResetFile();
+      imp->ResetFile();
     }
 
     public unsafe tWAVEFORMATEX* GetFormat() {
-      tWAVEFORMATEX* __ret = imp->GetFormat();
-      return __ret;
+      return imp->GetFormat();
     }
 
   }
