@@ -13,7 +13,7 @@ namespace DominationFilter {
             bool cpp_alloc = false;
             try {
                 if (ptr != null) {
-                    imp = Module1.cn (ptr);
+                    imp = Module1.ManagerImpConstruct (ptr);
                     cpp_alloc = true;
                 } else {
                     // If allocation fails, imp stays null and every method returns -1 or does
@@ -39,7 +39,7 @@ namespace DominationFilter {
         {
             int ret_val = -1;
             if (imp != null) {
-                ret_val = Module1.co (imp, data.ToPointer (), pitch, time);
+                ret_val = Module1.ManagerImpPushImage (imp, data.ToPointer (), pitch, time);
             }
             return (ret_val);
         }
@@ -48,7 +48,7 @@ namespace DominationFilter {
         {
             int ret_val = -1;
             if (imp != null) {
-                ret_val = Module1.cp (imp, data.ToPointer (), size, time);
+                ret_val = Module1.ManagerImpPushWave (imp, data.ToPointer (), size, time);
             }
             return (ret_val);
         }
@@ -62,7 +62,7 @@ namespace DominationFilter {
                 // The unmanaged copy must stay alive until the native call returns, and it is
                 // freed right after the call.
                 clr_file = Marshal.StringToCoTaskMemUni (file);
-                ret_val = Module1.cr (imp, (char*)clr_file.ToPointer ());
+                ret_val = Module1.ManagerImpStartMKV (imp, (char*)clr_file.ToPointer ());
                 Marshal.FreeCoTaskMem (clr_file);
             }
             return (ret_val);
@@ -76,7 +76,7 @@ namespace DominationFilter {
                 clr_file = new IntPtr ();
                 clr_file = Marshal.StringToCoTaskMemUni (file);
                 // The codec must be a raw IBaseFilter pointer; no reference is taken here.
-                ret_val = Module1.cq (imp, (char*)clr_file.ToPointer (), (IBaseFilter*)codec.ToPointer (), width, height);
+                ret_val = Module1.ManagerImpStart (imp, (char*)clr_file.ToPointer (), (IBaseFilter*)codec.ToPointer (), width, height);
                 Marshal.FreeCoTaskMem (clr_file);
             }
             return (ret_val);
@@ -86,7 +86,7 @@ namespace DominationFilter {
         {
             ManagerImp *manager_t1 = this.imp;
             if (manager_t1 != null) {
-                Module1.cs (manager_t1);
+                Module1.ManagerImpStop (manager_t1);
             }
         }
 

@@ -27,7 +27,7 @@ internal static unsafe partial class Module1
         Marshal.FreeHGlobal ((IntPtr)p);
     }
 
-    internal static ManagerImp* cn (ManagerImp* imp)
+    internal static ManagerImp* ManagerImpConstruct (ManagerImp* imp)
     {
         imp->hr = 0;
         imp->writer = IntPtr.Zero;
@@ -40,7 +40,7 @@ internal static unsafe partial class Module1
     }
 
     /// <summary>pushImage: one 32-bit frame, top row first, rows pitch bytes apart.</summary>
-    internal static int co (ManagerImp* imp, void* data, int pitch, uint time)
+    internal static int ManagerImpPushImage (ManagerImp* imp, void* data, int pitch, uint time)
     {
         AviWriter w = Writer (imp);
         if (w == null) return NO_IMPLEMENTATION_OBJECT;
@@ -50,7 +50,7 @@ internal static unsafe partial class Module1
     }
 
     /// <summary>pushWave: 16-bit PCM samples of the sound track.</summary>
-    internal static int cp (ManagerImp* imp, void* data, int size, uint time)
+    internal static int ManagerImpPushWave (ManagerImp* imp, void* data, int size, uint time)
     {
         AviWriter w = Writer (imp);
         if (w == null) return NO_IMPLEMENTATION_OBJECT;
@@ -60,9 +60,9 @@ internal static unsafe partial class Module1
     }
 
     /// <summary>start: opens the AVI file. Without a compressor filter the frames are kept uncompressed.</summary>
-    internal static int cq (ManagerImp* imp, char* file, IBaseFilter* codec, int width, int height)
+    internal static int ManagerImpStart (ManagerImp* imp, char* file, IBaseFilter* codec, int width, int height)
     {
-        cs (imp);
+        ManagerImpStop (imp);
         try {
             imp->writer = GCHandle.ToIntPtr (GCHandle.Alloc (new AviWriter (new string (file), width, height)));
             imp->hr = 0;
@@ -74,13 +74,13 @@ internal static unsafe partial class Module1
     }
 
     /// <summary>startMKV: this writer has no Matroska muxer (ЗаписьMKV hands MKV export to mkvmerge).</summary>
-    internal static int cr (ManagerImp* imp, char* file)
+    internal static int ManagerImpStartMKV (ManagerImp* imp, char* file)
     {
         return NO_IMPLEMENTATION_OBJECT;
     }
 
     /// <summary>stop: writes the index and the final counts, closes the file.</summary>
-    internal static void cs (ManagerImp* imp)
+    internal static void ManagerImpStop (ManagerImp* imp)
     {
         AviWriter w = Writer (imp);
         if (w != null) {

@@ -76,27 +76,27 @@ internal partial class Module1
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    internal static extern unsafe ManagerImp* cn(ManagerImp* p0);
+    internal static extern unsafe ManagerImp* ManagerImpConstruct(ManagerImp* p0);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    internal static extern unsafe int co(ManagerImp* p0, void* p1, int p2, uint p3);
+    internal static extern unsafe int ManagerImpPushImage(ManagerImp* p0, void* p1, int p2, uint p3);
 
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int cp(ManagerImp* p0, void* p1, int p2, uint p3);
+    internal static extern unsafe int ManagerImpPushWave(ManagerImp* p0, void* p1, int p2, uint p3);
 
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int cq(ManagerImp* p0, char* p1, IBaseFilter* p2, int p3, int p4);
+    internal static extern unsafe int ManagerImpStart(ManagerImp* p0, char* p1, IBaseFilter* p2, int p3, int p4);
 
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int cr(ManagerImp* p0, char* p1);
+    internal static extern unsafe int ManagerImpStartMKV(ManagerImp* p0, char* p1);
 
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void cs(ManagerImp* p0);
+    internal static extern unsafe void ManagerImpStop(ManagerImp* p0);
 
     [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
