@@ -6,7 +6,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
-using b;
+using CrtImplementationDetails;
 
 internal partial class Module1
 {
@@ -14,22 +14,22 @@ internal partial class Module1
     internal static int i;
 
     [FixedAddressValueType]
-    internal static b.Progress.State l;
+    internal static CrtImplementationDetails.Progress.State l;
 
     [FixedAddressValueType]
     internal static bool n;
 
     [FixedAddressValueType]
-    internal static b.Progress.State q;
+    internal static CrtImplementationDetails.Progress.State q;
 
     [FixedAddressValueType]
     internal static int s;
 
     [FixedAddressValueType]
-    internal static b.Progress.State w;
+    internal static CrtImplementationDetails.Progress.State w;
 
     [FixedAddressValueType]
-    internal static b.Progress.State z;
+    internal static CrtImplementationDetails.Progress.State z;
 
     [FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;
@@ -196,22 +196,22 @@ internal partial class Module1
 
     internal static void bf()
     {
-        w = default(b.Progress.State);
+        w = default(CrtImplementationDetails.Progress.State);
     }
 
     internal static void bg()
     {
-        q = default(b.Progress.State);
+        q = default(CrtImplementationDetails.Progress.State);
     }
 
     internal static void bh()
     {
-        z = default(b.Progress.State);
+        z = default(CrtImplementationDetails.Progress.State);
     }
 
     internal static void bi()
     {
-        l = default(b.Progress.State);
+        l = default(CrtImplementationDetails.Progress.State);
     }
 
     [SecurityCritical]
@@ -229,7 +229,7 @@ internal partial class Module1
         EventHandler handler = bt;
         // Registered handlers run in reverse order of registration, because the uninitializer is a
         // stack.
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [SecurityCritical]

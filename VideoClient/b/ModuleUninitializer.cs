@@ -5,7 +5,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Security;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	internal class ModuleUninitializer : Stack
 	{
