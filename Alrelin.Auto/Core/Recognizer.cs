@@ -260,8 +260,8 @@ namespace Alrelin.Auto.Core
         /// </summary>
         public void SetNewZoneVisio(Rectangle zone)
         {
-            _recognitionParams.indention1.X = (int)zone.X;
-            _recognitionParams.indention1.Y = (int)zone.Y;
+            _recognitionParams.indention1.X = zone.X;
+            _recognitionParams.indention1.Y = zone.Y;
             _recognitionParams.indention2.X = (int)_width - zone.Right;
             _recognitionParams.indention2.Y = (int)_height - zone.Bottom;
             if (_s_started)

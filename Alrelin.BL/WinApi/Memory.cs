@@ -125,7 +125,7 @@ namespace Alrelin.BL.WinApi
       // With ALLOCATE_BUFFER the system allocates the text and it must be freed after copying.
       Marshal.FreeHGlobal(lpMsgBuf);
 
-      return (string)сообщение;
+      return сообщение;
     }
 
     [DllImport("Kernel32.dll")]

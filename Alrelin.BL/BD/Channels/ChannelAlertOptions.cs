@@ -75,7 +75,7 @@ namespace Alrelin.BL.BD.Channels
                     sb.Append(Delimiter);
                 }
 
-                sb.Append((int)statuses[i].Storage);
+                sb.Append(statuses[i].Storage);
             }
 
             // The dispatcher is updated before the option is stored, so it holds the new statuses

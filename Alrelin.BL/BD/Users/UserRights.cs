@@ -168,11 +168,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexRegNew);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexRegNew);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexRegNew);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexRegNew);
             }
         }
 
@@ -181,11 +181,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexRegOld);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexRegOld);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexRegOld);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexRegOld);
             }
         }
 
@@ -213,11 +213,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexUncorrectSave);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexUncorrectSave);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexUncorrectSave);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexUncorrectSave);
             }
         }
 
@@ -226,11 +226,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexUnknownSave);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexUnknownSave);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexUnknownSave);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexUnknownSave);
             }
         }
 
@@ -239,11 +239,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexUnknownDelete);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexUnknownDelete);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexUnknownDelete);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexUnknownDelete);
             }
         }
 
@@ -252,11 +252,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexAllowHide);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexAllowHide);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexAllowHide);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexAllowHide);
             }
         }
 
@@ -265,11 +265,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexAllowExit);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexAllowExit);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexAllowExit);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexAllowExit);
             }
         }
         /// <summary>
@@ -281,11 +281,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexAllowRemoteCarRegistry);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexAllowRemoteCarRegistry);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexAllowRemoteCarRegistry);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexAllowRemoteCarRegistry);
             }
         }
         [Category("Общие"), DisplayName("Редактирование авто через интернет"), Description("Даёт пользователю возможность редактировать авто через интернет"), Id(15)]
@@ -293,11 +293,11 @@ namespace Alrelin.BL.BD.Users
         {
             get
             {
-                return BinaryFlagsHelper.FlagGet(this._flags, (int)indexAllowRemoteCarEdit);
+                return BinaryFlagsHelper.FlagGet(this._flags, indexAllowRemoteCarEdit);
             }
             set
             {
-                BinaryFlagsHelper.FlagSet(value, ref this._flags, (int)indexAllowRemoteCarEdit);
+                BinaryFlagsHelper.FlagSet(value, ref this._flags, indexAllowRemoteCarEdit);
             }
         }
 

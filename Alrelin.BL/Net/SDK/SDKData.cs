@@ -26,7 +26,7 @@ namespace Alrelin.BL.Net.SDK
 		{
 
 			// The string is sent as an Int32 byte count followed by UTF-8 bytes.
-			int len = (int)br.ReadInt32();
+			int len = br.ReadInt32();
 			// A zero length reads back as null. Because WriteString also writes 0 for null, both
 			// null and "" arrive as null.
 			if (len == 0)
@@ -91,7 +91,7 @@ namespace Alrelin.BL.Net.SDK
 				return;
 			}
 			byte[] strBytes = _encoding.GetBytes(str);
-			int len = (int)strBytes.Length;
+			int len = strBytes.Length;
 			bw.Write(len);
 			bw.Write(strBytes);
 		}

@@ -110,7 +110,7 @@ namespace Alrelin.BL.Net.SDK
 				//отвечаем на запрос о установке соединения
 				var answerPacket = new SDKPacket(SDKPacketType.ConnectAck);
 				var answ = new SDKNetDataConnectionAck();
-				answ.ServerProtocol = (int)protocol;
+				answ.ServerProtocol = protocol;
 				answ.ConnectionErrorCode = (int)connectionErrorCode;
 				answerPacket.SetConnectionAck(answ);
 

@@ -498,9 +498,9 @@ namespace ВидеоКлиент.Imp
         {
             // The four identifying settings are saved before the dictionary is cleared and written
             // back after, so the connection can still find and label its server.
-            string ip = (string)получитьНастройку("server.ip");
-            int port = (int)получитьНастройкуInt("server.port");
-            string inn = (string)получитьНастройку("server.inn");
+            string ip = получитьНастройку("server.ip");
+            int port = получитьНастройкуInt("server.port");
+            string inn = получитьНастройку("server.inn");
             string caption = получитьНастройку("server.caption.text", null);
 
             Server.ClearDictonary();

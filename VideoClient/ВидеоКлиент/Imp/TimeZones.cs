@@ -303,13 +303,13 @@ namespace ВидеоКлиент.Imp
 			// read wins.
 			foreach (XmlNode timeZoneNode in rootNode.ChildNodes)
 			{
-				Int32 no = (Int32)XmlDeserializeHelper.deserializeValue(0, "No", timeZoneNode);
+				Int32 no = XmlDeserializeHelper.deserializeValue(0, "No", timeZoneNode);
 				// Numbers outside 0..3 are dropped quietly, as out-of-range entries would index
 				// past the array.
 				if (no >= 0 && no < timeZonesArray.Length)
 				{
-					timeZonesArray[no].Включена = (Boolean)XmlDeserializeHelper.deserializeValue(false, "Enable", timeZoneNode);
-					timeZonesArray[no].Начало = (TimeSpan)XmlDeserializeHelper.deserializeValue(TimeSpan.Zero, "StartTime", timeZoneNode);
+					timeZonesArray[no].Включена = XmlDeserializeHelper.deserializeValue(false, "Enable", timeZoneNode);
+					timeZonesArray[no].Начало = XmlDeserializeHelper.deserializeValue(TimeSpan.Zero, "StartTime", timeZoneNode);
 				}
 			}
 

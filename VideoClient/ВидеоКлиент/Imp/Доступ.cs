@@ -138,7 +138,7 @@ namespace ВидеоКлиент.Imp
 		{
 			// The stored values are in server form and pass through Access with the server
 			// version; a missing setting defaults to 1.
-			get { return Access.server2app((int)получитьНастройкуInt("read", 1), Version); }
+			get { return Access.server2app(получитьНастройкуInt("read", 1), Version); }
 			set { изменитьНастройку("read", Access.app2server(value)); OnДоступИзменён(); }
 		}
 
@@ -154,7 +154,7 @@ namespace ВидеоКлиент.Imp
 		[БезопасностьСвойства(ОставлятьВидимыми = ВидыПрав.Подключение | ВидыПрав.Настройка)]
 		public virtual ПраваНаНастройку Настройка
 		{
-			get { return Access.server2app((int)получитьНастройкуInt("write", 1), Version); }
+			get { return Access.server2app(получитьНастройкуInt("write", 1), Version); }
 			set { изменитьНастройку("write", Access.app2server(value)); OnДоступИзменён(); }
 		}
 
@@ -170,7 +170,7 @@ namespace ВидеоКлиент.Imp
 		[БезопасностьСвойства(ОставлятьВидимыми = ВидыПрав.Подключение | ВидыПрав.Настройка)]
 		public virtual ПраваНаПросмотрАрхива Воспроизведение_Архива
 		{
-			get { return Access.server2app((int)получитьНастройкуInt("play", 1), Version); }
+			get { return Access.server2app(получитьНастройкуInt("play", 1), Version); }
 			set { изменитьНастройку("play", Access.app2server(value)); OnДоступИзменён(); }
 		}
 

@@ -771,7 +771,7 @@ namespace ВидеоКлиент.Imp.События
 
         protected override int maskState
         {
-            get { return (int)(0x07 << 24); }
+            get { return (0x07 << 24); }
         }
 
         #region constructors
@@ -1051,7 +1051,7 @@ namespace ВидеоКлиент.Imp.События
             if (!адам.InPins.Инверсия && !адам.OutPins.Инверсия)
                 return value;
 
-            int _wDefault = (value & (int)0x0000FFFF);
+            int _wDefault = (value & 0x0000FFFF);
             int _newData = (value >> 16) & 0xFF;
             int _newControl = (value >> 24) & 0xFF;
 

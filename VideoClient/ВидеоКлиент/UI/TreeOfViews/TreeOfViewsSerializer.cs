@@ -74,8 +74,8 @@ namespace ВидеоКлиент.UI.TreeOfViews
             titleHelper.serialize("imageIndex", view.ImageIndex, -1, LogHandler);
             titleHelper.serialize("iconName", view.IconName, string.Empty, LogHandler);
             titleHelper.serialize("HotKey", (int)view.горячаяКлавиша, 0, LogHandler);
-            titleHelper.serialize("Load", (int)view.MaxНагрузка, 80, LogHandler);
-            titleHelper.serialize("HoldTime", (int)view.ВремяУдержания, 2, LogHandler);
+            titleHelper.serialize("Load", view.MaxНагрузка, 80, LogHandler);
+            titleHelper.serialize("HoldTime", view.ВремяУдержания, 2, LogHandler);
             titleHelper.serialize("symbol", view.Символ, string.Empty, LogHandler);
 
             // для каждой панели в одном блоке describeView

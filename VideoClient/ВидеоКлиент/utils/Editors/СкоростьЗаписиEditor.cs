@@ -38,7 +38,7 @@ namespace ВидеоКлиент.utils.Editors
             if (slv == null) return null;
 
             // A missing or non-int value is treated as period 0.
-            if (value == null || !(value is int)) value = (int)0;
+            if (value == null || !(value is int)) value = 0;
 
             var dialog = new_СкоростьЗаписиDialog(context != null ? context.Instance : null);
 
@@ -180,7 +180,7 @@ namespace ВидеоКлиент.utils.Editors
         public override object EditValue(ITypeDescriptorContext context,
           IServiceProvider provider, object value)
         {
-            if (value == null) value = (int)0;
+            if (value == null) value = 0;
             // Values of any other type are returned without opening an editor.
             if (value.GetType() != typeof(int))
                 return value;

@@ -61,10 +61,10 @@ namespace Alrelin.Common.Video.DirectX
 			// Each channel mask gets a full alpha byte so it can be carried as an opaque Color,
 			// e.g. mask 0x00FF0000 becomes ARGB 0xFFFF0000.
 			int alpha = unchecked((int)0xFF000000);
-			red = Color.FromArgb(unchecked(alpha | (int)pixelFormat.dwRBitMask));
-			blue = Color.FromArgb(unchecked(alpha | (int)pixelFormat.dwBBitMask));
-			green = Color.FromArgb(unchecked(alpha | (int)pixelFormat.dwGBitMask));
-			rgbBitCount = (int)pixelFormat.dwRGBBitCount;
+			red = Color.FromArgb(unchecked(alpha | pixelFormat.dwRBitMask));
+			blue = Color.FromArgb(unchecked(alpha | pixelFormat.dwBBitMask));
+			green = Color.FromArgb(unchecked(alpha | pixelFormat.dwGBitMask));
+			rgbBitCount = pixelFormat.dwRGBBitCount;
 
 			return new Surface(surface, ref desc);
 		}
