@@ -30,25 +30,25 @@ namespace SoundHelpers {
       // the call.
       IntPtr tempIntPtr = Marshal.StringToCoTaskMemAnsi(strFileName);
       sbyte* strFileName_ = (sbyte*)tempIntPtr.ToPointer();
-      int __ret = imp->Open(strFileName_, pwfx, dwFlags);
+      int hr = imp->Open(strFileName_, pwfx, dwFlags);
       Marshal.FreeCoTaskMem(tempIntPtr);
       // Only negative HRESULTs throw; zero and positive codes count as success.
-      if (__ret < 0) {
-        Marshal.ThrowExceptionForHR(__ret);
+      if (hr < 0) {
+        Marshal.ThrowExceptionForHR(hr);
       }
     }
 
     public unsafe void OpenFromMemory(byte* pbData, uint ulDataSize, tWAVEFORMATEX* pwfx, uint dwFlags) {
-      int __ret = imp->OpenFromMemory(pbData, ulDataSize, pwfx, dwFlags);
-      if (__ret < 0) {
-        Marshal.ThrowExceptionForHR(__ret);
+      int hr = imp->OpenFromMemory(pbData, ulDataSize, pwfx, dwFlags);
+      if (hr < 0) {
+        Marshal.ThrowExceptionForHR(hr);
       }
     }
 
     public unsafe void Close() {
-      int __ret = imp->Close();
-      if (__ret < 0) {
-        Marshal.ThrowExceptionForHR(__ret);
+      int hr = imp->Close();
+      if (hr < 0) {
+        Marshal.ThrowExceptionForHR(hr);
       }
     }
 

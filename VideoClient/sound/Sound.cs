@@ -61,12 +61,12 @@ namespace sound {
        // The old engine is released before the new one is built, so the two never coexist; if
        // construction throws, imp stays null and calls do nothing.
        if (imp != null) {
-        SoundImp* __tmp_imp;
-        __tmp_imp = imp;
+        SoundImp* oldImp;
+        oldImp = imp;
         imp = null;
-        if (__tmp_imp != null) {
-          __tmp_imp->Dispose();
-          Marshal.FreeHGlobal((IntPtr)__tmp_imp);
+        if (oldImp != null) {
+          oldImp->Dispose();
+          Marshal.FreeHGlobal((IntPtr)oldImp);
         }
        }
 

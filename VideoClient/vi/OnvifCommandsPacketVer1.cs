@@ -11,26 +11,26 @@ namespace vi
     {
         public packetParser.OnvifCommandsPacket Deserialize(byte[] buffer)
         {
-            var obj2 = new packetParser.OnvifCommandsPacket
+            var packet = new packetParser.OnvifCommandsPacket
             {
                 version = BitConverter.ToInt32(buffer, 0),
                 seqno = BitConverter.ToInt32(buffer, 4),
                 camno = BitConverter.ToInt32(buffer, 8)
             };
-            obj2.ip = new byte[0x10];
-            Array.Copy(buffer, 12, obj2.ip, 0, 0x10);
-            obj2.port = BitConverter.ToUInt16(buffer, 0x1c);
-            obj2.timeout = BitConverter.ToInt16(buffer, 30);
-            obj2.datasize = BitConverter.ToInt32(buffer, 0x20);
+            packet.ip = new byte[0x10];
+            Array.Copy(buffer, 12, packet.ip, 0, 0x10);
+            packet.port = BitConverter.ToUInt16(buffer, 0x1c);
+            packet.timeout = BitConverter.ToInt16(buffer, 30);
+            packet.datasize = BitConverter.ToInt32(buffer, 0x20);
             // Rejects a negative or larger-than-buffer data size before allocating, so the copy
             // stays inside the buffer.
-            if (obj2.datasize < 0 || obj2.datasize > buffer.Length - 0x24)
+            if (packet.datasize < 0 || packet.datasize > buffer.Length - 0x24)
             {
                 throw new ArgumentException("Data size does not match packet length.", "buffer");
             }
-            obj2.data = new byte[obj2.datasize];
-            Array.Copy(buffer, 0x24, obj2.data, 0, obj2.datasize);
-            return obj2;
+            packet.data = new byte[packet.datasize];
+            Array.Copy(buffer, 0x24, packet.data, 0, packet.datasize);
+            return packet;
         }
 
         // метод создания пакета для команд
