@@ -180,7 +180,7 @@ namespace Clients
 
             ClientsInfo = ServerObjectsCollection<ConnectedClientInfo>.Create(() =>
             {
-                SendPlayerCommand((byte)20, null, 0);
+                SendPlayerCommand(commandConsts.COMMAND_GET_CLIENTLIST, null, 0);
             }, out setConnectedClients);
             Tunnels = new TunnelsCollection(Host);
         }
@@ -190,7 +190,7 @@ namespace Clients
         /// </summary>
         public unsafe void GetMacrosList()
         {
-            SendPlayerCommand((byte)7, null, 0);
+            SendPlayerCommand(commandConsts.COMMAND_GET_MACROSLIST, null, 0);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Clients
         /// <param name="index"></param>
         public unsafe void GetMacros(int index)
         {
-            SendPlayerCommand((byte)5, (byte*)&index, 4);
+            SendPlayerCommand(commandConsts.COMMAND_MACROS_GET, (byte*)&index, 4);
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace Clients
         /// <param name="id"></param>
         public unsafe void DeleteMacros(int id)
         {
-            SendPlayerCommand((byte)6, (byte*)&id, 4);
+            SendPlayerCommand(commandConsts.COMMAND_MACROS_SET, (byte*)&id, 4);
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace Clients
             unsafe
             {
                 fixed (byte* pData = CurMacros.CompiledMacros)
-                    SendPlayerCommand((byte)6, pData, CurMacros.CompiledMacrosSize);
+                    SendPlayerCommand(commandConsts.COMMAND_MACROS_SET, pData, CurMacros.CompiledMacrosSize);
             }
             //если не было запроса на удаление
             if (!удаляем)
@@ -262,7 +262,7 @@ namespace Clients
                 {
                     TMacros.EncodeEventList(dest, EventList);
 
-                    SendPlayerCommand((byte)9, dest, packetSize);
+                    SendPlayerCommand(commandConsts.COMMAND_SET_EVENTLIST, dest, packetSize);
                 }
             }
         }
@@ -272,12 +272,12 @@ namespace Clients
         /// </summary>
         public unsafe void GetEventList()
         {
-            SendPlayerCommand((byte)8, null, 0);
+            SendPlayerCommand(commandConsts.COMMAND_GET_EVENTLIST, null, 0);
         }
         //запросить информацию о дисках
         public unsafe void GetDiskInfo()
         {
-            SendPlayerCommand((byte)15, null, 0);
+            SendPlayerCommand(commandConsts.COMMAND_GET_DISKINFO, null, 0);
         }
 
         public void showErrorMessage(string msg)
@@ -515,7 +515,7 @@ namespace Clients
             data[3] = 0; // Что за параметр не очень понятно
             for (int i = 0; i < 128; i++)
                 data[i + 4] = 128; // 100% качество
-            SendPlayerCommand((byte)23, data);
+            SendPlayerCommand(commandConsts.COMMAND_RT_FILTER, data);
         }
 
         private void AcquireSettingsV1()

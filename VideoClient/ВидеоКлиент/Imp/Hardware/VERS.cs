@@ -118,12 +118,12 @@ namespace ВидеоКлиент.Imp.Hardware
         private void комманда_Поставить(object sender, EventArgs e)
         {
             группаКонтроллёров.Сервер.послатьКомманду(
-             (byte)22, Адрес.ToString() + " " + 33554431);
+             packetParser.commandConsts.COMMAND_VERS_SWITCH, Адрес.ToString() + " " + 33554431);
         }
         private void комманда_Снять(object sender, EventArgs e)
         {
             группаКонтроллёров.Сервер.послатьКомманду(
-             (byte)22, Адрес.ToString() + " " + 16777215);
+             packetParser.commandConsts.COMMAND_VERS_SWITCH, Адрес.ToString() + " " + 16777215);
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace ВидеоКлиент.Imp.Hardware
             foreach (int actuator in шлейфы)
                 mask |= (1 << actuator);
 
-            группаКонтроллёров.Сервер.послатьКомманду((byte)22, Адрес + " " + mask);
+            группаКонтроллёров.Сервер.послатьКомманду(packetParser.commandConsts.COMMAND_VERS_SWITCH, Адрес + " " + mask);
         }
         public void дежурствоШлейф(int шлейф, bool поставить)
         {
@@ -250,7 +250,7 @@ namespace ВидеоКлиент.Imp.Hardware
             int mask = поставить ? 16777216 : 0;
             mask |= (1 << шлейф);
 
-            группаКонтроллёров.Сервер.послатьКомманду((byte)22, Адрес + " " + mask);
+            группаКонтроллёров.Сервер.послатьКомманду(packetParser.commandConsts.COMMAND_VERS_SWITCH, Адрес + " " + mask);
         }
         /// <summary>
         /// Group indices index группаШлейфов directly, so an index outside the array throws.
@@ -264,7 +264,7 @@ namespace ВидеоКлиент.Imp.Hardware
                 foreach (Шлейф шлейф in группаШлейфов[group])
                     mask |= (1 << шлейф.ПорядковыйНомер);
 
-            группаКонтроллёров.Сервер.послатьКомманду((byte)22, Адрес + " " + mask);
+            группаКонтроллёров.Сервер.послатьКомманду(packetParser.commandConsts.COMMAND_VERS_SWITCH, Адрес + " " + mask);
         }
         public void дежурствоГруппу(ГруппаШлейфов шлейфы, bool поставить)
         {
@@ -274,7 +274,7 @@ namespace ВидеоКлиент.Imp.Hardware
             foreach (Шлейф шлейф in шлейфы)
                 mask |= (1 << шлейф.ПорядковыйНомер);
 
-            группаКонтроллёров.Сервер.послатьКомманду((byte)22, Адрес + " " + mask);
+            группаКонтроллёров.Сервер.послатьКомманду(packetParser.commandConsts.COMMAND_VERS_SWITCH, Адрес + " " + mask);
         }
 
         /// <summary>
