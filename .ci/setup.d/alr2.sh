@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Account of the 004 (Alrelin.BL) DB-request tests on the suite's MariaDB: its own user and database
+# Account of the Alrelin.BL DB-request tests on the suite's MariaDB: its own user and database
 # (alrelin_bl_test), so those tests do not depend on root, whose password the SQLSetup tests change.
 # Idempotent: an account that already logs in is left as it is.
 set -euo pipefail

@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# MKV export (011 ЗаписьMKV) runs mkvmerge from the "mkv" folder beside the client's program;
+# MKV export (ExportPanel ЗаписьMKV) runs mkvmerge from the "mkv" folder beside the client's program;
 # here that is Debian's mkvmerge (package mkvtoolnix, .ci/apt.d/ctl), linked in under the name the code uses.
 # Idempotent.
 set -euo pipefail

@@ -399,7 +399,7 @@ namespace vi
         [Description("Измерение температуры"), Порядок(20)]
         HikFever = 35,
 
-        // The kinds the analytics plug-in's archive report asks for (001 ReportViewModel, AnalyticEventsRequester).
+        // The kinds the analytics plug-in's archive report asks for (DominationAnalytics ReportViewModel, AnalyticEventsRequester).
         [Description("Подсчёт объектов"), Порядок(2)]
         ObjectCount = 36,
         [Description("Обнаружение движения"), Порядок(10)]

@@ -1282,7 +1282,7 @@ namespace ВидеоКлиент
 						}
 					if (панельЭкспорта.IsAviRecording && avi != null)
 					{
-						// the AVI's sound stream is 16000 Hz (008 AviWriter): a slower sound goes in with each sample repeated
+						// the AVI's sound stream is 16000 Hz (DominationFilter AviWriter): a slower sound goes in with each sample repeated
 						var pcm = new short[wave.size / 2 * 16000 / wave.SamplesPerSecond];
 						for (int i = 0; i < pcm.Length; i++)
 							pcm[i] = ((short*)data)[i * wave.SamplesPerSecond / 16000];

@@ -1,4 +1,4 @@
-// Stand-in for the analytics server (not in the repo) that the analytics plug-in (001) talks to through the SDK
+// Stand-in for the analytics server (not in the repo) that the analytics plug-in (DominationAnalytics) talks to through the SDK
 // stand-in (stubs/NetVideo; protocol at the top of its Sdk.cs). It listens on 127.0.0.1 only, knows the channels
 // and users it is started with, takes analytics events (POST /events, one line each: channel;yyyy-MM-ddTHH:mm:ss;type
 // where type "in"/"out" is a person counted going in/out), hands them on to the event streams and counts them by

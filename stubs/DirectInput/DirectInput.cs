@@ -1,4 +1,4 @@
-// Stand-in for DirectInput 8 (the game controller under 003's JoystickDevice): a controller found
+// Stand-in for DirectInput 8 (the game controller under ВидеоКлиент's JoystickDevice): a controller found
 // by its instance Guid, whose stick (X, Y) and zoom lever (Z) read 0..65535, at rest in the middle.
 // No game port is read here: a controller is there only once a caller of this process attaches it
 // and moves its axes.

@@ -1,4 +1,4 @@
-// Stand-in for DirectShow (the filter graph under 008's FilterManager): the video compressors
+// Stand-in for DirectShow (the filter graph under DominationFilter's FilterManager): the video compressors
 // registered on the machine (CLSID_VideoCompressorCategory) and their property pages. No
 // compressor filters are registered here, so the enumeration finds none and exports are written
 // uncompressed.

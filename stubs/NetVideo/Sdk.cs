@@ -1,5 +1,5 @@
 // Stand-in for the analytics server's SDK (NetVideo.Analytics.SDK), which is not in the repo: the members the
-// analytics plug-in (001) calls, over the plain HTTP/UDP protocol of the analytics-server stand-in
+// analytics plug-in (DominationAnalytics) calls, over the plain HTTP/UDP protocol of the analytics-server stand-in
 // (stubs/AnalyticsServer):
 //   GET  /channels                          one line a channel: index;name;enabled;realHost;realIndex
 //   GET  /counters?channel=N&date=yyyy-MM-dd one line an hour: yyyy-MM-ddTHH:mm:ss;ins;outs

@@ -1,5 +1,5 @@
 // Stand-in of the video server (see Program.cs): its relay of ONVIF requests (player command 18 with a 033
-// packetParser.OnvifCommandsPacket, as 003 Imp/Connect.cs SendOnvifCommandPacket sends it). The request's bytes go to
+// packetParser.OnvifCommandsPacket, as ВидеоКлиент Imp/Connect.cs SendOnvifCommandPacket sends it). The request's bytes go to
 // the camera at the packet's address by TCP; a probe to the broadcast address goes by UDP to the discovery address
 // (ПоискOnvif: this machine's by default). Each answer comes back to the session as a ptOnvif packet under the request's sequence number.
 using System;

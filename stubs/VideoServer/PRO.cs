@@ -1,6 +1,6 @@
 // Stand-in of the video server: its PRO mode (--pro 1), a server with PRO-25 capture boards as the client's code
-// knows one: version 1.3.0 or later with more than two audio inputs (033 ВерсияСервера.IsPROorHL), inputs of board
-// type 1 (003 Видеовход.ПлатаPRO25: a camera that carries its sound, with the PRO rows of its work modes), the cameras'
+// knows one: version 1.3.0 or later with more than two audio inputs (ВерсияСервера.IsPROorHL), inputs of board
+// type 1 (ВидеоКлиент Видеовход.ПлатаPRO25: a camera that carries its sound, with the PRO rows of its work modes), the cameras'
 // live and recorded video as PRO frames (ptPROIFrame, ptPRODeltaFrame) and their sound as ptPROAudioFrame.
 // A PRO frame holds an H.264 access unit (Annex B) of the stand-in's own moving picture, encoded by libx264 through
 // the native helper stubs/native/h264enc (Debian's libavcodec): what the client's MPEG4 decoders hand to HikPlayM4.dll

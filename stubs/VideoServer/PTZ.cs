@@ -1,8 +1,8 @@
 // Stand-in of the video server (see Program.cs): the PTZ commands of the clients. The server would pass them on to
 // the camera's control line; the stand-in keeps, per camera, what they ask: a text command (COMMAND_PTZ, an IP
-// camera's COMMAND_IPPTZ: "N command", the camera's protocol bytes in hex, as 003 Видеовход.послатьКоммандуPTZ
+// camera's COMMAND_IPPTZ: "N command", the camera's protocol bytes in hex, as ВидеоКлиент Видеовход.послатьКоммандуPTZ
 // sends them) read as Pelco-D (pan/tilt direction and speed, zoom, focus; stop), and the commands of a command
-// package (COMMAND_PTZ3: camera, delay, priority, then a 033 ptz.CommandPackage: the slave PTZ's absolute moves).
+// package (COMMAND_PTZ3: camera, delay, priority, then a ptz.CommandPackage: the slave PTZ's absolute moves).
 // A Panasonic camera's position (its absolute pan and tilt moves) is kept, and its position queries in a package are
 // answered as the server passes the camera's answers back: a ptPTZ3 packet whose commands carry the answers as masks.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in of the video server that the client suite connects to (the server itself is not in the repo). It speaks
-// the protocol as the client's code (033 Clients, Connections, packetParser, vi/LoginLogic.cs; 003 Imp/Connect.cs)
+// the protocol as the client's code (Clients, Connections, packetParser, vi/LoginLogic.cs; ВидеоКлиент Imp/Connect.cs)
 // sends and reads it, and nothing more: on TCP port P (default 7000) the control and live connections (session key,
 // plain or digest login of one user, get/set/unset/subscribe/unsubscribe, the settings tree of two cameras, one
 // audio input and the I/O contacts (their state with the settings and on each change), live JPEG frames of a generated picture with a moving frame counter, G.711

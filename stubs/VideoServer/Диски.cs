@@ -1,5 +1,5 @@
 // Stand-in of the video server: its disks, a system disk and two archive disks in a case of four hot-swap bays, as the
-// client reads them (033 TControlClient.OnRecieveDiskInfo: one 92-byte record a disk, the system disk first, which the
+// client reads them (TControlClient.OnRecieveDiskInfo: one 92-byte record a disk, the system disk first, which the
 // client numbers -1) and switches one for a hot swap ("server.disk.[N].mount" 0 or 1, kept in the settings).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in of the video server: its settings tree, as the client reads and writes it (033 TControlClient:
+// Stand-in of the video server: its settings tree, as the client reads and writes it (TControlClient:
 // "get" with '*' and "[%i]" patterns, "set name=value", "unset", the "all" settings text that vi.SettingsParser reads).
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Stand-in of the video server: the wire format, through the client's own packetParser classes (033 TPacket,
-// packetConsts), as the client's code (033 Connections/TClient) writes and reads it. Header: magic, packet type
+// Stand-in of the video server: the wire format, through the client's own packetParser classes (TPacket,
+// packetConsts), as the client's code (Connections/TClient) writes and reads it. Header: magic, packet type
 // (int), data size (int); video, sound and log packets carry the image header (detector mask, source, detector,
 // speed, camera info, time) before their data. The client XORs what it sends with magic[key % 8] of the session
 // key; what the server sends is plain (key 0).
@@ -13,7 +13,7 @@ namespace VideoServer
     static class Протокол
     {
         /// <summary>The constant block that the client programs hand to packetConsts.Deserialize
-        /// (017 TimeSyncForm.magicDataStream): magic, header size, image header size, largest packet.</summary>
+        /// (TimeSync TimeSyncForm.magicDataStream): magic, header size, image header size, largest packet.</summary>
         static readonly byte[] блокКонстант = {
             0x56, 0x49, 0x50, 0x41, 0x4b, 0x53, 0x52, 0x55, 0x10, 0x00, 0x00, 0x00, 0x0c, 0x00, 0x00, 0x00,
             0x00, 0x00, 0x08, 0x00, 0x00, 0x00, 0x10, 0x00, 0xc0, 0x00, 0x00, 0x00, 0x80, 0x00, 0x00, 0x00 };

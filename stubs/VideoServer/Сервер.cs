@@ -357,7 +357,7 @@ namespace VideoServer
         }
 
         /// <summary>LAN discovery: to "servers" (a command packet, sent to the broadcast address) the answer
-        /// host="…" inn="…" port=… title="…" (as 033 TUDPClient.DoRead reads it), sent to the broadcast address of the asking
+        /// host="…" inn="…" port=… title="…" (as TUDPClient.DoRead reads it), sent to the broadcast address of the asking
         /// client's network at its port, where the client listens (its socket shares the port with others: see Широковещательный).</summary>
         void ОтвечатьНаПоиск()
         {
@@ -380,7 +380,7 @@ namespace VideoServer
                 byte[] данные;
                 if (!Протокол.Разобрать(буфер, n, out тип, out данные) || тип != EPacketType.ptCommand)
                     continue;
-                // the group time sync (033 TUDPClient.TimeCfg): "login" "password" "time"; under the server's account the clock
+                // the group time sync (TUDPClient.TimeCfg): "login" "password" "time"; under the server's account the clock
                 // is set and its new time told to the connections, as "set time=" on a connection does
                 if (данные.Length > 0 && данные[0] == commandConsts.COMMAND_TIMECFG)
                 {
@@ -407,7 +407,7 @@ namespace VideoServer
         /// <summary>The broadcast address of this machine's network that holds the asking client (on loopback 127.255.255.255).
         /// Not the client's own address: every client on a machine binds the discovery port with address reuse, and a datagram
         /// sent to one address of it reaches only one of those sockets; a broadcast reaches them all, as the client's own answer
-        /// (033 TUDPClient.HereIam) goes.</summary>
+        /// (TUDPClient.HereIam) goes.</summary>
         static IPAddress Широковещательный(IPAddress клиент)
         {
             uint кто = BitConverter.ToUInt32(клиент.GetAddressBytes(), 0);

@@ -1,5 +1,5 @@
 // Stand-in of the video server (see Program.cs): the server's event list and macros, kept as the client sends them
-// (033 TControlClient, TMacros). Player commands: 8 the event list (answered as ptEventList: the records as they came),
+// (TControlClient, TMacros). Player commands: 8 the event list (answered as ptEventList: the records as they came),
 // 9 a new event list, 7 the macro list (ptMacrosList: id, caption length, 1251 caption), 5 a macro (ptMacros: the
 // compiled macro as it came), 6 a macro stored (id, then its packets; the caption in a ptLog one), or removed (the id
 // alone).

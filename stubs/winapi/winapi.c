@@ -198,7 +198,7 @@ int sndPlaySound(const char *name, uint32_t flags) {
 
 /* shell32 */
 int IsUserAnAdmin(void) { return geteuid() == 0; }
-/* kernel32 for the plate-recognition suite (004 Alrelin.BL.WinApi Mutex, Memory, Beeper) */
+/* kernel32 for the plate-recognition suite (Alrelin.BL.WinApi Mutex, Memory, Beeper) */
 #include <sys/statvfs.h>
 #include <sys/sysinfo.h>
 #define ERROR_ALREADY_EXISTS 183
@@ -233,7 +233,7 @@ void GlobalMemoryStatus(MEMORYSTATUS *m) {
 }
 /* no speaker: the beep is not heard */
 int Beep(uint32_t freq, uint32_t duration) { return 1; }
-/* The archive folder walk (033 vi.Storage FileSystem/FileInfoHelper): a segment file's size on disk is its size rounded up to
+/* The archive folder walk (vi.Storage FileSystem/FileInfoHelper): a segment file's size on disk is its size rounded up to
  * whole clusters of its volume; a network path gets its plain length instead. */
 #include <sys/stat.h>
 #define ERROR_PATH_NOT_FOUND 3
@@ -304,7 +304,7 @@ int PathIsNetworkPath(const char *path) {
 	fclose(f);
 	return !strcmp(best, "nfs") || !strcmp(best, "nfs4") || !strcmp(best, "cifs") || !strcmp(best, "smb3");
 }
-/* user32 SetCursorPos (003 PTZLogic centres the pointer on the steered cell): the pointer of the X display the
+/* user32 SetCursorPos (ВидеоКлиент PTZLogic centres the pointer on the steered cell): the pointer of the X display the
  * program draws on ($DISPLAY) is moved there, through libX11 (loaded when first asked; no display: fails). As on Windows,
  * the move is done when the call returns (XSync: the program's own connection may ask for the pointer at once). */
 int SetCursorPos(int x, int y) {
@@ -324,16 +324,16 @@ int SetCursorPos(int x, int y) {
 	sync(dpy, 0);
 	return 1;
 }
-/* kernel32 GetCurrentThreadId (026 MyMenu's thread mouse hook): the calling thread's id */
+/* kernel32 GetCurrentThreadId (ListViewEx MyMenu's thread mouse hook): the calling thread's id */
 #include <sys/syscall.h>
 uint32_t GetCurrentThreadId(void) { return (uint32_t)syscall(SYS_gettid); }
-/* user32 SetWindowsHookEx, UnhookWindowsHookEx (026 MyMenu, while a submenu's ContextMenu is open): X gives no hook into
+/* user32 SetWindowsHookEx, UnhookWindowsHookEx (ListViewEx MyMenu, while a submenu's ContextMenu is open): X gives no hook into
  * a program's own message loop, so the hook is not installed (its procedure is never called); it still gets a handle of
  * its own, and its removal succeeds */
 static uintptr_t hooks;
 void *SetWindowsHookEx(int id, void *proc, void *instance, uint32_t thread) { return proc ? (void *)++hooks : NULL; }
 int UnhookWindowsHookEx(void *hook) { return hook != NULL && (uintptr_t)hook <= hooks; }
-/* user32 calls on windows (026 ListViewEx's drop-down editors, 022 ViewOptionsStorage, 010 FormMain): under Mono a window
+/* user32 calls on windows (ListViewEx's drop-down editors, Alrelin.AppFramework ViewOptionsStorage, Alrelin.AutoClient FormMain): under Mono a window
  * handle is one of Mono's WinForms windows, so the answer comes from Mono's own window layer, the static methods of
  * System.Windows.Forms.XplatUI, called through Mono's embedding functions. Gives 1 when the method ran and copies its
  * result (when it has one) to result. */

@@ -1,8 +1,8 @@
 // The IP camera slot over the settings chain ("video.input.[N]." of the slots after the board
-// inputs). Keys as the server's dictionary (033 vi.ServerDictionary.Video.Input) names them:
+// inputs). Keys as the server's dictionary (vi.ServerDictionary.Video.Input) names them:
 // cammodel, mediatype, ip, port, port2 (the detector's), portOnvif, url, url2, use_proxy,
 // ptz.ipptz, gpio.*, username/cam_password, OnvifPTZPanVelocity/OnvifPTZZoomVelocity; the server's
-// "signal ipcam=N connect|disconnect|IPCAM_ERROR …" as 033 TControlClient writes them (the journal reads
+// "signal ipcam=N connect|disconnect|IPCAM_ERROR …" as TControlClient writes them (the journal reads
 // them so). Not in the dictionary nor named by another caller or the stand-in (this client's names):
 // cam_protocol, port.rtsp, port.audio, ptz.enabled, rtsp.tcp, onvif.events, detector_*,
 // audio.backchannel, resolution.strategy, manydelta, garnelio.[N].
@@ -431,7 +431,7 @@ namespace ВидеоКлиент.Imp
 
         private bool connected, connectError;
 
-        /// <summary>The server reports the camera connected ("signal ipcam=N connect", 033 TControlClient
+        /// <summary>The server reports the camera connected ("signal ipcam=N connect", TControlClient
         /// writes it as the camera's "connect"; "disconnect" when the link is lost).</summary>
         public bool Connected
         {

@@ -14,7 +14,7 @@ namespace ВидеоКлиент.Imp
     /// A camera as the archive view shows it: everything about the camera (name, rights, picture
     /// settings, PTZ) is the live input's; the filter that picks what of its archive is played
     /// (everything, motion, alarms, analytics) and its decoding statistics are its own. It
-    /// subscribes to its stream on the server's player (033's TPlayer) with that filter.
+    /// subscribes to its stream on the server's player (VideoClient's TPlayer) with that filter.
     /// </summary>
     [TypeConverter(typeof(ВидеоКлиент.utils.Convertors.ВидеоВПлеереConvertor))]
     public class ВидеоВПлеере : IВидеовход, IОбъектСФильтром

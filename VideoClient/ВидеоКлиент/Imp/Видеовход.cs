@@ -1,8 +1,8 @@
 // A camera input of the server over ПередатчикКомманды ("video.input.[N].*", keys as the server's
-// dictionary (033 vi.ServerDictionary.Video.Input) names them where it does: caption.text, enabled,
+// dictionary (vi.ServerDictionary.Video.Input) names them where it does: caption.text, enabled,
 // source, brightness, contrast, saturation, deinterlace, nosignal, protocol (PTZ),
 // ptz.address, ptz.control.points/camhost/camno/calibration1/maxzoom/interpolation_*), and the detector
-// signals as 033 TControlClient writes them (detector, preddetector: the zones). This client's own names
+// signals as TControlClient writes them (detector, preddetector: the zones). This client's own names
 // (no caller, dictionary entry or stand-in names them): type (the board; the dictionary has only the
 // device flags video.device.[N].isHSI/isCX and server.d7/isDH), showspeed, stream, title.position,
 // transform, picture, sound, ptz.slave, ptz.*.interval. PTZ commands go to the server as its

@@ -10,7 +10,7 @@ namespace ВидеоКлиент.Imp
     /// <summary>
     /// A sound input as the archive view shows it: name, rights and decoder are the live input's;
     /// the filter (play its archive or not) is its own. It subscribes to its channel on the
-    /// server's player (033's TPlayer).
+    /// server's player (VideoClient's TPlayer).
     /// </summary>
     [TypeConverter(typeof(ВидеоКлиент.utils.Convertors.ЗвукВПлеереConverter))]
     public class ЗвукВПлеере : IАудиоустройство, IОбъектСФильтром

@@ -19,7 +19,7 @@ namespace ВидеоКлиент.Imp
 {
     /// <summary>
     /// A server as the archive view sees it, once playback is on: the player channel of its
-    /// connection (033's TPlayer) carries the archive; the objects, rights and streams are the
+    /// connection (VideoClient's TPlayer) carries the archive; the objects, rights and streams are the
     /// server's. It keeps the archive's own settings: quotas, NVR and auto-export modes, and the
     /// position the user moved to; its export folder is the server's (a player is made anew each time
     /// playback is turned on).
@@ -56,7 +56,7 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>
-        /// The connection's player channel as a stream client (033's TPlayer is one).
+        /// The connection's player channel as a stream client (VideoClient's TPlayer is one).
         /// </summary>
         public TClient TClient
         {

@@ -18,7 +18,7 @@ using ВидеоКлиент.utils.Convertors;
 namespace ВидеоКлиент.Imp
 {
     /// <summary>
-    /// A video server the client connects to. It owns the connection (Соединение over 033's
+    /// A video server the client connects to. It owns the connection (Соединение over VideoClient's
     /// TServer), keeps the server's settings under "server." and builds from the settings the
     /// objects the tree shows: cameras ("video.input.[N].", the capture-board inputs first and the
     /// IP cameras after them), audio inputs ("audio.input.[N]."), time zones, I/O devices and users.

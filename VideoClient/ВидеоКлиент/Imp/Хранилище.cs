@@ -12,7 +12,7 @@ namespace ВидеоКлиент.Imp
 {
     /// <summary>
     /// An archive on the client's own file system (a folder or a server's disk moved to the
-    /// client), viewed like a server in the archive view: its folder is read by 033's storage
+    /// client), viewed like a server in the archive view: its folder is read by VideoClient's storage
     /// reader and played by a StoragePlayer. Init reads the folder's index in the background and
     /// raises СерверПодключён when the archive can be played; включитьПросмотрЗаписи connects the
     /// player (ПлеерПодключен) and asks for the days with records. Its cameras and audio inputs

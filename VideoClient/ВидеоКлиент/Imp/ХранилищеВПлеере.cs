@@ -18,7 +18,7 @@ using ВидеоКлиент.utils.Convertors;
 namespace ВидеоКлиент.Imp
 {
     /// <summary>
-    /// A storage (an archive folder or disk read on this machine) as the archive view sees it: 033's
+    /// A storage (an archive folder or disk read on this machine) as the archive view sees it: VideoClient's
     /// StoragePlayer reads the archive and is the player; the day lists come from it, the objects,
     /// rights and the other events are the storage's. Like Плеер, it keeps the archive's own
     /// settings: export folder and quotas, NVR and auto-export modes.
@@ -56,7 +56,7 @@ namespace ВидеоКлиент.Imp
         }
 
         /// <summary>
-        /// The storage reader as a stream client (033's StoragePlayer is one).
+        /// The storage reader as a stream client (VideoClient's StoragePlayer is one).
         /// </summary>
         public TClient TClient
         {

@@ -14,7 +14,7 @@ namespace ВидеоКлиент.utils
 		// the analytics' names: main stream / substream
 		NATIVE=Всегда_высокое,
 		SUBSTREAM=Всегда_низкое,
-		// the control's (018) names
+		// the control's (Domination) names
 		TopResolution=Всегда_высокое,
 		Substream=Всегда_низкое,
 		MinResolution=Всегда_низкое,

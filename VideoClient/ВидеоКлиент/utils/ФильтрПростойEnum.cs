@@ -10,7 +10,7 @@ namespace ВидеоКлиент.utils
 		/// </summary>
 		Ничего=0,
 		Всё=1,
-		// the names the control (018) uses
+		// the names the control (Domination) uses
 		Отсутствует=Ничего,
 		ПоТипуСобытия=Всё
 	}

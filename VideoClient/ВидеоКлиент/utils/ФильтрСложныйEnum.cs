@@ -11,7 +11,7 @@ namespace ВидеоКлиент.utils
 		Ничего=0,
 		Всё=1,
 		Выбранные=2,
-		// the names the control (018) uses
+		// the names the control (Domination) uses
 		Отсутствует=Ничего,
 		Подписанные=Выбранные
 	}

@@ -1,4 +1,4 @@
-/* Stands in for HikPlayM4.dll, the playback library of the HikVision stream (033 Decoders.ProPlay4Lib, used by the
+/* Stands in for HikPlayM4.dll, the playback library of the HikVision stream (Decoders.ProPlay4Lib, used by the
  * MPEG4* decoders): the exports they call, on the shared stream player (../playm4), which decodes the video with
  * ffmpeg and hands pictures on as YV12, and the audio port's G.711 sound as 16 kHz PCM. The stream header given to
  * OpenStream is not needed to decode. */

@@ -1,4 +1,4 @@
-/* Stands in for MinSquareDLL.dll, the least-squares library of the PTZ calibration (003 ВидеоКлиент.Логика
+/* Stands in for MinSquareDLL.dll, the least-squares library of the PTZ calibration (ВидеоКлиент.Логика
  * MinSquareImport, ZoomCalculator, ДиспетчерПодчинённойКамеры).
  * Zoom: zoom as a function of the view angle, fitted to the calibration points by least squares with two models,
  *   algorithm 1: zoom = a1 + a2*angle + a3*angle^2, algorithm 2: zoom = a1 + a2/angle + a3/angle^2;

@@ -1,4 +1,4 @@
-/* Stands in for dhplay.dll, the playback library of the Dahua stream (033 Decoders.DahuaLib, used by the Dahua*
+/* Stands in for dhplay.dll, the playback library of the Dahua stream (Decoders.DahuaLib, used by the Dahua*
  * decoders): the exports they call, on the shared stream player (../playm4), which decodes the video with ffmpeg and
  * hands pictures on as I420. An audio-only port (SetDecCBStream AUDIO) takes its bytes without decoding them;
  * PlaySound has no sound device to start. */

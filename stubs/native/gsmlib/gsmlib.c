@@ -1,4 +1,4 @@
-/* Stands in for gsmlib.dll, the GSM 06.10 audio decoder (033 Codecs.TGSM: 33-byte frames into 160 16-bit samples).
+/* Stands in for gsmlib.dll, the GSM 06.10 audio decoder (Codecs.TGSM: 33-byte frames into 160 16-bit samples).
  * Decoding hands on to libgsm (libgsm1), reached through the loader because its functions bear the same names as
  * these. The managed side keeps a decoder as an int, so libgsm's pointers stay here behind small handles. */
 #include <dlfcn.h>

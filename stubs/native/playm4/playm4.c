@@ -1,5 +1,5 @@
 /* The stream player shared by the stand-ins of HikPlayM4.dll and dhplay.dll (the camera makers' playback
- * libraries behind 033's MPEG4* and Dahua* decoders). A port takes stream bytes into a source buffer of the size
+ * libraries behind VideoClient's MPEG4* and Dahua* decoders). A port takes stream bytes into a source buffer of the size
  * it was opened with; its own thread cuts the video elementary stream (H.264, H.265 or MPEG-4, told by the first
  * start code) into frames with ffmpeg's parser, decodes them with libavcodec and hands each picture to the decode
  * callback as one 4:2:0 block (YV12 or I420), then calls the source-buffer callback once the buffer has drained to

@@ -1,5 +1,5 @@
 /* Stands in for storage.dll / storage_x64.dll, the local archive library, as far as its segment names go
- * (033 vi.StorageSegmentDescriptor, used by Clients.StorageIndexFileName for version-2 names): a segment's
+ * (vi.StorageSegmentDescriptor, used by Clients.StorageIndexFileName for version-2 names): a segment's
  * description packed into a 27-character file name of 6-bit symbols and read back. Bits, first to last: index 32
  * (the segment's start as a time index, as the client's readers take it), timeoffset 32, duration 20 (a segment
  * never outlasts its day), recordmask 32, alarmmask 32, miscmask 4, audiomask 10 (channels 1-10): 162 bits.

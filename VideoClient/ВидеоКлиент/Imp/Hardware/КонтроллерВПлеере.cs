@@ -9,7 +9,7 @@ namespace ВидеоКлиент.Imp.Hardware
 {
     /// <summary>
     /// A controller (ADAM module, ВЭРС panel) as the archive view shows it. Name, rights and marker
-    /// are the live controller's; the filter and the archive controller it listens to (033's
+    /// are the live controller's; the filter and the archive controller it listens to (VideoClient's
     /// THWController from the player's controller list) are its own. A state report of that
     /// controller goes to the subclass, which hands it to its pins or loops.
     /// </summary>

@@ -11,7 +11,7 @@ namespace ВидеоКлиент.Imp.Hardware
 {
     /// <summary>
     /// Type codes of the controllers on a server's COM port ("com1.[address].type"); the same
-    /// numbers as 033's EHWType.
+    /// numbers as VideoClient's EHWType.
     /// </summary>
     public enum ТипКонтроллёра
     {
@@ -21,7 +21,7 @@ namespace ВидеоКлиент.Imp.Hardware
 
     /// <summary>
     /// A controller on the server's COM port at an address (ВЭРС alarm panel, ADAM I/O module), under
-    /// "com1.[address].". While it is on, the client subscribes to its state (033's THWController,
+    /// "com1.[address].". While it is on, the client subscribes to its state (VideoClient's THWController,
     /// from the connection's controller list); its groups (loops, pins) follow that state.
     /// </summary>
     [TypeConverter(typeof(СложныйОбъектConverter))]
