@@ -13,7 +13,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 43: after an archive view with a storage's camera has played, a new archive view with the server's camera plays
+    /// After an archive view with a storage's camera has played, a new archive view with the server's camera plays
     /// from the time set, at 1 s/s on the records' day, and ■ stops it (the storage's player stayed in the players' list, whose
     /// time went to 01.01.1970 and stayed); the storage's view opened again (twice) plays again.
     /// </summary>
@@ -36,7 +36,7 @@ namespace Tests
         [Fact]
         public void AServersArchiveViewAfterAStoragesViewPlaysFromTheSetTimeAndTheStoragesViewPlaysAgain()
         {
-            ВПапкеВЗаписанномЧасе("iss43-storage", (папка, начало) =>
+            ВПапкеВЗаписанномЧасе("storage-then-server", (папка, начало) =>
             {
                 СоСтендом("secret", (форма, адрес, стенд) =>
                 {

@@ -11,7 +11,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 44: a two-minute interval of an archive view with both cameras exported into one folder storage: the export
+    /// A two-minute interval of an archive view with both cameras exported into one folder storage: the export
     /// ends with its names file and segment, its progress bar and time label set on the panel's thread up to the end.
     /// </summary>
     [Collection("packetConsts")]
@@ -20,7 +20,7 @@ namespace Tests
         [Fact]
         public void ATwoMinuteExportIntoAFolderEndsWithItsFilesAndItsProgressAtTheEnd()
         {
-            ВПапкеВЗаписанномЧасе("iss44", (папка, начало) =>
+            ВПапкеВЗаписанномЧасе("folder-export", (папка, начало) =>
             {
                 var конец = начало.AddMinutes(2);
                 СоСтендом("secret", (форма, адрес, стенд) =>

@@ -10,7 +10,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 48: an archive view with the server's camera and a storage's camera plays the server's camera on where the
+    /// An archive view with the server's camera and a storage's camera plays the server's camera on where the
     /// storage has no record (a storage's player stopped at its end, or with nothing after the time set, gave the view's
     /// time: it went to 01.01.1970, ■ then rewound nothing and the server went on sending; across the storage's end the
     /// time stood at it).
@@ -21,7 +21,7 @@ namespace Tests
         /// <summary>The archive view with the stand-in's camera 1 and a storage's minute from the start: the job gets the
         /// server, the players' list, the player's panel and the start.</summary>
         static void ВСмешанномВиде(Action<Сервер, PlayerEventListener, ПанельПроигрывателя, DateTime> работа) =>
-            ВПапкеВЗаписанномЧасе("iss48-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("mixed-view-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 var сервер = САрхивнымВидом(форма, адрес, 1);
                 var камера = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало).Видеоустройства.Cast<IВидеовход>().Single();

@@ -7,7 +7,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 49: an export into a new folder whose path has capitals ("Создать папку ?" → Yes) keeps its names file and its
+    /// An export into a new folder whose path has capitals ("Создать папку ?" → Yes) keeps its names file and its
     /// segments in that one folder, which "L" then attaches with its camera, and the camera plays (014's PathString lowered
     /// every path, for Windows: here the lowered path named another folder, where the engine wrote the segments).
     /// </summary>
@@ -17,7 +17,7 @@ namespace Tests
         [Fact]
         public void AnExportIntoANewFolderWithCapitalsStaysInThatFolderWhichTheLButtonAttachesAndPlays()
         {
-            ВПапкеВЗаписанномЧасе("iss49", (корень, начало) =>
+            ВПапкеВЗаписанномЧасе("capitals-export", (корень, начало) =>
             {
                 var папка = Path.Combine(корень, "vB", "exp4");
                 var да = new Timer { Interval = 100 };

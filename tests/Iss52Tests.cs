@@ -13,7 +13,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 52: the archive player's speed ("x"), second steps (« » by "сек") and frame steps (‹ ›) on a server's camera and
+    /// The archive player's speed ("x"), second steps (« » by "сек") and frame steps (‹ ›) on a server's camera and
     /// on a storage's camera alike (the video server stand-in sent its record in real time and took ±2 for a run at four
     /// times; the storage engine stand-in ignored its stop and skipped "сек" before every frame; the players' list put a
     /// server's frames out unpaced and dropped those that came while it held one; a step pressed while playing was dropped).
@@ -25,7 +25,7 @@ namespace Tests
         /// the start, or the minutes given) in a view of its own, each rewound to its time: the panel, the players' list, the count of that camera's
         /// frames put out with the time of the last one (ms), and the time set.</summary>
         internal static void НаОбеихКамерах(Action<ПанельПроигрывателя, PlayerEventListener, Func<(int кадров, long мс)>, DateTime> работа, int минут = 1) =>
-            ВПапкеВЗаписанномЧасе("iss52-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("steps-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 САрхивнымВидом(форма, адрес, 1);
                 var хранилища = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало, минут).Видеоустройства.Cast<IВидеовход>().Single();

@@ -11,7 +11,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 53: an archive view with a folder storage's camera, alone or beside the server's camera, the last view at the exit,
+    /// An archive view with a folder storage's camera, alone or beside the server's camera, the last view at the exit,
     /// shows the storage's day at the next login and plays from a time clicked on the timeline at 1 s/s (the login opened the view
     /// while the storage was still being read, and nothing put its camera into the cell once it was ready, as a server's is).
     /// A camera that comes into the view while it plays (read late, or put in) plays with the others (its player joined stopped,
@@ -25,7 +25,7 @@ namespace Tests
         [InlineData(true)]
         public void AStoragesArchiveViewActiveAtTheExitShowsItsDayAndPlaysAtTheNextLogin(bool сКамеройСервера)
         {
-            ВПапкеВЗаписанномЧасе("iss53", (папка, начало) =>
+            ВПапкеВЗаписанномЧасе("storage-view", (папка, начало) =>
             {
                 var хранилище = new PathString(папка);
                 LastArchiveViewTests.ВидПоследнимПриВыходе((форма, адрес, имя) =>
@@ -50,7 +50,7 @@ namespace Tests
         [Fact]
         public void AStoragesCameraPutIntoAPlayingArchiveViewPlaysWithTheServersCamera()
         {
-            ВПапкеВЗаписанномЧасе("iss53-join", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("storage-view-join", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 САрхивнымВидом(форма, адрес, 1);
                 Играют(форма, панель =>

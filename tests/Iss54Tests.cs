@@ -8,7 +8,7 @@ using ВидеоКлиент.utils.Dialogs;
 namespace Tests
 {
     /// <summary>
-    /// Issue 54: the server's disk list, opened by its inspector row "Список носителей", and the list's details
+    /// The server's disk list, opened by its inspector row "Список носителей", and the list's details
     /// ("Дополнительно"), against the video server stand-in (a system disk and two archive disks).
     /// </summary>
     [Collection("packetConsts")]

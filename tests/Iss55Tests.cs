@@ -13,7 +13,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 55: the video server stand-in's PRO mode, a server whose cameras send H.264 in PRO frames: the live view decodes
+    /// The video server stand-in's PRO mode, a server whose cameras send H.264 in PRO frames: the live view decodes
     /// them, an H.264 export of a view with two cameras ends with the client's own message, a PRO camera's compression and
     /// detector rows edit the server's settings.
     /// </summary>
@@ -24,7 +24,7 @@ namespace Tests
         /// folder (the recorded hour's time, seconds) and gets the file.</summary>
         internal static void ЭкспортH264(int[] камеры, Action<КлиентскаяФорма, Func<DateTime, int, string>, DateTime> работа)
         {
-            ВПапкеВЗаписанномЧасе("iss55", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("h264-export", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 var экспорт = ExportPanelTests.ПанельВида(форма, адрес, камеры);
                 работа(форма, (с, секунд) =>
@@ -99,7 +99,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// Issue 55: H.264 exports of a PRO camera, a two-minute interval and then another (sent in real time, so in a test host of their
+    /// H.264 exports of a PRO camera, a two-minute interval and then another (sent in real time, so in a test host of their
     /// own): each is the file the client's writer framed (its header with the picture's size, then the frames) with the interval's
     /// frames, five a second, that ffmpeg decodes.
     /// </summary>

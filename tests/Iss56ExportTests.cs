@@ -11,7 +11,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 56, item 1: an export to storages "По серверам" asks for the server's export path while it has none, and with the
+    /// An export to storages "По серверам" asks for the server's export path while it has none, and with the
     /// path set in the server's player writes the minute's segments beside its names file; the folder attached by "L" plays
     /// (the panel put each server's writer under the player's host, the frames looked it up by the host's text: none wrote).
     /// </summary>
@@ -21,7 +21,7 @@ namespace Tests
         [Fact]
         public void AnExportByServersWritesTheMinuteIntoTheServersPathWhichTheLButtonAttachesAndPlays()
         {
-            ВПапкеВЗаписанномЧасе("iss56", (папка, начало) =>
+            ВПапкеВЗаписанномЧасе("export-by-servers", (папка, начало) =>
             {
                 ExportedStorageTests.ЭкспортИзАрхивногоВидаВПапкуИИгра(папка, начало, 60, (экспорт, сервер) =>
                 {

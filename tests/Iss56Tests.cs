@@ -10,7 +10,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 56, items 2 and 3: an archive view of the stand-in's camera 1; after the calendar went to a day without records
+    /// An archive view of the stand-in's camera 1; after the calendar went to a day without records
     /// and back, ► plays from the time the panel shows (the records' start it moved to, not the time played before); ◄ run to
     /// the record's start leaves the panel stopped.
     /// </summary>

@@ -84,7 +84,7 @@ namespace Tests
         [Fact]
         public void BrowseReachedByClicksSavesTheProfileToTheChosenFile()
         {
-            var файл = Path.Combine(Path.GetTempPath(), "iss57-" + Guid.NewGuid().ToString("N") + ".xml");
+            var файл = Path.Combine(Path.GetTempPath(), "profile-" + Guid.NewGuid().ToString("N") + ".xml");
             СФормой(форма =>
             {
                 var список = Поле<ComboBox>(СохранитьДля(форма), "имя");

@@ -12,7 +12,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 61, items 1 and 2: an archive view of the stand-in's Камера 1 and Камера 2, which sends the record as far as the
+    /// An archive view of the stand-in's Камера 1 and Камера 2, which sends the record as far as the
     /// player's acknowledgements let it. The player counted the packets it read on its receive thread while the chain of its
     /// decoded frames sent and zeroed the count on another, so now and then a count was lost, and with the last one the server
     /// stopped for good; after ■ the player acknowledged the frames that the players' list dropped until it rewound the server
@@ -97,7 +97,7 @@ namespace Tests
         [Fact]
         public void AfterStopAStoragesPlayerStaysAtTheViewsTime()
         {
-            ВПапкеВЗаписанномЧасе("iss61", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("play-stop-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 САрхивнымВидом(форма, адрес, 1);
                 var хранилище = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало, 5);

@@ -5,7 +5,7 @@ using static Tests.Iss52Tests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 61, items 3 and 4, on a server's camera and on a storage's camera (Iss52Tests' job): » pressed while playing steps
+    /// On a server's camera and on a storage's camera (Iss52Tests' job): » pressed while playing steps
     /// from the time shown, not from where the server had got to (it sends ahead as far as the acknowledgements allow); the
     /// "сек" box's lowest value is the players' untouched skipsec 0 (every frame), also after another value.
     /// </summary>

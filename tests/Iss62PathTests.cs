@@ -15,7 +15,7 @@ using static Tests.ArchiveExportTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 62, items 3 and 4: a server's export folder chosen in its player's inspector row ("..." → a folder) is shown in the
+    /// A server's export folder chosen in its player's inspector row ("..." → a folder) is shown in the
     /// row, kept in the profile as the server's "export" and given to the server again at the next start (the path stayed in the
     /// player object, made anew with each playback, and nothing joined it to the profile); the player panel under the inspector
     /// shows all its buttons at a start (its second row was wider than the panel and the inspector).
@@ -36,7 +36,7 @@ namespace Tests
             var стенд = new VideoServer.Сервер(System.Net.IPAddress.Loopback, 0, 0, "admin", "secret", 1);
             стенд.Запустить();
             var адрес = new IPAddress(System.Net.IPAddress.Loopback, стенд.Порт);
-            var пути = new[] { "a", "b" }.Select(п => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "iss62-" + п + Guid.NewGuid().ToString("N"))).FullName).ToArray();
+            var пути = new[] { "a", "b" }.Select(п => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "export-path-" + п + Guid.NewGuid().ToString("N"))).FullName).ToArray();
             string профиль = null;
             try
             {

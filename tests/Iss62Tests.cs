@@ -14,7 +14,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 62, items 1 and 2: a live view and an archive view whose server was switched off and on again from its context menu
+    /// A live view and an archive view whose server was switched off and on again from its context menu
     /// stream again (the switch-off left the server's cameras in the cells, so the connect found no empty cell to put the new
     /// server's cameras in); a storage's camera dropped into a playing archive view plays in step with the server's.
     /// </summary>
@@ -49,7 +49,7 @@ namespace Tests
                 форма.УправляемаяФорма.Show();
                 форма.ДиспетчерСерверов.подключить(адрес);
                 var сервер = Готовый(форма, адрес);
-                var имя = "iss62-" + Guid.NewGuid().ToString("N");
+                var имя = "reconnect-" + Guid.NewGuid().ToString("N");
                 форма.рабочийПроект.SetView(new ВидType(GridType.RowsByColumns, имя, вРеальномВремени, 1, 2));
                 try
                 {
@@ -121,7 +121,7 @@ namespace Tests
         [Fact]
         public void AStoragesCameraDroppedIntoAPlayingArchiveViewPlaysInStepWithIt()
         {
-            ВПапкеВЗаписанномЧасе("iss62", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("reconnect-storage", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 var сервер = САрхивнымВидом(форма, адрес, 1);
                 var хранилище = ServerAndStoragePlayTests.СХранилищем(форма, папка, начало);

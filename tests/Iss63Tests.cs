@@ -16,7 +16,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 63: a PRO camera's sound (the stand-in's PRO mode sends it as ptPROAudioFrame, G.711 u-law) decoded by the play
+    /// A PRO camera's sound (the stand-in's PRO mode sends it as ptPROAudioFrame, G.711 u-law) decoded by the play
     /// library's audio port into the client's PRO sound buffer (16-bit PCM at 16 kHz): live to the sound output, in an archive
     /// view, and into WAV exports of two intervals (each file its interval's length of the tone at the rate its header gives).
     /// </summary>
@@ -157,7 +157,7 @@ namespace Tests
         [Fact]
         public void TwoWavExportsOfAPROCamerasSoundHoldTheirIntervalsOfTheTone()
         {
-            ВПапкеВЗаписанномЧасе("iss63", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("wav-export", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 var экспорт = ПанельВидаСоЗвуком(форма, адрес);
                 foreach (var (с, секунд) in new[] { (начало, 6), (начало.AddMinutes(30), 10) })

@@ -8,7 +8,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 67: a WAV export into a folder that does not exist (the writer opens its file at the first sound, on the players'
+    /// A WAV export into a folder that does not exist (the writer opens its file at the first sound, on the players'
     /// list's thread) ends as the panel's other writers' errors do, with the client up; a WAV export to a good path right after it
     /// writes its interval.
     /// </summary>
@@ -18,7 +18,7 @@ namespace Tests
         [Fact]
         public void AWavExportIntoAMissingFolderEndsWithAnErrorRowAndTheNextExportWritesItsFile()
         {
-            ВПапкеВЗаписанномЧасе("iss67", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
+            ВПапкеВЗаписанномЧасе("wav-missing-folder", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
                 var экспорт = Iss63Tests.ПанельВидаСоЗвуком(форма, адрес);
                 var нет = Path.Combine(папка, "nodir");

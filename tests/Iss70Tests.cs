@@ -8,7 +8,7 @@ using static Tests.Iss56Tests;
 namespace Tests
 {
     /// <summary>
-    /// Issue 70: a PRO camera's archive (H.264 frames; reverse play gets one I frame a second). ◄ goes back second by second
+    /// A PRO camera's archive (H.264 frames; reverse play gets one I frame a second). ◄ goes back second by second
     /// to the record's start, the server held back by the player's acknowledgements while its frames wait to be shown, and
     /// the panel stops there; ► to the record's end stops at its last second.
     /// </summary>
