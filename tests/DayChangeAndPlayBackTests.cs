@@ -15,7 +15,7 @@ namespace Tests
     /// the record's start leaves the panel stopped.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss56Tests
+    public class DayChangeAndPlayBackTests
     {
         /// <summary>An archive view of the stand-in's (pro: the PRO stand-in's) camera 1; the job gets the player's panel, the players' list and the record's start.</summary>
         internal static void ВАрхивномВиде(Action<ПанельПроигрывателя, Clients.TPlayerList, DateTime> работа, bool pro = false) => СоСтендом("secret", (форма, адрес, стенд) =>

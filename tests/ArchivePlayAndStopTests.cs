@@ -19,7 +19,7 @@ namespace Tests
     /// (2 s later), so the server sent minutes of the record meanwhile.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss61PlayTests
+    public class ArchivePlayAndStopTests
     {
         /// <summary>The job in the archive view: the player's panel, the players' list, the timeline, the server's player, the
         /// stand-in and the start of its record.</summary>

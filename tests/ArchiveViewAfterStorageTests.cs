@@ -18,7 +18,7 @@ namespace Tests
     /// time went to 01.01.1970 and stayed); the storage's view opened again (twice) plays again.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss43Tests
+    public class ArchiveViewAfterStorageTests
     {
         /// <summary>A new archive view with the camera alone (opened twice, as a double click in the views tree opens it), its
         /// player with its days.</summary>

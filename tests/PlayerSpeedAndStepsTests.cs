@@ -19,7 +19,7 @@ namespace Tests
     /// server's frames out unpaced and dropped those that came while it held one; a step pressed while playing was dropped).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss52Tests
+    public class PlayerSpeedAndStepsTests
     {
         /// <summary>The job on the stand-in's camera 1 in an archive view, then on a storage's camera (a minute of its own from
         /// the start, or the minutes given) in a view of its own, each rewound to its time: the panel, the players' list, the count of that camera's
@@ -50,7 +50,7 @@ namespace Tests
                     if (время == начало)
                     {
                         источник = хранилища.Host;
-                        Iss43Tests.ВидСКамерой(форма, хранилища);
+                        ArchiveViewAfterStorageTests.ВидСКамерой(форма, хранилища);
                     }
                     плеер.установитьДату(время);
                     ЖдатьПока(() => false, 2500); // (after a step the list flushes first)
@@ -83,7 +83,7 @@ namespace Tests
                 }
 
                 // » while playing (by seconds of 1): the play stops, with a step on, and holds there (from the time shown:
-                // Iss61StepTests)
+                // SecondsStepTests)
                 Секунд(плеер, 1);
                 плеер.PerformButtonPlayClick();
                 Assert.True(ЖдатьПока(() => вывод().мс >= с + 3000, 10000), "it did not play: " + (вывод().мс - с));

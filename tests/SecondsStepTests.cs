@@ -1,16 +1,16 @@
 using Xunit;
 using static Tests.ClientStartTests;
-using static Tests.Iss52Tests;
+using static Tests.PlayerSpeedAndStepsTests;
 
 namespace Tests
 {
     /// <summary>
-    /// On a server's camera and on a storage's camera (Iss52Tests' job): » pressed while playing steps
+    /// On a server's camera and on a storage's camera (PlayerSpeedAndStepsTests' job): » pressed while playing steps
     /// from the time shown, not from where the server had got to (it sends ahead as far as the acknowledgements allow); the
     /// "сек" box's lowest value is the players' untouched skipsec 0 (every frame), also after another value.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss61StepTests
+    public class SecondsStepTests
     {
         [Fact]
         public void SecondsStepPressedWhilePlayingLandsThatManySecondsAfterTheTimeShown()

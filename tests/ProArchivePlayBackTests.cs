@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 using static Tests.ClientStartTests;
-using static Tests.Iss56Tests;
+using static Tests.DayChangeAndPlayBackTests;
 
 namespace Tests
 {
@@ -13,7 +13,7 @@ namespace Tests
     /// the panel stops there; ► to the record's end stops at its last second.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss70Tests
+    public class ProArchivePlayBackTests
     {
         [Fact]
         public void PlayBackGoesBackSecondBySecondToTheRecordsStartAndPlayStopsAtTheRecordsLastSecond()

@@ -18,7 +18,7 @@ namespace Tests
     /// and the list held the others' frames for it).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss53Tests
+    public class StorageArchiveViewTests
     {
         [Theory]
         [InlineData(false)]

@@ -16,7 +16,7 @@ namespace Tests
     /// time stood at it).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss48Tests
+    public class PlayBeyondStorageRecordTests
     {
         /// <summary>The archive view with the stand-in's camera 1 and a storage's minute from the start: the job gets the
         /// server, the players' list, the player's panel and the start.</summary>
