@@ -12,7 +12,7 @@ namespace Tests
     /// every path, for Windows: here the lowered path named another folder, where the engine wrote the segments).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss49Tests
+    public class ExportFolderWithCapitalsTests
     {
         [Fact]
         public void AnExportIntoANewFolderWithCapitalsStaysInThatFolderWhichTheLButtonAttachesAndPlays()

@@ -18,7 +18,7 @@ namespace Tests
     /// detector rows edit the server's settings.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss55Tests
+    public class ProCameraTests
     {
         /// <summary>The PRO stand-in's archive view with those cameras; the job exports by its panel into an H.264 file of the
         /// folder (the recorded hour's time, seconds) and gets the file.</summary>
@@ -104,12 +104,12 @@ namespace Tests
     /// frames, five a second, that ffmpeg decodes.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss55ExportTests
+    public class ProH264ExportTests
     {
         [Fact]
         public void TwoH264ExportsOfAPROCameraAreFilesOfTheirIntervalsFramesThatFfmpegDecodes()
         {
-            Iss55Tests.ЭкспортH264(new[] { 0 }, (форма, экспортировать, начало) =>
+            ProCameraTests.ЭкспортH264(new[] { 0 }, (форма, экспортировать, начало) =>
             {
                 foreach (var (с, секунд) in new[] { (начало, 120), (начало.AddMinutes(30), 20) })
                 {

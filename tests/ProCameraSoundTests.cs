@@ -21,7 +21,7 @@ namespace Tests
     /// view, and into WAV exports of two intervals (each file its interval's length of the tone at the rate its header gives).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss63Tests
+    public class ProCameraSoundTests
     {
         /// <summary>The frequency of the 16-bit PCM's tone (samples a second given): the mean distance of its rising zero
         /// crossings, the stand-in's silent seconds left out.</summary>

@@ -15,7 +15,7 @@ namespace Tests
     /// ends with its names file and segment, its progress bar and time label set on the panel's thread up to the end.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss44Tests
+    public class TwoMinuteFolderExportTests
     {
         [Fact]
         public void ATwoMinuteExportIntoAFolderEndsWithItsFilesAndItsProgressAtTheEnd()

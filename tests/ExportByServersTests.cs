@@ -16,7 +16,7 @@ namespace Tests
     /// (the panel put each server's writer under the player's host, the frames looked it up by the host's text: none wrote).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss56ExportTests
+    public class ExportByServersTests
     {
         [Fact]
         public void AnExportByServersWritesTheMinuteIntoTheServersPathWhichTheLButtonAttachesAndPlays()

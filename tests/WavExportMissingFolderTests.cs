@@ -13,14 +13,14 @@ namespace Tests
     /// writes its interval.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss67Tests
+    public class WavExportMissingFolderTests
     {
         [Fact]
         public void AWavExportIntoAMissingFolderEndsWithAnErrorRowAndTheNextExportWritesItsFile()
         {
             ВПапкеВЗаписанномЧасе("wav-missing-folder", (папка, начало) => СоСтендом("secret", (форма, адрес, стенд) =>
             {
-                var экспорт = Iss63Tests.ПанельВидаСоЗвуком(форма, адрес);
+                var экспорт = ProCameraSoundTests.ПанельВидаСоЗвуком(форма, адрес);
                 var нет = Path.Combine(папка, "nodir");
                 ExportPanelTests.Экспортировать(экспорт, 2, начало, начало.AddSeconds(5),
                     () => ArchiveExportTests.Поле<TextBox>(экспорт, "textBox_File_WAV").Text = Path.Combine(нет, "x.wav"));
