@@ -19,7 +19,7 @@ namespace Tests
     /// server's cameras in); a storage's camera dropped into a playing archive view plays in step with the server's.
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss62Tests
+    public class ServerReconnectTests
     {
         /// <summary>The item of the object's context menu in the inspector clicked.</summary>
         static void Меню(КлиентскаяФорма форма, object объект, string пункт)

@@ -18,7 +18,7 @@ namespace Tests
     /// chosen through "&lt;Обзор...&gt;" of the name's drop-down, and an empty name refused (real clicks with xdotool).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss57Tests
+    public class ProfileSaveAsTests
     {
         static T Поле<T>(object o, string имя) => (T)o.GetType().GetField(имя, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 

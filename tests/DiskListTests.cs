@@ -12,7 +12,7 @@ namespace Tests
     /// ("Дополнительно"), against the video server stand-in (a system disk and two archive disks).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss54Tests
+    public class DiskListTests
     {
         static object Поле(object o, System.Type t, string имя) => t.GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 

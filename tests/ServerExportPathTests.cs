@@ -21,7 +21,7 @@ namespace Tests
     /// shows all its buttons at a start (its second row was wider than the panel and the inspector).
     /// </summary>
     [Collection("packetConsts")]
-    public class Iss62PathTests
+    public class ServerExportPathTests
     {
         /// <summary>The text of the grid's chosen row, as its edit box shows it.</summary>
         static string ВСтроке(PropertyGrid сетка)
