@@ -21,10 +21,10 @@ namespace Tests
         [Fact]
         public void TheDiskListRowsButtonOpensTheServersDiskListWithItsThreeDisks()
         {
-            EvListTests.СИнспектором((форма, адрес, сервер) =>
+            ServerRowDialogsTests.СИнспектором((форма, адрес, сервер) =>
             {
                 // the row's own "..." button (Mono's grid shows it for a get-only row with a modal editor of a reference type only)
-                var вид = Поле(EvListTests.ОткрытьСтроку(форма, сервер, "Список носителей"), typeof(PropertyGrid), "property_grid_view");
+                var вид = Поле(ServerRowDialogsTests.ОткрытьСтроку(форма, сервер, "Список носителей"), typeof(PropertyGrid), "property_grid_view");
                 var текст = Поле(вид, вид.GetType(), "grid_textbox");
                 var кнопка = (Button)Поле(текст, текст.GetType(), "dialog_button");
                 Assert.True(кнопка.Visible, "the row offers no \"...\"");
@@ -37,7 +37,7 @@ namespace Tests
         [Fact]
         public void TheDisksDetailsCloseBackToTheListAndTheListOpenedAgainShowsItsDisks()
         {
-            EvListTests.СИнспектором((форма, адрес, сервер) =>
+            ServerRowDialogsTests.СИнспектором((форма, адрес, сервер) =>
             {
                 ВинтыРасширенныйViewer список = null;
                 РасширеннаяИнфаОВинтахДиалог подробно = null;

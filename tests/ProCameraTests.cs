@@ -69,7 +69,7 @@ namespace Tests
         [Fact]
         public void APROCamerasCompressionAndDetectorRowsOpenTheirEditorsAndTheServerKeepsTheChange()
         {
-            EvListTests.СИнспектором((форма, адрес, сервер, стенд) =>
+            ServerRowDialogsTests.СИнспектором((форма, адрес, сервер, стенд) =>
             {
                 сервер.Временные_зоны[0].Включена = true;
                 var камера = (КамераСоЗвуком)сервер.Видеоустройства[0];
@@ -85,13 +85,13 @@ namespace Tests
                     ("Движение", "Компрессия", c => ((ListBox)c).SelectedIndex = 7), // 2
                     ("Детектор", "Порог", c => ((ВидеоКлиент.utils.Dialogs.myTrackBar)c).Value = 5) })
                 {
-                    var строка = EdsTests.Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", System.Reflection.BindingFlags.NonPublic
+                    var строка = InspectorEditorsTests.Строки((GridItem)typeof(PropertyGrid).GetField("root_grid_item", System.Reflection.BindingFlags.NonPublic
                         | System.Reflection.BindingFlags.Instance).GetValue(сетка)).First(g => g.Label == имя && g.Parent?.Label == родитель);
-                    var службы = new EdsTests.Службы(строка, сбой => Assert.True(false, имя + ": " + сбой), ответ);
-                    Assert.Null(EdsTests.Редактировать(строка, (UITypeEditor)EdsTests.Вызвать(строка, "GetEditor"), службы, out var значение));
+                    var службы = new InspectorEditorsTests.Службы(строка, сбой => Assert.True(false, имя + ": " + сбой), ответ);
+                    Assert.Null(InspectorEditorsTests.Редактировать(строка, (UITypeEditor)InspectorEditorsTests.Вызвать(строка, "GetEditor"), службы, out var значение));
                 }
                 // kept by the server: read again over a new connection
-                var режим = Assert.IsType<РежимРаботыВоВременнойЗонеPRO25>(((Видеовход)EvListTests.Снова(форма, адрес, сервер).Видеоустройства[0]).РежимыРаботы[0]);
+                var режим = Assert.IsType<РежимРаботыВоВременнойЗонеPRO25>(((Видеовход)ServerRowDialogsTests.Снова(форма, адрес, сервер).Видеоустройства[0]).РежимыРаботы[0]);
                 Assert.Equal(2, Assert.IsType<КачествоДвижениеPRO>(режим.Качество.Движение).Компрессия);
                 Assert.Equal(5, Assert.IsType<ДваДетектораPRO>(режим.Детекторы).Grade);
             }, pro: true);

@@ -49,7 +49,7 @@ namespace Tests
                         try
                         {
                             var сервер = ВАрхивномВиде(форма, адрес, i == 0); // (later the login connects it, as the profile keeps it)
-                            var сетка = EvListTests.ОткрытьСтроку(форма, сервер, "Путь экспорта");
+                            var сетка = ServerRowDialogsTests.ОткрытьСтроку(форма, сервер, "Путь экспорта");
                             var было = i == 0 ? "" : new PathString(пути[i - 1]).ToString();
                             Assert.True(ЖдатьПока(() => ВСтроке(сетка) == было, 5000), "the row shows \"" + ВСтроке(сетка) + "\", not \"" + было + "\"");
                             if (i == пути.Length)
@@ -110,7 +110,7 @@ namespace Tests
                     try
                     {
                         // the row under the pointer, chosen (and scrolled to) as the button's press chooses it
-                        var сетка = EvListTests.ОткрытьСтроку(форма, ВАрхивномВиде(форма, адрес, true), "Путь экспорта");
+                        var сетка = ServerRowDialogsTests.ОткрытьСтроку(форма, ВАрхивномВиде(форма, адрес, true), "Путь экспорта");
                         var вид = Поле<Control>(сетка, "property_grid_view");
                         var прокрутка = Поле<ScrollBar>(вид, "vbar").Value;
                         // the button's release on the grid, as the program's message loop hands it to the inspector's filter

@@ -16,7 +16,7 @@ namespace Tests
     /// reaches the server's settings on the video server.
     /// </summary>
     [Collection("packetConsts")]
-    public class SrvInspTests
+    public class ServerInspectorTests
     {
         static IEnumerable<Control> Все(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Все));
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));

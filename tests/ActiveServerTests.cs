@@ -15,7 +15,7 @@ namespace Tests
     /// server (IСлушательСменыАктивногоСервера) changes to the server chosen there.
     /// </summary>
     [Collection("packetConsts")]
-    public class ActSrvTests
+    public class ActiveServerTests
     {
         [Fact]
         public void AnOpenSideDialogChangesToTheServerChosenInTheTree()

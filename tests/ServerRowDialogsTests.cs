@@ -19,7 +19,7 @@ namespace Tests
     /// button): what they edit is stored on the video server and a new connection reads it back.
     /// </summary>
     [Collection("packetConsts")]
-    public class EvListTests
+    public class ServerRowDialogsTests
     {
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
         static object Поле(object o, string имя) => o.GetType().GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);

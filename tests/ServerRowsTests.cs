@@ -17,7 +17,7 @@ namespace Tests
     /// server's buffer size, a jump of the server's clock).
     /// </summary>
     [Collection("packetConsts")]
-    public class SrvRowsTests
+    public class ServerRowsTests
     {
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
 

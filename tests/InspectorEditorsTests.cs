@@ -24,11 +24,11 @@ namespace Tests
     /// returns is set back on the row.
     /// </summary>
     [Collection("packetConsts")]
-    public class EdsTests
+    public class InspectorEditorsTests
     {
         private readonly ITestOutputHelper вывод;
         private readonly List<string> открыто = new List<string>();
-        public EdsTests(ITestOutputHelper вывод) { this.вывод = вывод; }
+        public InspectorEditorsTests(ITestOutputHelper вывод) { this.вывод = вывод; }
 
         /// <remarks>A Garnelio camera's parameters are not opened: their values are the camera's answers, asked at the first read
         /// (the row can stand for a moment while the IP camera's model changes).</remarks>

@@ -11,7 +11,7 @@ namespace Tests
     /// Rows of the object inspector: what a converter shows is what it reads back, and the
     /// "not set" text gives the value the owner leaves out.
     /// </summary>
-    public class CnvConvertersTests
+    public class InspectorConvertersTests
     {
         [Fact]
         public void EmailSettingsRowsReadBackWhatTheyShow()

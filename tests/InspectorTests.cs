@@ -20,7 +20,7 @@ namespace Tests
     /// property grid's own button gets the form's services and its value reaches the server.
     /// </summary>
     [Collection("packetConsts")]
-    public class InspTests
+    public class InspectorTests
     {
         static IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
         static object Поле(object o, Type t, string имя) => t.GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
