@@ -34,7 +34,7 @@ namespace Tests
             return вСекунду / периоды.Average();
         }
 
-        /// <summary>The stand-in's recorded tone from a sample within ten seconds of the one given (u-law decoded, as ArsndTests
+        /// <summary>The stand-in's recorded tone from a sample within ten seconds of the one given (u-law decoded, as ArchiveSoundTests
         /// reads it) is the 16 kHz sound given, every other sample: the sound went on without a gap or a jump.</summary>
         static void ТонОт(long отсчёт, byte[] звук)
         {

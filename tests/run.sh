@@ -12,7 +12,7 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all  # the code's backslash paths
 export XDG_CONFIG_HOME="$(mktemp -d)"  # the programs' profiles and settings: this run's own (servers named by earlier runs' views are not met)
 dotnet build Surveillance.sln || exit 1
-own="AutoClientTests AnprAppUITests AnprChannelsTests AnprRecParamsTests ObserverClientTests ArchTests AutoClientArchiveTests AnprAppUIFramesTests AnprArchiveProgramTests AnprAutoProgramTests AnprCarsListTests"
+own="AutoClientTests AnprAppUITests AnprChannelsTests AnprRecParamsTests ObserverClientTests WrapperArchiveTests AutoClientArchiveTests AnprAppUIFramesTests AnprArchiveProgramTests AnprAutoProgramTests AnprCarsListTests"
 long="TwoMinuteFolderExportTests ProH264ExportTests ExportByServersTests"  # exports of minutes of the record
 rest=$(for c in $own $long; do printf '&FullyQualifiedName!~Tests.%s' "$c"; done)
 log=$(mktemp)

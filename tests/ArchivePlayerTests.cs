@@ -16,7 +16,7 @@ namespace Tests
     /// The archive view (player and storage objects of ВидеоКлиент.Imp): the switch's contact states
     /// played back from a storage, and an archive camera's filter reaching the player.
     /// </summary>
-    public class PlyTests
+    public class ArchivePlayerTests
     {
         /// <summary>
         /// An interface answered by a table of member names (get_X for properties); other members
@@ -133,7 +133,7 @@ namespace Tests
 
     /// <summary>The server's archive channel (Clients.TPlayer) against the video-server stand-in.</summary>
     [Collection("VideoServer")]
-    public class PlyChannelTests
+    public class PlayerChannelTests
     {
         class Журнал : ILogSystem
         {

@@ -17,7 +17,7 @@ namespace Tests
     /// autoplaying archive view plays on into the files the server records.
     /// </summary>
     [Collection("packetConsts")]
-    public class ArchFltTests
+    public class ArchiveFilterTests
     {
         [Fact]
         public void AFilterChosenInTheArchiveTreeReachesTheServersPlayer()

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     [Collection("packetConsts")]
-    public class ArchTests
+    public class WrapperArchiveTests
     {
 
         /// <summary>

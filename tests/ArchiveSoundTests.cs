@@ -20,7 +20,7 @@ namespace Tests
     /// played sound reaches 023's sound output (sound.Sound's device buffer) as PCM.
     /// </summary>
     [Collection("packetConsts")]
-    public class ArsndTests
+    public class ArchiveSoundTests
     {
         [Fact]
         public void AnArchiveViewPlaysTheRecordedSoundChosenInItsMenuThroughTheSoundOutput()
