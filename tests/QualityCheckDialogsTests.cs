@@ -16,7 +16,7 @@ namespace Tests
     /// server stand-in.
     /// </summary>
     [Collection("packetConsts")]
-    public class DlgsTests
+    public class QualityCheckDialogsTests
     {
         /// <summary>
         /// ЖдатьПока that also runs the WPF dispatcher of the thread: the hot-swap check times its steps with

@@ -23,7 +23,7 @@ namespace Tests
 {
     /// <summary>Controls of the client's dialogs and property editors, used as the first commit's editors and dialogs use them.</summary>
     [Collection("ListViewEx")]
-    public class DlgTests
+    public class DialogControlsTests
     {
         private class Названия : IНазванияЗонДетектора
         {
@@ -248,7 +248,7 @@ namespace Tests
 {
     /// <summary>The connected-clients dialog of a project server logged in to the video server stand-in.</summary>
     [Collection("VideoServer")]
-    public class DlgServerTests
+    public class ProjectServerDialogsTests
     {
         private class Журнал : vi.ILogSystem
         {
