@@ -76,7 +76,7 @@ namespace Tests
             {
                 var диалог = СохранитьДля(форма);
                 Поле<Button>(диалог, "buttonOK").PerformClick();
-                Assert.Contains("Не задано имя", CfgxTests.Журнал(форма));
+                Assert.Contains("Не задано имя", ConfigurationExportTests.Журнал(форма));
                 Assert.Same(диалог, Все(форма).OfType<ПрофильSaveAsDialog>().Single());
             });
         }

@@ -104,7 +104,7 @@ namespace Tests
                 Func<string> готовность = () => $"PTZ {подчинённая.IsPTZ}, slave {мастер.ИспользоватьУправляемуюPTZКамеру} {мастер.УправляемаяPTZКамера}, " +
                     $"rights {подчинённая.МожемУправлять}, state {подчинённая.Состояние}, PTZ3 {сервер.Версия.ПоддерживаемPTZ3}, cells " +
                     string.Join(",", ((Domination.VideoOutput.IVideoPanel)панель).Cells.Where(c => c.GetCellBoundsInScreenCoords(false).Contains(панель.PointToScreen(центр))).Select(c => c.Tag?.GetType().Name + " " + c.Tag)) +
-                    ", log " + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => { try { return CfgxTests.Журнал(f); } catch (InvalidOperationException) { return ""; } }));
+                    ", log " + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => { try { return ConfigurationExportTests.Журнал(f); } catch (InvalidOperationException) { return ""; } }));
                 Assert.True(ЖдатьПока(() => подчинённая.IsPTZ && мастер.ИспользоватьУправляемуюPTZКамеру && подчинённая.МожемУправлять
                     && подчинённая.Состояние == ВидеоКлиент.utils.ВклВыклType.Вкл && сервер.Версия.ПоддерживаемPTZ3
                     && !подчинённая.ПараметрыПоворотнойКамеры.Калибровка.IsEmpty && эхо), "the slave PTZ settings were not taken: " + готовность());

@@ -13,7 +13,7 @@ namespace Tests
     /// Servers, security and local alarm rules of the client model: a user's deny rights kept with
     /// the account, the local time zones and rules, the alarm view's cells.
     /// </summary>
-    public class SvTests
+    public class ModelServersAndRulesTests
     {
         /// <summary>The root of a settings chain that keeps what is written (as Соединение does).</summary>
         private class КореньНастроек : ПередатчикКомманды
@@ -215,7 +215,7 @@ namespace Tests
     /// the video server stand-in: it logs in, takes the settings and builds its objects from them.
     /// </summary>
     [Collection("VideoServer")]
-    public class SvServerTests
+    public class ProjectServerTests
     {
         class Журнал : ILogSystem
         {

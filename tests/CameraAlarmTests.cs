@@ -20,7 +20,7 @@ namespace Tests
     /// which raises the client's camera alarm and the local rules the events dialog gave it.
     /// </summary>
     [Collection("packetConsts")]
-    public class EvTests
+    public class CameraAlarmTests
     {
         [Fact]
         public void AMotionOnTheServerShowsTheCameraInTheAlarmViewAndTellsTheHost()

@@ -12,7 +12,7 @@ namespace Tests
     /// stays shown and saved.
     /// </summary>
     [Collection("packetConsts")]
-    public class LogVisTests
+    public class LogVisibilityTests
     {
         [Fact]
         public void TheLogShownInAFormWithNoRoomForItStaysShownAndSaved()

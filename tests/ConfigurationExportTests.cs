@@ -25,7 +25,7 @@ namespace Tests
     /// archive view that plays by itself, the debug commands (camera diagnostics, threads).
     /// </summary>
     [Collection("packetConsts")]
-    public class CfgxTests
+    public class ConfigurationExportTests
     {
         /// <summary>The button's click as the user gives it (PerformClick needs a shown window).</summary>
         static void Нажать(Control диалог, string текст) =>

@@ -22,7 +22,7 @@ namespace Tests
     /// ДваДетектораБезЗон.сохранитьРедактирование, kept as the server's detector mask and given back
     /// row by row; the undo step puts the fields back.
     /// </summary>
-    public class CamTests
+    public class CameraTests
     {
         private class Зона : IВременнаяЗона
         {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The client's debug command line (CLIDispatcher) and the PTZ calibration's error messages.</summary>
-	public class LgcTests
+	public class ClientLogicTests
 	{
 		static string Выполнить(CLIDispatcher диспетчер, string команда)
 		{

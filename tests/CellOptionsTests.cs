@@ -19,7 +19,7 @@ namespace Tests
     /// view is opened again, against the video server stand-in.
     /// </summary>
     [Collection("packetConsts")]
-    public class CellOptTests
+    public class CellOptionsTests
     {
         /// <summary>A new live view of two cells and the stand-in's server in the profile; the job runs; both leave the profile.</summary>
         static void СВидом(КлиентскаяФорма форма, IPAddress адрес, Action<string> работа)
