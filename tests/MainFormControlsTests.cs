@@ -133,7 +133,7 @@ namespace Tests
                 var сервер = Готовый(форма, адрес);
                 Видеовход мастер = сервер.Видеоустройства[0], подчинённая = сервер.Видеоустройства[1];
                 Assert.Equal(packetParser.ErrorCodes.Success, ((IViewManager)форма).добавитьКамеруВВид(адрес, 0));
-                // the slave's set-up, as the existing slave PTZ test gives it (set directly; F2Tests sets the link through its rows)
+                // the slave's set-up, as the existing slave PTZ test gives it (set directly; SlavePtzRelayIconAndViewButtonTests sets the link through its rows)
                 подчинённая.PTZ_Протокол = PTZ.ProtocolType.Panasonic_850;
                 подчинённая.изменитьНастройку("ptz.control.calibration1", "0;40;0;0;40;0");
                 подчинённая.изменитьНастройку("ptz.control.maxzoom", "20");

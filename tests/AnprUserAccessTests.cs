@@ -15,7 +15,7 @@ namespace Tests
     /// show their rights as their editors paint them, a click changes one and Save stores it in the access table.
     /// </summary>
     [Collection("MariaDB")]
-    public class F5Tests
+    public class AnprUserAccessTests
     {
         static int[] Пиксели(Rectangle r)
         {

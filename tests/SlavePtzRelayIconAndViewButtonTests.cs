@@ -20,7 +20,7 @@ namespace Tests
     /// toolbar to where the user sees another.
     /// </summary>
     [Collection("packetConsts")]
-    public class F2Tests
+    public class SlavePtzRelayIconAndViewButtonTests
     {
         static System.Collections.Generic.IEnumerable<GridItem> Строки(GridItem g) => g == null ? Enumerable.Empty<GridItem>() : new[] { g }.Concat(g.GridItems.Cast<GridItem>().SelectMany(Строки));
         static GridItem Строка(PropertyGrid сетка, string подпись) =>
