@@ -20,7 +20,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// 004's DB requests against the MariaDB that .ci/setup.d/mariadb.sh starts on 127.0.0.1:3306,
+    /// Alrelin.BL's DB requests against the MariaDB that .ci/setup.d/mariadb.sh starts on 127.0.0.1:3306,
     /// in a database of their own.
     /// Run on their own, after the parallel tests: their database connections take local ports that
     /// the tests which pick a free port for a stand-in server may have chosen.

@@ -259,7 +259,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// The "Auto" recognition server (AppAuto's Main: ApplicationBase for Auto) opens 029's FormMain; with no protection
+    /// The "Auto" recognition server (AppAuto's Main: ApplicationBase for Auto) opens Alrelin.Auto's FormMain; with no protection
     /// key its key check refuses the work with the code's own message and the program ends.
     /// </summary>
     [Collection("MariaDB")]

@@ -17,7 +17,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The recognition server's path of a recognised plate (029's Recognizer hands its cars to 004's
+    /// The recognition server's path of a recognised plate (Alrelin.Auto's Recognizer hands its cars to Alrelin.BL's
     /// DBCarDispatcher): the car is matched against the owners' groups, stored with the alert rule of
     /// the operator's channel settings, and sent on the realtime port to the operator client's
     /// receiver. Against the MariaDB account of the Alrelin.BL tests.
@@ -255,7 +255,7 @@ namespace Tests
                 // the server as FormMainBase starts it: its service and realtime ports on the address of the servers table
                 server = Server.Instance(null);
                 var user = new User(Operator, "secret");
-                // the operator client (010 AutoClientLogic.Connection) finds the servers of its user's channels
+                // the operator client (Alrelin.AutoClient AutoClientLogic.Connection) finds the servers of its user's channels
                 // (the server has no outer address) and asks the service port for the realtime one
                 RemoteServer found = Assert.Single(ServersRequester.GetServersByUserId(7));
                 var service = new Client().ConstructEndPoint(found.Ip, found.Port);
@@ -302,7 +302,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Two channels of the server (029's MyCell gives each a RecognizerThreading): while the first recognises a
+        /// Two channels of the server (Alrelin.Auto's MyCell gives each a RecognizerThreading): while the first recognises a
         /// frame (its result handler still at work), a frame of the second channel is taken at once, not after it.
         /// </summary>
         [Fact]

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The recognition server's owners window (029): its cars are exported to a file and imported
+    /// The recognition server's owners window (Alrelin.Auto): its cars are exported to a file and imported
     /// back into the owners' table, its deletions and renames are stored only as the user saves them;
     /// the groups window keeps the default policy; against the MariaDB account of the Alrelin.BL tests.
     /// </summary>

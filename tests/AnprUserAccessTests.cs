@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The recognition server's users' rights (Программа → Пользователи, 029 UserAccessEditForm): the per-channel cells
+    /// The recognition server's users' rights (Программа → Пользователи, Alrelin.Auto UserAccessEditForm): the per-channel cells
     /// show their rights as their editors paint them, a click changes one and Save stores it in the access table.
     /// </summary>
     [Collection("MariaDB")]

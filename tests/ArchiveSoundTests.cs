@@ -17,7 +17,7 @@ namespace Tests
     /// <summary>
     /// Archive sound: the client started as its program starts it, an archive view with the stand-in's camera, the
     /// recorded sound of its microphone chosen from the archive tree's menu and played from a recorded moment: the
-    /// played sound reaches 023's sound output (sound.Sound's device buffer) as PCM.
+    /// played sound reaches SoundHelpers' sound output (sound.Sound's device buffer) as PCM.
     /// </summary>
     [Collection("packetConsts")]
     public class ArchiveSoundTests

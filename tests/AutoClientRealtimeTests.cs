@@ -19,7 +19,7 @@ using ВидеоКлиент.Imp;
 namespace Tests
 {
     /// <summary>
-    /// The operator client's realtime list (010 AutoClientLogic as FormMain builds it): after its Reconnect against the
+    /// The operator client's realtime list (Alrelin.AutoClient AutoClientLogic as FormMain builds it): after its Reconnect against the
     /// database SQLSetup installs, a passage stored by the recognition server comes over the realtime port into the
     /// list (plate, time, channel, the chosen group column) and, with "Всплывать при распознавании" on, the window is
     /// asked to pop up; the search by plate mask asks the server and lists the matching passages.

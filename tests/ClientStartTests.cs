@@ -12,7 +12,7 @@ using ВидеоКлиент.Логика;
 namespace Tests
 {
     /// <summary>
-    /// The client as its program starts it (009 Program.Main): the managed window with the client
+    /// The client as its program starts it (Domination Program.Main): the managed window with the client
     /// form, the user's login, then the video server stand-in's camera put into a cell.
     /// </summary>
     [Collection("packetConsts")]

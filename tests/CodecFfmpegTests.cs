@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The ffmpeg wrapper (005) decoding through Debian's ffmpeg libraries. The streams are two 64x48 frames
+    /// The ffmpeg wrapper (Domination) decoding through Debian's ffmpeg libraries. The streams are two 64x48 frames
     /// made with libavcodec's libx264/libx265 encoders (qp 4, no B-frames, SEI dropped), kept here as
     /// [int32 length][Annex B packet] records: Y is 200 left of the edge (x = 32, then 40) and 50 right of it,
     /// Cb 90, Cr 160.

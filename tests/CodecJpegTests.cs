@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// jpeglib.dll's stand-in (stubs/native/jpeglib) through the project's own declarations (033 Codecs.TJpeg):
+    /// jpeglib.dll's stand-in (stubs/native/jpeglib) through the project's own declarations (Codecs.TJpeg):
     /// a JPEG made by System.Drawing is decoded to YV12 and turned back into 32-bit pixels. TJpeg is not in the
     /// build yet, so its declarations are repeated here; the dllmap that turns "jpeglib.dll" into the stand-in
     /// serves VideoClient.dll only, so these name the stand-in's file.

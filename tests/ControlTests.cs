@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The embeddable video control (018 DominationControl) as its host programs use it: made on a host's form,
+    /// The embeddable video control (Domination DominationControl) as its host programs use it: made on a host's form,
     /// started with a login, set up as the plate-recognition programs' wrapper does, a server added, its camera put in
     /// the view and its pictures subscribed.
     /// </summary>
@@ -44,7 +44,7 @@ namespace Tests
             {
                 ServerState? подключён = null;
                 контрол.ServerStateChanged += (состояние, действие) => { if (состояние.State == ConnectionState.Connected) подключён = состояние; };
-                // As the plate-recognition programs' wrapper (019) sets the control up: its own controls hidden, a one-cell live view.
+                // As the plate-recognition programs' wrapper (Alrelin.DominationWrapper) sets the control up: its own controls hidden, a one-cell live view.
                 var помощник = new Alrelin.DominationWrapper.DominationHelperBase(контрол);
                 помощник.HideControls();
                 Assert.False(помощник.ControlsEnabled);

@@ -8,7 +8,7 @@ namespace Tests
 {
     /// <summary>
     /// An export into a new folder whose path has capitals ("Создать папку ?" → Yes) keeps its names file and its
-    /// segments in that one folder, which "L" then attaches with its camera, and the camera plays (014's PathString lowered
+    /// segments in that one folder, which "L" then attaches with its camera, and the camera plays (Domination's PathString lowered
     /// every path, for Windows: here the lowered path named another folder, where the engine wrote the segments).
     /// </summary>
     [Collection("packetConsts")]

@@ -6,7 +6,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// The LAN search over the wire: the client as its program starts it sends "servers" (033 TUDPClient, UDP 7002) to
+    /// The LAN search over the wire: the client as its program starts it sends "servers" (TUDPClient, UDP 7002) to
     /// the address of its setting ServersSearchAddress, here this machine's loopback broadcast; the video server stand-in
     /// answers, and the client's own search logic (AutoSearchServersLogic) puts the server into the found list.
     /// </summary>

@@ -211,7 +211,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// A server of the project (the model's Сервер over its Соединение and 033's TServer) against
+    /// A server of the project (the model's Сервер over its Соединение and VideoClient's TServer) against
     /// the video server stand-in: it logs in, takes the settings and builds its objects from them.
     /// </summary>
     [Collection("VideoServer")]

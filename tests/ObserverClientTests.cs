@@ -106,7 +106,7 @@ namespace Tests
                 {
                     форма.start("первый", "");
                     Assert.Equal("первый@" + Environment.MachineName, host.WaitLogin(out var секунд));
-                    Assert.Equal(30u, секунд); // 009's Settings: KeepAliveSignalIntervalSeconds
+                    Assert.Equal(30u, секунд); // Domination's Settings: KeepAliveSignalIntervalSeconds
                 });
             }
             finally

@@ -123,7 +123,7 @@ namespace Tests
             });
         }
 
-        /// <summary>The pictures of 352x288 that ffmpeg (the client's wrapper, 005) decodes from the file's H.264 after its 40-byte
+        /// <summary>The pictures of 352x288 that ffmpeg (the client's wrapper, Domination) decodes from the file's H.264 after its 40-byte
         /// header, a NAL unit at a time.</summary>
         static int Кадры(byte[] данные)
         {

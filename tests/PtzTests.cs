@@ -11,7 +11,7 @@ using static Tests.ClientStartTests;
 namespace Tests
 {
     /// <summary>
-    /// PTZ from the client's video cells (003 ВидеоКлиент.UI.PTZLogic and the slave PTZ mechanism, as the main form
+    /// PTZ from the client's video cells (ВидеоКлиент.UI.PTZLogic and the slave PTZ mechanism, as the main form
     /// joins them to the video panel): what reaches the video server stand-in, which keeps what the PTZ commands ask.
     /// </summary>
     [Collection("packetConsts")]

@@ -18,7 +18,7 @@ namespace Tests
 {
     /// <summary>
     /// Live sound: the client started as its program starts it, the video server stand-in's microphone
-    /// played from its context menu, and its decoded PCM reaching 023's sound output (sound.Sound's device buffer).
+    /// played from its context menu, and its decoded PCM reaching SoundHelpers' sound output (sound.Sound's device buffer).
     /// </summary>
     [Collection("packetConsts")]
     public class SoundTests

@@ -18,8 +18,8 @@ namespace Tests
 {
     /// <summary>
     /// Real clicks (xdotool on the test's X display) on the controls whose Windows-API calls go to the stand-in
-    /// (stubs/winapi): the programs' menu bar (026 MyMenu: its thread mouse hook) and the plate-recognition lists'
-    /// drop-down editors (026 ListViewEx: IsChild, GetWindowRect, PostMessage of a click outside the editor).
+    /// (stubs/winapi): the programs' menu bar (ListViewEx MyMenu: its thread mouse hook) and the plate-recognition lists'
+    /// drop-down editors (ListViewEx: IsChild, GetWindowRect, PostMessage of a click outside the editor).
     /// </summary>
     [Collection("MariaDB")]
     public class WinApiTests

@@ -10,7 +10,7 @@ namespace Tests
     {
 
         /// <summary>
-        /// The plate-recognition programs' wrapper (019) shows a recorded moment of a camera: a one-cell archive
+        /// The plate-recognition programs' wrapper (Alrelin.DominationWrapper) shows a recorded moment of a camera: a one-cell archive
         /// view, the server connected on demand, the camera put in the cell, its player put at the asked time and set playing.
         /// </summary>
         [Fact]

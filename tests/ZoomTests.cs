@@ -11,7 +11,7 @@ using static Tests.PtzTests;
 namespace Tests
 {
     /// <summary>
-    /// The zoom of the mouse PTZ (003 ВидеоКлиент.UI.PTZLogic, 033 TVideoPanel's zoom rectangle, as the main form joins
+    /// The zoom of the mouse PTZ (ВидеоКлиент.UI.PTZLogic, TVideoPanel's zoom rectangle, as the main form joins
     /// them to the video panel), on PtzTests' client: camera 0 with a Pelco-D PTZ, its cell selected by a left press.
     /// </summary>
     [Collection("packetConsts")]

@@ -1,4 +1,4 @@
-// Stand-in for DirectSound 8 (the sound device under SoundHelpers's sound.Sound): a streaming buffer that
+// Stand-in for DirectSound 8 (the sound device under SoundHelpers' sound.Sound): a streaming buffer that
 // takes the PCM written to it into its memory (a ring of Size bytes) and plays it out at its byte
 // rate on a clock, with no sound card.
 using System;
