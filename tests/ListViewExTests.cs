@@ -21,6 +21,8 @@ namespace Tests
         {
             [Editor(typeof(DownEditor), typeof(UITypeEditor))]
             public string Name { get; set; }
+            public string Note { get; set; }
+            public Row Parent { get; set; }
         }
 
         /// <summary>An in-cell editor: types a value, then Enter moves down (ToSide(Direction.Down)).</summary>
@@ -77,6 +79,21 @@ namespace Tests
                 Assert.Equal("edited", row.Name);
                 Assert.Equal("edited", ((ListViewExItem)list.ListViewItems[0]).SubItems[0].Text);
                 Assert.Equal(2, list.ListViewItems.Count);
+            }
+        }
+
+        [Fact]
+        public void AnUnsetPropertyWithoutAnEditorShowsAnEmptyCell()
+        {
+            using (var form = new Form())
+            {
+                var list = Shown(form);
+                list.Columns.Add(new ColumnHeaderEx { Text = "Заметка", PropertyName = "Note", Width = 100 });
+                list.Columns.Add(new ColumnHeaderEx { Text = "Заметка выше", PropertyName = "Parent.Note", Width = 100 });
+                list.Items.Add(new Row { Name = "old" });
+
+                Assert.Equal("", ((ListViewExItem)list.ListViewItems[0]).SubItems[1].Text);
+                Assert.Equal("", ((ListViewExItem)list.ListViewItems[0]).SubItems[2].Text);
             }
         }
 

@@ -481,14 +481,14 @@ namespace ListViewEx
 					_Converter = new myEnumConverter(this.propertyDescriptor.PropertyType);
 				}
 				// A base TypeConverter or ReferenceConverter gives no useful text, so the
-				// converter of the runtime value is tried instead; for a null value this yields
-				// the generic converter.
-				if (this._Converter == null || IsNullConvertor(this._Converter))
+				// converter of the runtime value is tried instead; a null value has no runtime
+				// type, and the property's own converter stays.
+				if ((this._Converter == null || IsNullConvertor(this._Converter)) && this.PropertyValue != null)
 				{
 					this._Converter = TypeDescriptor.GetConverter(this.PropertyValue);
 				}
 				this._Editor = (UITypeEditor)this.propertyDescriptor.GetEditor(typeof(UITypeEditor));
-				if (this._Editor == null)
+				if (this._Editor == null && this.PropertyValue != null)
 				{
 					this._Editor = (UITypeEditor)TypeDescriptor.GetEditor(this.PropertyValue, typeof(UITypeEditor));
 				}
@@ -847,7 +847,7 @@ namespace ListViewEx
 				// A null intermediate value stops the walk on the next pass and returns null, so
 				// the cell shows empty.
 				instance = property.GetValue(instance);
-				properties = getProperties(instance, property, serviceProvider);
+				properties = instance != null ? getProperties(instance, property, serviceProvider) : null;
 			}
 			return null;
 		}
