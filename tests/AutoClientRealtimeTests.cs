@@ -163,6 +163,24 @@ namespace Tests
             });
         }
 
+        /// <summary>A server of a kind the options file does not know: writing it fails.</summary>
+        public class OtherServer : RecognitionServer { }
+
+        [Fact]
+        public void ASaveThatFailsKeepsTheStoredSettings()
+        {
+            var file = System.IO.Path.GetTempFileName();
+            Func<DCRClientOptions> load = () => (DCRClientOptions)Activator.CreateInstance(typeof(DCRClientOptions),
+                BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { file }, null);
+            var options = load();
+            options.Options.ShowOnAlert = true;
+            options.Save();
+            options.Options.RecognitionServers.Add(new OtherServer());
+            options.Save();
+
+            Assert.True(load().Options.ShowOnAlert);
+        }
+
         static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);

@@ -100,17 +100,16 @@ namespace Alrelin.AutoClient.Options.Config
         /// <param name="options">Опции для сериализации</param>
         private void Serialize(string fileName, ClientConfig options)
         {
-            // Opening the writer happens before the try, so a failure to open the file reaches
-            // Save, which logs it. Serialization errors after that are ignored, and the file may
-            // be left empty or partly written.
-            StreamWriter stream = new StreamWriter(fileName);
+            // The options are written into memory first and the file is replaced only when that
+            // succeeded, so an error leaves the stored file as it was and reaches Save, which logs it.
+            MemoryStream memory = new MemoryStream();
+            StreamWriter stream = new StreamWriter(memory);
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(ClientConfig));
                 serializer.Serialize(stream, options);
-            }
-            catch (Exception)
-            {
+                stream.Flush();
+                File.WriteAllBytes(fileName, memory.ToArray());
             }
             finally
             {
