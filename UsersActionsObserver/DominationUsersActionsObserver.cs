@@ -51,13 +51,19 @@ namespace UsersActionsObserver
                 string message = "Ошибка запуска службы WCF: " + error.Message;
 
                 // The source is registered in the Application log on first failure; registering
-                // one needs administrative rights.
-                if (!System.Diagnostics.EventLog.SourceExists(source))
+                // one needs administrative rights, and without them the entry is not written.
+                try
                 {
-                    System.Diagnostics.EventLog.CreateEventSource(source, logName);
-                }
+                    if (!System.Diagnostics.EventLog.SourceExists(source))
+                    {
+                        System.Diagnostics.EventLog.CreateEventSource(source, logName);
+                    }
 
-                System.Diagnostics.EventLog.WriteEntry(source, message, System.Diagnostics.EventLogEntryType.Error);
+                    System.Diagnostics.EventLog.WriteEntry(source, message, System.Diagnostics.EventLogEntryType.Error);
+                }
+                catch (Exception)
+                {
+                }
 
                 // Clearing the host after a failed Open means Stop and Dispose have nothing to
                 // close, and a later Start builds a fresh host.

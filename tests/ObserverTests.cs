@@ -134,5 +134,23 @@ namespace Tests
                 host.Stop();
             }
         }
+
+        [Fact]
+        public void AStartThatFailsReturnsFalseWhenTheEventLogCannotBeWritten()
+        {
+            // no endpoint is configured in this domain, so the host does not open; the event log is one the process
+            // may not write to (Mono's log kept in a folder that cannot be made)
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:/proc/eventlog");
+            try
+            {
+                var observer = new DominationUsersActionsObserver();
+                Assert.False(observer.Start());
+                observer.Dispose();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+            }
+        }
     }
 }
