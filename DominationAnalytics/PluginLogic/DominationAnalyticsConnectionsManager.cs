@@ -77,28 +77,35 @@ namespace DominationAnalytics.PluginLogic
         }
 
         /// <summary>
-        /// Observers are kept in a plain list with no lock; disposing the returned wrapper removes
+        /// Observers are kept in a list under its lock; disposing the returned wrapper removes
         /// the observer.
         /// </summary>
         public IDisposable Subscribe(IObserver<VideoAnalyticsEvent> observer)
         {
-            observers.Add(observer);
-            return new DisposableWrapper<IObserver<VideoAnalyticsEvent>>(observer, _observer => { observers.Remove(_observer); });
+            lock (observers)
+                observers.Add(observer);
+            return new DisposableWrapper<IObserver<VideoAnalyticsEvent>>(observer, _observer => { lock (observers) observers.Remove(_observer); });
         }
 
         /// <summary>
-        /// Events come from connection threads; an observer that subscribes or unsubscribes during
-        /// this loop breaks the enumeration.
+        /// Events come from connection threads; the loop goes over a copy of the list, so an
+        /// observer may subscribe or unsubscribe meanwhile.
         /// </summary>
         private void OnNext(VideoAnalyticsEvent current)
         {
-            foreach (var observer in observers)
+            IObserver<VideoAnalyticsEvent>[] list;
+            lock (observers)
+                list = observers.ToArray();
+            foreach (var observer in list)
                 observer.OnNext(current);
         }
 
         private void OnError(Exception exception)
         {
-            foreach (var observer in observers)
+            IObserver<VideoAnalyticsEvent>[] list;
+            lock (observers)
+                list = observers.ToArray();
+            foreach (var observer in list)
                 observer.OnError(exception);
         }
 
