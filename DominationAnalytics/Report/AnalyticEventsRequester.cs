@@ -162,14 +162,14 @@ namespace DominationAnalytics.Report
 			// The first position report after the rewind marks the requester as initialized.
 			Initialized = true;
 
-			// Position zero is treated as the end of playback. The list is published and then
-			// dropped, so a later event before a restart would hit a null list.
+			// Position zero is treated as the end of playback. The list is published and a new
+			// one takes the events that come later, before a restart.
 			if (pos == 0)
 			{
 				Log.Trace("Плеер остановлен!");
 
 				AllEventsReceived?.Invoke(_receivedEvents.AsReadOnly());
-				_receivedEvents = null;
+				_receivedEvents = new List<ReportEvent>();
 			}
 			else
 			{
