@@ -16,10 +16,10 @@ namespace Domination {
         protected static readonly Logger nlog = LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// The byte array is marshaled as a SAFEARRAY. dataSize comes from the packet's own length
-        /// field and is passed beside the array.
+        /// The byte array is marshaled as a SAFEARRAY, which carries its length; the arguments are
+        /// those of IPTZCommandDispatcherEvents.PTZAnswerRecieved.
         /// </summary>
-        public delegate void PTZAnswerRecievedHandler(HOST camHost, Int32 camIndex, [MarshalAs(UnmanagedType.SafeArray)] byte[] data, Int32 dataSize);
+        public delegate void PTZAnswerRecievedHandler(HOST camHost, Int32 camIndex, [MarshalAs(UnmanagedType.SafeArray)] byte[] data);
 
         public event PTZAnswerRecievedHandler PTZAnswerRecieved;
 
@@ -239,7 +239,7 @@ namespace Domination {
             // address text.
             if (PTZAnswerRecieved != null ) {
                 HOST host = new HOST(sender.Host.ToString());
-                PTZAnswerRecieved(host, commandsPacket.CamNo, commandsPacket.data, commandsPacket.dataLegth);
+                PTZAnswerRecieved(host, commandsPacket.CamNo, commandsPacket.data);
             }
         }
     }
