@@ -68,5 +68,15 @@ namespace Tests
             Assert.Contains(НастройкиGarnelio.GovLength_PropertyName, rows);
             Assert.DoesNotContain(НастройкиGarnelio.Скорость_PropertyName, rows);
         }
+
+        [Fact]
+        public void GarnelioSettingsParsedAgainTakeTheCodecOfTheNewString()
+        {
+            var settings = new НастройкиGarnelio();
+            settings.Parse("HALF&15&H30");
+            settings.Parse("FULL&11&10");
+            Assert.Equal(vi.IPCameraStreamType.MJPEG, settings.StreamType);
+            Assert.Equal(10, settings.Скорость);
+        }
     }
 }

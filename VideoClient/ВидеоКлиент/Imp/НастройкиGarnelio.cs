@@ -119,6 +119,7 @@ namespace ВидеоКлиент.Imp
                 компрессия = 0;
                 детектор = false;
                 fps = 0;
+                streamType = vi.IPCameraStreamType.MJPEG;
                 int index = 0;
                 if (res.Length <= index)
                     return false;
