@@ -235,6 +235,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Hold_time_cell_of_a_rule_shows_the_drop_down_button_of_its_time_editor()
+        {
+            using (var form = new Form())
+            {
+                var list = new ListViewEx.ListViewEx { Dock = DockStyle.Fill, View = View.Details };
+                list.Columns.Add(new ListViewEx.ColumnHeaderEx { Text = "Удержание", PropertyName = "Удержание", Width = 100 });
+                form.Controls.Add(list);
+                form.Show();
+                list.Items.Add(new ВидеоКлиент.Imp.События.СобытиеОткрытияВидаПоТаймеру());
+                Assert.True(((ListViewEx.ListViewExItem)list.ListViewItems[0]).SubItems[0].ShowDropDownButton);
+            }
+        }
+
+        [Fact]
         public void Time_of_day_outside_a_day_is_refused()
         {
             var time = new TimeControl();

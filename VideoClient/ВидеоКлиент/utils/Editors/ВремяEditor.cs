@@ -9,6 +9,11 @@ namespace ВидеоКлиент.utils.Editors
 {
 	public class ВремяEditor : UITypeEditor
 	{
+		public override UITypeEditorEditStyle GetEditStyle( ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.DropDown;
+		}
+
 		public override object EditValue( ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			IWindowsFormsEditorService edSvc = (IWindowsFormsEditorService)provider.GetService( typeof( IWindowsFormsEditorService));
