@@ -36,7 +36,8 @@ namespace Tests
         {
             private readonly Action<Control> user;
             public EditorService(Action<Control> user) { this.user = user; }
-            public object GetService(Type serviceType) { return serviceType == typeof(IWindowsFormsEditorService) ? this : null; }
+            public TProject Project;
+            public object GetService(Type serviceType) { return serviceType == typeof(IWindowsFormsEditorService) ? this : serviceType == typeof(TProject) ? Project : null; }
             public void DropDownControl(Control control) { user(control); }
             public void CloseDropDown() { }
             public DialogResult ShowDialog(Form dialog) { return DialogResult.Cancel; }
@@ -232,6 +233,22 @@ namespace Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>A project of the views given.</summary>
+        private class Views : TProject
+        {
+            private readonly ВидType[] views;
+            public Views(params ВидType[] views) : base(null) { this.views = views; }
+            public override System.Collections.ObjectModel.ReadOnlyCollection<ВидType> GetViewList(bool вошлиАнонимно) { return Array.AsReadOnly(views); }
+        }
+
+        [Fact]
+        public void View_editor_without_archive_views_preselects_the_current_view_past_an_archive_view()
+        {
+            var service = new EditorService(control => Assert.Equal("Живой", ((ComboBox)control).SelectedItem.ToString()))
+                { Project = new Views(new ВидType(GridType.Simple, "Архив", false, 1, 1), new ВидType(GridType.Simple, "Живой", true, 1, 1)) };
+            Assert.Equal("Живой", new ИмяВидаСВиртуальнымБезАрхивныхEditor().EditValue(new Context(null), service, "Живой"));
         }
 
         [Fact]

@@ -40,7 +40,6 @@ namespace ВидеоКлиент.utils.Editors
                 {
                     if (!использоватьАрхивные && !вид.вРеальномВремени)
                     {
-                        counter++;
                         continue;
                     }
 
