@@ -252,6 +252,13 @@ namespace Tests
         }
 
         [Fact]
+        public void View_editor_lists_the_views_when_no_view_is_set()
+        {
+            var service = new EditorService(control => ((ComboBox)control).SelectedIndex = 1) { Project = new Views(new ВидType(GridType.Simple, "Живой", true, 1, 1)) };
+            Assert.Equal("Живой", new ИмяВидаEditor().EditValue(new Context(null), service, null));
+        }
+
+        [Fact]
         public void Hold_time_cell_of_a_rule_shows_the_drop_down_button_of_its_time_editor()
         {
             using (var form = new Form())

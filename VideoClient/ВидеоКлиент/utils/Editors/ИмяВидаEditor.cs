@@ -34,7 +34,7 @@ namespace ВидеоКлиент.utils.Editors
             int counter = 1;
 
             TProject project = (TProject)provider.GetService(typeof(TProject));
-            if (project != null && value != null)
+            if (project != null)
             {
                 foreach (ВидType вид in project.GetViewList(false))
                 {
@@ -50,7 +50,7 @@ namespace ВидеоКлиент.utils.Editors
                     item.Tag = вид;
                     lb.Items.Add(item);
 
-                    if ((string)вид.имя == value.ToString())
+                    if (value != null && (string)вид.имя == value.ToString())
                         viewIndex = counter;
                     counter++;
                 }
