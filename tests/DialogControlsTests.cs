@@ -36,7 +36,8 @@ namespace Tests
         {
             private readonly Action<Control> user;
             public EditorService(Action<Control> user) { this.user = user; }
-            public object GetService(Type serviceType) { return serviceType == typeof(IWindowsFormsEditorService) ? this : null; }
+            public TProject Project;
+            public object GetService(Type serviceType) { return serviceType == typeof(IWindowsFormsEditorService) ? this : serviceType == typeof(TProject) ? Project : null; }
             public void DropDownControl(Control control) { user(control); }
             public void CloseDropDown() { }
             public DialogResult ShowDialog(Form dialog) { return DialogResult.Cancel; }
@@ -231,6 +232,43 @@ namespace Tests
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>A project of the views given.</summary>
+        private class Views : TProject
+        {
+            private readonly ВидType[] views;
+            public Views(params ВидType[] views) : base(null) { this.views = views; }
+            public override System.Collections.ObjectModel.ReadOnlyCollection<ВидType> GetViewList(bool вошлиАнонимно) { return Array.AsReadOnly(views); }
+        }
+
+        [Fact]
+        public void View_editor_without_archive_views_preselects_the_current_view_past_an_archive_view()
+        {
+            var service = new EditorService(control => Assert.Equal("Живой", ((ComboBox)control).SelectedItem.ToString()))
+                { Project = new Views(new ВидType(GridType.Simple, "Архив", false, 1, 1), new ВидType(GridType.Simple, "Живой", true, 1, 1)) };
+            Assert.Equal("Живой", new ИмяВидаСВиртуальнымБезАрхивныхEditor().EditValue(new Context(null), service, "Живой"));
+        }
+
+        [Fact]
+        public void View_editor_lists_the_views_when_no_view_is_set()
+        {
+            var service = new EditorService(control => ((ComboBox)control).SelectedIndex = 1) { Project = new Views(new ВидType(GridType.Simple, "Живой", true, 1, 1)) };
+            Assert.Equal("Живой", new ИмяВидаEditor().EditValue(new Context(null), service, null));
+        }
+
+        [Fact]
+        public void Hold_time_cell_of_a_rule_shows_the_drop_down_button_of_its_time_editor()
+        {
+            using (var form = new Form())
+            {
+                var list = new ListViewEx.ListViewEx { Dock = DockStyle.Fill, View = View.Details };
+                list.Columns.Add(new ListViewEx.ColumnHeaderEx { Text = "Удержание", PropertyName = "Удержание", Width = 100 });
+                form.Controls.Add(list);
+                form.Show();
+                list.Items.Add(new ВидеоКлиент.Imp.События.СобытиеОткрытияВидаПоТаймеру());
+                Assert.True(((ListViewEx.ListViewExItem)list.ListViewItems[0]).SubItems[0].ShowDropDownButton);
             }
         }
 
