@@ -240,6 +240,37 @@ namespace Tests
         }
 
         [Fact]
+        public void TwoMacrosOpenedBeforeTheFirstReplyBothLoad()
+        {
+            СИнспектором((форма, адрес, сервер, стенд) =>
+            {
+                new ВидеоКлиент.Imp.Макросы.МакросДокумент(сервер, "A", -1).Save();
+                new ВидеоКлиент.Imp.Макросы.МакросДокумент(сервер, "B", -1).Save();
+                ОткрытьРедактор(форма, сервер, "Макросы");
+                var внешний = Все(форма).OfType<МакросыИСобытияДиалог>().Single();
+                ((TabControl)Поле(внешний, "tabControl")).SelectedTab = (TabPage)Поле(внешний, "tabPage_Макросы");
+                var диалог = (СписокМакросовДиалог)Поле(внешний, "списокМакросов");
+                var список = (ListViewEx.ListViewEx)Поле(диалог, "listView_Макросы");
+                Assert.True(ЖдатьПока(() => список.Items.Count == 2), "the server's macro list did not come");
+                // the replies held by the stand-in until both are asked for; the dialog takes the first before the second comes
+                Clients.MacrosChangedHandler поОчереди = m => форма.Invoke((Action)(() => { }));
+                lock (Поле(typeof(VideoServer.Сервер).GetProperty("СобытияИМакросы", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(стенд), "замок"))
+                {
+                    foreach (var макрос in список.Items.Cast<object>().ToList())
+                    {
+                        список.SelectedObject = макрос;
+                        Вызвать(диалог, "listView_Макросы_DoubleClick", null, EventArgs.Empty);
+                    }
+                    сервер.ПолучилиМакрос += поОчереди;
+                }
+                var вкладки = ((TabControl)Поле(диалог, "tabControl")).TabPages.Cast<TabPage>().Select(p => (ВидеоКлиент.utils.Dialogs.Макросы.МакросView)p.Tag).ToList();
+                Assert.Equal(2, вкладки.Count);
+                Assert.True(ЖдатьПока(() => вкладки.All(v => v.listView_команды.EmptyMessage == "")), "a macro stayed loading");
+                сервер.ПолучилиМакрос -= поОчереди;
+            });
+        }
+
+        [Fact]
         public void ADetectorFieldClickedInTheCameraCellWhileItsRowIsChosenIsStoredOnTheServer()
         {
             СИнспектором((форма, адрес, сервер) =>

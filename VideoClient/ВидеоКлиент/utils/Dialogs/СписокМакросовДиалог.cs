@@ -131,6 +131,8 @@ public class СписокМакросовДиалог:ДиалогBase{
 		}
 		((IList)listView_Макросы.Items).Clear();
 		сервер.ПолучилиСписокМакросов-=сервер_ПолучилиСписокМакросов;
+		сервер.ПолучилиМакрос-=сервер_ПолучилиМакрос;
+		ждёмМакросов=0;
 		listView_Макросы.EmptyMessage="";
 		сервер=null;
 		return true;
@@ -614,7 +616,9 @@ public class СписокМакросовДиалог:ДиалогBase{
 		}
 		view=создатьViewИПоказатьЕго(макрос);
 		view.ПоказатьЗагрузку();
-		сервер.ПолучилиМакрос+=сервер_ПолучилиМакрос;
+		// One subscription serves every macro asked for; the last awaited reply takes it off.
+		if(ждёмМакросов++ == 0)
+			сервер.ПолучилиМакрос+=сервер_ПолучилиМакрос;
 		сервер.получитьМакрос(макрос.ID);
 		}
 
@@ -627,20 +631,25 @@ public class СписокМакросовДиалог:ДиалогBase{
 		return null;
 		}
 
+	/// <summary>Macros asked for whose reply has not come yet.</summary>
+	private int ждёмМакросов;
+
 	private delegate void сервер_ПолучилиМакросDelegate(TMacros macros);
 
 	private void сервер_ПолучилиМакрос(TMacros macros){
 		// Server replies can arrive off the UI thread; the call is re-posted through
-		// SynchronizeInvoke and the rest runs only on the UI thread.
+		// SynchronizeInvoke with a copy of the reply (the connection reads the next reply into the
+		// same object) and the rest runs only on the UI thread.
 		if(SynchronizeInvoke.InvokeRequired){
-			SynchronizeInvoke.BeginInvoke(new сервер_ПолучилиМакросDelegate(сервер_ПолучилиМакрос), new object[]{macros});
+			SynchronizeInvoke.BeginInvoke(new сервер_ПолучилиМакросDelegate(сервер_ПолучилиМакрос), new object[]{new TMacros{macros_id=macros.macros_id, CommandList=new ArrayList(macros.CommandList)}});
 			return;
 			}
 		if(сервер == null)
 			return;
-		// Unsubscribes before anything else, so each list request gets one reply handler; a reply
-		// for a macro no longer in the list is dropped.
-		сервер.ПолучилиМакрос-=сервер_ПолучилиМакрос;
+		// Each reply answers one request: the last awaited one unsubscribes before anything else; a
+		// reply for a macro no longer in the list is dropped.
+		if(ждёмМакросов > 0 && --ждёмМакросов == 0)
+			сервер.ПолучилиМакрос-=сервер_ПолучилиМакрос;
 		МакросДокумент макрос=найтиМакрос(macros.macros_id);
 		if(макрос == null)
 			return;
