@@ -35,6 +35,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheDiskListRefreshedAgainShowsItsDisksAgain()
+        {
+            ServerRowDialogsTests.СИнспектором((форма, адрес, сервер) =>
+            {
+                сервер.ПоказатьДиалогНосителей();
+                var список = Все(форма).OfType<ВинтыРасширенныйViewer>().Single();
+                Assert.True(ЖдатьПока(() => Винты(список).Items.Count == 3), "the server's disks are not in the list");
+                список.обновитьСписок();
+                Assert.True(ЖдатьПока(() => Винты(список).Items.Count == 3), "the disks did not come again");
+            });
+        }
+
+        [Fact]
         public void TheDisksDetailsCloseBackToTheListAndTheListOpenedAgainShowsItsDisks()
         {
             ServerRowDialogsTests.СИнспектором((форма, адрес, сервер) =>

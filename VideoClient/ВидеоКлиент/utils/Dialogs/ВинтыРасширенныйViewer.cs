@@ -106,6 +106,10 @@ namespace ВидеоКлиент.utils.Dialogs
 			винты.Items.Clear();
 
 			будемПоказыватьПодробныйСписок = false;
+			// The disk handler removes itself after a reply, so it is subscribed again (once: Bind
+			// subscribes it before the first request).
+			сервер.ПолучилиИнформациюОНосителях -= сервер_ПолучилиИнформациюОНосителях;
+			сервер.ПолучилиИнформациюОНосителях += сервер_ПолучилиИнформациюОНосителях;
 			сервер.получитьРасширеннуюИнформацию();
 		}
 
