@@ -129,6 +129,25 @@ namespace Tests
             Assert.Equal(new object[] { 3, true, true, false, false }, выбор.Value);
             Assert.Contains(плеер.Вызовы, в => в.Key == "SetFilter");
         }
+
+        [Fact]
+        public void APlayerAddedBeforeTheHandlersPassesItsDaysListToAHandlerAddedLater()
+        {
+            var плеер = new Подделка<IПлеер>().Ответ("get_PlayerListContext", new Clients.PlayerListContext()).Ответ("Equals", true);
+            var плееры = new PlayerEventListener(null, очистить => { }, null, null);
+            try
+            {
+                плееры.Add(плеер.Объект);
+                Clients.IPlayer получил = null;
+                плееры.ПолучениеСпискаДнейСЗаписями += p => получил = p;
+                var подписка = (Clients.OnDaysListCallback)плеер.Вызовы.Find(в => в.Key == "add_ПолучениеСпискаДнейСЗаписями").Value[0];
+                подписка(плеер.Объект);
+                Assert.Same(плеер.Объект, получил);
+                плееры.Remove(плеер.Объект);
+                Assert.Equal(подписка, плеер.Вызовы.Find(в => в.Key == "remove_ПолучениеСпискаДнейСЗаписями").Value[0]);
+            }
+            finally { плееры.Abort(); }
+        }
     }
 
     /// <summary>The server's archive channel (Clients.TPlayer) against the video-server stand-in.</summary>

@@ -625,8 +625,7 @@ namespace ВидеоКлиент
 			// the live sound to the output
 			decodersManager.SoundDecoded += (decoder, client, буфер) => { if (!вСписокПлееров(decoder, client)) soundManager.звукДекодирован(decoder, client, буфер); };
 			players = new PlayerEventListener(панельПроигрывателя, logErrors => системныеОбъекты.SoundManager?.звук_ClearBuffer(logErrors), decodersManager, this);
-			// The players' day lists go to the player's logic on this thread (PlayerEventListener.Add binds these
-			// handlers as they are then: they must be there before a player is added).
+			// The players' day lists go to the player's logic on this thread.
 			players.ПолучениеСпискаДнейСЗаписями += плеер => BeginInvoke((Action)(() => полученСписокДнейСЗаписями(плеер)));
 			players.ПолучениеСпискаЗаписейДня += плеер => BeginInvoke((Action)(() => логикаПлеера?.полученСписокДняСЗаписями(плеер, инспекторОбъектов.ВыбранныйОбъект)));
 			decodersManager.ImageDecoded += (decoder, client, buffer) => { if (!вСписокПлееров(decoder, client)) живойКадрДекодирован(decoder, client, buffer); };

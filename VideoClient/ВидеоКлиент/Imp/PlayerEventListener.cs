@@ -370,10 +370,10 @@ namespace ВидеоКлиент.Imp
                     return;
                 AddPlayer(плеер);
                 ((IPlayer)плеер).OnPlayerPosCallback += new OnPosCallback(player_OnPlayerPosCallback);
-                // Binds the Invoke of the delegate current at this moment; handlers added to this
-                // hub's event later are not reached, and a null event throws here.
-                плеер.ПолучениеСпискаЗаписейДня += ПолучениеСпискаЗаписейДня.Invoke;
-                плеер.ПолучениеСпискаДнейСЗаписями += ПолучениеСпискаДнейСЗаписями.Invoke;
+                // Forwards to this hub's events as they are when the player reports, so handlers
+                // added to them later are reached too.
+                плеер.ПолучениеСпискаЗаписейДня += плеер_ПолучениеСпискаЗаписейДня;
+                плеер.ПолучениеСпискаДнейСЗаписями += плеер_ПолучениеСпискаДнейСЗаписями;
             }
             // Done outside the lock, since enabling playback may call back into the owner (see
             // NullPlayer's createPlayer).
@@ -389,12 +389,24 @@ namespace ВидеоКлиент.Imp
                     return;
                 RemovePlayer(плеер);
                 ((IPlayer)плеер).OnPlayerPosCallback -= new OnPosCallback(player_OnPlayerPosCallback);
-                // Removal matches by delegate, so the hub's events must hold the same handlers as
-                // when Add ran, or the unsubscribe has no effect.
-                плеер.ПолучениеСпискаЗаписейДня -= ПолучениеСпискаЗаписейДня.Invoke;
-                плеер.ПолучениеСпискаДнейСЗаписями -= ПолучениеСпискаДнейСЗаписями.Invoke;
+                плеер.ПолучениеСпискаЗаписейДня -= плеер_ПолучениеСпискаЗаписейДня;
+                плеер.ПолучениеСпискаДнейСЗаписями -= плеер_ПолучениеСпискаДнейСЗаписями;
             }
             плеер.выключитьПросмотрЗаписи();
+        }
+
+        void плеер_ПолучениеСпискаЗаписейДня(IPlayer player)
+        {
+            var h = ПолучениеСпискаЗаписейДня;
+            if (h != null)
+                h(player);
+        }
+
+        void плеер_ПолучениеСпискаДнейСЗаписями(IPlayer player)
+        {
+            var h = ПолучениеСпискаДнейСЗаписями;
+            if (h != null)
+                h(player);
         }
 
         #region IPlayerListener Members
