@@ -148,6 +148,18 @@ namespace Tests
             }
             finally { плееры.Abort(); }
         }
+
+        [Fact]
+        public void ACameraShownTwiceInTheArchiveViewGetsOneDisplay()
+        {
+            var презентер = new Подделка<ВидеоКлиент.UI.IPresenter>();
+            IФабрикаОтображений фабрика = new ВидеоКлиент.UI.PresentersManager(new Подделка<IУправление>().Объект, () => true, презентер.Объект);
+            var камера = new Подделка<IВидеовход>();
+            камера.Ответ("get_ОбъектВПлеере", new ВидеоВПлеере(камера.Объект));
+            фабрика.создатьОтображение(камера.Объект);
+            фабрика.создатьОтображение(камера.Объект);
+            Assert.Single(презентер.Вызовы, в => в.Key == "создатьОтображение");
+        }
     }
 
     /// <summary>The server's archive channel (Clients.TPlayer) against the video-server stand-in.</summary>

@@ -48,9 +48,9 @@ namespace ВидеоКлиент.UI
 
 		void ВидеоКлиент.Imp.IФабрикаОтображений.создатьОтображение(ВидеоКлиент.Imp.IОбъектВДереве объект)
 		{
-			// An object that already has a display is refreshed rather than given a second
-			// display.
-			if (объект.управлениеОтображением != null)
+			// An object that already has a display, itself or as its counterpart of this mode (which
+			// gets the display below), is refreshed rather than given a second display.
+			if (объект.управлениеОтображением != null || (ВключенАрхивныйВид ? объект.ОбъектВПлеере : объект.ОбъектВРеале).управлениеОтображением != null)
 			{
 				объект.Refresh();
 				return;
