@@ -306,6 +306,32 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A PRO camera's decoder gets a picture while the client's output buffer is held by another writer; the slow
+        /// consumer's wait times out, the picture is dropped and the other writer keeps the buffer.
+        /// </summary>
+        [Fact]
+        public void AnMPEG4DecoderThatGivesUpWaitingLeavesTheBufferToItsHolder()
+        {
+            var decoder = new MPEG4AsyncVideoDecoder(500, new StopedDecodersControllerStub(), new NullLog(), new MemoryWatcher());
+            try
+            {
+                var client = new DecodedClient();
+                client.OutBuffer.PacketType = EPacketType.ptPROIFrame;
+                client.OutBuffer.Capture("test");
+                Assert.True(decoder.AddClient(client));
+                Assert.True(client.OutDecodedBuffer.TryLock()); // the other writer
+                typeof(MPEG4AsyncDecoder).GetMethod("OnDataDecoded", BindingFlags.NonPublic | BindingFlags.Instance, null,
+                    new[] { typeof(IntPtr), typeof(int), typeof(ProPlay4Lib.FRAME_INFO).MakeByRefType() }, null)
+                    .Invoke(decoder, new object[] { IntPtr.Zero, 0, new ProPlay4Lib.FRAME_INFO { nFrameRate = 25 } });
+                Assert.False(client.OutDecodedBuffer.TryLock(), "the decoder released the lock of the buffer's holder");
+            }
+            finally
+            {
+                decoder.Dispose();
+            }
+        }
+
         private class DecodedClient : Connections.TClient
         {
             private readonly DecodeStatistic statistic = new DecodeStatisticRT();

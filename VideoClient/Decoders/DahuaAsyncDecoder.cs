@@ -241,7 +241,7 @@ namespace Decoders
 					// мы не могли декодировать больше, чем успевают забирать из декодера
 					//...значит, насколько бы ни был быстр декодер, мы будем терять кадры на выходе.
 					//...зато не будет тормозить весь процесс приёма видео
-					client.OutDecodedBuffer.ReleaseLock();
+					// (TryLock never succeeded, so there is no lock of ours to release)
 					return;
 				}
 				Thread.Sleep(1);

@@ -200,8 +200,8 @@ namespace Decoders
 				// this is 2000/25 = 80 ms. A zero nFrameRate would throw here.
 				if (!EnableEndlessWaiting && afterSleep && Math.Abs(Environment.TickCount - startTime) - 2000 / pFrameInfo.nFrameRate > 0)
 				{
-					// The lock is released here even though TryLock may never have succeeded.
-					wrapper.OutDecodedBuffer.ReleaseLock();
+					// The frame is dropped; TryLock never succeeded, so there is no lock of ours to
+					// release.
 					return;
 				}
 
