@@ -103,5 +103,31 @@ namespace Tests
                 Assert.Equal((1, камера.Скорость_просмотра, (sbyte)20), (сохранённая.source, сохранённая.timegap, сохранённая.Яркость));
             }, адрес => new CellType[0]);
         }
+
+        class Журнал : ILogSystem
+        {
+            public void log_добавитьСобытие(Событие событие) { }
+            public void logException(Exception e, string actionDescription) { }
+        }
+
+        [Fact]
+        public void TheOldPrimaryPanelIsDisposedOnlyAfterTheDrawThreadStoppedIt()
+        {
+            var менеджер = new Cells.VideoPanelsManager(false, new Журнал(), new List<VideoDeviceInfoPattern>(), false);
+            менеджер.Start();
+            try
+            {
+                var старая = (Cells.TVideoPanel)менеджер.CreatePrimaryPanel(null, SurfacesAllocation.SystemMemory);
+                var состояние = new System.Collections.Concurrent.BlockingCollection<Cells.TVideoPanel.VideoPanelState>();
+                старая.Disposed += (s, e) => состояние.Add(старая.State);
+                менеджер.CreatePrimaryPanel(null, SurfacesAllocation.SystemMemory); // a second call makes the primary panel again
+                Assert.True(состояние.TryTake(out var приDispose, 5000), "the old panel was not disposed");
+                Assert.Equal(Cells.TVideoPanel.VideoPanelState.Stop, приDispose);
+            }
+            finally
+            {
+                менеджер.Dispose();
+            }
+        }
     }
 }

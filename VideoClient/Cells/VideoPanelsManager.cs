@@ -211,9 +211,10 @@ namespace Cells
             PrimaryVideoPanel = videoPanel;
             RemovePanel(old);
             AddPanel(videoPanel);
-            // Disposed only after removal; the stop queued on the draw thread comes first.
-            old.Dispose();
-            // Forces collection to release the old panel's graphics resources right away.
+            // Disposed on the draw thread's queue, after the stop that removal queued there, so the
+            // draw thread no longer works on it.
+            videoPanelsDispatcher.SynchronizeService.BeginInvoke(new Action(old.Dispose), null);
+            // Forces a collection of what the recreation left unreferenced.
             GC.Collect();
             return PrimaryVideoPanel;
         }
