@@ -444,10 +444,9 @@ namespace ExportPanel.ExportPanel.Logic {
             try {
                 if (File.Exists(имяФайлаTimeStamps))
                     args += " --timecodes 0:\"" + имяФайлаTimeStamps + "\"";
-                if ( File.Exists(имяФайлаSubtitles) ) {
+                if ( File.Exists(имяФайлаSubtitles) )
                     args += " --sub-charset 0:UTF-8";
-                    args += " \"" + имяФайлаRaw + "\"";
-                }
+                args += " \"" + имяФайлаRaw + "\"";
                 if (File.Exists(имяФайлаWav)) {
                     if (forseSoundMs != 0)
                         args += " -y 0:" + (-forseSoundMs);
@@ -455,8 +454,9 @@ namespace ExportPanel.ExportPanel.Logic {
                     
                 }
             } catch { }
-            // The subtitles path is always added, even when the file does not exist.
-            args += " \"" + имяФайлаSubtitles + "\"";
+            // The subtitles path is added only when the file exists, or mkvmerge would stop on it.
+            if (File.Exists(имяФайлаSubtitles))
+                args += " \"" + имяФайлаSubtitles + "\"";
 
             try {
                 my.Start(mkvmerge, args);
