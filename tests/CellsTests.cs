@@ -121,7 +121,10 @@ namespace Tests
                 var состояние = new System.Collections.Concurrent.BlockingCollection<Cells.TVideoPanel.VideoPanelState>();
                 старая.Disposed += (s, e) => состояние.Add(старая.State);
                 менеджер.CreatePrimaryPanel(null, SurfacesAllocation.SystemMemory); // a second call makes the primary panel again
-                Assert.True(состояние.TryTake(out var приDispose, 5000), "the old panel was not disposed");
+                var приDispose = default(Cells.TVideoPanel.VideoPanelState);
+                for (var i = 0; i < 500 && !состояние.TryTake(out приDispose, 10); i++)
+                    System.Windows.Forms.Application.DoEvents(); // the old panel is disposed on this thread
+                Assert.True(старая.IsDisposed, "the old panel was not disposed");
                 Assert.Equal(Cells.TVideoPanel.VideoPanelState.Stop, приDispose);
             }
             finally

@@ -211,9 +211,10 @@ namespace Cells
             PrimaryVideoPanel = videoPanel;
             RemovePanel(old);
             AddPanel(videoPanel);
-            // Disposed on the draw thread's queue, after the stop that removal queued there, so the
-            // draw thread no longer works on it.
-            videoPanelsDispatcher.SynchronizeService.BeginInvoke(new Action(old.Dispose), null);
+            // Disposed on this (the panel's) thread once the draw thread has run the stop that
+            // removal queued there, so the draw thread no longer works on it.
+            var uiContext = System.Threading.SynchronizationContext.Current ?? new System.Threading.SynchronizationContext();
+            videoPanelsDispatcher.SynchronizeService.BeginInvoke(new Action(() => uiContext.Post(_ => old.Dispose(), null)), null);
             // Forces a collection of what the recreation left unreferenced.
             GC.Collect();
             return PrimaryVideoPanel;
