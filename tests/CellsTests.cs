@@ -115,20 +115,21 @@ namespace Tests
         {
             var менеджер = new Cells.VideoPanelsManager(false, new Журнал(), new List<VideoDeviceInfoPattern>(), false);
             менеджер.Start();
+            var контекст = System.Threading.SynchronizationContext.Current;
             try
             {
                 var старая = (Cells.TVideoPanel)менеджер.CreatePrimaryPanel(null, SurfacesAllocation.SystemMemory);
                 var состояние = new System.Collections.Concurrent.BlockingCollection<Cells.TVideoPanel.VideoPanelState>();
                 старая.Disposed += (s, e) => состояние.Add(старая.State);
+                // the caller's thread here: a plain context, whose posts run on the pool
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
                 менеджер.CreatePrimaryPanel(null, SurfacesAllocation.SystemMemory); // a second call makes the primary panel again
-                var приDispose = default(Cells.TVideoPanel.VideoPanelState);
-                for (var i = 0; i < 500 && !состояние.TryTake(out приDispose, 10); i++)
-                    System.Windows.Forms.Application.DoEvents(); // the old panel is disposed on this thread
-                Assert.True(старая.IsDisposed, "the old panel was not disposed");
+                Assert.True(состояние.TryTake(out var приDispose, 5000), "the old panel was not disposed");
                 Assert.Equal(Cells.TVideoPanel.VideoPanelState.Stop, приDispose);
             }
             finally
             {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(контекст);
                 менеджер.Dispose();
             }
         }

@@ -196,6 +196,8 @@ namespace Cells
         public IVideoPanel RecreatePrimaryPanel(string monitor, SurfacesAllocation ускорение)
         {
             var old = PrimaryVideoPanel as TVideoPanel;
+            // The panels' thread, the caller's, disposes the old panel at the end.
+            var uiContext = System.Threading.SynchronizationContext.Current ?? new System.Threading.SynchronizationContext();
             // The old panel is suspended before its state is copied, so the copy sees a stable
             // state.
             old.Suspend();
@@ -213,7 +215,6 @@ namespace Cells
             AddPanel(videoPanel);
             // Disposed on this (the panel's) thread once the draw thread has run the stop that
             // removal queued there, so the draw thread no longer works on it.
-            var uiContext = System.Threading.SynchronizationContext.Current ?? new System.Threading.SynchronizationContext();
             videoPanelsDispatcher.SynchronizeService.BeginInvoke(new Action(() => uiContext.Post(_ => old.Dispose(), null)), null);
             // Forces a collection of what the recreation left unreferenced.
             GC.Collect();
