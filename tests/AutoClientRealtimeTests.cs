@@ -181,6 +181,31 @@ namespace Tests
             Assert.True(load().Options.ShowOnAlert);
         }
 
+        [Fact]
+        public void AUsersViewLinkLeavesAnotherUsersLinkOfTheSameView()
+        {
+            var config = new ClientConfig();
+            config.AddCorrViewName("1.Въезд", "Вид", "admin");
+            config.AddCorrViewName("2.Выезд", "Вид", "оператор");
+            Assert.Equal(new[] { "admin", "оператор" }, config.ViewTable.Rows.Cast<System.Data.DataRow>().Select(r => (string)r[2]));
+        }
+
+        [Fact]
+        public void AReconnectToTheSameDatabaseKeepsTheStoredPassages()
+        {
+            WithClient((logic, host) =>
+            {
+                var list = (ListView)logic.RealtimeListViewControl;
+                host.Controls.Add(list);
+                int popups = 0;
+                logic.NewCarsComing += () => popups++;
+                Store("В777ОР|99");
+                Assert.True(ClientStartTests.ЖдатьПока(() => popups >= 2 && list.Items.Count == 1), "the stored passage did not reach the list");
+                logic.Reconnect();
+                Assert.Equal(1, list.Items.Count);
+            });
+        }
+
         static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);

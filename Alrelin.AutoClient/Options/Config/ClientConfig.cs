@@ -246,10 +246,9 @@ namespace Alrelin.AutoClient.Options.Config
         private void AddCorrViewName(int channelIndex, string viewName, string userName)
         {
 
-            // The view's old link is removed before adding the new one, so moving a view to
-            // another channel leaves one row for it. The removal does not check the user, so it
-            // can drop another user's row for the same view name.
-            DeleteViewCorrByViewName( viewName);
+            // The user's old link of this view is removed before adding the new one, so moving a
+            // view to another channel leaves one row for it; other users' rows stay.
+            DeleteViewCorr(viewName, userName);
 
             // Укажем новый вид
             lock (_syncTable)
