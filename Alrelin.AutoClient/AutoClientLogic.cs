@@ -348,7 +348,8 @@ namespace Alrelin.AutoClient
                 DbVersionNumber = DBRequester.Version();
                 // On a successful login the user id, rights and remote registration and edit
                 // permissions are loaded. AddressChanged is set only when the host differs from
-                // the one used at the previous login, and it is never cleared here.
+                // the one used at the previous login.
+                AddressChanged = false;
                 if (UserRequester.GetAuthorisationState(User, true, out int userId) == UserAuthorisationState.OK)
                 {
                     if (AutoClientLogic._oldAddress != Address)
