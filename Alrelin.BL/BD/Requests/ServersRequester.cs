@@ -35,10 +35,11 @@ namespace Alrelin.BL.BD.Requests
         public static string[] GetAllKeys()
         {
             var hashKeys = new HashSet<string>();
+            MySqlCommand command = null;
 
             try
             {
-                var command = GetSqlCommand();
+                command = GetSqlCommand();
                 command.CommandText = "SELECT app_key FROM servers";
                 var reader = command.ExecuteReader();
                 try
@@ -63,6 +64,11 @@ namespace Alrelin.BL.BD.Requests
             catch (Exception e)
             {
                 Log.AddLog(e);
+            }
+            finally
+            {
+                if (command != null)
+                    command.Connection.Close();
             }
 
             return hashKeys.ToArray();
@@ -93,6 +99,7 @@ namespace Alrelin.BL.BD.Requests
 	                reader.Close();
 	            }
 	        }
+            command.Connection.Close();
 
             return appKeys.ToList();
         }
