@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace Alrelin.BL.WinApi
 {
     /// <summary>
-    /// Sequential layout keeps field order and width matching the native structure; every field is
-    /// 32 bits.
+    /// Sequential layout keeps field order and width matching the native structure: two 32-bit
+    /// fields, then pointer-sized ones (SIZE_T).
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     public struct MEMORYSTATUS
@@ -16,13 +16,13 @@ namespace Alrelin.BL.WinApi
         public UInt32 dwLength;     //размер структуры
         public UInt32 dwMemoryLoad; //число, показывающее расходование памяти в процентах
         /// <summary>
-        /// These 32-bit fields can't exceed about 4 GB, since UInt32 tops out at 4,294,967,295.
+        /// In a 32-bit process these fields can't exceed about 4 GB, since they are 32 bits there.
         /// </summary>
-        public UInt32 dwTotalPhys;  //размер реальной памяти в байтах
-        public UInt32 dwAvailPhys;  //свободная реальная память в байтах
-        public UInt32 dwTotalPageFile;  //размер файла подкачки в байтах
-        public UInt32 dwAvailPageFile;  //неиспользуемая память файла подкачки в байтах
-        public UInt32 dwTotalVirtual;   //полный объем виртуальной памяти программы в байтах
-        public UInt32 dwAvailVirtual;   //свободная виртуальная память программы в байтах
+        public UIntPtr dwTotalPhys;  //размер реальной памяти в байтах
+        public UIntPtr dwAvailPhys;  //свободная реальная память в байтах
+        public UIntPtr dwTotalPageFile;  //размер файла подкачки в байтах
+        public UIntPtr dwAvailPageFile;  //неиспользуемая память файла подкачки в байтах
+        public UIntPtr dwTotalVirtual;   //полный объем виртуальной памяти программы в байтах
+        public UIntPtr dwAvailVirtual;   //свободная виртуальная память программы в байтах
     }
 }

@@ -54,7 +54,7 @@ namespace Alrelin.BL.WinApi
     {
       MEMORYSTATUS ms = new MEMORYSTATUS();
       GlobalMemoryStatus(ref ms);
-      return ms.dwAvailPhys;
+      return (uint)Math.Min(ms.dwAvailPhys.ToUInt64(), uint.MaxValue);
     }
 
     [DllImport("Kernel32.dll")]

@@ -221,13 +221,14 @@ int GetDiskFreeSpaceEx(const char *dir, uint64_t *avail, uint64_t *total, uint64
 	if (free_) *free_ = (uint64_t)s.f_bfree * s.f_frsize;
 	return 1;
 }
-typedef struct { uint32_t length, load; uint32_t totalPhys, availPhys, totalPage, availPage, totalVirt, availVirt; } MEMORYSTATUS;
+/* SIZE_T figures: pointer-sized, as kernel32's MEMORYSTATUS has them */
+typedef struct { uint32_t length, load; size_t totalPhys, availPhys, totalPage, availPage, totalVirt, availVirt; } MEMORYSTATUS;
 void GlobalMemoryStatus(MEMORYSTATUS *m) {
 	struct sysinfo si;
 	if (!m || sysinfo(&si) != 0) return;
 	uint64_t unit = si.mem_unit ? si.mem_unit : 1, tot = si.totalram * unit, fre = si.freeram * unit;
-	m->totalPhys = tot > 0xFFFFFFFFu ? 0xFFFFFFFFu : (uint32_t)tot;
-	m->availPhys = fre > 0xFFFFFFFFu ? 0xFFFFFFFFu : (uint32_t)fre;
+	m->totalPhys = tot > SIZE_MAX ? SIZE_MAX : (size_t)tot;
+	m->availPhys = fre > SIZE_MAX ? SIZE_MAX : (size_t)fre;
 	m->load = tot ? (uint32_t)(100 - fre * 100 / tot) : 0;
 	m->totalPage = m->totalPhys; m->availPage = m->availPhys; m->totalVirt = m->totalPhys; m->availVirt = m->availPhys;
 }
