@@ -243,5 +243,51 @@ namespace Tests
             Assert.DoesNotContain("№", coded);
             Assert.Equal(text, DecodeString(coded));
         }
+
+        [Fact]
+        public void AnUnknownUserIsReportedNotMadeUp()
+        {
+            UseDatabase();
+            Assert.Throws<Alrelin.BL.Exeptions.UserNotExistsException>(() => UserRequester.GetUser(8));
+        }
+
+        [Fact]
+        public void ServersAndTheirKeysAreReadWithoutKeepingAConnection()
+        {
+            UseDatabase();
+            ExecuteNonQueryCommand(new List<string>
+            {
+                "INSERT INTO channels VALUES (1, 0, 'a', '127.0.0.1', 7000, 0, 'server-A')",
+                "INSERT INTO servers VALUES (1, '127.0.0.1', NULL, 3307, 'server-A')",
+                "INSERT INTO access VALUES (NULL, 1, 7, 0, 15, 9, 15)",
+            });
+            // a pool of its own: a connection a call keeps open makes the next call open a new session
+            SetOptions("localhost", 3306, User, Pwd, Db);
+            Func<int> sessions = () =>
+            {
+                MySqlCommand cmd = GetSqlCommand();
+                cmd.CommandText = "SELECT id FROM information_schema.PROCESSLIST WHERE user = '" + User + "'";
+                int n = 0;
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read())
+                        n++;
+                cmd.Connection.Close();
+                return n;
+            };
+            int before = sessions();
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(new[] { "server-A" }, ServersRequester.GetAllKeys());
+                Assert.Equal("server-A", Assert.Single(ServersRequester.GetServersByUserId(7)).AppKey);
+            }
+            Assert.InRange(sessions(), 0, before);
+        }
+
+        [Fact]
+        public void TheAvailableMemoryIsTheSystemsFreeMemory()
+        {
+            long free = long.Parse(System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText("/proc/meminfo"), @"MemFree:\s+(\d+)").Groups[1].Value) * 1024;
+            Assert.InRange((long)Alrelin.BL.WinApi.Memory.GetAvailMemory(), Math.Min(free / 2, uint.MaxValue), Math.Min(free * 2, uint.MaxValue));
+        }
     }
 }

@@ -67,7 +67,7 @@ namespace Alrelin.BL.BD
 				{
 					_UR = UserRequester.GetUser(userId);
 				}
-				catch (SettingsBuilderException)
+				catch (Exception e) when (e is SettingsBuilderException || e is UserNotExistsException)
 				{
 					_UR = null;
 				}

@@ -286,7 +286,7 @@ namespace Alrelin.Auto.Controls.OptionControls
 						int index = comboBoxUsers.FindStringExact(userRights.Name);
 						comboBoxUsers.SelectedIndex = index;
 					}
-					catch (BL.Exeptions.SettingsBuilderException)
+					catch (Exception e) when (e is BL.Exeptions.SettingsBuilderException || e is BL.Exeptions.UserNotExistsException)
 					{
 						DCRServerOptions.SetAutoEnterUserId(-1);
 						checkBoxAutoEnter.Checked = false;

@@ -116,7 +116,7 @@ namespace Alrelin.BL.BD.Requests
                         throw new UserNotExistsException();
                     }
 				}
-				catch(Exception error) 
+				catch(Exception error) when (!(error is UserNotExistsException))
 				{
 					Log.AddLog(error);
 				}	
@@ -126,7 +126,7 @@ namespace Alrelin.BL.BD.Requests
 				}
                 resultUser = AccessRequester.GetUserAccess(defaultUser);
 			}
-			catch(Exception theError)
+			catch(Exception theError) when (!(theError is UserNotExistsException))
 			{
 				Log.AddLog(theError);
 			}
