@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using DominationAnalytics;
+using DominationAnalytics.PluginLogic;
 using DominationAnalytics.Utils;
 using NetVideo.Analytics.SDK;
 using vi;
@@ -14,6 +17,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("packetConsts")]
     public class PluginTests
     {
         internal class Config : IConfiguration
@@ -93,6 +97,43 @@ namespace Tests
                 }
             }
         }
+
+        /// <summary>The Domination sources' connections manager as the plug-in makes it, with the client's services; the source lists a port that nothing listens on yet.</summary>
+        static void WithSourcesManager(Action<ObservableCollection<DominationSourceType>, DominationSourceType, int> job) =>
+            ClientStartTests.СФормой(форма =>
+            {
+                var sources = new ObservableCollection<DominationSourceType>();
+                var owned = new List<IDisposable>();
+                DominationAnalyticsConnectionsManager.InitNew(new ReadOnlyObservableCollection<DominationSourceType>(sources), форма.создатьСервисы(), owned);
+                var port = ObserverTests.FreePort();
+                try { job(sources, new DominationSourceType { Host = Domination.Net.NetAddress.Create("127.0.0.1", port), Index = 0 }, port); }
+                finally { owned.ForEach(o => o.Dispose()); }
+            });
+
+        [Fact]
+        public void ASourceAddedAgainKeepsItsConnection() =>
+            WithSourcesManager((sources, source, port) =>
+            {
+                sources.Add(source);
+                sources.Add(source); // a re-login reads the saved sources into the list again
+            });
+
+        [Fact]
+        public void ARemovedSourceIsNotReconnectedByItsPendingRetry() =>
+            WithSourcesManager((sources, source, port) =>
+            {
+                sources.Add(source);
+                Thread.Sleep(1000); // the connect is refused: a retry is due 5 s later
+                sources.Remove(source);
+                var listener = new TcpListener(IPAddress.Loopback, port);
+                listener.Start();
+                try
+                {
+                    Thread.Sleep(7000);
+                    Assert.False(listener.Pending());
+                }
+                finally { listener.Stop(); }
+            });
 
         [Fact]
         public void ServerThatRefusesTheUserIsOffline()

@@ -45,8 +45,8 @@ namespace DominationAnalytics.PluginLogic
 
             this.clientList = new MultiClientWorkThread("AnalyticsConnectionsList", logSystem, false);
             
-            // Distinct matters because the subscriptions dictionary throws on a duplicate key; a
-            // later Add event that repeats an existing source throws the same way.
+            // Distinct keeps one connection per source; a later Add event that repeats an
+            // existing source keeps its connection too.
             AddCams(config.Distinct());
             loginManager.OnReLogin += LoginManager_ReLogin;
             ((INotifyCollectionChanged)config).CollectionChanged += ConfigOnCollectionChanged;
@@ -56,6 +56,8 @@ namespace DominationAnalytics.PluginLogic
         {
             foreach (var cam in list)
             {
+                if (_subscriptions.ContainsKey(cam))
+                    continue;
                 var netAddress = cam.Host;
                 // Creating the wrapper opens the connection at once, so connecting starts while
                 // the config is still being read.
@@ -201,6 +203,7 @@ namespace DominationAnalytics.PluginLogic
             private readonly int camIndex;
 
             private readonly DominationAnalyticsConnectionsManager context;
+            private bool disposed;
 
             public ConnectionWrapper(Clients.TControlClient connection, NetAddress host, int camIndex, DominationAnalyticsConnectionsManager context)
             {
@@ -234,8 +237,13 @@ namespace DominationAnalytics.PluginLogic
                 connection.AcceptFailed -= ClientOnAcceptFailed;
                 connection.LoginCompleted -= DoSubscription;
 
-                // This connection gets no further Open call, but a reconnect already delayed by 5
-                // seconds can still reopen it.
+                // Closed here, as the worker may already be stopped or not yet hold the connection;
+                // a reconnect already delayed by 5 seconds then finds the wrapper disposed.
+                using (TimedLock.Lock(connection.SyncRoot))
+                {
+                    disposed = true;
+                    connection.Close();
+                }
                 context.clientList.RemoveClient(connection);
             }
 
@@ -261,13 +269,13 @@ namespace DominationAnalytics.PluginLogic
                 {
                     // Failed connects and disconnects both retry every 5 seconds until the wrapper
                     // is disposed.
-                    Task.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => sender.Open());
+                    Task.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => { using (TimedLock.Lock(sender.SyncRoot)) if (!disposed) sender.Open(); });
                 }
             }
 
             private void ConnectionOnDisconnectCompleted(Clients.TControlClient controlClient)
             {
-                Task.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => controlClient.Open());
+                Task.Delay(TimeSpan.FromSeconds(5)).ContinueWith(t => { using (TimedLock.Lock(controlClient.SyncRoot)) if (!disposed) controlClient.Open(); });
             }
 
             private void DoSubscription(Clients.TControlClient sender)
