@@ -69,5 +69,14 @@ namespace Tests
                 }
             });
         }
+
+        [Fact]
+        public void TheReportOfAServerThatCannotBeReachedEnds()
+        {
+            var generator = new ReportGenerator { StartTime = new DateTime(2026, 12, 14), EventTypes = new[] { vi.AnalyticsEventType.PeopleCounter } };
+            var run = generator.ProcessServer("127.0.0.1", ObserverTests.FreePort(), "admin", "secret", 1, _ => { }, CancellationToken.None);
+            Assert.True(ClientStartTests.ЖдатьПока(() => run.IsCompleted), "the report did not end");
+            Assert.True(run.IsFaulted);
+        }
     }
 }

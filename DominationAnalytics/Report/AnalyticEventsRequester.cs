@@ -67,7 +67,7 @@ namespace DominationAnalytics.Report
 		/// <summary>
 		/// The task is set to false at once if already initialized. Otherwise it is set to true
 		/// only after the player is accepted and the rewind to midnight of the given date has been
-		/// issued. If the server cannot connect, the task never completes.
+		/// issued. If the server cannot connect, the task fails.
 		/// </summary>
 		public Task Initialize(DateTime date)
 		{
@@ -112,6 +112,7 @@ namespace DominationAnalytics.Report
 			};
 
 			_server.OnServerCantConnectCallback += OnServerCantConnectCallback;
+			_server.ConnectionAttempFailed += s => tcs.TrySetException(new Exception($"Сервер {point} недоступен"));
 
 			_serversList.AddServer(_server);
 
