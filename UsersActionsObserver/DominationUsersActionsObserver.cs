@@ -88,10 +88,14 @@ namespace UsersActionsObserver
 
         public void Stop()
         {
-            // The null check lets Stop run before Start, after a failed Start, or twice.
+            // The null check lets Stop run before Start, after a failed Start, or twice. A faulted
+            // host cannot be closed, only aborted.
             if (serviceHost != null)
             {
-                serviceHost.Close();
+                if (serviceHost.State == CommunicationState.Faulted)
+                    serviceHost.Abort();
+                else
+                    serviceHost.Close();
                 serviceHost = null;
             }
         }
