@@ -197,6 +197,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ThePresetsAPtzProtocolAdvertisesAreEachRecalledByTheirOwnCommand()
+        {
+            foreach (IPTZ protocol in new IPTZ[] { new Panas850(1), new LILIN(1) })
+            {
+                protocol.get_preset_range(out int max, out int min);
+                Assert.NotEqual(protocol.command_preset(max - 1, false), protocol.command_preset(max, false));
+            }
+        }
+
+        [Fact]
         public void SlavePtzTurnsToANegativePanAsTheSameAngleBelowFullCircle()
         {
             // Fastrax: pan in units of 3/320 degree, high byte first; -90 is 270 degrees (28800)

@@ -119,7 +119,7 @@ namespace PTZ
 
 		public void get_preset_range(out int max, out int min)
 		{
-			max=99;
+			max=63;
 			min=1;
 		}
 

@@ -185,7 +185,7 @@ namespace PTZ
 
 		public void get_preset_range(out int max, out int min)
 		{
-			max=99;
+			max=64;
 			min=1;
 		}
 
