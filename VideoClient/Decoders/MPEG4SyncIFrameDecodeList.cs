@@ -35,7 +35,8 @@ namespace Decoders
 
 		public override void GrabMotionGraph(TClient client)
 		{
-			decoder.GrabMotionGraph(client);
+			if (decoder != null)
+				decoder.GrabMotionGraph(client);
 		}
 		#endregion
 
