@@ -50,6 +50,12 @@ namespace ВидеоКлиент.Логика
             process.BeginErrorReadLine();
         }
 
+        /// <summary>Waits until the program has ended.</summary>
+        public void WaitForExit()
+        {
+            process.WaitForExit();
+        }
+
         void process_Exited(object sender, EventArgs e)
         {
             process.WaitForExit();

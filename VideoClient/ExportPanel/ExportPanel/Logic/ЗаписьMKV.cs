@@ -47,6 +47,8 @@ namespace ExportPanel.ExportPanel.Logic {
         DecodeStatistic decodeStatistic = new DecodeStatisticPlayer();
         Lazy<ЗаписьWAV> записьWAV;
         Lazy<AudioDecoderHelper> audioDecoder;
+        /// <summary>The console of the merge still running, null once it has ended.</summary>
+        Консоль консоль;
         /// <summary>
         /// Set from the first non-zero time gap in an export; when set, the timestamps file is
         /// rewritten on finish and then the value is reset to null.
@@ -72,7 +74,8 @@ namespace ExportPanel.ExportPanel.Logic {
 
         /// <summary>
         /// Resets per-export timing state; an export still open is finished first, which also
-        /// launches the merge for it.
+        /// launches the merge for it. A merge still running reads the same temporary files, so it
+        /// is waited for and its end handled before the files are made again.
         /// </summary>
         public bool Начать() {
             wasIFrame = false;
@@ -85,6 +88,11 @@ namespace ExportPanel.ExportPanel.Logic {
 
             if (fileData != null)
                 закончить();
+            if (консоль != null) {
+                консоль.EndProcess -= консоль_EndProcess;
+                консоль.WaitForExit();
+                консоль_EndProcess(консоль, 0);
+            }
 
             return Start();
         }
@@ -460,6 +468,7 @@ namespace ExportPanel.ExportPanel.Logic {
 
             try {
                 my.Start(mkvmerge, args);
+                консоль = my;
             } catch (Exception ex) {
                 string msg = "Ошибка запуска программы \"mkvmerge\" :" + ex.Message;
                 System.ComponentModel.Win32Exception os_ex = ex as Win32Exception;
@@ -482,6 +491,7 @@ namespace ExportPanel.ExportPanel.Logic {
         /// the temporary files are then removed.
         /// </summary>
         void консоль_EndProcess(Консоль sender, int errorCode) {
+            консоль = null;
             ((Form)((Control)sender).Tag).Close();
             удалитьВременныеФайлы();
         }
