@@ -16,6 +16,20 @@ namespace Tests
 	{
 		static object Поле(object o, string имя) => typeof(главнаяФорма).GetField(имя, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
+		/// <summary>A toolbar button dragged past the last button moves there, and is on the toolbar once.</summary>
+		[Fact]
+		public void AButtonDraggedPastTheLastMovesToTheEndOnce()
+		{
+			using (var полоса = new MyMenu.ScrollableToolBox())
+			{
+				var кнопки = new[] { new ToolBarButton("1"), new ToolBarButton("2"), new ToolBarButton("3") };
+				полоса.Buttons.AddRange(кнопки);
+				typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(полоса.ToolBar,
+					new object[] { new DragEventArgs(new DataObject(кнопки[0]), 0, 1000, 0, DragDropEffects.Move, DragDropEffects.Move) });
+				Assert.Equal(new[] { кнопки[1], кнопки[2], кнопки[0] }, полоса.Buttons.Cast<ToolBarButton>());
+			}
+		}
+
 		/// <summary>The view dragged from the open tree keeps its button when the tree's toolbar button closes the tree, and after a restart.</summary>
 		[Fact]
 		public void AViewDroppedWhileTheTreeIsOpenKeepsItsButtonAfterTheTreeClosesAndARestart()

@@ -368,10 +368,11 @@ namespace MyMenu
 				return;
 			}
 
-			// Dropping past the last button appends it; the event args carry the new index, then
-			// the old one.
+			// Dropping past the last button appends it (taken off first if it is on the toolbar);
+			// the event args carry the new index, then the old one.
 			if (newIndex == toolBar.Buttons.Count)
 			{
+				toolBar.Buttons.Remove(button);
 				toolBar.Buttons.Add(button);
 				if (КнопкаПереставлена != null) КнопкаПереставлена.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemAdded, newIndex, oldIndex));
 			}
