@@ -48,6 +48,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TheDetailsAskedForBeforeTheListsFirstReplyOpenOnceAndCloseWithTheList()
+        {
+            ServerRowDialogsTests.СИнспектором((форма, адрес, сервер) =>
+            {
+                сервер.ПоказатьДиалогНосителей();
+                var список = Все(форма).OfType<ВинтыРасширенныйViewer>().Single();
+                Все(список).OfType<Button>().Single(b => b.Name == "button_Advanced").PerformClick(); // the list's reply has not come yet
+                Assert.True(ЖдатьПока(() => Все(форма).OfType<РасширеннаяИнфаОВинтахДиалог>().Any()), "the details were not shown");
+                ЖдатьПока(() => false, 1000);
+                Все(список).OfType<Button>().Single(b => b.Name == "button_OK").PerformClick();
+                Assert.Empty(Все(форма).OfType<РасширеннаяИнфаОВинтахДиалог>());
+            });
+        }
+
+        [Fact]
         public void TheDisksDetailsCloseBackToTheListAndTheListOpenedAgainShowsItsDisks()
         {
             ServerRowDialogsTests.СИнспектором((форма, адрес, сервер) =>

@@ -284,9 +284,10 @@ namespace ВидеоКлиент.utils.Dialogs
 		{
 			// With this flag set, the next disk reply opens the detailed dialog instead of
 			// refilling the list. Both handlers remove themselves after one reply, so they have to
-			// be subscribed again here.
+			// be subscribed again here (the disk one once: a list request may still wait for its reply).
 			будемПоказыватьПодробныйСписок = true;
 
+			сервер.ПолучилиИнформациюОНосителях -= сервер_ПолучилиИнформациюОНосителях;
 			сервер.ПолучилиИнформациюОНосителях += сервер_ПолучилиИнформациюОНосителях;
 			сервер.ПолучилиИнформациюОбAreca += сервер_ПолучилиИнформациюОбAreca;
 			сервер.получитьРасширеннуюИнформацию();
