@@ -318,15 +318,15 @@ namespace ВидеоКлиент.utils.Dialogs
 
 		private void сервер_ПолучилиИнформациюОНосителях(TControlClient sender, List<packetParser.DiskInfo> info)
 		{
-			// This is a one-shot subscription; each request subscribes again before asking. It is
-			// taken off on the reply's own thread, so a second reply before the repost runs is not taken.
-			сервер.ПолучилиИнформациюОНосителях -= сервер_ПолучилиИнформациюОНосителях;
 			// The reply can arrive on another thread, so the handler reposts itself to the UI
 			// thread before touching controls.
 			if (synchronizeInvoke.InvokeRequired)
 				synchronizeInvoke.BeginInvoke(new сервер_ПолучилиИнформациюОНосителяхInvoke(сервер_ПолучилиИнформациюОНосителях), new object[] { sender, info });
 			else
 			{
+				// This is a one-shot subscription; each request subscribes again before asking.
+				сервер.ПолучилиИнформациюОНосителях -= сервер_ПолучилиИнформациюОНосителях;
+			
 				if (будемПоказыватьПодробныйСписок)
 				{
 					// arecaInfo may still be null if that reply has not arrived yet. The Areca
