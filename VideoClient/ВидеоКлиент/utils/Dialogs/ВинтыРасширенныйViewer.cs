@@ -329,6 +329,8 @@ namespace ВидеоКлиент.utils.Dialogs
 			
 				if (будемПоказыватьПодробныйСписок)
 				{
+					// one reply opens the details; a reply after it (to the list's own request) fills the list
+					будемПоказыватьПодробныйСписок = false;
 					// arecaInfo may still be null if that reply has not arrived yet. The Areca
 					// handler passes it to the open dialog later.
 					диалог = new РасширеннаяИнфаОВинтахДиалог(this.сервер, arecaInfo, showOtk);
