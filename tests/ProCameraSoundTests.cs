@@ -45,7 +45,8 @@ namespace Tests
             Assert.Contains(Enumerable.Range(0, 250), блок => тон.Skip(блок * 640).Take(через1.Length).SequenceEqual(через1));
         }
 
-        /// <summary>The sound the output's device got in three seconds, read from its ring as it is written.</summary>
+        /// <summary>The sound the output's device got in three seconds, read from its ring as it is written (on a thread of its
+        /// own: this thread's messages may take longer than the ring holds).</summary>
         static byte[] Выход(Сервер сервер)
         {
             DirectSoundBuffer устройство = null;
@@ -53,12 +54,18 @@ namespace Tests
                 "no decoded sound reached the sound output");
             var звук = new List<byte>();
             long прочтено = устройство.Written;
-            ЖдатьПока(() =>
+            var часы = System.Diagnostics.Stopwatch.StartNew();
+            var чтение = new System.Threading.Thread(() =>
             {
-                for (long записано = устройство.Written; прочтено < записано; прочтено++)
-                    звук.Add(устройство.Memory[прочтено % устройство.Size]);
-                return false;
-            }, 3000);
+                while (часы.ElapsedMilliseconds < 3000)
+                {
+                    for (long записано = устройство.Written; прочтено < записано; прочтено++)
+                        звук.Add(устройство.Memory[прочтено % устройство.Size]);
+                    System.Threading.Thread.Sleep(5);
+                }
+            });
+            чтение.Start();
+            ЖдатьПока(() => !чтение.IsAlive);
             return звук.ToArray();
         }
 

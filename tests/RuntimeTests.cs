@@ -329,8 +329,8 @@ namespace Tests
                 var client = new DecodedClient();
                 client.OutBuffer.PacketType = EPacketType.ptPROIFrame;
                 client.OutBuffer.Capture("test");
+                Assert.True(client.OutDecodedBuffer.TryLock()); // the other writer, before the decoder's own thread may take it
                 Assert.True(decoder.AddClient(client));
-                Assert.True(client.OutDecodedBuffer.TryLock()); // the other writer
                 typeof(MPEG4AsyncDecoder).GetMethod("OnDataDecoded", BindingFlags.NonPublic | BindingFlags.Instance, null,
                     new[] { typeof(IntPtr), typeof(int), typeof(ProPlay4Lib.FRAME_INFO).MakeByRefType() }, null)
                     .Invoke(decoder, new object[] { IntPtr.Zero, 0, new ProPlay4Lib.FRAME_INFO { nFrameRate = 25 } });

@@ -15,8 +15,8 @@ namespace SoundHelpers {
     public SoundImp(IntPtr hWnd, short segmentSize, short frequency, short numChanels) {
       _segmentSize = segmentSize;
       var device = new DirectSoundDevice(hWnd);
-      // Room for eight segments, as the stream is fed a segment at a time.
-      buffer = GCHandle.ToIntPtr(GCHandle.Alloc(device.CreateBuffer(frequency, numChanels, 16, segmentSize * 8)));
+      // Room for sixteen segments: an archive view's sound is put out a picture's time (five segments) at a time.
+      buffer = GCHandle.ToIntPtr(GCHandle.Alloc(device.CreateBuffer(frequency, numChanels, 16, segmentSize * 16)));
     }
 
     DirectSoundBuffer Buffer { get { return (DirectSoundBuffer)GCHandle.FromIntPtr(buffer).Target; } }
